@@ -1,0 +1,435 @@
+using System;
+using System.Linq;
+using System.Collections.Generic;
+
+using Microsoft.Xna;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Input;
+using Microsoft.Xna.Framework.Audio;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input.Touch;
+
+using FENREVIA;
+using FENREVIA.D3D;
+using FENREVIA.Content.Mesh;
+using FENREVIA.D3D.Core;
+using FENREVIA.D3D.Entity;
+using FENREVIA.Components.Core;
+
+namespace FENREVIA.D3D.Model
+{
+	public class ModelMngr
+	{
+		#region internal members
+		internal Dictionary<UInt32, ModelEntity> entities;
+		internal object syncRoot;
+		internal UInt32 lastUID;
+		public bool enableUniqueName = false;
+		#endregion
+
+		#region internal methodss
+		internal ModelMngr()
+		{
+			entities = new Dictionary<UInt32, ModelEntity>();
+			syncRoot = new object();
+			lastUID = 0;
+
+			ZGLOBAL._ModelEntMngr = this;
+		}
+		internal void Release()
+		{
+			foreach (var pair in entities)
+			{
+				pair.Value.ZM000000013();
+			}
+
+			entities.Clear();
+			entities = null;
+			syncRoot = null;
+		}
+
+		public ModelEntity Create(MeshContent meshContent)
+		{
+			return Create(meshContent, "ModelEntity", new Vector3());
+		}
+		public ModelEntity Create(MeshContent meshContent, string entityName, Vector3 pos)
+		{
+			if (meshContent == null)
+				return null;
+
+			int c;
+			ModelEntity entity = new ModelEntity();
+			ModelMeshGroup[] entityMeshGroup = new ModelMeshGroup[meshContent.GroupsCount];
+
+			entity.ZU000000414 = meshContent;	// store reference to meshContent
+
+			for (c = 0; c < entityMeshGroup.Length; c++)
+			{
+				entityMeshGroup[c] = new ModelMeshGroup();
+
+				// ref content
+				entityMeshGroup[c].ZU000000389 = meshContent.ZU000000113[c];
+				entityMeshGroup[c].ZU000000346 = entity;
+
+				// create ref to animations clips
+				entityMeshGroup[c].ZU000000390 = meshContent.ZU000000113[c].ZU000000047;
+
+				// *************************************************
+				//  create entity boundings from default skeleton
+				// -------------------------------------------------
+				// index = 0 ==> is a default skeleton;
+				// *************************************************
+				entityMeshGroup[c].ZU000000391 = new FENREVIA.D3D.Core.EntityBoundings(entity,
+					meshContent.ZU000000113[c].ZU000000050[0].ZU000000063.ZU000000005,
+					meshContent.ZU000000113[c].ZU000000050[0].ZU000000063.ZU000000006);
+
+				entityMeshGroup[c].ZU000000391.enable = false;
+
+				// create entity material
+				entityMeshGroup[c].ZU000000393 = new Material[meshContent.ZU000000113[c].ZU000000056.Length];
+				for (int t = 0; t < entityMeshGroup[c].ZU000000393.Length; t++)
+				{
+					entityMeshGroup[c].ZU000000393[t] = new Material();
+					entityMeshGroup[c].ZU000000393[t].ZU000000225 = EntityType.Model;
+					entityMeshGroup[c].ZU000000393[t].ZU000000226 = entity;
+					
+					entityMeshGroup[c].ZU000000393[t].ZU000000418 = entityMeshGroup[c];
+					// set default material rendering state
+					entityMeshGroup[c].ZU000000393[t].renderState = RenderState.SOLID_CCW;
+
+					// reference contents
+					entityMeshGroup[c].ZU000000393[t].textureContent0 = meshContent.ZU000000113[c].ZU000000056[t].diffuseTextureContent;
+					entityMeshGroup[c].ZU000000393[t].textureContent1 = meshContent.ZU000000113[c].ZU000000056[t].ambianceTextureContent;
+					entityMeshGroup[c].ZU000000393[t].textureContent2 = meshContent.ZU000000113[c].ZU000000056[t].bumpTextureContent;
+
+					// create custom effect
+					entityMeshGroup[c].ZU000000393[t].CustomEffect.customEffectContent = meshContent.ZU000000113[c].ZU000000056[t].customEffectContent;
+					if (entityMeshGroup[c].ZU000000393[t].CustomEffect.customEffectContent != null)
+						entityMeshGroup[c].ZU000000393[t].CustomEffect.enabled = true;
+					else
+						entityMeshGroup[c].ZU000000393[t].CustomEffect.enabled = false;
+
+					// check if vertices has softskin vertices (skinned)
+					if (meshContent.ZU000000116 && !meshContent.ZU000000061)
+					{
+						// create skinned vertex; copy from VertexBufferContent
+						entityMeshGroup[c].ZU000000148 = meshContent.ZU000000113[c].ZU000000050[0].ZU000000074.Copy();
+						if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNT)
+						{
+							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNT.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000077.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNT>(entityMeshGroup[c].ZU000000148.ZU000000077);
+						}
+						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTT)
+						{
+							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000078.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTT>(entityMeshGroup[c].ZU000000148.ZU000000078);
+						}
+						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTB)
+						{
+							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000079.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTB>(entityMeshGroup[c].ZU000000148.ZU000000079);
+						}
+						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTWI)
+						{
+							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000080.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTWI>(entityMeshGroup[c].ZU000000148.ZU000000080);
+						}
+						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTBWI)
+						{
+							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000081.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTBWI>(entityMeshGroup[c].ZU000000148.ZU000000081);
+						}
+					}
+				}
+			}
+
+			entity.ZU000000020 = GenerateUID();
+			entity.ZU000000065 = GetUniqueName(entityName, 0);
+			entity.ZU000000502 = entityMeshGroup;
+			entity.ZU000000116 = meshContent.ZU000000116;
+			entity.Animation.ZU000000414 = meshContent;
+
+			lock (syncRoot)
+			{
+				entities.Add(lastUID, entity);
+			}
+			entity.Position(pos);
+			entity.ZM000000011();
+			entity.ZM000000051(0.0016f);
+			return entity;
+		}
+
+		UInt32 GenerateUID()
+		{
+			if (lastUID < UInt32.MaxValue)
+			{
+				lastUID++;
+				if (lastUID < UInt32.MaxValue)
+					return lastUID;
+			}
+			for (UInt32 i = 1; i < UInt32.MaxValue; i++)
+			{
+				if (!entities.ContainsKey(i))
+					return i;
+			}
+			throw new Exception("ModelMngr.Create | Exceeds text manager maximum collection capacity");
+		}
+		internal string GetUniqueName(string pName, UInt32 pSkipMyUID)
+		{
+			if (!enableUniqueName)
+				return pName;
+
+			int c = 0;
+			string name = pName;
+			bool exist = false;
+
+			for (; ; )
+			{
+				if (c > 0)
+					name = pName + c.ToString();
+
+				exist = false;
+				lock (syncRoot)
+				{
+					foreach (KeyValuePair<uint, ModelEntity> pair in entities)
+					{
+						if (pair.Value.name == name)
+						{
+							if (pSkipMyUID > 0 && pair.Key == pSkipMyUID)
+								continue;
+
+							exist = true;
+							break;
+						}
+					}
+				}
+				if (!exist)
+				{
+					break;
+				}
+				c++;
+			}
+			return name;
+		}
+		#endregion
+
+		#region public methods
+		public ModelEntity GetEntity(Int32 index)
+		{
+			if (index < 0 || index >= entities.Count)
+				return null;
+
+			int c = 0;
+			lock (syncRoot)
+			{
+				foreach (KeyValuePair<UInt32, ModelEntity> pair in entities)
+				{
+					if (c == index)
+						return pair.Value;
+					c++;
+				}
+			}
+			return null;
+		}
+		public ModelEntity GetEntity(UInt32 UID)
+		{
+			ModelEntity entity = null;
+			lock (syncRoot)
+			{
+				if (!entities.TryGetValue(UID, out entity))
+					return null;
+			}
+			return entity;
+		}
+		public ModelEntity GetEntity(String name)
+		{
+			if (name == null || name == "")
+				return null;
+
+			lock (syncRoot)
+			{
+				foreach (KeyValuePair<uint, ModelEntity> pair in entities)
+				{
+					if (pair.Value.name == name)
+						return pair.Value;
+				}
+			}
+			return null;
+		}
+		public bool Remove(Int32 index)
+		{
+			if (index < 0 || index >= entities.Count)
+				return false;
+
+			int c = 0;
+			lock (syncRoot)
+			{
+				foreach (KeyValuePair<UInt32, ModelEntity> pair in entities)
+				{
+					if (c == index)
+					{
+						pair.Value.ZM000000013();
+						entities.Remove(pair.Key);
+						return true;
+					}
+					c++;
+				}
+			}
+			return false;
+		}
+		public bool Remove(UInt32 UID)
+		{
+			if (UID == 0)
+				return false;
+
+			ModelEntity entity = null;
+			lock (syncRoot)
+			{
+				if (entities.TryGetValue(UID, out entity))
+					entity.ZM000000013();
+			}
+			if (entities.Remove(UID))
+				return true;
+
+			return false;
+		}
+		public bool Remove(String name)
+		{
+			if (name == null || name == "")
+				return false;
+
+			lock (syncRoot)
+			{
+				foreach (KeyValuePair<uint, ModelEntity> pair in entities)
+				{
+					if (pair.Value.name == name)
+					{
+						pair.Value.ZM000000013();
+						entities.Remove(pair.Key);
+						return true;
+					}
+				}
+			}
+			return false;
+		}
+		public void Clear()
+		{
+			lock (syncRoot)
+			{
+				foreach (KeyValuePair<uint, ModelEntity> pair in entities)
+				{
+					pair.Value.ZM000000013();
+				}
+				entities.Clear();
+			}
+		}
+
+		public int Count
+		{
+			get
+			{
+				lock (syncRoot)
+				{
+					return entities.Count;
+				}
+			}
+		}
+		#endregion
+
+		#region internal method
+		internal void Update(float pElapseTimeMs)
+		{
+			bool check = true;
+
+			while (check)
+			{
+				check = false;
+				lock (syncRoot)
+				{
+					foreach (KeyValuePair<uint, ModelEntity> pair in entities)
+					{
+						// custom update routine attached with component
+						if (pair.Value.ZU000000223.ZU000000246.Count > 0)
+						{
+							foreach (var regPair in pair.Value.ZU000000223.ZU000000246)
+							{
+								regPair.Value.OnUpdate(pElapseTimeMs, null);
+								if (pair.Value.ZU000000106)
+								{
+									check = true;
+									break;
+								}
+							}
+						}
+
+						if (pair.Value.ZU000000106)
+						{
+							check = true;
+							break;
+						}
+					}
+				}
+			}
+		}
+		internal void PreRender(float pElapseTimeMs)
+		{
+			if (ZGLOBAL._GameDevice._3DMngr.ZU000000220)
+				return;
+
+			bool check = true;
+			ModelEntity ent = null;
+
+			while (check)
+			{
+				check = false;
+				lock (syncRoot)
+				{
+					// any modification on this collection will throw exception
+					foreach (KeyValuePair<uint, ModelEntity> pair in entities)
+					{
+						ent = pair.Value;
+						if (ent != null && !ent.ZU000000106 && ent.visible)
+						{
+							pair.Value.ZM000000051(pElapseTimeMs);
+							if (pair.Value.ZU000000106)
+							{
+								check = true;
+								break;
+							}
+						}
+
+						// custom pre-render routine attached with component
+						if (ent.ZU000000223.ZU000000246.Count > 0)
+						{
+							foreach (var regPair in ent.ZU000000223.ZU000000246)
+							{
+								regPair.Value.OnPreRender(pElapseTimeMs, null);
+								if (pair.Value.ZU000000106)
+								{
+									check = true;
+									break;
+								}
+							}
+						}
+
+						if (pair.Value.ZU000000106)
+						{
+							check = true;
+							break;
+						}
+
+						pair.Value.ZU000000022 = false;
+					}
+				}
+			}
+		}
+		#endregion
+	}
+}

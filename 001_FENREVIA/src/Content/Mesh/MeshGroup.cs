@@ -1,0 +1,77 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using FENREVIA.D3D;
+using FENREVIA.D3D.Core;
+using FENREVIA.Content.Texture;
+using FENREVIA.Content.Effect;
+
+namespace FENREVIA.Content.Mesh
+{
+    public class MeshGroup
+    {
+        public int FacesCount { get { return _facesCount; } }
+
+        public int VerticesCount { get { return _verticesCount; } }
+        public int FramesCount { get { return _framesCount; } }
+        public int MaterialsCount { get { return _materialsCount; } }
+      
+        public MeshMaterial GetMaterials(int index)
+        {
+            if (index < 0 || index >= _materialsCount) { return null; }
+            return _materials[index];
+        }
+        public void AddNewMaterial(MeshMaterial material)
+        {
+            int len = _materialsCount;
+            MeshMaterial[] temp = new MeshMaterial[len + 1];
+            for (int I = 0; I < len; I++) { temp[I] = _materials[I]; }
+            temp[len] = material;
+            _materials = null;
+            _materials = temp;
+            _materialsCount = _materials.Length;
+        }
+        public MinMax GroupMinMax(int frame)
+        {
+            if(_isAnimated && !(_isSkinned))
+            {
+                if (frame < 0) { return _frameMinMax[0]; }
+                else if (frame >= _framesCount) { return _frameMinMax[_framesCount - 1]; }
+                else { return _frameMinMax[frame]; }
+            }
+            else
+            {
+                if (frame < 0) { return _frames[0]._minMax; }
+                else if (frame >= _frames.Length) { return _frames[_frames.Length - 1]._minMax; }
+                else { return _frames[frame]._minMax; }
+            }
+        }
+
+        internal MeshCreationType _creationType = MeshCreationType.GroupMesh;
+        internal int _facesCount = 0;
+        internal int _verticesCount = 0;
+        internal uint _uid = 0;
+        internal string _sourcePath = "";
+        internal int _activeFrame = 0;
+        internal int _framesCount = 0;
+        internal MeshTriFaceFrameBuffer[] _triFaceFrames = null;
+        internal MeshFrameBuffer[] _frames = null;
+        internal MeshFrameBuffer[] _sourceFrames = null;
+        internal bool _useWorkingFrame = false;
+        internal MeshFrameBuffer _workingFrame = null;
+        internal bool _useTexture = false;
+        internal TextureContent _textureContent = null;
+        internal MeshMaterial[] _materials = null;
+        internal int _materialsCount = 0;
+        internal MeshJoint[] _joints = null;
+        internal int[] _jointIndices = null;
+        internal bool _isAnimated = false;
+        internal bool _isSkinned = false;
+        internal MinMax[] _frameMinMax = null;
+        internal string name = "";
+
+        public MeshGroup()
+        {
+        }
+    }
+}

@@ -1,0 +1,8 @@
+namespace FENREVIA.Content.Font
+{
+    public enum FontType
+    {
+        Bitmap = 0,
+        TrueType
+    }
+}

@@ -1,0 +1,25 @@
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
+
+namespace FENREVIA.Content.Mesh
+{
+       public class MeshJointFrame
+       {
+
+           internal Vector3 _position = Vector3.Zero;
+           internal Vector3 _rotation = Vector3.Zero;
+           internal Matrix _finalMatrix = Matrix.Identity;
+           internal Matrix _rotationMatrix = Matrix.Identity;
+
+           public Vector3 Position { get { return _position; } }
+           public Vector3 Rotation { get { return _rotation; } }
+           public Matrix FinalMatrix { get { return _finalMatrix; } }
+           public Matrix RotationMatrix { get { return _rotationMatrix; } }
+
+           public MeshJointFrame()
+           {
+           }
+          
+
+       }
+}

@@ -1,0 +1,136 @@
+using System;
+using System.Collections.Generic;
+using System.Xml.Serialization;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+
+namespace FENREVIA.Content.Texture
+{
+    public class TextureContent
+    {
+        internal UInt32 _uid = 0;
+        internal String _name;
+        internal String _uri;
+        internal ContentStorageType _storageType;
+
+        internal TextureContentCreationType _creationType;
+        internal TextureType _textureType;
+        internal Int32 _height, _width, _imageCount;
+        internal Boolean _isDestroyed = true;
+
+        internal ContentManager _contentManager = null;
+        internal Microsoft.Xna.Framework.Graphics.Texture[] _textures = null;
+        internal Texture2D[] _texture2D = null;
+        internal Texture3D[] _texture3D = null;
+        internal TextureCube[] _textureCube = null;
+        internal Boolean _isAnimated = false;
+        internal TextureAnimationKey[] _animationKeys = null;
+
+
+        public Object TAG;
+
+
+        internal TextureContent()
+        {
+            _isDestroyed = false; 
+        }
+
+        internal void Release()
+        {
+            if (_isDestroyed) { return; }
+            int I = 0;
+
+            if(_textures != null)
+            {
+                for (I = 0; I < _imageCount; I++)
+                {
+                    _textures[I].Dispose();
+                    _textures[I] = null;
+                }
+
+                _textures = null;
+            }
+
+            if (_texture2D != null)
+            {
+                if (_storageType == ContentStorageType.Self && _contentManager != null)
+                {
+                    _contentManager.Unload();
+                    _contentManager.Dispose();
+                    _contentManager = null;
+                }
+
+                for (I = 0; I < _imageCount; I++)
+                {
+                    _texture2D[I].Dispose();
+                    _texture2D[I] = null;
+                }
+
+                _texture2D = null;
+            }
+
+            if (_texture3D != null)
+            {
+                for (I = 0; I < _imageCount; I++)
+                {
+                    _texture3D[I].Dispose();
+                    _texture3D[I] = null;
+                }
+
+                _texture3D = null;
+            }
+
+
+            if (_textureCube != null)
+            {
+                for (I = 0; I < _imageCount; I++)
+                {
+                    _textureCube[I].Dispose();
+                    _textureCube[I] = null;
+                }
+
+                _textureCube = null;
+            }
+
+            if(_animationKeys != null)
+            {
+                _animationKeys = null;
+            }
+            
+            _isDestroyed = true;
+        }
+
+        public void Destroy()
+        {
+            if (_isDestroyed) { return; }
+            ZGLOBAL._ContentMngr._textureContMngr.Remove(_uid);
+        }
+
+        public bool IsDestroyed { get { return _isDestroyed; } }
+        public UInt32 UID { get { return _uid; } }
+        public string name 
+        { 
+            get { return _name; }
+            set { _name = ZGLOBAL._TextureContMngr.GetUniqueName(value, _uid); }
+        }
+        public String URI { get { return _uri; } }
+        public Int32 Height { get { return _height; } }
+        public Int32 Width { get { return _width; } }
+        public ContentStorageType StorageType { get { return _storageType; } }
+        public TextureType TextureType { get { return _textureType; } }
+        public TextureContentCreationType CreationType { get { return _creationType; } }
+        public Object GetTexture(Int32 index)
+        {
+            if (index < 0 || index >= _imageCount) { return null; }
+            else if (_textureType == TextureType.Texture2D && _texture2D != null) { return (Object)_texture2D[index]; }
+            else if (_textureType == TextureType.Texture3D && _texture3D != null) { return (Object)_texture3D[index]; }
+            else if (_textureType == TextureType.Texture && _textures != null) { return (Object)_textures[index]; }
+            else if (_textureType == TextureType.TextureCube && _textureCube != null) { return (Object)_textureCube[index]; }
+            else { return null; }
+        }
+        public Int32 ImageCount { get { return _imageCount; } }
+        public Boolean IsAnimated { get { return _isAnimated; } }
+        public TextureAnimationKey[] AnimationKeys { get { return _animationKeys; } }
+    }
+}

@@ -1,0 +1,18 @@
+namespace FENREVIA.D2D.Core
+{
+    class DrawLayer
+    {
+
+        public DrawLayer()
+        {
+        }
+
+
+
+
+
+
+
+
+    }
+}

@@ -1,0 +1,23 @@
+namespace FENREVIA.D3D.Camera
+{
+    public enum CameraType
+    {
+        BaseDefaultView = 0,
+        FirstPersonView,
+        ThirdPersonView,
+        FreeSpaceView,
+        TopDownPlatformerView,
+        Orthographic,    
+        TopDownRadarView,  
+        Custom,
+        FixedView,
+        None
+    }
+
+    public enum CullResult
+    {
+        TotallyInside = 0,
+        PartiallyInside,
+        TotallyOutside
+    }
+}

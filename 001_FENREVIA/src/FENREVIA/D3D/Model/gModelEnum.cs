@@ -1,0 +1,10 @@
+namespace FENREVIA.D3D.Model
+{
+    public enum ModelBoundingType
+    {
+        Box = 0,
+        Plane,
+        Sphere,
+        Position
+    }
+}

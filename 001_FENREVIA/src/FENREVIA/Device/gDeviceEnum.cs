@@ -1,0 +1,9 @@
+namespace FENREVIA.Device
+{
+    public enum DevicePlatform
+    {
+        WindowsDeskTop = 0,
+        WinFormCanvas,
+        Android
+    }
+}

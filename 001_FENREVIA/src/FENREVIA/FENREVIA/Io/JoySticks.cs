@@ -1,0 +1,147 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+
+namespace FENREVIA.IO
+{
+    public class JoySticks
+    {
+        #region Internal Variables
+
+        internal GameStick _playerOne;
+        internal GameStick _playerTwo;
+        internal GameStick _playerThree;
+        internal GameStick _playerFour;
+
+        internal bool _initialized;
+        internal bool _disposed;
+        internal bool _reserved;
+        internal bool _enabled;
+
+        #endregion
+
+        #region Constructors
+
+        internal JoySticks()
+        {
+            _initialized = false;
+            _disposed = false;
+
+            ZGLOBAL._JoySticks = this;
+        }
+
+        ~JoySticks()
+        {
+            Shutdown();
+        }
+
+        #endregion
+
+        #region Internal Methods
+
+        internal void Shutdown()
+        {
+            if (!_disposed)
+            {
+                _playerOne = null;
+                _playerTwo = null;
+                _playerThree = null;
+                _playerFour = null;
+
+                // Update the Global
+                ZGLOBAL._JoySticks = null;
+
+                _initialized = false;
+
+                _disposed = true;
+            }
+        }
+
+        internal void Initialize()
+        {
+            _playerOne = new GameStick();
+            _playerOne.ZU000000574 = 0;
+            _playerOne.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerOne.ZU000000575 = Joystick.GetState(99);
+            _playerOne.ZU000000349 = false;
+            _playerOne.ZU000000573 = false;
+
+            _playerTwo = new GameStick();
+            _playerTwo.ZU000000574 = 1;
+            _playerTwo.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerTwo.ZU000000575 = Joystick.GetState(99);
+            _playerTwo.ZU000000349 = false;
+            _playerTwo.ZU000000573 = false;
+
+            _playerThree = new GameStick();
+            _playerThree.ZU000000574 = 2;
+            _playerThree.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerThree.ZU000000575 = Joystick.GetState(99);
+            _playerThree.ZU000000349 = false;
+            _playerThree.ZU000000573 = false;
+
+            _playerFour = new GameStick();
+            _playerFour.ZU000000574 = 3;
+            _playerFour.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerFour.ZU000000575 = Joystick.GetState(99);
+            _playerFour.ZU000000349 = false;
+            _playerFour.ZU000000573 = false;
+
+            _initialized = true;
+            _disposed = false;
+
+            _enabled = true;
+        }
+
+        internal void Update()
+        {
+            if (!_initialized) return;
+
+            if (_playerOne.ZU000000573)
+            {
+                _playerOne.ZU000000575 = Joystick.GetState(0);
+            }
+
+            if (_playerTwo.ZU000000573)
+            {
+                _playerTwo.ZU000000575 = Joystick.GetState(1);
+            }
+
+            if (_playerThree.ZU000000573)
+            {
+                _playerThree.ZU000000575 = Joystick.GetState(2);
+            }
+
+            if (_playerFour.ZU000000573)
+            {
+                _playerFour.ZU000000575 = Joystick.GetState(3);
+            }
+        }
+
+        #endregion
+
+        #region Public Properties
+
+        public GameStick PlayerOne
+        {
+            get { return _playerOne; }
+        }
+
+        public GameStick PlayerTwo
+        {
+            get { return _playerTwo; }
+        }
+
+        public GameStick PlayerThree
+        {
+            get { return _playerThree; }
+        }
+
+        public GameStick PlayerFour
+        {
+            get { return _playerFour; }
+        }
+
+        #endregion
+
+    }
+}

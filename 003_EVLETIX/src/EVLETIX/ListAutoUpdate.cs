@@ -1,0 +1,47 @@
+namespace EVLETIX.Net.Core
+{
+    public class ListAutoUpdate
+    {
+        public bool IsLobbyPlayerListAutoUpdate
+        {
+            get
+            {
+                return isLobbyPlayerListAutoUpdate;
+            }
+        }
+        public bool IsGamePlayerListAutoUpdate
+        {
+            get
+            {
+                return isGamePlayerListAutoUpdate;
+            }
+        }
+        public bool IsSessionPlayerListAutoUpdate
+        {
+            get
+            {
+                return isSessionPlayerListAutoUpdate;
+            }
+        }
+        public bool IsZonePlayerListAutoUpdate
+        {
+            get
+            {
+                return isZonePlayerListAutoUpdate;
+            }
+        }
+        public bool IsGameSessionListAutoUpdate
+        {
+            get
+            {
+                return isGameSessionListAutoUpdate;
+            }
+        }
+
+        internal bool isLobbyPlayerListAutoUpdate = false;  // Lobby.
+        internal bool isGamePlayerListAutoUpdate = false;  // Game.
+        internal bool isSessionPlayerListAutoUpdate = false;  // Session.
+        internal bool isZonePlayerListAutoUpdate = false;  // Zone.
+        internal bool isGameSessionListAutoUpdate = false;  // GSL.
+    }
+}

@@ -1,0 +1,529 @@
+namespace EVLETIX.Net.Core
+{
+	using System;
+	using System.IO;
+	using System.Runtime.Serialization.Formatters.Binary;
+
+	using EVLETIX.Net.Enum;
+
+	/// <summary>
+	/// [CLASS] Internal EVLETIX message handler.
+	/// </summary>
+	public sealed class MessageMngr
+	{
+		/// <summary>
+		/// Internal use only. Lobby Server instance reference.
+		/// </summary>
+		private LobbyServer lobbyServer;
+		/// <summary>
+		/// Internal use only. Lobby Client instance reference.
+		/// </summary>
+		private LobbyClient lobbyClient;
+		/// <summary>
+		/// Internal use only.
+		/// </summary>
+		private bool isServer;
+		/// <summary>
+		/// Internal use only.
+		/// </summary>
+		internal ZC000000019 messageTable;
+		/// <summary>
+		/// Internal use only. Incomplete message factory.
+		/// </summary>
+		internal ZC000000019 partialMessageTable;
+		/// <summary>
+		/// Internal use only.
+		/// </summary>
+		internal bool reservedFlag;
+		/// <summary>
+		/// Internal use only.
+		/// </summary>
+		internal uint tableCapacity;
+		/// <summary>
+		/// Internal use only.
+		/// </summary>
+		internal uint partialTableCapacity;
+		/// <summary>
+		/// [REF] Avaliable message table status.
+		/// </summary>
+		internal MessengerStatus tableStatus;
+		/// <summary>
+		/// Internal use only.
+		/// </summary>
+		private BinaryFormatter binaryFormatter;
+		/// <summary>
+		/// Internal use only.
+		/// </summary>
+		private MemoryStream memoryStream;
+
+		/// <summary>
+		/// [Constructor] Lobby Server specialized constructor.
+		/// </summary>
+		internal MessageMngr (LobbyServer server)
+		{
+			this.lobbyServer = server;
+			this.isServer = true;
+			this.messageTable = new ZC000000019(this.lobbyServer.ZU000000427.ZU000000081);
+			this.partialMessageTable = new ZC000000019(this.lobbyServer.ZU000000427.ZU000000081);
+			this.tableCapacity = 1000;
+			this.partialTableCapacity = 1000;
+			this.tableStatus = new MessengerStatus(server,null);
+			this.binaryFormatter = new BinaryFormatter();
+			this.memoryStream = new MemoryStream();
+		}
+
+		/// <summary>
+		/// [Constructor] Lobby Client specialized constructor.
+		/// </summary>
+		/// <param name="client"></param>
+		internal MessageMngr ( LobbyClient client )
+		{
+			this.lobbyClient = client;
+			this.isServer = false;
+			this.messageTable = new ZC000000019(this.lobbyClient.ZU000000028.ZU000000081);
+			this.tableStatus = new MessengerStatus(null,client);
+			this.binaryFormatter = new BinaryFormatter();
+			this.memoryStream = new MemoryStream();
+		}
+
+		/// <summary>
+		/// [INTERNAL METHOD] Clean up networking state.
+		/// </summary>
+		internal void CleanUp ()
+		{
+			if ( this.messageTable != null ) {
+				this.messageTable.ZM000000001();
+				this.messageTable = null;
+			}
+			if ( this.memoryStream != null ) {
+				this.memoryStream.Flush();
+				this.memoryStream.Close();
+				this.memoryStream.Dispose();
+				this.memoryStream = null;
+			}
+			if ( this.binaryFormatter != null ) {
+				this.binaryFormatter = null;
+			}
+			if ( this.tableStatus != null ) {
+				this.tableStatus._Z_CleanUp();
+				this.tableStatus = null;
+			}
+		}
+
+		/// <summary>
+		/// [INTERNAL METHOD] Process new message. It get a message manager's new message instance from current message then assign required fields. Returning true if process successed.
+		/// </summary>
+		/// <param name="incoming">
+		/// Incoming Message to be process.
+		/// </param>
+		internal bool ProcessMessage ( ZC000000010 incoming )
+		{
+			if( this.isServer ) {
+				if( this.lobbyServer.ZU000000030.ZU000000027 && lobbyServer.ZU000000427.ZU000000092 ) {
+					this.lobbyServer.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.ZU000000276.ToString());
+				}
+			}
+			else {
+				if( this.lobbyClient.ZU000000030.ZU000000027 && lobbyClient.ZU000000028.ZU000000092 ) {
+					this.lobbyClient.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.ZU000000276.ToString());
+				}
+			}
+			if ( incoming.ZU000000273 && incoming.ZU000000274 > 0 ) {
+				return this.ProcessPartialMessage(incoming);
+			}
+			else {
+				return this.ProcessCompleteMessage(incoming);
+			}
+		}
+		
+		/// <summary>
+		/// Internal use only. Process partial message.
+		/// </summary>
+		private bool ProcessPartialMessage ( ZC000000010 incoming )
+		{
+			ZC000000020 temp = this.messageTable.ZM000000103(incoming.ZU000000262,incoming.ZU000000263,incoming.ZU000000264,incoming.ZU000000269);
+			if ( temp == null ) 
+			{
+				if( this.isServer ) {
+					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping Message parts | 1st part of original message not found!");
+				}
+				else {
+					if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("E| Dropping Message parts | 1st part of original message not found!");
+				}
+				return false;
+			}
+
+			int flag = 0;
+			if ( incoming.ZU000000274 >= temp.ZU000000428 ) 
+			{
+				if( this.isServer ) {
+					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts No. should not be greater than or equal to the original message parts count.");
+				}
+				else {
+					if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("E| Dropping message | Parts No. should not be greater than or equal to the original message parts count.");
+				}
+				flag = 1;
+			}
+			if ( incoming.ZU000000276 != temp.ZU000000428 ) 
+			{
+				if( this.isServer ) {
+					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts Of. should be equal to the original message parts count.");
+				}
+				else {
+					if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("E| Dropping message | Parts Of. should be equal to the original message parts count.");
+				}
+				flag = 2;
+			}
+			if ( incoming.ZU000000277 != temp.ZU000000429 ) 
+			{
+				if( this.isServer ) {
+					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts tag complete length should be equal to message complete length");
+				}
+				else {
+					if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("E| Dropping message | Parts tag complete length should be equal to message complete length");
+				}
+				flag = 3;
+			}
+			if ( incoming.ZU000000274 != ( ( temp.ZU000000430 ) + 1 ) )
+			{
+				if( this.isServer ) {
+					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts No. should be equal to the next expected parts.");
+				}
+				else {
+					if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("E| Dropping message | Parts No. should be equal to the next expected parts.");
+				}
+				flag = 4;
+			}
+
+			if ( flag > 0 ) 
+			{
+				return false;
+			}
+
+			if ( incoming.ZU000000262 == MessageType.CMETADATA || incoming.ZU000000262 == MessageType.TEXTDATA ) 
+			{
+				if ( incoming.ZU000000262 == MessageType.CMETADATA ) temp.ZU000000431[incoming.ZU000000265] = incoming.ZU000000278;
+				else temp.ZU000000431[incoming.ZU000000265] = incoming.ZU000000279;
+
+				if(incoming.ZU000000265 == (temp.ZU000000428 - 1))
+				{
+					string ts = "";
+					for (int ti = 0; ti < temp.ZU000000431.Length; ti++)
+					{
+						ts += (temp.ZU000000431[ti]);
+					}
+					if(ts.Length != temp.ZU000000429)
+					{	
+						if( this.isServer ) {
+							if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Dropping Message | Completed partial messages mismatch expected length!");
+						}
+						else {
+							if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Dropping Message | Completed partial messages mismatch expected length!");
+						}
+						return false;
+					}
+					if(incoming.ZU000000262 == MessageType.CMETADATA)
+					{
+						CMetaData cm		= new CMetaData();
+						cm.metaFields		= ts.Split(Convert.ToChar(":"));
+						temp.ZU000000432	= cm;
+					}
+					else
+					{
+						temp.ZU000000432	= (object)(ts as object);
+					}
+					temp.ZU000000433		= true;
+					ts = null;
+				}
+			}
+			else if ( incoming.ZU000000262 == MessageType.BYTESDATA || incoming.ZU000000262 == MessageType.BMETADATA || incoming.ZU000000262 == MessageType.OBJDATA || incoming.ZU000000262 == MessageType.VOICEDATA ) 
+			{
+				temp.ZU000000435[incoming.ZU000000265]			= new ZC000000014();
+				temp.ZU000000435[incoming.ZU000000265].ZU000000294	= incoming.ZU000000280;
+
+				if(incoming.ZU000000265 == (temp.ZU000000428 - 1))
+				{
+					temp.ZU000000435[incoming.ZU000000265].ZU000000294 = incoming.ZU000000280;
+
+					int len = 0;
+					for (int i = 0; i < temp.ZU000000435.Length; i++)
+					{
+						len+=temp.ZU000000435[i].ZU000000294.Length;
+					}
+					if(len != temp.ZU000000429)
+					{
+						if( this.isServer ) {
+							if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Dropping Message | Completed partial messages mismatch expected length!");
+						}
+						else {
+							if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Dropping Message | Completed partial messages mismatch expected length!");
+						}
+						return false;
+					}
+					byte[] tb = new byte[len];
+					int p = 0;
+					for (int i = 0; i < temp.ZU000000435.Length; i++)
+					{
+						len = temp.ZU000000435[i].ZU000000294.Length;
+						for (int j = 0; j < len; j++)
+						{
+							tb[p] = temp.ZU000000435[i].ZU000000294[j];
+							p++;
+						}
+					}
+
+					if(incoming.ZU000000262 == MessageType.OBJDATA)
+					{
+						memoryStream.Flush();
+						memoryStream.Position = 0;
+						memoryStream.Write(tb,0,tb.Length);
+						memoryStream.Position = 0;
+						try
+						{
+							temp.ZU000000432 = binaryFormatter.Deserialize(this.memoryStream) as object;
+						}
+						catch
+						{
+							if( this.isServer ) {
+								if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Message processing| GARBAGE DATA | failed on deserialize object message type | Player = " + incoming.ZU000000269 + ":" + incoming.ZU000000376 );
+							}
+							else {
+								if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Message processing| GARBAGE DATA | failed on deserialize object message type | Player = " + incoming.ZU000000269 + ":" + incoming.ZU000000376 );
+							}
+							return false;
+						}
+					}
+					else if(incoming.ZU000000262 == MessageType.BYTESDATA)
+					{
+						temp.ZU000000432 = tb;
+					}
+					else if(incoming.ZU000000262 == MessageType.BMETADATA)
+					{
+						temp.ZU000000432 = tb;
+					}
+					else if(incoming.ZU000000262 == MessageType.VOICEDATA)
+					{
+						VideoData videoData		= new VideoData();
+						videoData.rawData		= tb;
+						temp.ZU000000432		= (videoData as object);
+					}
+					temp.ZU000000433 = true;
+					tb = null;
+				}
+
+			}
+			else 
+			{
+				return false;
+			}
+
+			temp.ZU000000430 = incoming.ZU000000265;
+			temp.ZU000000434 = System.Environment.TickCount;
+			if(temp.ZU000000433)
+			{
+				this.messageTable.ZM000000104();
+			}
+			return true;
+		}
+		
+		/// <summary>
+		/// Internal use only. Process complete new message.
+		/// </summary>
+		private bool ProcessCompleteMessage ( ZC000000010 incoming )
+		{
+			int currentMInstant = System.Environment.TickCount;
+			ZC000000020 temp = this.messageTable.ZM000000105();
+			if ( temp == null ) return false;
+
+			temp.ZU000000436	= incoming.ZU000000268;
+			temp.ZU000000263	= incoming.ZU000000263;
+			temp.ZU000000264	= incoming.ZU000000264;
+			temp.ZU000000266	= incoming.ZU000000266;
+			temp.ZU000000270	= incoming.ZU000000270;
+			temp.ZU000000271	= incoming.ZU000000271;
+			temp.ZU000000269	= incoming.ZU000000269;
+			temp.ZU000000272	= incoming.ZU000000272;
+			temp.ZU000000151	= incoming.ZU000000151;
+			temp.ZU000000152	= incoming.ZU000000152;
+			temp.ZU000000153	= incoming.ZU000000153;
+
+			temp.ZU000000433	= ( incoming.ZU000000273 == false ) ? true : false;
+			temp.ZU000000430	= incoming.ZU000000274;
+			temp.ZU000000428    = incoming.ZU000000276;
+			temp.ZU000000429    = incoming.ZU000000277;
+			temp.ZU000000434	= currentMInstant;
+
+			if ( incoming.ZU000000262 == MessageType.CMETADATA ) 
+			{
+				temp.ZU000000262 = MessageType.CMETADATA;
+				if(!incoming.ZU000000273)
+				{
+					CMetaData cm        = new CMetaData();
+					cm.metaFields		= incoming.ZU000000278.Split(Convert.ToChar(":"));
+					temp.ZU000000432    = cm; 
+				}
+				else
+				{
+					temp.ZU000000431    = new string[incoming.ZU000000276];
+					temp.ZU000000431[0] = incoming.ZU000000278;
+				}
+			}
+			else if ( incoming.ZU000000262 == MessageType.TEXTDATA ) 
+			{
+				temp.ZU000000262 = incoming.ZU000000262;
+				if(!incoming.ZU000000273)
+				{
+					temp.ZU000000432 = incoming.ZU000000279;
+				}
+				else
+				{
+					temp.ZU000000431    = new string[incoming.ZU000000275];
+					temp.ZU000000431[0] = incoming.ZU000000279;
+				}
+			
+			}
+			else if ( incoming.ZU000000262 == MessageType.OBJDATA ) 
+			{
+				temp.ZU000000262          = MessageType.OBJDATA;
+				bool errDes               = false;
+				if(!incoming.ZU000000273)
+				{
+					memoryStream.Flush();
+					memoryStream.Position = 0;
+					memoryStream.Write(incoming.ZU000000280,0,incoming.ZU000000280.Length);
+					memoryStream.Position = 0;
+					try
+					{
+						temp.ZU000000432 = binaryFormatter.Deserialize(this.memoryStream) as object;
+					}
+					catch
+					{
+						if( this.isServer ) {
+							if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Message processing | GARBAGE DATA | Invalid BinaryFormatter Stream, make sure the serialized object came from a same source." );
+						}
+						else {
+							if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Message processing | GARBAGE DATA | Invalid BinaryFormatter Stream, make sure the serialized object came from a same source." );
+						}
+						errDes = true;
+					}
+				}
+				else
+				{
+					temp.ZU000000435			= new ZC000000014[incoming.ZU000000276];
+					temp.ZU000000435[0]			= new ZC000000014();
+					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
+				}
+				if(errDes)
+				{
+					this.messageTable.ZM000000106(temp);
+					return false;
+				}
+			}
+			else if ( incoming.ZU000000262 == MessageType.BYTESDATA || incoming.ZU000000262 == MessageType.VOICEDATA) 
+			{
+				temp.ZU000000262 = incoming.ZU000000262;
+				if(!incoming.ZU000000273)
+				{
+					temp.ZU000000432 = incoming.ZU000000280; 
+				}
+				else
+				{
+					temp.ZU000000435			= new ZC000000014[incoming.ZU000000276];
+					temp.ZU000000435[0]			= new ZC000000014();
+					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
+				}
+			}
+			else if ( incoming.ZU000000262 == MessageType.SYSDATA ) 
+			{
+				temp.ZU000000262 = MessageType.SYSDATA;
+				temp.ZU000000432 = incoming.ZU000000284;
+			}
+			else 
+			{
+				if( this.isServer ) {
+					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Message processing | GARBAGE DATA | Unknown message type " );
+				}
+				else {
+					if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Message processing | GARBAGE DATA | Unknown message type " );
+				}
+				this.messageTable.ZM000000106(temp);
+				return false;
+			}
+
+			if ( incoming.ZU000000267 == 0 ) 
+			{
+				temp.ZU000000267 = SendScheme.Normal;
+			}
+			else if ( incoming.ZU000000267 == 1 ) 
+			{
+				temp.ZU000000267 = SendScheme.Priority;
+			}
+			else 
+			{
+				temp.ZU000000267 = SendScheme.Announce;
+			}
+
+			if ( temp.ZU000000433 ) 
+			{
+				this.messageTable.ZM000000104();
+			}
+			return true;
+		}
+
+		/// <summary>
+		/// [METHOD] [SYNCHRONOUS] Use to check whether message is available. This function reflect to state message, it wont invoke any non-blocking routine.
+		/// </summary>
+		/// <returns>
+		/// bool
+		/// </returns>
+		public bool MessageIsAvailable()
+		{
+			if ( messageTable.ZM000000107() ) return true;
+			return false;
+		}
+
+		/// <summary>
+		/// [METHOD] [SYNCHRONOUS] Read first incoming message from internal message table's top queue.
+		/// </summary>
+		/// <returns>
+		/// Message : must check whether EVLETIX.Net.Core.Message != null.
+		/// </returns>
+		public Message ReadMessage()
+		{
+			if( this.isServer ) {
+				if( this.lobbyServer.ZU000000030.ZU000000027 ) {
+					Message rmsg	= this.messageTable.ZM000000108();
+					if( rmsg != null && this.tableStatus.ZU000000027 ) {
+						this.tableStatus.ZU000000437++;
+						this.tableStatus.ZU000000438 += rmsg.ZU000000439;
+					}
+					return rmsg;
+				}
+			}
+			else {
+				if( this.lobbyClient.ZU000000030.ZU000000027 ) {
+					Message rmsg	= this.messageTable.ZM000000108();
+					if( rmsg != null && this.tableStatus.ZU000000027 ) {
+						this.tableStatus.ZU000000437++;
+						this.tableStatus.ZU000000438 += rmsg.ZU000000439;
+					}
+					return rmsg;
+				}
+			}
+			return this.messageTable.ZM000000108();
+		}
+		
+		/// <summary>
+		/// [PROPERTY] [READONLY] Get message status.
+		/// </summary>
+		/// <returns>
+		/// MessengerStatus : Status of messenger.
+		/// </returns>
+		public MessengerStatus TableStatus
+		{
+			get {
+				return tableStatus;
+			}
+		}
+	}
+}

@@ -1,0 +1,964 @@
+using System;
+using System.Collections.Generic;
+using EVLETIX.Net.Enum;
+
+namespace EVLETIX.Net.Core
+{
+    public sealed class SLobbyPlayer
+    {
+        //// PRIVATE FIELD
+
+        private LobbyServer lobbyServer = null;
+        private bool hasPendingItem = false;
+        private ZC000000003 pendingItem = null;
+
+        //// INTERNAL FIELD
+
+        internal SPlayer ZU000000098;
+        internal _Z_SPlayerConn ZU000000632;
+        internal int ZU000000629;
+        internal int ZU000000630;
+        internal int ZU000000635;
+        internal int ZU000000636;
+        internal int ZU000000589;
+        internal int ZU000000591;
+        internal UInt32 ZU000000590;
+        internal int ZU000000602;
+        internal int ZU000000601;
+        internal int ZU000000616;
+        internal int ZU000000615;
+        internal UInt32 ZU000000667;
+        internal int ZU000000618;
+        internal int ZU000000617;
+        internal int ZU000000668;
+        internal int ZU000000669;
+        internal UInt32 ZU000000670; // -> GAME UID
+        internal int ZU000000671;
+        internal int ZU000000672;
+        internal int ZU000000673;
+        internal int ZU000000674;
+        internal CSessionCfg ZU000000675;
+        internal int ZU000000676;
+        internal int ZU000000677;
+        internal int ZU000000678;
+        internal int ZU000000679;
+        internal int ZU000000680;
+        internal int ZU000000681;
+        internal int ZU000000682;
+        internal int ZU000000683;
+        internal int ZU000000684;
+        internal int ZU000000685;
+        internal int ZU000000686;
+        internal int ZU000000687;
+        internal int ZU000000688;
+        internal int ZU000000689;
+        internal int ZU000000690;
+        internal int ZU000000691;
+        internal int ZU000000692;
+        internal int ZU000000693;
+        internal int ZU000000694;
+        internal int ZU000000695;
+        internal int ZU000000283; // AUTHORITY -> CURRENT 14.01.15
+        internal bool ZU000000282; // ?=OUTDATED AUTHORITY -> CURRENT 14.01.15
+        internal ZC000000009 ZU000000124; // PLAYER -> FOR PROCESSING PLAYER RECEIVE BUFFER
+        internal ZC000000017 ZU000000132; // PLAYER -> FOR GENERATING PLAYER SEND BUFFER
+        internal Byte[] ZU000000666; // [BUFFER]
+        internal int ZU000000355; // [SHALLOW COUNTER]
+        internal string ZU000000696; // [DEBUG]
+        internal bool ZU000000356; // [FLAG]
+        internal Queue<Byte[]> ZU000000593; // [CRITICAL SEND QUEUE]
+        internal Object ZU000000592; // (FOR CRITICAL SEND LOCK)
+        internal SLogOption ZU000000631; // [SYSTEM LOG OPTION -> ENVELOPE LOG OPTION]
+        internal BytesDataWriter ZU000000626; // (FOR FORWARDING)
+        internal int ZU000000697;
+        internal int ZU000000698;
+        internal int ZU000000699;
+        internal int ZU000000700;
+        internal int ZU000000701;
+        internal int ZU000000702;
+        internal int ZU000000703;
+        internal int ZU000000704;
+        internal int ZU000000705;
+        internal int ZU000000706;
+        internal List<_Z_MirrorInfo> ZU000000664; // LOBBY MIRRORING LIST
+        internal List<_Z_MirrorInfo> ZU000000594; // GAME MIRRORING LIST
+        internal List<_Z_MirrorInfo> ZU000000595; // SESSION LIST MIRRORING LIST
+        internal List<_Z_MirrorInfo> ZU000000614; // SESSION PLAYER LIST MIRRORING LIST
+        private List<_Z_MirrorInfo> zonePlayerMirrorList; // (ZONE PLAYER LIST ROW MIRRORING LIST)
+
+        //// CONSTRUCTOR
+
+        internal SLobbyPlayer(LobbyServer server)
+        {
+            this.lobbyServer = server;
+
+            // MAIN
+            this.ZU000000098 = new SPlayer();
+            // BASIC
+            this.ZU000000632 = new _Z_SPlayerConn(this.lobbyServer, this.ZU000000098);
+            // SEND BUFFER
+            this.ZU000000132 = new ZC000000017(this.lobbyServer.ZU000000427.ZU000000079);
+            // CRITICLA SEND QUEUE
+            this.ZU000000593 = new Queue<Byte[]>(10);
+            this.ZU000000664 = new List<_Z_MirrorInfo>();
+            this.ZU000000594 = new List<_Z_MirrorInfo>();
+            this.ZU000000595 = new List<_Z_MirrorInfo>();
+            this.ZU000000614 = new List<_Z_MirrorInfo>();
+            this.zonePlayerMirrorList = new List<_Z_MirrorInfo>();
+
+            // INIT
+            this._Z_Initialize();
+        }
+
+        //// INTERNAL METHODS
+
+        // MANAGE PRIVATE/INTERAL FIELD STATUS
+        internal void _Z_Initialize()
+        {
+            this.ZU000000631 = (SLogOption)0;
+            this.ZU000000592 = new Object();
+            this.ZU000000124 = new ZC000000009(this.lobbyServer.ZU000000427.ZU000000076, this.lobbyServer.ZU000000030);
+            this.ZU000000666 = new Byte[this.lobbyServer.ZU000000427.ZU000000076 * 2]; // [NOTE] MAX_SEND_BUFFER_SIZE SIZE X 2
+            this.ZU000000356 = false;
+            this.ZU000000355 = 0;
+            this.ZU000000626 = new BytesDataWriter();
+            this.ZU000000626.SetDefault();
+        }
+
+        // CLEAN PRIVATE/INTERAL FIELD STATUS
+        internal void _Z_CleanUp()
+        {
+            if (this.ZU000000632 != null)
+            {
+                this.ZU000000632._Z_CleanUp();
+                this.ZU000000632 = null;
+            }
+            if (this.ZU000000098 != null)
+            {
+                this.ZU000000098._Z_CleanUp();
+                this.ZU000000098 = null;
+            }
+            if (this.ZU000000124 != null)
+            {
+                this.ZU000000124.ZM000000001();
+                this.ZU000000124 = null;
+            }
+            if (this.ZU000000593 != null)
+            {
+                this.ZU000000593.Clear();
+                this.ZU000000593 = null;
+            }
+            if (this.ZU000000132 != null)
+            {
+                this.ZU000000132.ZM000000001(); // [NOTE] Internal clean up
+                this.ZU000000132 = null;
+            }
+            if (this.ZU000000666 != null)
+            {
+                this.ZU000000666 = null;
+            }
+            if (this.ZU000000664 != null)
+            {
+                this.ZU000000664.Clear();
+                this.ZU000000664 = null;
+            }
+            if (this.ZU000000594 != null)
+            {
+                this.ZU000000594.Clear();
+                this.ZU000000594 = null;
+            }
+            if (this.ZU000000595 != null)
+            {
+                this.ZU000000595.Clear();
+                this.ZU000000595 = null;
+            }
+            if (this.ZU000000614 != null)
+            {
+                this.ZU000000614.Clear();
+                this.ZU000000614 = null;
+            }
+            if (this.zonePlayerMirrorList != null)
+            {
+                this.zonePlayerMirrorList.Clear();
+                this.zonePlayerMirrorList = null;
+            }
+        }
+
+        //// READ ONLY PROPERTY FOR PUBLIC
+
+        public UInt32 PlayerUID
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000180;
+            }
+        }
+
+        public String PlayerName
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000177;
+            }
+        }
+
+        public String PlayerPassword
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000642;
+            }
+        }
+
+        public UInt32 SessionUID
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000179;
+            }
+        }
+
+        public Boolean IsSessionCreator
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000178;
+            }
+        }
+
+        public Int32 TimeStamp
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000330;
+            }
+        }
+
+        public Boolean IsReadyForLobbying
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000603;
+            }
+        }
+
+        public Boolean IsScheduledForDeletion
+        {
+            get
+            {
+                return this.ZU000000098.ZU000000588;
+            }
+        }
+
+        public Boolean IsOnSession
+        {
+            get
+            {
+                return (this.ZU000000098.ZU000000179 > 0) ? true : false;
+            }
+        }
+
+        public String GlobalIP
+        {
+            get
+            {
+                return this.ZU000000632.ZU000000633;
+            }
+        }
+
+        public String LocalIP
+        {
+            get
+            {
+                return this.ZU000000632.ZU000000633;
+            }
+        }
+
+        public Int32 LocalPort
+        {
+            get
+            {
+                return this.ZU000000632.ZU000000036;
+            }
+        }
+
+        //// INTERNAL METHODS
+
+        // RECEIVE PROCESS
+        internal void _Z_UpdateProcessReceivedBuffer()
+        {
+            if (this.hasPendingItem) // [NOTE] SAME AS : (Flag == { true, false }) == { authority, outdated_authority }
+            {
+                this.ProcessMessageBlocks();
+
+                if (this.pendingItem.ZU000000046 < this.ZU000000124.ZM000000083)
+                {
+                    this.pendingItem.ZM000000013(); // [NOTE] Remove reference
+                    this.pendingItem = null;
+                    this.hasPendingItem = false;
+
+                    this.ProcessMessageBlocks();
+                }
+            }
+            else
+            {
+                var Count = this.ZU000000632.ZU000000644.ZM000000084();
+                if (Count == 0) return;
+
+                ZC000000003 Item = null;
+
+                for (Int32 Loop = 0; Loop < Count; Loop++)
+                {
+                    Item = this.ZU000000632.ZU000000644.ZM000000085();
+                    if (Item == null) return;
+
+                    if (Item.ZU000000046 >= this.ZU000000124.ZM000000083)
+                    {
+                        this.pendingItem = Item;
+                        this.hasPendingItem = true;
+                        return;
+                    }
+
+                    //// DEBUG
+                    if (this.lobbyServer.ZU000000030.ZU000000027 &&
+                        this.lobbyServer.ZU000000427.ZU000000092)
+                    {
+                        var message = System.Text.Encoding.UTF8.GetString(Item.ZU000000043, 0, Item.ZU000000046);
+                        this.lobbyServer.ZU000000030.InsertMessage("M| PLAYER RECEIVE PACKET | Size " + Item.ZU000000046.ToString() + " | DATA = " + message);
+                    }
+
+                    this.ZU000000124.ZM000000014(Item);
+                    Item.ZM000000013(); // [NOTE] Remove reference
+
+                    Item = null;
+
+                    this.ProcessMessageBlocks();
+                }
+            }
+        }
+
+        // SUB PROC OF _Z_UpdateProcessReceivedBuffer
+        private void ProcessMessageBlocks()
+        {
+            var AddrMBList = 0;
+            while (true)
+            {
+                AddrMBList = this.ZU000000124.ZM000000086(); // ?AddrMBList
+                if (AddrMBList == 0) return; // [NOTE] None
+
+                if (-1 == AddrMBList) // [GARBAGE PLAYER]
+                {
+                    this.ZU000000632._Z_IsReachPlayerGarbageFailsLimit();
+                }
+                else
+                    this.lobbyServer.ZU000000064._Z_ProcessMessBlockToMessData(this.ZU000000124.ZU000000344, AddrMBList, this.ZU000000098.ZU000000180);
+            }
+        }
+
+        // SEND PROCESS
+        internal void _Z_UpdateProcessSendBuffer()
+        {
+            if (this.ZU000000132.ZU000000133 < 1) return; // ? MAX_HANDLER_LIST_COUNT // [NOTE] NOT TRUE OR FALSE AT RESTART SERVER
+            if ((this.ZU000000666.Length - this.ZU000000355) < 64) return; // [NOTE] MAX LOOP SIZE / 128?
+
+            if (0 < this.ZU000000132.ZU000000133)
+            {
+                this.ZU000000132.ZM000000089();
+
+                ZC000000018 Item = null;
+
+                var CurrentTime = Environment.TickCount;
+                var HandlerCount = this.ZU000000132.ZU000000134.Count;
+
+                var BufferLength = this.ZU000000666.Length;
+                var CriticalCount = 0;
+
+                var Index_Of_Empty_Critical = 0;
+                var Index_Of_Empty_Covered = 0;
+
+                var Remain = 0;
+
+                for (Int32 Loop = 0; Loop < HandlerCount; Loop++)
+                {
+                    if (this.ZU000000132.ZU000000134[Loop].ZU000000364) break;
+
+                    Item = this.ZU000000132.ZU000000134[Loop];
+
+                    CriticalCount = Item.ZU000000365.Length;
+                    Index_Of_Empty_Critical = -1;
+
+                    for (Int32 Loop_Critical = 0; Loop_Critical < CriticalCount; Loop_Critical++)
+                    {
+                        if (false == Item.ZU000000365[Loop_Critical].ZU000000366)
+                        {
+                            Index_Of_Empty_Critical = Loop_Critical;
+                            break;
+                        }
+                    }
+
+                    if (Index_Of_Empty_Critical < 0) // [NOTE] CRITICAL MESSAGE IS NONE
+                    {
+                        this.ZU000000132.ZM000000090(Item);
+                    }
+                    else
+                    {
+                        Remain = BufferLength - this.ZU000000355;
+
+                        if (Remain < 64 || // [NOTE] OUT BUFFER SIZE IS NOT ENOUGH -> 256 OR 128 OR 64
+                            (Remain <= Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294.Length)) // [NOTE] EXPECTED COPY SIZE IS NOT LOWER THAN REMAIN OUT BUFFER SIZE
+                        {
+                            break;
+                        }
+
+                        Item.ZU000000365[Index_Of_Empty_Critical].ZU000000366 = true;
+
+                        //// DEBUG [DEBUG LOG]
+                        if (this.lobbyServer.ZU000000030.ZU000000027 && this.lobbyServer.ZU000000427.ZU000000091)
+                        {
+                            if (this.ZU000000696 == "")
+                                this.ZU000000696 += Item.ZU000000365.Length.ToString() + "/" + Index_Of_Empty_Critical.ToString();
+                            else
+                                this.ZU000000696 += "," + Item.ZU000000365.Length.ToString() + "/" + Index_Of_Empty_Critical.ToString();
+                        }
+
+                        Buffer.BlockCopy(Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294, 0, this.ZU000000666, this.ZU000000355, Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294.Length);
+                        this.ZU000000355 += Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294.Length;
+
+                        Index_Of_Empty_Covered = -1;
+                        for (Int32 Loop_Critical = 0; Loop_Critical < CriticalCount; Loop_Critical++)
+                        {
+                            if (false == Item.ZU000000365[Loop_Critical].ZU000000366)
+                            {
+                                Index_Of_Empty_Covered = Loop_Critical;
+                                break;
+                            }
+                        }
+
+                        // [NOTE] CRITICAL MESSAGE IS NONE
+                        if (-1 == Index_Of_Empty_Covered)
+                        {
+                            this.ZU000000132.ZM000000090(Item);
+                        }
+                        else if (Index_Of_Empty_Critical != (Item.ZU000000365.Length - 1)) // [NOTE] CRITICAL MESSAGE HAS BEEN REMAIN
+                        {
+                            Loop--;
+                        }
+                    }
+                }
+            }
+
+            //// DEBUG [DEBUG LOG]
+            if (0 == this.ZU000000355)
+            {
+                if (this.lobbyServer.ZU000000427.ZU000000091)
+                    this.ZU000000696 = ""; // RESET
+            }
+            else
+                this.ZU000000356 = true;
+        }
+
+        // CRITICAL SEND SCHEDULE
+        internal void _Z_ScheduleSendCriticalMessage(Byte[] rawBytes)
+        {
+            this.ZU000000626.SetDefault();
+            this.ZU000000626.BYTESDATA = rawBytes;
+            this.lobbyServer.ZU000000062._Z_SendCriticalRawBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+        }
+
+        internal void _Z_ScheduleSendCriticalMessage(BytesDataWriter bytesData)
+        {
+            if ((null == bytesData.BYTESDATA) || (bytesData.BYTESDATA.Length == 0)) return;
+
+            this.lobbyServer.ZU000000062._Z_SendCriticalRawBytesData(bytesData, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+        }
+
+        //// PERIODIC SEND INTERNAL METHODS
+        // LOBBY PLAYER LIST ROW MIRRORING
+        internal void _Z_LobbyPlayerRowMirroring()
+        {
+            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588) && this.ZU000000098.ZU000000597.ZU000000637)
+            {
+                var CurrentTime = Environment.TickCount;
+                if (CurrentTime < this.ZU000000697) return;
+                this.ZU000000697 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000619;
+
+                var EachCount = this.lobbyServer.ZU000000099.ZU000000450.ZU000000318;
+                if (0 == EachCount) return; // [NOTE] NO PLAYER
+
+                if (this.ZU000000698 >= EachCount)
+                    this.ZU000000698 = 0;
+
+                SLobbyPlayer EachPlayer = null;
+
+                try
+                {
+                    EachPlayer = this.lobbyServer.ZU000000099.ZU000000450.ZU000000319[this.ZU000000698];
+                }
+                catch
+                {
+                    this.ZU000000698++;
+                    return;
+                }
+
+                if (!(EachPlayer != null &&
+                    EachPlayer.ZU000000098 != null &&
+                    !EachPlayer.ZU000000098.ZU000000588 &&
+                    EachPlayer.ZU000000098.ZU000000603))
+                {
+                    this.ZU000000698++;
+                    return;
+                }
+
+                EachPlayer.ZU000000098._Z_CheckForStatusChange();
+
+                var loop1 = this.ZU000000664.Count - 1;
+                var NewStatusFound = false;
+                var EqualNewStatus = false;
+
+                while (-1 < loop1)
+                {
+                    var Forwarded = this.ZU000000664[loop1];
+
+                    if (!NewStatusFound)
+                    {
+                        if (Forwarded.ZU000000662 == EachPlayer.ZU000000098.ZU000000180)
+                        {
+                            NewStatusFound = true;
+                            if (Forwarded.ZU000000611 == EachPlayer.ZU000000098.ZU000000611)
+                            {
+                                if (EachPlayer.ZU000000098.ZU000000707 == EachPlayer.ZU000000098.ZU000000639)
+                                    EqualNewStatus = true;
+                                else
+                                    EachPlayer.ZU000000098.ZU000000707 = EachPlayer.ZU000000098.ZU000000639;
+                            }
+                            else
+                            {
+                                this.ZU000000664[loop1].ZU000000611 = EachPlayer.ZU000000098.ZU000000611;
+
+                                if (EachPlayer.ZU000000098.ZU000000707 != EachPlayer.ZU000000098.ZU000000639)
+                                {
+                                    EachPlayer.ZU000000098.ZU000000707 = EachPlayer.ZU000000098.ZU000000639;
+                                }
+                            }
+
+                            loop1--;
+                            continue; // [NOTE] FINE THEN NEXT
+                        }
+                    }
+
+                    if (false == this.lobbyServer.ZU000000099.ZU000000450._Z_IsPlayerAtTheLobby(Forwarded.ZU000000662))
+                    {
+                        this.ZU000000664[loop1] = null;
+                        this.ZU000000664.RemoveAt(loop1);
+                    }
+
+                    loop1--;
+                }
+
+                if (EqualNewStatus)
+                {
+                    this.ZU000000698++;
+                    return;
+                }
+
+                var BoxObject = "";
+
+                if (!NewStatusFound)
+                {
+                    var Forwarded = new _Z_MirrorInfo();
+
+                    Forwarded.ZU000000662 = EachPlayer.ZU000000098.ZU000000180;
+                    Forwarded.ZU000000663 = 0;
+                    Forwarded.ZU000000611 = EachPlayer.ZU000000098.ZU000000611;
+                    this.ZU000000664.Add(Forwarded);
+                }
+
+                BoxObject = EachPlayer.ZU000000098.ZU000000604 + "!0!" + EachPlayer.ZU000000098.ZU000000639;
+
+                this.ZU000000626.SetDefault();
+                this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());
+
+                this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
+                this.ZU000000626.SendScheme = SendScheme.Normal;
+                this.ZU000000626.Command = 15;
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+
+                this.ZU000000698++; // NEXT
+                return; // [NOTE] FASTING
+            }
+        }
+
+        // GAME PLAYER LIST ROW MIRRORING
+        internal void _Z_GamePlayerRowMirroring()
+        {
+            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.ZU000000598)
+            {
+                var CurrentTime = Environment.TickCount;
+                if (CurrentTime < this.ZU000000699) return;
+                this.ZU000000699 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000620;
+
+                var EachCount = 0;
+
+                SGame Each_Game = null;
+
+                try
+                {
+                    Each_Game = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574];
+                    EachCount = Each_Game.ZU000000318;
+                }
+                catch
+                {
+                    return;
+                }
+
+                if (0 == EachCount) return; // [NOTE] NO PLAYER
+
+                if (this.ZU000000700 >= EachCount)
+                    this.ZU000000700 = 0;
+
+                SPlayer EachPlayer = null;
+
+                try
+                {
+                    EachPlayer = Each_Game.ZU000000585[this.ZU000000700];
+                }
+                catch
+                {
+                    this.ZU000000700++;
+                    return;
+                }
+
+                if (EachPlayer == null || EachPlayer.ZU000000588)
+                {
+                    this.ZU000000700++;
+                    return;
+                }
+
+                EachPlayer._Z_CheckForStatusChange();
+
+                var loop1 = this.ZU000000594.Count - 1;
+                var NewStatusFound = false;
+                var EqualNewStatus = false;
+
+                while (-1 < loop1)
+                {
+                    var Forwarded = this.ZU000000594[loop1];
+
+                    if (false == NewStatusFound)
+                    {
+                        if (Forwarded.ZU000000662 == EachPlayer.ZU000000180 &&
+                            Forwarded.ZU000000663 == EachPlayer.ZU000000307)
+                        {
+                            NewStatusFound = true;
+                            if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
+                            {
+                                if (EachPlayer.ZU000000708 == EachPlayer.ZU000000605)
+                                    EqualNewStatus = true;
+                                else
+                                    EachPlayer.ZU000000708 = EachPlayer.ZU000000605;
+                            }
+                            else
+                            {
+                                this.ZU000000594[loop1].ZU000000611 = EachPlayer.ZU000000611;
+
+                                if (EachPlayer.ZU000000708 != EachPlayer.ZU000000605)
+                                {
+                                    EachPlayer.ZU000000708 = EachPlayer.ZU000000605;
+                                }
+                            }
+
+                            loop1--;
+                            continue; // [NOTE] FINE THEN NEXT
+                        }
+                    }
+
+                    if (false == Each_Game._Z_IsPlayerExist(Forwarded.ZU000000662, Forwarded.ZU000000663))
+                    {
+                        this.ZU000000594[loop1] = null;
+                        this.ZU000000594.RemoveAt(loop1);
+                    }
+
+                    loop1--;
+                }
+
+                if (EqualNewStatus)
+                {
+                    this.ZU000000700++;
+                    return;
+                }
+
+                var BoxObject = "";
+
+                if (!NewStatusFound)
+                {
+                    var Forwarded = new _Z_MirrorInfo();
+
+                    Forwarded.ZU000000662 = EachPlayer.ZU000000180;
+                    Forwarded.ZU000000663 = EachPlayer.ZU000000307;
+                    Forwarded.ZU000000611 = EachPlayer.ZU000000611;
+                    this.ZU000000594.Add(Forwarded);
+                }
+
+                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.ZU000000307.ToString() + "!" + EachPlayer.ZU000000605;
+
+                this.ZU000000626.SetDefault();
+                this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());
+
+                this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
+                this.ZU000000626.SendScheme = SendScheme.Normal;
+                this.ZU000000626.Command = 27;
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+
+                this.ZU000000700++; // NEXT
+                return; // [NOTE] FASTING
+            }
+        }
+
+        // SESSION LIST ROW MIRRORING
+        internal void _Z_SessionListRowMirroring()
+        {
+            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.ZU000000599)
+            {
+                var CurrentTime = Environment.TickCount;
+                if (CurrentTime < this.ZU000000701) return;
+                this.ZU000000701 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000621;
+
+                var EachCount = 0;
+                var BoxObject = "";
+
+                try
+                {
+                    EachCount = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574].ZU000000101.ZU000000318;
+                }
+                catch
+                {
+                    return;
+                }
+
+                if (0 == EachCount) return; // [NOTE] NO PLAYER
+
+                if (this.ZU000000702 >= EachCount)
+                    this.ZU000000702 = 0;
+
+                SGameSession EachSession = null;
+                SSessionMngr MngrSession = null;
+
+                try
+                {
+                    MngrSession = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574].ZU000000101;
+                    EachSession = MngrSession.ZU000000335[this.ZU000000702];
+                }
+                catch
+                {
+                    this.ZU000000702++;
+                    return;
+                }
+
+                if (EachSession == null)
+                {
+                    this.ZU000000702++;
+                    return;
+                }
+
+                EachSession._Z_CheckForStatusChange();
+
+                var loop1 = this.ZU000000595.Count - 1;
+                var NewStatusFound = false;
+                var EqualNewStatus = false;
+
+                while (-1 < loop1)
+                {
+                    var Forwarded = this.ZU000000595[loop1];
+                    if (false == NewStatusFound)
+                    {
+                        if (Forwarded.ZU000000662 == EachSession.ZU000000179)
+                        {
+                            NewStatusFound = true;
+                            if (Forwarded.ZU000000611 == EachSession.ZU000000611)
+                            {
+                                EqualNewStatus = true;
+                            }
+                            else
+                            {
+                                this.ZU000000595[loop1].ZU000000611 = EachSession.ZU000000611;
+                            }
+
+                            loop1--;
+                            continue; // [NOTE] FINE THEN NEXT
+                        }
+                    }
+
+                    if (false == MngrSession._Z_IsSessionExist(Forwarded.ZU000000662))
+                    {
+                        this.ZU000000595[loop1] = null;
+                        this.ZU000000595.RemoveAt(loop1);
+                    }
+
+                    loop1--;
+                }
+
+                if (EqualNewStatus)
+                {
+                    this.ZU000000702++;
+                    return;
+                }
+
+                if (!NewStatusFound)
+                {
+                    var Forwarded = new _Z_MirrorInfo();
+
+                    Forwarded.ZU000000662 = EachSession.ZU000000179;
+                    Forwarded.ZU000000663 = 0;
+                    Forwarded.ZU000000611 = EachSession.ZU000000611;
+                    this.ZU000000595.Add(Forwarded);
+                }
+
+                BoxObject = this.ZU000000098.ZU000000067.ToString() + "!" + EachSession.ZU000000604;
+
+                this.ZU000000626.SetDefault();
+                this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());
+
+                this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
+                this.ZU000000626.SendScheme = SendScheme.Normal;
+                this.ZU000000626.Command = 31;
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+
+                this.ZU000000702++; // NEXT
+                return; // [NOTE] FASTING
+            }
+        }
+
+        // SESSION GAME PLAYER LIST ROW MIRRORING
+        internal void _Z_SessionPlayerRowMirroring()
+        {
+            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588
+                && (0 != this.ZU000000098.ZU000000067 && 0 != this.ZU000000098.ZU000000179))
+                && this.ZU000000098.ZU000000597.ZU000000600)
+            {
+                var CurrentTime = Environment.TickCount;
+                if (CurrentTime < this.ZU000000703) return;
+                this.ZU000000703 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000622;
+
+                SGame Game = null;
+
+                try
+                {
+                    Game = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574];
+                }
+                catch
+                {
+                    return;
+                }
+
+                var Session = Game.ZU000000101.GetSession(this.ZU000000098.ZU000000179);
+                if (Session == null) return;
+                var EachCount = Session.ZU000000318;
+                if (0 == EachCount) return;
+
+                if (this.ZU000000704 >= EachCount)
+                    this.ZU000000704 = 0;
+
+                SPlayer EachPlayer = null;
+
+                try
+                {
+                    EachPlayer = Session.ZU000000585[this.ZU000000704];
+                }
+                catch
+                {
+                    this.ZU000000704++;
+                    return;
+                }
+
+                if (EachPlayer == null || EachPlayer.ZU000000588)
+                {
+                    this.ZU000000704++;
+                    return;
+                }
+
+                EachPlayer._Z_CheckForStatusChange();
+
+                var loop1 = this.ZU000000614.Count - 1;
+                var NewStatusFound = false;
+                var EqualNewStatus = false;
+
+                while (-1 < loop1)
+                {
+                    var Forwarded = this.ZU000000614[loop1];
+
+                    if (false == NewStatusFound)
+                    {
+                        if (Forwarded.ZU000000662 == EachPlayer.ZU000000180 &&
+                            Forwarded.ZU000000663 == EachPlayer.ZU000000308)
+                        {
+                            NewStatusFound = true;
+                            if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
+                            {
+                                if (EachPlayer.ZU000000709 == EachPlayer.ZU000000710)
+                                    EqualNewStatus = true;
+                                else
+                                    EachPlayer.ZU000000709 = EachPlayer.ZU000000710;
+                            }
+                            else
+                            {
+                                this.ZU000000614[loop1].ZU000000611 = EachPlayer.ZU000000611;
+
+                                if (EachPlayer.ZU000000709 != EachPlayer.ZU000000710)
+                                {
+                                    EachPlayer.ZU000000709 = EachPlayer.ZU000000710;
+                                }
+                            }
+
+                            loop1--;
+                            continue; // [NOTE] FINE THEN NEXT
+                        }
+                    }
+
+                    if (false == Session._Z_IsPlayerExist(Forwarded.ZU000000662, Forwarded.ZU000000663))
+                    {
+                        this.ZU000000614[loop1] = null;
+                        this.ZU000000614.RemoveAt(loop1);
+                    }
+
+                    loop1--;
+                }
+
+                if (EqualNewStatus)
+                {
+                    this.ZU000000704++;
+                    return;
+                }
+
+                var BoxObject = "";
+
+                if (!NewStatusFound)
+                {
+                    var Forwarded = new _Z_MirrorInfo();
+
+                    Forwarded.ZU000000662 = EachPlayer.ZU000000180;
+                    Forwarded.ZU000000663 = EachPlayer.ZU000000308;
+                    Forwarded.ZU000000611 = EachPlayer.ZU000000611;
+                    this.ZU000000614.Add(Forwarded);
+                }
+
+                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.ZU000000308.ToString() + "!" + EachPlayer.ZU000000710;
+
+                this.ZU000000626.SetDefault();
+                this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());
+
+                this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
+                this.ZU000000626.SendScheme = SendScheme.Normal;
+                this.ZU000000626.Command = 70;
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+
+                this.ZU000000704++; // NEXT
+                return; // [NOTE] FASTING
+            }
+        }
+
+        // ZONE LOBBY PLAYER LIST ROW MIRRORING -> N/A
+        internal void _Z_ZonePlayerListRowMirroring()
+        {
+        }
+    }
+}

@@ -1,0 +1,85 @@
+namespace EVLETIX.Net.Enum
+{
+    public static class CSysCommand
+    {
+        public const int LOBBYMNGR_ENUM_START = 1;
+
+        // Client Lobby Manager Eror Message
+        public const int LOBBYMNGR_PLAYER_LIST_RECEIVED = LOBBYMNGR_ENUM_START + 1;
+        public const int LOBBYMNGR_PLAYER_CONNECTED = LOBBYMNGR_ENUM_START + 2;
+        public const int LOBBYMNGR_PLAYER_STATUS_UPDATED = LOBBYMNGR_ENUM_START + 3;
+        public const int LOBBYMNGR_PLAYER_DISCONNECTED_AND_REMOVED_FROM_LOBBY = LOBBYMNGR_ENUM_START + 4;
+        public const int LOBBYMNGR_PLAYER_LIST_CLEARED = LOBBYMNGR_ENUM_START + 5;
+        public const int LOBBYMNGR_SERVER_KICKED_YOU = LOBBYMNGR_ENUM_START + 6;
+
+        public const int LOBBYMNGR_ENUM_END = LOBBYMNGR_ENUM_START + 19;
+
+        public const int GAMEMNGR_ENUM_START = 21;
+
+        // SGameManager
+        public const int GAMEMNGR_PLAYER_LIST_RECEIVED = GAMEMNGR_ENUM_START + 1;
+        public const int GAMEMNGR_PLAYER_JOINED = GAMEMNGR_ENUM_START + 2;
+        public const int GAMEMNGR_PLAYER_STATUS_UPDATED = GAMEMNGR_ENUM_START + 3;
+        public const int GAMEMNGR_PLAYER_LEFT_AND_REMOVED_FROM_GAME = GAMEMNGR_ENUM_START + 4;
+        public const int GAMEMNGR_PLAYER_LIST_CLEARED = GAMEMNGR_ENUM_START + 5;
+        public const int GAMEMNGR_SERVER_KICKED_YOU = GAMEMNGR_ENUM_START + 6;
+
+        // Game Session Records
+        public const int GAMEMNGR_SESSION_LIST_RECEIVED = GAMEMNGR_ENUM_START + 7;
+        public const int GAMEMNGR_SESSION_CREATED = GAMEMNGR_ENUM_START + 8;
+        public const int GAMEMNGR_SESSION_STATUS_UPDATED = GAMEMNGR_ENUM_START + 9;
+        public const int GAMEMNGR_SESSION_CLOSED_AND_REMOVED_FROM_GAME = GAMEMNGR_ENUM_START + 10;
+        public const int GAMEMNGR_SESSION_LIST_CLEARED = GAMEMNGR_ENUM_START + 11;
+
+        public const int GAMEMNGR_ENUM_END = GAMEMNGR_ENUM_START + 19;
+
+        public const int SESSIONMNGR_ENUM_START = 41;
+
+        // Session Manager
+
+        // Session Game Data
+        public const int SESSIONMNGR_PLAYER_LIST_RECEIVED = SESSIONMNGR_ENUM_START + 1;
+        public const int SESSIONMNGR_PLAYER_JOINED = SESSIONMNGR_ENUM_START + 2;
+        public const int SESSIONMNGR_PLAYER_STATUS_UPDATED = SESSIONMNGR_ENUM_START + 3;
+        public const int SESSIONMNGR_PLAYER_LEFT_AND_REMOVE_FROM_SESSION = SESSIONMNGR_ENUM_START + 4;
+        public const int SESSIONMNGR_PLAYER_LIST_CLEARED = SESSIONMNGR_ENUM_START + 5;
+
+        // Session Game Management
+        public const int SESSIONMNGR_CREATOR_START_GAME_SESSION = SESSIONMNGR_ENUM_START + 6;
+        public const int SESSIONMNGR_CREATOR_STOP_GAME_SESSION = SESSIONMNGR_ENUM_START + 7;
+        public const int SESSIONMNGR_CREATOR_CLOSED_GAME_SESSION = SESSIONMNGR_ENUM_START + 8;
+        public const int SESSIONMNGR_CREATOR_KICKED_YOU = SESSIONMNGR_ENUM_START + 9;
+        public const int SESSIONMNGR_CREATOR_BANNED_YOU = SESSIONMNGR_ENUM_START + 10;
+
+        public const int SESSIONMNGR_SERVER_CLOSED_GAME_SESSION = SESSIONMNGR_ENUM_START + 11;
+        public const int SESSIONMNGR_SERVER_KICKED_YOU = SESSIONMNGR_ENUM_START + 12;
+
+        public const int SESSIONMNGR_ENUM_END = SESSIONMNGR_ENUM_START + 19;
+
+        // ZoneManager
+        public const int ZoneMngr_ENUM_START = 61;
+        public const int ZoneMngr_PLAYER_LIST_RECEIVED = ZoneMngr_ENUM_START + 1;
+        public const int ZoneMngr_PLAYER_STATUS_CHANGE = ZoneMngr_ENUM_START + 2;
+
+        public const int ZoneMngr_PLAYER_JOINED = ZoneMngr_ENUM_START + 3;
+        public const int ZoneMngr_PLAYER_LEAVED = ZoneMngr_ENUM_START + 4;
+        public const int ZoneMngr_CREATOR_KICKED_YOU = ZoneMngr_ENUM_START + 5;
+        public const int ZoneMngr_SERVER_KICKED_YOU = ZoneMngr_ENUM_START + 6;
+
+        public const int ZoneMngr_ENUM_END = ZoneMngr_ENUM_START + 19;
+
+        // CErrorManager
+        public const int ERRORMNGR_ENUM_START = 81;
+
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXSENDFAIL = ERRORMNGR_ENUM_START + 1;
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXREADFAIL = ERRORMNGR_ENUM_START + 2;
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_GARBAGEMAXFAIL = ERRORMNGR_ENUM_START + 3;
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT = ERRORMNGR_ENUM_START + 4;
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXREADBUFFEROVERRUN = ERRORMNGR_ENUM_START + 5;
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXRESENDCOUNT = ERRORMNGR_ENUM_START + 6;
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXLEFTBYTESSENDCOUNT = ERRORMNGR_ENUM_START + 7;
+        public const int ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_SERVERADVISORY = ERRORMNGR_ENUM_START + 8;
+
+        public const int ERRORMNGR_ENUM_END = ERRORMNGR_ENUM_START + 19;
+    }
+}

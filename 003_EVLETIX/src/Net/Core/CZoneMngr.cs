@@ -1,0 +1,27 @@
+using System;
+using System.Net.Sockets;
+using System.Timers;
+using ZCommon;
+
+
+namespace EVLETIX.Net.Core
+{
+    using Data = System.Byte[];
+
+   
+    public class CZoneMngr
+    {
+        private LobbyClient m_LClient;
+        internal CSPlayerList ZoneMemberMngr;
+        
+        ////////////////////////////////////////////////////////////////////////// constructor
+        internal CZoneMngr(LobbyClient LClient)
+        {
+            m_LClient = LClient;
+            ZoneMemberMngr  = new CSPlayerList(LClient);
+        }
+
+    }
+
+
+}

@@ -1,0 +1,902 @@
+using System;
+using System.Collections.Generic;
+using System.Net;
+using System.Text;
+using ZCommon;
+using ZTransmission;
+using EVLETIX;
+using EVLETIX.Net.Enum;
+using ZCrypt;
+using System.Net.Sockets;
+
+namespace EVLETIX.Net.Core
+{
+    public class CPlayerPeer
+    {
+        internal uint playerUID;
+        internal IPEndPoint ipEndPoint;
+        internal EndPoint endPoint; //Peer's EndPoint
+        internal bool isP2PReady;
+        internal int peerID;
+
+        internal void CleanUp()
+        {
+            ipEndPoint = null;
+            endPoint = null;
+        }
+
+        public bool IsP2PReady
+        {
+            get
+            {
+                return isP2PReady;
+            }
+        }
+    }
+
+    public class PlayerTickets
+    {
+        internal uint gameTicketNo;
+        internal uint sessionTicketNo;
+        internal uint zoneTicketNo;
+
+        public uint GameTicketNo
+        {
+            get
+            {
+                return gameTicketNo;
+            }
+        }
+
+        public uint SessionTicketNo
+        {
+            get
+            {
+                return sessionTicketNo;
+            }
+        }
+
+        public uint ZoneTicketNo
+        {
+            get
+            {
+                return zoneTicketNo;
+            }
+        }
+    }
+
+    public class CPlayer
+    {
+        internal uint playerUID;
+        internal string playerName;
+        internal CMetaData metaData;
+        internal uint gameID;
+        internal uint sessionID;
+        internal uint zoneID;
+        internal PlayerTickets tickets;
+        internal bool isSessionCreator;
+        internal bool isReadyToPlay;
+        internal int timeStamp;
+        internal CPlayerPeer peer;
+
+        public CPlayer()
+        {
+            playerUID = 0;
+            playerName = "";
+            gameID = 0;
+            sessionID = 0;
+            zoneID = 0;
+            tickets = new PlayerTickets();
+            isSessionCreator = false;
+            isReadyToPlay = false;
+            timeStamp = 0;
+            metaData = new CMetaData();
+            peer = new CPlayerPeer();
+        }
+
+        internal void CleanUp()
+        {
+            this.metaData.ZM000000070();
+            this.metaData = null;
+            this.peer.CleanUp();
+            this.peer = null;
+        }
+
+        internal bool SetPeerEndPoint(string ipAddress, int port)
+        {
+            bool failed = false;
+            IPAddress address = null;
+
+            try
+            {
+                address = IPAddress.Parse(ipAddress);
+            }
+            catch
+            {
+                failed = true;
+            }
+
+            try
+            {
+                if (false == failed)
+                    this.peer.ipEndPoint = new IPEndPoint(address, port);
+            }
+            catch
+            {
+                failed = true;
+            }
+
+            try
+            {
+                if (false == failed)
+                    this.peer.endPoint = this.peer.ipEndPoint;
+            }
+            catch
+            {
+                failed = true;
+            }
+
+            if (false == failed)
+            {
+                NetHelper.ZU000000332++;
+                if (NetHelper.ZU000000332 > 99999)
+                    NetHelper.ZU000000332 = 1;
+                this.peer.isP2PReady = true;
+                this.peer.peerID = NetHelper.ZU000000332;
+                return true;
+            }
+            else
+            {
+                this.peer.isP2PReady = false;
+                this.peer.ipEndPoint = null;
+                this.peer.endPoint = null;
+                return false;
+            }
+        }
+
+        public RequestResult RequestPeer2PeerSetting()
+        {
+            string ipAddress = null;
+            int port = 0;
+            if (false == SetPeerEndPoint(ipAddress, port))
+            {
+                return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
+            }
+            else if (false != SetPeerEndPoint(ipAddress, port) && false != this.Peer.IsP2PReady)
+            {
+                return RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
+            }
+            else
+                return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
+        }
+
+        public CPlayerPeer Peer
+        {
+            get
+            {
+                return this.peer;
+            }
+        }
+
+        public uint PlayerUID
+        {
+            get
+            {
+                return this.playerUID;
+            }
+        }
+
+        public PlayerTickets PlayerTickets
+        {
+            get
+            {
+                return this.tickets;
+            }
+        }
+
+        public string PlayerName
+        {
+            get
+            {
+                return this.playerName;
+            }
+        }
+
+        public CMetaData PlayerMetaData()
+        {
+            return this.metaData;
+        }
+
+        public bool IsSessionCreator
+        {
+            get
+            {
+                return this.isSessionCreator;
+            }
+        }
+
+        public bool IsReadyToPlay
+        {
+            get
+            {
+                return this.isReadyToPlay;
+            }
+        }
+
+        public int TimeStamp
+        {
+            get
+            {
+                return this.timeStamp;
+            }
+            set
+            {
+                this.timeStamp = value;
+            }
+        }
+    }
+
+    public sealed class CLPlayerList
+    {
+        private LobbyClient client;
+        internal List<CPlayer> players;
+        internal int playersCount;
+        internal bool autoUpdate;
+        internal bool listInitialized;
+        private ZC000000010 systemMessage;
+
+        internal CLPlayerList(LobbyClient client)
+        {
+            this.client = client;
+            players = new List<CPlayer>();
+            systemMessage = new ZC000000010();
+            Reset();
+        }
+
+        internal void Reset()
+        {
+            this.ClearPlayers();
+            playersCount = 0;
+            autoUpdate = false;
+            listInitialized = false;
+            systemMessage.ZM000000010();
+        }
+
+        internal void CleanUp()
+        {
+            if (players != null)
+            {
+                this.ClearPlayers();
+                players = null;
+            }
+            if (systemMessage != null)
+            {
+                systemMessage.ZM000000001();
+                systemMessage = null;
+            }
+        }
+
+        public CPlayer GetPlayer(int index)
+        {
+            if (index < 0 || index >= playersCount)
+                return null;
+            else
+                try
+                {
+                    return players[index];
+                }catch{
+                    return null;
+                }
+        }
+
+        public CPlayer GetPlayer(uint playerUID)
+        {
+            int i = 0;
+            while (i < this.playersCount)
+            {
+                try
+                {
+                    if (players[i].playerUID == playerUID)
+                        return players[i];
+                }
+                catch
+                {
+                }
+                i++;
+            }
+            return null;
+        }
+
+        public int PlayersCount
+        {
+            get
+            {
+                return playersCount;
+            }
+        }
+
+        public RequestResult SetPlayerListAutoUpdate(bool enable)
+        {
+            if (client.ZU000000037 == false)
+            {
+                return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
+            }
+
+            if (client.ZU000000093 == false)
+            {
+                return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
+            }
+
+            if (client.ZU000000038 != false)
+            {
+                return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
+            }
+
+            if (true == enable && false != autoUpdate ||
+                false == enable && false == autoUpdate)
+            {
+                return RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
+            }
+
+            CommonHelper.DoBlockingDelay(1000);
+            int seqNo = client.ZU000000062.ZU000000063.ZM000000018();
+            string dataToSend = "[BEGCRLU|" + seqNo.ToString() + "|0|1|" + ((true == enable) ? "1" : "0") + "|CRLUEND]";
+            byte[] bytesToSend = UTF8Encoding.UTF8.GetBytes(dataToSend.ToCharArray());
+            if (true == enable) autoUpdate = true;
+            client.ZU000000064.ZU000000302 = false;
+            Message m = client.ZM000000019("RLU", seqNo, bytesToSend);
+            client.ZU000000064.ZU000000302 = true;
+            if (true == enable) autoUpdate = false;
+
+            if (null == m)
+            {
+                return RequestResult.REQUEST_FAILED_SERVER_NOT_RESPONDING_IN_TIMELY_MANNER;
+            }
+            else if (LOBBYSERVERMESSAGETYPE.FAILED == m.Command)
+            {
+                return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
+            }
+            else
+            {
+                this.ClearPlayers();
+                autoUpdate = enable;
+                listInitialized = false;
+                return RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
+            }
+        }
+
+        public bool IsPlayerListAutoUpdate
+        {
+            get
+            {
+                return autoUpdate;
+            }
+        }
+
+        internal void UpdatePlayer(CPlayer player, bool isInitialList)
+        {
+            if (client.ZU000000093 == false)
+                return;
+            if (autoUpdate == false)
+                return;
+
+            if (true != isInitialList && listInitialized == false)
+                return;
+
+            int pindex = -1;
+            bool notyet = false;
+
+            CPlayer p =
+                GetPlayer(player.playerUID);
+
+            if (null == p)
+            {
+                notyet = true;
+                players.Add(player);
+                playersCount = players.Count;
+                pindex = players.Count - 1;
+                p = GetPlayer(pindex);
+
+                if (false == isInitialList)
+                {
+                    systemMessage.ZM000000010();
+                    systemMessage.ZU000000262 = MessageType.SYSDATA;
+                    systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERADDED;
+                    systemMessage.ZU000000269 = 0;
+                    systemMessage.ZU000000272 = "System";
+                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
+                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    client.MessageMngr.ZM000000055(systemMessage);
+                }
+            }
+
+            if (false == notyet)
+            {
+                systemMessage.ZM000000010();
+                string pm = "";
+                bool bci = false;
+                if (p.gameID != player.gameID)
+                {
+                    p.gameID = player.gameID;
+                    systemMessage.ZU000000284.ZU000000321 = player.gameID;
+                    bci = true;
+                }
+
+                if (p.sessionID != player.sessionID)
+                {
+                    p.sessionID = player.sessionID;
+                    systemMessage.ZU000000284.ZU000000287 = player.sessionID;
+                    bci = true;
+                }
+
+                if (p.zoneID != player.zoneID)
+                {
+                    p.zoneID = player.zoneID;
+                    systemMessage.ZU000000284.ZU000000323 = player.zoneID;
+                    bci = true;
+                }
+
+                if (p.isSessionCreator != player.isSessionCreator)
+                {
+                    p.isSessionCreator = player.isSessionCreator;
+                    pm = "CREATOR";
+                    bci = true;
+                }
+
+                if (p.isReadyToPlay != player.isReadyToPlay)
+                {
+                    p.isReadyToPlay = player.isReadyToPlay;
+                    if (pm != "")
+                        pm += ",PLAYING";
+                    else
+                        pm = "PLAYING";
+                    bci = true;
+                }
+
+                if (p.metaData.ZU000000306 != player.metaData.ZU000000306)
+                {
+                    p.metaData.ZU000000306 = player.metaData.ZU000000306;
+                    if (pm != "")
+                        pm += ",METADATA_UPDATE";
+                    else
+                        pm = "METADATA UPDATE";
+                    bci = true;
+                }
+
+                if (bci)
+                {
+                    if (pm != "")
+                    {
+                        systemMessage.ZU000000284.Datas = new String[1];
+                        systemMessage.ZU000000284.Datas[0] = pm;
+                    }
+                    systemMessage.ZU000000262 = MessageType.SYSDATA;
+                    systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERINFORMATIONUPDATE;
+                    systemMessage.ZU000000269 = 0;
+                    systemMessage.ZU000000272 = "System";
+                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
+                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    client.MessageMngr.ZM000000055(systemMessage);
+                }
+            }
+            p.timeStamp = Environment.TickCount;
+        }
+
+        internal void RemovePlayer(uint playerUID)
+        {
+            for (int pno = 0; pno < players.Count; pno++)
+            {
+                if (players[pno].playerUID == playerUID)
+                {
+                    if (client.LobbyMngr.ZU000000055.IsPlayerListAutoUpdate)
+                    {
+                        systemMessage.ZM000000010();
+                        systemMessage.ZU000000262 = MessageType.SYSDATA;
+                        systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERREMOVED; //Notify player removed
+
+                        systemMessage.ZU000000269 = 0;
+                        systemMessage.ZU000000272 = "System";
+                        systemMessage.ZU000000284.ZU000000182 = players[pno].playerUID;
+                        systemMessage.ZU000000284.ZU000000334 = players[pno].playerName;
+
+
+                        client.MessageMngr.ZM000000055(systemMessage);
+                    }
+                    players[pno].CleanUp();
+                    players[pno] = null;
+                    players.RemoveAt(pno);
+                    playersCount = players.Count;
+                }
+            }
+        }
+
+        internal void ClearPlayers()
+        {
+            if (client.ZU000000037 &&
+                client.ZU000000093)
+            {
+                if (playersCount > 0)
+                {
+                    systemMessage.ZM000000010();
+                    systemMessage.ZU000000262 = MessageType.SYSDATA;
+                    systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERLISTRESET;
+                    systemMessage.ZU000000269 = 0;
+                    systemMessage.ZU000000272 = "System";
+                    client.MessageMngr.ZM000000055(systemMessage);
+                }
+            }
+            int pno = players.Count - 1;
+            while (false == (pno < 0))
+            {
+                players[pno].CleanUp();
+                players[pno] = null;
+                players.RemoveAt(pno);
+                pno--;
+            }
+            playersCount = 0;
+        }
+    }
+
+    public sealed class CGPlayerList
+    {
+        private LobbyClient client;
+        internal uint gameID;
+        internal List<CPlayer> players;
+        internal int playersCount;
+        internal bool autoUpdate;
+        internal bool listInitialized;
+        private ZC000000010 systemMessage;
+
+        internal CGPlayerList(LobbyClient client)
+        {
+            this.client = client;
+            players = new List<CPlayer>();
+            systemMessage = new ZC000000010();
+            Reset();
+        }
+
+        internal void Reset()
+        {
+            gameID = 0;
+            this.ClearPlayers();
+            playersCount = 0;
+            autoUpdate = false;
+            listInitialized = false;
+            systemMessage.ZM000000010();
+        }
+
+        internal void CleanUp()
+        {
+            if (players != null)
+            {
+                this.ClearPlayers();
+                players = null;
+            }
+            if (systemMessage != null)
+            {
+                systemMessage.ZM000000001();
+                systemMessage = null;
+            }
+        }
+
+        public CPlayer GetPlayer(int index)
+        {
+            if (index < 0 || index >= playersCount)
+                return null;
+            else
+                try
+                {
+                    return players[index];
+                }
+                catch
+                {
+                    return null;
+                }
+        }
+
+        public CPlayer GetPlayer(uint playerUID)
+        {
+            int i = 0;
+            while (i < this.playersCount)
+            {
+                try
+                {
+                    if (players[i].playerUID == playerUID)
+                        return players[i];
+                }
+                catch
+                {
+                }
+                i++;
+            }
+            return null;
+        }
+
+        public CPlayer GetPlayer(uint playerUID, uint playerTicketNo)
+        {
+            int i = 0;
+            while (i < this.playersCount)
+            {
+                try
+                {
+                    if (players[i].playerUID == playerUID &&
+                        players[i].tickets.gameTicketNo == playerTicketNo)
+                        return players[i];
+                }
+                catch
+                {
+                }
+                i++;
+            }
+            return null;
+        }
+
+        public int PlayersCount
+        {
+            get
+            {
+                return playersCount;
+            }
+        }
+
+        public RequestResult SetPlayerListAutoUpdate(bool enable)
+        {
+            if (client.ZU000000030.ZU000000027)
+                client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Requesting...");
+
+            if (client.ZU000000037 == false)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while client service not yet started!");
+                return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
+            }
+
+            if (client.ZU000000093 == false)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while not connected to server!");
+                return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
+            }
+
+            if (client.ZU000000038 != false)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while system is aborting network operation!");
+                return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
+            }
+
+            if (client.ZU000000100.ZU000000059 == false)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while not yet joined on game!");
+                return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
+            }
+
+            if (enable == true && autoUpdate != false)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method to enable while already enabled!");
+                return RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
+            }
+
+            if (enable == false && autoUpdate == false)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method to disable while already disabled!");
+                return RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
+            }
+
+            CommonHelper.DoBlockingDelay(1000);
+            int seqNo = client.ZU000000062.ZU000000063.ZM000000018();
+            string dataToSend = "[BEGCRLU|" + seqNo.ToString() + "|" + gameID.ToString() + "|2|" + ((true == enable) ? "1" : "0") + "|CRLUEND]";
+            byte[] bytesToSend = UTF8Encoding.UTF8.GetBytes(dataToSend.ToCharArray());
+            if (true == enable) autoUpdate = true;
+            client.ZU000000064.ZU000000302 = false;
+            Message m = client.ZM000000019("RLU", seqNo, bytesToSend);
+            client.ZU000000064.ZU000000302 = true;
+            if (true == enable) autoUpdate = false;
+
+            if (null == m)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | SERVER TAKES TOO LONG TO RESPOND!");
+                return RequestResult.REQUEST_FAILED_SERVER_NOT_RESPONDING_IN_TIMELY_MANNER;
+            }
+            else if (LOBBYSERVERMESSAGETYPE.FAILED == m.Command)
+            {
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | UNABLE TO INITATE REQUEST!");
+                return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
+            }
+            else
+            {
+                this.ClearPlayers();
+                autoUpdate = enable;
+                listInitialized = false;
+                if (client.ZU000000030.ZU000000027)
+                    client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | REQUEST GRANTED.");
+                return RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
+            }
+        }
+
+        public bool IsPlayerListAutoUpdate
+        {
+            get
+            {
+                return autoUpdate;
+            }
+        }
+
+        internal void UpdatePlayer(CPlayer player, bool isInitialList)
+        {
+            if (client.ZU000000100.ZU000000059 == false)
+                return;
+
+            if (player.gameID != gameID)
+                return;
+
+
+            if (autoUpdate == false)
+                return;
+
+            if (true != isInitialList && listInitialized == false)
+                return;
+
+            int pindex = -1;
+            bool notyet = false;
+            CPlayer p = GetPlayer(player.playerUID);
+            if (null != p)
+            {
+                if (p.tickets.gameTicketNo != player.tickets.gameTicketNo)
+                {
+                    RemovePlayers(player.playerUID, 0, true);
+                    p = null;
+                }
+            }
+
+            if (null == p)
+            {
+                notyet = true;
+                players.Add(player);
+                playersCount = players.Count;
+                pindex = players.Count - 1;
+                p = GetPlayer(pindex);
+
+                if (false == isInitialList)
+                {
+                    systemMessage.ZM000000010();
+                    systemMessage.ZU000000262 = MessageType.SYSDATA;
+                    systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERADDED;
+                    systemMessage.ZU000000269 = 0;
+                    systemMessage.ZU000000272 = "System";
+                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
+                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    systemMessage.ZU000000284.ZU000000321 = p.gameID;
+
+                    systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
+                    client.MessageMngr.ZM000000055(systemMessage);
+                }
+            }
+
+            if (false == notyet)
+            {
+                if (p.metaData.ZU000000306 != player.metaData.ZU000000306)
+                {
+                    p.metaData.ZU000000306 = player.metaData.ZU000000306;
+
+                    systemMessage.ZM000000010();
+                    systemMessage.ZU000000262 = MessageType.SYSDATA;
+                    systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERINFORMATIONUPDATE; //Notify player's meta data have been updated
+                    systemMessage.ZU000000269 = 0;
+                    systemMessage.ZU000000272 = "System";
+                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
+                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    systemMessage.ZU000000284.ZU000000321 = p.gameID;
+                    systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
+                    client.MessageMngr.ZM000000055(systemMessage);
+                }
+
+            }
+            p.timeStamp = Environment.TickCount;
+        }
+
+        internal void RemovePlayers(uint playerUID, uint ticketNo, bool notify)
+        {
+            CPlayer player = null;
+            int plistc = players.Count - 1;
+            while (plistc > -1)
+            {
+                try
+                {
+                    player = players[plistc];
+                }
+                catch { plistc--; continue; }
+
+                if (player.playerUID != playerUID)
+                {
+                    plistc--;
+                    continue;
+                }
+
+                if (0 == ticketNo)
+                {
+                    RemovePlayer(plistc, notify);
+                    plistc--;
+                }
+                else
+                {
+                    if (player.tickets.gameTicketNo != ticketNo)
+                    {
+                        RemovePlayer(plistc, notify);
+                        plistc--;
+                    }
+                    else
+                        plistc--;
+                }
+            }
+        }
+
+        internal void RemovePlayer(int index, bool notify)
+        {
+            if (index < 0 || index > playersCount)
+                return;
+            CPlayer p;
+            try
+            {
+                p = players[index];
+            }
+            catch
+            {
+                return;
+            }
+            if (null != p && notify)
+            {
+                systemMessage.ZM000000010();
+                systemMessage.ZU000000262 = MessageType.SYSDATA;
+                systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERREMOVED; //Notify player removed
+                systemMessage.ZU000000269 = 0;
+                systemMessage.ZU000000272 = "System";
+                systemMessage.ZU000000284.ZU000000182 = p.playerUID;
+                systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                systemMessage.ZU000000284.ZU000000321 = p.gameID;
+                systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
+                client.MessageMngr.ZM000000055(systemMessage);
+            }
+            try
+            {
+                players[index].CleanUp();
+                players[index] = null;
+                players.RemoveAt(index);
+                playersCount = players.Count;
+            }
+            catch
+            {
+            }
+        }
+
+        internal void ClearPlayers()
+        {
+            int pno = players.Count - 1;
+            while (false == (pno < 0))
+            {
+                players[pno].CleanUp();
+                players[pno] = null;
+                players.RemoveAt(pno);
+                pno--;
+            }
+            playersCount = 0;
+            if (client.ZU000000037 &&
+                client.ZU000000093 &&
+                client.ZU000000038 == false &&
+                client.ZU000000100.ZU000000059)
+            {
+                systemMessage.ZM000000010();
+                systemMessage.ZU000000262 = MessageType.SYSDATA;
+                systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERLISTRESET;
+                systemMessage.ZU000000269 = 0;
+                systemMessage.ZU000000272 = "System";
+                client.MessageMngr.ZM000000055(systemMessage);
+            }
+        }
+    }
+}
