@@ -4,12 +4,10 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 
 using FENREVIA.Device;
-using FENREVIA.Input;
 using FENREVIA.IO;
 using FENREVIA.Content.Texture;
 using FENREVIA.Content.Mesh;
@@ -20,7 +18,6 @@ using FENREVIA.D3D.Quad;
 using FENREVIA.D3D.Billboard;
 using FENREVIA.D3D.Particles;
 using FENREVIA.D3D.Entity;
-using FENREVIA.D3D.View;
 
 namespace ZGDKWIN
 {

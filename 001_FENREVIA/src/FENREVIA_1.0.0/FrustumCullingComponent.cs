@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework;
 using FENREVIA.Components.Core;
-using FENREVIA.D3D.Shader;
 using FENREVIA.D3D.Camera;
 using FENREVIA.D3D.Entity;
 using FENREVIA.D3D.Line;

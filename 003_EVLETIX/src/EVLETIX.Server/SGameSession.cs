@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using EVLETIX.Net.Enum;
-using EVLETIX.ServerEssential;
-using EVLETIX.ServerEssential.Message;
 
 namespace EVLETIX.Net.Core
 {

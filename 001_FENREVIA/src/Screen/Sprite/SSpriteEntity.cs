@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 
 using FENREVIA.Content.Texture;
-using FENREVIA.Content.Spritesheet;
 
 using FENREVIA.D2D.Core;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FENREVIA.Utility;
 using Microsoft.Xna.Framework;
 
 using FENREVIA.Content.Font;

@@ -3,14 +3,9 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using FENREVIA;
-using FENREVIA.Animations;
-using FENREVIA.Containers;
-using FENREVIA.Audio;
-using FENREVIA.Cameras;
 using FENREVIA.D3D.Core;
 using FENREVIA.D3D.Entity;
 using FENREVIA.D3D.Model;
@@ -20,9 +15,7 @@ using FENREVIA.Content;
 using FENREVIA.Content.Font;
 using FENREVIA.Content.Mesh;
 using FENREVIA.Content.Texture;
-using FENREVIA.Sprite;
 using FENREVIA.Components;
-using FENREVIA.Maths;
 
 namespace ZGDKWIN
 {

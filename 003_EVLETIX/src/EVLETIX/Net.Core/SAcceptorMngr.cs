@@ -1,9 +1,7 @@
 using System;
 using System.Net.Sockets;
 using System.Threading;
-using EVLETIX.Net.Sys;
 using EVLETIX.Net.Enum;
-using EVLETIX.Net.Debug;
 
 namespace EVLETIX.Net.Core {
 	//	////////////////////////////////////////////////////////////////////////

@@ -5,7 +5,6 @@ using System;
 using Microsoft.Xna.Framework;
 
 using FENREVIA.Content.Texture;
-using FENREVIA.Content.Material;
 using FENREVIA.D3D.Core;
 
 #endregion

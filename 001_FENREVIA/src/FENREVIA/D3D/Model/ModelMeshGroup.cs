@@ -1,7 +1,5 @@
 using FENREVIA.D3D.Core;
 using FENREVIA.D3D.Entity;
-using FENREVIA.Content.Core;
-using FENREVIA.Content.Model;
 using FENREVIA.Content.Mesh;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

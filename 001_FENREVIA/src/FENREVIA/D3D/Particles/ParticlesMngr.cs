@@ -1,21 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Forms;
 using System.Linq;
 using FENREVIA.D3D.Core;
 using FENREVIA.D3D.Entity;
 using FENREVIA.Components.Core;
 using FENREVIA.Content.Texture;
 using FENREVIA.Content.Mesh;
-using FENREVIA.Content.Sound;
-using FENREVIA.Content.Core;
-using FENREVIA.Content.Json;
-using FENREVIA.Sound;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 

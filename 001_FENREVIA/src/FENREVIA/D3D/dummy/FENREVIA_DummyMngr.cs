@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using FENREVIA.Resource;
-using FENREVIA.Light;
 using Microsoft.Xna.Framework;
 using FENREVIA.Components.Core;
 using FENREVIA.D3D.Entity;

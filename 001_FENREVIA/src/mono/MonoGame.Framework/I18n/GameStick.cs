@@ -1,24 +1,17 @@
 using FENREVIA.D3D;
-using FENREVIA.Math;
 using FENREVIA.D3D.Core;
 using FENREVIA.D3D.Camera;
 using FENREVIA.Content;
 using FENREVIA.Content.Texture;
 using FENREVIA.Content.Font;
-using FENREVIA.Content.Audio;
 using FENREVIA.Content.Mesh;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using FENREVIA.Content.Mesh.Parser;
-using FENREVIA.Scene;
-using FENREVIA.Math.Geometry;
-using FENREVIA.Content.Graphics;
 
 namespace FENREVIA.IO
 {

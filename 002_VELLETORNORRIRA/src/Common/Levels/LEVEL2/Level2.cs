@@ -2,9 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 
-using FENREVIA.Utilities;
 using FENREVIA.Content;
-using FENREVIA.Content.Model;
 using FENREVIA.Content.Mesh;
 using FENREVIA.D3D;
 using FENREVIA.D3D.Core;
@@ -13,9 +11,6 @@ using FENREVIA.D3D.Quad;
 using FENREVIA.D3D.Entity;
 using FENREVIA.D3D.Particles;
 using FENREVIA.Components;
-using FENREVIA.Components.Scripting;
-using FENREVIA.Sound;
-using FENREVIA.Video;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;

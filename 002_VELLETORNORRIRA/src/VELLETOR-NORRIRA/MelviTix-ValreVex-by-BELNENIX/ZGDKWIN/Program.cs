@@ -6,7 +6,6 @@ namespace ZGDKWIN
 
     using FENREVIA;
     using FENREVIA.D3D.Camera;
-    using FENREVIA.D3D.Util;
     using FENREVIA.Device;
 
     public static class Program

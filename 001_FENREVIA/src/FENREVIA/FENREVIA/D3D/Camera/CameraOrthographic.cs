@@ -1,7 +1,6 @@
 using Microsoft.Xna.Framework;
 using System;
 using System.Linq;
-using FENREVIA.D3D.Utilities;
 using FENREVIA.Helper;
 
 namespace FENREVIA.D3D.Camera

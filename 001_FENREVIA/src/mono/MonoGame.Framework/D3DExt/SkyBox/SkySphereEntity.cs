@@ -3,15 +3,12 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 
 using FENREVIA;
 using FENREVIA.D3D;
-using FENREVIA.Math;
-using FENREVIA.I18n;
 using FENREVIA.IO;
 using FENREVIA.Content;
 using FENREVIA.D3D.Camera;
@@ -20,9 +17,6 @@ using FENREVIA.D3D.Entity;
 using FENREVIA.Content.Mesh;
 using FENREVIA.Content.Texture;
 
-using FENREVIA.Scene;
-using FENREVIA.Math.Geometry;
-using FENREVIA.Content.Mesh.Parser;
 
 namespace FENREVIA.SkyBox
 {

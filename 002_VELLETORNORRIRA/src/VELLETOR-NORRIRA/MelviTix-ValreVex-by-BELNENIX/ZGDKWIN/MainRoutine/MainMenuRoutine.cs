@@ -5,15 +5,12 @@ namespace ZGDKWIN
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Audio;
     using Microsoft.Xna.Framework.Content;
-    using Microsoft.Xna.Framework.GamerServices;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
     using Microsoft.Xna.Framework.Media;
 
     using FENREVIA;
     using FENREVIA.Device;
-    using FENREVIA.Content.Gui;
-    using FENREVIA.Content.Model;
     using FENREVIA.Content.Texture;
     using FENREVIA.D2D.Core;
     using FENREVIA.D2D.Screen;

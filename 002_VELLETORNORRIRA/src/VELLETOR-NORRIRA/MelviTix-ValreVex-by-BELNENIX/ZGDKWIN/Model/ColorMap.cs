@@ -4,7 +4,6 @@ namespace ZGDKWIN
 
     using FENREVIA;
     using FENREVIA.Content;
-    using FENREVIA.Content.Model;
 
     public class ColorMap
     {

@@ -7,8 +7,6 @@ namespace ZGDKWIN
     using FENREVIA.D2D.Screen;
     using FENREVIA.D2D.Screen.Sprite;
     using FENREVIA.Content.Texture;
-    using FENREVIA.Content.Gui;
-    using FENREVIA.Content.Model;
 
     public class ButtonSprite
     {

@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Net;
 using System.Text;
 using ZCommon;
-using ZTransmission;
 using EVLETIX;
 using EVLETIX.Net.Enum;
-using ZCrypt;
 using System.Net.Sockets;
 
 namespace EVLETIX.Net.Core

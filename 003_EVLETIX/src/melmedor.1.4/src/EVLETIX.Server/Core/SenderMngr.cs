@@ -4,7 +4,6 @@ using System.Net.Sockets;
 using System.Collections.Generic;
 using System.Text;
 
-using EVLETIX.Net.Core.MonitoringTools;
 
 using EVLETIX.Net.Core;
 using EVLETIX.Net.Enum;

@@ -3,35 +3,17 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
-using FENREVIA.Content.ParticleFile;
 using FENREVIA.Content.Texture;
 using FENREVIA.Content.Mesh;
-using FENREVIA.Content.Spritesheet;
-using FENREVIA.Audio;
-using FENREVIA.Audio.Content;
-using FENREVIA.Input;
-using FENREVIA.Maths;
 using FENREVIA.D3D;
 using FENREVIA.D3D.Core;
-using FENREVIA.D3D.Lights;
 using FENREVIA.D3D.Model;
-using FENREVIA.D3D.Sprite;
-using FENREVIA.D3D.Effect;
 using FENREVIA.D3D.Camera;
-using FENREVIA.D3D.Scene;
 using FENREVIA.D3D.Quad;
-using FENREVIA.D3D.Skybox;
 using FENREVIA.D3D.Particles;
-using FENREVIA.D3D.Terrain;
-using FENREVIA.Entity.Manager;
 using FENREVIA.D3D.Entity;
 using FENREVIA.Components.Core;
 using FENREVIA.Components;
-using FENREVIA.Utils;
-using FENREVIA.Utils.Debug;
-using ZGDKWIN.BlockScripts;
-using ZGDKWIN.UtilScripts;
-using ZGDKWIN.UtilScripts.Constants;
 
 namespace ZGDKWIN
 {
