@@ -7,7 +7,7 @@ dotnet build 001_FENREVIA/FENREVIA.csproj
 dotnet build 003_EVLETIX/EVLETIX.csproj
 log=$(mktemp)
 set +e
-dotnet test tests/Tests.csproj --logger "console;verbosity=normal" 2>&1 | tee "$log"
+ALSOFT_DRIVERS=null xvfb-run -a dotnet test tests/Tests.csproj --logger "console;verbosity=normal" 2>&1 | tee "$log"
 rc=${PIPESTATUS[0]}
 set -e
 # one plain closing line: "N passed, N failed"
