@@ -20,6 +20,7 @@ namespace FENREVIA.D3D.Line
 		#region internal variables
 		internal UInt32 _UID = 0;
 		internal SLineVPC[] lines = null;
+		internal SLineVPC[] DLines { get { return lines; } set { lines = value; } }
 		#endregion
 	}
 	public struct SLineVPC

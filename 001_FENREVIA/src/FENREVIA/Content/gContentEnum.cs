@@ -4,7 +4,8 @@ namespace FENREVIA.Content
     {
         Global = 0,
         Scene,
-        Self
+        Self,
+        Internal = Global
     }
 
     public enum ContentLoadType

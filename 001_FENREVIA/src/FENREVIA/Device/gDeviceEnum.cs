@@ -4,6 +4,7 @@ namespace FENREVIA.Device
     {
         WindowsDeskTop = 0,
         WinFormCanvas,
-        Android
+        Android,
+        ZDEVICE_XNA = WindowsDeskTop
     }
 }

@@ -18,9 +18,9 @@ namespace FENREVIA.Helper
 		public const Double cNEGINFINITE = -999999999999999;
 		public const Double cPASINFINITE = 999999999999999;
 		public const Double cCOLORDIV = 0.003921568859368563;
-		public const String cUpCaseChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
-		public const String cLowerCaseChars = "abcdefghijklmnopqrstuvwxyz";
-		public const String cNumericChars = "1234567890";
+		public const string cUpCaseChars = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+		public const string cLowerCaseChars = "abcdefghijklmnopqrstuvwxyz";
+		public const string cNumericChars = "1234567890";
 
 		public const double cGRAD_PI = 180.0/Math.cPI;
 		public const double cGRAD_PI2 = Math.cPI/180.0;
@@ -51,7 +51,7 @@ namespace FENREVIA.Helper
 			pToV3.Y = pFrV4.Y;
 			pToV3.Z = pFrV4.Z;
 		}
-		public static Vector4 V3toV4(Vector3 pV3)
+		public static Vector4 V3toV4(this Vector3 pV3)
 		{
 			return new Vector4(pV3.X, pV3.Y, pV3.Z,0);
 		}
@@ -91,6 +91,12 @@ namespace FENREVIA.Helper
 		{
 			return (double)(v0 + t * (v1 - v0));
 		}
+		public static float Abs(float value) { return System.Math.Abs(value); }
+		public static double Sqrt(double value) { return System.Math.Sqrt(value); }
+		public static float Min(float a, float b) { return System.Math.Min(a, b); }
+		public static float Max(float a, float b) { return System.Math.Max(a, b); }
+		public static double Acos(double value) { return System.Math.Acos(value); }
+		public static double Pow(double x, double y) { return System.Math.Pow(x, y); }
 		public static bool IsOddNumber(int number)
 		{
 			if (number % 2 == 0)

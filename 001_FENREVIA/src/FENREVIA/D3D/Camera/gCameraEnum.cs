@@ -11,7 +11,8 @@ namespace FENREVIA.D3D.Camera
         TopDownRadarView,  
         Custom,
         FixedView,
-        None
+        None,
+        ZCAMERA_LAYOUT_3DVIEW = FreeSpaceView
     }
 
     public enum CullResult

@@ -14,6 +14,12 @@ namespace FENREVIA.D3D.Core
         PNTT,
         PNTTB,
         PNTTWI,
-        PNTTBWI
+        PNTTBWI,
+        // names the game uses; the mesh loaders have no colour vertex, so the colour names load as PNT too
+        POSITION_NORMAL_TEXTURE = PNT,
+        VertexPositionNormalTexture = PNT,
+        VERTEXNORMALTEXTURE = PNT,
+        POSITION_COLOR_NORMAL_TEXTURE0 = PNT,
+        VertexNormalColorTexture = PNT
     }
 }

@@ -1,0 +1,33 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace FENREVIA.D3D.Core
+{
+    // Vertex of position, normal, texture uv, tangent, binormal.
+    public struct VertexPNTTB : IVertexType
+    {
+        public Vector3 Position;
+        public Vector3 Normal;
+        public Vector2 TextureUV;
+        public Vector3 Tangent;
+        public Vector3 BiNormal;
+
+        public static readonly VertexDeclaration VertexDeclaration = new VertexDeclaration(
+            new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
+            new VertexElement(12, VertexElementFormat.Vector3, VertexElementUsage.Normal, 0),
+            new VertexElement(24, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0),
+            new VertexElement(32, VertexElementFormat.Vector3, VertexElementUsage.Tangent, 0),
+            new VertexElement(44, VertexElementFormat.Vector3, VertexElementUsage.Binormal, 0));
+
+        public VertexPNTTB(Vector3 pPosition, Vector3 pNormal, Vector2 pTextureUV, Vector3 pTangent, Vector3 pBiNormal)
+        {
+            Position = pPosition;
+            Normal = pNormal;
+            TextureUV = pTextureUV;
+            Tangent = pTangent;
+            BiNormal = pBiNormal;
+        }
+
+        VertexDeclaration IVertexType.VertexDeclaration { get { return VertexDeclaration; } }
+    }
+}
