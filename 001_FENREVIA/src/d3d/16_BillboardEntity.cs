@@ -79,7 +79,7 @@ namespace FENREVIA.D3D.Billboard
         public bool IsDestroyed { get { return this._CleanedUp; } }
         public ModelBaseComponentMngr ComponentMngr { get { return _ComponentMngr; } }
         public uint UID { get { return _UID; } }
-        public String name 
+        public string name 
         { 
             get 
             { return this._Name; } 

@@ -11,7 +11,7 @@ namespace FENREVIA.Content.Effect
     public class EffectContent
     {
         internal UInt32 _uid = 0;
-        internal String _name;
+        internal string _name;
         internal ContentStorageType _storageType;
 
         public Microsoft.Xna.Framework.Graphics.Effect effect;

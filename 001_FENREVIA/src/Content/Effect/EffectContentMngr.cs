@@ -38,7 +38,7 @@ namespace FENREVIA.Content.Effect
                 {
                     using (System.IO.Stream stream = Microsoft.Xna.Framework.TitleContainer.OpenStream(customFxFilePath))
                     {
-                        byte[] dat = IO.StreamToBytes(stream);
+                        byte[] dat = Helper.IO.StreamToBytes(stream);
                         effect = new Microsoft.Xna.Framework.Graphics.Effect(ZGLOBAL._3GD, dat);
                         stream.Close();
                     }
@@ -65,7 +65,7 @@ namespace FENREVIA.Content.Effect
 
             EffectContent nc = new EffectContent();
             nc._uid = this.NextUID();
-            nc._name = IO.GetFileNameFromFilePath(customFxFilePath, false);
+            nc._name = Helper.IO.GetFileNameFromFilePath(customFxFilePath, false);
             nc._storageType = ContentStorageType.Self;
             nc._isDestroyed = false;
             nc.effect = effect;
@@ -96,7 +96,7 @@ namespace FENREVIA.Content.Effect
                 throw new Exception("Unable to load custom effect content or file does not exist |" + customEffectXnbFilePath);
             }
 
-            string content_origial_name = IO.GetFileNameFromFilePath(customEffectXnbFilePath, false);
+            string content_origial_name = Helper.IO.GetFileNameFromFilePath(customEffectXnbFilePath, false);
             EffectContent nc = new EffectContent();
             nc._uid = this.NextUID();
             nc._name = GetUniqueName(content_origial_name, 0);
@@ -123,10 +123,10 @@ namespace FENREVIA.Content.Effect
         }
 
 
-        internal String GetUniqueName(String pName, UInt32 pSkipMyUID)
+        internal string GetUniqueName(string pName, UInt32 pSkipMyUID)
         {
             Int32 ctr = 0;
-            String proposedName = pName;
+            string proposedName = pName;
             Boolean dupl = false;
             while (true)
             {
@@ -168,7 +168,7 @@ namespace FENREVIA.Content.Effect
             if (!(_contents.TryGetValue(UID, out con))) { return null; }
             return con;
         }
-        public EffectContent GetContent(String name)
+        public EffectContent GetContent(string name)
         {
             if(name == null || name == "") { return null;  }
 
