@@ -44,7 +44,7 @@ namespace FENREVIA.D2D.Screen
 
             if (_ScreenSpriteMngr != null)
             {
-                _ScreenSpriteMngr.ZM000000013();
+                _ScreenSpriteMngr.Dispose();
                 _ScreenSpriteMngr = null;
             }
 
@@ -71,7 +71,7 @@ namespace FENREVIA.D2D.Screen
             ZGLOBAL._2GD.Begin(SpriteSortMode.FrontToBack, null, null, null, null, null, ZGLOBAL._ScreenScalingGlobalTrans);
 
             _TextLabelMngr.Draw(0);
-            _ScreenSpriteMngr.ZM000000047(0);
+            _ScreenSpriteMngr.Draw(0);
 
             uint layerUID = 0;
             foreach (System.Collections.Generic.KeyValuePair<uint, SLayerEntity> e in _ScreenLayerMngr._Entities)
@@ -81,7 +81,7 @@ namespace FENREVIA.D2D.Screen
                 layerUID = e.Value.ZU000000020;
 
                 _TextLabelMngr.Draw(layerUID);
-                _ScreenSpriteMngr.ZM000000047(layerUID);
+                _ScreenSpriteMngr.Draw(layerUID);
             }
 
             ZGLOBAL._2GD.End();

@@ -22,7 +22,7 @@ namespace FENREVIA.D2D
         {
             if (_ScreenManager != null)
             {
-                _ScreenManager.CleanUp();
+                _ScreenManager.Destroy();
                 _ScreenManager = null;
             }
         }
@@ -47,11 +47,11 @@ namespace FENREVIA.D2D
 
         internal void Update2D(int pElapseTime)
         {
-            _ScreenManager.Update2D(pElapseTime);
+            _ScreenManager.Update(pElapseTime);
         }
         internal void Update3D(float pElapseTime)
         {
-            _ScreenManager.Update3D(pElapseTime);
+            _ScreenManager.Draw(pElapseTime);
         }
     }
 }

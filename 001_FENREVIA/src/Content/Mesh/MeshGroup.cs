@@ -73,5 +73,18 @@ namespace FENREVIA.Content.Mesh
         public MeshGroup()
         {
         }
+
+        //  the numbered names the loaders and the renderer use
+        internal int ZU000000043 { get { return _facesCount; } set { _facesCount = value; } }
+        internal int ZU000000044 { get { return _verticesCount; } set { _verticesCount = value; } }
+        internal uint ZU000000045 { get { return _uid; } set { _uid = value; } }     // owner mesh UID
+        internal string ZU000000046 = "";                                             // texture file name
+        internal int ZU000000047 = 0;                                                 // group index
+        internal int ZU000000048 { get { return _framesCount; } set { _framesCount = value; } }
+        internal MeshFrameBuffer[] ZU000000050 { get { return _frames; } set { _frames = value; } }
+        internal MeshFrameBuffer[] ZU000000051 = null;                                // second uv frames
+        internal bool ZU000000052 = false;                                            // uses second uv
+        internal MeshMaterial[] ZU000000056 { get { return _materials; } set { _materials = value; } }
+        internal int ZU000000057 { get { return _materialsCount; } set { _materialsCount = value; } }
     }
 }

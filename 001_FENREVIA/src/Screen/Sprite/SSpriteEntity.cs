@@ -5,10 +5,120 @@ using Microsoft.Xna.Framework.Graphics;
 using FENREVIA.Content.Texture;
 
 using FENREVIA.D2D.Core;
+using FENREVIA.D2D.Core.Rect;
+using FENREVIA.D2D.Screen.Layer;
 
 
 namespace FENREVIA.D2D.Screen.Sprite
 {
+    public class SSpriteEntity
+    {
+        internal uint ZU000000020 = 0;                                  //  UID
+        internal string ZU000000065 = "";                               //  name
+        internal bool ZU000000106 = false;                              //  destroyed
+        internal Vector2 ZU000000035 = Vector2.Zero;                    //  position
+        internal TextureContent ZU000000172 = null;                     //  texture content
+        internal Rectangle ZU000000173 = new Rectangle();               //  source rect
+        internal BoundingRect ZU000000174 = new BoundingRect();         //  bounding rect
+        internal Vector2 ZU000000175 = Vector2.Zero;                    //  origin
+        internal float ZU000000176 = 0f;                                //  rotation
+        internal Color ZU000000177 = Color.White;                       //  color
+        internal Vector2 ZU000000003 = Vector2.One;                     //  scale
+        internal SpriteEffects ZU000000178 = SpriteEffects.None;
+        internal float ZU000000180 = 0f;                                //  depth
+        internal SLayerEntity ZU000000202 = null;                       //  layer
+
+        public bool visible = true;
+        public bool enable = true;
+
+        /// <summary>
+        /// texture content image index ( frame of an atlas texture content )
+        /// </summary>
+        public int SetTextureContentIndex = 0;
+
+
+        internal SSpriteEntity()
+        {
+        }
+
+        internal void ZM000000013()
+        {
+            ZU000000106 = true;
+            ZU000000172 = null;
+            ZU000000202 = null;
+        }
+
+        //  no texture: one pixel source, nothing to draw
+        internal void ZM000000045()
+        {
+            ZU000000173 = new Rectangle(0, 0, 1, 1);
+            visible = false;
+        }
+
+        //  keep the bounding rect on the position and the scaled size
+        private void UpdateBoundingRect()
+        {
+            ZU000000174._DrawRect.X = (int)ZU000000035.X;
+            ZU000000174._DrawRect.Y = (int)ZU000000035.Y;
+            ZU000000174._DrawRect.Width = (int)(ZU000000174._Width * ZU000000003.X);
+            ZU000000174._DrawRect.Height = (int)(ZU000000174._Height * ZU000000003.Y);
+            ZU000000174.UpdateRect();
+        }
+
+        public void Destroy()
+        {
+            if (ZU000000106) return;
+            ZGLOBAL._ScreenMngr.SpritelMngr.Remove(ZU000000020);
+        }
+
+        public BoundingRect BoundingRect { get { return ZU000000174; } }
+
+        public Color color
+        {
+            get { return ZU000000177; }
+            set { ZU000000177 = value; }
+        }
+
+        public float depthPosition
+        {
+            get { return ZU000000180; }
+            set { ZU000000180 = value; }
+        }
+
+        public Vector2 Position() { return ZU000000035; }
+        public void Position(float x, float y)
+        {
+            ZU000000035.X = x;
+            ZU000000035.Y = y;
+            UpdateBoundingRect();
+        }
+        public void Position(Vector2 position) { Position(position.X, position.Y); }
+
+        public float posX
+        {
+            get { return ZU000000035.X; }
+            set { Position(value, ZU000000035.Y); }
+        }
+        public float posY
+        {
+            get { return ZU000000035.Y; }
+            set { Position(ZU000000035.X, value); }
+        }
+
+        public float ScaleX
+        {
+            get { return ZU000000003.X; }
+            set { ZU000000003.X = value; UpdateBoundingRect(); }
+        }
+        public float ScaleY
+        {
+            get { return ZU000000003.Y; }
+            set { ZU000000003.Y = value; UpdateBoundingRect(); }
+        }
+
+    }//  end class
+
+
     internal class SpriteTileDrawItem
     {
         internal TextureContent _TextureContent = null;

@@ -3,7 +3,11 @@ namespace FENREVIA.Content.Mesh
     public enum MeshBufferType
     {
         GroupBuffer = 0,
-        TriangleBuffer
+        TriangleBuffer,
+        // names the game uses
+        OPTIMIZED = GroupBuffer,
+        STATIC = GroupBuffer,
+        Unified = GroupBuffer
     }
 
     public enum MeshCreationType
@@ -19,13 +23,23 @@ namespace FENREVIA.Content.Mesh
         OBJ,
         MS3D,
         DMF,
-        FBX
+        FBX,
+        Xnb,
+        // names the game uses for the compiled XNA model
+        XNA_PIPELINE = Xnb,
+        XNA_MODEL = Xnb,
+        CUSTOM = Xnb
     }
 
     public enum MeshGroupType
     {
         SingleGroup = 0,
-        MultiGroup
+        MultiGroup,
+        // names the game uses
+        ONLY_ONE_GROUP = SingleGroup,
+        SINGLEPASS_RENDER = MultiGroup,
+        Streaming = MultiGroup,
+        Static = MultiGroup
     }
 
     public enum MeshPrimitiveType

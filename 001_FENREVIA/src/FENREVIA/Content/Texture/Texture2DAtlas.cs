@@ -41,9 +41,15 @@ namespace FENREVIA.Content.Texture
 
 
         public bool IsDestroyed { get { return _isDestroyed; } }
-        public String URI { get { return _uri; } }
+        public String URI { get { return _uri; } internal set { _uri = value; } }
         public Int32 Height { get { return _height; } }
         public Int32 Width { get { return _width; } }
        
+
+        //  the names TextureContentMngr uses
+        internal Texture2D textureTypeCon { get { return _texture2D; } set { _texture2D = value; } }
+        internal ContentManager selfContent { get { return _contentManager; } set { _contentManager = value; } }
+        internal Int32 memberSpriteHeight { get { return _height; } set { _height = value; } }
+        internal Int32 memberSpriteWidth { get { return _width; } set { _width = value; } }
     }
 }

@@ -114,10 +114,10 @@ namespace FENREVIA.Content.Texture
             get { return _name; }
             set { _name = ZGLOBAL._TextureContMngr.GetUniqueName(value, _uid); }
         }
-        public String URI { get { return _uri; } }
+        public String URI { get { return _uri; } internal set { _uri = value; } }
         public Int32 Height { get { return _height; } }
         public Int32 Width { get { return _width; } }
-        public ContentStorageType StorageType { get { return _storageType; } }
+        public ContentStorageType StorageType { get { return _storageType; } internal set { _storageType = value; } }
         public TextureType TextureType { get { return _textureType; } }
         public TextureContentCreationType CreationType { get { return _creationType; } }
         public Object GetTexture(Int32 index)
@@ -132,5 +132,41 @@ namespace FENREVIA.Content.Texture
         public Int32 ImageCount { get { return _imageCount; } }
         public Boolean IsAnimated { get { return _isAnimated; } }
         public TextureAnimationKey[] AnimationKeys { get { return _animationKeys; } }
+
+        //  the names TextureContentMngr and the engine use
+        internal dynamic textureTypeCon
+        {
+            get
+            {
+                if (_texture2D != null) { return _texture2D; }
+                if (_texture3D != null) { return _texture3D; }
+                if (_textureCube != null) { return _textureCube; }
+                return _textures;
+            }
+            set
+            {
+                _texture2D = value as Texture2D[];
+                _texture3D = value as Texture3D[];
+                _textureCube = value as TextureCube[];
+                _textures = (_texture2D == null && _texture3D == null && _textureCube == null) ? value as Microsoft.Xna.Framework.Graphics.Texture[] : null;
+            }
+        }
+        internal Microsoft.Xna.Framework.Graphics.Texture[] ZU000000162 { get { return textureTypeCon; } }
+        internal Int32 memberCount { get { return _imageCount; } set { _imageCount = value; } }
+        internal Int32 ZU000000167 { get { return _imageCount; } }
+        internal UInt32 m_UID { get { return _uid; } set { _uid = value; } }
+        internal UInt32 ZU000000020 { get { return _uid; } }
+        internal String m_name { get { return _name; } set { _name = value; } }
+        internal TextureType textureType { get { return _textureType; } set { _textureType = value; } }
+        internal Boolean isAnimatable { get { return _isAnimated; } set { _isAnimated = value; } }
+        internal Boolean ZU000000060 { get { return _isAnimated; } }
+        internal Boolean isBytesData = false;
+        internal Int32 memberSpriteHeight { get { return _height; } set { _height = value; } }
+        internal Int32 memberSpriteWidth { get { return _width; } set { _width = value; } }
+        internal ContentManager selfContent { get { return _contentManager; } set { _contentManager = value; } }
+        internal TextureAnimationKey[] m_keys { get { return _animationKeys; } set { _animationKeys = value; } }
+        internal Boolean ZU000000106 { get { return _isDestroyed; } }
+        internal Boolean _IsLoaded { get { return !_isDestroyed; } }
+        internal void unmanagedObject() { Release(); }
     }
 }

@@ -28,6 +28,8 @@ namespace FENREVIA.Content.Texture
             ZGLOBAL._TextureContMngr = this;
         }
 
+        internal void Release() { unmanagedObject(); }
+
         internal void unmanagedObject() //For Scene Settings Reference Counter management
         {
             Clear();
@@ -51,7 +53,7 @@ namespace FENREVIA.Content.Texture
 
           */
 
-        public TextureContent Load(String textureFilePath, TextureType textureType, bool isCompressedBytesFile)
+        public TextureContent Load(string textureFilePath, TextureType textureType, bool isCompressedBytesFile)
         {
 
             if (Helper.IO.GetFileNameFromFilePath(textureFilePath, true).Contains("."))        
@@ -61,7 +63,9 @@ namespace FENREVIA.Content.Texture
 
         }
 
-        public TextureContent Load(String textureFilePath, bool isCompressedBytesFile)
+        public TextureContent Load(string textureFilePath) { return Load(textureFilePath, false); }
+
+        public TextureContent Load(string textureFilePath, bool isCompressedBytesFile)
         {
 
             if (Helper.IO.GetFileNameFromFilePath(textureFilePath, true).Contains("."))
@@ -75,7 +79,7 @@ namespace FENREVIA.Content.Texture
 
         }
 
-        public TextureContent Load(String textureFilePath, ContentStorageType storageType)
+        public TextureContent Load(string textureFilePath, ContentStorageType storageType)
         {
             if (Helper.IO.GetFileNameFromFilePath(textureFilePath, true).Contains("."))
                 throw new Exception("Non xnb compiled file path : " + textureFilePath);
@@ -85,7 +89,7 @@ namespace FENREVIA.Content.Texture
         }
 
         // For all
-        private TextureContent Load(String textureFilePath, TextureType textureType, ContentStorageType storageType, bool isStreamfile, bool isStreamAndCompressed)
+        private TextureContent Load(string textureFilePath, TextureType textureType, ContentStorageType storageType, bool isStreamfile, bool isStreamAndCompressed)
         {
             TextureContent result = new TextureContent();
             int tempHeight = 0;
@@ -300,6 +304,11 @@ namespace FENREVIA.Content.Texture
        
        
        */
+
+        public TextureContent Load(Texture2DAtlas textureAtlas, int imageSourceTopX, int imageSourceTopY, int imageSourceBottomX, int imageSourceBottomY, int imagePackingLenght, int imagePackingkWidth, bool flipHorizontal)
+        {
+            return Load(textureAtlas, imageSourceTopX, imageSourceTopY, imageSourceBottomX, imageSourceBottomY, imagePackingLenght, imagePackingkWidth, flipHorizontal, false);
+        }
 
         public TextureContent Load(Texture2DAtlas textureAtlas, int imageSourceTopX, int imageSourceTopY, int imageSourceBottomX, int imageSourceBottomY, int imagePackingLenght, int imagePackingkWidth, bool flipHorizontal, bool flipVertical)
         {
@@ -524,7 +533,7 @@ namespace FENREVIA.Content.Texture
         }
 
 
-        public TextureContent Load(String[] texturesFilePath, ContentStorageType storageType, TextureAnimationKey[] animationKeys)
+        public TextureContent Load(string[] texturesFilePath, ContentStorageType storageType, TextureAnimationKey[] animationKeys)
         {
             if (texturesFilePath.Length <= 1)
                 throw new Exception("Multi textures should contains more than 1 texture files");
@@ -533,7 +542,7 @@ namespace FENREVIA.Content.Texture
         }
 
 
-        public TextureContent Load(String[] texturesFilePath, ContentStorageType storageType)
+        public TextureContent Load(string[] texturesFilePath, ContentStorageType storageType)
         {
             if (texturesFilePath == null || texturesFilePath.Length <= 1)
                 throw new Exception("Multi textures should contains more than 1 texture files");
@@ -542,7 +551,7 @@ namespace FENREVIA.Content.Texture
         }
 
 
-        private TextureContent LoadMultiple(String[] texturesFilePath, TextureType textureType, ContentStorageType storageType, TextureAnimationKey[] animKeys)
+        private TextureContent LoadMultiple(string[] texturesFilePath, TextureType textureType, ContentStorageType storageType, TextureAnimationKey[] animKeys)
         {
             TextureContent result = new TextureContent();
             int size = texturesFilePath.Length;
@@ -766,6 +775,37 @@ namespace FENREVIA.Content.Texture
 
         }
 
+        // a texture another content (a compiled model) already holds, under its own name
+        internal TextureContent Load(Texture2D texture, string name)
+        {
+            foreach (var item in m_textures)
+            {
+                if (item.Value.GetTexture(0) == texture)
+                    return item.Value;
+            }
+
+            TextureContent result = new TextureContent();
+
+            result.textureTypeCon = new Texture2D[1];
+            result.textureTypeCon[0] = texture;
+
+            result.memberCount = 1;
+            result.m_UID = GetAvailableUID();
+
+            result.m_name = GetAvailableName(name, 0);
+            result.URI = texture.Name;
+            result.StorageType = ContentStorageType.Global;
+            result.textureType = TextureType.Texture2D;
+            result.isAnimatable = false;
+            result.isBytesData = false;
+            result.memberSpriteHeight = texture.Height;
+            result.memberSpriteWidth = texture.Width;
+
+            m_textures.Add(result.m_UID, result);
+
+            return result;
+        }
+
         public TextureContent Load(RenderTarget2D renderTarget)
         {
             TextureContent result = new TextureContent();
@@ -804,7 +844,7 @@ namespace FENREVIA.Content.Texture
         /// <summary>
         /// Load the whole TextureAtlas File. Atlas file cannot be null
         /// </summary>
-        public Texture2DAtlas LoadTextureAtlasHandle(String textureFilePath)
+        public Texture2DAtlas LoadTextureAtlasHandle(string textureFilePath)
         {
 
             Texture2DAtlas result = new Texture2DAtlas();
@@ -1108,6 +1148,8 @@ namespace FENREVIA.Content.Texture
             throw new Exception("TextMngr.Create | Exceeds font content manager maximum collection capacity");
 
         }
+
+        internal string GetUniqueName(string pName, uint pSkipMyUID) { return GetAvailableName(pName, pSkipMyUID); }
 
         internal string GetAvailableName(string pName, uint pSkipMyUID)
         {

@@ -1,0 +1,45 @@
+using Microsoft.Xna.Framework.Graphics;
+using FENREVIA.D3D.Core;
+
+namespace FENREVIA.Content.Mesh
+{
+    /// <summary>
+    /// One frame of a mesh group: its vertices and its bounds
+    /// </summary>
+    internal class MeshFrameBuffer
+    {
+        internal VertexType ZU000000073 = VertexType.PNT;   // vertex type
+        internal MeshVertices ZU000000074 = null;           // vertices
+        internal MinMax ZU000000063;                        // bounds
+
+        internal ref MinMax _minMax { get { return ref ZU000000063; } }
+
+        internal MeshFrameBuffer()
+        {
+        }
+
+        // create the vertex buffer of the vertices
+        internal void ZM000000015()
+        {
+            MeshVertices v = ZU000000074;
+            switch (ZU000000073)
+            {
+                case VertexType.PNT:
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNT.VertexDeclaration, v.ZU000000077.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNT>(v.ZU000000077); break;
+                case VertexType.PNTT:
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, v.ZU000000078.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTT>(v.ZU000000078); break;
+                case VertexType.PNTTB:
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, v.ZU000000079.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTTB>(v.ZU000000079); break;
+                case VertexType.PNTTWI:
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, v.ZU000000080.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTTWI>(v.ZU000000080); break;
+                case VertexType.PNTTBWI:
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, v.ZU000000081.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTTBWI>(v.ZU000000081); break;
+            }
+        }
+    }
+}
