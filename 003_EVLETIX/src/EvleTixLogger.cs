@@ -12,6 +12,15 @@ namespace EVLETIX.Net.Core
 		#region Variables
 		internal	bool				_enabled;
 	    internal	ArrayList			_messages;
+		internal	bool ZU000000027 { get { return _enabled; } set { _enabled = value; } }
+		internal	bool m_boLoggerEnabled { get { return _enabled; } set { _enabled = value; } }
+		internal	bool isEnabled { get { return _enabled; } }
+		internal	bool DoDebug { get { return _enabled; } }
+		internal	bool LogWarning { get { return _enabled; } }
+		internal	bool JSystemMsg { get { return _enabled; } }
+		internal	bool WriteLogStatus { get { return _enabled; } }
+		internal	ArrayList ZU000000130 { get { return _messages; } }
+		internal	ArrayList m_LogMessages { get { return _messages; } }
 		#endregion
 
 		#region Constructors

@@ -3,7 +3,7 @@ using EVLETIX.Net.Enum;
 
 namespace EVLETIX.Net.Core
 {
-    internal sealed class SocketQueue
+    internal sealed class ZC000000041
     {
         /// List a socket queue from one source.
         internal System.Collections.Generic.Queue<System.Net.Sockets.Socket> fQueue;
@@ -13,8 +13,12 @@ namespace EVLETIX.Net.Core
 
         /// Cached count of sockets in the queue
         internal int fCount;
+        internal void ZM000000001() { this.CleanUp(); }
+        internal int ZM000000084() { return this.GetCount(); }
+        internal void ZM000000014(System.Net.Sockets.Socket socket) { this.Enqueue(socket); }
+        internal System.Net.Sockets.Socket ZM000000085() { return this.Dequeue(); }
 
-        internal SocketQueue(int capacity)
+        internal ZC000000041(int capacity)
         {
             /// Specify object default capacity
             this.fQueue = new System.Collections.Generic.Queue<System.Net.Sockets.Socket>(capacity);
@@ -136,12 +140,16 @@ namespace EVLETIX.Net.Core
         internal string LockTag;
         internal int LockCode;
         internal int Flag;
+        internal bool HasData { get { return this.DATA != null; } }
+        internal string RecvINF_MainCommand { get { return this.LockTag; } }
+        internal int RecvINF_SenderUniqueId { get { return this.LockCode; } }
+        internal int ZU000000439 { get { return this.Flag; } }
     }
 
     /// <summary>Message class.</summary>
     /// <remarks>Struct: Internal use.</remarks>
     /// <remarks>Methods: Public, Internal.</remarks>
-    public class RawMessage
+    public class ZC000000020
     {
         internal object Data;
         ///// <summary>Message type enumeration constant.</summary>
@@ -175,8 +183,29 @@ namespace EVLETIX.Net.Core
         internal string LockTag;
         internal int LockCode;
         internal bool IsCommand;
+        internal bool ZU000000151 { get { return this.IsCommand; } set { this.IsCommand = value; } }
+        internal string ZU000000152 { get { return this.LockTag; } set { this.LockTag = value; } }
+        internal int ZU000000153 { get { return this.LockCode; } set { this.LockCode = value; } }
+        internal MessageType ZU000000262 { get { return this.MessageType; } set { this.MessageType = value; } }
+        internal uint ZU000000263 { get { return this.TargetUID; } set { this.TargetUID = value; } }
+        internal int ZU000000264 { get { return this.TargetCode; } set { this.TargetCode = value; } }
+        internal int ZU000000266 { get { return this.Flag; } set { this.Flag = value; } }
+        internal SendScheme ZU000000267 { get { return this.SendScheme; } set { this.SendScheme = value; } }
+        internal uint ZU000000269 { get { return this.SenderUID; } set { this.SenderUID = value; } }
+        internal int ZU000000270 { get { return this.Command; } set { this.Command = value; } }
+        internal string ZU000000271 { get { return this.Tag; } set { this.Tag = value; } }
+        internal string ZU000000272 { get { return this.SenderName; } set { this.SenderName = value; } }
+        internal int ZU000000428 { get { return this.ItemsCount; } set { this.ItemsCount = value; } }
+        internal int ZU000000429 { get { return this.Length; } set { this.Length = value; } }
+        internal int ZU000000430 { get { return this.Offset; } set { this.Offset = value; } }
+        internal string[] ZU000000431 { get { return this.Params; } set { this.Params = value; } }
+        internal object ZU000000432 { get { return this.Data; } set { this.Data = value; } }
+        internal bool ZU000000433 { get { return this.Ready; } set { this.Ready = value; } }
+        internal int ZU000000434 { get { return this.ParamsCount; } set { this.ParamsCount = value; } }
+        internal ZC000000014[] ZU000000435 { get { return this.Items; } set { this.Items = value; } }
+        internal bool ZU000000436 { get { return this.Locked; } set { this.Locked = value; } }
 
-        internal RawMessage()
+        internal ZC000000020()
         {
             this.Reset();
         }
@@ -202,10 +231,10 @@ namespace EVLETIX.Net.Core
         }
     }
 
-    internal sealed class MessageQueue
+    internal sealed class ZC000000019
     {
         /// <summary>List of message in the sequence.</summary>
-        internal System.Collections.Generic.List<RawMessage> fQueue;
+        internal System.Collections.Generic.List<ZC000000020> fQueue;
         /// <summary>Count of slots in use.</summary>
         internal int fUsedCount;
         /// <summary>Count of message contain in list.</summary>
@@ -217,14 +246,26 @@ namespace EVLETIX.Net.Core
         internal int fReach;
         internal int fFreeHint;
         internal int fFirstHint;
+        internal void ZM000000001() { this.CleanUp(); }
+        internal ZC000000020 ZM000000103(MessageType messageType, uint targetUID, int targetCode, uint senderUID) { return this.Find(messageType, targetUID, targetCode, senderUID); }
+        internal void ZM000000104() { this.Commit(); }
+        internal ZC000000020 ZM000000105() { return this.Reserve(); }
+        internal void ZM000000106(ZC000000020 message) { this.Release(message); }
+        internal bool ZM000000107() { return this.HasMessage(); }
+        internal Message ZM000000108() { return this.PopFirst(); }
+        internal bool ZM000000057() { return this.HasDataMessage(); }
+        internal Message ZM000000058() { return this.PopFirstData(); }
+        internal bool CopyOut() { return this.HasCommandMessage(); }
+        internal Message PopHead() { return this.PopFirstCommand(); }
+        internal void ReserveFreeEntry() { this.Release(this.Reserve()); }
 
-        internal MessageQueue(int capacity)
+        internal ZC000000019(int capacity)
         {
             this.fDefaultCapacity = capacity;
-            this.fQueue = new System.Collections.Generic.List<RawMessage>(capacity);
+            this.fQueue = new System.Collections.Generic.List<ZC000000020>(capacity);
 
             for (int i = 0; i < capacity; i++)
-                this.fQueue.Add(new RawMessage());
+                this.fQueue.Add(new ZC000000020());
             this.fQueue.TrimExcess();
             this.fSize = this.fQueue.Count;
 
@@ -368,9 +409,9 @@ namespace EVLETIX.Net.Core
             return false;
         }
 
-        internal RawMessage Reserve()
+        internal ZC000000020 Reserve()
         {
-            RawMessage slot = null;
+            ZC000000020 slot = null;
 
             int scanCount;
             if (fReach < fDefaultCapacity)
@@ -425,7 +466,7 @@ namespace EVLETIX.Net.Core
 
             try
             {
-                this.fQueue.Add(new RawMessage());
+                this.fQueue.Add(new ZC000000020());
                 this.fSize = this.fQueue.Count;
 
                 slot = this.fQueue[fSize - 1];
@@ -441,7 +482,7 @@ namespace EVLETIX.Net.Core
         }
 
         /// Make this available. Set up mechanism.
-        private void Activate(RawMessage message)
+        private void Activate(ZC000000020 message)
         {
             if (fOrder > 9999) Renumber();
             fOrder++;
@@ -457,7 +498,7 @@ namespace EVLETIX.Net.Core
         private void Renumber()
         {
             this.fQueue.Sort(
-                (RawMessage T1, RawMessage T2) =>
+                (ZC000000020 T1, ZC000000020 T2) =>
                 {
                     return T1.Order.CompareTo(T2.Order);
                 }
@@ -485,7 +526,7 @@ namespace EVLETIX.Net.Core
             this.fMessageCount++;
         }
 
-        internal void Release(RawMessage message)
+        internal void Release(ZC000000020 message)
         {
             message.Reset();
             this.fUsedCount--;
@@ -515,7 +556,7 @@ namespace EVLETIX.Net.Core
             if (this.fUsedCount < 1 || this.fMessageCount < 1)
                 return null;
 
-            RawMessage slot;
+            ZC000000020 slot;
             int scanCount;
             if (fReach < fDefaultCapacity)
                 scanCount = fReach + 1;
@@ -619,7 +660,7 @@ namespace EVLETIX.Net.Core
             return null;
         }
 
-        internal RawMessage Find(
+        internal ZC000000020 Find(
             MessageType messageType, uint targetUID, int targetCode, uint senderUID)
         {
             if (this.fUsedCount < 1)
@@ -633,7 +674,7 @@ namespace EVLETIX.Net.Core
             else
                 scanCount = this.GetQueueCount();
 
-            RawMessage slot;
+            ZC000000020 slot;
             for (int i = 0; i < scanCount; i++)
             {
                 try { slot = this.fQueue[i]; }
@@ -665,7 +706,7 @@ namespace EVLETIX.Net.Core
             else
                 scanCount = this.GetQueueCount();
 
-            RawMessage slot;
+            ZC000000020 slot;
             for (int i = 0; i < scanCount; i++)
             {
                 try { slot = this.fQueue[i]; }
@@ -688,7 +729,7 @@ namespace EVLETIX.Net.Core
 
         internal void ClearAll()
         {
-            RawMessage slot;
+            ZC000000020 slot;
             for (int i = 0; i < this.fSize; i++)
             {
                 try { slot = this.fQueue[i]; }

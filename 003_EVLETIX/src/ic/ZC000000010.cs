@@ -4,8 +4,39 @@ using EVLETIX.Net.Enum;
 
 namespace EVLETIX.Net.Core
 {
-    internal class MessageState
+    internal class ZC000000010
     {
+		internal uint ZU000000375 { get { return DataUid; } set { DataUid = value; } }
+		internal string ZU000000376 { get { return DataText; } set { DataText = value; } }
+		internal uint ZU000000263 { get { return DataUid2; } set { DataUid2 = value; } }
+		internal string ZU000000271 { get { return DataText2; } set { DataText2 = value; } }
+		internal bool ZU000000268 { get { return DataFlag; } set { DataFlag = value; } }
+		internal MessageType ZU000000262 { get { return MsgType; } set { MsgType = value; } }
+		internal uint ZU000000269 { get { return MsgCode; } set { MsgCode = value; } }
+		internal int ZU000000264 { get { return DataInt1; } set { DataInt1 = value; } }
+		internal int ZU000000276 { get { return DataInt2; } set { DataInt2 = value; } }
+		internal int ZU000000266 { get { return DataInt3; } set { DataInt3 = value; } }
+		internal int ZU000000267 { get { return DataInt4; } set { DataInt4 = value; } }
+		internal string ZU000000272 { get { return DataText3; } set { DataText3 = value; } }
+		internal int ZU000000270 { get { return DataInt5; } set { DataInt5 = value; } }
+		internal int ZU000000265 { get { return DataInt6; } set { DataInt6 = value; } }
+		internal bool ZU000000371 { get { return SysFlag; } set { SysFlag = value; } }
+		internal int ZU000000372 { get { return SysValue; } set { SysValue = value; } }
+		internal bool ZU000000373 { get { return SysFlag2; } set { SysFlag2 = value; } }
+		internal SysData ZU000000284 { get { return SystemData; } set { SystemData = value; } }
+		internal string ZU000000278 { get { return WriteText; } set { WriteText = value; } }
+		internal string ZU000000279 { get { return WriteText2; } set { WriteText2 = value; } }
+		internal byte[] ZU000000280 { get { return WriteBuffer; } set { WriteBuffer = value; } }
+		internal bool ZU000000273 { get { return ReadMsgFlag; } set { ReadMsgFlag = value; } }
+		internal int ZU000000274 { get { return ReadMsgOffset; } set { ReadMsgOffset = value; } }
+		internal int ZU000000275 { get { return ReadMsgStep; } set { ReadMsgStep = value; } }
+		internal int ZU000000277 { get { return ReadSysDataOffset; } set { ReadSysDataOffset = value; } }
+		internal int ZU000000374 { get { return ReadSysDataStep; } set { ReadSysDataStep = value; } }
+		internal bool ZU000000151 { get { return ReadFlag; } set { ReadFlag = value; } }
+		internal string ZU000000152 { get { return ReadText; } set { ReadText = value; } }
+		internal int ZU000000153 { get { return ReadValue; } set { ReadValue = value; } }
+		internal void ZM000000010() { ResetSendMsg(); }
+		internal void ZM000000001() { NullObject(); }
 
 		#region Object
 		
@@ -86,7 +117,7 @@ namespace EVLETIX.Net.Core
 
 
 		#region ctor
-		internal MessageState()
+		internal ZC000000010()
 		{
 			SystemData = new SysData();
 		}

@@ -114,7 +114,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000060 = 0,
+		FAILED_OPERATION_CLIENT_PROBLEM = 0,
 
 		/// <summary>
 		/// 
@@ -122,7 +122,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000163 = 1,
+		FAILED_OPERATION_PRECONDITION_NOT_FOUND = 1,
 
 		/// <summary>
 		/// 
@@ -138,7 +138,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000066 = 3,
+		CONNECTION_PROBLEM_WHILE_CREATING_SESSION = 3,
 
 		/// <summary>
 		/// 
@@ -146,7 +146,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000165 = 4,
+		CCNSQ_RECEIVED = 4,
 
 		/// <summary>
 		/// 
@@ -154,7 +154,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000166 = 5
+		CCNSD_RECEIVED = 5
 	}
 
 	/// <summary>
@@ -171,7 +171,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000060 = 0,
+		FAILED_RESPONSE_FALIED = 0,
 
 		/// <summary>
 		/// 
@@ -179,7 +179,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000061 = 1,
+		RESPONSE_SERVER_DENIED_JOIN = 1,
 
 		/// <summary>
 		/// 
@@ -187,7 +187,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000066 = 2,
+		FAILED_SERVICE_NOT_STARTED = 2,
 
 		/// <summary>
 		/// 
@@ -195,7 +195,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000068 = 3,
+		RESPONSE_JOIN_SUCCESS = 3,
 
 		/// <summary>
 		/// 
@@ -203,7 +203,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000069 = 4
+		FAILED_GAME_ALREADY_JOINED = 4
 	}
 	
 	/// <summary>
@@ -220,7 +220,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000060 = 0,
+		FAILED_OPERATION_CLIENT_PROBLEM = 0,
 
 		/// <summary>
 		/// 
@@ -228,7 +228,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000164 = 1,
+		FAILED_OPERATION_PRECONDITION_NOT_FOUND = 1,
 
 		/// <summary>
 		/// 
@@ -236,7 +236,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000066 = 2,
+		CONNECTION_PROBLEM_WHILE_JOINED_SESSION = 2,
 
 		/// <summary>
 		/// 
@@ -244,7 +244,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000167 = 3,
+		CJOSQ_RECEIVED = 3,
 
 		/// <summary>
 		/// 
@@ -252,7 +252,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000168 = 4
+		CJOSD_RECEIVED = 4
 	}
 	
 	/// <summary>
@@ -269,7 +269,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000060 = 0,
+		FAILED_RESPONSE_FALIED = 0,
 
 		/// <summary>
 		/// 
@@ -277,7 +277,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000072 = 1,
+		FAILED_DO_SESSION_END_FIRST = 1,
 
 		/// <summary>
 		/// 
@@ -285,7 +285,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000070 = 2,
+		FAILED_GAME_NOT_JOINED_YET = 2,
 
 		/// <summary>
 		/// 
@@ -293,7 +293,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000066 = 3,
+		FAILED_SERVICE_NOT_STARTED = 3,
 
 		/// <summary>
 		/// 
@@ -301,7 +301,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000073 = 4,
+		RESPONSE_LEAVE_SUCCESS = 4,
 
 		/// <summary>
 		/// 
@@ -309,7 +309,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000075 = 5
+		RESPONSE_SERVER_DENIED_LEAVE = 5
 	}
 	
 	/// <summary>
@@ -326,7 +326,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000060 = 0,
+		FAILED_OPERATION_CLIENT_PROBLEM = 0,
 
 		/// <summary>
 		/// 
@@ -334,7 +334,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000169 = 1,
+		FAILED_OPERATION_PRECONDITION_NOT_FOUND = 1,
 
 		/// <summary>
 		/// 
@@ -342,7 +342,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		FAILEDZU000000066 = 2,
+		CONNECTION_PROBLEM_WHILE_LEAVED_SESSION = 2,
 
 		/// <summary>
 		/// 
@@ -350,7 +350,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000170 = 3,
+		CLFSQ_RECEIVED = 3,
 
 		/// <summary>
 		/// 
@@ -358,7 +358,7 @@ namespace EVLETIX.Net.Enum
 		/// 
 		/// </summary>
 
-		RESPONSEZU000000171 = 4
+		CLFSD_RECEIVED = 4
 	}
 	
 	/// <summary>

@@ -399,7 +399,7 @@ namespace EVLETIX.Net.Core
                 {
                     systemMessage.ZM000000010();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
-                    systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERADDED;
+                    systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERADDED;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.ZU000000182 = p.playerUID;
@@ -469,7 +469,7 @@ namespace EVLETIX.Net.Core
                         systemMessage.ZU000000284.Datas[0] = pm;
                     }
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
-                    systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERINFORMATIONUPDATE;
+                    systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERINFORMATIONUPDATE;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.ZU000000182 = p.playerUID;
@@ -490,7 +490,7 @@ namespace EVLETIX.Net.Core
                     {
                         systemMessage.ZM000000010();
                         systemMessage.ZU000000262 = MessageType.SYSDATA;
-                        systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERREMOVED; //Notify player removed
+                        systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERREMOVED; //Notify player removed
 
                         systemMessage.ZU000000269 = 0;
                         systemMessage.ZU000000272 = "System";
@@ -517,7 +517,7 @@ namespace EVLETIX.Net.Core
                 {
                     systemMessage.ZM000000010();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
-                    systemMessage.ZU000000270 = (uint)SystemMessageCode.PLAYERLISTRESET;
+                    systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERLISTRESET;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
                     client.MessageMngr.ZM000000055(systemMessage);
@@ -764,7 +764,7 @@ namespace EVLETIX.Net.Core
                 {
                     systemMessage.ZM000000010();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
-                    systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERADDED;
+                    systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERADDED;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.ZU000000182 = p.playerUID;
@@ -784,7 +784,7 @@ namespace EVLETIX.Net.Core
 
                     systemMessage.ZM000000010();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
-                    systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERINFORMATIONUPDATE; //Notify player's meta data have been updated
+                    systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERINFORMATIONUPDATE; //Notify player's meta data have been updated
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.ZU000000182 = p.playerUID;
@@ -851,7 +851,7 @@ namespace EVLETIX.Net.Core
             {
                 systemMessage.ZM000000010();
                 systemMessage.ZU000000262 = MessageType.SYSDATA;
-                systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERREMOVED; //Notify player removed
+                systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERREMOVED; //Notify player removed
                 systemMessage.ZU000000269 = 0;
                 systemMessage.ZU000000272 = "System";
                 systemMessage.ZU000000284.ZU000000182 = p.playerUID;
@@ -890,7 +890,7 @@ namespace EVLETIX.Net.Core
             {
                 systemMessage.ZM000000010();
                 systemMessage.ZU000000262 = MessageType.SYSDATA;
-                systemMessage.ZU000000270 = (uint)SystemMessageCode.GAMEPLAYERLISTRESET;
+                systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERLISTRESET;
                 systemMessage.ZU000000269 = 0;
                 systemMessage.ZU000000272 = "System";
                 client.MessageMngr.ZM000000055(systemMessage);

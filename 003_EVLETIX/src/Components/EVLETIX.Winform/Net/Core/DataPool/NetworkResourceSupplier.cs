@@ -3,25 +3,29 @@ namespace EVLETIX.Net.Core
     using System;
     using System.Collections.Generic;
 
-    internal class BroadcastPacket
+    internal class ZC000000014
     {
 		internal byte[] Data;
 		internal bool Flagged;
+		internal byte[] ZU000000294 { get { return this.Data; } set { this.Data = value; } }
+		internal bool ZU000000366 { get { return this.Flagged; } set { this.Flagged = value; } }
 
-		public BroadcastPacket()
+		public ZC000000014()
 		{
 			this.Data = null;
 			this.Flagged = false;
 		}
 	}
 
-	internal class BroadcastSlot
+	internal class ZC000000018
 	{
 		internal bool IsAvailable;
 		internal int Order;
-		internal BroadcastPacket[] Packets;
+		internal ZC000000014[] Packets;
+		internal bool ZU000000364 { get { return this.IsAvailable; } set { this.IsAvailable = value; } }
+		internal ZC000000014[] ZU000000365 { get { return this.Packets; } set { this.Packets = value; } }
 
-		internal BroadcastSlot()
+		internal ZC000000018()
 		{
 			this.Reset();
 		}
@@ -46,14 +50,21 @@ namespace EVLETIX.Net.Core
         }
 	}
 
-	internal class NetworkResourceSupplier
+	internal class ZC000000017
 	{
-		internal List<BroadcastSlot> Slots;
+		internal List<ZC000000018> Slots;
 		internal int Capacity;
 		internal int Sequence;
 		internal int ActiveCount;
+		internal List<ZC000000018> ZU000000134 { get { return this.Slots; } }
+		internal int ZU000000133 { get { return this.ActiveCount; } set { this.ActiveCount = value; } }
+		internal int ZU000000363 { get { return this.Sequence; } set { this.Sequence = value; } }
+		internal void ZM000000001() { this.Release(); }
+		internal void ZM000000014(bool first, ZC000000014[] packets) { this.Add(first, packets); }
+		internal void ZM000000089() { this.Reorder(); }
+		internal void ZM000000090(ZC000000018 slot) { this.Recycle(slot); }
 
-		internal NetworkResourceSupplier(int capacity)
+		internal ZC000000017(int capacity)
 		{
 			this.Capacity = capacity;
 			this.Initialize();
@@ -61,11 +72,11 @@ namespace EVLETIX.Net.Core
 
 		internal void Initialize()
         {
-			this.Slots = new List<BroadcastSlot>(this.Capacity);
+			this.Slots = new List<ZC000000018>(this.Capacity);
 
 			for (int i = 0; i < this.Capacity; i++)
 			{
-				this.Slots.Add(new BroadcastSlot());
+				this.Slots.Add(new ZC000000018());
 				this.Slots[i].Order = 9999;
 			}
 
@@ -102,9 +113,9 @@ namespace EVLETIX.Net.Core
 			this.Slots = null;
 		}
 
-		internal void Add(bool first, BroadcastPacket[] packets)
+		internal void Add(bool first, ZC000000014[] packets)
         {
-			BroadcastSlot slot = null;
+			ZC000000018 slot = null;
 
 			int index = this.Slots.Count - 1;
 			while (index > -1)
@@ -122,7 +133,7 @@ namespace EVLETIX.Net.Core
 			// Create new if existing one not available
 			if (slot == null)
 			{
-				this.Slots.Add(new BroadcastSlot());
+				this.Slots.Add(new ZC000000018());
 				index = this.Slots.Count - 1;
 				slot = this.Slots[index];
 			}
@@ -136,9 +147,9 @@ namespace EVLETIX.Net.Core
 			this.ActiveCount++;
         }
 
-		internal void Add(BroadcastPacket[] packets, bool first)
+		internal void Add(ZC000000014[] packets, bool first)
         {
-			BroadcastSlot slot = null;
+			ZC000000018 slot = null;
 
 			int index = this.Slots.Count - 1;
 			while (index > -1)
@@ -156,7 +167,7 @@ namespace EVLETIX.Net.Core
 			// Create new if existing one not available
 			if (slot == null)
 			{
-				this.Slots.Add(new BroadcastSlot());
+				this.Slots.Add(new ZC000000018());
 				index = this.Slots.Count - 1;
 				slot = this.Slots[index];
 			}
@@ -172,7 +183,7 @@ namespace EVLETIX.Net.Core
 
 		internal void Reorder()
         {
-			this.Slots.Sort(delegate(BroadcastSlot T1, BroadcastSlot T2)
+			this.Slots.Sort(delegate(ZC000000018 T1, ZC000000018 T2)
 			{
 				return T1.Order.CompareTo(T2.Order);
 			});
@@ -192,7 +203,7 @@ namespace EVLETIX.Net.Core
 			this.Sequence = last + 1;
         }
 
-		internal void Recycle(BroadcastSlot slot)
+		internal void Recycle(ZC000000018 slot)
         {
 			slot.Reset();
 			this.ActiveCount--;

@@ -4,15 +4,21 @@ namespace EVLETIX.Net.Core
     using System.Net.Sockets;
 
     // Temporary object
-    internal class StreamUnit
+    internal class ZC000000003
     {
         internal bool IsAvailable;
         internal byte[] Data;
         internal int Length;
         internal Socket TargetSocket;
         internal bool Flagged;
+        internal byte[] ZU000000043 { get { return this.Data; } set { this.Data = value; } }
+        internal int ZU000000046 { get { return this.Length; } set { this.Length = value; } }
+        internal bool ZU000000042 { get { return this.Flagged; } set { this.Flagged = value; } }
+        internal void ZM000000001() { this.Release(); }
+        internal void ZM000000010() { this.Reset(); }
+        internal void ZM000000013() { this.Recycle(); }
     
-        public StreamUnit()
+        public ZC000000003()
         {
             Reset();
         }
@@ -44,13 +50,17 @@ namespace EVLETIX.Net.Core
 
     // This is the stream queue pool, for holding received 
     // stream from client packet
-    internal class ReceivedStreamQueue
+    internal class ZC000000015
     {
         //* Members
 
-        private Queue<StreamUnit> queue;
+        private Queue<ZC000000003> queue;
         private object syncRoot = new object();
         private int count = 0;
+        internal void ZM000000001() { this.Release(); }
+        internal int ZM000000084() { return this.GetCount(); }
+        internal void ZM000000014(byte[] data, int length, bool flagged) { this.Enqueue(data, length, flagged); }
+        internal ZC000000003 ZM000000085() { return this.Dequeue(); }
 
         //* Constructor
 		//
@@ -59,9 +69,9 @@ namespace EVLETIX.Net.Core
 		// storage will grow automatically (but at performance 
 		// cost)
 
-        internal ReceivedStreamQueue(int capacity)
+        internal ZC000000015(int capacity)
         {
-            this.queue = new Queue<StreamUnit>(capacity);
+            this.queue = new Queue<ZC000000003>(capacity);
             this.count = 0;
         }
 
@@ -82,7 +92,7 @@ namespace EVLETIX.Net.Core
         {
             lock (this.syncRoot)
             {
-                StreamUnit unit = new StreamUnit();
+                ZC000000003 unit = new ZC000000003();
                 unit.Data = data;
                 unit.Length = length;
                 unit.Flagged = flagged;
@@ -93,7 +103,7 @@ namespace EVLETIX.Net.Core
             }
         }
 
-        internal void Enqueue(StreamUnit unit)
+        internal void Enqueue(ZC000000003 unit)
         {
             lock (this.syncRoot)
             {
@@ -103,9 +113,9 @@ namespace EVLETIX.Net.Core
             }
         }
 
-        internal StreamUnit Dequeue()
+        internal ZC000000003 Dequeue()
         {
-            StreamUnit unit = null;
+            ZC000000003 unit = null;
 
             lock (this.syncRoot)
             {
@@ -134,7 +144,7 @@ namespace EVLETIX.Net.Core
             {
                 while (this.queue.Count > 0)
                 {
-                    StreamUnit unit;
+                    ZC000000003 unit;
 
                     try
                     {
@@ -161,7 +171,7 @@ namespace EVLETIX.Net.Core
     // send to client
     internal sealed class SendStreamPool
     {
-        internal List<StreamUnit> Units = null;
+        internal List<ZC000000003> Units = null;
         internal object SyncRoot = new object();
 
         private int streamSize;
@@ -178,11 +188,11 @@ namespace EVLETIX.Net.Core
         internal SendStreamPool(int capacity, int size)
         {
             this.streamSize = size;
-            this.Units = new List<StreamUnit>(capacity);
+            this.Units = new List<ZC000000003>(capacity);
 
             for (int i = 0; i < capacity; i++)
             {
-                this.Units.Add(new StreamUnit());
+                this.Units.Add(new ZC000000003());
                 this.Units[i].Data = new byte[size];
             }
 
@@ -222,7 +232,7 @@ namespace EVLETIX.Net.Core
             return this.count;
         }
 
-		internal StreamUnit Acquire()
+		internal ZC000000003 Acquire()
 		{
             lock (this.SyncRoot)
             {
@@ -241,7 +251,7 @@ namespace EVLETIX.Net.Core
 
                 // If reached this point, that mean no stream 
                 // left to be use, so just create new one
-                StreamUnit unit = new StreamUnit();
+                ZC000000003 unit = new ZC000000003();
                 unit.Data = new byte[this.streamSize];
                 this.Units.Add(unit);
 
@@ -256,7 +266,7 @@ namespace EVLETIX.Net.Core
         {
             lock (this.SyncRoot)
             {
-                foreach (StreamUnit unit in this.Units)
+                foreach (ZC000000003 unit in this.Units)
                 {
                     unit.Recycle();
                 }

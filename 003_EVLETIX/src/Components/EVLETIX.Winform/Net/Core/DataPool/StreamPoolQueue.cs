@@ -3,7 +3,7 @@ namespace EVLETIX.Net.Core
     // This doesnt use any of the equipments before     
     // for better lighter performance
 
-    internal class StreamPoolQueue
+    internal class ZC000000009
     {
         private NetLogger logger;
         internal string Puid;
@@ -22,9 +22,14 @@ namespace EVLETIX.Net.Core
         private int beginIndex = 0;
         private bool foundEnd;     // found final token
         private int endIndex = 0;
+        internal byte[] ZU000000344 { get { return this.OutputBuffer; } }
+        internal int ZM000000083 { get { return this.FreeSpace; } }
+        internal void ZM000000014(ZC000000003 unit) { this.Append(unit); }
+        internal int ZM000000086() { return this.ReadStream(); }
+        internal void ZM000000001() { this.Release(); }
 
         // Constructor
-        internal StreamPoolQueue(int size, NetLogger netLogger)
+        internal ZC000000009(int size, NetLogger netLogger)
         {
             this.logger = netLogger;
             this.Puid = "?";
@@ -51,7 +56,7 @@ namespace EVLETIX.Net.Core
             this.bufferLength = 0;
         }
 
-        internal void Append(StreamUnit unit)
+        internal void Append(ZC000000003 unit)
         {
             System.Buffer.BlockCopy(
                 unit.Data,                  // src

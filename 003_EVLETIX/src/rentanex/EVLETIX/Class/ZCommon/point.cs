@@ -1,0 +1,8 @@
+namespace ZCommon
+{
+    public struct Point
+    {
+        public int X;
+        public int Y;
+    }
+}

@@ -1,0 +1,102 @@
+using System.Text;
+using EVLETIX.Net.Core;
+using EVLETIX.Net.Enum;
+using Xunit;
+
+namespace Tests.EVLETIX
+{
+    public class BuffersTests
+    {
+        static ZC000000003 Unit(string s)
+        {
+            byte[] b = Encoding.UTF8.GetBytes(s);
+            return new ZC000000003 { ZU000000043 = b, ZU000000046 = b.Length };
+        }
+
+        [Fact]
+        public void StreamSplitOverBlocksComesOutWholeAndInOrder()
+        {
+            var q = new ZC000000009(64, new NetLogger());
+            q.ZM000000014(Unit("[BEG0|first"));
+            Assert.Equal(0, q.ZM000000086());
+            q.ZM000000014(Unit(" part|END][BEG0|sec"));
+            int n = q.ZM000000086();
+            Assert.Equal("[BEG0|first part|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
+            Assert.Equal(0, q.ZM000000086());
+            q.ZM000000014(Unit("ond|END]"));
+            n = q.ZM000000086();
+            Assert.Equal("[BEG0|second|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
+        }
+
+        [Fact]
+        public void StreamGarbageBeforeBeginIsDropped()
+        {
+            var q = new ZC000000009(64, new NetLogger());
+            q.ZM000000014(Unit("xx[BEG0|a|END]"));
+            Assert.Equal(-1, q.ZM000000086());
+            int n = q.ZM000000086();
+            Assert.Equal("[BEG0|a|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
+        }
+
+        [Fact]
+        public void SendQueueHandsOutSlotsPriorityFirstAndRecycles()
+        {
+            var q = new ZC000000017(2);
+            q.ZM000000014(false, new[] { new ZC000000014 { ZU000000294 = new byte[] { 1 } } });
+            q.ZM000000014(true, new[] { new ZC000000014 { ZU000000294 = new byte[] { 2 } } });
+            q.ZM000000014(false, new[] { new ZC000000014 { ZU000000294 = new byte[] { 3 } } });
+            Assert.Equal(3, q.ZU000000133);
+            q.ZM000000089();
+            Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.ZU000000134[0].ZU000000365[0].ZU000000294[0], q.ZU000000134[1].ZU000000365[0].ZU000000294[0], q.ZU000000134[2].ZU000000365[0].ZU000000294[0] });
+            ZC000000018 first = q.ZU000000134[0];
+            q.ZM000000090(first);
+            Assert.Equal(2, q.ZU000000133);
+            Assert.True(first.ZU000000364);
+            int slots = q.ZU000000134.Count;
+            q.ZM000000014(false, new[] { new ZC000000014() });
+            Assert.Equal(slots, q.ZU000000134.Count);
+            Assert.False(first.ZU000000364);
+        }
+
+        static void Put(ZC000000019 t, string tag, bool command, bool locked)
+        {
+            ZC000000020 m = t.ZM000000105();
+            m.ZU000000262 = MessageType.TEXTDATA;
+            m.ZU000000271 = tag;
+            m.ZU000000151 = command;
+            m.ZU000000436 = locked;
+            m.ZU000000433 = true;
+            t.ZM000000104();
+        }
+
+        [Fact]
+        public void MessageTableKeepsOrderAndSeparatesUserSystemAndReplies()
+        {
+            var t = new ZC000000019(2);
+            Assert.False(t.ZM000000107());
+            Put(t, "a", false, false);
+            Put(t, "reply", true, false);
+            Put(t, "list", false, true);
+            Put(t, "b", false, false);
+            ZC000000020 open = t.ZM000000105();
+            Assert.True(t.ZM000000057());
+            Assert.Equal("list", t.ZM000000058().Tag);
+            Assert.True(t.CopyOut());
+            Assert.Equal("reply", t.PopHead().Tag);
+            Assert.Equal("a", t.ZM000000108().Tag);
+            Assert.Equal("b", t.ZM000000108().Tag);
+            Assert.Null(t.ZM000000108());
+            Assert.False(t.ZM000000107());
+            Assert.NotNull(open);
+        }
+
+        [Fact]
+        public void LineZeroOutClearsBothEnds()
+        {
+            var l = new ZCommon.LineV2();
+            l.Start.X = 1; l.End.Y = 2;
+            l.ZeroOut();
+            Assert.Equal(0.0, l.Start.X + l.End.Y);
+        }
+    }
+}
