@@ -5,7 +5,7 @@ namespace FENREVIA.D3D.Core
 {
     public struct MinMax//最简式
     {
-        internal Vector3 m_Min, m_Max;
+        internal Vector3 ZU000000005, ZU000000006;   // min, max
         /// <summary>
         /// 用最大/最小值初始化，同时修正MinMax
         /// </summary>
@@ -14,10 +14,10 @@ namespace FENREVIA.D3D.Core
         internal MinMax(Vector3 min, Vector3 max)
         {
             FENREVIA.Helper.MinMax.FixMinMax(ref min, ref max);
-            m_Min = min;
-            m_Max = max;
+            ZU000000005 = min;
+            ZU000000006 = max;
         }
-        public Vector3 Min { get { return m_Min; } }
-        public Vector3 Max { get { return m_Max; } }
+        public Vector3 Min { get { return ZU000000005; } internal set { ZU000000005 = value; } }
+        public Vector3 Max { get { return ZU000000006; } internal set { ZU000000006 = value; } }
     }
 }
