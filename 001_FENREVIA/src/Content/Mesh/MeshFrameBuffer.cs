@@ -1,3 +1,4 @@
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FENREVIA.D3D.Core;
 
@@ -13,6 +14,14 @@ namespace FENREVIA.Content.Mesh
         internal MinMax ZU000000063;                        // bounds
 
         internal ref MinMax _minMax { get { return ref ZU000000063; } }
+
+        //  the names the OBJ loader uses
+        internal VertexType meshVertexType { get { return ZU000000073; } set { ZU000000073 = value; } }
+        internal MeshVertices verticesbuffer { get { return ZU000000074; } set { ZU000000074 = value; } }
+        internal ref MinMax minmax { get { return ref ZU000000063; } }
+
+        internal BoundingSphere boundingRing;           // sphere around the bounds
+        internal SFacePoints[] collisionTriangles;      // the frame's triangles
 
         internal MeshFrameBuffer()
         {
@@ -39,6 +48,22 @@ namespace FENREVIA.Content.Mesh
                 case VertexType.PNTTBWI:
                     v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, v.ZU000000081.Length, BufferUsage.WriteOnly);
                     v.ZU000000076.SetData<VertexPNTTBWI>(v.ZU000000081); break;
+            }
+        }
+
+        internal void Create_3DBoundingRings()
+        {
+            boundingRing = BoundingSphere.CreateFromBoundingBox(new BoundingBox(ZU000000063.Min, ZU000000063.Max));
+        }
+
+        internal void Create_3DCollisionTriangleList()
+        {
+            collisionTriangles = new SFacePoints[ZU000000074._triangleListCount];
+            for (int t = 0; t < collisionTriangles.Length; t++)
+            {
+                collisionTriangles[t].P0 = ZU000000074.GetPosition(t * 3);
+                collisionTriangles[t].P1 = ZU000000074.GetPosition(t * 3 + 1);
+                collisionTriangles[t].P2 = ZU000000074.GetPosition(t * 3 + 2);
             }
         }
     }

@@ -10,9 +10,9 @@ namespace FENREVIA.Content.Mesh
 {
     public class MeshGroup
     {
-        public int FacesCount { get { return _facesCount; } }
+        public int FacesCount { get { return _facesCount; } internal set { _facesCount = value; } }
 
-        public int VerticesCount { get { return _verticesCount; } }
+        public int VerticesCount { get { return _verticesCount; } internal set { _verticesCount = value; } }
         public int FramesCount { get { return _framesCount; } }
         public int MaterialsCount { get { return _materialsCount; } }
       
@@ -84,7 +84,16 @@ namespace FENREVIA.Content.Mesh
         internal MeshFrameBuffer[] ZU000000050 { get { return _frames; } set { _frames = value; } }
         internal MeshFrameBuffer[] ZU000000051 = null;                                // second uv frames
         internal bool ZU000000052 = false;                                            // uses second uv
-        internal MeshMaterial[] ZU000000056 { get { return _materials; } set { _materials = value; } }
+        internal MeshMaterial[] ZU000000056 { get { return _materials; } set { _materials = value; _materialsCount = value.Length; } }
         internal int ZU000000057 { get { return _materialsCount; } set { _materialsCount = value; } }
+
+        //  the names the OBJ loader uses
+        internal string directoryID = "";
+        internal string materialName { get { return ZU000000046; } set { ZU000000046 = value; } }
+        internal int indexFrame { get { return ZU000000047; } set { ZU000000047 = value; } }
+        internal int frameCount { get { return _framesCount; } set { _framesCount = value; } }
+        internal int numTextures { get { return _materialsCount; } set { _materialsCount = value; } }
+        internal MeshFrameBuffer[] frames { get { return _frames; } set { _frames = value; } }
+        internal MeshMaterial[] materials { get { return ZU000000056; } set { ZU000000056 = value; } }
     }
 }

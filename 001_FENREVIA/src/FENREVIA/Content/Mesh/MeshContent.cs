@@ -160,11 +160,13 @@ namespace FENREVIA.Content.Mesh
         public int FacesCount
         {
             get { return this.facesCount; }
+            internal set { this.facesCount = value; }
         }
 
         public int VerticesCount
         {
             get { return this.verticesCount; }
+            internal set { this.verticesCount = value; }
         }
 
         public int FramesCount
@@ -199,6 +201,18 @@ namespace FENREVIA.Content.Mesh
         internal MinMax[] ZU000000114 { get { return this.baseMinMax; } set { this.baseMinMax = value; } }
         internal int ZU000000115 { get { return this.groupsCount; } set { this.groupsCount = value; } }
         internal bool ZU000000116 { get { return this.isAnimatedMesh; } set { this.isAnimatedMesh = value; } }
+
+        #endregion
+
+        #region Names the OBJ loader uses
+
+        internal string directoryID = "";
+        internal bool isBone = false;
+        internal int numLOD = 0;
+        internal int numBlendImages = 0;
+        internal MeshJoint[] joints { get { return this.meshJoints; } set { this.meshJoints = value; } }
+        internal MinMax[] minmaxLOD { get { return this.baseMinMax; } set { this.baseMinMax = value; } }
+        internal int frameCount { get { return this.framesCount; } set { this.framesCount = value; } }
 
         #endregion
     }

@@ -45,5 +45,11 @@ namespace FENREVIA.Content.Mesh
            return ZU000000068[frame]; 
        }
 
+
+       //  the names the OBJ loader uses
+       internal String jointName { get { return _name; } set { _name = value; } }
+       internal Int32 parentIndex { get { return _parentJointIndex; } set { _parentJointIndex = value; } }
+       internal Boolean mirrorJoint = false;
+       internal MeshJointFrame[] joints { get { return ZU000000068; } set { ZU000000068 = value; } }
     }
 }

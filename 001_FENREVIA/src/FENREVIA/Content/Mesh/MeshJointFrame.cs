@@ -21,5 +21,9 @@ namespace FENREVIA.Content.Mesh
            }
           
 
+
+           //  the names the OBJ loader uses
+           internal Vector3 rotation { get { return _rotation; } set { _rotation = value; } }
+           internal Vector3 translation { get { return _position; } set { _position = value; } }
        }
 }

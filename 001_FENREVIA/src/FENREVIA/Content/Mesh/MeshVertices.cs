@@ -121,5 +121,23 @@ namespace FENREVIA.Content.Mesh
        internal Int32 ZU000000087 { get { return _primitiveCount; } }
        internal void ZM000000016() { CountAll(); }
        internal void Destroy() { Release(); }
+
+       //  the names the OBJ loader uses
+       internal VertexPNT[] verticesPNT { get { return _verticesPNT; } set { _verticesPNT = value; } }
+       internal VertexPNTT[] verticesPNTT { get { return _verticesPNTT; } set { _verticesPNTT = value; } }
+       internal VertexPNTTB[] verticesPNTTB { get { return _verticesPNTTB; } set { _verticesPNTTB = value; } }
+       internal VertexPNTTWI[] verticesPNTTWI { get { return _verticesPNTTWI; } set { _verticesPNTTWI = value; } }
+       internal VertexPNTTBWI[] verticesPNTTBWI { get { return _verticesPNTTBWI; } set { _verticesPNTTBWI = value; } }
+       internal void Define_Indices() { CountAll(); }
+
+       //  vertex positions, whatever the vertex type
+       internal Vector3 GetPosition(int index)
+       {
+           if (_vertexType == VertexType.PNTT) return _verticesPNTT[index].Position;
+           if (_vertexType == VertexType.PNTTB) return _verticesPNTTB[index].Position;
+           if (_vertexType == VertexType.PNTTWI) return _verticesPNTTWI[index].Position;
+           if (_vertexType == VertexType.PNTTBWI) return _verticesPNTTBWI[index].Position;
+           return _verticesPNT[index].Position;
+       }
    }
 }

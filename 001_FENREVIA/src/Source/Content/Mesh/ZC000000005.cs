@@ -16,7 +16,7 @@ namespace FENREVIA.Content.Mesh
         }
     }
 
-    class MeshGroupInfo
+    class ObjGroupInfo
     {
         internal String ObjectName = "";
         internal String GroupName = "";
@@ -26,7 +26,7 @@ namespace FENREVIA.Content.Mesh
         internal Vector3 Max   = Vector3.Zero;
     }
     
-    class VertexListSet
+    class ObjGroupVertices
     {
         internal List<VertexPNT>     _VerticesPNT     = null;
         internal List<VertexPNTT>    _VerticesPNTT    = null;
@@ -34,7 +34,7 @@ namespace FENREVIA.Content.Mesh
         internal List<VertexPNTTWI>  _VerticesPNTTWI  = null;
         internal List<VertexPNTTBWI> _VerticesPNTTBWI = null;
 
-        internal VertexListSet(VertexType vertexType)
+        internal ObjGroupVertices(VertexType vertexType)
         {
             switch (vertexType)
             {
