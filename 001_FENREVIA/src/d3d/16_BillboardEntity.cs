@@ -18,6 +18,7 @@ namespace FENREVIA.D3D.Billboard
         public bool castShadow = false;
         
         internal Material _Material;
+        internal ref Material ZU000000224 => ref _Material; // D3DManager's name
         internal ModelBaseComponentMngr _ComponentMngr;
         internal BillboardEntity(Vector3 pPos, float height, float width, TextureContent pTextureContent)
         {
@@ -92,16 +93,16 @@ namespace FENREVIA.D3D.Billboard
         }
         public Material Material { get { return _Material; } }      
         
-        internal override void _UpdateTransformOrientationM(){
+        internal override void ZU000000181(){
              _IsTransSpatial = true;
             UpdateAllSpatialMatrix();
          }
-        internal override void _UpdateScaleTransformM()
+        internal override void ZU000000182()
          {
                 _IsScaleTransSpatial = true;
                 UpdateAllSpatialMatrix();
         }
-        internal override void _UpdateRotationTransformM()
+        internal override void ZU000000183()
          {
                 _IsRotationTransSpatial = true;
                 UpdateAllSpatialMatrix();
@@ -165,17 +166,17 @@ namespace FENREVIA.D3D.Billboard
                 foreach (Base3DEntity child in this._ParentRelationship._Children)
                 {
                     if ((this._IsTransSpatial))
-                        child._UpdateTransformOrientationM();
+                        child.ZU000000181();
 
                     if ((this._IsRotationTransSpatial))
-                        child._UpdateRotationTransformM();
+                        child.ZU000000183();
                 }
             }
 
             //Calculate zOrder
             if ((this._IsTransSpatial &&
                 ZGLOBAL._D3DManager._TransparentSorter.enableTransparentSorting &&
-                ZGLOBAL._D3DManager._TransparentSorter.SortType != TransparentSortType.None))
+                ZGLOBAL._D3DManager._TransparentSorter.SortType != TransparentSortType.DistanceToCamera))
             {
                 if (ZGLOBAL._D3DManager._TransparentSorter.SortType == TransparentSortType.EntityZAxisAscending ||
                         ZGLOBAL._D3DManager._TransparentSorter.SortType == TransparentSortType.EntityZAxisDescending)

@@ -15,6 +15,12 @@ namespace FENREVIA.D3D.Billboard
         internal Dictionary<uint,BillboardEntity> _CollectionByInstanceID;
         internal Object _SyncLocker;
         internal uint _ManualDSeed;
+        // the names D3DManager and the entities use
+        internal ref Dictionary<uint,BillboardEntity> ZU000000158 => ref _CollectionByInstanceID;
+        internal ref Object ZU000000245 => ref _SyncLocker;
+        internal void ZM000000011(float pElapseTimeMs) { Update2D(pElapseTimeMs); }
+        internal void ZM000000053(float pElapseTimeMs) { Update3D(pElapseTimeMs); }
+        internal String ZM000000020(string pName, uint pSkipMyUID) { return ResolveName(pName, pSkipMyUID); }
 
         public bool enableUniqueName = false;
         
@@ -263,7 +269,7 @@ namespace FENREVIA.D3D.Billboard
         }
         internal void Update3D(float pElapseTimeMs)
         {
-            if (ZGLOBAL._GameDevice._3DMngr._Pause)
+            if (ZGLOBAL._GameDevice._3DMngr.ZU000000220)
                 return;
             if (this._CollectionByInstanceID.Count <= 0)
                 return;

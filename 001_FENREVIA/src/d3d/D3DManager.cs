@@ -37,6 +37,21 @@ namespace FENREVIA.D3D
 		internal DepthStencilState ZU000000495;
 		internal DepthStencilState ZU000000524;
 		internal DepthStencilState ZU000000525;
+		// the same states under the names Line3DRenderer and TrailMngr use
+		internal DepthStencilState _depthStencilState => ZU000000384;
+		internal RasterizerState _rasterizerState => ZU000000385;
+		internal SamplerState _samplerState => ZU000000386;
+		internal BlendState _blendState => ZU000000387;
+		internal DepthStencilState trailDepthStencilState => ZU000000495;
+		internal RasterizerState trailRasterizerState => ZU000000496;
+		internal SamplerState trailSamplerState => ZU000000497;
+		internal BlendState trailBlendState => ZU000000498;
+		internal RasterizerState wireframeRasterizerState => ZU000000500;
+		internal bool isRenderTargetPass => ZU000000501;
+		// BillboardEntity's names
+		internal D3DEnvironment _TransparentSorter => ZU000000238;
+		internal ref Vector3 _CameraPosition => ref ZU000000244;
+		internal void UpdateUVMappingFrame(Base3DEntity pBaseEntity, EntityTextureAnimation pTextAnim) { ZM000000052(pBaseEntity, pTextAnim); }
 
 		internal GraphicsDevice ZU000000507 = null;
 		internal BasicEffect ZU000000508 = null;
@@ -1505,7 +1520,7 @@ namespace FENREVIA.D3D
 			{
 				if (eachMaterial.textureContent0 != null && eachMaterial.textureContent0.ZU000000162[eachMaterial.ZU000000241.ZU000000403] != null)
 				{
-					ZU000000507.Textures[0] = matCustomEffectBaseTexture2D = eachMaterial.textureContent0.ZU000000162[eachMaterial.ZU000000241.ZU000000403];
+					ZU000000507.Textures[0] = matCustomEffectBaseTexture2D = (Texture2D)eachMaterial.textureContent0.ZU000000162[eachMaterial.ZU000000241.ZU000000403];
 				}
 				else
 				{
@@ -1716,7 +1731,7 @@ namespace FENREVIA.D3D
 
 			if (textureContent == null || textureContent.IsDestroyed)
 			{
-				ZU000000508.Texture = ZU000000507.Textures[0] = ZGLOBAL._DefaultTextureGray;
+				ZU000000507.Textures[0] = ZU000000508.Texture = ZGLOBAL._DefaultTextureGray;
 				pLastTextureId = 0;
 				pLastTextureIndex = 0;
 				pLastAnimFrame = 0;
@@ -1734,7 +1749,7 @@ namespace FENREVIA.D3D
 
 				if (pMaterial.CustomEffect.customEffectContent != null && pMaterial.CustomEffect.customEffectContent.workingTexture2D != null)
 				{
-					ZU000000508.Texture = ZU000000507.Textures[0] = pMaterial.CustomEffect.customEffectContent.workingTexture2D;
+					ZU000000507.Textures[0] = ZU000000508.Texture = pMaterial.CustomEffect.customEffectContent.workingTexture2D;
 					pLastTextureId = 0;
 					pLastTextureIndex = 0;
 					pLastAnimFrame = 0;
@@ -1743,22 +1758,22 @@ namespace FENREVIA.D3D
 				{
 					if (textureAnimation.ZU000000403 < textureContent.ZU000000167)
 					{
-						ZU000000508.Texture = ZU000000507.Textures[0] = textureContent.ZU000000162[textureAnimation.ZU000000403];
+						ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[textureAnimation.ZU000000403];
 					}
 					else
 					{
-						ZU000000508.Texture = ZU000000507.Textures[0] = textureContent.ZU000000162[textureContent.ZU000000162.Length - 1];
+						ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[textureContent.ZU000000162.Length - 1];
 						pLastAnimFrame = textureContent.ZU000000162.Length - 1;
 					}
 				}
 				else if (lastTextureIndex > 0 && lastTextureIndex < textureContent.ZU000000162.Length)
 				{
-					ZU000000508.Texture = ZU000000507.Textures[0] = textureContent.ZU000000162[lastTextureIndex];
+					ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[lastTextureIndex];
 					pLastTextureIndex = lastTextureIndex;
 				}
 				else
 				{
-					ZU000000508.Texture = ZU000000507.Textures[0] = textureContent.ZU000000162[0];
+					ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[0];
 					pLastTextureIndex = 0;
 				}
 			}

@@ -41,6 +41,13 @@ namespace FENREVIA.D3D.Model
         internal ModelBaseComponentMngr componentMngr;
 
         internal bool boundsDirty = true;
+        // the same members under the numbered names (ModelMngr, D3DManager)
+        internal ref MeshContent ZU000000414 => ref meshContent;
+        internal ref ModelMeshGroup[] ZU000000502 => ref meshGroups;
+        internal ref bool ZU000000116 => ref hasAnimation;
+        internal ref ModelBaseComponentMngr ZU000000223 => ref componentMngr;
+        internal void ZM000000013() { ReleaseResources(); }
+        internal void ZM000000051(float pElapseTimeMs) { UpdateFrame(pElapseTimeMs); }
         #endregion
 
 

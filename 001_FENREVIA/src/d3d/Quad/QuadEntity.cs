@@ -13,6 +13,7 @@ namespace FENREVIA.D3D.Quad
         public bool receiveShadow = false;
         public bool castShadow = false;
         internal Entity.Material material; 
+        internal ref Entity.Material ZU000000224 => ref material; // D3DManager's name
         internal Components.Core.ModelBaseComponentMngr componentMngr;
         public bool visibilityOnRenderTarget;
 

@@ -11,6 +11,11 @@ namespace FENREVIA.D3D.Quad
         internal Dictionary<uint, QuadEntity> entities;
         internal uint lastUID;
         internal object syncLock;
+        // the names D3DManager uses
+        internal ref Dictionary<uint, QuadEntity> ZU000000158 => ref entities;
+        internal ref object ZU000000388 => ref syncLock;
+        internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
+        internal void ZM000000053(float pElapseTimeMs) { PreRender(pElapseTimeMs); }
 
 
         internal QuadMngr()

@@ -32,6 +32,12 @@ namespace FENREVIA.D3D.Particles
         internal Material ZU000000224;
 
         internal ModelBaseComponentMngr ZU000000223;
+        // the names ParticlesMngr uses
+        internal ref ModelBaseComponentMngr componentsHolder => ref ZU000000223;
+        internal ref string uniqueName => ref ZU000000065;
+        internal ref bool isDestroyed => ref ZU000000106;
+        internal ref bool isChanged => ref ZU000000022;
+        internal void UpdateTransform() { ZM000000011(); }
 
         internal ParticlesEntity(Emitter pEmitter, Vector3 pPosition, TextureContent pTextureContent)
             : base()
@@ -220,7 +226,7 @@ namespace FENREVIA.D3D.Particles
             }
 
             if (ZU000000230 && ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting &&
-                ZGLOBAL._D3DManager.ZU000000238.SortType != TransparentSortType.Disabled
+                ZGLOBAL._D3DManager.ZU000000238.SortType != TransparentSortType.DistanceToCamera
             )
             {
                 if (ZGLOBAL._D3DManager.ZU000000238.SortType == TransparentSortType.EntityZAxisAscending ||
@@ -392,7 +398,7 @@ namespace FENREVIA.D3D.Particles
             }
         }
 
-        private void UpdateParticles(float pElapseTimeMs)
+        internal void UpdateParticles(float pElapseTimeMs)
         {
             this.ZU000000452 = UPS_FPS.ZU000000002;
 
@@ -485,7 +491,7 @@ namespace FENREVIA.D3D.Particles
                             MatVars._MatToWorld.Translation
                         );
 
-                        particle.ZU000000444 = Matrix.CreateFromQuaternion(MatVars._MatToWorld.Rotation);
+                        particle.ZU000000444 = Matrix.CreateFromQuaternion(Quaternion.CreateFromRotationMatrix(MatVars._MatToWorld));
                     }
                     else
                     {//normal entity section

@@ -2,7 +2,6 @@ using FENREVIA.D3D.Core;
 using FENREVIA.Components.Core;
 using FENREVIA.D3D.Light;
 using FENREVIA.Content.Mesh;
-using FENREVIA.Content.Effect;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
@@ -26,6 +25,23 @@ namespace FENREVIA.D3D.Entity
         internal Matrix             finalRotationMat = Matrix.Identity;
         public  Vector3             positionOffset = Vector3.Zero;
         public  Vector3             rotationOffset = Vector3.Zero;
+        // the same members under the numbered, plain and _Pascal names the entity files use
+        internal ref Base3DEntity         ZU000000228 => ref owner;
+        internal ref Base3DEntity         entity => ref owner;
+        internal ref Base3DEntity         _Owner => ref owner;
+        internal ref Base3DEntity         ZU000000240 => ref parent;
+        internal ref Base3DEntity         _ParentEntity => ref parent;
+        internal ref bool                 ZU000000201 => ref isParent;
+        internal ref bool                 hasChildren => ref isParent;
+        internal ref bool                 _HasChildren => ref isParent;
+        internal ref bool                 ZU000000229 => ref isChild;
+        internal ref bool                 hasParent => ref isChild;
+        internal ref bool                 _HasParent => ref isChild;
+        internal ref List<Base3DEntity>   ZU000000237 => ref children;
+        internal ref List<Base3DEntity>   childrenList => ref children;
+        internal ref List<Base3DEntity>   _Children => ref children;
+        internal ref Matrix               ZU000000364 => ref finalRotationMat;
+        internal ref Matrix               cummRot => ref finalRotationMat;
 
         internal EntityRelation() //constructor
         {

@@ -17,6 +17,13 @@ namespace FENREVIA.D3D.Model
         internal Material[]      materials = null;
         internal MeshVertices    lastVertices = null; //last vertex pass
         internal EntityBoundings transformedBoundings;
+        // the same members under the numbered names (D3DManager, ModelMngr, ModelEntity)
+        internal ref MeshGroup       ZU000000389 => ref meshGroup;
+        internal ref ModelEntity     ZU000000346 => ref model;
+        internal ref MeshVertices    ZU000000148 => ref lastVertices;
+        internal ref int             ZU000000390 => ref presetIndex;
+        internal ref EntityBoundings ZU000000391 => ref transformedBoundings;
+        internal ref Material[]      ZU000000393 => ref materials;
         //########################################################################################
         public bool visibilityOnRenderTarget;
         public bool receiveShadow = false;
@@ -24,6 +31,7 @@ namespace FENREVIA.D3D.Model
         public bool visible = true;
         public object TAG = null; //store your custom data here...
         //########################################################################################
+        internal void ZM000000013() { Destroy(); } // ModelEntity's name
         internal void Destroy() //destructor
         {
             meshGroup = null;

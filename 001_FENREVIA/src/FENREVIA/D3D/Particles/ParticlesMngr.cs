@@ -21,6 +21,11 @@ namespace FENREVIA.D3D.Particles
         //########################################################################################
         internal System.Collections.Generic.Dictionary<uint, ParticlesEntity> entities = null; //GLOBAL! entity  collection
         internal object locker = null; //GLOBAL! locker object
+        // the names D3DManager uses
+        internal ref Dictionary<uint, ParticlesEntity> ZU000000158 => ref entities;
+        internal ref object ZU000000388 => ref locker;
+        internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
+        internal void ZM000000053(float pElapseTimeMs) { Render(pElapseTimeMs); }
         internal uint   lastUID = 0;    //GLOBAL! auto unique ID holder
         public bool enableUniqueName = false; //if true, it will add a number for each new entity if the name is taken!
 
@@ -280,7 +285,7 @@ namespace FENREVIA.D3D.Particles
         //########################################################################################
         internal void Render(float pElapseTimeMs) //render entity and components
         {
-            if (ZGLOBAL._GameDevice._3DMngr.componentsOverride) return;
+            if (ZGLOBAL._GameDevice._3DMngr.ZU000000220) return;
 
             bool breakBoth = true;
             ParticlesEntity tempEntity = null;

@@ -9,6 +9,9 @@ namespace FENREVIA.D3D.Dummy {
     public class DummyMngr {
         internal Dictionary<uint, DummyEntity> _entities;
         internal uint _lastUID;
+        // the names D3DManager uses
+        internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
+        internal void ZM000000053(float pElapseTimeMs) { PreRender(pElapseTimeMs); }
 
         public bool enableUniqueName = false;
 
@@ -180,7 +183,7 @@ namespace FENREVIA.D3D.Dummy {
         }
 
         internal void PreRender(float pElapseTimeMs) {
-            if (ZGLOBAL._GameDevice._3DMngr._isPaused)
+            if (ZGLOBAL._GameDevice._3DMngr.ZU000000220)
                 return;
             bool restart = true;
             DummyEntity dummy = null;

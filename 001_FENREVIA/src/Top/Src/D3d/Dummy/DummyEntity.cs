@@ -64,23 +64,23 @@ namespace FENREVIA.D3D.Dummy
             set
             {
                 if (nameTag == value) return;
-                nameTag = ZGLOBAL._DummyMngr._RegisterName(value, uid);
+                nameTag = ZGLOBAL._DummyMngr.GetUniqueName(value, uid);
             }
         }
         
-        internal override void _ApplyRecalPosSetAndCascadingToChildren() 
+        internal override void ZU000000181() 
         { 
             recalcPos = true;
             _RecalculatePositionAndCascadingToChildren();
         }
 
-        internal override void _ApplyRecalScaleSetAndCascadingToChildren() 
+        internal override void ZU000000182() 
         { 
             recalcScale = true;
             _RecalculatePositionAndCascadingToChildren();
         }
 
-        internal override void _ApplyRecalRotSetAndCascadingToChildren() 
+        internal override void ZU000000183() 
         { 
             recalcRot = true;
             _RecalculatePositionAndCascadingToChildren();
@@ -185,8 +185,8 @@ namespace FENREVIA.D3D.Dummy
             {
                 foreach (var comp in this.relation.childrenList)
                 {
-                    if (recalcPos) comp._ApplyRecalPosSetAndCascadingToChildren();
-                    if (recalcRot) comp._ApplyRecalRotSetAndCascadingToChildren();
+                    if (recalcPos) comp.ZU000000181();
+                    if (recalcRot) comp.ZU000000183();
                 }
             }
 
@@ -196,5 +196,10 @@ namespace FENREVIA.D3D.Dummy
         internal void _UpdateEntity(float pElapseTimeMs)
         {
         }
+
+        // the names DummyMngr calls
+        internal void Release() { _CleanUp(); }
+        internal void Refresh(float pElapseTimeMs) { _UpdateEntity(pElapseTimeMs); }
+        internal ref FENREVIA.Components.Core.ModelBaseComponentMngr _componentMngr => ref componentMngr;
     }
 }
