@@ -32,6 +32,15 @@ namespace FENREVIA.Components
             OpacityReducerOnGrow = opacityReducerOnGrow;
         }
 
+        public GrowShrinkComponent(Vector3 scaleMin, Vector3 scaleMax, Vector3 scaleAmount,
+            bool stopOnGrow, bool stopOnShrink, bool revertToShrinkOnGrow)
+            : this(scaleMin, scaleMax, scaleAmount, stopOnGrow, stopOnShrink, revertToShrinkOnGrow, 0f)
+        {
+        }
+
+        // Initialize (the manager calls it once the owner entity is set)
+        internal void ZM000000001() { CheckGrowSign(); }
+
         internal void CheckGrowSign()
         {
             if (ScaleAmt.X > 0)

@@ -44,7 +44,7 @@ namespace FENREVIA
         public static Mouse _Mouse;
         public static Touch _Touch;
         public static GamePads _JoyPads;
-        //WAIT public static JoySticks _JoySticks;
+        public static JoySticks _JoySticks;
 
         // Other
         public static bool _IsUsing3D;

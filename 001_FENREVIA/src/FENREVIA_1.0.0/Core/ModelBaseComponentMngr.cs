@@ -296,6 +296,7 @@ namespace FENREVIA.Components.Core
         /// </summary>
         public ComponentType ComponentType
         { get { return _componentType; } }
+        internal ComponentType Type { get { return _componentType; } set { _componentType = value; } }
         /// <summary>
         /// Destroys the instance and cleans all resources
         /// </summary>

@@ -18,13 +18,13 @@ namespace FENREVIA.Helper
         {
             if (angle < 0)
             {
-                return angle += 360 * ((angle / 360) + 1);
+                return angle += 360 * (-(int)(angle / 360) + 1);
             } 
             else
             {
                 if (angle > 360)
                 {
-                    return angle -= 360 * (angle / 360);
+                    return angle -= 360 * (int)(angle / 360);
                 }
                 else
                 {
@@ -39,13 +39,13 @@ namespace FENREVIA.Helper
             {
                 if (angles.X < 0)
                 {
-                    clampedAngles.X = angles.X + 360 * ((angles.X / 360) + 1);
+                    clampedAngles.X = angles.X + 360 * (-(int)(angles.X / 360) + 1);
                 }
                 else
                 {
                     if (angles.X > 360)
                     {
-                        clampedAngles.X = angles.X - 360 * (angles.X / 360);
+                        clampedAngles.X = angles.X - 360 * (int)(angles.X / 360);
                     }
                     else
                     {
@@ -57,13 +57,13 @@ namespace FENREVIA.Helper
             {
                 if (angles.Y < 0)
                 {
-                    clampedAngles.Y = angles.Y + 360 * ((angles.Y / 360) + 1);
+                    clampedAngles.Y = angles.Y + 360 * (-(int)(angles.Y / 360) + 1);
                 }
                 else
                 {
                     if (angles.Y > 360)
                     {
-                        clampedAngles.Y = angles.Y - 360 * (angles.Y / 360);
+                        clampedAngles.Y = angles.Y - 360 * (int)(angles.Y / 360);
                     }
                     else
                     {
@@ -75,13 +75,13 @@ namespace FENREVIA.Helper
             {
                 if (angles.Z < 0)
                 {
-                    clampedAngles.Z = angles.Z + 360 * ((angles.Z / 360) + 1);
+                    clampedAngles.Z = angles.Z + 360 * (-(int)(angles.Z / 360) + 1);
                 }
                 else
                 {
                     if (angles.Z > 360)
                     {
-                        clampedAngles.Z = angles.Z - 360 * (angles.Z / 360);
+                        clampedAngles.Z = angles.Z - 360 * (int)(angles.Z / 360);
                     }
                     else
                     {
@@ -97,13 +97,13 @@ namespace FENREVIA.Helper
             {
                 if (angles.X < 0)
                 {
-                    angles.X = angles.X + 360 * ((angles.X / 360) + 1);
+                    angles.X = angles.X + 360 * (-(int)(angles.X / 360) + 1);
                 }
                 else
                 {
                     if (angles.X > 360)
                     {
-                        angles.X = angles.X - 360 * (angles.X / 360);
+                        angles.X = angles.X - 360 * (int)(angles.X / 360);
                     }
                 }
             }
@@ -111,13 +111,13 @@ namespace FENREVIA.Helper
             {
                 if (angles.Y < 0)
                 {
-                    angles.Y = angles.Y + 360 * ((angles.Y / 360) + 1);
+                    angles.Y = angles.Y + 360 * (-(int)(angles.Y / 360) + 1);
                 }
                 else
                 {
                     if (angles.Y > 360)
                     {
-                        angles.Y = angles.Y - 360 * (angles.Y / 360);
+                        angles.Y = angles.Y - 360 * (int)(angles.Y / 360);
                     }
                 }
             }
@@ -125,13 +125,13 @@ namespace FENREVIA.Helper
             {
                 if (angles.Z < 0)
                 {
-                    angles.Z = angles.Z + 360 * ((angles.Z / 360) + 1);
+                    angles.Z = angles.Z + 360 * (-(int)(angles.Z / 360) + 1);
                 }
                 else
                 {
                     if (angles.Z > 360)
                     {
-                        angles.Z = angles.Z - 360 * (angles.Z / 360);
+                        angles.Z = angles.Z - 360 * (int)(angles.Z / 360);
                     }
                 }
             }
@@ -140,13 +140,13 @@ namespace FENREVIA.Helper
         {
             if (anglesSource.X < 0)
             {
-                anglesTarget.X = anglesSource.X + 360 * ((anglesSource.X / 360) + 1);
+                anglesTarget.X = anglesSource.X + 360 * (-(int)(anglesSource.X / 360) + 1);
             }
             else
             {
                 if (anglesSource.X > 360)
                 {
-                    anglesTarget.X = anglesSource.X - 360 * (anglesSource.X / 360);
+                    anglesTarget.X = anglesSource.X - 360 * (int)(anglesSource.X / 360);
                 }
                 else
                 {
@@ -155,13 +155,13 @@ namespace FENREVIA.Helper
             }
             if (anglesSource.Y < 0)
             {
-                anglesTarget.Y = anglesSource.Y + 360 * ((anglesSource.Y / 360) + 1);
+                anglesTarget.Y = anglesSource.Y + 360 * (-(int)(anglesSource.Y / 360) + 1);
             }
             else
             {
                 if (anglesSource.Y > 360)
                 {
-                    anglesTarget.Y = anglesSource.Y - 360 * (anglesSource.Y / 360);
+                    anglesTarget.Y = anglesSource.Y - 360 * (int)(anglesSource.Y / 360);
                 }
                 else
                 {
@@ -170,13 +170,13 @@ namespace FENREVIA.Helper
             }
             if (anglesSource.Z < 0)
             {
-                anglesTarget.Z = anglesSource.Z + 360 * ((anglesSource.Z / 360) + 1);
+                anglesTarget.Z = anglesSource.Z + 360 * (-(int)(anglesSource.Z / 360) + 1);
             }
             else
             {
                 if (anglesSource.Z > 360)
                 {
-                    anglesTarget.Z = anglesSource.Z - 360 * (anglesSource.Z / 360);
+                    anglesTarget.Z = anglesSource.Z - 360 * (int)(anglesSource.Z / 360);
                 }
                 else
                 {
@@ -188,13 +188,13 @@ namespace FENREVIA.Helper
         {
             if (angle < 0)
             {
-                return angle += 360 * ((angle / 360) + 1);
+                return angle += 360 * (-(int)(angle / 360) + 1);
             } 
             else
             {
                 if (angle > 360)
                 {
-                    return angle -= 360 * (angle / 360);
+                    return angle -= 360 * (int)(angle / 360);
                 }
                 else
                 {
@@ -206,13 +206,13 @@ namespace FENREVIA.Helper
         {
             if (angle < 0)
             {
-                clampedAngle = angle + 360 * ((angle / 360) + 1);
+                clampedAngle = angle + 360 * (-(int)(angle / 360) + 1);
             }
             else
             {
                 if (angle > 360)
                 {
-                    clampedAngle = angle - 360 * (angle / 360);
+                    clampedAngle = angle - 360 * (int)(angle / 360);
                 }
                 else
                 {
@@ -225,13 +225,13 @@ namespace FENREVIA.Helper
             float degree = 0;
             if (angle < 0)
             {
-                degree = angle + 360 * ((angle / 360) + 1);
+                degree = angle + 360 * (-(int)(angle / 360) + 1);
             }
             else
             {
                 if (angle > 360)
                 {
-                    degree = angle - 360 * (angle / 360);
+                    degree = angle - 360 * (int)(angle / 360);
                 }
                 else
                 {
@@ -245,13 +245,13 @@ namespace FENREVIA.Helper
             float degree = 0;
             if (angle < 0)
             {
-                degree = angle + 360 * ((angle / 360) + 1);
+                degree = angle + 360 * (-(int)(angle / 360) + 1);
             }
             else
             {
                 if (angle > 360)
                 {
-                    degree = angle - 360 * (angle / 360);
+                    degree = angle - 360 * (int)(angle / 360);
                 }
                 else
                 {
@@ -264,13 +264,13 @@ namespace FENREVIA.Helper
         {
             if (angle < 0)
             {
-                radians = angle + 360 * ((angle / 360) + 1);
+                radians = angle + 360 * (-(int)(angle / 360) + 1);
             }
             else
             {
                 if (angle > 360)
                 {
-                    radians = angle - 360 * (angle / 360);
+                    radians = angle - 360 * (int)(angle / 360);
                 }
                 else
                 {

@@ -165,11 +165,27 @@ namespace FENREVIA.D3D.Camera
             }
         }
 
+        // the other names the engine uses for these members
+        internal ref Vector3 ZU000000035 { get { return ref this.cameraPosition; } }
+        internal ref Vector3 _Position { get { return ref this.cameraPosition; } }
+        internal ref Vector3 ZU000000236 { get { return ref this.upVector; } }
+        internal ref Vector3 _Up { get { return ref this.upVector; } }
+        internal CameraMatrix ZU000000036 { get { return this.matrices; } }
+        internal CameraMatrix _Target { get { return this.matrices; } }
+        internal CameraMatrix _Matrices { get { return this.matrices; } }
+        internal bool ZU000000025 { get { return this.matricesUpdated; } }
+        internal bool _TargetChanged { get { return this.matricesUpdated; } }
+        internal CameraFrustum ZU000000034 { get { return this.frustum; } }
+        internal float ZU000000309 { get { return this.farPlane; } }
+
         #endregion "Properties"
 
         #region "Methods"
 
         internal bool matricesUpdated = true; // set once the camera matrices have been recalculated
+
+        // after the 3D draw: the changes of this frame are drawn
+        internal void ZM000000059() { this.InvalidateMatrices(); }
 
         private List<SLinesVpcList> debugLines = null;
 
@@ -451,7 +467,7 @@ namespace FENREVIA.D3D.Camera
 
             for (int byAmount = 0; byAmount < this.debugLines.Count; byAmount++)
             {
-                ZGLOBAL._D3DManager.ZU000000021.ZM000000004(this.debugLines[byAmount]._UID);
+                ZGLOBAL._D3DManager.ZU000000021.RemoveLines(this.debugLines[byAmount]._UID);
                 this.debugLines[byAmount].ZU000000014 = null;
                 this.debugLines[byAmount] = null;
             }
@@ -467,7 +483,7 @@ namespace FENREVIA.D3D.Camera
                 this.debugLines = new List<SLinesVpcList>();
 
             SLinesVpcList linesVpcBox = Helper.Lines.CreateLinesVpcFromBoxCorners(this.frustum.cornerArray, color);
-            linesVpcBox._UID = ZGLOBAL._D3DManager.ZU000000021.ZM000000010(linesVpcBox);
+            linesVpcBox._UID = ZGLOBAL._D3DManager.ZU000000021.AddLines(linesVpcBox);
 
             this.debugLines.Add(linesVpcBox);
         }

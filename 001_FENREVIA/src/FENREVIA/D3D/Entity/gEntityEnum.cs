@@ -27,7 +27,11 @@ namespace FENREVIA.D3D.Entity
     {
         AxisAlignedBoundingSphere,
         AxisAlignedBoundingBox,
-        Position
+        Position,
+        // names the game uses
+        UseSphere = AxisAlignedBoundingSphere,
+        BOUNDSPHERE = AxisAlignedBoundingSphere,
+        HARD = AxisAlignedBoundingBox
     }
 
     public enum TransparentSortType

@@ -1,0 +1,121 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using FENREVIA.D3D.Camera;
+using FENREVIA.D3D.Core;
+using Xunit;
+
+namespace Tests.FENREVIA
+{
+    public class FoundationTests
+    {
+        [Theory]
+        [InlineData("1.5", 1.5f)]
+        [InlineData("-2e1", -20f)]
+        [InlineData("abc", 0f)]
+        public void StrToFloat_ReadsInvariantNumbersAndGivesZeroOnText(string text, float expected)
+        {
+            Assert.Equal(expected, global::FENREVIA.Helper.String.StrToFloat(text));
+        }
+
+        [Fact]
+        public void StrToInt_ReadsNumbersUpToTheDelimiterAndGivesZeroOnText()
+        {
+            Assert.Equal(42, global::FENREVIA.Helper.String.StrToInt("42"));
+            Assert.Equal(12, global::FENREVIA.Helper.String.StrToInt("12;", ';'));
+            Assert.Equal(0, global::FENREVIA.Helper.String.StrToInt("x"));
+        }
+
+        [Theory]
+        [InlineData("Content/Gui/menu.png", true, "menu.png")]
+        [InlineData("Content/Gui/menu.png", false, "menu")]
+        [InlineData("C:\\art\\rock", false, "rock")]
+        public void GetFileNameFromFilePath_KeepsOrDropsTheExtension(string path, bool withExt, string expected)
+        {
+            Assert.Equal(expected, global::FENREVIA.Helper.IO.GetFileNameFromFilePath(path, withExt));
+        }
+
+        [Fact]
+        public void PathHelpers_SplitFolderAndChangeExtension()
+        {
+            Assert.Equal("Content/Meshes/", global::FENREVIA.Helper.IO.GetFilePathFromURI("Content/Meshes/tree.obj"));
+            Assert.Equal("", global::FENREVIA.Helper.IO.GetFilePathFromURI("tree.obj"));
+            Assert.Equal("Content/Meshes/tree.mtl", global::FENREVIA.Helper.IO.ChangeExtensionName("Content/Meshes/tree.obj", ".mtl"));
+        }
+
+        [Theory]
+        [InlineData(-90f, 270f)]
+        [InlineData(-450f, 270f)]
+        [InlineData(450f, 90f)]
+        [InlineData(90f, 90f)]
+        public void ClampAngle_WrapsIntoOneTurn(float angle, float expected)
+        {
+            Assert.Equal(expected, global::FENREVIA.Helper.Angle.ClampAngle(angle));
+            Assert.Equal(new Vector3(expected), global::FENREVIA.Helper.Angle.ClampAngles(new Vector3(angle)));
+        }
+
+        public static IEnumerable<object[]> VertexTypes()
+        {
+            foreach (Type t in new[] { typeof(VertexPNT), typeof(VertexPNTT), typeof(VertexPNTTB), typeof(VertexPNTTWI),
+                                       typeof(VertexPNTTBWI), typeof(VertexPT), typeof(VertexPNTC) })
+                yield return new object[] { t };
+        }
+
+        [Theory]
+        [MemberData(nameof(VertexTypes))]
+        public void VertexDeclaration_MatchesTheFields(Type t)
+        {
+            VertexDeclaration decl = ((IVertexType)Activator.CreateInstance(t)).VertexDeclaration;
+            FieldInfo[] fields = t.GetFields(BindingFlags.Public | BindingFlags.Instance);
+            VertexElement[] elements = decl.GetVertexElements();
+
+            Assert.Equal(Marshal.SizeOf(t), decl.VertexStride);
+            Assert.Equal(fields.Length, elements.Length);
+            for (int i = 0; i < fields.Length; i++)
+                Assert.Equal((int)Marshal.OffsetOf(t, fields[i].Name), elements[i].Offset);
+            Assert.Equal(VertexElementUsage.Position, elements[0].VertexElementUsage);
+        }
+
+        [Fact]
+        public void CameraFrustum_CornersFollowTheMatrix()
+        {
+            Matrix view = Matrix.CreateLookAt(Vector3.Zero, Vector3.Forward, Vector3.Up);
+            CameraFrustum frustum = new CameraFrustum(view * Matrix.CreateOrthographicOffCenter(-1, 1, -1, 1, 1, 10));
+            Assert.Contains(new Vector3(-1, 1, -1), frustum.cornerArray);
+            Assert.Contains(new Vector3(1, -1, -10), frustum.cornerArray);
+
+            frustum.Matrix = view * Matrix.CreateOrthographicOffCenter(-2, 2, -2, 2, 1, 5);
+            Assert.Contains(new Vector3(2, -2, -5), frustum.cornerArray);
+            Assert.Equal(frustum.GetCorners(), frustum.cornerArray);
+        }
+
+        [Fact]
+        public void Keyboard_FindsPressAndReleaseEdgesOverFrames()
+        {
+            MethodInfo setKeys = typeof(Microsoft.Xna.Framework.Input.Keyboard).GetMethod("SetKeys", BindingFlags.Static | BindingFlags.NonPublic);
+            global::FENREVIA.IO.Keyboard kb = new global::FENREVIA.IO.Keyboard();
+            kb.ZM000000001();
+            try
+            {
+                setKeys.Invoke(null, new object[] { new List<Keys> { Keys.Up } });
+                kb.ZM000000011();
+                Assert.True(kb.IsKeyPressed(Keys.Up) && kb.IsKeyHoldDown(Keys.Up) && !kb.IsKeyReleased(Keys.Up));
+
+                kb.ZM000000011();
+                Assert.True(!kb.IsKeyPressed(Keys.Up) && kb.IsKeyHoldDown(Keys.Up));
+
+                setKeys.Invoke(null, new object[] { new List<Keys>() });
+                kb.ZM000000011();
+                Assert.True(kb.IsKeyReleased(Keys.Up) && !kb.IsKeyHoldDown(Keys.Up) && !kb.IsKeyPressed(Keys.Up));
+            }
+            finally
+            {
+                setKeys.Invoke(null, new object[] { new List<Keys>() });
+            }
+        }
+    }
+}
