@@ -20,6 +20,13 @@ namespace FENREVIA.Content.Mesh
         internal MeshVertices verticesbuffer { get { return ZU000000074; } set { ZU000000074 = value; } }
         internal ref MinMax minmax { get { return ref ZU000000063; } }
 
+        //  the names the MS3D loader uses
+        internal VertexType VertexType { get { return ZU000000073; } set { ZU000000073 = value; } }
+        internal MeshVertices VerticesContent { get { return ZU000000074; } set { ZU000000074 = value; } }
+        internal ref MinMax ModelMeshBound { get { return ref ZU000000063; } }
+        internal MeshVertices Buffer { get { return ZU000000074; } }
+
+        internal Plane[] trianglePlanes;                // plane of each triangle
         internal BoundingSphere boundingRing;           // sphere around the bounds
         internal SFacePoints[] collisionTriangles;      // the frame's triangles
 
@@ -65,6 +72,18 @@ namespace FENREVIA.Content.Mesh
                 collisionTriangles[t].P1 = ZU000000074.GetPosition(t * 3 + 1);
                 collisionTriangles[t].P2 = ZU000000074.GetPosition(t * 3 + 2);
             }
+        }
+
+        internal void CalculatePlanes()
+        {
+            trianglePlanes = new Plane[ZU000000074._triangleListCount];
+            for (int t = 0; t < trianglePlanes.Length; t++)
+                trianglePlanes[t] = new Plane(ZU000000074.GetPosition(t * 3), ZU000000074.GetPosition(t * 3 + 1), ZU000000074.GetPosition(t * 3 + 2));
+        }
+
+        internal void UpdateTriPlaneDerived()
+        {
+            Create_3DCollisionTriangleList();
         }
     }
 }

@@ -95,5 +95,26 @@ namespace FENREVIA.Content.Mesh
         internal int numTextures { get { return _materialsCount; } set { _materialsCount = value; } }
         internal MeshFrameBuffer[] frames { get { return _frames; } set { _frames = value; } }
         internal MeshMaterial[] materials { get { return ZU000000056; } set { ZU000000056 = value; } }
+
+        //  the names the MS3D loader and Helper.Graphics use
+        internal MeshContent MeshOwner = null;
+        internal int MeshGroupIndex { get { return ZU000000047; } set { ZU000000047 = value; } }
+        internal string TextureFileName { get { return ZU000000046; } set { ZU000000046 = value; } }
+        internal MeshCreationType MeshCreationType { get { return _creationType; } set { _creationType = value; } }
+        internal int FaceCount { get { return _facesCount; } set { _facesCount = value; } }
+        internal int VertexAndIndicesCount { get { return _verticesCount; } set { _verticesCount = value; } }
+        internal int FrameCount { get { return _framesCount; } set { _framesCount = value; } }
+        internal int MeshMaterialCount { get { return _materialsCount; } set { _materialsCount = value; } }
+        internal MeshMaterial[] MeshMaterials { get { return _materials; } set { _materials = value; } }
+        internal int[] AttributeIndex { get { return _jointIndices; } set { _jointIndices = value; } }
+        internal bool EnableAnimation { get { return _isAnimated; } set { _isAnimated = value; } }
+        internal bool KeepCPUMeshData = false;
+        internal MinMax[] ModelMeshBounds { get { return _frameMinMax; } set { _frameMinMax = value; } }
+        internal MeshFrameBuffer[] MeshFrameBuffers { get { return _frames; } set { _frames = value; } }
+        internal MeshTriFaceFrameBuffer[] MeshTriFaces { get { return _triFaceFrames; } set { _triFaceFrames = value; } }
+        internal MeshJoint[] MeshJoints { get { return _joints; } set { _joints = value; } }
+        internal MeshFrameBuffer[] LOD { get { return _frames; } }
+        internal MeshFrameBuffer[] LODUV2 { get { return ZU000000051; } }
+        internal bool UseUV2 { get { return ZU000000052; } }
     }
 }

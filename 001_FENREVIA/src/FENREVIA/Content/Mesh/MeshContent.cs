@@ -215,5 +215,21 @@ namespace FENREVIA.Content.Mesh
         internal int frameCount { get { return this.framesCount; } set { this.framesCount = value; } }
 
         #endregion
+
+        #region Names the MS3D loader uses
+
+        internal bool KeepCPUMeshData = false;
+        internal MeshContent Owner { get { return this; } }
+        internal MeshGroup[] MeshGroupList { get { return this.meshGroups; } set { this.meshGroups = value; } }
+        internal MeshJoint[] MeshJointList { get { return this.meshJoints; } set { this.meshJoints = value; } }
+        internal MinMax[] BoundsAABB { get { return this.baseMinMax; } set { this.baseMinMax = value; } }
+        internal int JointCount { get { return this.jointsCount; } set { this.jointsCount = value; } }
+        internal int FaceCount { get { return this.facesCount; } set { this.facesCount = value; } }
+        internal int VertexCount { get { return this.verticesCount; } set { this.verticesCount = value; } }
+        internal int FrameCount { get { return this.framesCount; } set { this.framesCount = value; } }
+        internal int GroupCount { get { return this.groupsCount; } set { this.groupsCount = value; } }
+        internal bool IsMeshAnimated { get { return this.isAnimatedMesh; } set { this.isAnimatedMesh = value; } }
+
+        #endregion
     }
 }

@@ -51,5 +51,12 @@ namespace FENREVIA.Content.Mesh
        internal Int32 parentIndex { get { return _parentJointIndex; } set { _parentJointIndex = value; } }
        internal Boolean mirrorJoint = false;
        internal MeshJointFrame[] joints { get { return ZU000000068; } set { ZU000000068 = value; } }
+
+       //  the names the MS3D loader uses
+       internal Int32 JointFlag { get { return _flag; } set { _flag = value; } }
+       internal String JointName { get { return _name; } set { _name = value; } }
+       internal Int32 ParentIndex { get { return _parentJointIndex; } set { _parentJointIndex = value; } }
+       internal Boolean RootJoint { get { return _isRootJoint; } set { _isRootJoint = value; } }
+       internal MeshJointFrame[] FrameMatrices { get { return ZU000000068; } set { ZU000000068 = value; } }
     }
 }

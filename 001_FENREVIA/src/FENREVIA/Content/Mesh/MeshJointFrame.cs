@@ -25,5 +25,11 @@ namespace FENREVIA.Content.Mesh
            //  the names the OBJ loader uses
            internal Vector3 rotation { get { return _rotation; } set { _rotation = value; } }
            internal Vector3 translation { get { return _position; } set { _position = value; } }
+
+           //  the names the MS3D loader uses
+           internal ref Vector3 TranslationFrame { get { return ref _position; } }
+           internal ref Vector3 RotationFrame { get { return ref _rotation; } }
+           internal Matrix FRotationMatrix { get { return _finalMatrix; } set { _finalMatrix = value; } }
+           internal Matrix FInvRotationMatrix = Matrix.Identity;
        }
 }

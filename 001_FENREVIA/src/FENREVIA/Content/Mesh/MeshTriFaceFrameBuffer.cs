@@ -2,6 +2,7 @@
 
 using System;
 
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using FENREVIA.D3D.Core;
@@ -29,6 +30,11 @@ namespace FENREVIA.Content.Mesh
         internal VertexBuffer  Buffer;
 
         internal Texture2D     Texture;
+
+        internal int      P0, P1, P2;     // joint of each vertex
+        internal int      SmoothingGroup;
+        internal int      Flag;
+        internal Plane    TriPlane;       // plane of the face
 
         internal int      AddCount; // AddCount (Face Count)
         internal int      TotalAdded; // Total Added (Face)
@@ -100,6 +106,25 @@ namespace FENREVIA.Content.Mesh
                 this.Buffer.GraphicsDevice.SetVertexBuffer(this.Buffer);
                 this.Buffer.GraphicsDevice.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 1);
             }
+        }
+
+        #endregion
+
+        #region Names the MS3D loader uses
+
+        internal VertexPNT[] VerticesPNT { get { return this.Vertices; } set { this.Vertices = value; } }
+        internal int I0 { get { return this.VertexIndex0; } set { this.VertexIndex0 = value; } }
+        internal int I1 { get { return this.VertexIndex1; } set { this.VertexIndex1 = value; } }
+        internal int I2 { get { return this.VertexIndex2; } set { this.VertexIndex2 = value; } }
+
+        internal void CalculatePlanes()
+        {
+            this.TriPlane = new Plane(this.Vertices[0].Position, this.Vertices[1].Position, this.Vertices[2].Position);
+        }
+
+        internal void UpdateTriPlaneDerived()
+        {
+            this.TriPlane.Normalize();
         }
 
         #endregion

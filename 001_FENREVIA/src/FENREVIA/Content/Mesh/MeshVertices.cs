@@ -139,5 +139,14 @@ namespace FENREVIA.Content.Mesh
            if (_vertexType == VertexType.PNTTBWI) return _verticesPNTTBWI[index].Position;
            return _verticesPNT[index].Position;
        }
+
+       //  the names the MS3D loader uses
+       internal VertexType VertexType { get { return _vertexType; } }
+       internal VertexPNT[] VerticesPNT { get { return _verticesPNT; } set { _verticesPNT = value; } }
+       internal VertexPNTT[] VerticesPNTT { get { return _verticesPNTT; } set { _verticesPNTT = value; } }
+       internal VertexPNTTB[] VerticesPNTTB { get { return _verticesPNTTB; } set { _verticesPNTTB = value; } }
+       internal VertexPNTTWI[] VerticesPNTTWI { get { return _verticesPNTTWI; } set { _verticesPNTTWI = value; } }
+       internal VertexPNTTBWI[] VerticesPNTTBWI { get { return _verticesPNTTBWI; } set { _verticesPNTTBWI = value; } }
+       internal void InitVerticesIndices() { CountAll(); }
    }
 }

@@ -833,6 +833,61 @@ namespace FENREVIA.Helper
             tangent.W = w;
         }
 
+        // mirrored mesh: reverse the vertex order (the DMF loader's name)
+        internal static void ZM000000025(MeshGroup[] pMeshGroup) { ReverseVertexOrder(pMeshGroup); }
+
+        internal static void GenerateTangentBinormalVertexData(MeshGroup[] pMeshGroup) { CalcMesh_TangentAndBiNormal(pMeshGroup); }
+
+        /// <summary>
+        /// tangent (and binormal) of every triangle vertex of the mesh groups, from positions, uvs and normals
+        /// </summary>
+        internal static void CalcMesh_TangentAndBiNormal(MeshGroup[] pMeshGroup)
+        {
+            Vector4 t4;
+            foreach (var mMeshGroup in pMeshGroup)
+            {
+                foreach (var mFrame in mMeshGroup.LOD)
+                {
+                    MeshVertices v = mFrame.Buffer;
+                    int count = v.VertexType == VertexType.PNTT ? v.VerticesPNTT.Length : v.VertexType == VertexType.PNTTB ? v.VerticesPNTTB.Length
+                              : v.VertexType == VertexType.PNTTWI ? v.VerticesPNTTWI.Length : v.VertexType == VertexType.PNTTBWI ? v.VerticesPNTTBWI.Length : 0;
+                    for (int i = 0; i + 2 < count; i += 3)
+                    {
+                        for (int k = 0; k < 3; k++)
+                        {
+                            int a = i + k, b = i + (k + 1) % 3, c = i + (k + 2) % 3;
+                            if (v.VertexType == VertexType.PNTT)
+                            {
+                                var p = v.VerticesPNTT;
+                                GenerateTangent(ref p[a].Position, ref p[b].Position, ref p[c].Position, ref p[a].TextureUV, ref p[b].TextureUV, ref p[c].TextureUV, ref p[a].Normal, out t4);
+                                p[a].Tangent = new Vector3(t4.X, t4.Y, t4.Z);
+                            }
+                            else if (v.VertexType == VertexType.PNTTB)
+                            {
+                                var p = v.VerticesPNTTB;
+                                GenerateTangent(ref p[a].Position, ref p[b].Position, ref p[c].Position, ref p[a].TextureUV, ref p[b].TextureUV, ref p[c].TextureUV, ref p[a].Normal, out t4);
+                                p[a].Tangent = new Vector3(t4.X, t4.Y, t4.Z);
+                                p[a].BiNormal = Vector3.Cross(p[a].Normal, p[a].Tangent) * t4.W;
+                            }
+                            else if (v.VertexType == VertexType.PNTTWI)
+                            {
+                                var p = v.VerticesPNTTWI;
+                                GenerateTangent(ref p[a].Position, ref p[b].Position, ref p[c].Position, ref p[a].TextureUV, ref p[b].TextureUV, ref p[c].TextureUV, ref p[a].Normal, out t4);
+                                p[a].Tangent = new Vector3(t4.X, t4.Y, t4.Z);
+                            }
+                            else
+                            {
+                                var p = v.VerticesPNTTBWI;
+                                GenerateTangent(ref p[a].Position, ref p[b].Position, ref p[c].Position, ref p[a].TextureUV, ref p[b].TextureUV, ref p[c].TextureUV, ref p[a].Normal, out t4);
+                                p[a].Tangent = new Vector3(t4.X, t4.Y, t4.Z);
+                                p[a].BiNormal = Vector3.Cross(p[a].Normal, p[a].Tangent) * t4.W;
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
         private static Quaternion QuaternionLookRotation(Vector3 forward, Vector3 up)
         {
             // Ensure that forward and up vectors are normalized
