@@ -32,6 +32,16 @@ namespace FENREVIA.D3D.Line
 		internal bool isVisible = false;
 		internal bool isDestroyed = true;
 		internal String entityName = "";
+		internal bool _needsUpdate = false;
+
+		// the same members under the names LineMngr uses
+		internal ref UInt32 _entityUID => ref uid;
+		internal ref String _name => ref entityName;
+		internal ref Vector3 _start => ref startPoint;
+		internal ref Vector3 _end => ref endPoint;
+		internal ref Color _color => ref lineColor;
+		internal ref bool _isReleased => ref isDestroyed;
+		internal ref SLinesVpcList _vpcList => ref vertexList;
 		#endregion
 
 		#region internal methods

@@ -19,6 +19,14 @@ namespace FENREVIA.Components.Core
         private uint                        _lastUID = 0;
         internal Dictionary<uint, Component>      _components = null;
         private bool                        _destroyed = false; // true when destroyed 
+        // the same collection and destructor under the names the 3D entities and their managers use
+        internal ref Dictionary<uint, Component> ZU000000246 => ref _components;
+        internal ref Dictionary<uint, Component> _Collection => ref _components;
+        internal ref Dictionary<uint, Component> componentsList => ref _components;
+        internal ref Dictionary<uint, Component> items => ref _components;
+        internal void ZM000000013() { Destroy(); }
+        internal void CleanUp() { Destroy(); }
+        internal void _CleanUp() { Destroy(); }
         internal ModelBaseComponentMngr(Base3DEntity pEntity)
         {
             _lock = new object();

@@ -487,7 +487,7 @@ namespace FENREVIA.D3D.Model
                     //Only if frames are in different content
                     if (!meshContent.ZU000000061 )
                     {
-                        ZC000000001.ZM000000026(meshGroups, meshContent, animation.ZU000000403);
+                        MeshContentLoader.UpdateAnimation(meshGroups, meshContent, animation.ZU000000403);
 
                         for (int i = 0; i < meshGroups.Length; i++)
                         {

@@ -381,22 +381,22 @@ namespace FENREVIA.SkyBox
             _bottomBuffer.SetData(_bottomVertices);
 
             if (textureContent == null || textureContent.ZU000000162.Length < 1 || textureContent.ZU000000162[0] == null) _frontTexture = ZGLOBAL._DefaultTextureGray;
-            else _frontTexture = textureContent.ZU000000162[0];
+            else _frontTexture = (Texture2D)textureContent.ZU000000162[0];
 
             if (textureContent == null || textureContent.ZU000000162.Length < 2 || textureContent.ZU000000162[1] == null) _backTexture = ZGLOBAL._DefaultTextureYellow;
-            else _backTexture = textureContent.ZU000000162[1];
+            else _backTexture = (Texture2D)textureContent.ZU000000162[1];
 
             if (textureContent == null || textureContent.ZU000000162.Length < 3 || textureContent.ZU000000162[2] == null) _leftTexture = ZGLOBAL._DefaultTextureGreen;
-            else _leftTexture = textureContent.ZU000000162[2];
+            else _leftTexture = (Texture2D)textureContent.ZU000000162[2];
 
             if (textureContent == null || textureContent.ZU000000162.Length < 4 || textureContent.ZU000000162[3] == null) _rightTexture = ZGLOBAL._DefaultTextureRed;
-            else _rightTexture = textureContent.ZU000000162[3];
+            else _rightTexture = (Texture2D)textureContent.ZU000000162[3];
 
             if (textureContent == null || textureContent.ZU000000162.Length < 5 || textureContent.ZU000000162[4] == null) _topTexture = ZGLOBAL._DefaultTextureWhite;
-            else _topTexture = textureContent.ZU000000162[4];
+            else _topTexture = (Texture2D)textureContent.ZU000000162[4];
 
             if (textureContent == null || textureContent.ZU000000162.Length < 6 || textureContent.ZU000000162[5] == null) _bottomTexture = ZGLOBAL._DefaultTextureBlack;
-            else _bottomTexture = textureContent.ZU000000162[5];
+            else _bottomTexture = (Texture2D)textureContent.ZU000000162[5];
 
             _cameraOffset = Vector3.Zero;
 

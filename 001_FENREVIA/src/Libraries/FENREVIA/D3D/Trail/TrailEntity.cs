@@ -21,6 +21,20 @@ namespace FENREVIA.D3D.Trail
         internal int ZU000000466 = -1;
         internal int ZU000000467 = 0;
         internal int ZU000000468 = -1;
+        // the same members under the names TrailMngr uses
+        internal ref uint headTextureUID => ref ZU000000457;
+        internal ref uint bodyTextureUID => ref ZU000000458;
+        internal ref Microsoft.Xna.Framework.Graphics.Texture2D headTexture => ref ZU000000459;
+        internal ref Microsoft.Xna.Framework.Graphics.Texture2D bodyTexture => ref ZU000000460;
+        internal ref int headQuadCapacity => ref ZU000000461;
+        internal ref FENREVIA.D3D.Core.VertexPT[] headVertices => ref ZU000000462;
+        internal ref int bodyQuadCapacity => ref ZU000000463;
+        internal ref FENREVIA.D3D.Core.VertexPT[] bodyVertices => ref ZU000000464;
+        internal ref int headQuadCount => ref ZU000000465;
+        internal ref int headQuadIndex => ref ZU000000466;
+        internal ref int bodyQuadCount => ref ZU000000467;
+        internal ref int bodyQuadIndex => ref ZU000000468;
+        internal void Release() { ZM000000013(); }
 
         internal void ZM000000013()
         {
@@ -83,6 +97,32 @@ namespace FENREVIA.D3D.Trail
         internal EntityTextureAnimation ZU000000484 = null;
         internal EntityTextureAnimation ZU000000486 = null;
         Verts6Pos _vertsPos = new Verts6Pos();
+
+        // the same members under the names TrailMngr uses
+        internal ref TrailPos[] positions => ref ZU000000469;
+        internal ref int maxTrailsCount => ref ZU000000470;
+        internal ref float startWidth => ref ZU000000472;
+        internal ref float endWidth => ref ZU000000473;
+        internal ref int maxHeadCount => ref ZU000000474;
+        internal ref Vector3 normal => ref ZU000000475;
+        internal ref bool faceCamera => ref ZU000000476;
+        internal ref int positionCount => ref ZU000000477;
+        internal ref bool isFull => ref ZU000000478;
+        internal ref GroupTrailVB groupVB => ref ZU000000481;
+        internal ref uint headTextureUID => ref ZU000000457;
+        internal ref uint bodyTextureUID => ref ZU000000458;
+        internal ref ModelBaseComponentMngr components => ref ZU000000223;
+        internal ref bool groupMode => ref ZU000000482;
+        internal ref TextureContent headTextureContent => ref ZU000000483;
+        internal ref EntityTextureAnimation headAnimation => ref ZU000000484;
+        internal ref TextureContent bodyTextureContent => ref ZU000000485;
+        internal ref EntityTextureAnimation bodyAnimation => ref ZU000000486;
+        internal ref bool isDisposed => ref ZU000000106;
+        internal ref bool isChanged => ref ZU000000022;
+        internal bool isInitialized => ZU000000481 != null; // its own vertex group exists (not group mode)
+        internal void Release() { ZM000000013(); }
+        internal void UpdatePositions() { ZM000000077(); }
+        internal void UpdateVertices(float pElapseTimeMs) { ZM000000051(pElapseTimeMs); }
 
         public bool receiveShadow = false;
         public bool castShadow = false;

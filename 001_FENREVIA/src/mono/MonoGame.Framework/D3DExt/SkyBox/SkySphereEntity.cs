@@ -64,7 +64,7 @@ namespace FENREVIA.SkyBox
             ZU000000222 = EntityType.SkySphere;
 
             String[] ma = GetSphereMeshLines();
-            _vertices = ZC000000020.ZM000000032(ma, false, false, false, out _faceCount);
+            _vertices = ObjMeshLoader.LoadStaticObj(ma, false, false, false, out _faceCount);
 
             //copy mesh parts into Graphics Buffers
             _vertexBuffer = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, _vertices.Length, BufferUsage.WriteOnly);
@@ -74,7 +74,7 @@ namespace FENREVIA.SkyBox
             if ((pSkySphereTextureContent == null) || (pSkySphereTextureContent.ZU000000162.Length < 1) || (pSkySphereTextureContent.ZU000000162[0] == null))
                 _texture = ZGLOBAL._DefaultTextureGray;
             else
-                _texture = pSkySphereTextureContent.ZU000000162[0];
+                _texture = (Texture2D)pSkySphereTextureContent.ZU000000162[0];
 
             _vertexCount = _faceCount * 3;
 
@@ -220,7 +220,7 @@ namespace FENREVIA.SkyBox
             if ((pSkySphereTextureContent == null) || (pSkySphereTextureContent.ZU000000162.Length < 1) || (pSkySphereTextureContent.ZU000000162[0] == null))
                 _texture = ZGLOBAL._DefaultTextureGray;
             else
-                _texture = pSkySphereTextureContent.ZU000000162[0];
+                _texture = (Texture2D)pSkySphereTextureContent.ZU000000162[0];
         }
 
         internal String[] GetSphereMeshLines()

@@ -749,15 +749,15 @@ namespace FENREVIA.D3D.Trail
                     {
                         if (pEntity.headTextureContent != null)
                         {
-                            if (pEntity.headTextureContent.isAnimated)
+                            if (pEntity.headTextureContent.ZU000000060)
                             {
-                                if (pEntity.headAnimation.Frame < pEntity.headTextureContent.textures.Length)
-                                    face02Texture = pEntity.headTextureContent.textures[pEntity.headAnimation.Frame];
+                                if (pEntity.headAnimation.Frame < pEntity.headTextureContent.ZU000000162.Length)
+                                    face02Texture = (Texture2D)pEntity.headTextureContent.ZU000000162[pEntity.headAnimation.Frame];
                                 else
-                                    face02Texture = pEntity.headTextureContent.textures[pEntity.headTextureContent.textures.Length - 1];
+                                    face02Texture = (Texture2D)pEntity.headTextureContent.ZU000000162[pEntity.headTextureContent.ZU000000162.Length - 1];
                             }
                             else
-                                face02Texture = pEntity.headTextureContent.textures[0];
+                                face02Texture = (Texture2D)pEntity.headTextureContent.ZU000000162[0];
                         }
                         else
                         {
@@ -766,15 +766,15 @@ namespace FENREVIA.D3D.Trail
                     }
                     if (pEntity.bodyTextureContent != null)
                     {
-                        if (pEntity.bodyTextureContent.isAnimated)
+                        if (pEntity.bodyTextureContent.ZU000000060)
                         {
-                            if (pEntity.bodyAnimation.Frame < pEntity.bodyTextureContent.textures.Length)
-                                face01Texture = pEntity.bodyTextureContent.textures[pEntity.bodyAnimation.Frame];
+                            if (pEntity.bodyAnimation.Frame < pEntity.bodyTextureContent.ZU000000162.Length)
+                                face01Texture = (Texture2D)pEntity.bodyTextureContent.ZU000000162[pEntity.bodyAnimation.Frame];
                             else
-                                face01Texture = pEntity.bodyTextureContent.textures[pEntity.bodyTextureContent.textures.Length - 1];
+                                face01Texture = (Texture2D)pEntity.bodyTextureContent.ZU000000162[pEntity.bodyTextureContent.ZU000000162.Length - 1];
                         }
                         else
-                            face01Texture = pEntity.bodyTextureContent.textures[0];
+                            face01Texture = (Texture2D)pEntity.bodyTextureContent.ZU000000162[0];
                     }
                     else
                     {
