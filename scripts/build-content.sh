@@ -1,8 +1,10 @@
 #!/usr/bin/env bash
 # Rebuilds the committed .xnb (SpriteFont, Models) of 002_VELLETORNORRIRA/Content/Content with MonoGame's
-# content pipeline (dotnet-mgcb 3.8.3). Debian, as root. Not part of the game build: run it after editing a source.
+# content pipeline (dotnet-mgcb 3.8.3), and the level grid maps (gzip of GridLevel0N.txt, CRLF lines).
+# Debian, as root. Not part of the game build: run it after editing a source.
 set -euo pipefail
 cd "$(dirname "$0")/../002_VELLETORNORRIRA/Content/Content"
+for f in Levels/Level*/GridLevel0*.txt; do gzip -9 -n -c "$f" > "${f%.txt}.map"; done
 TOOL="${MGCB_DIR:-/tmp/mgcb-3.8.3}"
 apt-get install -y --no-install-recommends fontconfig fonts-dejavu-core libfreetype6 libassimp5 libfreeimage3 >/dev/null
 [ -x "$TOOL/mgcb" ] || dotnet tool install dotnet-mgcb --version 3.8.3 --tool-path "$TOOL"
