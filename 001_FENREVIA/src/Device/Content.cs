@@ -71,6 +71,11 @@ namespace FENREVIA.Content
         internal EffectContentMngr _EffectContentMngr;
         internal MeshContentMngr _MeshContentMngr;
 
+        // the names the content classes use
+        internal TextureContentMngr _textureContMngr { get { return _TextureContentMngr; } }
+        internal EffectContentMngr _effectContMngr { get { return _EffectContentMngr; } }
+        internal MeshContentMngr MeshContents { get { return _MeshContentMngr; } }
+
         internal bool _IsDisposed = false;
     }
 }

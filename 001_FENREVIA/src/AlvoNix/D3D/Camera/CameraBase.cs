@@ -173,6 +173,7 @@ namespace FENREVIA.D3D.Camera
         internal CameraMatrix ZU000000036 { get { return this.matrices; } }
         internal CameraMatrix _Target { get { return this.matrices; } }
         internal CameraMatrix _Matrices { get { return this.matrices; } }
+        internal Viewport _ViewPort { get { return this.viewport; } }
         internal bool ZU000000025 { get { return this.matricesUpdated; } }
         internal bool _TargetChanged { get { return this.matricesUpdated; } }
         internal CameraFrustum ZU000000034 { get { return this.frustum; } }
