@@ -34,6 +34,12 @@ namespace FENREVIA.Content.Mesh
         {
         }
 
+        // primitive counts of the vertices (the "index" of a plain triangle list)
+        internal void ZM000000014()
+        {
+            ZU000000074.Define_Indices();
+        }
+
         // create the vertex buffer of the vertices
         internal void ZM000000015()
         {

@@ -47,8 +47,8 @@ namespace FENREVIA.Content.Mesh
 
             DmfGroup[] ZVMESHGROUP = new DmfGroup[0];
 
-            ZC000000003 ZVTRIANGLE = new ZC000000003();
-            ZC000000003 ZVTRIANGLEAMBIANCE = new ZC000000003();
+            TriFaceBuffer ZVTRIANGLE = new TriFaceBuffer();
+            TriFaceBuffer ZVTRIANGLEAMBIANCE = new TriFaceBuffer();
 
             Vector3 ZVTANGENT = Vector3.Zero;
             Vector3 ZVBITANGENT = Vector3.Zero;
@@ -448,7 +448,7 @@ namespace FENREVIA.Content.Mesh
                             Vector3 ZTMP4 = ZVMESHGROUP[ZVCURMESHGROUP].Vertices[Helper.String.StrToInt(ZVSPLIT[4])];
 
                             // Fill triangle data
-                            ZVTRIANGLE = new ZC000000003();
+                            ZVTRIANGLE = new TriFaceBuffer();
 
                             ZVTRIANGLE.ZU000000135.Position = ZTMP2;
                             ZVTRIANGLE.ZU000000136.Position = ZTMP3;
@@ -560,7 +560,7 @@ namespace FENREVIA.Content.Mesh
                             if (ZVHASAMBMAT)
                             {
                                 // Fill triangle data
-                                ZVTRIANGLEAMBIANCE = new ZC000000003();
+                                ZVTRIANGLEAMBIANCE = new TriFaceBuffer();
 
                                 ZVTRIANGLEAMBIANCE.ZU000000135.Position = ZTMP2;
                                 ZVTRIANGLEAMBIANCE.ZU000000136.Position = ZTMP3;
@@ -1072,8 +1072,8 @@ namespace FENREVIA.Content.Mesh
 
             DmfGroup[] ZVMESHGROUP = new DmfGroup[0];
 
-            ZC000000003 ZVTRIANGLE = new ZC000000003();
-            ZC000000003 ZVTRIANGLEAMBIANCE = new ZC000000003();
+            TriFaceBuffer ZVTRIANGLE = new TriFaceBuffer();
+            TriFaceBuffer ZVTRIANGLEAMBIANCE = new TriFaceBuffer();
 
             String ZVMATNAME = "";
             String ZVMATAMBIANCENAME = "";
@@ -1426,7 +1426,7 @@ namespace FENREVIA.Content.Mesh
                             Vector3 ZTMP4 = ZVMESHGROUP[ZVCURMESHGROUP].Vertices[Helper.String.StrToInt(ZVSPLIT[4])];
 
                             // Fill triangle data
-                            ZVTRIANGLE = new ZC000000003();
+                            ZVTRIANGLE = new TriFaceBuffer();
                             ZVTRIANGLE.ZU000000135.Position = ZTMP2;
                             ZVTRIANGLE.ZU000000136.Position = ZTMP3;
                             ZVTRIANGLE.ZU000000137.Position = ZTMP4;
@@ -1532,7 +1532,7 @@ namespace FENREVIA.Content.Mesh
                             if (ZVHASAMBMAT)
                             {
                                 // Fill triangle data
-                                ZVTRIANGLEAMBIANCE = new ZC000000003();
+                                ZVTRIANGLEAMBIANCE = new TriFaceBuffer();
                                 ZVTRIANGLEAMBIANCE.ZU000000135.Position = ZTMP2;
                                 ZVTRIANGLEAMBIANCE.ZU000000136.Position = ZTMP3;
                                 ZVTRIANGLEAMBIANCE.ZU000000137.Position = ZTMP4;
@@ -1993,8 +1993,8 @@ namespace FENREVIA.Content.Mesh
             public Int32 AmbianceIndex = 0;
             public String AmbianceName = "";
 
-            public ZC000000003 DiffuseTriangle = null;
-            public ZC000000003 AmbianceTriangle = null;
+            public TriFaceBuffer DiffuseTriangle = null;
+            public TriFaceBuffer AmbianceTriangle = null;
 
             public DmfFace() { }
         }
