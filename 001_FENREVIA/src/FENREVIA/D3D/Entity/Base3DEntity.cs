@@ -22,9 +22,9 @@ namespace FENREVIA.D3D.Entity
         internal Matrix         ZU000000234 = Matrix.Identity;      //scale matrix
         internal Matrix         ZU000000235 = Matrix.Identity;      //rotation matrix
         internal Matrix         ZU000000012 = Matrix.Identity;      //world matrix
-        internal bool           ZU000000230 = false;                //position changed
-        internal bool           ZU000000231 = false;                //scale changed
-        internal bool           ZU000000232 = false;                //rotation changed
+        internal bool           ZU000000230 = true;                 //position changed (all dirty until the first update)
+        internal bool           ZU000000231 = true;                 //scale changed
+        internal bool           ZU000000232 = true;                 //rotation changed
         internal bool           ZU000000022 = true;                 //world (bounds) changed
         internal Vector3        ZU000000023 = new Vector3(-1, -1, -1); //local bound min
         internal Vector3        ZU000000024 = new Vector3(1, 1, 1);    //local bound max
