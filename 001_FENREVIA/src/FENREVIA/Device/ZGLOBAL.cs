@@ -6,12 +6,11 @@ using FENREVIA.IO;
 namespace FENREVIA
 {
     // The engine's static service locator: GameDevice fills the device part, the managers register themselves.
-    // A member whose class is not in the build yet stands commented out (//WAIT); whoever brings that class in uncomments its line.
     public static class ZGLOBAL
     {
         // Device and content
-        //WAIT public static FENREVIA.Device.GameDevice _GameDevice;
-        //WAIT public static FENREVIA.Device.GameFramework _GameFramework;
+        public static FENREVIA.Device.GameDevice _GameDevice;
+        public static FENREVIA.Device.GameFramework _GameFramework;
         public static DeviceSetting _DeviceSetting;
         public static GraphicsDeviceManager _GDM;
         public static GraphicsDevice _3GD;
@@ -19,26 +18,26 @@ namespace FENREVIA
         public static BasicEffect _BasicEffect;
         public static ContentManager _GCONTENT;
         public static ContentManager _SCONTENT;
-        //WAIT public static FENREVIA.Content.ContentMngr _ContentMngr;
-        //WAIT public static FENREVIA.Content.Texture.TextureContentMngr _TextureContMngr;
-        //WAIT public static FENREVIA.Content.Effect.EffectContentMngr _EffectContMngr;
-        //WAIT public static FENREVIA.Content.Mesh.MeshContentMngr _MeshContMngr;
+        public static FENREVIA.Content.ContentMngr _ContentMngr;
+        public static FENREVIA.Content.Texture.TextureContentMngr _TextureContMngr;
+        public static FENREVIA.Content.Effect.EffectContentMngr _EffectContMngr;
+        public static FENREVIA.Content.Mesh.MeshContentMngr _MeshContMngr;
 
         // Managers
-        //WAIT public static FENREVIA.D2D.D2DManager _D2DManager;
-        //WAIT public static FENREVIA.D2D.Screen.ScreenManager _ScreenMngr;
-        //WAIT public static FENREVIA.D2D.Screen.Layer.SLayerManager _ScreenLayerMngr;
-        //WAIT public static FENREVIA.D2D.Screen.TextLabel.TextLabelMngr _TextLabelMngr;
-        //WAIT public static FENREVIA.D3D.D3DManager _D3DManager;
-        //WAIT public static FENREVIA.D3D.Camera.CameraBase _Camera;
-        //WAIT public static FENREVIA.D3D.Model.ModelMngr _ModelEntMngr;
-        //WAIT public static FENREVIA.D3D.Billboard.BillboardMngr _BillboardMngr;
-        //WAIT public static FENREVIA.D3D.Quad.QuadMngr _QuadMngr;
-        //WAIT public static FENREVIA.D3D.Particles.ParticlesMngr _ParticlesMngr;
-        //WAIT public static FENREVIA.D3D.Trail.TrailMngr _TrailMngr;
-        //WAIT public static FENREVIA.D3D.Dummy.DummyMngr _DummyMngr;
-        //WAIT public static FENREVIA.D3D.Line.LineMngr _LineEntMngr;
-        //WAIT internal static FENREVIA.D3D.Line.Line3DRenderer _LineRenderer;
+        public static FENREVIA.D2D.D2DManager _D2DManager;
+        public static FENREVIA.D2D.Screen.ScreenManager _ScreenMngr;
+        public static FENREVIA.D2D.Screen.Layer.SLayerManager _ScreenLayerMngr;
+        public static FENREVIA.D2D.Screen.TextLabel.TextLabelMngr _TextLabelMngr;
+        public static FENREVIA.D3D.D3DManager _D3DManager;
+        public static FENREVIA.D3D.Camera.CameraBase _Camera;
+        public static FENREVIA.D3D.Model.ModelMngr _ModelEntMngr;
+        public static FENREVIA.D3D.Billboard.BillboardMngr _BillboardMngr;
+        public static FENREVIA.D3D.Quad.QuadMngr _QuadMngr;
+        public static FENREVIA.D3D.Particles.ParticlesMngr _ParticlesMngr;
+        public static FENREVIA.D3D.Trail.TrailMngr _TrailMngr;
+        public static FENREVIA.D3D.Dummy.DummyMngr _DummyMngr;
+        public static FENREVIA.D3D.Line.LineMngr _LineEntMngr;
+        internal static FENREVIA.D3D.Line.Line3DRenderer _LineRenderer;
 
         // Input
         public static Mouse _Mouse;
