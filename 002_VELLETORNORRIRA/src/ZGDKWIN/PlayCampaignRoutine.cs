@@ -473,7 +473,7 @@ namespace ZGDKWIN
                     Vector3 fNewPosDir = _HERO_PLAYER._HeroModel.Position() - fNextPos;
                     fNewPosDir.Normalize();
 
-                    float fNewPosDist = Math.Abs(Vector3.Distance(fHeroPos, fNextPos));
+                    float fNewPosDist = System.Math.Abs(Vector3.Distance(fHeroPos, fNextPos));
 
                     bool fHicomplete = false, fVicomplete = false;
 
@@ -778,7 +778,7 @@ namespace ZGDKWIN
             if (!_hNewlyCollectedDone)
             {
                 Vector2 fNextPos = _hNewlyCollectedSprite.Position() + (_hNewlyCollectedDestDir * 6);
-                float fNewPosDist = Math.Abs(Vector2.Distance(fNextPos, _hNewlyCollectedDestPos));
+                float fNewPosDist = System.Math.Abs(Vector2.Distance(fNextPos, _hNewlyCollectedDestPos));
                 Color fColor = _hNewlyCollectedSprite.color;
                 if (fColor.A != 255)
                 {
