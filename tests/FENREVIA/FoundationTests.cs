@@ -5,8 +5,11 @@ using System.Runtime.InteropServices;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
+using FENREVIA.Components;
+using FENREVIA.Components.Core;
 using FENREVIA.D3D.Camera;
 using FENREVIA.D3D.Core;
+using FENREVIA.D3D.Entity;
 using Xunit;
 
 namespace Tests.FENREVIA
@@ -91,6 +94,25 @@ namespace Tests.FENREVIA
             frustum.Matrix = view * Matrix.CreateOrthographicOffCenter(-2, 2, -2, 2, 1, 5);
             Assert.Contains(new Vector3(2, -2, -5), frustum.cornerArray);
             Assert.Equal(frustum.GetCorners(), frustum.cornerArray);
+        }
+
+        [Fact]
+        public void ComponentManager_FindsAnAddedComponentByType_AndUpdatesIt()
+        {
+            Base3DEntity entity = new Base3DEntity();
+            ModelBaseComponentMngr mngr = new ModelBaseComponentMngr(entity);
+            RotationComponent rotation = new RotationComponent(0, 10, 0, false);
+
+            Assert.Same(rotation, mngr.AddComponent(rotation));
+            Assert.Same(rotation, mngr.GetComponent<RotationComponent>());
+            Assert.Null(mngr.GetComponent<MoveToPaths>());
+            Assert.Throws<Exception>(() => mngr.AddComponent(rotation));
+
+            mngr.Update(2f);
+            Assert.Equal(20f, entity.rotY, 3);
+
+            rotation.Destroy();
+            Assert.Null(mngr.GetComponent<RotationComponent>());
         }
 
         [Fact]
