@@ -1,0 +1,128 @@
+using System.Runtime.CompilerServices;
+using Microsoft.Xna.Framework;
+using FENREVIA.Content.Mesh;
+using FENREVIA.D3D;
+using FENREVIA.D3D.Core;
+using FENREVIA.D3D.Dummy;
+using FENREVIA.D3D.Entity;
+using FENREVIA.D3D.Model;
+using Xunit;
+
+namespace Tests.FENREVIA
+{
+    // ZGLOBAL's managers are process-wide (GameDevice sets them too): these run alone, not beside other classes
+    [CollectionDefinition("ZGLOBAL", DisableParallelization = true)]
+    public class ZGlobalCollection { }
+
+    // no graphics device: dummies, materials, animations and the texture animation step need none
+    [Collection("ZGLOBAL")]
+    public class Entity3DManagerTests
+    {
+        [Fact]
+        public void DummyMngr_CreateGetCountDestroy()
+        {
+            DummyMngr mngr = new DummyMngr();
+            mngr.enableUniqueName = true;
+            DummyEntity a = mngr.Create(new Vector3(1, 2, 3));
+            DummyEntity b = mngr.Create(Vector3.Zero);
+
+            Assert.Equal(2, mngr.Count);
+            Assert.Same(a, mngr.GetEntity(a.UID));
+            Assert.Same(b, mngr.GetEntity("Dummy1"));
+            Assert.Equal(new Vector3(1, 2, 3), a.WorldMatrix.Translation);
+
+            a.Destroy();
+            Assert.True(a.IsDestroyed);
+            Assert.Equal(1, mngr.Count);
+            Assert.Null(mngr.GetEntity(a.UID));
+        }
+
+        [Fact]
+        public void Child_FollowsItsParentAtItsOffset()
+        {
+            DummyMngr mngr = new DummyMngr();
+            DummyEntity parent = mngr.Create(Vector3.Zero);
+            DummyEntity child = mngr.Create(Vector3.Zero);
+            child.Relation.positionOffset = new Vector3(0, 5, 0);
+            parent.Relation.AddChild(child);
+
+            parent.Position(10, 0, 0);
+            Assert.Equal(new Vector3(10, 5, 0), child.Position());
+
+            parent.rotZ = 90; // the offset turns with the parent: +Y becomes -X
+            Vector3 p = child.Position();
+            Assert.True(Vector3.Distance(new Vector3(5, 0, 0), p) < 1e-4f, p.ToString());
+        }
+
+        [Theory]
+        [InlineData(0)] // no flag: stops animating on the last frame
+        [InlineData(1)] // loop: back to the loop start frame
+        [InlineData(2)] // hide the entity at the end
+        [InlineData(3)] // destroy the entity at the end
+        public void TextureAnimation_StepsFramesThenAppliesItsEndFlag(int mode)
+        {
+            D3DManager d3d = (D3DManager)RuntimeHelpers.GetUninitializedObject(typeof(D3DManager));
+            DummyMngr mngr = new DummyMngr();
+            DummyEntity owner = mngr.Create(Vector3.Zero);
+            EntityTextureAnimation anim = new Material().Texture0Anim;
+            anim.ZU000000242 = true; anim.ZU000000427 = 3; anim.ZU000000426 = 1; anim.ZU000000428 = 0;
+            anim.ZU000000091 = mode == 1; anim.ZU000000424 = mode == 2; anim.ZU000000425 = mode == 3;
+
+            for (int i = 1; i <= 3; i++)
+            {
+                anim.ZU000000423 = 0;
+                d3d.ZM000000052(owner, anim);
+                Assert.Equal(i, anim.ZU000000403);
+            }
+            anim.ZU000000423 = 0;
+            d3d.ZM000000052(owner, anim);
+
+            Assert.Equal(mode == 1 ? 1 : 3, anim.ZU000000403);
+            Assert.Equal(mode == 1, anim.IsAnimated);
+            Assert.Equal(mode != 2, owner.visible);
+            Assert.Equal(mode == 3, owner.IsDestroyed);
+        }
+
+        [Fact]
+        public void ModelAnimation_PlaysTheActionRange_OnceOrBackAndForth()
+        {
+            MeshContent mesh = new MeshContent();
+            mesh.AnimationKeys = new[] { new MeshAnimationKey("IDLE", 0, 3, true, 0), new MeshAnimationKey("JUMP", 4, 6, false, 0) };
+            ModelAnimation anim = new ModelAnimation();
+            anim.ZU000000414 = mesh;
+
+            anim.SetAction("JUMP");
+            Assert.True(anim.IsPlaying);
+            Assert.Equal(4, anim.ZU000000403);
+            Assert.True(anim.ZM000000066()); Assert.True(anim.ZM000000066());
+            Assert.Equal(6, anim.ZU000000403);
+            Assert.False(anim.ZM000000066());
+            Assert.False(anim.IsPlaying);
+
+            anim.SetAction("NONE");
+            Assert.Equal(6, anim.ZU000000403);
+
+            anim.SetAction("JUMP");
+            anim.LoopBackAndForth = true;
+            int[] frames = new int[6];
+            for (int i = 0; i < frames.Length; i++) { anim.ZM000000066(); frames[i] = anim.ZU000000403; }
+            Assert.Equal(new[] { 5, 6, 5, 4, 5, 6 }, frames);
+        }
+
+        [Fact]
+        public void Material_DefaultsAreWhatTheRendererDrawsPlain()
+        {
+            Material m = new Material();
+            Assert.Equal(RenderState.SOLID_CCW, m.renderState);
+            Assert.Equal(1f, m.Opacity);
+            Assert.Equal(Vector3.One, m.diffuseColor);
+            Assert.False(m.CustomEffect.enabled);
+            Assert.Null(m.CustomEffect.customEffectContent);
+            Assert.False(m.Texture0Anim.IsAnimated);
+            Assert.False(m.Texture1Anim.IsAnimated);
+
+            m.ZM000000013();
+            Assert.True(m.ZU000000106);
+        }
+    }
+}
