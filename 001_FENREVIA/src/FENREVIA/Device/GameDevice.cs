@@ -83,7 +83,11 @@ namespace FENREVIA.Device
             _2DMngr = new D2DManager();
 
             _3DMngr = new D3DManager();
-            CameraBase camera = new CameraFreeSpace();
+            CameraBase camera;
+            if (_DeviceSetting.cameraType == CameraType.TopDownPlatformerView)
+                camera = new CameraTopDownPlatformer();
+            else
+                camera = new CameraFreeSpace();
             camera.Initialize(_DeviceSetting.preferredScreenWidth, _DeviceSetting.preferredScreenHeight);
             ZGLOBAL._Camera = camera;
             ZGLOBAL._IsUsing3D = true;
