@@ -6,7 +6,8 @@ set -euo pipefail
 cd "$(dirname "$0")/../002_VELLETORNORRIRA/Content/Content"
 for f in Levels/Level*/GridLevel0*.txt; do gzip -9 -n -c "$f" > "${f%.txt}.map"; done
 TOOL="${MGCB_DIR:-/tmp/mgcb-3.8.3}"
-apt-get install -y --no-install-recommends fontconfig fonts-dejavu-core libfreetype6 libassimp5 libfreeimage3 >/dev/null
+pkgs="fontconfig fonts-dejavu-core libfreetype6 libassimp5 libfreeimage3"
+dpkg -s $pkgs >/dev/null 2>&1 || { apt-get update && apt-get install -y --no-install-recommends $pkgs; }
 [ -x "$TOOL/mgcb" ] || dotnet tool install dotnet-mgcb --version 3.8.3 --tool-path "$TOOL"
 # The shipped native libraries need a newer glibc than Debian's (or are missing off x64): use Debian's.
 rid="linux-$( [ "$(uname -m)" = x86_64 ] && echo x64 || echo arm64 )"
