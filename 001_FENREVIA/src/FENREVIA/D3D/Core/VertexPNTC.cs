@@ -17,14 +17,6 @@ namespace FENREVIA.D3D.Core
             new VertexElement(24, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0),
             new VertexElement(32, VertexElementFormat.Vector3, VertexElementUsage.Color, 0));
 
-        public VertexPNTC(Vector3 pPosition, Vector3 pNormal, Vector2 pTextureUV, Vector3 pColor)
-        {
-            Position = pPosition;
-            Normal = pNormal;
-            TextureUV = pTextureUV;
-            Color = pColor;
-        }
-
         VertexDeclaration IVertexType.VertexDeclaration { get { return VertexDeclaration; } }
     }
 }

@@ -13,12 +13,6 @@ namespace FENREVIA.D3D.Core
             new VertexElement(0, VertexElementFormat.Vector3, VertexElementUsage.Position, 0),
             new VertexElement(12, VertexElementFormat.Vector2, VertexElementUsage.TextureCoordinate, 0));
 
-        public VertexPT(Vector3 pPosition, Vector2 pTextureUV)
-        {
-            Position = pPosition;
-            TextureUV = pTextureUV;
-        }
-
         VertexDeclaration IVertexType.VertexDeclaration { get { return VertexDeclaration; } }
     }
 }
