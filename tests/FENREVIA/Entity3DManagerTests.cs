@@ -1,6 +1,11 @@
 using System.Runtime.CompilerServices;
 using Microsoft.Xna.Framework;
+using FENREVIA;
 using FENREVIA.Content.Mesh;
+using FENREVIA.D3D.Camera;
+using FENREVIA.D3D.Quad;
+using FENREVIA.Device;
+using Microsoft.Xna.Framework.Graphics;
 using FENREVIA.D3D;
 using FENREVIA.D3D.Core;
 using FENREVIA.D3D.Dummy;
@@ -123,6 +128,51 @@ namespace Tests.FENREVIA
 
             m.ZM000000013();
             Assert.True(m.ZU000000106);
+        }
+
+        // the real device: a quad's two triangles both draw (the shared 4-vertex buffer is a strip)
+        class QuadFlow : GameFlow
+        {
+            GameDevice device; int frames;
+            public Vector2[] Corners = new Vector2[4]; public Color[] Pixels;
+            public void OnInitialize(GameDevice gameDevice) { device = gameDevice; }
+            public void OnBeginRun()
+            {
+                CameraFreeSpace camera = (CameraFreeSpace)device.D3DMngr.Camera;
+                camera.Reset();
+                QuadEntity quad = device.D3DMngr.QuadMngr.Create(Vector3.Zero, 4f, 4f, device.Content.TextureContentMngr.Load(8, 8, Color.Blue));
+                quad.Material.enabledLighting = false;
+                for (int i = 0; i < 4; i++)
+                {
+                    Vector3 p = camera.ViewPort.Project(new Vector3(i % 2 == 0 ? -1.5f : 1.5f, i < 2 ? -1.5f : 1.5f, 0), camera.WorldViewProjMatrix.Projection, camera.WorldViewProjMatrix.View, Matrix.Identity);
+                    Corners[i] = new Vector2(p.X, p.Y);
+                }
+            }
+            public void OnUpdate(GameTime gt, float elapseTimeMs) { }
+            public void OnPostUpdate(GameTime gt, float elapseTimeMs) { }
+            public void OnDraw3D(float elapseTimeMs) { }
+            public void OnPostDraw3D(float elapseTimeMs) { }
+            public void OnDraw2D(float elapseTimeMs) { }
+            public void OnPostDraw2D(float elapseTimeMs)
+            {
+                if (++frames < 2) return;
+                Pixels = new Color[64 * 48];
+                device.Renderer.GraphicDevice.GetBackBufferData(Pixels);
+                device.Exit();
+            }
+            public void OnEndRun() { }
+        }
+
+        [Fact]
+        public void Quad_DrawsBothTrianglesOfItsSquare()
+        {
+            DeviceSetting setting = new DeviceSetting(DevicePlatform.ZDEVICE_XNA);
+            setting.preferredScreenWidth = 64; setting.preferredScreenHeight = 48; setting.clearScreenColor = Color.Black;
+            QuadFlow flow = new QuadFlow();
+            using (GameDevice device = new GameDevice(flow, setting)) device.Run();
+
+            foreach (Vector2 c in flow.Corners)
+                Assert.Equal(Color.Blue, flow.Pixels[(int)c.Y * 64 + (int)c.X]);
         }
     }
 }

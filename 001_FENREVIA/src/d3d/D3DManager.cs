@@ -1481,7 +1481,7 @@ namespace FENREVIA.D3D
 				foreach (EffectPass pass in ZU000000508.CurrentTechnique.Passes)
 				{
 					pass.Apply();
-					ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+					ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
 				}
 			}
 			else if (pDrawPass.material.ZU000000225 == EntityType.Quad)
@@ -1489,7 +1489,7 @@ namespace FENREVIA.D3D
 				foreach (EffectPass pass in ZU000000508.CurrentTechnique.Passes)
 				{
 					pass.Apply();
-					ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+					ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
 				}
 			}
 			else if (pDrawPass.material.ZU000000225 == EntityType.Particles)
@@ -1499,7 +1499,7 @@ namespace FENREVIA.D3D
 				{
 					pass.Apply();
 					
-					ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+					ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
 				}
 			}
 		}
@@ -1548,15 +1548,15 @@ namespace FENREVIA.D3D
 							}
                             else if (entityType == EntityType.Billboard)
 							{
-                                ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                                ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
                             }
                             else if (entityType == EntityType.Quad)
 							{
-                                ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                                ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
                             }
                             else if (entityType == EntityType.Particles)
 							{
-                                ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                                ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
                             }
 						}
 					}
@@ -1586,15 +1586,15 @@ namespace FENREVIA.D3D
 								}
                                 else if (entityType == EntityType.Billboard)
 								{
-                                    ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                                    ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
                                 }
                                 else if (entityType == EntityType.Quad)
 								{
-                                    ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                                    ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
                                 }
                                 else if (entityType == EntityType.Particles)
 								{
-                                    ZU000000507.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                                    ZU000000507.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
                                 }
 							}
 						}
