@@ -14,6 +14,8 @@ using Xunit;
 
 namespace Tests.FENREVIA
 {
+    // the Keyboard test sets MonoGame's process-wide key list: not beside a running GameDevice
+    [Collection("ZGLOBAL")]
     public class FoundationTests
     {
         [Theory]

@@ -12,6 +12,7 @@ using Xunit;
 namespace Tests.FENREVIA
 {
     // Runs the real GameDevice (under Xvfb in the test script): three frames, then Exit from the game's own hook.
+    [Collection("ZGLOBAL")]
     public class GameDeviceTests
     {
         class StepFlow : GameFlow
