@@ -11,6 +11,7 @@ using FENREVIA.D3D.Core;
 using FENREVIA.D3D.Dummy;
 using FENREVIA.D3D.Entity;
 using FENREVIA.D3D.Model;
+using FENREVIA.D3D.Particles;
 using Xunit;
 
 namespace Tests.FENREVIA
@@ -40,6 +41,18 @@ namespace Tests.FENREVIA
             Assert.True(a.IsDestroyed);
             Assert.Equal(1, mngr.Count);
             Assert.Null(mngr.GetEntity(a.UID));
+        }
+
+        [Fact]
+        public void ParticlesMngr_DestroyReleasesTheEntityOnce()
+        {
+            ParticlesMngr mngr = new ParticlesMngr();
+            ParticlesEntity fx = mngr.Create(new Emitter(), Vector3.Zero, null, "fx", false);
+            Assert.Same(fx, mngr.GetEntity("fx"));
+
+            fx.Destroy();
+            Assert.True(fx.IsDestroyed);
+            Assert.Equal(0, mngr.Count);
         }
 
         [Fact]

@@ -42,7 +42,7 @@ namespace FENREVIA.D3D.Particles
         {
             foreach (KeyValuePair<uint, ParticlesEntity> e in entities)
             {
-                e.Value.Destroy();
+                e.Value.ZM000000013();
             }
             entities.Clear();
             entities = null;
@@ -187,7 +187,7 @@ namespace FENREVIA.D3D.Particles
                 {
                     if (iter == index)
                     {
-                        e.Value.Destroy();
+                        e.Value.ZM000000013();
                         entities.Remove(e.Key);
                         return true;
                     }
@@ -204,7 +204,7 @@ namespace FENREVIA.D3D.Particles
 
             lock (locker)
             {
-                if (entities.TryGetValue(UID, out entity)) entity.Destroy();
+                if (entities.TryGetValue(UID, out entity)) entity.ZM000000013();
                 if (entities.Remove(UID)) return true;
             }
             return false;
@@ -220,7 +220,7 @@ namespace FENREVIA.D3D.Particles
                 {
                     if (e.Value.name == name)
                     {
-                        e.Value.Destroy();
+                        e.Value.ZM000000013();
                         entities.Remove(e.Key);
                         return true;
                     }
@@ -237,7 +237,7 @@ namespace FENREVIA.D3D.Particles
             {
                 foreach (KeyValuePair<uint, ParticlesEntity> e in entities)
                 {
-                    e.Value.Destroy();
+                    e.Value.ZM000000013();
                 }
                 entities.Clear();
             }
