@@ -79,10 +79,12 @@ namespace FENREVIA.D2D.Screen.Sprite
             set { ZU000000177 = value; }
         }
 
+        //  the game orders sprites with depths 0, 1, 2 ... 9; SpriteBatch clips a layer depth outside [0, 1],
+        //  so the depth is kept as d / (1 + d): same order, inside [0, 1)
         public float depthPosition
         {
-            get { return ZU000000180; }
-            set { ZU000000180 = value; }
+            get { return ZU000000180 / (1f - ZU000000180); }
+            set { ZU000000180 = value / (1f + value); }
         }
 
         public Vector2 Position() { return ZU000000035; }

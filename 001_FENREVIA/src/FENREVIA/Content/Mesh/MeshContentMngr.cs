@@ -45,14 +45,43 @@ namespace FENREVIA.Content.Mesh
             mc.meshGroupType = meshGroupType;
             mc.meshBufferType = meshBufferType;
 
+            bool tangents = vertexType >= VertexType.PNTT;
+            bool singleGroup = meshGroupType == MeshGroupType.SingleGroup;
+            mc.builtType = MeshSourceFileBuild.Text;
             switch (fileFormat)
             {
                 case MeshFileFormat.Xnb:
                     mc.builtType = MeshSourceFileBuild.Compiled;
                     XnbMeshLoader.Load(mc, meshFilePath, vertexType);
                     break;
+                case MeshFileFormat.MS3D:
+                    mc.fileFormat = MeshSourceFileFormat.MS3D;
+                    MeshContentLoader.LoadMS3DAsciiFile4MeshContent(mc, meshFilePath, vertexType, tangents, false, false, isCompressed, true, keepCPUSideData);
+                    break;
+                case MeshFileFormat.OBJ:
+                    mc.fileFormat = MeshSourceFileFormat.OBJ;
+                    if (singleGroup) ObjMeshLoader.LoadLegacyObj(mc, meshFilePath, vertexType, tangents, false, false, isCompressed);
+                    else ObjMeshLoader.LoadObj(mc, meshFilePath, vertexType, tangents, false, false, isCompressed);
+                    break;
+                case MeshFileFormat.DMF:
+                    mc.fileFormat = MeshSourceFileFormat.DMF;
+                    if (singleGroup) DmfLoader.LoadDmfSingleGroup(mc, meshFilePath, vertexType, false, false, false);
+                    else DmfLoader.LoadDmf(mc, meshFilePath, vertexType, false, false, false);
+                    break;
                 default:
                     throw new Exception("MeshContentMngr.Load | Mesh file format not supported |" + fileFormat);
+            }
+
+            //  every group counted, every frame drawable
+            mc.groupsCount = mc.meshGroups.Length;
+            foreach (MeshGroup group in mc.meshGroups)
+            {
+                foreach (MeshFrameBuffer frame in group.ZU000000050)
+                {
+                    if (frame == null || frame.ZU000000074 == null || frame.ZU000000074.ZU000000076 != null) continue;
+                    frame.ZM000000014();
+                    frame.ZM000000015();
+                }
             }
 
             mc.name = GetUniqueName(Helper.IO.GetFileNameFromFilePath(meshFilePath, false), 0);

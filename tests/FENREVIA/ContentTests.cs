@@ -1,0 +1,228 @@
+using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using FENREVIA;
+using FENREVIA.Content;
+using FENREVIA.Content.Font;
+using FENREVIA.Content.Mesh;
+using FENREVIA.Content.Texture;
+using FENREVIA.D2D.Screen.Sprite;
+using FENREVIA.D3D.Core;
+using FENREVIA.Device;
+using Xunit;
+
+namespace Tests.FENREVIA
+{
+    // 2D and mesh content on the real GameDevice (under Xvfb): the job runs once the device and managers exist,
+    // then the game exits after one drawn frame.
+    [Collection("ZGLOBAL")]
+    public class ContentTests
+    {
+        class JobFlow : GameFlow
+        {
+            public GameDevice Device;
+            public Action<GameDevice> Job, AfterDraw;
+            public Exception Error;
+
+            public void OnInitialize(GameDevice gameDevice) { Device = gameDevice; }
+            public void OnBeginRun() { Try(Job); }
+            public void OnUpdate(GameTime gt, float elapseTimeMs) { }
+            public void OnPostUpdate(GameTime gt, float elapseTimeMs) { }
+            public void OnDraw3D(float elapseTimeMs) { }
+            public void OnPostDraw3D(float elapseTimeMs) { }
+            public void OnDraw2D(float elapseTimeMs) { }
+            public void OnPostDraw2D(float elapseTimeMs) { Try(AfterDraw); Device.Exit(); }
+            public void OnEndRun() { }
+
+            void Try(Action<GameDevice> action)
+            {
+                if (action == null || Error != null) return;
+                try { action(Device); } catch (Exception e) { Error = e; Device.Exit(); }
+            }
+        }
+
+        static void OnDevice(Action<GameDevice> job, Action<GameDevice> afterDraw = null)
+        {
+            DeviceSetting setting = new DeviceSetting(DevicePlatform.ZDEVICE_XNA);
+            setting.preferredScreenWidth = 64;
+            setting.preferredScreenHeight = 48;
+            setting.clearScreenColor = Color.Black;
+            JobFlow flow = new JobFlow { Job = job, AfterDraw = afterDraw };
+            using (GameDevice device = new GameDevice(flow, setting)) device.Run();
+            if (flow.Error != null) ExceptionDispatchInfo.Capture(flow.Error).Throw();
+        }
+
+        // copies committed test data next to the test assembly, returns the path relative to it
+        static string Data(string folder, params string[] files)
+        {
+            string source = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(source, "tests", "FENREVIA", "Data"))) source = Path.GetDirectoryName(source.TrimEnd('/'));
+            foreach (string file in files)
+            {
+                Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, folder));
+                File.Copy(Path.Combine(source, "tests", "FENREVIA", "Data", "Mesh", file), Path.Combine(AppContext.BaseDirectory, folder, file), true);
+            }
+            return folder + "/" + files[0];
+        }
+
+        static string Write(string relativePath, string text)
+        {
+            string full = Path.Combine(AppContext.BaseDirectory, relativePath);
+            Directory.CreateDirectory(Path.GetDirectoryName(full));
+            File.WriteAllText(full, text);
+            return relativePath;
+        }
+
+        static T Internal<T>(object owner, string member)
+        {
+            Type type = owner.GetType();
+            FieldInfo field = type.GetField(member, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
+            if (field != null) return (T)field.GetValue(owner);
+            return (T)type.GetProperty(member, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
+        }
+
+        static MeshGroup Group(MeshContent mesh, string name)
+        {
+            for (int i = 0; i < mesh.GroupsCount; i++)
+                if (Internal<string>(mesh.GetMeshGroup(i), "name") == name) return mesh.GetMeshGroup(i);
+            throw new Exception("no group " + name);
+        }
+
+        [Fact]
+        public void TextureAtlas_CutIntoFrames_AndTheSpriteDrawsTheFrameItsIndexPicks()
+        {
+            TextureContent frames = null;
+            Color[][] framePixels = new Color[3][];
+            Color[] screen = new Color[64 * 48];
+            OnDevice(d =>
+            {
+                using (Texture2D atlas = new Texture2D(d.Renderer.GraphicDevice, 6, 2))
+                using (FileStream png = File.Create(Path.Combine(AppContext.BaseDirectory, "atlas.png")))
+                {
+                    Color[] pixels = new Color[12];
+                    for (int i = 0; i < 12; i++) pixels[i] = (i % 6) < 2 ? Color.Red : (i % 6) < 4 ? Color.Lime : Color.Blue;
+                    atlas.SetData(pixels);
+                    atlas.SaveAsPng(png, 6, 2);
+                }
+                Texture2DAtlas handle = d.Content.TextureContentMngr.LoadTextureAtlasHandle("atlas.png");
+                frames = d.Content.TextureContentMngr.Load(handle, 0, 0, 6, 2, 2, 2, true, false);
+
+                SSpriteEntity sprite = d.D2DMngr.ScreenMngr.SpritelMngr.Create("frame", 10, 10, frames);
+                sprite.SetTextureContentIndex = 2;
+                sprite.depthPosition = 3;
+                sprite.ScaleX = 4;
+                sprite.ScaleY = 4;
+            },
+            d =>
+            {
+                d.Renderer.GraphicDevice.GetBackBufferData(screen);
+                for (int f = 0; f < frames.ImageCount; f++)
+                {
+                    framePixels[f] = new Color[4];
+                    ((Texture2D)frames.GetTexture(f)).GetData(framePixels[f]);
+                }
+            });
+
+            Assert.Equal(3, frames.ImageCount);
+            Assert.All(framePixels[0], c => Assert.Equal(Color.Red, c));
+            Assert.All(framePixels[1], c => Assert.Equal(Color.Lime, c));
+            Assert.All(framePixels[2], c => Assert.Equal(Color.Blue, c));
+            Assert.Equal(Color.Blue, screen[13 * 64 + 13]);
+            Assert.Equal(Color.Black, screen[30 * 64 + 30]);
+        }
+
+        [Fact]
+        public void FontContentMngr_GivesTwoLoadsOfOneFileUniqueNames()
+        {
+            string source = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(source, "002_VELLETORNORRIRA"))) source = Path.GetDirectoryName(source.TrimEnd('/'));
+            Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Content", "TestData"));
+            File.Copy(Path.Combine(source, "002_VELLETORNORRIRA", "Content", "Content", "System", "ArialTruTypeFont.xnb"),
+                      Path.Combine(AppContext.BaseDirectory, "Content", "TestData", "ArialTruTypeFont.xnb"), true);
+
+            OnDevice(d =>
+            {
+                FontContent first = d.Content.FontContentMngr.Load("TestData/ArialTruTypeFont", ContentStorageType.Internal);
+                FontContent second = d.Content.FontContentMngr.Load("TestData/ArialTruTypeFont", ContentStorageType.Global);
+                Assert.Equal("ArialTruTypeFont", first.name);
+                Assert.Equal("ArialTruTypeFont1", second.name);
+                second.name = "ArialTruTypeFont";
+                Assert.Equal("ArialTruTypeFont1", second.name);
+                Assert.Throws<Exception>(() => d.Content.FontContentMngr.Load("TestData/NoFont", ContentStorageType.Global));
+            });
+        }
+
+        [Fact]
+        public void XnbModel_GivesOneGroupPerPart_WithItsTextureNamedAfterTheTextureFile()
+        {
+            OnDevice(d =>
+            {
+                string path = Data("TestData/Mesh", "TwoParts.xnb", "Rock01_0.xnb", "EG_WHOLE_0.xnb");
+                MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.XNA_PIPELINE, path, VertexType.POSITION_NORMAL_TEXTURE);
+
+                Assert.Equal(2, mesh.GroupsCount);
+                Assert.Equal(3, mesh.FacesCount);
+                MeshGroup ground = Group(mesh, "Ground"), rock = Group(mesh, "Rock");
+                Assert.Equal(2, ground.FacesCount);
+                Assert.Equal(3, rock.VerticesCount);
+                Assert.Equal("EG_WHOLE", ground.GetMaterials(0).diffuseTextureContent.name);
+                Assert.Same(rock.GetMaterials(0).diffuseTextureContent, d.Content.TextureContentMngr.GetContent("Rock01"));
+                Assert.Equal(new Vector3(2, 1, -0.01f), rock.GroupMinMax(0).Min);
+                Assert.Equal(new Vector3(3, 2, 0.01f), rock.GroupMinMax(0).Max);
+
+                Exception missing = Assert.Throws<Exception>(() => d.Content.MeshContentMngr.Load(MeshFileFormat.Xnb, "TestData/Mesh/None.xnb", VertexType.PNT));
+                Assert.StartsWith("Unable to load XNB model or file does not exist |", missing.Message);
+            });
+        }
+
+        [Fact]
+        public void ObjMesh_GivesItsTwoGroups_FacesBoundsAndMaterialTextures()
+        {
+            OnDevice(d =>
+            {
+                string path = Data("TestData/Obj", "TwoParts.obj", "TwoParts.mtl", "Rock01.png", "EG_WHOLE.png");
+                MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, path, VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false);
+
+                Assert.Equal(2, mesh.GroupsCount);
+                Assert.Equal(9, mesh.VerticesCount);
+                MeshGroup ground = Group(mesh, "Ground"), rock = Group(mesh, "Rock");
+                Assert.Equal(2, ground.FacesCount);
+                Assert.Equal(1, rock.FacesCount);
+                Assert.Equal(new Vector3(0, 0, 0), ground.GroupMinMax(0).Min);
+                Assert.Equal(new Vector3(1, 0, 1), ground.GroupMinMax(0).Max);
+                Assert.Equal("EG_WHOLE", ground.GetMaterials(0).diffuseTextureContent.name);
+                Assert.Equal("Rock01", rock.GetMaterials(0).diffuseTextureContent.name);
+            });
+        }
+
+        const string MS3D =
+            "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 2\n" +
+            "\"Ground\" 0 0\n3\n0 0 0 0 0 0 0\n0 1 0 0 1 0 0\n0 1 0 1 1 1 0\n1\n0 1 0\n1\n0 0 1 2 0 0 0 1\n" +
+            "\"Rock\" 0 0\n3\n0 2 1 0 0 0 0\n0 3 1 0 1 0 0\n0 3 2 0 1 1 0\n1\n0 0 1\n2\n0 0 1 2 0 0 0 1\n0 0 2 1 0 0 0 1\n" +
+            "\nMaterials: 1\n\"stone\"\n0.2 0.2 0.2 1\n0.8 0.8 0.8 1\n0 0 0 1\n0 0 0 1\n0\n1\n\".\\Rock01.png\"\n\"\"\n" +
+            "\nBones: 1\n\"root\"\n\"\"\n8 0 0 0 0 0 0\n2\n1 0 0 0\n30 0 1 0\n2\n1 0 0 0\n30 0 0 0\n";
+
+        [Fact]
+        public void Ms3dTextMesh_GivesItsGroups_FramesOfTheJointAnimation_AndMaterialName()
+        {
+            OnDevice(d =>
+            {
+                string path = Write("TestData/Ms3d/TwoGroups.txt", MS3D);
+                MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.MS3D, path, VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false, true, false, false, false, false);
+
+                Assert.Equal(2, mesh.GroupsCount);
+                Assert.True(mesh.IsAnimatedMesh);
+                Assert.Equal(30, mesh.FramesCount);
+                MeshGroup ground = Group(mesh, "Ground"), rock = Group(mesh, "Rock");
+                Assert.Equal(1, ground.FacesCount);
+                Assert.Equal(2, rock.FacesCount);
+                Assert.Equal("Rock01.png", Internal<string>(rock, "TextureFileName"));
+                Assert.Equal(new Vector3(3, 2, 1), mesh.BaseMinMax(0).Max);
+                Assert.True(mesh.BaseMinMax(29).Max.Y > mesh.BaseMinMax(0).Max.Y);
+            });
+        }
+    }
+}
