@@ -24,6 +24,7 @@ namespace EVLETIX.Net.Core
         {
             ZU000000055.ZM000000016(); // RESET PLAYER LIST DATA
         }
+        internal void m_Dispose() { ZM000000001(); }
         internal void ZM000000001()
         {            
             if (_client.ZU000000093) Disconnect();

@@ -31,6 +31,18 @@ namespace EVLETIX.Net.Core
         internal int MirrorStatusVersion;
         internal bool MirroredIsStarted;
         internal int MirroredPlayersCount;
+        internal uint ZU000000179 { get { return CrntSessionUID; } set { CrntSessionUID = value; } }
+        internal uint ZU000000310 { get { return CrntCreatorUID; } set { CrntCreatorUID = value; } }
+        internal string ZU000000311 { get { return CrntCreatorName; } set { CrntCreatorName = value; } }
+        internal bool ZU000000312 { get { return CrntIsStarted; } set { CrntIsStarted = value; } }
+        internal int ZU000000318 { get { return CrntPlayersCount; } set { CrntPlayersCount = value; } }
+        internal List<SPlayer> ZU000000585 { get { return PlayerList; } }
+        internal string ZU000000604 { get { return MirrorStatus; } set { MirrorStatus = value; } }
+        internal string ZU000000607 { get { return CrntRemarks; } set { CrntRemarks = value; } }
+        internal int ZU000000608 { get { return CrntMaxPlayers; } set { CrntMaxPlayers = value; } }
+        internal bool ZU000000609 { get { return CrntIsPrivate; } set { CrntIsPrivate = value; } }
+        internal string ZU000000610 { get { return CrntPassword; } set { CrntPassword = value; } }
+        internal int ZU000000611 { get { return MirrorStatusVersion; } set { MirrorStatusVersion = value; } }
 
         internal SGameSession(LobbyServer lobbyServer,
             SGame game)
@@ -1001,6 +1013,10 @@ namespace EVLETIX.Net.Core
         internal int GameSessionListFreq;
         internal int SessionPlayerListFreq;
         internal int ZonePlayerListFreq;
+        internal int ZU000000619 { get { return LobbyPlayerListFreq; } set { LobbyPlayerListFreq = value; } }
+        internal int ZU000000620 { get { return GamePlayerListFreq; } set { GamePlayerListFreq = value; } }
+        internal int ZU000000621 { get { return GameSessionListFreq; } set { GameSessionListFreq = value; } }
+        internal int ZU000000622 { get { return SessionPlayerListFreq; } set { SessionPlayerListFreq = value; } }
 
         internal SListMmngr(LobbyServer lobbyServer)
         {

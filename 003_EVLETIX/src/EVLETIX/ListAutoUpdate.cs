@@ -43,5 +43,14 @@ namespace EVLETIX.Net.Core
         internal bool isSessionPlayerListAutoUpdate = false;  // Session.
         internal bool isZonePlayerListAutoUpdate = false;  // Zone.
         internal bool isGameSessionListAutoUpdate = false;  // GSL.
+        internal bool RluPlayerList { get { return isLobbyPlayerListAutoUpdate; } set { isLobbyPlayerListAutoUpdate = value; } }
+        internal bool RluGamePlayerList { get { return isGamePlayerListAutoUpdate; } set { isGamePlayerListAutoUpdate = value; } }
+        internal bool RluGameSessionList { get { return isGameSessionListAutoUpdate; } set { isGameSessionListAutoUpdate = value; } }
+        internal bool RluSessionPlayerList { get { return isSessionPlayerListAutoUpdate; } set { isSessionPlayerListAutoUpdate = value; } }
+        internal bool ZU000000637 { get { return isLobbyPlayerListAutoUpdate; } set { isLobbyPlayerListAutoUpdate = value; } }
+        internal bool ZU000000598 { get { return isGamePlayerListAutoUpdate; } set { isGamePlayerListAutoUpdate = value; } }
+        internal bool ZU000000599 { get { return isGameSessionListAutoUpdate; } set { isGameSessionListAutoUpdate = value; } }
+        internal bool ZU000000600 { get { return isSessionPlayerListAutoUpdate; } set { isSessionPlayerListAutoUpdate = value; } }
+        internal bool ZU000000638 { get { return isZonePlayerListAutoUpdate; } set { isZonePlayerListAutoUpdate = value; } }
     }
 }

@@ -153,6 +153,72 @@ namespace EVLETIX.Net.Core
         internal string engineSessionData;
         internal string engineZoneData;
 
+        //  Kept for the game, session and removal book keeping.
+
+        internal uint gameTicketNo;
+        internal uint sessionTicketNo;
+        internal int gameIndex;
+        internal int deletionTime;
+        internal int gameTypeNo;
+        internal int teamID;
+        internal bool sendReadyStatus;
+        internal STeamPlayer TeamPlayer = new STeamPlayer();
+
+        //  The same variables under the names the engine files use.
+
+        internal uint ZU000000180 { get { return playerUid; } set { playerUid = value; } }
+        internal uint UID { get { return playerUid; } }
+        internal uint LocalUID { get { return playerUid; } set { playerUid = value; } }
+        internal string AccountRightsHex { get { return playerAcctNo; } set { playerAcctNo = value; } }
+        internal int GameIndex { get { return gameIndex; } set { gameIndex = value; } }
+        internal uint GameTicketNo { get { return gameTicketNo; } set { gameTicketNo = value; } }
+        internal uint SessionTicketNo { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
+        internal uint RoomTicketNo { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
+        internal bool InGame { get { return gameUid != 0; } }
+        internal bool IsDisposedFlag { get { return isTagForLobbyRemoval; } }
+        internal int LastMsgSt { get { return lastActiveTime; } set { lastActiveTime = value; } }
+        internal ListAutoUpdate _Z_RluSetting { get { return listAutoUpdate; } }
+        internal string ZU000000177 { get { return playerName; } set { playerName = value; } }
+        internal string Name { get { return playerName; } }
+        internal string NameInGame { get { return playerName; } }
+        internal string ZU000000642 { get { return playerKey; } set { playerKey = value; } }
+        internal uint ZU000000067 { get { return gameUid; } set { gameUid = value; } }
+        internal uint mGameUID { get { return gameUid; } set { gameUid = value; } }
+        internal uint ZU000000179 { get { return sessionUid; } set { sessionUid = value; } }
+        internal uint ZU000000303 { get { return zoneUid; } set { zoneUid = value; } }
+        internal bool ZU000000178 { get { return isSessionCreator; } set { isSessionCreator = value; } }
+        internal bool ZU000000304 { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
+        internal bool IsReady { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
+        internal uint ZU000000307 { get { return gameTicketNo; } set { gameTicketNo = value; } }
+        internal uint mPlayerTicket { get { return gameTicketNo; } set { gameTicketNo = value; } }
+        internal uint mPlayerTicketNo { get { return gameTicketNo; } set { gameTicketNo = value; } }
+        internal uint ZU000000308 { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
+        internal int ZU000000330 { get { return lastActiveTime; } set { lastActiveTime = value; } }
+        internal int ZU000000354 { get { return lastPingTime; } set { lastPingTime = value; } }
+        internal int ZU000000574 { get { return gameIndex; } set { gameIndex = value; } }
+        internal bool ZU000000588 { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
+        internal bool IsMarkedForDeletion { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
+        internal bool IsScheduledForRemoval { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
+        internal int ZU000000634 { get { return deletionTime; } set { deletionTime = value; } }
+        internal int DeletionTime { get { return deletionTime; } set { deletionTime = value; } }
+        internal uint[] ZU000000596 { get { return linkedUids; } set { linkedUids = value; } }
+        internal uint[] mLobbiesInIDs { get { return linkedUids; } set { linkedUids = value; } }
+        internal ListAutoUpdate ZU000000597 { get { return listAutoUpdate; } }
+        internal bool ZU000000603 { get { return isReadyForLobbying; } set { isReadyForLobbying = value; } }
+        internal bool IsInLobby { get { return isReadyForLobbying; } set { isReadyForLobbying = value; } }
+        internal string ZU000000604 { get { return mirrorStatus; } set { mirrorStatus = value; } }
+        internal int ZU000000611 { get { return mirrorStatusVersion; } set { mirrorStatusVersion = value; } }
+        internal string ZU000000639 { get { return lobbyMetaString; } set { lobbyMetaString = value; } }
+        internal string ZU000000605 { get { return gameMetaString; } set { gameMetaString = value; } }
+        internal string ZU000000710 { get { return sessionMetaString; } set { sessionMetaString = value; } }
+        internal string ZU000000707 { get { return engineLobbyData; } set { engineLobbyData = value; } }
+        internal string ZU000000708 { get { return engineGameData; } set { engineGameData = value; } }
+        internal string ZU000000709 { get { return engineSessionData; } set { engineSessionData = value; } }
+        internal int mPlayerStatus { get { return lobbyState; } set { lobbyState = value; } }
+        internal int mGameTypeNo { get { return gameTypeNo; } set { gameTypeNo = value; } }
+        internal int mPlayerTeamID { get { return teamID; } set { teamID = value; } }
+        internal bool SendReadyStatus { get { return sendReadyStatus; } set { sendReadyStatus = value; } }
+
         #endregion
 
         #region Public Variables And Properties
@@ -164,6 +230,7 @@ namespace EVLETIX.Net.Core
             {
                 return playerUid;
             }
+            internal set { playerUid = value; }
         }
         public string PlayerName
         {
@@ -171,6 +238,7 @@ namespace EVLETIX.Net.Core
             {
                 return playerName;
             }
+            internal set { playerName = value; }
         }
         /// <summary>
         ///  This is a string variable to store user accout no.
@@ -194,6 +262,7 @@ namespace EVLETIX.Net.Core
             {
                 return gameUid;
             }
+            internal set { gameUid = value; }
         }
         public uint SessionUID
         {
@@ -201,6 +270,7 @@ namespace EVLETIX.Net.Core
             {
                 return sessionUid;
             }
+            internal set { sessionUid = value; }
         }
         public uint ZoneUID
         {

@@ -18,11 +18,11 @@ namespace EVLETIX.Net.Core
         {
             this.host = host;
 
-            packetPool = new PacketBlockPool(
+            packetPool = new SendStreamPool(
                 this.host.settings.receivePoolSize,
                 this.host.settings.maxPacketSize * this.host.settings.packetsPerBlock);
 
-            packetQueue = new PacketBlockQueue(
+            packetQueue = new ZC000000015(
                 this.host.settings.maxConnections * 4);
 
             receiverMngr = new SReceiverMngr(host);
@@ -142,11 +142,23 @@ namespace EVLETIX.Net.Core
 
         //  coroutine
         private bool isCoroutinePending = false;
-        private PacketBlock pendingBlock = null;
+        private ZC000000003 pendingBlock = null;
         private SLobbyPlayer pendingPlayer = null;
 
-        internal PacketBlockPool packetPool;
-        internal PacketBlockQueue packetQueue;
+        internal SendStreamPool packetPool;
+        internal ZC000000015 packetQueue;
+
+        //  The same objects under the names the other server files use.
+        internal SendStreamPool PacketPool { get { return packetPool; } }
+        internal SendStreamPool AITagPool { get { return packetPool; } }
+        internal SendStreamPool SocketTable { get { return packetPool; } }
+        internal SendStreamPool CallerReport { get { return packetPool; } }
+        internal ZC000000015 UDPInbox { get { return packetQueue; } }
+        internal SReceiverMngr ZU000000463 { get { return receiverMngr; } }
+        internal SReceiverMngr AsyncWorker { get { return receiverMngr; } }
+        internal SReceiverMngr Limits { get { return receiverMngr; } }
+        internal ReceiverStatus ReceiveStats { get { return receiverStatus; } }
+        internal SReceiverMode ZU000000115 { get { return receiverMode; } set { receiverMode = value; } }
 
         #endregion
 
@@ -184,7 +196,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_TcpThreadSelectOnly()
         {
             ArrayList readList = null;
-            PacketBlock block = null;
+            ZC000000003 block = null;
             int playerCount = 0;
             int pollTimeout = host.receiver.receiverMngr.pollTimeout;
 
@@ -512,7 +524,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_TcpThreadPollOnly()
         {
             SLobbyPlayer lobbyPlayer = null;
-            PacketBlock block = null;
+            ZC000000003 block = null;
 
             int index = 0;
             int playerCount = 0;
@@ -907,7 +919,7 @@ namespace EVLETIX.Net.Core
                 host.settings.receiverMode == EVLETIX.Net.Enum.SReceiverMode.TcpThreadSelectIOCP ||
                 host.settings.receiverMode == EVLETIX.Net.Enum.SReceiverMode.TcpThreadSelectOVERLAPPED)
             {
-                PacketBlock block = null;
+                ZC000000003 block = null;
                 SLobbyPlayer lobbyPlayer = null;
 
                 int queuedCount = packetQueue._Z_Count();

@@ -34,6 +34,28 @@ namespace EVLETIX.Net.Core
         internal int                      m_nRenewLast;
         internal bool                     m_boMessageAvailableLastCheck;
         internal int                      m_nFrameNumber;
+        internal bool                     ZU000000106;   /// connect attempt completed
+        internal string                   ZU000000105;   /// password
+        internal CClientSetting           ZU000000028 { get { return this.m_Setting; } }
+        internal NetLogger                ZU000000030 { get { return this.m_Logger; } }
+        internal CReceiverMngr            ZU000000034 { get { return this.m_ReceiverMngr; } }
+        internal bool                     ZU000000037 { get { return this.m_boClientServiceStarted; } set { this.m_boClientServiceStarted = value; } }
+        internal bool                     ZU000000038 { get { return this.m_boDisconnecting; } set { this.m_boDisconnecting = value; } }
+        internal CSenderMngr              ZU000000062 { get { return this.m_SenderMngr; } }
+        internal CMessengerMngr           ZU000000064 { get { return this.m_Messenger; } }
+        internal bool                     ZU000000093 { get { return this.m_boConnected; } set { this.m_boConnected = value; } }
+        internal bool                     ZU000000094 { get { return this.m_boLoggedIn; } set { this.m_boLoggedIn = value; } }
+        internal bool                     ZU000000096 { get { return this.m_boAborting; } set { this.m_boAborting = value; } }
+        internal CServerInfo              ZU000000097 { get { return this.m_ServerInfo; } }
+        internal CPlayer                  ZU000000098 { get { return this.m_pMe; } }
+        internal CLobbyMngr               ZU000000099 { get { return this.m_LobbyMngr; } }
+        internal CGameMngr                ZU000000100 { get { return this.m_GameMngr; } }
+        internal CSessionMngr             ZU000000101 { get { return this.m_SessionMngr; } }
+        internal CAnnouncerListenerMngr   ZU000000103 { get { return this.m_AnnouncerListenerMngr; } }
+        internal bool                     ZU000000107 { get { return this.m_boReconnecting; } set { this.m_boReconnecting = value; } }
+        internal NetLogger                ClientLogMngr { get { return this.m_Logger; } }
+        internal Message                  ZM000000019(string mainCommand, int uniqueID, byte[] data) { return this.SendSysMessage(mainCommand, uniqueID, data); }
+        internal bool                     ZM000000021() { return this.FindAppropriatePort(); }
         #endregion
 
         #region === LOBBY CLIENT INIT ===
@@ -289,7 +311,7 @@ namespace EVLETIX.Net.Core
 
             ReceiverMngr.m_nSocketBufferSize = (this.m_Setting.m_nMTU * this.m_Setting.m_nMTUSocketBufferMultiplier);
             ReceiverMngr.m_nReceiverBufferSize = (this.m_Setting.m_nMTU * this.m_Setting.m_nMTUReceiverBufferMultiplier);
-            ReceiverMngr.m_PacketStore = new CReceiverStore(this.m_Setting.m_nMTU, m_Logger);
+            ReceiverMngr.m_PacketStore = new ZC000000009(this.m_Setting.m_nMTU, m_Logger);
 
             this.m_SenderMngr.m_Transmitter.m_nSocketBufferSize = (this.m_Setting.m_nMTU * this.m_Setting.m_nMTUSocketBufferMultiplier);
             this.m_SenderMngr.m_Transmitter.m_nMTU_OverHeadSize = this.m_Setting.m_nMTU * 2;

@@ -246,6 +246,8 @@ namespace EVLETIX.Net.Core
         internal int fReach;
         internal int fFreeHint;
         internal int fFirstHint;
+        internal System.Collections.Generic.List<ZC000000020> Items { get { return this.fQueue; } }
+        internal int UsedRows { get { return this.fUsedCount; } }
         internal void ZM000000001() { this.CleanUp(); }
         internal ZC000000020 ZM000000103(MessageType messageType, uint targetUID, int targetCode, uint senderUID) { return this.Find(messageType, targetUID, targetCode, senderUID); }
         internal void ZM000000104() { this.Commit(); }

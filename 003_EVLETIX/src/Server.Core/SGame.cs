@@ -14,16 +14,24 @@ namespace EVLETIX.Net.Core
         internal List<uint> mPlayerTicketNos = null;
         internal int mPlayersCount = 0;
         internal int mGameType = 0;
+        internal int mGameIndex = 0;
+        internal uint ZU000000067 { get { return mGameUID; } set { mGameUID = value; } }
+        internal string ZU000000573 { get { return mGameName; } set { mGameName = value; } }
+        internal int ZU000000574 { get { return mGameIndex; } set { mGameIndex = value; } }
+        internal int ZU000000318 { get { return mPlayersCount; } }
+        internal List<SPlayer> ZU000000585 { get { return mPlayers; } }
+        internal SSessionMngr ZU000000101 { get { return mSessionMngr; } }
+        internal SSessionMngr Sessions { get { return mSessionMngr; } }
 
         private BytesDataWriter mSenderBytesData = null;
-        private SMessageData mLObj_MsgData = null;
+        private ZC000000010 mLObj_MsgData = null;
 
         internal SGame(LobbyServer netserver)
         {
             mLNetServer = netserver;
             mPlayers = new List<SPlayer>();
             mPlayerTicketNos = new List<uint>();
-            mLObj_MsgData = new SMessageData();
+            mLObj_MsgData = new ZC000000010();
             mSenderBytesData = new BytesDataWriter();
             mSessionMngr = new SSessionMngr(netserver, this);
         }

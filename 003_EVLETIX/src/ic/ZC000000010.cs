@@ -36,6 +36,37 @@ namespace EVLETIX.Net.Core
 		internal string ZU000000152 { get { return ReadText; } set { ReadText = value; } }
 		internal int ZU000000153 { get { return ReadValue; } set { ReadValue = value; } }
 		internal void ZM000000010() { ResetSendMsg(); }
+		// The same block under the server files' names (SMessage, SMessageData, _Z_Message)
+		internal void CleanUp() { ResetSendMsg(); }
+		internal void ResetData() { ResetSendMsg(); }
+		internal MessageType MessageType { get { return MsgType; } set { MsgType = value; } }
+		internal MessageType Type { get { return MsgType; } set { MsgType = value; } }
+		internal MessageType mMessageType { get { return MsgType; } set { MsgType = value; } }
+		internal int Code { get { return DataInt5; } set { DataInt5 = value; } }
+		internal int MessageSubTypeCMD { get { return DataInt5; } set { DataInt5 = value; } }
+		internal int mMessageCode { get { return DataInt5; } set { DataInt5 = value; } }
+		internal SysData Data { get { return SystemData; } set { SystemData = value; } }
+		internal SysData SubTypeCMD3 { get { return SystemData; } set { SystemData = value; } }
+		internal SysData mAdditionalMessageInfo { get { return SystemData; } set { SystemData = value; } }
+		internal uint MessageCounter { get { return DataUid2; } set { DataUid2 = value; } }
+		internal int MessageSecurity { get { return DataInt1; } set { DataInt1 = value; } }
+		internal int MessageSubType { get { return DataInt4; } set { DataInt4 = value; } }
+		internal bool IsMultiple { get { return DataFlag; } set { DataFlag = value; } }
+		internal uint OriginUID { get { return MsgCode; } set { MsgCode = value; } }
+		internal uint mSenderUID { get { return MsgCode; } set { MsgCode = value; } }
+		internal int OriginPort { get { return DataInt3; } set { DataInt3 = value; } }
+		internal string Originator { get { return DataText3; } set { DataText3 = value; } }
+		internal string mSenderUName { get { return DataText3; } set { DataText3 = value; } }
+		internal string OriginatorTag { get { return DataText2; } set { DataText2 = value; } }
+		internal string MetaDataString { get { return WriteText; } set { WriteText = value; } }
+		internal string TextDataString { get { return WriteText2; } set { WriteText2 = value; } }
+		internal byte[] RawByteDataBuffer { get { return WriteBuffer; } set { WriteBuffer = value; } }
+		internal bool RawDataPayloadOnlyUpgraded { get { return ReadMsgFlag; } set { ReadMsgFlag = value; } }
+		internal int WholeDataPart { get { return DataInt6; } set { DataInt6 = value; } }
+		internal int RawDataSize { get { return ReadMsgOffset; } set { ReadMsgOffset = value; } }
+		internal int RawDataSizeDelivered { get { return ReadMsgStep; } set { ReadMsgStep = value; } }
+		internal int TextDataSize { get { return DataInt2; } set { DataInt2 = value; } }
+		internal int TextDataSizeDelivered { get { return ReadSysDataOffset; } set { ReadSysDataOffset = value; } }
 		internal void ZM000000001() { NullObject(); }
 
 		#region Object

@@ -55,6 +55,21 @@ namespace EVLETIX.Net.Core
 		/// Internal use only.
 		/// </summary>
 		private MemoryStream memoryStream;
+		/// <summary>
+		/// Internal use only. The message table under the names its callers use; the critical replies (pending list) wait in it too.
+		/// </summary>
+		internal ZC000000019 ZU000000136 { get { return this.messageTable; } }
+		internal ZC000000019 m_pendingList { get { return this.messageTable; } }
+		internal ZC000000019 MessageTable { get { return this.messageTable; } }
+		/// <summary>
+		/// Internal use only. Entry points of a received or system message block.
+		/// </summary>
+		internal bool ZM000000055 ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
+		internal bool _Z_ProcessMessage ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
+		internal bool AddMessage ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
+		internal bool SetMessageData ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
+		internal void ZM000000001 () { this.CleanUp(); }
+		internal void _Z_CleanUp () { this.CleanUp(); }
 
 		/// <summary>
 		/// [Constructor] Lobby Server specialized constructor.

@@ -11,6 +11,10 @@ namespace EVLETIX.Net.Core
 		/// Internal use only. Character array metadata buffer.
 		/// </summary>
 		internal string[] metaFields;
+		internal string[] ZU000000306 { get { return metaFields; } set { metaFields = value; } }
+		internal string[] items { get { return metaFields; } set { metaFields = value; } }
+		internal void ZM000000070 () { CleanUp(); }
+		internal void _Z_CleanUp () { CleanUp(); }
 		/// <summary>
 		/// Internal use only. Avaliable metadata length.
 		/// </summary>

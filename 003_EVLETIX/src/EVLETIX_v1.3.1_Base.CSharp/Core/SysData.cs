@@ -34,6 +34,22 @@ namespace EVLETIX.Net.Core
 		/// Internal use only
 		/// </summary>
 		internal uint reservedValue;
+		internal uint ZU000000182 { get { return playerUid; } set { playerUid = value; } }
+		internal string ZU000000334 { get { return playerName; } set { playerName = value; } }
+		internal uint ZU000000321 { get { return gameUid; } set { gameUid = value; } }
+		internal uint ZU000000287 { get { return sessionUid; } set { sessionUid = value; } }
+		internal uint ZU000000288 { get { return ticketNo; } set { ticketNo = value; } }
+		internal uint ZU000000323 { get { return reservedValue; } set { reservedValue = value; } }
+		internal uint userOne { get { return sessionUid; } set { sessionUid = value; } }
+		internal uint userTwo { get { return ticketNo; } set { ticketNo = value; } }
+		internal uint UID { get { return playerUid; } set { playerUid = value; } }
+		internal string Name { get { return playerName; } set { playerName = value; } }
+		internal string RightsHex { get { return playerPass; } set { playerPass = value; } }
+		internal long GameTag { get { return ticketNo; } set { ticketNo = (uint)value; } }
+		internal uint SessionTag { get { return ticketNo; } set { ticketNo = value; } }
+		internal uint mPlayerTicketNo { get { return ticketNo; } set { ticketNo = value; } }
+		internal uint mGameUID { get { return gameUid; } set { gameUid = value; } }
+		internal uint mTempUID { get { return reservedValue; } set { reservedValue = value; } }
 
 		#endregion [INTERNAL VARIABLES]
 
@@ -51,6 +67,7 @@ namespace EVLETIX.Net.Core
 			get {
 				return playerUid;
 			}
+			internal set { playerUid = value; }
 		}
 		/// <summary>
 		/// [PROPERTY] User login name. It is empty if user login is an anonymous login.
@@ -60,6 +77,7 @@ namespace EVLETIX.Net.Core
 			get {
 				return playerName;
 			}
+			internal set { playerName = value; }
 		}
 		/// <summary>
 		/// [PROPERTY] User login passport. It is empty if user login is an enonymous login.
@@ -78,6 +96,7 @@ namespace EVLETIX.Net.Core
 			get {
 				return sessionUid;
 			}
+			internal set { sessionUid = value; }
 		}
 		/// <summary>
 		/// [PROPERTY] EVLETIX ticket, it is assign from corresponding game uid if login successful. This property is avaliable on Lobby client instance only. A anonymous login is always 0.
@@ -96,6 +115,7 @@ namespace EVLETIX.Net.Core
 			get {
 				return gameUid;
 			}
+			internal set { gameUid = value; }
 		}
 
 		#endregion [REF PROPERTIES]

@@ -85,6 +85,58 @@ namespace EVLETIX.Net.Core
         internal List<_Z_MirrorInfo> ZU000000595; // SESSION LIST MIRRORING LIST
         internal List<_Z_MirrorInfo> ZU000000614; // SESSION PLAYER LIST MIRRORING LIST
         private List<_Z_MirrorInfo> zonePlayerMirrorList; // (ZONE PLAYER LIST ROW MIRRORING LIST)
+        internal Queue<Byte[]> mReadyStateQue = new Queue<Byte[]>(); // (GAME READY STATE REQUESTS)
+        internal Queue<Byte[]> mSetStateQue = new Queue<Byte[]>(); // (GAME SET STATE REQUESTS)
+
+        //// THE SAME STATE UNDER THE NAMES THE MESSENGER AND GAME FILES USE
+
+        internal SPlayer player { get { return this.ZU000000098; } }
+        internal SPlayer mPlayer { get { return this.ZU000000098; } }
+        internal SPlayer PlayerConnectorClient { get { return this.ZU000000098; } }
+        internal _Z_SPlayerConn connection { get { return this.ZU000000632; } }
+        internal _Z_SPlayerConn PlayerConnector { get { return this.ZU000000632; } }
+        internal ZC000000009 receiveBuffer { get { return this.ZU000000124; } }
+        internal ZC000000017 SendTable { get { return this.ZU000000132; } }
+        internal Queue<Byte[]> SendBuffer { get { return this.ZU000000593; } }
+        internal Queue<Byte[]> mMsgQue { get { return this.ZU000000593; } }
+        internal Object SyncSendBuffer { get { return this.ZU000000592; } }
+        internal Object MessageQueueLockObj { get { return this.ZU000000592; } }
+        internal List<_Z_MirrorInfo> LobbyRluList { get { return this.ZU000000664; } }
+        internal List<_Z_MirrorInfo> PlayerRluList { get { return this.ZU000000594; } }
+        internal List<_Z_MirrorInfo> SessionListRluList { get { return this.ZU000000595; } }
+        internal List<_Z_MirrorInfo> SessionRluList { get { return this.ZU000000614; } }
+        internal bool IsWaitingPong { get { return this.ZU000000282; } set { this.ZU000000282 = value; } }
+        internal int LastPongReceivedSt { get { return this.ZU000000283; } set { this.ZU000000283 = value; } }
+        internal int OnSessionCreateReq { get { return this.ZU000000673; } set { this.ZU000000673 = value; } }
+        internal int TempSessionReqStatus { get { return this.ZU000000674; } set { this.ZU000000674 = value; } }
+        internal ref CSessionCfg NewSessionParams { get { return ref this.ZU000000675; } }
+        internal int OnSessionStartReq { get { return this.ZU000000676; } set { this.ZU000000676 = value; } }
+        internal int TempSessionReqByPlayerStatus { get { return this.ZU000000677; } set { this.ZU000000677 = value; } }
+        internal int OnSessionJoinReq { get { return this.ZU000000616; } set { this.ZU000000616 = value; } }
+        internal int TempSessionJoinStatus { get { return this.ZU000000615; } set { this.ZU000000615 = value; } }
+        internal int OnSessionLeaveReq { get { return this.ZU000000618; } set { this.ZU000000618 = value; } }
+        internal int TempSessionLeaveStatus { get { return this.ZU000000617; } set { this.ZU000000617 = value; } }
+        internal int OnLoginReq { get { return this.ZU000000629; } set { this.ZU000000629 = value; } }
+        internal int LogRetriesCounter { get { return this.ZU000000630; } set { this.ZU000000630 = value; } }
+        internal int OnDscReq { get { return this.ZU000000635; } set { this.ZU000000635 = value; } }
+        internal int ExitRequestCounter { get { return this.ZU000000636; } set { this.ZU000000636 = value; } }
+        internal int OnGameJoinReq { get { return this.ZU000000589; } set { this.ZU000000589 = value; } }
+        internal int TempGameTicketNo { get { return this.ZU000000591; } set { this.ZU000000591 = value; } }
+        internal int SendGameJoinRetriesCtr { get { return this.ZU000000602; } set { this.ZU000000602 = value; } }
+        internal int OnGameLeaveReq { get { return this.ZU000000601; } set { this.ZU000000601 = value; } }
+        internal int TempGameExitTicketNo { get { return this.ZU000000668; } set { this.ZU000000668 = value; } }
+        internal int SendGameCreateRetriesCtr { get { return this.ZU000000669; } set { this.ZU000000669 = value; } }
+        internal int OnReadyMessReq { get { return this.ZU000000671; } set { this.ZU000000671 = value; } }
+        internal int TempGameReadyStatus { get { return this.ZU000000672; } set { this.ZU000000672 = value; } }
+        internal int TempRluActionReqNo { get { return this.ZU000000678; } set { this.ZU000000678 = value; } }
+        internal int RluOnReqStateCtr { get { return this.ZU000000679; } set { this.ZU000000679 = value; } }
+        internal int TempRluSessionActionReqNo { get { return this.ZU000000680; } set { this.ZU000000680 = value; } }
+        internal int RluChgSessionPlayerListMsgRetry { get { return this.ZU000000681; } set { this.ZU000000681 = value; } }
+        internal int mReqGameJoinTick { get { return this.ZU000000682; } set { this.ZU000000682 = value; } }
+        internal UInt32 mGameJoinTicketNo { get { return this.ZU000000590; } set { this.ZU000000590 = value; } }
+        internal int mLobbyGameAcceptStatus { get { return this.ZU000000683; } set { this.ZU000000683 = value; } }
+        internal int mGameLPReqStatus { get { return this.ZU000000684; } set { this.ZU000000684 = value; } }
+        internal int mGameLeaveReqTick { get { return this.ZU000000685; } set { this.ZU000000685 = value; } }
 
         //// CONSTRUCTOR
 

@@ -57,18 +57,18 @@ namespace EVLETIX.Net.Core
 
         private EVLETIX.Net.Enum.CCreateSessionResult _Z_CreateSession(CSessionCfg sessionCfg)
         {                  
-            int             iTag      = m_LClient.ClientNetCfgMngr.MSGTAG.CreateUniqueTag();
+            int             iTag      = m_LClient.SenderMngr.m_Transmitter.GenerateMessageUniqueID();
             string          pTmp      = "[BEGCCNS|" + iTag.ToString() + "|" + sessionCfg._Z_Unify(m_LClient.GameMngr.GAMEUID, m_LClient.GameMngr.SERIAL) + "|CCNSEND]";
             Byte[]          pByteMsg  = System.Text.Encoding.UTF8.GetBytes(pTmp.ToCharArray());
             Message         pRcv;
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CCNSQ_REPLYED = false;
-            pRcv = m_LClient._Z_SendAndWaitRespond("CNS", iTag, pByteMsg);
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CCNSQ_REPLYED = true;
+            m_LClient.m_Messenger.ZU000000286 = false;
+            pRcv = m_LClient.SendSysMessage("CNS", iTag, pByteMsg);
+            m_LClient.m_Messenger.ZU000000286 = true;
             if (pRcv == null)
             {
                 return EVLETIX.Net.Enum.CCreateSessionResult.CONNECTION_PROBLEM_WHILE_CREATING_SESSION;
             }
-            else if (pRcv.Command == (int)Enum.MessageType.CCNSQ)
+            else if (pRcv.Command == 40)
             {
                 SysData SData = pRcv.DATA as SysData;
                 m_LClient.SessionMngr.DataReset();
@@ -80,7 +80,7 @@ namespace EVLETIX.Net.Core
                 m_LClient.SessionMngr.SessionPlayerMngr.UID                          = SData.userOne;
                 return EVLETIX.Net.Enum.CCreateSessionResult.CCNSQ_RECEIVED;
             }
-            else if (pRcv.Command == (int)Enum.MessageType.CCNSD)
+            else if (pRcv.Command == 41)
             {
                 m_LClient.SessionMngr.DataReset();
                 return EVLETIX.Net.Enum.CCreateSessionResult.CCNSD_RECEIVED;
@@ -130,18 +130,18 @@ namespace EVLETIX.Net.Core
 
         private EVLETIX.Net.Enum.RequestResult _Z_StartSession()
         {
-            int iTag                                  = m_LClient.ClientNetCfgMngr.MSGTAG.CreateUniqueTag();
+            int iTag                                  = m_LClient.SenderMngr.m_Transmitter.GenerateMessageUniqueID();
             string pTmp                               = "[BEGCSGS|" + iTag.ToString() + "|" + m_LClient.GameMngr.GAMEUID.ToString() + "|" + m_LClient.SessionMngr.SESSIONUID.ToString() + "|" + m_LClient.SessionMngr.SESSIONTICKETNO + "|CSGSEND]";
             Byte[] pByteMsg                           = System.Text.Encoding.UTF8.GetBytes(pTmp.ToCharArray());
             Message           pRcv;
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CSGSQ_REPLYED  = false;
-            pRcv = m_LClient._Z_SendAndWaitRespond("SGS", iTag, pByteMsg);
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CSGSQ_REPLYED  = true;
+            m_LClient.m_Messenger.ZU000000290  = false;
+            pRcv = m_LClient.SendSysMessage("SGS", iTag, pByteMsg);
+            m_LClient.m_Messenger.ZU000000290  = true;
             if (pRcv == null)
             {
                 return EVLETIX.Net.Enum.RequestResult.REQUEST_FAILED_SERVER_NOT_RESPONDING_IN_TIMELY_MANNER;
             }
-            else if (pRcv.Command == (int)Enum.MessageType.CSGSQ)
+            else if (pRcv.Command == 1)
             {
                 return EVLETIX.Net.Enum.RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
             }

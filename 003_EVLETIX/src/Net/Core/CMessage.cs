@@ -12,6 +12,7 @@ namespace EVLETIX.Net.Core
         public Net.Enum.EncryptionType  EncryptionType      = Enum.EncryptionType.None;
         public Net.Enum.SendScheme      SendScheme          = Enum.SendScheme.Normal;
         internal Boolean                BYPASSREQUEST       = false;
+        internal bool ZU000000268 { get { return BYPASSREQUEST; } set { BYPASSREQUEST = value; } }
 
         public UInt32                   SenderUID           = 0;
         public int                      Command             = 0;
@@ -46,6 +47,7 @@ namespace EVLETIX.Net.Core
     public class BytesDataWriter
     {
         public Byte[]               BYTESDATA       = null;
+        internal bool               IsJson { get { return BYPASSREQUEST; } set { BYPASSREQUEST = value; } }
 
         public string               Tag             = null;
         public UInt32				SenderUID		= 0;
@@ -55,6 +57,7 @@ namespace EVLETIX.Net.Core
         public Net.Enum.EncryptionType  EncryptionType   = Enum.EncryptionType.None;
         public Net.Enum.CompressionType CompressionType  = Enum.CompressionType.None;
         internal Boolean                BYPASSREQUEST        = false;
+        internal bool ZU000000268 { get { return BYPASSREQUEST; } set { BYPASSREQUEST = value; } }
         
     	
         public BytesDataWriter()
@@ -92,6 +95,7 @@ namespace EVLETIX.Net.Core
         public Net.Enum.EncryptionType  EncryptionType      = Enum.EncryptionType.None;
         public Net.Enum.CompressionType CompressionType     = Enum.CompressionType.None;
         internal Boolean                BYPASSREQUEST       = false;
+        internal bool ZU000000268 { get { return BYPASSREQUEST; } set { BYPASSREQUEST = value; } }
 
 
 
@@ -121,6 +125,7 @@ namespace EVLETIX.Net.Core
     public class VoiceDataWriter
     {
         internal Byte[]               VOICEDATA     = null;
+        internal Byte[]               ZU000000389 { get { return VOICEDATA; } set { VOICEDATA = value; } }
         internal bool                 RECORDING     = false;
 
         public UInt32                  SenderUID          = 0;
@@ -131,6 +136,7 @@ namespace EVLETIX.Net.Core
         public Net.Enum.EncryptionType  EncryptionType     = Enum.EncryptionType.None;
         public Net.Enum.CompressionType CompressionType    = Enum.CompressionType.None;
         internal Boolean               BYPASSREQUEST        = false;
+        internal bool ZU000000268 { get { return BYPASSREQUEST; } set { BYPASSREQUEST = value; } }
 
         public VoiceDataWriter()
         {
@@ -212,6 +218,14 @@ namespace EVLETIX.Net.Core
 
         internal EndPoint              CLIENTUDP        = null;
         internal bool                  INTERNALDATA     = false;
+        internal bool                  ZU000000268 { get { return INTERNALDATA; } set { INTERNALDATA = value; } }
+        internal string                ZU000000278 { get { return m_SText; } set { m_SText = value; } }
+        internal string                metaString { get { return m_SText; } set { m_SText = value; } }
+        internal string                ZU000000279 { get { return m_PktBasic; } set { m_PktBasic = value; } }
+        internal byte[]                ZU000000280 { get { return m_PktExtra; } set { m_PktExtra = value; } }
+        internal Net.Enum.SendFilter   ZU000000391 { get { return SendFilter; } set { SendFilter = value; } }
+        internal UInt32                ZU000000392 { get { return SendFilterData; } set { SendFilterData = value; } }
+        internal void                  ZM000000001() { LostCnt(); }
 
 
 

@@ -17,6 +17,12 @@ namespace EVLETIX.Net.Core
         internal Boolean           SESSIONJOINED;
         internal Boolean           SESSIONSTARTED;
         internal Boolean           READYTOPLAY;
+        internal CSPlayerList       ZU000000055 { get { return SessionPlayerMngr; } }
+        internal Boolean            ZU000000071 { get { return SESSIONJOINED; } }
+        internal UInt32             ZU000000320 { get { return SESSIONUID; } }
+        internal Boolean            m_boSessionStarted { get { return SESSIONSTARTED; } set { SESSIONSTARTED = value; } }
+        internal void               ZM000000015() { DataReset(); }
+        internal void               m_Dispose() { DataReset(); }
 
 
         //////////////////////////////////////////////////////////////////////////
@@ -68,15 +74,15 @@ namespace EVLETIX.Net.Core
 
         private Enum.CJoinSessionResult _Z_JoinSession(UInt32 sessionUID)
         {
-            int           iTag      = m_LClient.ClientNetCfgMngr.MSGTAG.CreateUniqueTag();
+            int           iTag      = m_LClient.SenderMngr.m_Transmitter.GenerateMessageUniqueID();
             string        pTmp      = "[BEGCJOS|" + iTag.ToString() + "|" + m_LClient.GameMngr.GAMEUID.ToString() + "|" + sessionUID.ToString() + "|CJOSEND]";
             Byte[]        pByteMsg  = System.Text.Encoding.UTF8.GetBytes(pTmp.ToCharArray());
             Message       pRcv;
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CJOSQ_REPLYED = false;
-            pRcv = m_LClient._Z_SendAndWaitRespond("JOS", iTag, pByteMsg);
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CJOSQ_REPLYED = true;
+            m_LClient.m_Messenger.ZU000000291 = false;
+            pRcv = m_LClient.SendSysMessage("JOS", iTag, pByteMsg);
+            m_LClient.m_Messenger.ZU000000291 = true;
             if (pRcv == null) return EVLETIX.Net.Enum.CJoinSessionResult.CONNECTION_PROBLEM_WHILE_JOINED_SESSION;
-            else if (pRcv.Command == (int)Enum.MessageType.CJOSQ)
+            else if (pRcv.Command == 60)
             {
                 DataReset();
                 SESSIONUID           = sessionUID;
@@ -85,7 +91,7 @@ namespace EVLETIX.Net.Core
                 SessionPlayerMngr.UID = sessionUID;
                 return EVLETIX.Net.Enum.CJoinSessionResult.CJOSQ_RECEIVED;
             }
-            else if (pRcv.Command == (int)Enum.MessageType.CJOSD)
+            else if (pRcv.Command == 61)
             {
                 return EVLETIX.Net.Enum.CJoinSessionResult.CJOSD_RECEIVED;
             }
@@ -98,7 +104,7 @@ namespace EVLETIX.Net.Core
             {
                 return EVLETIX.Net.Enum.RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
-            if (m_LClient.IsConnected == false)
+            if (m_LClient.LobbyMngr.IsConnected == false)
             {
                 return EVLETIX.Net.Enum.RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
@@ -124,13 +130,13 @@ namespace EVLETIX.Net.Core
                     return EVLETIX.Net.Enum.RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
                 }
             }
-            int           iTag      = m_LClient.ClientNetCfgMngr.MSGTAG.CreateUniqueTag();
+            int           iTag      = m_LClient.SenderMngr.m_Transmitter.GenerateMessageUniqueID();
             string        pTmp      = "[BEGCRTP|" + iTag.ToString() + "|" + SESSIONUID.ToString() + "|" + SESSIONTICKETNO.ToString() + "|" + ((ready == true) ? "1" : "0") + "|CRTPEND]";
             Byte[]        pByteMsg  = System.Text.Encoding.UTF8.GetBytes(pTmp.ToCharArray());
             Message       pRcv      = null;
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CRTPQ_REPLYED = false;
-            pRcv = m_LClient._Z_SendAndWaitRespond("RTP", iTag, pByteMsg);
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CRTPQ_REPLYED = true;
+            m_LClient.m_Messenger.ZU000000292 = false;
+            pRcv = m_LClient.SendSysMessage("RTP", iTag, pByteMsg);
+            m_LClient.m_Messenger.ZU000000292 = true;
             if (pRcv == null) return Enum.RequestResult.REQUEST_FAILED_SERVER_NOT_RESPONDING_IN_TIMELY_MANNER;
             else
             {
@@ -170,20 +176,20 @@ namespace EVLETIX.Net.Core
 
         internal Enum.CLeaveSessionResult _Z_LeaveSession()
         {
-            int         iTag      = m_LClient.ClientNetCfgMngr.MSGTAG.CreateUniqueTag();
+            int         iTag      = m_LClient.SenderMngr.m_Transmitter.GenerateMessageUniqueID();
             String      pTmp      = "[BEGCLFS|" + iTag.ToString() + "|" + SESSIONUID.ToString() + "|" + SESSIONTICKETNO.ToString() + "|CLFSEND]";
             Byte[]      pByteMsg  = System.Text.Encoding.UTF8.GetBytes(pTmp.ToCharArray());
             Message     pRcv;
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CLFSQ_REPLYED = false;
-            pRcv = m_LClient._Z_SendAndWaitRespond("LFS", iTag, pByteMsg);
-            m_LClient.WaitPipe.SENDER_WAITPIPE_CLFSQ_REPLYED = true;
+            m_LClient.m_Messenger.ZU000000293 = false;
+            pRcv = m_LClient.SendSysMessage("LFS", iTag, pByteMsg);
+            m_LClient.m_Messenger.ZU000000293 = true;
             if (pRcv == null) return EVLETIX.Net.Enum.CLeaveSessionResult.CONNECTION_PROBLEM_WHILE_LEAVED_SESSION;
-            else if (pRcv.Command == (int)Enum.MessageType.CLFSQ)
+            else if (pRcv.Command == 62)
             {
                 m_LClient.ME.INSESSION = false;
                 return EVLETIX.Net.Enum.CLeaveSessionResult.CLFSQ_RECEIVED;
             }
-            else if (pRcv.Command == (int)Enum.MessageType.CLFSD)
+            else if (pRcv.Command == 63)
             {
                 return EVLETIX.Net.Enum.CLeaveSessionResult.CLFSD_RECEIVED;
             }

@@ -13,6 +13,8 @@ namespace EVLETIX.Net.Core
     {
         private LobbyClient m_LClient;
         internal CSPlayerList ZoneMemberMngr;
+        internal CSPlayerList ZU000000055 { get { return ZoneMemberMngr; } }
+        internal void m_Dispose() { ZoneMemberMngr.DataReset(); }
         
         ////////////////////////////////////////////////////////////////////////// constructor
         internal CZoneMngr(LobbyClient LClient)

@@ -129,6 +129,15 @@ namespace EVLETIX.Net.Core
 				/// </summary>
 			internal int _maxSendFails;
 
+			internal ZC000000016 m_Transmitter { get { return _formatter; } }
+			internal ZC000000016 ZU000000063 { get { return _formatter; } }
+			internal byte[] m_pOverHeadedMessageBuffer { get { return _sendBuffer; } set { _sendBuffer = value; } }
+			internal bool _pushData_(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
+			internal bool ZM000000026(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
+			internal void ZM000000010() { SetDefault(); }
+			internal void m_ThreadMain() { ProcessSending(); }
+			internal void m_Dispose() { CleanUp(); }
+
 			#endregion
 
 		#endregion
@@ -241,6 +250,7 @@ namespace EVLETIX.Net.Core
 
 				_formatter.ZU000000369.Flush();
 				_formatter.ZU000000369.Position = 0;
+				_formatter.ZU000000367.Serialize(_formatter.ZU000000369, objectData.OBJECT);
 
 				//Construct data packet in message
 				_objectDataWriter.ZU000000280		= _formatter.ZU000000369.GetBuffer();
@@ -676,7 +686,7 @@ namespace EVLETIX.Net.Core
 							//Raise timeout new message
 							ZC000000010 p_ldt_sysMsg = new ZC000000010();
 							p_ldt_sysMsg.ZU000000262 = MessageType.SYSDATA;
-							p_ldt_sysMsg.ZU000000270 = (int)CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_NO_RESPONSE_TIMEOUT;
+							p_ldt_sysMsg.ZU000000270 = (int)CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT;
 
 							_client.MessageMngr.ZM000000055(p_ldt_sysMsg);
 							if (_client.ZU000000030.ZU000000027)

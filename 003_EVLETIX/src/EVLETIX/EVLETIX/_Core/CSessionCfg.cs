@@ -42,6 +42,7 @@ namespace EVLETIX.Net.Core
 			/// <summary>
 			/// Validates all data and if invalid than replace it with default value.
 			/// </summary>
+		internal string _Z_Unify(uint gameUID, uint ticketNo) { return ToConfigString(gameUID, ticketNo); }
 		internal string ToConfigString(uint senderUID, uint sessionUID)
 		{
 			if (MaxPlayer < 2) MaxPlayer = 2;

@@ -47,6 +47,29 @@ namespace EVLETIX.Net.Core
         private bool isPoolLocked = false;
         private ZC000000003 pendingPacket = null;
 
+        // receiving started (async mode) / receiver thread alive
+        internal bool m_boIsReceiverThreadAlive = false;
+        internal ZC000000015 ZU000000053 { get { return receivePool; } }
+        internal ZC000000009 m_PacketStore { get { return messageQueue; } set { messageQueue = value; } }
+        internal int m_nSocketBufferSize { get { return packetSize; } set { packetSize = value; } }
+        internal int ZU000000035 { get { return packetSize; } set { packetSize = value; } }
+        internal int m_nReceiverBufferSize { get { return maxPacketSize; } set { maxPacketSize = value; } }
+        internal int ZU000000123 { get { return maxPacketSize; } set { maxPacketSize = value; } }
+        internal bool ZU000000104 { get { return isAborted; } set { isAborted = value; } }
+        internal Thread ZU000000176 { get { return receiverThread; } set { receiverThread = value; } }
+        internal bool ZU000000282 { get { return isQueuePending; } set { isQueuePending = value; } }
+        internal int ZU000000283 { get { return lastTick; } set { lastTick = value; } }
+        internal void ZM000000033() { ReceiveLoop(); }
+        internal void m_Dispose() { isAborted = true; Release(); }
+
+        // per frame: keeps one asynchronous receive pending, then reads what arrived
+        internal void m_ThreadMain()
+        {
+            if (lobbyClient.ZU000000028.ZU000000115 == CReceiverMode.Asynchronous && !m_boIsReceiverThreadAlive && !isAborted)
+                m_boIsReceiverThreadAlive = StartReceiving();
+            DequeueMessages();
+        }
+
         // >>>>>>>>>> PUBLIC PROPERTY
 
         /// <summary>

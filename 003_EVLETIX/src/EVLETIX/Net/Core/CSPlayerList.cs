@@ -24,6 +24,16 @@ namespace EVLETIX.Net.Core
         // player status auto update
         internal bool isAutoUpdate;
         internal bool isPlayerListReceived;
+        internal bool ZU000000317 { get { return isAutoUpdate; } set { isAutoUpdate = value; } }
+        internal int ZU000000318 { get { return count; } }
+        internal List<CPlayer> ZU000000319 { get { return players; } }
+        internal bool ZU000000322 { get { return isPlayerListReceived; } set { isPlayerListReceived = value; } }
+        internal uint UID { get { return sessionUID; } set { sessionUID = value; } }
+        internal List<CPlayer> ARR_Player { get { return players; } }
+        internal int ARR_PlayerCount { get { return count; } }
+        internal void ZM000000071(CPlayer player, bool isListing) { PutPlayer(player, isListing); }
+        internal void ZM000000073(int index, bool notify) { RemovePlayerAt(index, notify); }
+        internal void DataReset() { Reset(); }
 
         // current session message
         private ZC000000010 sessionMessage;

@@ -15,13 +15,16 @@ namespace EVLETIX.Net.Core
     {
         LobbyServer m_server;
         internal MessageMngr MessageMngr;
+        internal MessageMngr ZU000000135 { get { return MessageMngr; } }
+        internal MessageMngr Reader { get { return MessageMngr; } }
+        internal byte[] _Z_ASE_KEY;
 
         private MemoryStream msEncryption; //RIJN & TDES
         private CryptoStream csEncryption; //RIJN & TDES
         private Rijndael rijndael; //RIJN
         private TripleDES tripleDES; //TDES
 
-        private SMessage m_message;
+        private ZC000000010 m_message;
 
         bool criticalActionFlag;
         uint m_maxMessageRawSize;
@@ -76,7 +79,8 @@ namespace EVLETIX.Net.Core
         {
             m_server = server;
             this.MessageMngr = new MessageMngr(server);
-            m_message = new SMessage();
+            m_message = new ZC000000010();
+            _Z_ASE_KEY = server.ZU000000427.ZU000000565;
             _Z_Initialize();
         }
 

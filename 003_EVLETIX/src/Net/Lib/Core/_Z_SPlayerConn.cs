@@ -34,7 +34,24 @@ namespace EVLETIX.Net.Core
         internal int ServerParam = 0;
         internal int SenderParam = 0;
         //..............................
-        internal _Z_AgnosticIO AgnosticIO = null;
+        internal ZC000000015 AgnosticIO = null;
+        //..............................
+        internal int LocalPort = 0;
+        internal string Native_Application_UIDStr = null;
+        internal uint Native_Application_ID_UInt = 0;
+        internal string Native_Application_ID { get { return ConnName; } set { ConnName = value; } }
+        internal Socket socket { get { return TcpSocket; } }
+        internal bool isReading { get { return IsPollReading; } }
+        internal bool isPolling { get { return PollSelectFlag; } set { PollSelectFlag = value; } }
+        internal int ZU000000036 { get { return LocalPort; } set { LocalPort = value; } }
+        internal Socket ZU000000129 { get { return TcpSocket; } set { TcpSocket = value; } }
+        internal int ZU000000360 { get { return SendFailsCount; } set { SendFailsCount = value; } }
+        internal string ZU000000633 { get { return ConnAddress; } set { ConnAddress = value; } }
+        internal ZC000000015 ZU000000644 { get { return AgnosticIO; } }
+        internal SocketAsyncEventArgs ZU000000646 { get { return SendArgs; } }
+        internal byte[] ZU000000648 { get { return PendingSendBytes; } set { PendingSendBytes = value; } }
+        internal bool ZU000000649 { get { return IsSending; } set { IsSending = value; } }
+        internal ZC000000015 receiveQueue { get { return AgnosticIO; } }
         //..............................
         //..............................
         internal bool StopReceiving = false;
@@ -63,7 +80,7 @@ namespace EVLETIX.Net.Core
             lobby = lobbyServer;
             player = ownerPlayer;
             //Creating agnosticIO....
-            AgnosticIO = new _Z_AgnosticIO(lobby.Config.AgnosticBufferSize);
+            AgnosticIO = new ZC000000015(lobby.Config.AgnosticBufferSize);
             ReceiveArgs = new SocketAsyncEventArgs();
             SendArgs = new SocketAsyncEventArgs();
             _Z_Initialize();
@@ -181,7 +198,7 @@ namespace EVLETIX.Net.Core
         //---------------------------------------------------------------------------
         private void _Z_ThreadPlayerReceiver()
         {
-            _Z_SAgnosticRBPacket packet = null;
+            ZC000000003 packet = null;
             //..............................................
             while (!player.IsMarkedForDeletion && !StopReceiving && lobby.IsRunning && !lobby.IsShuttingDown)
             {
@@ -229,7 +246,7 @@ namespace EVLETIX.Net.Core
         //------------------------------------------------------------
         internal bool _Z_StartTcpAsyncIOCPPerPlayer()
         {
-            _Z_SAgnosticRBPacket packet;
+            ZC000000003 packet;
             //.............................................
             if (player.IsMarkedForDeletion || StopReceiving || !lobby.IsRunning || lobby.IsShuttingDown) return false;
             packet = lobby.Receiver.PacketPool.GetPacket();
@@ -256,7 +273,7 @@ namespace EVLETIX.Net.Core
         //---------------------------------------------------------------------------------------
         internal void _Z_TcpAsyncIOCPPerPlayerCB(System.IAsyncResult result)
         {
-            _Z_SAgnosticRBPacket packet = (_Z_SAgnosticRBPacket)result.AsyncState;
+            ZC000000003 packet = (ZC000000003)result.AsyncState;
             //...................................................
             try
             {
@@ -307,7 +324,7 @@ namespace EVLETIX.Net.Core
         internal bool _Z_StartTcpAsyncOVERLAPPEDPerPlayer()
         {
             if (player.IsMarkedForDeletion || StopReceiving || !lobby.IsRunning || lobby.IsShuttingDown) return false;
-            _Z_SAgnosticRBPacket packet = lobby.Receiver.PacketPool.GetPacket();
+            ZC000000003 packet = lobby.Receiver.PacketPool.GetPacket();
             bool failed = false;
             ReceiveArgs.SetBuffer(packet.Buffer, 0, packet.Buffer.Length);
             //Create a simple event for Async behaviour...
@@ -344,7 +361,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_TcpAsyncOVERLAPPEDPerPlayerCB(Object sender, SocketAsyncEventArgs e)
         {
             if (player.IsMarkedForDeletion || StopReceiving || lobby.IsShuttingDown) return;
-            _Z_SAgnosticRBPacket packet = (_Z_SAgnosticRBPacket)ReceiveArgs.UserToken;
+            ZC000000003 packet = (ZC000000003)ReceiveArgs.UserToken;
             if ((int)e.SocketError != (int)SocketError.Success)
             {
                 //Destroy static event...
@@ -400,7 +417,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_DoPollSelectReadAsyncIOCP()
         {
             IsPollReading = true;
-            _Z_SAgnosticRBPacket packet = lobby.Receiver.PacketPool.GetPacket();
+            ZC000000003 packet = lobby.Receiver.PacketPool.GetPacket();
             try
             {
                 TcpSocket.BeginReceive(packet.Buffer, 0, packet.Buffer.Length, SocketFlags.None, new AsyncCallback(_Z_AsyncRecieverPollSelectCB_IOCP), packet);
@@ -421,7 +438,7 @@ namespace EVLETIX.Net.Core
         //-----------------------------------------------------------
         internal void _Z_AsyncRecieverPollSelectCB_IOCP(System.IAsyncResult result)
         {
-            _Z_SAgnosticRBPacket packet = (_Z_SAgnosticRBPacket)result.AsyncState;
+            ZC000000003 packet = (ZC000000003)result.AsyncState;
             //............................
             try
             {
@@ -469,7 +486,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_DoPollSelectReadAsyncOVERLAPPED()
         {
             IsPollReading = true;
-            _Z_SAgnosticRBPacket packet = lobby.Receiver.PacketPool.GetPacket();
+            ZC000000003 packet = lobby.Receiver.PacketPool.GetPacket();
             //.............................................
             bool failed = false;
             ReceiveArgs.SetBuffer(packet.Buffer, 0, packet.Buffer.Length);
@@ -504,7 +521,7 @@ namespace EVLETIX.Net.Core
         //-----------------------------------------------------------
         internal void _Z_AsyncRecieverPollSelectCompleted(object sender, SocketAsyncEventArgs e)
         {
-            _Z_SAgnosticRBPacket packet = (_Z_SAgnosticRBPacket)e.UserToken;
+            ZC000000003 packet = (ZC000000003)e.UserToken;
             //..................
             if ((int)e.SocketError != (int)SocketError.Success)
             {
@@ -695,7 +712,7 @@ namespace EVLETIX.Net.Core
                 player.IsMarkedForDeletion = true;
                 player.DeletionTime = Environment.TickCount + lobby.Config.DeletionDelay + 300;
                 //...................
-                _Z_Message message = new _Z_Message();
+                ZC000000010 message = new ZC000000010();
                 message.Type = MessageType.SYSDATA;
                 message.Code = 166;
                 message.Data.PlayerUID = player.UID;
@@ -732,7 +749,7 @@ namespace EVLETIX.Net.Core
                 player.IsMarkedForDeletion = true;
                 player.DeletionTime = Environment.TickCount + lobby.Config.DeletionDelay + 300;
                 //...................
-                _Z_Message message = new _Z_Message();
+                ZC000000010 message = new ZC000000010();
                 message.Type = MessageType.SYSDATA;
                 message.Code = 167;
                 message.Data.PlayerUID = player.UID;
@@ -768,7 +785,7 @@ namespace EVLETIX.Net.Core
                 player.IsMarkedForDeletion = true;
                 player.DeletionTime = Environment.TickCount + lobby.Config.DeletionDelay + 300;
                 //...................
-                _Z_Message message = new _Z_Message();
+                ZC000000010 message = new ZC000000010();
                 message.Type = MessageType.SYSDATA;
                 message.Code = 168;
                 message.Data.PlayerUID = player.UID;
@@ -796,5 +813,8 @@ namespace EVLETIX.Net.Core
         internal uint SourceUID = 0;
         internal uint TargetUID = 0;
         internal int Index = 0;
+        internal uint ZU000000662 { get { return SourceUID; } set { SourceUID = value; } }
+        internal uint ZU000000663 { get { return TargetUID; } set { TargetUID = value; } }
+        internal int ZU000000611 { get { return Index; } set { Index = value; } }
     }
 }

@@ -12,6 +12,32 @@ namespace EVLETIX.Net.Core
     internal static class NetHelper
     {
         internal static int ENCPRE_KEY_SIZE;
+        internal static int m_nLastBindPort;
+        internal static int ZU000000332;
+        internal static byte[] ZU000000368 { get { return PING_PACKET; } }
+        internal static byte[] ZU000000281 { get { return PONG_PACKET; } }
+        internal static byte[] PongMsg { get { return PONG_PACKET; } }
+        internal static string ZC000000001(CasterGroup group) { return GetCasterGroupAddress(group); }
+        internal static bool ZC000000002(ref string data) { return ReplaceReserved(ref data); }
+        internal static bool EscapeDelimiters(ref string data) { return ReplaceReserved(ref data); }
+        internal static int ZM000000112(int port, int range) { return GetFreePort(port, range); }
+        internal static string ZC000000008(IPVersion ipv) { return GetLocalIP(ipv); }
+        internal static string GetLocalMachineIP(IPVersion ipv) { return GetLocalIP(ipv); }
+        internal static string GetMachineIP(IPVersion ipv) { return GetLocalIP(ipv); }
+        internal static string GetAnyIP(IPVersion ipv) { return GetLocalIP(ipv); }
+        internal static void ZC000000012(byte typeByte, out EncryptionType et, out CompressionType ct) { ParseTypeByte(typeByte, out et, out ct); }
+        internal static void GetOptCodeEncryptionLevel(byte typeByte, out EncryptionType et, out CompressionType ct) { ParseTypeByte(typeByte, out et, out ct); }
+        /// <summary>IPv4 address of the named network interface; the local IP when no interface of that name has one.</summary>
+        internal static string GetInterfaceIP(string interfaceName)
+        {
+            foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
+            {
+                if (ni.Name != interfaceName) continue;
+                foreach (UnicastIPAddressInformation ua in ni.GetIPProperties().UnicastAddresses)
+                    if (ua.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) return ua.Address.ToString();
+            }
+            return GetLocalIP(IPVersion.IPv4);
+        }
         internal static bool ReplaceReserved(ref string data)
         {
             bool pass = false;

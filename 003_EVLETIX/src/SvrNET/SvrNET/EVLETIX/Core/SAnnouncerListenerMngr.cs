@@ -30,6 +30,12 @@ namespace EVLETIX.Net.Core
         private int _lastAnnounceTick;
         internal int _reservedValue;
         internal bool _isListening;
+        internal bool ZU000000006 { get { return _isAnnouncing; } }
+        internal bool ZU000000534 { get { return _isServicing; } }
+        internal bool ZU000000539 { get { return _useMulticast; } set { _useMulticast = value; } }
+        internal void ZM000000005(byte[] p) { SendBytesToAnnouncer(p); }
+        internal void ZM000000007() { ProcessAnnouncing(); }
+        internal void ZM000000022() { ContinueListening(); }
 
         private byte[] _receiveBuffer;
         internal int _maxFailsCount;
@@ -543,7 +549,7 @@ namespace EVLETIX.Net.Core
             // if we are not servicing , why bother?
             if (!(_lobby.IsAdvancedProduct && !_lobby.NetworkOperationDisabled && _isServicing)) return false;
 
-            AITag _ai = _lobby.CallerMngr.AITagPool.Acquire();
+            ZC000000003 _ai = _lobby.CallerMngr.AITagPool.Acquire();
             _ai.IsAnnouncer = true;
 
             try
@@ -570,7 +576,7 @@ namespace EVLETIX.Net.Core
                 _isReceiving = true;
             }
 
-            AITag _ai = (AITag)iar.AsyncState;
+            ZC000000003 _ai = (ZC000000003)iar.AsyncState;
 
             bool failed = false;
 

@@ -37,6 +37,9 @@ namespace EVLETIX.Net.Core
         internal uint gameTicketNo;
         internal uint sessionTicketNo;
         internal uint zoneTicketNo;
+        internal uint ZU000000307 { get { return gameTicketNo; } set { gameTicketNo = value; } }
+        internal uint ZU000000308 { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
+        internal uint ZU000000309 { get { return zoneTicketNo; } set { zoneTicketNo = value; } }
 
         public uint GameTicketNo
         {
@@ -76,6 +79,19 @@ namespace EVLETIX.Net.Core
         internal bool isReadyToPlay;
         internal int timeStamp;
         internal CPlayerPeer peer;
+        internal bool INSESSION;
+        internal bool READY { get { return isReadyToPlay; } }
+        internal uint ZU000000180 { get { return playerUID; } set { playerUID = value; } }
+        internal string ZU000000177 { get { return playerName; } set { playerName = value; } }
+        internal uint ZU000000067 { get { return gameID; } set { gameID = value; } }
+        internal uint ZU000000179 { get { return sessionID; } set { sessionID = value; } }
+        internal uint ZU000000303 { get { return zoneID; } set { zoneID = value; } }
+        internal bool ZU000000178 { get { return isSessionCreator; } set { isSessionCreator = value; } }
+        internal bool ZU000000304 { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
+        internal CMetaData ZU000000305 { get { return metaData; } set { metaData = value; } }
+        internal PlayerTickets ZU000000329 { get { return tickets; } }
+        internal int ZU000000330 { get { return timeStamp; } set { timeStamp = value; } }
+        internal void ZM000000001() { CleanUp(); }
 
         public CPlayer()
         {
@@ -241,6 +257,14 @@ namespace EVLETIX.Net.Core
         internal int playersCount;
         internal bool autoUpdate;
         internal bool listInitialized;
+        internal bool ZU000000317 { get { return autoUpdate; } set { autoUpdate = value; } }
+        internal int ZU000000318 { get { return playersCount; } }
+        internal List<CPlayer> ZU000000319 { get { return players; } }
+        internal bool ZU000000322 { get { return listInitialized; } set { listInitialized = value; } }
+        internal void ZM000000071(CPlayer player, bool isInitialList) { UpdatePlayer(player, isInitialList); }
+        internal void ZM000000073(uint playerUID) { RemovePlayer(playerUID); }
+        internal void ZM000000016() { Reset(); }
+        internal void ZM000000001() { CleanUp(); }
         private ZC000000010 systemMessage;
 
         internal CLPlayerList(LobbyClient client)
@@ -543,6 +567,15 @@ namespace EVLETIX.Net.Core
         internal int playersCount;
         internal bool autoUpdate;
         internal bool listInitialized;
+        internal bool ZU000000317 { get { return autoUpdate; } set { autoUpdate = value; } }
+        internal int ZU000000318 { get { return playersCount; } }
+        internal List<CPlayer> ZU000000319 { get { return players; } }
+        internal bool ZU000000322 { get { return listInitialized; } set { listInitialized = value; } }
+        internal uint m_nRoomUID { get { return gameID; } set { gameID = value; } }
+        internal void ZM000000071(CPlayer player, bool isInitialList) { UpdatePlayer(player, isInitialList); }
+        internal void ZM000000073(int index, bool notify) { RemovePlayer(index, notify); }
+        internal void _Z_Initialize() { Reset(); }
+        internal void m_Dispose() { CleanUp(); }
         private ZC000000010 systemMessage;
 
         internal CGPlayerList(LobbyClient client)

@@ -16,6 +16,10 @@ namespace EVLETIX.Net.Core
         internal int ZU000000747 = 0; //this is the index position on server player list of last player fetched DURING LOOP on sender manager update cycle
         internal int ZU000000660 = 0;
         private LobbyServer _server;
+        internal ZC000000016 AsyncWorker { get { return ZU000000063; } }
+        internal ZC000000016 SendEngine { get { return ZU000000063; } }
+        internal ZC000000016 SenderReport { get { return ZU000000063; } }
+        internal int MaxSendFails { get { return ZU000000660; } }
 
         private byte[] _sendBuffer = null;
 
@@ -761,7 +765,7 @@ namespace EVLETIX.Net.Core
 
             uint packetId = 0;
             int packetCount = 0;
-            if ((messageType != MessageType.DISCONNECT) && (messageType != MessageType.CRITICAL))
+            if ((messageType != MessageType.TEXTDATA) && (messageType != MessageType.CRITICAL))
             {
                 packetId = ZU000000063.ZM000000094();
                 packetCount = (int)ZU000000063.ZU000000370;

@@ -57,6 +57,8 @@ namespace EVLETIX.Net.Core
 		internal int Sequence;
 		internal int ActiveCount;
 		internal List<ZC000000018> ZU000000134 { get { return this.Slots; } }
+		internal List<ZC000000018> Items { get { return this.Slots; } }
+		internal int UsedRows { get { return this.ActiveCount; } }
 		internal int ZU000000133 { get { return this.ActiveCount; } set { this.ActiveCount = value; } }
 		internal int ZU000000363 { get { return this.Sequence; } set { this.Sequence = value; } }
 		internal void ZM000000001() { this.Release(); }

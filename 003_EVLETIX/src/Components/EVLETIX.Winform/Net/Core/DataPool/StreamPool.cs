@@ -17,6 +17,17 @@ namespace EVLETIX.Net.Core
         internal void ZM000000001() { this.Release(); }
         internal void ZM000000010() { this.Reset(); }
         internal void ZM000000013() { this.Recycle(); }
+        internal byte[] Buffer { get { return this.Data; } set { this.Data = value; } }
+        internal byte[] buffer { get { return this.Data; } set { this.Data = value; } }
+        internal int Size { get { return this.Length; } set { this.Length = value; } }
+        internal int length { get { return this.Length; } set { this.Length = value; } }
+        internal int BytesReceived { get { return this.Length; } set { this.Length = value; } }
+        internal bool IsAnnouncer { get { return this.Flagged; } set { this.Flagged = value; } }
+        internal bool isAnnounced { get { return this.Flagged; } set { this.Flagged = value; } }
+        internal Socket ownerSocket { get { return this.TargetSocket; } set { this.TargetSocket = value; } }
+        internal bool IsFree { get { return this.IsAvailable; } }
+        internal void _Z_DestroyPacket() { this.Recycle(); }
+        internal void _Z_SPushToPool() { this.Recycle(); }
     
         public ZC000000003()
         {
@@ -61,6 +72,12 @@ namespace EVLETIX.Net.Core
         internal int ZM000000084() { return this.GetCount(); }
         internal void ZM000000014(byte[] data, int length, bool flagged) { this.Enqueue(data, length, flagged); }
         internal ZC000000003 ZM000000085() { return this.Dequeue(); }
+        internal void _Z_CleanUp() { this.Release(); }
+        internal void _Z_Clear() { this.Clear(); }
+        internal int _Z_Count() { return this.GetCount(); }
+        internal ZC000000003 _Z_DeQueue() { return this.Dequeue(); }
+        internal void _Z_EnQueue(ZC000000003 unit) { this.Enqueue(unit); }
+        internal void _Z_GarbageTest(ZC000000003 unit) { this.Enqueue(unit); }
 
         //* Constructor
 		//
@@ -175,6 +192,11 @@ namespace EVLETIX.Net.Core
         internal object SyncRoot = new object();
 
         private int streamSize;
+        internal List<ZC000000003> Items { get { return this.Units; } }
+        internal int PktBufferSize { get { return this.streamSize; } }
+        internal void _Z_CleanUp() { this.Release(); }
+        internal ZC000000003 _Z_SPopPoolObject() { return this.Acquire(); }
+        internal ZC000000003 GetPacket() { return this.Acquire(); }
         private int count = 0;
 
 

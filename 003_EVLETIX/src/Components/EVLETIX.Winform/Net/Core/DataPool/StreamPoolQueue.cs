@@ -24,6 +24,10 @@ namespace EVLETIX.Net.Core
         private int endIndex = 0;
         internal byte[] ZU000000344 { get { return this.OutputBuffer; } }
         internal int ZM000000083 { get { return this.FreeSpace; } }
+        internal int BlockCapacity { get { return this.FreeSpace; } }
+        internal byte[] messBlock { get { return this.OutputBuffer; } }
+        internal void _Z_EnQueue(ZC000000003 unit) { this.Append(unit); }
+        internal int _Z_ReadMessBlock() { return this.ReadStream(); }
         internal void ZM000000014(ZC000000003 unit) { this.Append(unit); }
         internal int ZM000000086() { return this.ReadStream(); }
         internal void ZM000000001() { this.Release(); }

@@ -34,6 +34,47 @@ namespace EVLETIX.Net.Core
         internal bool secondElapsed = false;
 
         private uint lastPlayerUID = 0;
+
+        // The same objects and flags under the names the other server files use
+        internal NetLogger ZU000000030 { get { return netLogger; } }
+        internal NetLogger _Z_General { get { return netLogger; } }
+        internal NetLogger DebugLog { get { return netLogger; } }
+        internal NetLogger SecNetEventWriter { get { return netLogger; } }
+        internal NetLogger _ServerLogger { get { return netLogger; } }
+        internal NetLogger debugger { get { return netLogger; } }
+        internal ref _Z_ServerConfig ZU000000427 { get { return ref serverSettings; } }
+        internal ref _Z_ServerConfig Config { get { return ref serverSettings; } }
+        internal ref _Z_ServerConfig Settings { get { return ref serverSettings; } }
+        internal ref _Z_ServerConfig settings { get { return ref serverSettings; } }
+        internal ref _Z_ServerConfig InitedData { get { return ref serverSettings; } }
+        internal _Z_Lobby ZU000000099 { get { return lobby; } }
+        internal _Z_Lobby _Z_Lobby { get { return lobby; } }
+        internal _Z_Lobby Lobby { get { return lobby; } }
+        internal _Z_Lobby playerMngr { get { return lobby; } }
+        internal SSenderMngr ZU000000062 { get { return senderMngr; } }
+        internal SSenderMngr Sender { get { return senderMngr; } }
+        internal _Z_SMessenger ZU000000064 { get { return messenger; } }
+        internal _Z_SMessenger Messenger { get { return messenger; } }
+        internal _Z_SMessenger messageMngr { get { return messenger; } }
+        internal _Z_SMessenger ProcMsgMngr { get { return messenger; } }
+        internal _Z_SMessenger GarbageMonitor { get { return messenger; } }
+        internal _Z_SReceiver ZU000000034 { get { return receiver; } }
+        internal _Z_SReceiver Receiver { get { return receiver; } }
+        internal _Z_SReceiver CallerMngr { get { return receiver; } }
+        internal SAnnouncerListenerMngr ZU000000103 { get { return announcerListenerMngr; } }
+        internal SAnnouncerListenerMngr announcer { get { return announcerListenerMngr; } }
+        internal SAcceptorMngr ZU000000567 { get { return acceptorMngr; } }
+        internal SListMmngr ZU000000569 { get { return listMngr; } }
+        internal _Z_SRecordMngr ZU000000570 { get { return recordMngr; } }
+        internal SGame[] ZU000000572 { get { return games; } }
+        internal bool ZU000000533 { get { return isServicing; } }
+        internal bool IsRunning { get { return isServicing; } }
+        internal bool ZU000000038 { get { return isAborting; } }
+        internal bool isShutdown { get { return isAborting; } }
+        internal bool IsShuttingDown { get { return isAborting; } }
+        internal bool IsResetting { get { return !isAvailable; } }
+        internal bool IsAdvancedProduct { get { return isInitialized; } }
+        internal bool NetworkOperationDisabled { get { return isAborting || isDisposed; } }
         private bool playerUIDWrapped = false; 
 
         public LobbyServer(SNetSetting netSetting)

@@ -6,11 +6,16 @@ using EVLETIX.Net.Enum;
 
 namespace EVLETIX.Net.Core
 {
-	internal sealed class ZC000000007
+	internal sealed class CMessengerMngr
 	{
 		
 		LobbyClient lobbyClient=null;
 		internal MessageMngr ZU000000135=null;	
+		internal MessageMngr m_MessageMngr { get { return ZU000000135; } }
+		internal bool m_boTriggerGameJoinEvents { get { return ZU000000065; } set { ZU000000065 = value; } }
+		internal bool m_boTriggerGameLeaveEvents { get { return ZU000000074; } set { ZU000000074 = value; } }
+		internal void m_ThreadMain() { ZM000000056(); }
+		internal void m_Dispose() { ZM000000001(); }
 		
         private ZC000000010 messageBlock=null;
         internal int ZU000000187=0;
@@ -91,7 +96,7 @@ namespace EVLETIX.Net.Core
 		private bool spareFlag3 = false;
         private uint spareValue = 0;
 
-		public ZC000000007(LobbyClient client)
+		public CMessengerMngr(LobbyClient client)
 		{
 			lobbyClient=client;
 			ZU000000135=new MessageMngr(client);

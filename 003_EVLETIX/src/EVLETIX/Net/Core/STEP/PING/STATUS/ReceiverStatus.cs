@@ -9,6 +9,14 @@ namespace EVLETIX.Net.Core
         internal bool isServer, enabled;
         internal int initialCapacity, currentSize, usedRowItem;
         internal object syncRoot;
+        internal object statusLock { get { return this.syncRoot; } }
+        internal bool isEnabled { get { return this.enabled; } }
+        internal bool Enabled { get { return this.enabled; } }
+        internal int pollCount { get { return this.scanCount; } set { this.scanCount = value; } }
+        internal int readCount { get { return this.receiveCount; } set { this.receiveCount = value; } }
+        internal int PacketsCount { get { return this.receiveCount; } set { this.receiveCount = value; } }
+        internal int readBytes { get { return this.receiveBytes; } set { this.receiveBytes = value; } }
+        internal int BytesCount { get { return this.receiveBytes; } set { this.receiveBytes = value; } }
         internal int scanCount, receiveCount, receiveBytes, totalScanCount, totalReceiveCount, totalReceiveBytes;
         internal int pendingAsyncCount;
         internal ReceiverStatus(LobbyServer _ls, LobbyClient _lsc)
@@ -70,7 +78,7 @@ namespace EVLETIX.Net.Core
             lock (this.server.Receiver.SocketTable.SyncRoot) { 
                 this.currentSize = this.server.Receiver.SocketTable.Items.Count;
                 this.usedRowItem = 0; 
-                foreach (SSocket player in this.server.Receiver.SocketTable.Items)
+                foreach (ZC000000003 player in this.server.Receiver.SocketTable.Items)
                     if (!player.IsFree) this.usedRowItem++;
             }
             lock (syncRoot)
