@@ -224,5 +224,29 @@ namespace Tests.FENREVIA
                 Assert.True(mesh.BaseMinMax(29).Max.Y > mesh.BaseMinMax(0).Max.Y);
             });
         }
+
+        const string DMF =
+            "DeleD Map File;\nVersion 1.0;\nuser;project;0.5;\n1;\nm;0;0;0;0;1\"Rock01.png\"1;0\n2;\n" +
+            "Ground;\n3;\n0;0;0;\n1;0;0;\n1;0;1;\n1;\n3;0;0;1;2;0;0;1;0;1;1;\n" +
+            "Rock;\n3;\n2;1;0;\n3;1;0;\n3;2;0;\n1;\n3;0;0;1;2;0;0;1;0;1;1;\n";
+
+        [Fact]
+        public void DmfMesh_GivesItsGroups_FacesBoundsAndMaterialTexture()
+        {
+            OnDevice(d =>
+            {
+                Data("TestData/Dmf", "Rock01.png");
+                string path = Write("TestData/Dmf/TwoGroups.dmf", DMF);
+                MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false);
+
+                Assert.Equal(2, mesh.GroupsCount);
+                Assert.Equal(6, mesh.VerticesCount);
+                MeshGroup ground = Group(mesh, "Ground"), rock = Group(mesh, "Rock");
+                Assert.Equal(1, ground.FacesCount);
+                Assert.Equal(new Vector3(1, 0, 1), ground.GroupMinMax(0).Max);
+                Assert.Equal(new Vector3(3, 2, 0), rock.GroupMinMax(0).Max);
+                Assert.Equal("Rock01", rock.GetMaterials(0).diffuseTextureContent.name);
+            });
+        }
     }
 }

@@ -662,7 +662,6 @@ namespace FENREVIA.Content.Mesh
                                 ZVMESHGROUP[ZVCURMESHGROUP].Min = ZTMP2;
                                 ZVMESHGROUP[ZVCURMESHGROUP].Max = ZTMP2;
                             }
-                            else
                             {
                                 Helper.MinMax.GetMinMaxFromVec(ZTMP2,
                                 ZVMESHGROUP[ZVCURMESHGROUP].Min,
@@ -1634,7 +1633,6 @@ namespace FENREVIA.Content.Mesh
                                 ZVMESHGROUP[ZVCURMESHGROUP].Min = ZTMP2;
                                 ZVMESHGROUP[ZVCURMESHGROUP].Max = ZTMP2;
                             }
-                            else
                             {
                                 Helper.MinMax.GetMinMaxFromVec(ZTMP2, ZVMESHGROUP[ZVCURMESHGROUP].Min, ZVMESHGROUP[ZVCURMESHGROUP].Max, out ZVMESHGROUP[ZVCURMESHGROUP].Min, out ZVMESHGROUP[ZVCURMESHGROUP].Max);
                                 Helper.MinMax.GetMinMaxFromVec(ZTMP3, ZVMESHGROUP[ZVCURMESHGROUP].Min, ZVMESHGROUP[ZVCURMESHGROUP].Max, out ZVMESHGROUP[ZVCURMESHGROUP].Min, out ZVMESHGROUP[ZVCURMESHGROUP].Max);
