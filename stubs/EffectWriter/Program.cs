@@ -124,8 +124,8 @@ namespace EffectWriter
         public static void Main(string[] args)
         {
             string root = args.Length > 0 ? args[0] : "002_VELLETORNORRIRA/Content";
-            Write(Path.Combine(root, "System", "ShadowMapOnly.xnb"), ShadowMapOnly().ToXnb());
-            Write(Path.Combine(root, "System", "NormalShadowMaps2Lights.xnb"), NormalMaps(true).ToXnb());
+            Write(Path.Combine(root, "Content", "System", "ShadowMapOnly.xnb"), ShadowMapOnly().ToXnb());
+            Write(Path.Combine(root, "Content", "System", "NormalShadowMaps2Lights.xnb"), NormalMaps(true).ToXnb());
             Write(Path.Combine(root, "Content", "System", "NormalMaps.FxDX"), NormalMaps(false).ToMgfx());
             Write(Path.Combine(root, "Content", "System", "WaterShader.FxDX"), WaterShader().ToMgfx());
         }
