@@ -35,7 +35,7 @@ namespace EVLETIX.Net.Core
             }
             if (_connectThread != null)
             {
-                _connectThread.Abort();
+                _connectThread.Join(1000); // the client is aborting: the connect thread's loops end (Thread.Abort is not supported on .NET 10)
                 _connectThread = null;
             }
             _client = null;
@@ -142,7 +142,7 @@ namespace EVLETIX.Net.Core
                         }
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
                         _isConnecting = false;
-                        _connectThread.Abort();
+                        // the connect thread ends at the return below (Thread.Abort is not supported on .NET 10)
                         _connectThread = null;
                         return;
                     }
@@ -159,7 +159,7 @@ namespace EVLETIX.Net.Core
                         }
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
                         _isConnecting = false;
-                        _connectThread.Abort();
+                        // the connect thread ends at the return below (Thread.Abort is not supported on .NET 10)
                         _connectThread = null;
                         return;
                     }
@@ -181,7 +181,7 @@ namespace EVLETIX.Net.Core
                         }
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
                         _isConnecting = false;
-                        _connectThread.Abort();
+                        // the connect thread ends at the return below (Thread.Abort is not supported on .NET 10)
                         _connectThread = null;
                         return;
                     }                    
@@ -210,7 +210,7 @@ namespace EVLETIX.Net.Core
                     }
                     _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
                     _isConnecting = false;
-                    _connectThread.Abort();
+                    // the connect thread ends at the return below (Thread.Abort is not supported on .NET 10)
                     _connectThread = null;
                     return;
                 }
@@ -224,7 +224,7 @@ namespace EVLETIX.Net.Core
                         lo_sock_conn_arg.Dispose();
                         lo_sock_conn_arg = null;
                         _isConnecting = false;
-                        _connectThread.Abort();
+                        // the connect thread ends at the return below (Thread.Abort is not supported on .NET 10)
                         _connectThread = null;
                         return;
                     }
@@ -268,7 +268,7 @@ namespace EVLETIX.Net.Core
                     _client.ZU000000034.ZU000000104 = true;
                     try
                     {
-                        _client.ZU000000034.ZU000000176.Abort();
+                        _client.ZU000000034.ZU000000176.Join(1000); // stop flag set above: the receiver loop ends (Thread.Abort is not supported on .NET 10)
                         _client.ZU000000034.ZU000000176 = null;
                     }
                     catch

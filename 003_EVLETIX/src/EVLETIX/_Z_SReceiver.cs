@@ -48,7 +48,7 @@ namespace EVLETIX.Net.Core
             {
                 try
                 {
-                    receiveThread.Abort();
+                    isStopped = true; receiveThread.Join(1000); // the host is shutting down: the receive loop ends (Thread.Abort is not supported on .NET 10)
                     receiveThread = null;
                 }
                 catch
@@ -177,7 +177,7 @@ namespace EVLETIX.Net.Core
             //  If there are any buggy thread left , kill'em.
             if (receiveThread != null)
             {
-                receiveThread.Abort();
+                isStopped = true; receiveThread.Join(1000); isStopped = false; // ends the old receive loop (Thread.Abort is not supported on .NET 10)
                 receiveThread = null;
             }
 
@@ -277,7 +277,7 @@ namespace EVLETIX.Net.Core
                 block = null;
             }
 
-            receiveThread.Abort();
+            return; // the thread ends here (was receiveThread.Abort(), not supported on .NET 10)
         }
 
         /// <summary>
@@ -293,7 +293,7 @@ namespace EVLETIX.Net.Core
             //  If there are any buggy thread left , kill'em.
             if (receiveThread != null)
             {
-                receiveThread.Abort();
+                isStopped = true; receiveThread.Join(1000); isStopped = false; // ends the old receive loop (Thread.Abort is not supported on .NET 10)
                 receiveThread = null;
             }
 
@@ -384,7 +384,7 @@ namespace EVLETIX.Net.Core
                 readList = null;
             }
 
-            receiveThread.Abort();
+            return; // the thread ends here (was receiveThread.Abort(), not supported on .NET 10)
         }
 
         /// <summary>
@@ -399,7 +399,7 @@ namespace EVLETIX.Net.Core
             //  If there are any buggy thread left , kill'em.
             if (receiveThread != null)
             {
-                receiveThread.Abort();
+                isStopped = true; receiveThread.Join(1000); isStopped = false; // ends the old receive loop (Thread.Abort is not supported on .NET 10)
                 receiveThread = null;
             }
 
@@ -490,7 +490,7 @@ namespace EVLETIX.Net.Core
                 readList = null;
             }
 
-            receiveThread.Abort();
+            return; // the thread ends here (was receiveThread.Abort(), not supported on .NET 10)
         }
 
         /// <summary>
@@ -505,7 +505,7 @@ namespace EVLETIX.Net.Core
             //  If there are any buggy thread left , kill'em.
             if (receiveThread != null)
             {
-                receiveThread.Abort();
+                isStopped = true; receiveThread.Join(1000); isStopped = false; // ends the old receive loop (Thread.Abort is not supported on .NET 10)
                 receiveThread = null;
             }
 
@@ -653,7 +653,7 @@ namespace EVLETIX.Net.Core
                 }
             }
 
-            receiveThread.Abort();
+            return; // the thread ends here (was receiveThread.Abort(), not supported on .NET 10)
         }
 
         /// <summary>
@@ -668,7 +668,7 @@ namespace EVLETIX.Net.Core
             //  If there are any buggy thread left , kill'em.
             if (receiveThread != null)
             {
-                receiveThread.Abort();
+                isStopped = true; receiveThread.Join(1000); isStopped = false; // ends the old receive loop (Thread.Abort is not supported on .NET 10)
                 receiveThread = null;
             }
 
@@ -746,7 +746,7 @@ namespace EVLETIX.Net.Core
                 }
             }
 
-            receiveThread.Abort();
+            return; // the thread ends here (was receiveThread.Abort(), not supported on .NET 10)
         }
 
         /// <summary>
@@ -761,7 +761,7 @@ namespace EVLETIX.Net.Core
             //  If there are any buggy thread left , kill'em.
             if (receiveThread != null)
             {
-                receiveThread.Abort();
+                isStopped = true; receiveThread.Join(1000); isStopped = false; // ends the old receive loop (Thread.Abort is not supported on .NET 10)
                 receiveThread = null;
             }
 
@@ -856,7 +856,7 @@ namespace EVLETIX.Net.Core
                 }
             }
 
-            receiveThread.Abort();
+            return; // the thread ends here (was receiveThread.Abort(), not supported on .NET 10)
         }
         #endregion
 

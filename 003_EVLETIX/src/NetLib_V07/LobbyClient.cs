@@ -129,6 +129,7 @@ namespace EVLETIX.Net.Core
             this.m_boAborting = true; /// avoid re-entrancy issues while client is being destructed.
             this.m_ReceiverMngr.m_boIsReceiverThreadAlive = true; /// just to prevent thread wait issues (in the below code) in-case if a race occurs by disposing the client just after starting it.
             CommonHelper.DoBlockingDelay(1000);
+            if (this.m_boConnected) this.m_LobbyMngr.Disconnect(); /// close the connection while the managers it uses are still there
 
             #region === CLIENT SERVICE DESTROY ===
             {

@@ -109,7 +109,7 @@ namespace EVLETIX.Net.Core {
 			}
 
 			if (ZU000000526 != null) {
-				ZU000000526.Abort();
+				ZU000000526.Join(1000);	// listener stopped above: the acceptor thread's loop ends (Thread.Abort is not supported on .NET 10)
 				ZU000000526 = null;
 			}
 
@@ -305,7 +305,7 @@ namespace EVLETIX.Net.Core {
 					isFailing = false;
 				}
 			}//	Z-SECTION-END
-			ZU000000526.Abort();
+			return;	// the thread ends here (was ZU000000526.Abort(), not supported on .NET 10)
 		}//	Zs$ -> ZM000000127
 		#endregion
 
@@ -532,7 +532,7 @@ namespace EVLETIX.Net.Core {
 			if (ZU000000523 == EVLETIX.Net.Enum.SAcceptorMode.SyncThread) {
 				if (ZU000000526 != null) {
 					try {
-						ZU000000526.Abort();
+						if (ZU000000531 != null) ZU000000531.Stop();	// unblocks AcceptSocket so the thread's loop ends (was Thread.Abort, not supported on .NET 10)
 					} catch {
 						if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("W| AcceptorMngr.StopAccepting() | An error has occured while stoping and closing listener's thread!");
 						noerror = false;

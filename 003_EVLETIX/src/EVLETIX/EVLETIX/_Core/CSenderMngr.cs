@@ -566,7 +566,7 @@ namespace EVLETIX.Net.Core
 					{
 						if (!_client.ZU000000028.ZU000000129.SendAsync(_sendArgs))
 						{
-							p_ldt_hasError = true;
+							SendCompleted(_client.ZU000000028.ZU000000129, _sendArgs);	// completed at once: handle it now
 						}
 					}
 					catch

@@ -159,7 +159,7 @@ namespace EVLETIX.Net.Core
                     recvData = null;
                 }
             }
-            receiverThread.Abort();
+            return; // the thread ends here (was receiverThread.Abort(), not supported on .NET 10)
         }
 
         // returns true if an receiving is initiated
@@ -180,8 +180,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (!lobbyClient.ZU000000028.ZU000000129.ReceiveAsync(receiveArgs2))
                     {
-                        receiveArgs2.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted);
-                        bError = true;
+                        OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs2); // completed at once: handle it now
                     }
                 }
                 catch
@@ -200,8 +199,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (!lobbyClient.ZU000000028.ZU000000129.ReceiveAsync(receiveArgs1))
                     {
-                        receiveArgs1.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted);
-                        bError = true;
+                        OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs1); // completed at once: handle it now
                     }
                 }
                 catch

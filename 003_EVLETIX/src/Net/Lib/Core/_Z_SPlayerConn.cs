@@ -92,7 +92,7 @@ namespace EVLETIX.Net.Core
             {
                 try
                 {
-                    ReceiverThread.Abort();
+                    StopReceiving = true; // with the socket closed below, the receiver loop ends (Thread.Abort is not supported on .NET 10)
                     ReceiverThread = null;
                 }
                 catch { }
@@ -181,7 +181,7 @@ namespace EVLETIX.Net.Core
         {
             if (ReceiverThread != null)
             {
-                ReceiverThread.Abort();
+                StopReceiving = true; ReceiverThread.Join(1000); StopReceiving = false; // ends the old receiver loop (Thread.Abort is not supported on .NET 10)
                 ReceiverThread = null;
             }
             try
@@ -238,7 +238,7 @@ namespace EVLETIX.Net.Core
                 LastReadFailed = false;
                 packet = null;
             }
-            ReceiverThread.Abort();
+            return; // the thread ends here (was ReceiverThread.Abort(), not supported on .NET 10)
         }
         #endregion
 
@@ -332,7 +332,7 @@ namespace EVLETIX.Net.Core
             ReceiveArgs.UserToken = packet;
             try
             {
-                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) failed = true;
+                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) _Z_TcpAsyncOVERLAPPEDPerPlayerCB(TcpSocket, ReceiveArgs); // completed at once: handle it now
             }
             catch
             {
@@ -495,7 +495,7 @@ namespace EVLETIX.Net.Core
             ReceiveArgs.UserToken = packet;
             try
             {
-                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) failed = true;
+                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) _Z_AsyncRecieverPollSelectCompleted(TcpSocket, ReceiveArgs); // completed at once: handle it now
             }
             catch
             {

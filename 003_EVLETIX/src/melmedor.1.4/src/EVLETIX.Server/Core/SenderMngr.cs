@@ -405,7 +405,7 @@ namespace EVLETIX.Net.Core
                     //send overlapped...
                     player.ZU000000632.ZU000000646.Completed += new EventHandler<SocketAsyncEventArgs>(xplayer.ZU000000632._Z_OnSendOverLappedCompletion);
                     if (!xplayer.ZU000000632.ZU000000129.SendAsync(player.ZU000000632.ZU000000646))
-                        _withError = true;
+                        xplayer.ZU000000632._Z_OnSendOverLappedCompletion(xplayer.ZU000000632.ZU000000129, player.ZU000000632.ZU000000646); // completed at once: handle it now
                 }
                 catch { _withError = true; }
 
