@@ -51,7 +51,7 @@ namespace Tests.FENREVIA
             setting.preferredScreenHeight = 48;
             setting.clearScreenColor = Color.Black;
             JobFlow flow = new JobFlow { Job = job, AfterDraw = afterDraw };
-            using (GameDevice device = new GameDevice(flow, setting)) device.Run();
+            TestGame.Run(flow, setting);
             if (flow.Error != null) ExceptionDispatchInfo.Capture(flow.Error).Throw();
         }
 

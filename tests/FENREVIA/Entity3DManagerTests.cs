@@ -182,7 +182,7 @@ namespace Tests.FENREVIA
             DeviceSetting setting = new DeviceSetting(DevicePlatform.ZDEVICE_XNA);
             setting.preferredScreenWidth = 64; setting.preferredScreenHeight = 48; setting.clearScreenColor = Color.Black;
             QuadFlow flow = new QuadFlow();
-            using (GameDevice device = new GameDevice(flow, setting)) device.Run();
+            TestGame.Run(flow, setting);
 
             foreach (Vector2 c in flow.Corners)
                 Assert.Equal(Color.Blue, flow.Pixels[(int)c.Y * 64 + (int)c.X]);

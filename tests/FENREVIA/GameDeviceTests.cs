@@ -74,10 +74,7 @@ namespace Tests.FENREVIA
             setting.clearScreenColor = Color.Black;
             StepFlow flow = new StepFlow();
 
-            using (GameDevice device = new GameDevice(flow, setting))
-            {
-                device.Run();
-            }
+            TestGame.Run(flow, setting);
 
             Assert.Matches(new Regex(@"^Initialize BeginRun( (Update PostUpdate )+Draw3D PostDraw3D Draw2D PostDraw2D){3} EndRun$"), string.Join(" ", flow.Calls));
 
