@@ -157,7 +157,12 @@ namespace FENREVIA.Content.Texture
         internal UInt32 m_UID { get { return _uid; } set { _uid = value; } }
         internal UInt32 ZU000000020 { get { return _uid; } }
         internal String m_name { get { return _name; } set { _name = value; } }
-        internal TextureType textureType { get { return _textureType; } set { _textureType = value; } }
+        internal TextureType textureType
+        {
+            get { return _textureType; }
+            //  a plain Texture content keeps its images where GetTexture looks for them
+            set { _textureType = value; if (value == TextureType.Texture && _textures == null) { _textures = _texture2D; _texture2D = null; } }
+        }
         internal Boolean isAnimatable { get { return _isAnimated; } set { _isAnimated = value; } }
         internal Boolean ZU000000060 { get { return _isAnimated; } }
         internal Boolean isBytesData = false;
