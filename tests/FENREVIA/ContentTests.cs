@@ -173,6 +173,9 @@ namespace Tests.FENREVIA
                 Assert.Equal(new Vector3(2, 1, -0.01f), rock.GroupMinMax(0).Min);
                 Assert.Equal(new Vector3(3, 2, 0.01f), rock.GroupMinMax(0).Max);
 
+                MeshContent again = d.Content.MeshContentMngr.Load(MeshFileFormat.Xnb, path, VertexType.PNT);
+                Assert.Same(rock.GetMaterials(0).diffuseTextureContent, Group(again, "Rock").GetMaterials(0).diffuseTextureContent);
+
                 Exception missing = Assert.Throws<Exception>(() => d.Content.MeshContentMngr.Load(MeshFileFormat.Xnb, "TestData/Mesh/None.xnb", VertexType.PNT));
                 Assert.StartsWith("Unable to load XNB model or file does not exist |", missing.Message);
             });

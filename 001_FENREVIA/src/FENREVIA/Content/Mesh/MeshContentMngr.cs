@@ -8,6 +8,7 @@ namespace FENREVIA.Content.Mesh
     {
         internal Dictionary<UInt32, MeshContent> _contents;
         internal UInt32 _UIDCtr;
+        internal Microsoft.Xna.Framework.Content.ContentManager _xnbContent;   // compiled models, by file path
 
         internal MeshContentMngr()
         {
@@ -20,6 +21,7 @@ namespace FENREVIA.Content.Mesh
         {
             Clear();
             _contents = null;
+            if (_xnbContent != null) { _xnbContent.Dispose(); _xnbContent = null; }
         }
 
         public MeshContent Load(MeshFileFormat fileFormat, string meshFilePath, VertexType vertexType)
@@ -52,7 +54,9 @@ namespace FENREVIA.Content.Mesh
             {
                 case MeshFileFormat.Xnb:
                     mc.builtType = MeshSourceFileBuild.Compiled;
-                    XnbMeshLoader.Load(mc, meshFilePath, vertexType);
+                    //  one ContentManager for every model: a model loaded again gets the same textures, so the same texture contents and names
+                    if (_xnbContent == null) _xnbContent = new Microsoft.Xna.Framework.Content.ContentManager(ZGLOBAL._GCONTENT.ServiceProvider, "");
+                    XnbMeshLoader.Load(mc, meshFilePath, vertexType, _xnbContent);
                     break;
                 case MeshFileFormat.MS3D:
                     mc.fileFormat = MeshSourceFileFormat.MS3D;

@@ -15,14 +15,13 @@ namespace FENREVIA.Content.Mesh
     /// </summary>
     internal static class XnbMeshLoader
     {
-        internal static void Load(MeshContent meshContent, string filePath, VertexType vertexType)
+        internal static void Load(MeshContent meshContent, string filePath, VertexType vertexType, ContentManager content)
         {
             string assetName = filePath.EndsWith(".xnb", StringComparison.OrdinalIgnoreCase) ? filePath.Substring(0, filePath.Length - 4) : filePath;
 
             Model model = null;
             try
             {
-                ContentManager content = new ContentManager(ZGLOBAL._GCONTENT.ServiceProvider, "");
                 model = content.Load<Model>(assetName);
             }
             catch (Exception e)
