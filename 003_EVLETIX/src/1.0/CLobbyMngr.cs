@@ -192,7 +192,7 @@ namespace EVLETIX.Net.Core
                 lo_sock_conn_arg.Completed += new EventHandler<SocketAsyncEventArgs>(OnConnectCompleted);
                 try
                 {
-                    _client.ZU000000028.ZU000000129.ConnectAsync(lo_sock_conn_arg);
+                    if (!_client.ZU000000028.ZU000000129.ConnectAsync(lo_sock_conn_arg)) OnConnectCompleted(_client.ZU000000028.ZU000000129, lo_sock_conn_arg); // completed at once: handle it now
                 }
                 catch
                 {

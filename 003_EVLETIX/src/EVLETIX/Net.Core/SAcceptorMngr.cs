@@ -148,7 +148,7 @@ namespace EVLETIX.Net.Core {
 				ZU000000522.SetBuffer(zBuffer, 0, zBuffer.Length);
 				ZU000000522.Completed += new EventHandler<SocketAsyncEventArgs>(ZM000000123);
 
-				ZU000000531.Server.AcceptAsync(ZU000000522);
+				if (!ZU000000531.Server.AcceptAsync(ZU000000522)) ZM000000123(ZU000000531, ZU000000522);	// completed at once: handle it now
 			} catch {
 				hasFailed = true;
 			}

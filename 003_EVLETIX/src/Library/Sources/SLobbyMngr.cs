@@ -76,6 +76,41 @@ namespace EVLETIX.Net.Core
             return false;
         }
 
+        // THE SERVER USER ANSWERS A LOG-IN REQUEST (SYSTEM MESSAGE 3, SSysCommand.LOBBYMNGR_PLAYER_REQUEST_CONNECTION):
+        // THE PLAYER IS ACCEPTED FOR LOBBYING OR DENIED (AND SCHEDULED FOR REMOVAL)
+        public bool AcceptPlayer(uint playerUID, AcceptOption acceptOption)
+        {
+            SLobbyPlayer player = this._Z_SGetPlayer(playerUID);
+            if (player == null || player.ZU000000098.ZU000000588 || player.OnLoginReq == 0)
+            {
+                if (this.lobbyServer.ZU000000030.ZU000000027)
+                    this.lobbyServer.ZU000000030.InsertMessage("W| LobbyMngr.AcceptPlayer() | Not accepting | Player not found, removed or not requesting to log in | PUID = " + playerUID.ToString());
+                return false;
+            }
+
+            player.LogRetriesCounter = (acceptOption == AcceptOption.Accept) ? 1 : 2; // [NOTE] CLOG RESPONSE: 1 ACCEPTED, 2 DENIED
+            byte[] reply = System.Text.Encoding.UTF8.GetBytes(("[BEGCLOG|" + player.OnLoginReq.ToString() + "|" + player.LogRetriesCounter.ToString() + "|" + this.lobbyServer.ServerName + "|CLOGEND]").ToCharArray());
+            lock (player.SyncSendBuffer)
+            {
+                player.SendBuffer.Enqueue(reply);
+            }
+
+            if (acceptOption == AcceptOption.Accept)
+            {
+                player.ZU000000098.ZU000000603 = true;
+                player.ZU000000098._Z_ReCreateMirrorStatus();
+            }
+            else
+            {
+                player.ZU000000098.ZU000000588 = true;
+                player.ZU000000098.ZU000000634 = Environment.TickCount + this.lobbyServer.ZU000000427.ZU000000552 + 300;
+            }
+
+            if (this.lobbyServer.ZU000000030.ZU000000027)
+                this.lobbyServer.ZU000000030.InsertMessage("M| LobbyMngr.AcceptPlayer() | Player " + (acceptOption == AcceptOption.Accept ? "ACCEPTED" : "DENIED") + " for lobbying | Player = " + playerUID.ToString() + ":" + player.ZU000000098.ZU000000177);
+            return true;
+        }
+
         //// INTERNAL METHODS
 
         internal SLobbyPlayer _Z_SGetPlayer(uint playerUID)

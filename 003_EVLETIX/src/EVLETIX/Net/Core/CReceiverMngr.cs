@@ -180,7 +180,8 @@ namespace EVLETIX.Net.Core
                 {
                     if (!lobbyClient.ZU000000028.ZU000000129.ReceiveAsync(receiveArgs2))
                     {
-                        OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs2); // completed at once: handle it now
+                        if (receiveArgs2.BytesTransferred > 0) OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs2); // completed at once with data: handle it now
+                        else { receiveArgs2.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted); bError = true; }
                     }
                 }
                 catch
@@ -199,7 +200,8 @@ namespace EVLETIX.Net.Core
                 {
                     if (!lobbyClient.ZU000000028.ZU000000129.ReceiveAsync(receiveArgs1))
                     {
-                        OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs1); // completed at once: handle it now
+                        if (receiveArgs1.BytesTransferred > 0) OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs1); // completed at once with data: handle it now
+                        else { receiveArgs1.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted); bError = true; }
                     }
                 }
                 catch

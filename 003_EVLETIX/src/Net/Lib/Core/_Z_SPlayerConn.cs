@@ -332,7 +332,7 @@ namespace EVLETIX.Net.Core
             ReceiveArgs.UserToken = packet;
             try
             {
-                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) _Z_TcpAsyncOVERLAPPEDPerPlayerCB(TcpSocket, ReceiveArgs); // completed at once: handle it now
+                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) { if (ReceiveArgs.BytesTransferred > 0) _Z_TcpAsyncOVERLAPPEDPerPlayerCB(TcpSocket, ReceiveArgs); else failed = true; } // completed at once: handle data now
             }
             catch
             {
@@ -495,7 +495,7 @@ namespace EVLETIX.Net.Core
             ReceiveArgs.UserToken = packet;
             try
             {
-                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) _Z_AsyncRecieverPollSelectCompleted(TcpSocket, ReceiveArgs); // completed at once: handle it now
+                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) { if (ReceiveArgs.BytesTransferred > 0) _Z_AsyncRecieverPollSelectCompleted(TcpSocket, ReceiveArgs); else failed = true; } // completed at once: handle data now
             }
             catch
             {
