@@ -1,0 +1,72 @@
+using System;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using EVLETIX.Net.Core;
+using EVLETIX.Net.Enum;
+using Xunit;
+
+namespace Tests.EVLETIX
+{
+    [Collection("EVLETIX network")]
+    public class ServerTests
+    {
+        internal static LobbyServer Started(int port)
+        {
+            SNetSetting setting = new SNetSetting();
+            setting.SetDefault();
+            LobbyServer server = new LobbyServer(setting);
+            ServerConfig config = new ServerConfig();
+            config.SetDefault();
+            config.IPAddress = "127.0.0.1";
+            config.ListenerPortIsFixed = true;
+            config.ListenerPortStarting = port;
+            if (!server.StartLobbyService(config)) return server;
+            Assert.True(server.AcceptorMngr.StartAccepting(8));
+            return server;
+        }
+
+        internal static bool Pump(Func<bool> done, params Action[] updates)
+        {
+            int end = Environment.TickCount + 10000;
+            while (!done() && Environment.TickCount < end)
+            {
+                foreach (Action update in updates) update();
+                Thread.Sleep(10);
+            }
+            return done();
+        }
+
+        [Fact]
+        public void ServerAcceptsAConnectionIntoItsPlayerTable()
+        {
+            LobbyServer server = Started(0);
+            Assert.True(server.IsLobbyServicing);
+            int port = server.AcceptorMngr.PortUsed();
+            Assert.NotEqual(0, port);
+            using (TcpClient peer = new TcpClient())
+            {
+                peer.Connect(IPAddress.Loopback, port);
+                Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 1, server.Update));
+                Assert.Equal(1u, server.LobbyMngr.GetPlayer(0).PlayerUID);
+            }
+            server.StopLobbyService();
+        }
+
+        [Fact]
+        public void SecondServerOnTheSamePortFailsAndStopFreesThePort()
+        {
+            LobbyServer first = Started(0);
+            int port = first.AcceptorMngr.PortUsed();
+            LobbyServer second = Started(port);
+            Assert.False(second.IsLobbyServicing);
+            Assert.Contains(second.LoggerMngr.GetClearLogger(), s => s.Contains("Unable to bind the listener"));
+            second.StopLobbyService();
+
+            first.StopLobbyService();
+            TcpListener again = new TcpListener(IPAddress.Loopback, port);
+            again.Start();
+            again.Stop();
+        }
+    }
+}
