@@ -364,7 +364,7 @@ namespace EVLETIX.Net.Core
                 {
                     _client.ZU000000030.InsertMessage("E|CLIENT|LobbyMngr.Connect() |OnConnectCompleted | " + e.SocketError.ToString());
                 }
-                if (e.SocketError.ToString() == "AddressAlreadyInUse")
+                if (e.SocketError.ToString() == "AddressAlreadyInUse" || e.SocketError == SocketError.AddressNotAvailable) // Linux reports the local port clash as AddressNotAvailable
                 {
                     _client.ZU000000107 = true;
                 }

@@ -77,7 +77,7 @@ namespace EVLETIX.Net.Core
         }
 
         // THE SERVER USER ANSWERS A LOG-IN REQUEST (SYSTEM MESSAGE 3, SSysCommand.LOBBYMNGR_PLAYER_REQUEST_CONNECTION):
-        // THE PLAYER IS ACCEPTED FOR LOBBYING OR DENIED (AND SCHEDULED FOR REMOVAL)
+        // THE PLAYER IS ACCEPTED FOR LOBBYING OR DENIED (A DENIED PLAYER STAYS OUT OF THE LISTS)
         public bool AcceptPlayer(uint playerUID, AcceptOption acceptOption)
         {
             SLobbyPlayer player = this._Z_SGetPlayer(playerUID);
@@ -99,11 +99,6 @@ namespace EVLETIX.Net.Core
             {
                 player.ZU000000098.ZU000000603 = true;
                 player.ZU000000098._Z_ReCreateMirrorStatus();
-            }
-            else
-            {
-                player.ZU000000098.ZU000000588 = true;
-                player.ZU000000098.ZU000000634 = Environment.TickCount + this.lobbyServer.ZU000000427.ZU000000552 + 300;
             }
 
             if (this.lobbyServer.ZU000000030.ZU000000027)

@@ -228,6 +228,7 @@ namespace EVLETIX.Net.Core
 
         private void OnReceiveCompleted(object sender, SocketAsyncEventArgs e)
         {
+            if (isAborted) { e.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted); return; } // receiver stopped (disconnect/dispose): the pending receive just ends
             if (e.SocketError != SocketError.Success)
             {
                 if (lobbyClient.ZU000000030.ZU000000027)

@@ -62,7 +62,13 @@ namespace EVLETIX.Net.Core
 		internal int ZU000000133 { get { return this.ActiveCount; } set { this.ActiveCount = value; } }
 		internal int ZU000000363 { get { return this.Sequence; } set { this.Sequence = value; } }
 		internal void ZM000000001() { this.Release(); }
-		internal void ZM000000014(bool first, ZC000000014[] packets) { this.Add(first, packets); }
+		// Each queue keeps its own sent flags: the same segments may be queued for several players
+		internal void ZM000000014(bool first, ZC000000014[] packets)
+		{
+			ZC000000014[] own = new ZC000000014[packets.Length];
+			for (int i = 0; i < packets.Length; i++) own[i] = new ZC000000014 { Data = packets[i].Data };
+			this.Add(first, own);
+		}
 		internal void ZM000000089() { this.Reorder(); }
 		internal void ZM000000090(ZC000000018 slot) { this.Recycle(slot); }
 

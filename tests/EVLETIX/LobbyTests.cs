@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using EVLETIX.Net.Core;
+using EVLETIX.Net.Enum;
+using Xunit;
+
+namespace Tests.EVLETIX
+{
+    // A server and its clients on 127.0.0.1, run frame by frame
+    internal sealed class Lobby : IDisposable
+    {
+        internal LobbyServer Server = ServerTests.Started(0);
+        internal List<LobbyClient> Clients = new List<LobbyClient>();
+        internal List<Message> ServerRead = new List<Message>();
+        internal Dictionary<LobbyClient, List<Message>> ClientRead = new Dictionary<LobbyClient, List<Message>>();
+        internal AcceptOption LoginAnswer = AcceptOption.Accept;
+
+        internal LobbyClient Join(string name)
+        {
+            LobbyClient c = ClientTests.StartedClient();
+            Clients.Add(c);
+            ClientRead[c] = new List<Message>();
+            c.LobbyMngr.Connect(ClientTests.To(Server.AcceptorMngr.PortUsed(), name));
+            Pump(() => c.LobbyMngr.ConnectionResult() != CConnectResult.ESTABLISHING_CONNECTION);
+            return c;
+        }
+
+        internal void Frame()
+        {
+            Server.Update();
+            while (Server.MessageMngr.MessageIsAvailable())
+            {
+                Message m = Server.MessageMngr.ReadMessage();
+                if (m.MessageType == MessageType.SYSDATA && m.Command == 3)
+                    Server.LobbyMngr.AcceptPlayer(((SysData)m.DATA).PlayerUID, LoginAnswer);
+                ServerRead.Add(m);
+            }
+            foreach (LobbyClient c in Clients)
+            {
+                c.Update();
+                while (c.MessageMngr.MessageIsAvailable()) ClientRead[c].Add(c.MessageMngr.ReadMessage());
+            }
+        }
+
+        internal bool Pump(Func<bool> done)
+        {
+            return ServerTests.Pump(done, Frame);
+        }
+
+        public void Dispose()
+        {
+            foreach (LobbyClient c in Clients) c.StopClientService();
+            Server.StopLobbyService();
+        }
+    }
+
+    [Collection("EVLETIX network")]
+    public class LobbyTests
+    {
+        [Fact]
+        public void ClientLogsInAndTheServerListsIt()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann");
+                Assert.Equal(CConnectResult.SUCCESS_CONNECTED_AND_ACCEPTED_FOR_LOBBYING, ann.LobbyMngr.ConnectionResult());
+                Assert.True(ann.LobbyMngr.IsConnected);
+                Assert.NotEqual(0u, ann.ME.PlayerUID);
+                SPlayer listed = lobby.Server.LobbyMngr.GetPlayer(0);
+                Assert.Equal(ann.ME.PlayerUID, listed.PlayerUID);
+                Assert.Equal("Ann", listed.PlayerName);
+                Assert.True(listed.IsReadyForLobbying);
+            }
+        }
+
+        [Fact]
+        public void DeniedLogInIsRefused()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                lobby.LoginAnswer = AcceptOption.Denied;
+                LobbyClient bob = lobby.Join("Bob");
+                Assert.Equal(CConnectResult.FAILED_ACCESS_DENIED, bob.LobbyMngr.ConnectionResult());
+            }
+        }
+    
+        static Message Read(List<Message> read, MessageType type)
+        {
+            return read.Find(m => m.MessageType == type);
+        }
+
+        [Fact]
+        public void ClientSendsEachKindToTheServer()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann");
+                TextDataWriter text = new TextDataWriter { TEXTDATA = "hi", Tag = "t" };
+                BytesDataWriter bytes = new BytesDataWriter { BYTESDATA = new byte[] { 1, 2, 3 } };
+                ObjectDataWriter obj = new ObjectDataWriter { OBJECT = new Payload { Score = 5, Name = "p" } };
+                MetaDataWriter meta = new MetaDataWriter();
+                meta.BeginWriteData();
+                meta.WriteData(42);
+                meta.WriteData("north");
+                meta.EndWriteData();
+                Assert.True(ann.SenderMngr.SendTextData(text));
+                Assert.True(ann.SenderMngr.SendBytesData(bytes));
+                Assert.True(ann.SenderMngr.SendObjectData(obj));
+                Assert.True(ann.SenderMngr.SendMetaData(meta));
+                Assert.True(lobby.Pump(() => lobby.ServerRead.FindAll(m => m.MessageType != MessageType.SYSDATA).Count == 4));
+
+                Message m1 = Read(lobby.ServerRead, MessageType.TEXTDATA);
+                Assert.Equal("hi", m1.DATA);
+                Assert.Equal("t", m1.Tag);
+                Assert.Equal("Ann", m1.SenderName);
+                Assert.Equal(ann.ME.PlayerUID, m1.SenderUID);
+                Assert.Equal(new byte[] { 1, 2, 3 }, Read(lobby.ServerRead, MessageType.BYTESDATA).DATA);
+                Assert.Equal(5, ((Payload)Read(lobby.ServerRead, MessageType.OBJDATA).DATA).Score);
+                CMetaData data = (CMetaData)Read(lobby.ServerRead, MessageType.CMETADATA).DATA;
+                int number; string word;
+                data.BeginReadData();
+                data.ReadData(out number);
+                data.ReadData(out word);
+                Assert.True(data.EndReadData());
+                Assert.Equal(42, number);
+                Assert.Equal("north", word);
+            }
+        }
+
+        [Fact]
+        public void ServerSendsToOneSeveralOrAllButOne()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob"), cid = lobby.Join("Cid");
+                SSenderMngr send = lobby.Server.SenderMngr;
+                Assert.True(send.SendTextData(new TextDataWriter { TEXTDATA = "one" }, bob.ME.PlayerUID));
+                Assert.True(send.SendTextData(new TextDataWriter { TEXTDATA = "several" }, SendFilter.OnLobby, 0, new[] { ann.ME.PlayerUID, cid.ME.PlayerUID }, false));
+                Assert.True(send.SendTextData(new TextDataWriter { TEXTDATA = "but" }, SendFilter.OnLobby, 0, new[] { ann.ME.PlayerUID }, true));
+                Func<LobbyClient, string> texts = c => string.Join(",", lobby.ClientRead[c].FindAll(m => m.MessageType == MessageType.TEXTDATA).ConvertAll(m => (string)m.DATA));
+                Assert.True(lobby.Pump(() => texts(ann) == "several" && texts(bob) == "one,but" && texts(cid) == "several,but"), texts(ann) + "|" + texts(bob) + "|" + texts(cid));
+            }
+        }
+    }
+}
