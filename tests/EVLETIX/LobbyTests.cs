@@ -32,8 +32,15 @@ namespace Tests.EVLETIX
             while (Server.MessageMngr.MessageIsAvailable())
             {
                 Message m = Server.MessageMngr.ReadMessage();
+                SysData d = m.DATA as SysData;
                 if (m.MessageType == MessageType.SYSDATA && m.Command == 3)
-                    Server.LobbyMngr.AcceptPlayer(((SysData)m.DATA).PlayerUID, LoginAnswer);
+                    Server.LobbyMngr.AcceptPlayer(d.PlayerUID, LoginAnswer);
+                foreach (SGame game in Server.GAMES)
+                {
+                    if (m.MessageType != MessageType.SYSDATA || game.GameUID != d.GameUID) continue;
+                    if (m.Command == 31) game.AcceptPlayer(d.PlayerUID, (uint)d.GameTag, AcceptOption.Accept);
+                    if (m.Command == 34) game.RemovePlayerByRequest(d.PlayerUID, (uint)d.GameTag, AcceptOption.Accept);
+                }
                 ServerRead.Add(m);
             }
             foreach (LobbyClient c in Clients)
@@ -141,6 +148,39 @@ namespace Tests.EVLETIX
                 Func<LobbyClient, string> texts = c => string.Join(",", lobby.ClientRead[c].FindAll(m => m.MessageType == MessageType.TEXTDATA).ConvertAll(m => (string)m.DATA));
                 Assert.True(lobby.Pump(() => texts(ann) == "several" && texts(bob) == "one,but" && texts(cid) == "several,but"), texts(ann) + "|" + texts(bob) + "|" + texts(cid));
             }
+        }
+    
+        [Fact]
+        public void JoinAndLeaveAGame()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann");
+                SGame game = lobby.Server.GAMES[0];
+                Assert.Equal(CJoinGameResult.RESPONSE_SERVER_DENIED_JOIN, Background(lobby, () => ann.GameMngr.Join(99)));
+                Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => ann.GameMngr.Join(game.GameUID)));
+                Assert.True(ann.GameMngr.IsJoined);
+                Assert.Equal(1, game.PlayersCount);
+                Assert.Equal(ann.ME.PlayerUID, game.GetPlayer(0).PlayerUID);
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.GameMngr.PlayerList.SetPlayerListAutoUpdate(true)));
+                Assert.True(lobby.Pump(() => ann.GameMngr.PlayerList.PlayersCount == 1));
+                Assert.Equal(ann.ME.PlayerUID, ann.GameMngr.PlayerList.GetPlayer(0).PlayerUID);
+                Assert.Equal(CLeaveGameResult.RESPONSE_LEAVE_SUCCESS, Background(lobby, () => ann.GameMngr.Leave()));
+                Assert.Equal(0, game.PlayersCount);
+                Assert.False(ann.GameMngr.IsJoined);
+            }
+        }
+
+        // A blocking client request runs on its own thread while the lobby keeps running frames
+        internal static T Background<T>(Lobby lobby, Func<T> request)
+        {
+            T result = default(T);
+            bool done = false;
+            Thread t = new Thread(() => { result = request(); done = true; });
+            t.Start();
+            lobby.Pump(() => done);
+            t.Join(10000);
+            return result;
         }
     }
 }

@@ -132,11 +132,11 @@ namespace EVLETIX.Net.Core
         internal int RluOnReqStateCtr { get { return this.ZU000000679; } set { this.ZU000000679 = value; } }
         internal int TempRluSessionActionReqNo { get { return this.ZU000000680; } set { this.ZU000000680 = value; } }
         internal int RluChgSessionPlayerListMsgRetry { get { return this.ZU000000681; } set { this.ZU000000681 = value; } }
-        internal int mReqGameJoinTick { get { return this.ZU000000682; } set { this.ZU000000682 = value; } }
-        internal UInt32 mGameJoinTicketNo { get { return this.ZU000000590; } set { this.ZU000000590 = value; } }
-        internal int mLobbyGameAcceptStatus { get { return this.ZU000000683; } set { this.ZU000000683 = value; } }
-        internal int mGameLPReqStatus { get { return this.ZU000000684; } set { this.ZU000000684 = value; } }
-        internal int mGameLeaveReqTick { get { return this.ZU000000685; } set { this.ZU000000685 = value; } }
+        internal int mReqGameJoinTick { get { return this.ZU000000589; } set { this.ZU000000589 = value; } }
+        internal UInt32 mGameJoinTicketNo { get { return (UInt32)this.ZU000000602; } set { this.ZU000000602 = (int)value; } }
+        internal int mLobbyGameAcceptStatus { get { return this.ZU000000591; } set { this.ZU000000591 = value; } }
+        internal int mGameLPReqStatus { get { return this.ZU000000668; } set { this.ZU000000668 = value; } }
+        internal int mGameLeaveReqTick { get { return this.ZU000000601; } set { this.ZU000000601 = value; } }
 
         //// CONSTRUCTOR
 
