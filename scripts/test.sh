@@ -5,6 +5,7 @@ cd "$(dirname "$0")/.."
 bash scripts/install-deps.sh
 dotnet build 001_FENREVIA/FENREVIA.csproj
 dotnet build 003_EVLETIX/EVLETIX.csproj
+dotnet build 002_VELLETORNORRIRA/VELLETORNORRIRA.csproj
 log=$(mktemp)
 set +e
 ALSOFT_DRIVERS=null xvfb-run -a dotnet test tests/Tests.csproj --logger "console;verbosity=normal" 2>&1 | tee "$log"

@@ -1479,7 +1479,7 @@ namespace ZGDKWIN
             ecom.sizeStart = 2f;
             ecom.sizeEnd = 0.8f;
             ecom.colorStart = Color.WhiteSmoke;
-            ecom.colorEnd = Color.TransparentBlack;
+            ecom.colorEnd = Color.Transparent;
             ecom.particleLifeMS = 2000;
             ecom.spreadRadius = 0.2f;
             ecom.speedStart = 0.001f;

@@ -5,7 +5,11 @@ namespace FENREVIA.D3D.Entity
     {
         Exclusive = 0,          //Ignores entity property EntityEffectType
         BeforeDefaultEffect,
-        AfterDefaultEffect
+        AfterDefaultEffect,
+        // names the game uses
+        PURE_EFFECT = Exclusive,
+        NORMAL_RENDER = Exclusive,
+        UseCompleteCustomEffect = Exclusive
     }
 
     public enum EntityType
@@ -42,6 +46,8 @@ namespace FENREVIA.D3D.Entity
         EntityYAxisAscending,
         EntityYAxisDescending,
         EntityZAxisAscending,
-        EntityZAxisDescending
+        EntityZAxisDescending,
+        // name the game uses
+        AutoSort = DistanceToCamera
     }
 }

@@ -773,7 +773,7 @@ public class Level2 : BaseGameLevel
             emitter.sizeStart = 2.0f;
             emitter.sizeEnd = 0.8f;
         emitter.colorStart = Color.WhiteSmoke;
-        emitter.colorEnd = Color.TransparentBlack;
+        emitter.colorEnd = Color.Transparent;
         emitter.particleLifeMS = 2000;
         emitter.spreadRadius = 0.2f;
         emitter.speedStart = 0.001f;

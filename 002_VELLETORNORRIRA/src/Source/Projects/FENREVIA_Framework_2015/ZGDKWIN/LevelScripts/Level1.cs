@@ -391,7 +391,7 @@ namespace ZGDKWIN
                 objEmitter.sizeStart              = 2f;
                 objEmitter.sizeEnd                = 0.8f;
                 objEmitter.colorStart             = Color.WhiteSmoke;
-                objEmitter.colorEnd               = Color.TransparentBlack;
+                objEmitter.colorEnd               = Color.Transparent;
                 objEmitter.particleLifeMS         = 2000;
                 objEmitter.spreadRadius           = 0.2f;
                 objEmitter.speedStart             = 0.001f;
