@@ -40,6 +40,11 @@ namespace Tests.EVLETIX
                     if (m.MessageType != MessageType.SYSDATA || game.GameUID != d.GameUID) continue;
                     if (m.Command == 31) game.AcceptPlayer(d.PlayerUID, (uint)d.GameTag, AcceptOption.Accept);
                     if (m.Command == 34) game.RemovePlayerByRequest(d.PlayerUID, (uint)d.GameTag, AcceptOption.Accept);
+                    if (m.Command == 51) game.SessionMngr.CreateSession(d.PlayerUID, AcceptOption.Accept);
+                    if (m.Command == 53) game.SessionMngr.StartSession(d.SessionUID, d.PlayerUID, AcceptOption.Accept);
+                    SGameSession session = game.SessionMngr.GetSession(d.SessionUID);
+                    if (m.Command == 73 && session != null) session.AcceptPlayer(d.PlayerUID, (uint)d.GameTag, AcceptOption.Accept);
+                    if (m.Command == 76 && session != null) session.RemovePlayerByRequest(d.PlayerUID, (uint)d.GameTag, AcceptOption.Accept);
                 }
                 ServerRead.Add(m);
             }
@@ -181,6 +186,36 @@ namespace Tests.EVLETIX
             lobby.Pump(() => done);
             t.Join(10000);
             return result;
+        }
+    
+        [Fact]
+        public void SessionsCreateJoinReadyStartKickClose()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                SGame game = lobby.Server.GAMES[0];
+                Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => ann.GameMngr.Join(game.GameUID)));
+                Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => bob.GameMngr.Join(game.GameUID)));
+                Assert.Equal(CJoinSessionResult.CJOSD_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(77)));
+
+                CSessionCfg cfg = new CSessionCfg { MaxPlayer = 4, Remarks = "r" };
+                Assert.Equal(CCreateSessionResult.CCNSQ_RECEIVED, Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(cfg)));
+                SGameSession session = game.SessionMngr.GetSession(0);
+                Assert.NotNull(session.GetPlayer(ann.ME.PlayerUID));
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
+                Assert.Equal(2, session.ZU000000318);
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.SessionMngr.SetReadyToPlay(true)));
+                Assert.True(lobby.Pump(() => session.GetPlayer(bob.ME.PlayerUID).IsReadyToPlay));
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.SessionMngr.CreatorMngr.StartSession()));
+                Assert.True(session.ZU000000312);
+
+                Assert.True(session.RemovePlayerByKicking(bob.ME.PlayerUID, bob.SessionMngr.SESSIONTICKETNO, false));
+                Assert.True(lobby.Pump(() => lobby.ClientRead[bob].Exists(m => m.MessageType == MessageType.SYSDATA)), "kicked player told");
+                Assert.Equal(1, session.ZU000000318);
+                Assert.True(game.SessionMngr.CloseSession(session.ZU000000179));
+                Assert.Null(game.SessionMngr.GetSession(0));
+            }
         }
     }
 }

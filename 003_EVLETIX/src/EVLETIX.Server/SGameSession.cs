@@ -176,9 +176,9 @@ namespace EVLETIX.Net.Core
                 // Prepare player last request data
                 //
                 SLPlayer.ZU000000615 = 1;
-                data = "[BEGCCNS|" + SLPlayer.ZU000000616.ToString() + "|"
-                    + CrntSessionUID.ToString() + "|" + ticketNo.ToString()
-                    + "|1|CCNSEND]";
+                data = "[BEGCJOS|" + SLPlayer.ZU000000616.ToString() + "|1|"
+                    + ticketNo.ToString()
+                    + "|CJOSEND]"; // the join reply the client reads: seq|response|ticket
                 bytes = System.Text.Encoding.UTF8.GetBytes(data.ToCharArray());
                 lock (SLPlayer.ZU000000592)
                 {
@@ -204,8 +204,8 @@ namespace EVLETIX.Net.Core
             // Prepare player last request data
             //
             SLPlayer.ZU000000615 = 2;
-            data = "[BEGCJGS|" + SLPlayer.ZU000000616.ToString() + "|"
-                + ticketNo.ToString() + "|2|CJGSSEND]";
+            data = "[BEGCJOS|" + SLPlayer.ZU000000616.ToString() + "|2|"
+                + ticketNo.ToString() + "|CJOSEND]";
             bytes = System.Text.Encoding.UTF8.GetBytes(data.ToCharArray());
             lock (SLPlayer.ZU000000592)
             {

@@ -581,6 +581,7 @@ namespace EVLETIX.Net.Core
             Message pMessage = null;
 
             var currentTick = System.Environment.TickCount;
+            var resendTick = currentTick + 1000;
             for (var cur = currentTick; (cur - currentTick) < m_Setting.m_nCriticalSendMaxWait; cur = System.Environment.TickCount)
             {
                 if (m_boDisposed || m_boAborting)
@@ -589,6 +590,7 @@ namespace EVLETIX.Net.Core
                     return null;
                 }
 
+                if (cur > resendTick) { resendTick = cur + 1000; this.m_SenderMngr._pushData_(data, data.Length, true); } /// sent again each second until answered: the server answers a repeated request with its last reply
                 m_ReceiverMngr.m_ThreadMain(); /// since send task already performed above (_pushData_()), recv can run even on the same thread
 
                 while (this.m_Messenger.m_MessageMngr.m_pendingList.CopyOut())

@@ -125,7 +125,7 @@ namespace EVLETIX.Net.Core
         internal int SendGameJoinRetriesCtr { get { return this.ZU000000602; } set { this.ZU000000602 = value; } }
         internal int OnGameLeaveReq { get { return this.ZU000000601; } set { this.ZU000000601 = value; } }
         internal int TempGameExitTicketNo { get { return this.ZU000000668; } set { this.ZU000000668 = value; } }
-        internal int SendGameCreateRetriesCtr { get { return this.ZU000000669; } set { this.ZU000000669 = value; } }
+        internal UInt32 SendGameCreateRetriesCtr { get { return this.ZU000000667; } set { this.ZU000000667 = value; } }
         internal int OnReadyMessReq { get { return this.ZU000000671; } set { this.ZU000000671 = value; } }
         internal int TempGameReadyStatus { get { return this.ZU000000672; } set { this.ZU000000672 = value; } }
         internal int TempRluActionReqNo { get { return this.ZU000000678; } set { this.ZU000000678 = value; } }

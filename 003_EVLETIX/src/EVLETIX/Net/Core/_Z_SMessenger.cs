@@ -1570,7 +1570,7 @@ namespace EVLETIX.Net.Core
             {
                 m_player.OnSessionCreateReq = __Mseq;
                 m_player.TempSessionReqStatus = 2;
-                string line = "[BEGCCNS|" + __Mseq.ToString() + "0|0|2|CCNSEND]";
+                string line = "[BEGCCNS|" + __Mseq.ToString() + "|0|0|2|CCNSEND]";
 
                 byte[] CCNSmsg = Encoding.UTF8.GetBytes(line.ToCharArray());
 
