@@ -217,5 +217,66 @@ namespace Tests.EVLETIX
                 Assert.Null(game.SessionMngr.GetSession(0));
             }
         }
+    
+        [Fact]
+        public void PlayerAndSessionListsKeptUpToDate()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.LobbyMngr.PlayerList.SetPlayerListAutoUpdate(true)));
+                Assert.True(lobby.Pump(() => ann.LobbyMngr.PlayerList.PlayersCount == 2));
+                LobbyClient cid = lobby.Join("Cid");
+                Assert.True(lobby.Pump(() => ann.LobbyMngr.PlayerList.GetPlayer(cid.ME.PlayerUID) != null));
+                Assert.Equal("Cid", ann.LobbyMngr.PlayerList.GetPlayer(cid.ME.PlayerUID).PlayerName);
+
+                SGame game = lobby.Server.GAMES[0];
+                Background(lobby, () => ann.GameMngr.Join(game.GameUID));
+                Background(lobby, () => bob.GameMngr.Join(game.GameUID));
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.GameMngr.SessionList.SetSessionListAutoUpdate(true)));
+                Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(new CSessionCfg { MaxPlayer = 3 }));
+                Assert.True(lobby.Pump(() => bob.GameMngr.SessionList.SessionCount == 1));
+                Assert.Equal(ann.ME.PlayerUID, bob.GameMngr.SessionList.GetSessionInfo(0).CreatorUID);
+            }
+        }
+    
+        [Fact]
+        public void ClientListenerReadsTheServerAnnouncement()
+        {
+            System.Net.Sockets.UdpClient probe = new System.Net.Sockets.UdpClient(0);
+            int port = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+            probe.Close();
+
+            SNetSetting setting = new SNetSetting();
+            setting.SetDefault();
+            LobbyServer server = new LobbyServer(setting);
+            ServerConfig config = new ServerConfig();
+            config.SetDefault();
+            config.IPAddress = "127.0.0.1";
+            config.ListenerPortIsFixed = true;
+            config.CasterType = CasterType.Broadcast;
+            config.CasterGroup = CasterGroup.BROADCAST;
+            config.CasterPort = port;
+            Assert.True(server.StartLobbyService(config));
+            Assert.True(server.AnnouncerListenerMngr.StartAnnouncerListenerService());
+            Assert.True(server.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+
+            LobbyClient client = ClientTests.StartedClient();
+            CasterConfig caster = new CasterConfig();
+            caster.SetDefault();
+            caster.CasterType = CasterType.Broadcast;
+            caster.CasterGroupIP = CasterGroup.BROADCAST;
+            caster.ListenerGroupPort = port;
+            caster.AnnouncerPortToAnnounce = port;
+            client.AnnouncerListenerMngr.StartServices(caster);
+            Assert.True(client.AnnouncerListenerMngr.StartListening("LOBBY"));
+            BroadcastMessage heard = null;
+            ServerTests.Pump(() => (heard = heard ?? client.AnnouncerListenerMngr.ReadListenerMessages()) != null, server.Update, client.Update);
+            Assert.NotNull(heard);
+            Assert.Equal("127.0.0.1", heard.LocalIP);
+            Assert.Equal(server.AcceptorMngr.PortUsed().ToString(), heard.LobbyName);
+            client.StopClientService();
+            server.StopLobbyService();
+        }
     }
 }

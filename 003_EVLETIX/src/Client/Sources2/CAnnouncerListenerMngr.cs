@@ -378,7 +378,7 @@ namespace EVLETIX.Net.Core
                             this.listenerSocket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork,
                                 System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
 
-                            this.listenerLocalEndPoint = new System.Net.IPEndPoint(client.ZU000000028.ZU000000033,
+                            this.listenerLocalEndPoint = new System.Net.IPEndPoint(IPAddress.Any, // a socket bound to one address gets no broadcast on Linux
                                                                          config.ListenerGroupPort);
 
                             this.listenerSocket.Bind(listenerLocalEndPoint);

@@ -49,7 +49,7 @@ namespace EVLETIX.Net.Core
         }
         internal static string GetCasterGroupAddress(CasterGroup group)
         {
-            if (group == CasterGroup.BROADCAST) return "";
+            if (group == CasterGroup.BROADCAST) return "255.255.255.255";
             else if (group == CasterGroup.IPv4_WORKGROUP) return "224.0.0.1";
             else if (group == CasterGroup.IPv4_ROUTER) return "224.0.0.2";
             else if (group == CasterGroup.IPv4_OSPF) return ("224.0.0.5");
