@@ -278,5 +278,33 @@ namespace Tests.EVLETIX
             client.StopClientService();
             server.StopLobbyService();
         }
+    
+        [Fact]
+        public void DisconnectedPlayerLeavesTheServer()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann");
+                Assert.Equal(1, lobby.Server.LobbyMngr.ZU000000318);
+                Background(lobby, () => { ann.LobbyMngr.Disconnect(); return 0; });
+                Assert.False(ann.LobbyMngr.IsConnected);
+                Assert.Contains(lobby.ServerRead, m => m.MessageType == MessageType.SYSDATA && m.Command == 6);
+                Assert.True(lobby.Pump(() => lobby.Server.LobbyMngr.ZU000000318 == 0));
+            }
+        }
+
+        [Fact]
+        public void KeepAlivePingIsAnsweredByPong()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann");
+                ann.ReceiverMngr.PingPongTimeOut.SendPingMs = 100;
+                int before = ann.ReceiverMngr.ZU000000283;
+                Assert.True(lobby.Pump(() => ann.ReceiverMngr.ZU000000283 != before && !ann.ReceiverMngr.ZU000000282 && Environment.TickCount - before > 600));
+                Assert.True(ann.LobbyMngr.IsConnected);
+                Assert.DoesNotContain(lobby.ClientRead[ann], m => m.MessageType == MessageType.SYSDATA && m.Command == CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT);
+            }
+        }
     }
 }

@@ -11,10 +11,12 @@ namespace Tests.EVLETIX
     [Collection("EVLETIX network")]
     public class ServerTests
     {
-        internal static LobbyServer Started(int port)
+        internal static LobbyServer Started(int port, int maxIdleMs = 0)
         {
             SNetSetting setting = new SNetSetting();
             setting.SetDefault();
+            setting.Intervals.MaxPlayerIdleTime = maxIdleMs;
+            setting.Intervals.PlayerRemovalCountDown = 200;
             LobbyServer server = new LobbyServer(setting);
             ServerConfig config = new ServerConfig();
             config.SetDefault();
@@ -67,6 +69,21 @@ namespace Tests.EVLETIX
             TcpListener again = new TcpListener(IPAddress.Loopback, port);
             again.Start();
             again.Stop();
+        }
+    
+        [Fact]
+        public void IdlePlayerIsRemovedAfterTheConfiguredTime()
+        {
+            LobbyServer server = Started(0, 300);
+            using (TcpClient peer = new TcpClient())
+            {
+                peer.Connect(IPAddress.Loopback, server.AcceptorMngr.PortUsed());
+                Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 1, server.Update));
+                int start = Environment.TickCount;
+                Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 0, server.Update));
+                Assert.True(Environment.TickCount - start >= 300);
+            }
+            server.StopLobbyService();
         }
     }
 }
