@@ -106,14 +106,14 @@ namespace FENREVIA.Components
                         return;
                     if (_bboxLines != null)
                     {
-                        ZGLOBAL._D3DManager.ZU000000021.RemoveLines(_bboxLines._UID);
+                        ZGLOBAL._D3DManager.ZU000000021.ZM000000004(_bboxLines._UID);
                         if (_bboxLines.ZU000000014 != null)
                             _bboxLines.ZU000000014 = null;
                     }
                     _bboxLines = null;
                     if (_sphereLines != null)
                     {
-                        ZGLOBAL._D3DManager.ZU000000021.RemoveLines(_sphereLines._UID);
+                        ZGLOBAL._D3DManager.ZU000000021.ZM000000004(_sphereLines._UID);
                         if (_sphereLines.ZU000000014 != null)
                             _sphereLines.ZU000000014 = null;
                     }

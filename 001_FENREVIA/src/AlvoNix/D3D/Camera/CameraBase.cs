@@ -468,7 +468,7 @@ namespace FENREVIA.D3D.Camera
 
             for (int byAmount = 0; byAmount < this.debugLines.Count; byAmount++)
             {
-                ZGLOBAL._D3DManager.ZU000000021.RemoveLines(this.debugLines[byAmount]._UID);
+                ZGLOBAL._D3DManager.ZU000000021.ZM000000004(this.debugLines[byAmount]._UID);
                 this.debugLines[byAmount].ZU000000014 = null;
                 this.debugLines[byAmount] = null;
             }
@@ -484,7 +484,7 @@ namespace FENREVIA.D3D.Camera
                 this.debugLines = new List<SLinesVpcList>();
 
             SLinesVpcList linesVpcBox = Helper.Lines.CreateLinesVpcFromBoxCorners(this.frustum.cornerArray, color);
-            linesVpcBox._UID = ZGLOBAL._D3DManager.ZU000000021.AddLines(linesVpcBox);
+            linesVpcBox._UID = ZGLOBAL._D3DManager.ZU000000021.ZM000000010(linesVpcBox);
 
             this.debugLines.Add(linesVpcBox);
         }

@@ -2,6 +2,7 @@ using FENREVIA.D3D.Core;
 using FENREVIA.Components.Core;
 using FENREVIA.D3D.Light;
 using FENREVIA.Content.Mesh;
+using FENREVIA.Content.Effect;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;

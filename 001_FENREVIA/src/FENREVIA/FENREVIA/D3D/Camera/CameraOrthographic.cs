@@ -1,6 +1,7 @@
 using Microsoft.Xna.Framework;
 using System;
 using System.Linq;
+using FENREVIA.D3D.Utilities;
 using FENREVIA.Helper;
 
 namespace FENREVIA.D3D.Camera
