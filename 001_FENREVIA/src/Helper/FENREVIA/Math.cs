@@ -95,7 +95,6 @@ namespace FENREVIA.Helper
 		public static double Sqrt(double value) { return System.Math.Sqrt(value); }
 		public static float Min(float a, float b) { return System.Math.Min(a, b); }
 		public static float Max(float a, float b) { return System.Math.Max(a, b); }
-		public static double Acos(double value) { return System.Math.Acos(value); }
 		public static double Pow(double x, double y) { return System.Math.Pow(x, y); }
 		public static bool IsOddNumber(int number)
 		{

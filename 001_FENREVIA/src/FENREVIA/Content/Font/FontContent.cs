@@ -31,7 +31,6 @@ namespace FENREVIA.Content.Font
             ZGLOBAL._ContentMngr._FontContentMngr.Remove(_uid);
         }
 
-        public UInt32 UID { get { return _uid; } }
         public string name
         {
             get { return _name; }
@@ -39,6 +38,5 @@ namespace FENREVIA.Content.Font
         }
 
         public ContentStorageType StorageType { get { return _storageType; } }
-        public bool IsDestroyed { get { return ZU000000106; } }
     }
 }

@@ -57,7 +57,6 @@ namespace FENREVIA.Content.Mesh
                     frame.ZU000000074 = new MeshVertices(vertexType, PrimitiveType.TriangleList);
                     FillVertices(frame.ZU000000074, vertexType, positions, normals, uvs);
                     frame.ZU000000074.ZM000000016();
-                    frame.ZM000000015();
                     frame.ZU000000063 = new MinMax(gMin, gMax);
 
                     MeshGroup group = new MeshGroup();
@@ -68,6 +67,8 @@ namespace FENREVIA.Content.Mesh
                     group.ZU000000044 = positions.Length;
                     group.ZU000000048 = 1;
                     group.ZU000000050 = new MeshFrameBuffer[] { frame };
+                    Helper.Graphics.CalcMesh_TangentAndBiNormal(new MeshGroup[] { group });
+                    frame.ZM000000015();
 
                     MeshMaterial material = new MeshMaterial();
                     BasicEffect effect = part.Effect as BasicEffect;

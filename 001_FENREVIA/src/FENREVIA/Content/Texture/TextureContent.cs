@@ -134,7 +134,7 @@ namespace FENREVIA.Content.Texture
         public TextureAnimationKey[] AnimationKeys { get { return _animationKeys; } }
 
         //  the names TextureContentMngr and the engine use
-        internal dynamic textureTypeCon
+        internal Microsoft.Xna.Framework.Graphics.Texture[] textureTypeCon
         {
             get
             {

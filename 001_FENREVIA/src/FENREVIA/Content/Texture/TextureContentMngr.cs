@@ -336,7 +336,7 @@ namespace FENREVIA.Content.Texture
 
 
                     if (flipHorizontal == true & flipVertical == false)
-                        result.textureTypeCon[count2].SetData(originalTex);
+                        (result.textureTypeCon[count2] as Texture2D).SetData(originalTex);
                     else
                     {
                         //Flip Horizontal
@@ -371,7 +371,7 @@ namespace FENREVIA.Content.Texture
 
                         }
 
-                        result.textureTypeCon[count2].SetData(flippedTex);
+                        (result.textureTypeCon[count2] as Texture2D).SetData(flippedTex);
                     }
 
 
@@ -393,8 +393,8 @@ namespace FENREVIA.Content.Texture
             result.StorageType = ContentStorageType.Self;
             result.textureType = TextureType.Texture2D;
             result.isAnimatable = false;
-            result.memberSpriteHeight = result.textureTypeCon[0].Height;
-            result.memberSpriteWidth = result.textureTypeCon[0].Width;
+            result.memberSpriteHeight = (result.textureTypeCon[0] as Texture2D).Height;
+            result.memberSpriteWidth = (result.textureTypeCon[0] as Texture2D).Width;
             result.isBytesData = false;
 
             //Set Animations
@@ -449,7 +449,7 @@ namespace FENREVIA.Content.Texture
 
 
             if (flipHorizontal == true & flipVertical == false)
-                result.textureTypeCon[0].SetData(originalTex);
+                (result.textureTypeCon[0] as Texture2D).SetData(originalTex);
             else
             {
                 //Flip Horizontal
@@ -484,7 +484,7 @@ namespace FENREVIA.Content.Texture
 
                 }
 
-                result.textureTypeCon[0].SetData(flippedTex);
+                (result.textureTypeCon[0] as Texture2D).SetData(flippedTex);
             }
 
 
@@ -501,8 +501,8 @@ namespace FENREVIA.Content.Texture
             result.StorageType = ContentStorageType.Self;
             result.textureType = TextureType.Texture2D;
             result.isAnimatable = false;
-            result.memberSpriteHeight = result.textureTypeCon[0].Height;
-            result.memberSpriteWidth = result.textureTypeCon[0].Width;
+            result.memberSpriteHeight = (result.textureTypeCon[0] as Texture2D).Height;
+            result.memberSpriteWidth = (result.textureTypeCon[0] as Texture2D).Width;
             result.isBytesData = false;
 
             //Set Animations

@@ -83,9 +83,6 @@ namespace FENREVIA.D3D.Entity
         }
 
         //########################################################################################
-        public bool IsDestroyed { get { return ZU000000106; } }
-        public uint UID { get { return ZU000000020; } }
-        public string name { get { return ZU000000065; } set { ZU000000065 = value; } }
         public EntityRelation Relation { get { return ZU000000227; } }
         public Matrix WorldMatrix { get { return ZU000000012; } }
 
@@ -122,7 +119,6 @@ namespace FENREVIA.D3D.Entity
         // the same members under the plain names (DummyEntity, EntityRelation, components)
         internal ref uint uid => ref ZU000000020;
         internal ref uint uniqueID => ref ZU000000020;
-        internal ref uint ID => ref ZU000000020;
         internal ref string nameTag => ref ZU000000065;
         internal ref bool _destroyed => ref ZU000000106;
         internal ref EntityType type => ref ZU000000222;
@@ -166,9 +162,7 @@ namespace FENREVIA.D3D.Entity
         internal ref bool _IsScaleTransSpatial => ref ZU000000231;
         internal ref bool _IsRotationTransSpatial => ref ZU000000232;
         internal ref bool _IsWordTransformMatrixSet => ref ZU000000022;
-        internal ref Vector3 _LowBound => ref ZU000000023;
         internal ref Vector3 _LocalBoundingBoxMin => ref ZU000000023;
-        internal ref Vector3 _HighBound => ref ZU000000024;
         internal ref Vector3 _LocalBoundingBoxMax => ref ZU000000024;
         internal ref EntityRelation _ParentRelationship => ref ZU000000227;
     }
