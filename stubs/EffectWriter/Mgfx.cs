@@ -1,5 +1,5 @@
 // Stand-in for MonoGame's effect compiler mgfxc, which needs Windows. Writes MGFX version 10 for the OpenGL
-// profile (GLSL inside) and the XNB wrapper that ContentManager.Load<Effect> reads; see shared/mgfx-format.md.
+// profile (GLSL inside) and the XNB wrapper that ContentManager.Load<Effect> reads.
 using System;
 using System.Collections.Generic;
 using System.IO;
