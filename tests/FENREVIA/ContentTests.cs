@@ -44,7 +44,7 @@ namespace Tests.FENREVIA
             }
         }
 
-        static void OnDevice(Action<GameDevice> job, Action<GameDevice> afterDraw = null)
+        internal static void OnDevice(Action<GameDevice> job, Action<GameDevice> afterDraw = null)
         {
             DeviceSetting setting = new DeviceSetting(DevicePlatform.ZDEVICE_XNA);
             setting.preferredScreenWidth = 64;

@@ -12,6 +12,7 @@ using FENREVIA.D3D.Dummy;
 using FENREVIA.D3D.Entity;
 using FENREVIA.D3D.Model;
 using FENREVIA.D3D.Particles;
+using FENREVIA.SkyBox;
 using Xunit;
 
 namespace Tests.FENREVIA
@@ -186,6 +187,20 @@ namespace Tests.FENREVIA
 
             foreach (Vector2 c in flow.Corners)
                 Assert.Equal(Color.Blue, flow.Pixels[(int)c.Y * 64 + (int)c.X]);
+        }
+
+        [Fact]
+        public void SkyBox_FillsTheScreen_BothTrianglesOfTheFaceInView()
+        {
+            Color[] screen = new Color[64 * 48];
+            ContentTests.OnDevice(d =>
+            {
+                ((CameraFreeSpace)d.D3DMngr.Camera).Reset();
+                d.D3DMngr.Environment.SkyBox = new SkyBoxEntity(null);
+            },
+            d => d.Renderer.GraphicDevice.GetBackBufferData(screen));
+
+            Assert.DoesNotContain(Color.Black, screen);
         }
     }
 }

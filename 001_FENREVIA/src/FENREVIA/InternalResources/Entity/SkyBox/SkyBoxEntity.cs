@@ -539,7 +539,7 @@ namespace FENREVIA.SkyBox
                 effect.Texture = _topTexture;
 
                 effect.CurrentTechnique.Passes[0].Apply();
-                device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
             if (DisableBottom == false)
@@ -548,7 +548,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _bottomTexture;
                 effect.Texture = _bottomTexture;
 
-                device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
             if (DisableLeft == false)
@@ -557,7 +557,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _leftTexture;
                 effect.Texture = _leftTexture;
 
-                device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
             if (DisableRight == false)
@@ -566,7 +566,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _rightTexture;
                 effect.Texture = _rightTexture;
 
-                device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
             if (DisableFront == false)
@@ -575,7 +575,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _frontTexture;
                 effect.Texture = _frontTexture;
 
-                device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
             if (DisableBack == false)
@@ -584,7 +584,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _backTexture;
                 effect.Texture = _backTexture;
 
-                device.DrawPrimitives(PrimitiveType.TriangleList, 0, 2);
+                device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
         }
 
