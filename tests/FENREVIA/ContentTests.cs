@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -10,14 +11,16 @@ using FENREVIA.Content.Font;
 using FENREVIA.Content.Mesh;
 using FENREVIA.Content.Texture;
 using FENREVIA.D2D.Screen.Sprite;
+using FENREVIA.D3D.Camera;
 using FENREVIA.D3D.Core;
+using FENREVIA.D3D.Quad;
 using FENREVIA.Device;
 using Xunit;
 
 namespace Tests.FENREVIA
 {
     // 2D and mesh content on the real GameDevice (under Xvfb): the job runs once the device and managers exist,
-    // then the game exits after one drawn frame.
+    // then the game exits after one drawn frame (or, given Done, after the drawn frame where Done says so).
     [Collection("ZGLOBAL")]
     public class ContentTests
     {
@@ -25,6 +28,7 @@ namespace Tests.FENREVIA
         {
             public GameDevice Device;
             public Action<GameDevice> Job, AfterDraw;
+            public Func<bool> Done;
             public Exception Error;
 
             public void OnInitialize(GameDevice gameDevice) { Device = gameDevice; }
@@ -34,7 +38,7 @@ namespace Tests.FENREVIA
             public void OnDraw3D(float elapseTimeMs) { }
             public void OnPostDraw3D(float elapseTimeMs) { }
             public void OnDraw2D(float elapseTimeMs) { }
-            public void OnPostDraw2D(float elapseTimeMs) { Try(AfterDraw); Device.Exit(); }
+            public void OnPostDraw2D(float elapseTimeMs) { Try(AfterDraw); if (Done == null || Done()) Device.Exit(); }
             public void OnEndRun() { }
 
             void Try(Action<GameDevice> action)
@@ -44,13 +48,13 @@ namespace Tests.FENREVIA
             }
         }
 
-        internal static void OnDevice(Action<GameDevice> job, Action<GameDevice> afterDraw = null)
+        internal static void OnDevice(Action<GameDevice> job, Action<GameDevice> afterDraw = null, Func<bool> done = null)
         {
             DeviceSetting setting = new DeviceSetting(DevicePlatform.ZDEVICE_XNA);
             setting.preferredScreenWidth = 64;
             setting.preferredScreenHeight = 48;
             setting.clearScreenColor = Color.Black;
-            JobFlow flow = new JobFlow { Job = job, AfterDraw = afterDraw };
+            JobFlow flow = new JobFlow { Job = job, AfterDraw = afterDraw, Done = done };
             TestGame.Run(flow, setting);
             if (flow.Error != null) ExceptionDispatchInfo.Capture(flow.Error).Throw();
         }
@@ -132,6 +136,34 @@ namespace Tests.FENREVIA
             Assert.All(framePixels[2], c => Assert.Equal(Color.Blue, c));
             Assert.Equal(Color.Blue, screen[13 * 64 + 13]);
             Assert.Equal(Color.Black, screen[30 * 64 + 30]);
+        }
+
+        [Fact]
+        public void AnimatedTexture_OnAQuad_ShowsItsSecondFrameAfterItsInterval()
+        {
+            List<Color> centre = new List<Color>();
+            QuadEntity quad = null;
+            int start = 0, elapsed = 0;
+            OnDevice(d =>
+            {
+                string[] files = { Data("TestData/Anim", "Rock01.png", "EG_WHOLE.png"), "TestData/Anim/EG_WHOLE.png" };
+                TextureContent frames = d.Content.TextureContentMngr.Load(files, ContentStorageType.Global, new[] { new TextureAnimationKey(1, 0, 2, true, 300) });
+                ((CameraFreeSpace)d.D3DMngr.Camera).Reset();
+                start = Environment.TickCount;
+                quad = d.D3DMngr.QuadMngr.Create(Vector3.Zero, 4f, 4f, frames);
+            },
+            d =>
+            {
+                Color[] screen = new Color[64 * 48];
+                d.Renderer.GraphicDevice.GetBackBufferData(screen);
+                centre.Add(screen[24 * 64 + 32]);
+            },
+            () => (elapsed = Environment.TickCount - start) > 5000 || centre.Contains(new Color(0, 200, 0)));
+
+            Assert.True(quad.Material.Texture0Anim.IsAnimated);
+            Assert.Equal(new Color(128, 128, 128), centre[0]); // Rock01, then EG_WHOLE
+            Assert.Contains(new Color(0, 200, 0), centre);
+            Assert.InRange(elapsed, 300, 5000);
         }
 
         [Fact]

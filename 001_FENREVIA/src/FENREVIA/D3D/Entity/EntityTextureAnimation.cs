@@ -28,6 +28,20 @@ namespace FENREVIA.D3D.Entity
             get { return ZU000000242; }
         }
 
+        // the material took this texture: play it from its first animation key, the first frame for one interval
+        internal void Start(TextureContent content)
+        {
+            ZU000000420 = content;
+            ZU000000242 = content != null && content.IsAnimated;
+            if (!ZU000000242) return;
+            TextureAnimationKey key = content.AnimationKeys[0];
+            ZU000000403 = ZU000000426 = key.FrameStart;
+            ZU000000427 = key.FrameEnd;
+            ZU000000428 = key.PlayDT;
+            ZU000000091 = key.Loop;
+            ZU000000423 = System.Environment.TickCount + key.PlayDT;
+        }
+
         public void StopAnimating()
         {
             ZU000000242 = false;

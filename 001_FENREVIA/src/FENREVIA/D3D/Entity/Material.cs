@@ -31,8 +31,9 @@ namespace FENREVIA.D3D.Entity
         public bool transparentNoSort = false;
         public EntityCustomEffect CustomEffect = new EntityCustomEffect();
 
-        public TextureContent textureContent0 = null;
-        public TextureContent textureContent1 = null;
+        // a texture taken here starts its animation (when it has frames) from its first animation key
+        public TextureContent textureContent0 { get { return ZU000000241.ZU000000420; } set { ZU000000241.Start(value); } }
+        public TextureContent textureContent1 { get { return ZU000000243.ZU000000420; } set { ZU000000243.Start(value); } }
         public TextureContent textureContent2 = null;
         public int textureContent0Index = 0;
         public int textureContent1Index = 0;
