@@ -13,6 +13,7 @@ using FENREVIA.Content.Texture;
 using FENREVIA.D2D.Screen.Sprite;
 using FENREVIA.D3D.Camera;
 using FENREVIA.D3D.Core;
+using FENREVIA.D3D.Model;
 using FENREVIA.D3D.Quad;
 using FENREVIA.Device;
 using Xunit;
@@ -258,6 +259,39 @@ namespace Tests.FENREVIA
                 Assert.Equal(new Vector3(3, 2, 1), mesh.BaseMinMax(0).Max);
                 Assert.True(mesh.BaseMinMax(29).Max.Y > mesh.BaseMinMax(0).Max.Y);
             });
+        }
+
+        // no bones: a static mesh, its vertices bound to no joint (-1)
+        const string StaticMS3D =
+            "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 1\n" +
+            "\"Rock\" 0 0\n3\n0 2 1 0 0 0 -1\n0 3 1 0 1 0 -1\n0 3 2 0 1 1 -1\n1\n0 0 1\n1\n0 0 1 2 0 0 0 1\n" +
+            "\nMaterials: 1\n\"stone\"\n0.2 0.2 0.2 1\n0.8 0.8 0.8 1\n0 0 0 1\n0 0 0 1\n0\n1\n\".\\Rock01.png\"\n\"\"\n\nBones: 0\n";
+
+        [Fact]
+        public void ObjModel_AndStaticMs3dModel_Draw()
+        {
+            Color[] screen = new Color[64 * 48];
+            Vector3[] rocks = new Vector3[2];
+            OnDevice(d =>
+            {
+                CameraFreeSpace camera = (CameraFreeSpace)d.D3DMngr.Camera;
+                camera.Reset();
+                MeshContent[] meshes =
+                {
+                    d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, Data("TestData/Obj", "TwoParts.obj", "TwoParts.mtl", "Rock01.png", "EG_WHOLE.png"), VertexType.PNT),
+                    d.Content.MeshContentMngr.Load(MeshFileFormat.MS3D, Write("TestData/Ms3d/Static.txt", StaticMS3D), VertexType.PNT)
+                };
+                for (int i = 0; i < 2; i++)
+                {
+                    ModelEntity model = d.D3DMngr.ModelMngr.Create(meshes[i], "model", new Vector3(4 * i - 7.3f, -2.7f, 0));
+                    model.Scale(2, 2, 2);
+                    rocks[i] = camera.ViewPort.Project(Vector3.Transform(new Vector3(2.7f, 1.3f, 0), model.WorldMatrix), camera.WorldViewProjMatrix.Projection, camera.WorldViewProjMatrix.View, Matrix.Identity);
+                }
+            },
+            d => d.Renderer.GraphicDevice.GetBackBufferData(screen));
+
+            foreach (Vector3 rock in rocks) // each model's Rock triangle is on screen
+                Assert.NotEqual(Color.Black, screen[(int)rock.Y * 64 + (int)rock.X]);
         }
 
         const string DMF =

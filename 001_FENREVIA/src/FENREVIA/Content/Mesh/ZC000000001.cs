@@ -1137,6 +1137,8 @@ namespace FENREVIA.Content.Mesh
             {
                 // So we change the frame count=1 so that it wont try to load joint content
                 xFrameCount = 1;
+                // vertices without a bone read joint 0 (identity) until the static mesh's joint is made below
+                poMeshContent.MeshJointList = new MeshJoint[] { new MeshJoint() };
             }
 
             #region Create_Content
