@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -10,14 +11,17 @@ using FENREVIA.Content.Font;
 using FENREVIA.Content.Mesh;
 using FENREVIA.Content.Texture;
 using FENREVIA.D2D.Screen.Sprite;
+using FENREVIA.D3D.Camera;
 using FENREVIA.D3D.Core;
+using FENREVIA.D3D.Model;
+using FENREVIA.D3D.Quad;
 using FENREVIA.Device;
 using Xunit;
 
 namespace Tests.FENREVIA
 {
     // 2D and mesh content on the real GameDevice (under Xvfb): the job runs once the device and managers exist,
-    // then the game exits after one drawn frame.
+    // then the game exits after one drawn frame (or, given Done, after the drawn frame where Done says so).
     [Collection("ZGLOBAL")]
     public class ContentTests
     {
@@ -25,6 +29,7 @@ namespace Tests.FENREVIA
         {
             public GameDevice Device;
             public Action<GameDevice> Job, AfterDraw;
+            public Func<bool> Done;
             public Exception Error;
 
             public void OnInitialize(GameDevice gameDevice) { Device = gameDevice; }
@@ -34,7 +39,7 @@ namespace Tests.FENREVIA
             public void OnDraw3D(float elapseTimeMs) { }
             public void OnPostDraw3D(float elapseTimeMs) { }
             public void OnDraw2D(float elapseTimeMs) { }
-            public void OnPostDraw2D(float elapseTimeMs) { Try(AfterDraw); Device.Exit(); }
+            public void OnPostDraw2D(float elapseTimeMs) { Try(AfterDraw); if (Done == null || Done()) Device.Exit(); }
             public void OnEndRun() { }
 
             void Try(Action<GameDevice> action)
@@ -44,13 +49,13 @@ namespace Tests.FENREVIA
             }
         }
 
-        static void OnDevice(Action<GameDevice> job, Action<GameDevice> afterDraw = null)
+        internal static void OnDevice(Action<GameDevice> job, Action<GameDevice> afterDraw = null, Func<bool> done = null)
         {
             DeviceSetting setting = new DeviceSetting(DevicePlatform.ZDEVICE_XNA);
             setting.preferredScreenWidth = 64;
             setting.preferredScreenHeight = 48;
             setting.clearScreenColor = Color.Black;
-            JobFlow flow = new JobFlow { Job = job, AfterDraw = afterDraw };
+            JobFlow flow = new JobFlow { Job = job, AfterDraw = afterDraw, Done = done };
             TestGame.Run(flow, setting);
             if (flow.Error != null) ExceptionDispatchInfo.Capture(flow.Error).Throw();
         }
@@ -132,6 +137,34 @@ namespace Tests.FENREVIA
             Assert.All(framePixels[2], c => Assert.Equal(Color.Blue, c));
             Assert.Equal(Color.Blue, screen[13 * 64 + 13]);
             Assert.Equal(Color.Black, screen[30 * 64 + 30]);
+        }
+
+        [Fact]
+        public void AnimatedTexture_OnAQuad_ShowsItsSecondFrameAfterItsInterval()
+        {
+            List<Color> centre = new List<Color>();
+            QuadEntity quad = null;
+            int start = 0, elapsed = 0;
+            OnDevice(d =>
+            {
+                string[] files = { Data("TestData/Anim", "Rock01.png", "EG_WHOLE.png"), "TestData/Anim/EG_WHOLE.png" };
+                TextureContent frames = d.Content.TextureContentMngr.Load(files, ContentStorageType.Global, new[] { new TextureAnimationKey(1, 0, 2, true, 300) });
+                ((CameraFreeSpace)d.D3DMngr.Camera).Reset();
+                start = Environment.TickCount;
+                quad = d.D3DMngr.QuadMngr.Create(Vector3.Zero, 4f, 4f, frames);
+            },
+            d =>
+            {
+                Color[] screen = new Color[64 * 48];
+                d.Renderer.GraphicDevice.GetBackBufferData(screen);
+                centre.Add(screen[24 * 64 + 32]);
+            },
+            () => (elapsed = Environment.TickCount - start) > 5000 || centre.Contains(new Color(0, 200, 0)));
+
+            Assert.True(quad.Material.Texture0Anim.IsAnimated);
+            Assert.Equal(new Color(128, 128, 128), centre[0]); // Rock01, then EG_WHOLE
+            Assert.Contains(new Color(0, 200, 0), centre);
+            Assert.InRange(elapsed, 300, 5000);
         }
 
         [Fact]
@@ -226,6 +259,39 @@ namespace Tests.FENREVIA
                 Assert.Equal(new Vector3(3, 2, 1), mesh.BaseMinMax(0).Max);
                 Assert.True(mesh.BaseMinMax(29).Max.Y > mesh.BaseMinMax(0).Max.Y);
             });
+        }
+
+        // no bones: a static mesh, its vertices bound to no joint (-1)
+        const string StaticMS3D =
+            "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 1\n" +
+            "\"Rock\" 0 0\n3\n0 2 1 0 0 0 -1\n0 3 1 0 1 0 -1\n0 3 2 0 1 1 -1\n1\n0 0 1\n1\n0 0 1 2 0 0 0 1\n" +
+            "\nMaterials: 1\n\"stone\"\n0.2 0.2 0.2 1\n0.8 0.8 0.8 1\n0 0 0 1\n0 0 0 1\n0\n1\n\".\\Rock01.png\"\n\"\"\n\nBones: 0\n";
+
+        [Fact]
+        public void ObjModel_AndStaticMs3dModel_Draw()
+        {
+            Color[] screen = new Color[64 * 48];
+            Vector3[] rocks = new Vector3[2];
+            OnDevice(d =>
+            {
+                CameraFreeSpace camera = (CameraFreeSpace)d.D3DMngr.Camera;
+                camera.Reset();
+                MeshContent[] meshes =
+                {
+                    d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, Data("TestData/Obj", "TwoParts.obj", "TwoParts.mtl", "Rock01.png", "EG_WHOLE.png"), VertexType.PNT),
+                    d.Content.MeshContentMngr.Load(MeshFileFormat.MS3D, Write("TestData/Ms3d/Static.txt", StaticMS3D), VertexType.PNT)
+                };
+                for (int i = 0; i < 2; i++)
+                {
+                    ModelEntity model = d.D3DMngr.ModelMngr.Create(meshes[i], "model", new Vector3(4 * i - 7.3f, -2.7f, 0));
+                    model.Scale(2, 2, 2);
+                    rocks[i] = camera.ViewPort.Project(Vector3.Transform(new Vector3(2.7f, 1.3f, 0), model.WorldMatrix), camera.WorldViewProjMatrix.Projection, camera.WorldViewProjMatrix.View, Matrix.Identity);
+                }
+            },
+            d => d.Renderer.GraphicDevice.GetBackBufferData(screen));
+
+            foreach (Vector3 rock in rocks) // each model's Rock triangle is on screen
+                Assert.NotEqual(Color.Black, screen[(int)rock.Y * 64 + (int)rock.X]);
         }
 
         const string DMF =
