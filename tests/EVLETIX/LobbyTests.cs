@@ -209,6 +209,7 @@ namespace Tests.EVLETIX
                 Assert.True(lobby.Pump(() => session.GetPlayer(bob.ME.PlayerUID).IsReadyToPlay));
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.SessionMngr.CreatorMngr.StartSession()));
                 Assert.True(session.ZU000000312);
+                Assert.True(lobby.Pump(() => ann.SessionMngr.IsStarted() && bob.SessionMngr.IsStarted()));
 
                 Assert.True(session.RemovePlayerByKicking(bob.ME.PlayerUID, bob.SessionMngr.SESSIONTICKETNO, false));
                 Assert.True(lobby.Pump(() => lobby.ClientRead[bob].Exists(m => m.MessageType == MessageType.SYSDATA)), "kicked player told");

@@ -42,6 +42,7 @@ namespace EVLETIX.Net.Core
             SESSIONUID        = 0;
             SESSIONTICKETNO    = 0;
             SESSIONJOINED     = false;
+            SESSIONSTARTED    = false;
             SessionCreatorMngr._Z_DataRelease();
             SessionPlayerMngr.DataReset();
         }

@@ -1870,6 +1870,7 @@ namespace EVLETIX.Net.Core
 			else 
 			{								
 				if(lobbyClient.SessionMngr.ZU000000320 != sessionUid) return;
+				lobbyClient.SessionMngr.SESSIONSTARTED = true;
 
 				// Message block handover
 				messageBlock.ZM000000010();					    									
