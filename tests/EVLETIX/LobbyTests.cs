@@ -188,6 +188,17 @@ namespace Tests.EVLETIX
             return result;
         }
     
+        // Ann and Bob join the first game and Ann creates a session
+        static SGameSession Created(Lobby lobby, LobbyClient ann, LobbyClient bob)
+        {
+            SGame game = lobby.Server.GAMES[0];
+            Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => ann.GameMngr.Join(game.GameUID)));
+            Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => bob.GameMngr.Join(game.GameUID)));
+            CSessionCfg cfg = new CSessionCfg { MaxPlayer = 4, Remarks = "r" };
+            Assert.Equal(CCreateSessionResult.CCNSQ_RECEIVED, Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(cfg)));
+            return game.SessionMngr.GetSession(0);
+        }
+
         [Fact]
         public void SessionsCreateJoinReadyStartKickClose()
         {
@@ -195,13 +206,8 @@ namespace Tests.EVLETIX
             {
                 LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
                 SGame game = lobby.Server.GAMES[0];
-                Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => ann.GameMngr.Join(game.GameUID)));
-                Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => bob.GameMngr.Join(game.GameUID)));
+                SGameSession session = Created(lobby, ann, bob);
                 Assert.Equal(CJoinSessionResult.CJOSD_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(77)));
-
-                CSessionCfg cfg = new CSessionCfg { MaxPlayer = 4, Remarks = "r" };
-                Assert.Equal(CCreateSessionResult.CCNSQ_RECEIVED, Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(cfg)));
-                SGameSession session = game.SessionMngr.GetSession(0);
                 Assert.NotNull(session.GetPlayer(ann.ME.PlayerUID));
                 Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
                 Assert.Equal(2, session.ZU000000318);
@@ -216,6 +222,20 @@ namespace Tests.EVLETIX
                 Assert.Equal(1, session.ZU000000318);
                 Assert.True(game.SessionMngr.CloseSession(session.ZU000000179));
                 Assert.Null(game.SessionMngr.GetSession(0));
+            }
+        }
+
+        [Fact]
+        public void MemberLeavesTheSession()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                SGameSession session = Created(lobby, ann, bob);
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
+                Assert.Equal(CLeaveSessionResult.CLFSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Leave()));
+                Assert.False(bob.SessionMngr.IsJoined());
+                Assert.Equal(1, session.ZU000000318);
             }
         }
     

@@ -604,6 +604,10 @@ namespace EVLETIX.Net.Core
                 byte[] data = System.Text.Encoding.UTF8.GetBytes(
                     "[BEGCLFS|" + SLPlayer.ZU000000618.ToString() + "|1"
                     + "|CLFSEND]");
+                lock (SLPlayer.ZU000000592)
+                {
+                    SLPlayer.ZU000000593.Enqueue(data);
+                }
                 MsgQueue.ZM000000010();
                 MsgQueue.ZU000000262 = MessageType.SYSDATA;
                 MsgQueue.ZU000000270 = 77;

@@ -1954,7 +1954,7 @@ namespace EVLETIX.Net.Core
 
             if (m_player.OnSessionLeaveReq == __Seqno)
             {
-                if (m_player.TempGameExitTicketNo == 0)
+                if (m_player.TempSessionLeaveStatus == 0)
                 {
                     return;
                 }
