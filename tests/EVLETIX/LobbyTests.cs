@@ -188,6 +188,11 @@ namespace Tests.EVLETIX
             return result;
         }
     
+        static bool Told(Lobby lobby, LobbyClient c, int command)
+        {
+            return lobby.Pump(() => lobby.ClientRead[c].Exists(m => m.MessageType == MessageType.SYSDATA && m.Command == command));
+        }
+
         // Ann and Bob join the first game and Ann creates a session
         static SGameSession Created(Lobby lobby, LobbyClient ann, LobbyClient bob)
         {
@@ -218,10 +223,13 @@ namespace Tests.EVLETIX
                 Assert.True(lobby.Pump(() => ann.SessionMngr.IsStarted() && bob.SessionMngr.IsStarted()));
 
                 Assert.True(session.RemovePlayerByKicking(bob.ME.PlayerUID, bob.SessionMngr.SESSIONTICKETNO, false));
-                Assert.True(lobby.Pump(() => lobby.ClientRead[bob].Exists(m => m.MessageType == MessageType.SYSDATA)), "kicked player told");
+                Assert.True(Told(lobby, bob, CSysCommand.SESSIONMNGR_SERVER_KICKED_YOU), "kicked player told");
+                Assert.False(bob.SessionMngr.IsJoined() || bob.SessionMngr.IsStarted());
                 Assert.Equal(1, session.ZU000000318);
                 Assert.True(game.SessionMngr.CloseSession(session.ZU000000179));
                 Assert.Null(game.SessionMngr.GetSession(0));
+                Assert.True(Told(lobby, ann, CSysCommand.SESSIONMNGR_SERVER_CLOSED_GAME_SESSION), "member told of the close");
+                Assert.False(ann.SessionMngr.IsJoined());
             }
         }
 

@@ -453,6 +453,17 @@ namespace EVLETIX.Net.Core
                 session = this.fSessionList[i];
                 if (session.ZU000000179 == sessionUID)
                 {
+                    /// Tell the session's players that it closes
+                    this.fWriter.SetDefault();
+                    this.fWriter.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(this.fGame.ZU000000067.ToString() + "!" + session.ZU000000179.ToString());
+                    this.fWriter.ZU000000268 = true;
+                    this.fWriter.Command = 87;
+                    this.fWriter.SendScheme = SendScheme.Normal;
+                    this.fServer.SenderMngr.SendBytesData(this.fWriter,
+                                                               SendFilter.OnSession,
+                                                               session.ZU000000179,
+                                                               null,
+                                                               false);
                     /// Remove all players from the session
                     session.RemoveAllPlayers();
                     /// Force send all players in game to leave the session towards close

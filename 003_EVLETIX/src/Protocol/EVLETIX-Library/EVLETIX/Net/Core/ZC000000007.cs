@@ -707,8 +707,8 @@ namespace EVLETIX.Net.Core
                         // Ignored message types
                         case 17:break;
                         case 29:break;
-                        case 66:break;
-                        case 65:break;
+                        case 66:SessionEnded(message, 2, CSysCommand.SESSIONMNGR_SERVER_KICKED_YOU);break;
+                        case 65:SessionEnded(message, 2, CSysCommand.SESSIONMNGR_CREATOR_KICKED_YOU);break;
                                
                         default: break;
                     } 
@@ -1802,7 +1802,32 @@ namespace EVLETIX.Net.Core
 
         private void CloseGameSession(Message message) 
         {
+            SessionEnded(message, 1, CSysCommand.SESSIONMNGR_SERVER_CLOSED_GAME_SESSION);
+        }
 
+        // Ends the client's session named in the message's '!' field and tells the program
+        private void SessionEnded(Message message, int field, int command)
+        {
+            byte[] rawData = (byte[])message.DATA;
+            string[] parts = System.Text.Encoding.UTF8.GetString(rawData, 0, rawData.Length).Split(new char[]{'!'});
+            uint sessionUid;
+            if (parts.Length <= field || !uint.TryParse(parts[field], out sessionUid))
+            {
+                if (lobbyClient.ZU000000030.ZU000000027)
+                    lobbyClient.ZU000000030.InsertMessage("W| IA Message | GARBAGE | Session end | Unable to parse session UID!");
+                RegisterGarbage(); return;
+            }
+            if (!lobbyClient.SessionMngr.IsJoined() || lobbyClient.SessionMngr.ZU000000320 != sessionUid) return;
+
+            lobbyClient.SessionMngr.DataReset();
+            messageBlock.ZM000000010();
+            messageBlock.ZU000000262 = MessageType.SYSDATA;
+            messageBlock.ZU000000270 = command;
+            messageBlock.ZU000000269 = 0;
+            messageBlock.ZU000000272 = "System";
+            messageBlock.ZU000000284.ZU000000321 = lobbyClient.GameMngr.ZU000000057;
+            messageBlock.ZU000000284.ZU000000287 = sessionUid;
+            lobbyClient.MessageMngr.ZM000000055(messageBlock);
         }
 		
 		private void SessionClosed(Message message)
