@@ -234,6 +234,32 @@ namespace Tests.EVLETIX
         }
 
         [Fact]
+        public void CreatorKicksBansUnBansAndCloses()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                SGameSession session = Created(lobby, ann, bob);
+                CCreatorMngr creator = ann.SessionMngr.CreatorMngr;
+                uint uid = bob.ME.PlayerUID;
+                Func<CJoinSessionResult> join = () => Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179));
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, join());
+                Assert.True(Background(lobby, () => creator.KickPlayer(uid, bob.SessionMngr.SESSIONTICKETNO)));
+                Assert.True(Told(lobby, bob, CSysCommand.SESSIONMNGR_CREATOR_KICKED_YOU), "kicked player told");
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, join());
+                Assert.True(Background(lobby, () => creator.BanPlayer(uid)));
+                Assert.True(lobby.Pump(() => !bob.SessionMngr.IsJoined()));
+                Assert.Equal(CJoinSessionResult.CJOSD_RECEIVED, join());
+                Assert.True(Background(lobby, () => creator.UnBanPlayer(uid)));
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, join());
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => creator.CloseSession()));
+                Assert.Null(lobby.Server.GAMES[0].SessionMngr.GetSession(0));
+                Assert.False(ann.SessionMngr.IsJoined());
+                Assert.True(lobby.Pump(() => !bob.SessionMngr.IsJoined()));
+            }
+        }
+
+        [Fact]
         public void MemberLeavesTheSession()
         {
             using (Lobby lobby = new Lobby())

@@ -14,6 +14,7 @@ namespace EVLETIX.Net.Core
         private SGame CrntGameRef;
         internal List<SPlayer> PlayerList;
         internal List<uint> TicketNoList;
+        internal HashSet<uint> BannedUIDList;
         private ZC000000010 MsgQueue;
         private BytesDataWriter BDWriter;
 
@@ -52,6 +53,7 @@ namespace EVLETIX.Net.Core
 
             PlayerList = new List<SPlayer>();
             TicketNoList = new List<uint>();
+            BannedUIDList = new HashSet<uint>();
 
             MsgQueue = new ZC000000010();
             BDWriter = new BytesDataWriter();
@@ -144,7 +146,7 @@ namespace EVLETIX.Net.Core
             string data;
             byte[] bytes;
 
-            if (acceptOption == AcceptOption.Accept)
+            if (acceptOption == AcceptOption.Accept && !BannedUIDList.Contains(playerUID))
             {
                 // Add the player to the session list
                 //

@@ -183,13 +183,30 @@ namespace EVLETIX.Net.Core
                     m_LClient.ClientLogMngr.InsertMessage("W| LobbyClient.SessionMngr.CreatorMngr.CloseSession(...) | Invoking method while not a session creator!");
                 return EVLETIX.Net.Enum.RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
             }
-            m_LClient.SessionMngr.Leave();
             return _Z_CloseSession();
         }
 
         private EVLETIX.Net.Enum.RequestResult _Z_CloseSession()
         {
-            return EVLETIX.Net.Enum.RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
+            if (_Z_CreatorRequest("CLS", 0, 0) == false)
+            {
+                return EVLETIX.Net.Enum.RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
+            }
+            m_LClient.SessionMngr.DataReset();
+            return EVLETIX.Net.Enum.RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
+        }
+
+        // Asks the server for a creator's action on the session (KIK, BAN, UBN, CLS); answered as SGS is
+        private bool _Z_CreatorRequest(string command, UInt32 playerUID, UInt32 playerTicketNo)
+        {
+            int iTag                                  = m_LClient.SenderMngr.m_Transmitter.GenerateMessageUniqueID();
+            string pTmp                               = "[BEGC" + command + "|" + iTag.ToString() + "|" + m_LClient.GameMngr.GAMEUID.ToString() + "|" + m_LClient.SessionMngr.SESSIONUID.ToString() + "|" + m_LClient.SessionMngr.SESSIONTICKETNO + "|" + playerUID.ToString() + "|" + playerTicketNo.ToString() + "|C" + command + "END]";
+            Byte[] pByteMsg                           = System.Text.Encoding.UTF8.GetBytes(pTmp.ToCharArray());
+            Message           pRcv;
+            m_LClient.m_Messenger.ZU000000290  = false;
+            pRcv = m_LClient.SendSysMessage("SGS", iTag, pByteMsg);
+            m_LClient.m_Messenger.ZU000000290  = true;
+            return pRcv != null && pRcv.Command == 1;
         }
 
         public bool KickPlayer(UInt32 playerUID , UInt32 playerTicketNo)
@@ -199,7 +216,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            return false;
+            return _Z_CreatorRequest("KIK", playerUID, playerTicketNo);
         }
 
         public bool BanPlayer(UInt32 playerUID)
@@ -209,7 +226,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            return false;
+            return _Z_CreatorRequest("BAN", playerUID, 0);
         }
 
         public bool UnBanPlayer(UInt32 playerUID)
@@ -219,7 +236,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            return false;
+            return _Z_CreatorRequest("UBN", playerUID, 0);
         }
 
 

@@ -220,6 +220,13 @@ namespace EVLETIX.Net.Core
                         _Z_CA_SESSIONMNGR_StartGameSession();
                         return;
 
+                    case "KIK":
+                    case "BAN":
+                    case "UBN":
+                    case "CLS":
+                        _Z_CA_SESSIONMNGR_CreatorRequest();
+                        return;
+
                     case "JOS":
                         _Z_CA_GAMESESSION_Join_Request_JOS();
                         return;
@@ -1749,6 +1756,45 @@ namespace EVLETIX.Net.Core
             }
         }
         #endregion CA_SESSIONMNGR_StartGameSession
+
+        #region CA_SESSIONMNGR_CreatorRequest //KIK, BAN, UBN, CLS
+        private void _Z_CA_SESSIONMNGR_CreatorRequest()
+        {
+            int __Mseq = 0;
+            uint __UID = 0, __SUID = 0, __TicketNo = 0, __PUID = 0, __PTicketNo = 0;
+            if (dataParts.Length != 8 || !int.TryParse(dataParts[1], out __Mseq) || !uint.TryParse(dataParts[2], out __UID) || !uint.TryParse(dataParts[3], out __SUID)
+                || !uint.TryParse(dataParts[4], out __TicketNo) || !uint.TryParse(dataParts[5], out __PUID) || !uint.TryParse(dataParts[6], out __PTicketNo))
+            {
+                if (m_server._Z_General.DoDebug)
+                    m_server._Z_General.InsertMessage("W| Internal message processing | " + tsz2 + " | GARBAGE | Unable to parse creator request | Player = " + NameId);
+                m_player.PlayerConnector._Z_IsReachPlayerGarbageFailsLimit();
+                return;
+            }
+
+            if (m_player.OnSessionStartReq != __Mseq)
+            {
+                //new request, done only for the session's creator
+                SGame game = null;
+                for (int i = 0; m_server.GAMES != null && i < m_server.GAMES.Length; i++)
+                    if ((m_server.GAMES[i] != null) && (m_server.GAMES[i].GameUID == __UID)) game = m_server.GAMES[i];
+                SGameSession session = (game == null) ? null : game.Sessions.GetSession(__SUID);
+                bool done = (session != null) && (session.ZU000000310 == m_player.PlayerConnectorClient.LocalUID) && (m_player.PlayerConnectorClient.SessionTicketNo == __TicketNo);
+                if (done && tsz2 == "KIK") done = session.RemovePlayerByKicking(__PUID, __PTicketNo, true);
+                if (done && tsz2 == "BAN") { session.BannedUIDList.Add(__PUID); session.RemovePlayerByKicking(__PUID, 0, true); }
+                if (done && tsz2 == "UBN") done = session.BannedUIDList.Remove(__PUID);
+                if (done && tsz2 == "CLS") done = game.Sessions.CloseSession(__SUID);
+                m_player.OnSessionStartReq = __Mseq;
+                m_player.TempSessionReqByPlayerStatus = done ? 1 : 2;
+            }
+
+            string line = "[BEGCSGS|" + __Mseq.ToString() + "|" + __SUID.ToString() + "|" + __TicketNo.ToString() + "|" + m_player.TempSessionReqByPlayerStatus.ToString() + "|CSGSEND]";
+            byte[] outmsg1 = Encoding.UTF8.GetBytes(line.ToCharArray());
+            lock (m_player.SyncSendBuffer)
+            {
+                m_player.SendBuffer.Enqueue(outmsg1);
+            }
+        }
+        #endregion CA_SESSIONMNGR_CreatorRequest
 
         #region CA_GAMESESSIONMGR_Join //JOS
         private void _Z_CA_GAMESESSION_Join_Request_JOS()
