@@ -188,6 +188,22 @@ namespace Tests.EVLETIX
             return result;
         }
     
+        static bool Told(Lobby lobby, LobbyClient c, int command)
+        {
+            return lobby.Pump(() => lobby.ClientRead[c].Exists(m => m.MessageType == MessageType.SYSDATA && m.Command == command));
+        }
+
+        // Ann and Bob join the first game and Ann creates a session
+        static SGameSession Created(Lobby lobby, LobbyClient ann, LobbyClient bob)
+        {
+            SGame game = lobby.Server.GAMES[0];
+            Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => ann.GameMngr.Join(game.GameUID)));
+            Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => bob.GameMngr.Join(game.GameUID)));
+            CSessionCfg cfg = new CSessionCfg { MaxPlayer = 4, Remarks = "r" };
+            Assert.Equal(CCreateSessionResult.CCNSQ_RECEIVED, Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(cfg)));
+            return game.SessionMngr.GetSession(0);
+        }
+
         [Fact]
         public void SessionsCreateJoinReadyStartKickClose()
         {
@@ -195,13 +211,8 @@ namespace Tests.EVLETIX
             {
                 LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
                 SGame game = lobby.Server.GAMES[0];
-                Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => ann.GameMngr.Join(game.GameUID)));
-                Assert.Equal(CJoinGameResult.RESPONSE_JOIN_SUCCESS, Background(lobby, () => bob.GameMngr.Join(game.GameUID)));
+                SGameSession session = Created(lobby, ann, bob);
                 Assert.Equal(CJoinSessionResult.CJOSD_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(77)));
-
-                CSessionCfg cfg = new CSessionCfg { MaxPlayer = 4, Remarks = "r" };
-                Assert.Equal(CCreateSessionResult.CCNSQ_RECEIVED, Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(cfg)));
-                SGameSession session = game.SessionMngr.GetSession(0);
                 Assert.NotNull(session.GetPlayer(ann.ME.PlayerUID));
                 Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
                 Assert.Equal(2, session.ZU000000318);
@@ -209,12 +220,56 @@ namespace Tests.EVLETIX
                 Assert.True(lobby.Pump(() => session.GetPlayer(bob.ME.PlayerUID).IsReadyToPlay));
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.SessionMngr.CreatorMngr.StartSession()));
                 Assert.True(session.ZU000000312);
+                Assert.True(lobby.Pump(() => ann.SessionMngr.IsStarted() && bob.SessionMngr.IsStarted()));
 
                 Assert.True(session.RemovePlayerByKicking(bob.ME.PlayerUID, bob.SessionMngr.SESSIONTICKETNO, false));
-                Assert.True(lobby.Pump(() => lobby.ClientRead[bob].Exists(m => m.MessageType == MessageType.SYSDATA)), "kicked player told");
+                Assert.True(Told(lobby, bob, CSysCommand.SESSIONMNGR_SERVER_KICKED_YOU), "kicked player told");
+                Assert.False(bob.SessionMngr.IsJoined() || bob.SessionMngr.IsStarted());
                 Assert.Equal(1, session.ZU000000318);
                 Assert.True(game.SessionMngr.CloseSession(session.ZU000000179));
                 Assert.Null(game.SessionMngr.GetSession(0));
+                Assert.True(Told(lobby, ann, CSysCommand.SESSIONMNGR_SERVER_CLOSED_GAME_SESSION), "member told of the close");
+                Assert.False(ann.SessionMngr.IsJoined());
+            }
+        }
+
+        [Fact]
+        public void CreatorKicksBansUnBansAndCloses()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                SGameSession session = Created(lobby, ann, bob);
+                CCreatorMngr creator = ann.SessionMngr.CreatorMngr;
+                uint uid = bob.ME.PlayerUID;
+                Func<CJoinSessionResult> join = () => Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179));
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, join());
+                Assert.True(Background(lobby, () => creator.KickPlayer(uid, bob.SessionMngr.SESSIONTICKETNO)));
+                Assert.True(Told(lobby, bob, CSysCommand.SESSIONMNGR_CREATOR_KICKED_YOU), "kicked player told");
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, join());
+                Assert.True(Background(lobby, () => creator.BanPlayer(uid)));
+                Assert.True(lobby.Pump(() => !bob.SessionMngr.IsJoined()));
+                Assert.Equal(CJoinSessionResult.CJOSD_RECEIVED, join());
+                Assert.True(Background(lobby, () => creator.UnBanPlayer(uid)));
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, join());
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => creator.CloseSession()));
+                Assert.Null(lobby.Server.GAMES[0].SessionMngr.GetSession(0));
+                Assert.False(ann.SessionMngr.IsJoined());
+                Assert.True(lobby.Pump(() => !bob.SessionMngr.IsJoined()));
+            }
+        }
+
+        [Fact]
+        public void MemberLeavesTheSession()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                SGameSession session = Created(lobby, ann, bob);
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
+                Assert.Equal(CLeaveSessionResult.CLFSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Leave()));
+                Assert.False(bob.SessionMngr.IsJoined());
+                Assert.Equal(1, session.ZU000000318);
             }
         }
     
