@@ -229,6 +229,9 @@ namespace Tests.EVLETIX
                 LobbyClient cid = lobby.Join("Cid");
                 Assert.True(lobby.Pump(() => ann.LobbyMngr.PlayerList.GetPlayer(cid.ME.PlayerUID) != null));
                 Assert.Equal("Cid", ann.LobbyMngr.PlayerList.GetPlayer(cid.ME.PlayerUID).PlayerName);
+                uint cidUID = cid.ME.PlayerUID;
+                Background(lobby, () => { cid.LobbyMngr.Disconnect(); return 0; });
+                Assert.True(lobby.Pump(() => ann.LobbyMngr.PlayerList.GetPlayer(cidUID) == null), "left player dropped");
 
                 SGame game = lobby.Server.GAMES[0];
                 Background(lobby, () => ann.GameMngr.Join(game.GameUID));

@@ -600,6 +600,12 @@ namespace EVLETIX.Net.Core
 
                     if (false == this.lobbyServer.ZU000000099.ZU000000450._Z_IsPlayerAtTheLobby(Forwarded.ZU000000662))
                     {
+                        this.ZU000000626.SetDefault(); // [NOTE] TELL THE CLIENT THE PLAYER LEFT THE LOBBY (UID IN THE TAG)
+                        this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(Forwarded.ZU000000662.ToString());
+                        this.ZU000000626.Tag = Forwarded.ZU000000662.ToString();
+                        this.ZU000000626.ZU000000268 = true;
+                        this.ZU000000626.Command = 16;
+                        this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
                         this.ZU000000664[loop1] = null;
                         this.ZU000000664.RemoveAt(loop1);
                     }
