@@ -240,6 +240,9 @@ namespace Tests.EVLETIX
                 Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(new CSessionCfg { MaxPlayer = 3 }));
                 Assert.True(lobby.Pump(() => bob.GameMngr.SessionList.SessionCount == 1));
                 Assert.Equal(ann.ME.PlayerUID, bob.GameMngr.SessionList.GetSessionInfo(0).CreatorUID);
+                Background(lobby, () => bob.SessionMngr.Join(game.SessionMngr.GetSession(0).ZU000000179));
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.SessionMngr.PlayerList.SetPlayerListAutoUpdate(true)));
+                Assert.True(lobby.Pump(() => bob.SessionMngr.PlayerList.PlayersCount == 2));
             }
         }
     

@@ -1264,12 +1264,16 @@ namespace EVLETIX.Net.Core
                 __uid2 = __UID;
                 __uid4 = m_player.PlayerConnectorClient.SessionTicketNo;
 
-                line = "[BEGCRLU|" + __Mseq.ToString() + "|" + m_player.RluChgSessionPlayerListMsgRetry.ToString() + "|CRLUEND]";
-                outmsg = Encoding.UTF8.GetBytes(line.ToCharArray());
-
-                lock (m_player.SyncSendBuffer)
+                if (m_player.TempRluSessionActionReqNo == __Mseq) // [NOTE] REPLY TO THE REPEATED REQUEST, ONCE THE STATUS IS SET
                 {
-                    m_player.SendBuffer.Enqueue(outmsg);
+                    line = "[BEGCRLU|" + __Mseq.ToString() + "|" + m_player.RluChgSessionPlayerListMsgRetry.ToString() + "|CRLUEND]";
+                    outmsg = Encoding.UTF8.GetBytes(line.ToCharArray());
+
+                    lock (m_player.SyncSendBuffer)
+                    {
+                        m_player.SendBuffer.Enqueue(outmsg);
+                    }
+                    return;
                 }
                 m_player.TempRluSessionActionReqNo = __Mseq;
 
