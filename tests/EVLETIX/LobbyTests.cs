@@ -286,6 +286,16 @@ namespace Tests.EVLETIX
         }
     
         [Fact]
+        public void DefaultMulticastAnnouncerStarts()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                Assert.True(lobby.Server.AnnouncerListenerMngr.StartAnnouncerListenerService());
+                Assert.True(lobby.Server.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            }
+        }
+
+        [Fact]
         public void DisconnectedPlayerLeavesTheServer()
         {
             using (Lobby lobby = new Lobby())

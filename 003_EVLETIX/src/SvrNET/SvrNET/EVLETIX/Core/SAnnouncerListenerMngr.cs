@@ -121,7 +121,7 @@ namespace EVLETIX.Net.Core
                     
                     try
                     {
-                        IPAddress mcast = IPAddress.Parse(ip);
+                        IPAddress mcast = IPAddress.Parse(NetHelper.GetCasterGroupAddress(_lobby.InitedData.ZU000000542));
                         _socket = new Socket(AddressFamily.InterNetworkV6, SocketType.Dgram, ProtocolType.Udp);
                         _localEndPoint = new IPEndPoint(IPAddress.IPv6Any, 0);
                         _socket.Bind(_localEndPoint);
@@ -146,7 +146,7 @@ namespace EVLETIX.Net.Core
                     try
                     {
                         IPAddress bind = IPAddress.Parse(NetHelper.GetAnyIP(IPVersion.IPv4));
-                        IPAddress mcast = IPAddress.Parse(ip);
+                        IPAddress mcast = IPAddress.Parse(NetHelper.GetCasterGroupAddress(_lobby.InitedData.ZU000000542));
                         _socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                         _localEndPoint = new IPEndPoint(bind, 0);
                         _socket.Bind(_localEndPoint);
