@@ -280,7 +280,7 @@ namespace Tests.EVLETIX
             ServerTests.Pump(() => (heard = heard ?? client.AnnouncerListenerMngr.ReadListenerMessages()) != null, server.Update, client.Update);
             Assert.NotNull(heard);
             Assert.Equal("127.0.0.1", heard.LocalIP);
-            Assert.Equal(server.AcceptorMngr.PortUsed().ToString(), heard.LobbyName);
+            Assert.Equal(server.AcceptorMngr.PortUsed(), heard.Port);
             client.StopClientService();
             server.StopLobbyService();
         }

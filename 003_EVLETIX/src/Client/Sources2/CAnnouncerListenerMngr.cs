@@ -1020,7 +1020,7 @@ namespace EVLETIX.Net.Core
 
                     nodeMessage.ZU000000047 = strParts[2];
                     nodeMessage.ZU000000048 = strParts[4];
-                    nodeMessage.ZU000000049 = strParts[5];
+                    nodeMessage.ZU000000049 = CommonHelper.StrToInt(strParts[5]);
                     nodeMessage.ZU000000050 = strParts[6];
                     nodeMessage.ZU000000051 = CommonHelper.StrToInt(strParts[7]);
                     nodeMessage.ZU000000052 = strParts[8];

@@ -663,7 +663,7 @@ namespace EVLETIX.Net.Core
 
                     bm.BindIP = toks[2];
                     bm.ServerIP = toks[4];
-                    bm.ServerPort = toks[5];
+                    bm.ServerPort = ZCommon.CommonHelper.StrToInt(toks[5]);
                     bm.HostName = toks[6];
                     bm.ServerID = ZCommon.CommonHelper.StrToInt(toks[7]);
                     bm.Data = toks[8];
