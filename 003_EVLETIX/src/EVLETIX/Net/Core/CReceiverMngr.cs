@@ -65,8 +65,9 @@ namespace EVLETIX.Net.Core
         // per frame: keeps one asynchronous receive pending, then reads what arrived
         internal void m_ThreadMain()
         {
-            if (lobbyClient.ZU000000028.ZU000000115 == CReceiverMode.Asynchronous && !m_boIsReceiverThreadAlive && !isAborted)
-                m_boIsReceiverThreadAlive = StartReceiving();
+            lock (this) // Update and a blocking request's thread both come here: the flag is read and set by one at a time, so one receive is pending
+                if (lobbyClient.ZU000000028.ZU000000115 == CReceiverMode.Asynchronous && !m_boIsReceiverThreadAlive && !isAborted)
+                    m_boIsReceiverThreadAlive = StartReceiving();
             DequeueMessages();
         }
 
