@@ -284,6 +284,9 @@ namespace Tests.EVLETIX
                 LobbyClient cid = lobby.Join("Cid");
                 Assert.True(lobby.Pump(() => ann.LobbyMngr.PlayerList.GetPlayer(cid.ME.PlayerUID) != null));
                 Assert.Equal("Cid", ann.LobbyMngr.PlayerList.GetPlayer(cid.ME.PlayerUID).PlayerName);
+                uint cidUID = cid.ME.PlayerUID;
+                Background(lobby, () => { cid.LobbyMngr.Disconnect(); return 0; });
+                Assert.True(lobby.Pump(() => ann.LobbyMngr.PlayerList.GetPlayer(cidUID) == null), "left player dropped");
 
                 SGame game = lobby.Server.GAMES[0];
                 Background(lobby, () => ann.GameMngr.Join(game.GameUID));
@@ -292,6 +295,9 @@ namespace Tests.EVLETIX
                 Background(lobby, () => ann.SessionMngr.CreatorMngr.CreateSession(new CSessionCfg { MaxPlayer = 3 }));
                 Assert.True(lobby.Pump(() => bob.GameMngr.SessionList.SessionCount == 1));
                 Assert.Equal(ann.ME.PlayerUID, bob.GameMngr.SessionList.GetSessionInfo(0).CreatorUID);
+                Background(lobby, () => bob.SessionMngr.Join(game.SessionMngr.GetSession(0).ZU000000179));
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.SessionMngr.PlayerList.SetPlayerListAutoUpdate(true)));
+                Assert.True(lobby.Pump(() => bob.SessionMngr.PlayerList.PlayersCount == 2));
             }
         }
     
@@ -329,11 +335,21 @@ namespace Tests.EVLETIX
             ServerTests.Pump(() => (heard = heard ?? client.AnnouncerListenerMngr.ReadListenerMessages()) != null, server.Update, client.Update);
             Assert.NotNull(heard);
             Assert.Equal("127.0.0.1", heard.LocalIP);
-            Assert.Equal(server.AcceptorMngr.PortUsed().ToString(), heard.LobbyName);
+            Assert.Equal(server.AcceptorMngr.PortUsed(), heard.Port);
             client.StopClientService();
             server.StopLobbyService();
         }
     
+        [Fact]
+        public void DefaultMulticastAnnouncerStarts()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                Assert.True(lobby.Server.AnnouncerListenerMngr.StartAnnouncerListenerService());
+                Assert.True(lobby.Server.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            }
+        }
+
         [Fact]
         public void DisconnectedPlayerLeavesTheServer()
         {
