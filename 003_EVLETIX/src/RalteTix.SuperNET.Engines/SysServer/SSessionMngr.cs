@@ -453,9 +453,10 @@ namespace EVLETIX.Net.Core
                 session = this.fSessionList[i];
                 if (session.ZU000000179 == sessionUID)
                 {
+                    string closePacket = this.fGame.ZU000000067.ToString() + "!" + session.ZU000000179.ToString();
                     /// Tell the session's players that it closes
                     this.fWriter.SetDefault();
-                    this.fWriter.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(this.fGame.ZU000000067.ToString() + "!" + session.ZU000000179.ToString());
+                    this.fWriter.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(closePacket);
                     this.fWriter.ZU000000268 = true;
                     this.fWriter.Command = 87;
                     this.fWriter.SendScheme = SendScheme.Normal;
@@ -467,7 +468,6 @@ namespace EVLETIX.Net.Core
                     /// Remove all players from the session
                     session.RemoveAllPlayers();
                     /// Force send all players in game to leave the session towards close
-                    string closePacket = this.fGame.ZU000000067.ToString() + "!" + session.ZU000000179.ToString();
                     this.fWriter.SetDefault();
                     this.fWriter.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(closePacket);
                     this.fWriter.ZU000000268 = true;

@@ -12,7 +12,7 @@ namespace FENREVIA.D3D.Entity
         internal int            ZU000000403 = 0;        //current frame
         internal int            ZU000000423 = 0;        //tick of the next frame
         internal int            ZU000000426 = 0;        //frame a loop restarts at
-        internal int            ZU000000427 = 0;        //frame count
+        internal int            ZU000000427 = 0;        //frame it ends at (its key's FrameEnd)
         internal int            ZU000000428 = 0;        //interval between frames (ms)
         internal bool           ZU000000091 = false;    //loop at the end
         internal bool           ZU000000424 = false;    //hide the entity at the end
