@@ -265,7 +265,7 @@ namespace Tests.FENREVIA
         const string StaticMS3D =
             "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 1\n" +
             "\"Rock\" 0 0\n3\n0 2 1 0 0 0 -1\n0 3 1 0 1 0 -1\n0 3 2 0 1 1 -1\n1\n0 0 1\n1\n0 0 1 2 0 0 0 1\n" +
-            "\nMaterials: 1\n\"stone\"\n0.2 0.2 0.2 1\n0.8 0.8 0.8 1\n0 0 0 1\n0 0 0 1\n0\n1\n\".\\Rock01.png\"\n\"\"\n\nBones: 0\n";
+            "\nMaterials: 1\n\"grass\"\n0.2 0.2 0.2 1\n0.8 0.8 0.8 1\n0 0 0 1\n0 0 0 1\n0\n1\n\".\\EG_WHOLE.png\"\n\"\"\n\nBones: 0\n";
 
         [Fact]
         public void ObjModel_AndStaticMs3dModel_Draw()
@@ -276,6 +276,7 @@ namespace Tests.FENREVIA
             {
                 CameraFreeSpace camera = (CameraFreeSpace)d.D3DMngr.Camera;
                 camera.Reset();
+                Data("TestData/Ms3d", "EG_WHOLE.png");
                 MeshContent[] meshes =
                 {
                     d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, Data("TestData/Obj", "TwoParts.obj", "TwoParts.mtl", "Rock01.png", "EG_WHOLE.png"), VertexType.PNT),
@@ -292,6 +293,8 @@ namespace Tests.FENREVIA
 
             foreach (Vector3 rock in rocks) // each model's Rock triangle is on screen
                 Assert.NotEqual(Color.Black, screen[(int)rock.Y * 64 + (int)rock.X]);
+            Color ms3d = screen[(int)rocks[1].Y * 64 + (int)rocks[1].X]; // lit, in its texture's colour (0,200,0)
+            Assert.True(ms3d.G > 2 * ms3d.R && ms3d.G > 2 * ms3d.B, ms3d.ToString());
         }
 
         const string DMF =

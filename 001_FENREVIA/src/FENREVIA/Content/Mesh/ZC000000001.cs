@@ -1324,7 +1324,7 @@ namespace FENREVIA.Content.Mesh
                 xGroup.MeshMaterials = new MeshMaterial[1];
                 xGroup.MeshMaterials[0] = new MeshMaterial();
 
-                xGroup.MeshMaterials[0].diffuseTextureContent = ZGLOBAL._TextureContMngr.GetContent(xGroup.TextureFileName);
+                xGroup.MeshMaterials[0].diffuseTextureContent = MS3DMaterials[System.Math.Max(MS3DGroups[xGroupItr].MaterialIndex, 0)].TextureContent;
 
                 xGroup.AttributeIndex = new int[xGroup.VertexAndIndicesCount];
 
