@@ -61,7 +61,7 @@ namespace Tests.FENREVIA
         }
 
         // copies committed test data next to the test assembly, returns the path relative to it
-        static string Data(string folder, params string[] files)
+        internal static string Data(string folder, params string[] files)
         {
             string source = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(source, "tests", "FENREVIA", "Data"))) source = Path.GetDirectoryName(source.TrimEnd('/'));

@@ -202,5 +202,19 @@ namespace Tests.FENREVIA
 
             Assert.DoesNotContain(Color.Black, screen);
         }
+
+        [Fact]
+        public void SkySphere_FillsTheScreen_InItsTextureColour()
+        {
+            Color[] screen = new Color[64 * 48];
+            ContentTests.OnDevice(d =>
+            {
+                ((CameraFreeSpace)d.D3DMngr.Camera).Reset();
+                d.D3DMngr.Environment.SkySphere = new SkySphereEntity(d.Content.TextureContentMngr.Load(ContentTests.Data("TestData/Sky", "EG_WHOLE.png")));
+            },
+            d => d.Renderer.GraphicDevice.GetBackBufferData(screen));
+
+            Assert.All(screen, c => Assert.Equal(new Color(0, 200, 0), c));
+        }
     }
 }

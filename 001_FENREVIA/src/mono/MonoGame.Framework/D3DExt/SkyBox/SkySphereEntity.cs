@@ -84,7 +84,7 @@ namespace FENREVIA.SkyBox
             //Programmatic Positioning
             _cameraOffset = Vector3.Zero;
 
-            float ms = ZGLOBAL._Camera.ZU000000309 / 2.0f;
+            float ms = ZGLOBAL._Camera.ZU000000309 / 2.0f / _vertices[0].Position.Length(); // over the mesh's own radius (about 5): the radius is half the far plane, as the sky box's half size
             Scale(ms, ms, ms);
             Position(ZGLOBAL._Camera.ZU000000035);
 
