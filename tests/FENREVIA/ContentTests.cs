@@ -13,6 +13,7 @@ using FENREVIA.Content.Texture;
 using FENREVIA.D2D.Screen.Sprite;
 using FENREVIA.D3D.Camera;
 using FENREVIA.D3D.Core;
+using FENREVIA.D3D.Entity;
 using FENREVIA.D3D.Model;
 using FENREVIA.D3D.Quad;
 using FENREVIA.Device;
@@ -165,6 +166,32 @@ namespace Tests.FENREVIA
             Assert.Equal(new Color(128, 128, 128), centre[0]); // Rock01, then EG_WHOLE
             Assert.Contains(new Color(0, 200, 0), centre);
             Assert.InRange(elapsed, 300, 5000);
+        }
+
+        [Fact]
+        public void CustomEffect_OnAnAnimatedTexture_DrawsOverSeveralLoops()
+        {
+            string source = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(source, "002_VELLETORNORRIRA"))) source = Path.GetDirectoryName(source.TrimEnd('/'));
+            Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Content", "Content", "System"));
+            File.Copy(Path.Combine(source, "002_VELLETORNORRIRA", "Content", "Content", "System", "ShadowMapOnly.xnb"),
+                      Path.Combine(AppContext.BaseDirectory, "Content", "Content", "System", "ShadowMapOnly.xnb"), true);
+            int start = 0, draws = 0;
+            OnDevice(d =>
+            {
+                // two images, the default key: 30 ms a frame, its end frame is the image count
+                TextureContent frames = d.Content.TextureContentMngr.Load(new[] { Data("TestData/Anim", "Rock01.png", "EG_WHOLE.png"), "TestData/Anim/EG_WHOLE.png" }, ContentStorageType.Global);
+                ((CameraFreeSpace)d.D3DMngr.Camera).Reset();
+                QuadEntity quad = d.D3DMngr.QuadMngr.Create(Vector3.Zero, 4f, 4f, frames);
+                quad.Material.CustomEffect.enabled = true;
+                quad.Material.CustomEffect.customEffectContent = d.Content.CustomEffectContentMngr.Load("Content/System/ShadowMapOnly", false);
+                quad.Material.CustomEffect.customEffectMode = EntityCustomEffectMode.UseCompleteCustomEffect;
+                start = Environment.TickCount;
+            },
+            d => draws++,
+            () => Environment.TickCount - start > 600);
+
+            Assert.True(draws > 1);
         }
 
         [Fact]

@@ -1518,9 +1518,9 @@ namespace FENREVIA.D3D
 			}
 			else
 			{
-				if (eachMaterial.textureContent0 != null && eachMaterial.textureContent0.ZU000000162[eachMaterial.ZU000000241.ZU000000403] != null)
+				if (eachMaterial.textureContent0 != null && eachMaterial.textureContent0.ZU000000162[System.Math.Min(eachMaterial.ZU000000241.ZU000000403, eachMaterial.textureContent0.ZU000000162.Length - 1)] != null)
 				{
-					ZU000000507.Textures[0] = matCustomEffectBaseTexture2D = (Texture2D)eachMaterial.textureContent0.ZU000000162[eachMaterial.ZU000000241.ZU000000403];
+					ZU000000507.Textures[0] = matCustomEffectBaseTexture2D = (Texture2D)eachMaterial.textureContent0.ZU000000162[System.Math.Min(eachMaterial.ZU000000241.ZU000000403, eachMaterial.textureContent0.ZU000000162.Length - 1)];
 				}
 				else
 				{
