@@ -74,6 +74,15 @@ namespace Tests.FENREVIA
             return folder + "/" + files[0];
         }
 
+        // copies a file of the game's Content/Content/System into a folder next to the test assembly
+        static void GameSystemContent(string file, string folder)
+        {
+            string source = AppContext.BaseDirectory;
+            while (!Directory.Exists(Path.Combine(source, "002_VELLETORNORRIRA"))) source = Path.GetDirectoryName(source.TrimEnd('/'));
+            Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, folder));
+            File.Copy(Path.Combine(source, "002_VELLETORNORRIRA", "Content", "Content", "System", file), Path.Combine(AppContext.BaseDirectory, folder, file), true);
+        }
+
         static string Write(string relativePath, string text)
         {
             string full = Path.Combine(AppContext.BaseDirectory, relativePath);
@@ -171,11 +180,7 @@ namespace Tests.FENREVIA
         [Fact]
         public void CustomEffect_OnAnAnimatedTexture_DrawsOverSeveralLoops()
         {
-            string source = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(source, "002_VELLETORNORRIRA"))) source = Path.GetDirectoryName(source.TrimEnd('/'));
-            Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Content", "Content", "System"));
-            File.Copy(Path.Combine(source, "002_VELLETORNORRIRA", "Content", "Content", "System", "ShadowMapOnly.xnb"),
-                      Path.Combine(AppContext.BaseDirectory, "Content", "Content", "System", "ShadowMapOnly.xnb"), true);
+            GameSystemContent("ShadowMapOnly.xnb", "Content/Content/System");
             int start = 0, draws = 0;
             OnDevice(d =>
             {
@@ -197,11 +202,7 @@ namespace Tests.FENREVIA
         [Fact]
         public void FontContentMngr_GivesTwoLoadsOfOneFileUniqueNames()
         {
-            string source = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(source, "002_VELLETORNORRIRA"))) source = Path.GetDirectoryName(source.TrimEnd('/'));
-            Directory.CreateDirectory(Path.Combine(AppContext.BaseDirectory, "Content", "TestData"));
-            File.Copy(Path.Combine(source, "002_VELLETORNORRIRA", "Content", "Content", "System", "ArialTruTypeFont.xnb"),
-                      Path.Combine(AppContext.BaseDirectory, "Content", "TestData", "ArialTruTypeFont.xnb"), true);
+            GameSystemContent("ArialTruTypeFont.xnb", "Content/TestData");
 
             OnDevice(d =>
             {
