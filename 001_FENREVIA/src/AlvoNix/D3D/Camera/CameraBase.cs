@@ -222,7 +222,7 @@ namespace FENREVIA.D3D.Camera
             {
                 this.cameraPosition = new Vector3(0, 0, 100);
                 this.cameraRotation = new Vector3(0, 180, 0);
-                this.lookAtTarget = new Vector3(0, 0, 100);
+                this.lookAtTarget = new Vector3(0, 0, 0);
                 this.lookAtDirection = Line3D.CreateDirection(ref this.cameraPosition, ref this.lookAtTarget);
             }
             else if (this.cameraType == CameraType.TopDownPlatformerView)
