@@ -141,5 +141,22 @@ namespace Tests.FENREVIA
                 setKeys.Invoke(null, new object[] { new List<Keys>() });
             }
         }
+
+        [Fact]
+        public void TopDownCamera_ZoomsAroundItsHeight_AndMovesKeepItsPan()
+        {
+            CameraTopDownPlatformer camera = new CameraTopDownPlatformer();
+            camera.Initialize(64, 48); // XZ: at (0,-100,0), zooming moves Y 100 each way
+            camera.ZoomOut(50);
+            Assert.Equal(-150f, camera.Position().Y);
+            camera.ZoomIn(500);
+            Assert.Equal(0f, camera.Position().Y);
+
+            camera.Reset(new Vector3(0, -100, 0), -10f, 100, 100);
+            Assert.Equal(-10f, camera.PanValue);
+            camera.PanDown(20);
+            camera.MoveUp(5);
+            Assert.Equal(-5f, camera.LookAtTargetPos().Z);
+        }
     }
 }

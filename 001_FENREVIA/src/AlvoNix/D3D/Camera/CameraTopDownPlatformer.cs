@@ -28,8 +28,8 @@ namespace FENREVIA.D3D.Camera
             this.zoomInOffset = zoomInOffset;
             this.zoomOutOffset = zoomOutOffset;
 
-            this.zoomMinPosZ = position.Z - (float)this.zoomOutOffset;
-            this.zoomMaxPosZ = position.Z + (float)this.zoomInOffset;
+            this.zoomMinPosZ = (_IsXY == true ? position.Z : position.Y) - (float)this.zoomOutOffset;
+            this.zoomMaxPosZ = (_IsXY == true ? position.Z : position.Y) + (float)this.zoomInOffset;
 
             this.cameraPosition = position;
             this.lookAtTarget.Z = this.cameraPosition.Z + 100f;
@@ -39,7 +39,7 @@ namespace FENREVIA.D3D.Camera
                 if (panValue > 0.0)
                     this.PanDown(panValue);
                 else
-                    this.PanUp(panValue);
+                    this.PanUp(-panValue);
             }
             this.MoveUp(0.0f);
             this.MoveRight(0.0f);
@@ -71,12 +71,12 @@ namespace FENREVIA.D3D.Camera
            if(_IsXY == true)
            {
                 this.cameraPosition.Y += thrustAmount;
-                this.lookAtTarget.Y = this.cameraPosition.Y + panOffset;
+                this.lookAtTarget.Y = this.cameraPosition.Y - panOffset;
            }
             else
            {
                 this.cameraPosition.Z += thrustAmount;
-                this.lookAtTarget.Z = this.cameraPosition.Z + panOffset;
+                this.lookAtTarget.Z = this.cameraPosition.Z - panOffset;
            }
             
             this.UpdateMatrices();
@@ -87,12 +87,12 @@ namespace FENREVIA.D3D.Camera
             if (_IsXY == true)
             {
                 this.cameraPosition.Y -= thrustAmount;
-                this.lookAtTarget.Y = this.cameraPosition.Y + panOffset;
+                this.lookAtTarget.Y = this.cameraPosition.Y - panOffset;
             }
             else
             {
                 this.cameraPosition.Z -= thrustAmount;
-                this.lookAtTarget.Z = this.cameraPosition.Z + panOffset;
+                this.lookAtTarget.Z = this.cameraPosition.Z - panOffset;
             }
 
             this.UpdateMatrices();
