@@ -165,7 +165,7 @@ namespace FENREVIA.D3D.Particles
             {
                 if (this.ZU000000065 == value) return;
 
-                this.ZU000000065 = ZGLOBAL._BillboardMngr.ZM000000020(value, this.ZU000000020);
+                this.ZU000000065 = ZGLOBAL._ParticlesMngr.GetUniqueName(value, this.ZU000000020);
             }
         }
 
