@@ -524,7 +524,7 @@ namespace FENREVIA.D3D.Trail
                 CopyVector(ref vt3, ref pGVB.bodyVertices[pVP.V1].Position);
             }
             int tempIndex = 0;
-            if (pTEntity.maxHeadCount > 0 && pTEntity.enableTextureHead && pGVB.headTexture != null && pGVB.bodyQuadIndex > pTEntity.maxHeadCount)
+            if (pTEntity.maxHeadCount > 0 && pTEntity.enableTextureHead && pGVB.headTexture != null && step - 1 > pTEntity.maxHeadCount)
             {
                 tempIndex = pGVB.bodyQuadIndex;
                 pretexV = 0;
