@@ -134,7 +134,7 @@ namespace FENREVIA.Helper
             float m_length = 0;
             Vector4.Distance(ref pStart, ref pEnd, out m_length);
             if(m_length>pLengthSegmented)   pSegment = (int)(m_length/pLengthSegmented)*pSegment;
-            else if(m_length<pLengthSegmented)   pSegment = (int)(m_length/(pLengthSegmented/pSegment));
+            else if(m_length<pLengthSegmented)   pSegment = (int)(m_length/((float)pLengthSegmented/pSegment));
             return CreateCurvePointsFromLine(ref pStart, ref pEnd, ref m_center, pSegment, 0f, pIncludeStartPoint, pIncludeEndPoint);
         }
 
@@ -168,7 +168,7 @@ namespace FENREVIA.Helper
                 // Cantidad de Puntos
                 tPListCount = pSegment;
                 if (tLength > pLengthSegmented) tPListCount = (int)(tLength / pLengthSegmented) * pSegment;
-                else if (tLength < pLengthSegmented)    tPListCount = (int)(tLength / (pLengthSegmented / pSegment));
+                else if (tLength < pLengthSegmented)    tPListCount = (int)(tLength / ((float)pLengthSegmented / pSegment));
                 // Obtener Puntos
                 float dIndex = 0;
                 while (dIndex < 1.0f)
@@ -205,9 +205,8 @@ namespace FENREVIA.Helper
 
                     tPListCount = pSegment;
                     if (tLength > pLengthSegmented) tPListCount = (int)(tLength / pLengthSegmented) * pSegment;
-                    else if (tLength < pLengthSegmented) tPListCount = (int)(tLength / (pLengthSegmented / pSegment));
+                    else if (tLength < pLengthSegmented) tPListCount = (int)(tLength / ((float)pLengthSegmented / pSegment));
 
-                    tPListCount = (int)(tLength / pLengthSegmented);
                     tPoint = CreateCurvePointsFromLine(tMiddleCtrlP1, tMiddleCtrlP2, Math.V4toV3(pPoint[i]), tPListCount, 0f, pIncludeStartPoint, pIncludeEndPoint);
 
                     for (int j = 0; j < tPoint.Length; j++)
@@ -221,7 +220,7 @@ namespace FENREVIA.Helper
 
                 tMiddleCtrlP1 = GetMidPointFromLine(ref pPoint[tCount - 2], ref pPoint[tCount - 1]);
 
-                Vector4[] RealEnd = CreateSegmentedPointsFromLine(ref tMiddleCtrlP1, ref pPoint[tCount - 1], pSegment, pLengthSegmented, pIncludeStartPoint, false);
+                Vector4[] RealEnd = CreateSegmentedPointsFromLine(ref tMiddleCtrlP1, ref pPoint[tCount - 1], pSegment, pLengthSegmented, pIncludeStartPoint, pIncludeEndPoint);
 
                 Vector4[] RealPoint = new Vector4[RealBegining.Length + tPoint.Length + RealEnd.Length];
                 RealBegining.CopyTo(RealPoint, 0);
