@@ -199,6 +199,15 @@ namespace FENREVIA.Helper
             if (Lines.IsLineIntersectBBox(ref pP0, ref pP1, ref pBBox)) return true;
             if (Lines.IsLineIntersectBBox(ref pP1, ref pP2, ref pBBox)) return true;
             if (Lines.IsLineIntersectBBox(ref pP2, ref pP0, ref pBBox)) return true;
+            Vector3[] c = pBBox.GetCorners();
+            SFacePoints f; f.P0 = pP0; f.P1 = pP1; f.P2 = pP2;
+            Vector3 hit;
+            for (int i = 0; i < 4; i++)
+            {
+                if (GetTriangleIntersectPointFromRay(ref c[i], ref c[(i + 1) % 4], ref f, out hit)) return true;
+                if (GetTriangleIntersectPointFromRay(ref c[4 + i], ref c[4 + (i + 1) % 4], ref f, out hit)) return true;
+                if (GetTriangleIntersectPointFromRay(ref c[i], ref c[i + 4], ref f, out hit)) return true;
+            }
             return false;
         }
     }
