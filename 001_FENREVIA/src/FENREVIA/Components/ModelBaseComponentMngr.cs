@@ -136,7 +136,7 @@ namespace FENREVIA.Components
             if (_tmpObj.ComponentType == ComponentType.Rotation)
                 return _tmpObj as RotationComponent;
 
-            return null;
+            return _tmpObj;
         }
 
         public bool RemoveComponent(Component component)
@@ -177,8 +177,8 @@ namespace FENREVIA.Components
             }
             else if (component.ComponentType == ComponentType.Custom)
             {
-                if (((GrowShrinkComponent)component)._hEntity.ID !=
-                    _hEntity.ID) return false;
+                if (component._PtrManagerComponentMap !=
+                    _mComponentMap) return false;
                 if (!_mComponentMap.TryGetValue(component.RegisteredUID, out _tmpObj)) return false;
 
                 component.Destroy();
