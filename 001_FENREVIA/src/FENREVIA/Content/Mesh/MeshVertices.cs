@@ -60,7 +60,7 @@ namespace FENREVIA.Content.Mesh
            else if (_vertexType == VertexType.PNTTBWI) { verticesCount = _verticesPNTTBWI.Length; }
 
            _triangleListCount = verticesCount / 3;
-           _triangleStripCount = 1;
+           _triangleStripCount = verticesCount - 2;
            _lineListCount = verticesCount / 2;
            _lineStripCount = verticesCount - 1;
 
