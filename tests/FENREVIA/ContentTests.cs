@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -287,6 +288,34 @@ namespace Tests.FENREVIA
                 Assert.Equal(new Vector3(3, 2, 1), mesh.BaseMinMax(0).Max);
                 Assert.True(mesh.BaseMinMax(29).Max.Y > mesh.BaseMinMax(0).Max.Y);
             });
+        }
+
+        // "Still" bound to a joint with no keys, "One" to a joint with one key at frame 1 that lifts it by 0.5
+        const string KeylessMS3D =
+            "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 2\n" +
+            "\"Still\" 0 0\n3\n0 4.5 1 0 0 0 0\n0 5.5 1 0 1 0 0\n0 5.5 2.5 0 1 1 0\n1\n0 0 1\n2\n0 0 1 2 0 0 0 1\n0 0 1 2 0 0 0 1\n" +
+            "\"One\" 0 0\n3\n0 0 0 0 0 0 1\n0 1 0 0 1 0 1\n0 1 1 0 1 1 1\n1\n0 0 1\n2\n0 0 1 2 0 0 0 1\n0 0 1 2 0 0 0 1\n" +
+            "\nMaterials: 1\n\"stone\"\n0.2 0.2 0.2 1\n0.8 0.8 0.8 1\n0 0 0 1\n0 0 0 1\n0\n1\n\".\\Rock01.png\"\n\"\"\n" +
+            "\nBones: 2\n\"still\"\n\"\"\n8 4.5 0 0 0 0 0\n0\n0\n\"one\"\n\"\"\n8 0 0 0 0 0 0\n1\n1 0 0.5 0\n1\n1 0 0 0\n";
+
+        [Fact]
+        public void Ms3dTextMesh_OnACommaDecimalLocale_KeepsAKeylessJointsVertices_AndMovesAOneKeyJointOnItsFrame()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                OnDevice(d =>
+                {
+                    MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.MS3D, Write("TestData/Ms3d/Keyless.txt", KeylessMS3D), VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false, true, false, false, false, false);
+
+                    Assert.Equal(new Vector3(0, 0, -0.01f), mesh.BaseMinMax(0).Min);
+                    Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(0).Max);
+                    Assert.Equal(new Vector3(0, 0.5f, -0.01f), mesh.BaseMinMax(1).Min);
+                    Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(1).Max);
+                });
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         // no bones: a static mesh, its vertices bound to no joint (-1)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using FENREVIA.D3D.Core;
@@ -377,11 +378,11 @@ namespace FENREVIA.Content.Mesh
                         // 0 1 2 3  4 5 6
                         MS3DGroups[GroupItr].MS3DVertices[VertexItr] = new MS3DVertex();
                         MS3DGroups[GroupItr].MS3DVertices[VertexItr].flag = int.Parse(xVerticesDesc[0]);
-                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].Vertex.X = float.Parse(xVerticesDesc[1]);
-                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].Vertex.Y = float.Parse(xVerticesDesc[2]);
-                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].Vertex.Z = float.Parse(xVerticesDesc[3]);
-                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].U = float.Parse(xVerticesDesc[4]);
-                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].V = float.Parse(xVerticesDesc[5]);
+                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].Vertex.X = float.Parse(xVerticesDesc[1], CultureInfo.InvariantCulture);
+                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].Vertex.Y = float.Parse(xVerticesDesc[2], CultureInfo.InvariantCulture);
+                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].Vertex.Z = float.Parse(xVerticesDesc[3], CultureInfo.InvariantCulture);
+                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].U = float.Parse(xVerticesDesc[4], CultureInfo.InvariantCulture);
+                        MS3DGroups[GroupItr].MS3DVertices[VertexItr].V = float.Parse(xVerticesDesc[5], CultureInfo.InvariantCulture);
                         MS3DGroups[GroupItr].MS3DVertices[VertexItr].JointID = int.Parse(xVerticesDesc[6]);
 
                         if (xInitializeMinMax)
@@ -431,9 +432,9 @@ namespace FENREVIA.Content.Mesh
                         // XYZ
                         // 0 1 2
                         MS3DGroups[GroupItr].Normals[NormalItr] = new Vector3(0);
-                        MS3DGroups[GroupItr].Normals[NormalItr].X = float.Parse(xVerticesDesc[0]);
-                        MS3DGroups[GroupItr].Normals[NormalItr].Y = float.Parse(xVerticesDesc[1]);
-                        MS3DGroups[GroupItr].Normals[NormalItr].Z = float.Parse(xVerticesDesc[2]);
+                        MS3DGroups[GroupItr].Normals[NormalItr].X = float.Parse(xVerticesDesc[0], CultureInfo.InvariantCulture);
+                        MS3DGroups[GroupItr].Normals[NormalItr].Y = float.Parse(xVerticesDesc[1], CultureInfo.InvariantCulture);
+                        MS3DGroups[GroupItr].Normals[NormalItr].Z = float.Parse(xVerticesDesc[2], CultureInfo.InvariantCulture);
                     }
 
 
@@ -651,10 +652,10 @@ namespace FENREVIA.Content.Mesh
 
                         string[] xMaterialColors = xCurInpuException.Split(' ');
 
-                        float xColorRed = float.Parse(xMaterialColors[0]) * 255;
-                        float xColorGreen = float.Parse(xMaterialColors[1]) * 255;
-                        float xColorBlue = float.Parse(xMaterialColors[2]) * 255;
-                        float xColorAlpha = float.Parse(xMaterialColors[3]) * 255;
+                        float xColorRed = float.Parse(xMaterialColors[0], CultureInfo.InvariantCulture) * 255;
+                        float xColorGreen = float.Parse(xMaterialColors[1], CultureInfo.InvariantCulture) * 255;
+                        float xColorBlue = float.Parse(xMaterialColors[2], CultureInfo.InvariantCulture) * 255;
+                        float xColorAlpha = float.Parse(xMaterialColors[3], CultureInfo.InvariantCulture) * 255;
 
                         MS3DMaterials[MaterialItr].Ambient = new Color(new Vector4(xColorRed, xColorGreen, xColorBlue, xColorAlpha));
 
@@ -667,10 +668,10 @@ namespace FENREVIA.Content.Mesh
                             throw (new Exception(psFilePath + "\r\nCannot read material diffuse"));
 
                         xMaterialColors = xCurInpuException.Split(' ');
-                        xColorRed = float.Parse(xMaterialColors[0]) * 255;
-                        xColorGreen = float.Parse(xMaterialColors[1]) * 255;
-                        xColorBlue = float.Parse(xMaterialColors[2]) * 255;
-                        xColorAlpha = float.Parse(xMaterialColors[3]) * 255;
+                        xColorRed = float.Parse(xMaterialColors[0], CultureInfo.InvariantCulture) * 255;
+                        xColorGreen = float.Parse(xMaterialColors[1], CultureInfo.InvariantCulture) * 255;
+                        xColorBlue = float.Parse(xMaterialColors[2], CultureInfo.InvariantCulture) * 255;
+                        xColorAlpha = float.Parse(xMaterialColors[3], CultureInfo.InvariantCulture) * 255;
 
                         MS3DMaterials[MaterialItr].Diffuse = new Color(new Vector4(xColorRed, xColorGreen, xColorBlue, xColorAlpha));
 
@@ -683,10 +684,10 @@ namespace FENREVIA.Content.Mesh
                             throw (new Exception(psFilePath + "\r\nCannot read material specular"));
 
                         xMaterialColors = xCurInpuException.Split(' ');
-                        xColorRed = float.Parse(xMaterialColors[0]) * 255;
-                        xColorGreen = float.Parse(xMaterialColors[1]) * 255;
-                        xColorBlue = float.Parse(xMaterialColors[2]) * 255;
-                        xColorAlpha = float.Parse(xMaterialColors[3]) * 255;
+                        xColorRed = float.Parse(xMaterialColors[0], CultureInfo.InvariantCulture) * 255;
+                        xColorGreen = float.Parse(xMaterialColors[1], CultureInfo.InvariantCulture) * 255;
+                        xColorBlue = float.Parse(xMaterialColors[2], CultureInfo.InvariantCulture) * 255;
+                        xColorAlpha = float.Parse(xMaterialColors[3], CultureInfo.InvariantCulture) * 255;
                         MS3DMaterials[MaterialItr].Specular = new Color(new Vector4(xColorRed, xColorGreen, xColorBlue, xColorAlpha));
 
                         // Material Emissive
@@ -700,10 +701,10 @@ namespace FENREVIA.Content.Mesh
                         }
 
                         xMaterialColors = xCurInpuException.Split(' ');
-                        xColorRed = float.Parse(xMaterialColors[0]) * 255;
-                        xColorGreen = float.Parse(xMaterialColors[1]) * 255;
-                        xColorBlue = float.Parse(xMaterialColors[2]) * 255;
-                        xColorAlpha = float.Parse(xMaterialColors[3]) * 255;
+                        xColorRed = float.Parse(xMaterialColors[0], CultureInfo.InvariantCulture) * 255;
+                        xColorGreen = float.Parse(xMaterialColors[1], CultureInfo.InvariantCulture) * 255;
+                        xColorBlue = float.Parse(xMaterialColors[2], CultureInfo.InvariantCulture) * 255;
+                        xColorAlpha = float.Parse(xMaterialColors[3], CultureInfo.InvariantCulture) * 255;
                         MS3DMaterials[MaterialItr].Emissive = new Color(new Vector4(xColorRed, xColorGreen, xColorBlue, xColorAlpha));
 
                         // Material Shininess
@@ -716,7 +717,7 @@ namespace FENREVIA.Content.Mesh
                             throw (new Exception(psFilePath + "\r\nCannot read material shinines"));
                         }
 
-                        MS3DMaterials[MaterialItr].Shininess = float.Parse(xCurInpuException);
+                        MS3DMaterials[MaterialItr].Shininess = float.Parse(xCurInpuException, CultureInfo.InvariantCulture);
 
                         // Material Transparency
                         ++LinePtrI;
@@ -728,7 +729,7 @@ namespace FENREVIA.Content.Mesh
                             throw (new Exception(psFilePath + "\r\nCannot read material transparency"));
                         }
 
-                        MS3DMaterials[MaterialItr].Transparency = float.Parse(xCurInpuException);
+                        MS3DMaterials[MaterialItr].Transparency = float.Parse(xCurInpuException, CultureInfo.InvariantCulture);
 
                         // Material TextureFileName
                         ++LinePtrI;
@@ -915,12 +916,12 @@ namespace FENREVIA.Content.Mesh
                             breakData = xCurInpuException.Split(' ');
 
                             MS3DJoints[JointItr].Flags = int.Parse(breakData[0]);
-                            MS3DJoints[JointItr].Position.X = float.Parse(breakData[1]);
-                            MS3DJoints[JointItr].Position.Y = float.Parse(breakData[2]);
-                            MS3DJoints[JointItr].Position.Z = float.Parse(breakData[3]);
-                            MS3DJoints[JointItr].RotRootSave.X = float.Parse(breakData[4]);
-                            MS3DJoints[JointItr].RotRootSave.Y = float.Parse(breakData[5]);
-                            MS3DJoints[JointItr].RotRootSave.Z = float.Parse(breakData[6]);
+                            MS3DJoints[JointItr].Position.X = float.Parse(breakData[1], CultureInfo.InvariantCulture);
+                            MS3DJoints[JointItr].Position.Y = float.Parse(breakData[2], CultureInfo.InvariantCulture);
+                            MS3DJoints[JointItr].Position.Z = float.Parse(breakData[3], CultureInfo.InvariantCulture);
+                            MS3DJoints[JointItr].RotRootSave.X = float.Parse(breakData[4], CultureInfo.InvariantCulture);
+                            MS3DJoints[JointItr].RotRootSave.Y = float.Parse(breakData[5], CultureInfo.InvariantCulture);
+                            MS3DJoints[JointItr].RotRootSave.Z = float.Parse(breakData[6], CultureInfo.InvariantCulture);
 
                             // Clear rotation
                             MS3DJoints[JointItr].Rotation.X = 0;
@@ -956,10 +957,10 @@ namespace FENREVIA.Content.Mesh
 
                                 MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr] = new MS3DFGroupJointKeyFrame();
 
-                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].KeyFrameTime = float.Parse(breakData[0]);
-                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].Value.X = float.Parse(breakData[1]);
-                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].Value.Y = float.Parse(breakData[2]);
-                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].Value.Z = float.Parse(breakData[3]);
+                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].KeyFrameTime = float.Parse(breakData[0], CultureInfo.InvariantCulture);
+                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].Value.X = float.Parse(breakData[1], CultureInfo.InvariantCulture);
+                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].Value.Y = float.Parse(breakData[2], CultureInfo.InvariantCulture);
+                                MS3DJoints[JointItr].TranslationKeyFrames[PositionKeyItr].Value.Z = float.Parse(breakData[3], CultureInfo.InvariantCulture);
                             }
 
                             // Joint Rotation Key Count
@@ -991,10 +992,10 @@ namespace FENREVIA.Content.Mesh
 
                                 MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr] = new MS3DFGroupJointKeyFrame();
 
-                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].KeyFrameTime = float.Parse(breakData[0]);
-                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].Value.X = float.Parse(breakData[1]);
-                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].Value.Y = float.Parse(breakData[2]);
-                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].Value.Z = float.Parse(breakData[3]);
+                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].KeyFrameTime = float.Parse(breakData[0], CultureInfo.InvariantCulture);
+                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].Value.X = float.Parse(breakData[1], CultureInfo.InvariantCulture);
+                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].Value.Y = float.Parse(breakData[2], CultureInfo.InvariantCulture);
+                                MS3DJoints[JointItr].RotationKeyFrames[RotationKeyItr].Value.Z = float.Parse(breakData[3], CultureInfo.InvariantCulture);
                             }
                         }
 
@@ -1205,6 +1206,9 @@ namespace FENREVIA.Content.Mesh
                             // We still need to store the rotation though because its a vec3 rather than a matrix
                             poMeshContent.MeshJointList[RootIndex].FrameMatrices[xFrameItr].RotationFrame =
                                 MS3DJoints[RootIndex].Rotation;
+
+                            poMeshContent.MeshJointList[RootIndex].FrameMatrices[xFrameItr].FRotationMatrix =
+                                xAnimation.FinalJointKeyFramesMatrix[RootIndex];
 
                             // Now setup for the next loop
                             MS3DJoints[RootIndex].FrameUpdate = true;
@@ -1807,7 +1811,7 @@ namespace FENREVIA.Content.Mesh
                     poKeyFrameArray[NextKeyFrame].KeyFrameTime >= pnTimeValue)
                 {
                     // So this interpolates our Ratio between key frames
-                    float t = (pnTimeValue - poKeyFrameArray[i].KeyFrameTime) / (poKeyFrameArray[NextKeyFrame].KeyFrameTime - poKeyFrameArray[i].KeyFrameTime);
+                    float t = (poKeyFrameArray[NextKeyFrame].KeyFrameTime == poKeyFrameArray[i].KeyFrameTime) ? 0f : (pnTimeValue - poKeyFrameArray[i].KeyFrameTime) / (poKeyFrameArray[NextKeyFrame].KeyFrameTime - poKeyFrameArray[i].KeyFrameTime);
 
                     return (
                       poKeyFrameArray[i].Value +
