@@ -179,6 +179,18 @@ namespace Tests.FENREVIA
         }
 
         [Fact]
+        public void XnbTextures_LoadedAsTexturesIntoTheirOwnContentManager_GiveBothImages()
+        {
+            OnDevice(d =>
+            {
+                Data("Content/TestData/Self", "Rock01_0.xnb", "EG_WHOLE_0.xnb");
+                TextureContent both = d.Content.TextureContentMngr.Load(new[] { "TestData/Self/Rock01_0", "TestData/Self/EG_WHOLE_0" }, TextureType.Texture, ContentStorageType.Self, null);
+                Assert.Equal(2, both.ImageCount);
+                Assert.Equal(2, ((Texture2D)both.GetTexture(1)).Width);
+            });
+        }
+
+        [Fact]
         public void CustomEffect_OnAnAnimatedTexture_DrawsOverSeveralLoops()
         {
             GameSystemContent("ShadowMapOnly.xnb", "Content/Content/System");

@@ -633,6 +633,12 @@ namespace FENREVIA.Content.Texture
                 #region Texture 3D
                 result.textureTypeCon = new Texture3D[size];
 
+                if (storageType == ContentStorageType.Self)
+                {
+                    result.selfContent = new ContentManager(ZGLOBAL._GameFramework.Content.ServiceProvider, ZGLOBAL._DeviceSetting.contentRootDirectory);
+                    tempCont = result.selfContent;
+                }
+
                 for (int i = 0; i < size; i++)
                 {
                     try
@@ -655,6 +661,12 @@ namespace FENREVIA.Content.Texture
             {
                 #region Texture Cube
                 result.textureTypeCon = new TextureCube[size];
+
+                if (storageType == ContentStorageType.Self)
+                {
+                    result.selfContent = new ContentManager(ZGLOBAL._GameFramework.Content.ServiceProvider, ZGLOBAL._DeviceSetting.contentRootDirectory);
+                    tempCont = result.selfContent;
+                }
 
                 for (int i = 0; i < size; i++)
                 {
@@ -693,6 +705,12 @@ namespace FENREVIA.Content.Texture
                         }
                         else
                         {
+                            if (storageType == ContentStorageType.Self && result.selfContent == null)
+                            {
+                                result.selfContent = new ContentManager(ZGLOBAL._GameFramework.Content.ServiceProvider, ZGLOBAL._DeviceSetting.contentRootDirectory);
+                                tempCont = result.selfContent;
+                            }
+
                             result.textureTypeCon[i] = tempCont.Load<Microsoft.Xna.Framework.Graphics.Texture>(texturesFilePath[i]);
                         }
 
