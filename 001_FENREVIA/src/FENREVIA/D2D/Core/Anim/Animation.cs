@@ -132,7 +132,7 @@ namespace FENREVIA.D2D.Core.Anim
             _Frame++;
             if (_Frame > _AnimKey.FrameEnd)
             {
-                _Frame = _AnimKey.FrameStart;
+                _Frame = _AnimKey.Loop ? _AnimKey.FrameStart : _AnimKey.FrameEnd;
             }
 
             _DT = pTick + _AnimKey.PlayDT;
