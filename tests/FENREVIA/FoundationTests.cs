@@ -158,5 +158,15 @@ namespace Tests.FENREVIA
             camera.MoveUp(5);
             Assert.Equal(-5f, camera.LookAtTargetPos().Z);
         }
+
+        [Fact]
+        public void CompressedBytesFile_DecompressedToAStream_ReadsBackAsTheText()
+        {
+            string dir = AppContext.BaseDirectory;
+            System.IO.File.WriteAllText(dir + "text.txt", "text");
+
+            Assert.True(global::FENREVIA.IO.FileHelper.SaveFileToCompressedBytesFile(dir + "text.txt", dir + "text.gz"));
+            Assert.Equal("text", new System.IO.StreamReader(global::FENREVIA.IO.FileHelper.DecompressBytesFileToStream(dir + "text.gz")).ReadToEnd());
+        }
     }
 }

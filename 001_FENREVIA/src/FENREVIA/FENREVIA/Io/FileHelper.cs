@@ -80,7 +80,7 @@ namespace FENREVIA.IO
                 mStm.Dispose();
                 mStm = null;
 
-                using (Stream s2 = File.OpenWrite(targetCompressedBytesFile))
+                using (Stream s2 = File.Create(targetCompressedBytesFile))
                 {
                     s2.Write(target, 0, target.Length);
                 }
@@ -177,6 +177,7 @@ namespace FENREVIA.IO
 
                 gZip.CopyTo(mStm2);
                 mStm2.Flush();
+                mStm2.Position = 0;
 
                 gZip.Close();
                 gZip.Dispose();
