@@ -245,7 +245,7 @@ namespace FENREVIA.IO
             // Check if Left Button is Released
             if (_leftButton == ButtonState.Released)
             {
-                _leftReleased = true;
+                _leftReleased = _leftHeld;
                 _leftHeld = false;
                 _leftHeldDuration = 0;
                 _leftHeldStart = 0;
@@ -254,7 +254,7 @@ namespace FENREVIA.IO
             // Check if Right Button is Released
             if (_rightButton == ButtonState.Released)
             {
-                _rightReleased = true;
+                _rightReleased = _rightHeld;
                 _rightHeld = false;
                 _rightHeldDuration = 0;
                 _rightHeldStart = 0;
@@ -263,7 +263,7 @@ namespace FENREVIA.IO
             // Check if Middle Button is Released
             if (_middleButton == ButtonState.Released)
             {
-                _middleReleased = true;
+                _middleReleased = _middleHeld;
                 _middleHeld = false;
                 _middleHeldDuration = 0;
                 _middleHeldStart = 0;
@@ -272,7 +272,7 @@ namespace FENREVIA.IO
             // Check if X1 Button is Released
             if (_x1Button == ButtonState.Released)
             {
-                _x1Released = true;
+                _x1Released = _x1Held;
                 _x1Held = false;
                 _x1HeldDuration = 0;
                 _x1HeldStart = 0;
@@ -281,7 +281,7 @@ namespace FENREVIA.IO
             // Check if X2 Button is Released
             if (_x2Button == ButtonState.Released)
             {
-                _x2Released = true;
+                _x2Released = _x2Held;
                 _x2Held = false;
                 _x2HeldDuration = 0;
                 _x2HeldStart = 0;
@@ -305,7 +305,7 @@ namespace FENREVIA.IO
                 else
                 if (_leftClickState == 1)
                 {
-                    if (_currentTick - _leftClickTime < _doubleClickSpeed) _leftClickState = 2; else _leftClickState = 0;
+                    if (_currentTick - _leftClickTime < _doubleClickSpeed) _leftClickState = 2; else _leftClickTime = _currentTick;
                 }
             }
 
@@ -319,7 +319,7 @@ namespace FENREVIA.IO
                 else
                 if (_rightClickState == 1)
                 {
-                    if (_currentTick - _rightClickTime < _doubleClickSpeed) _rightClickState = 2; else _rightClickState = 0;
+                    if (_currentTick - _rightClickTime < _doubleClickSpeed) _rightClickState = 2; else _rightClickTime = _currentTick;
                 }
             }
 
@@ -333,7 +333,7 @@ namespace FENREVIA.IO
                 else
                 if (_middleClickState == 1)
                 {
-                    if (_currentTick - _middleClickTime < _doubleClickSpeed) _middleClickState = 2; else _middleClickState = 0;
+                    if (_currentTick - _middleClickTime < _doubleClickSpeed) _middleClickState = 2; else _middleClickTime = _currentTick;
                 }
             }
 
@@ -347,7 +347,7 @@ namespace FENREVIA.IO
                 else
                 if (_x1ClickState == 1)
                 {
-                    if (_currentTick - _x1ClickTime < _doubleClickSpeed) _x1ClickState = 2; else _x1ClickState = 0;
+                    if (_currentTick - _x1ClickTime < _doubleClickSpeed) _x1ClickState = 2; else _x1ClickTime = _currentTick;
                 }
             }
 
@@ -361,7 +361,7 @@ namespace FENREVIA.IO
                 else
                 if (_x2ClickState == 1)
                 {
-                    if (_currentTick - _x2ClickTime < _doubleClickSpeed) _x2ClickState = 2; else _x2ClickState = 0;
+                    if (_currentTick - _x2ClickTime < _doubleClickSpeed) _x2ClickState = 2; else _x2ClickTime = _currentTick;
                 }
             }
         }
