@@ -44,7 +44,7 @@ namespace FENREVIA.IO
 
         internal Touch()
         {
-            _capabilities = new Microsoft.Xna.Framework.Input.Touch.TouchPanelCapabilities();
+            _capabilities = TouchPanel.GetCapabilities();
             _initialized = false;
             _disposed = false;
 
