@@ -389,5 +389,21 @@ namespace Tests.FENREVIA
                 Assert.Equal("Rock01", rock.GetMaterials(0).diffuseTextureContent.name);
             });
         }
+
+        [Fact]
+        public void DmfMesh_WithABlankSecondLayer_LoadsInBothLoaders_AndAsOneGroupHoldsBothGroups()
+        {
+            OnDevice(d =>
+            {
+                Data("TestData/Dmf", "Rock01.png");
+                string path = Write("TestData/Dmf/Layered.dmf", DMF.Replace("1;0\n", "1;0;1,FFFFFFFF,3;\n"));
+                Assert.Equal(2, d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false).GroupsCount);
+
+                MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNT, MeshGroupType.SingleGroup, MeshBufferType.GroupBuffer, false);
+                Assert.Equal(1, mesh.GroupsCount);
+                Assert.Equal(6, mesh.GetMeshGroup(0).ZU000000050[0].ZU000000074.ZU000000077.Length);
+                Assert.Equal(new Vector3(3, 2, 1), mesh.GetMeshGroup(0).GroupMinMax(0).Max);
+            });
+        }
     }
 }

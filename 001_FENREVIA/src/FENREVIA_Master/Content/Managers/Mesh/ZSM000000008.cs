@@ -217,9 +217,9 @@ namespace FENREVIA.Content.Mesh
 
                             if (ZVSPLIT.Length == 9)
                             {
-                                if (ZVSPLIT[9] == "")
+                                if (ZVSPLIT[8] == "")
                                 {
-                                    if (ZVSPLIT[8] == "1,FFFFFFFF,3")
+                                    if (ZVSPLIT[7] == "1,FFFFFFFF,3")
                                     {
                                         ZVPASS = false;
                                     }
@@ -228,7 +228,7 @@ namespace FENREVIA.Content.Mesh
 
                             if (ZVPASS)
                             {
-                                ZVMATAMBIANCENAME = ZVSPLIT[8].Substring(2, ZVSPLIT[8].Length - 4);
+                                ZVMATAMBIANCENAME = ZVSPLIT[Math.Min(8, ZVSPLIT.Length - 2)].Substring(2, ZVSPLIT[Math.Min(8, ZVSPLIT.Length - 2)].Length - 4);
 
                                 while (true)
                                 {
@@ -1235,9 +1235,9 @@ namespace FENREVIA.Content.Mesh
 
                             if (ZVSPLIT.Length == 9)
                             {
-                                if (ZVSPLIT[9] == "")
+                                if (ZVSPLIT[8] == "")
                                 {
-                                    if (ZVSPLIT[8] == "1,FFFFFFFF,3")
+                                    if (ZVSPLIT[7] == "1,FFFFFFFF,3")
                                     {
                                         ZVPASS = false;
                                     }
@@ -1246,7 +1246,7 @@ namespace FENREVIA.Content.Mesh
 
                             if (ZVPASS)
                             {
-                                ZVMATAMBIANCENAME = ZVSPLIT[8].Substring(2, ZVSPLIT[8].Length - 4);
+                                ZVMATAMBIANCENAME = ZVSPLIT[Math.Min(8, ZVSPLIT.Length - 2)].Substring(2, ZVSPLIT[Math.Min(8, ZVSPLIT.Length - 2)].Length - 4);
 
                                 while (true)
                                 {
@@ -1844,10 +1844,10 @@ namespace FENREVIA.Content.Mesh
 
                 // Prepare mesh frame buffer, it should be about 1 index
 
-                ZP_MESH.ZU000000113[0].ZU000000050 = new MeshFrameBuffer[1];
-                ZP_MESH.ZU000000113[0].ZU000000050[0] = new MeshFrameBuffer();
+                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0].ZU000000050 = new MeshFrameBuffer[1];
+                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0].ZU000000050[0] = new MeshFrameBuffer();
 
-                if (ZVHASAMBMAT)
+                if (ZVHASAMBMAT && ZFOR1 == 0)
                 {
                     ZP_MESH.ZU000000113[0].ZU000000052 = true;
                     ZP_MESH.ZU000000113[0].ZU000000051 = new MeshFrameBuffer[1];
@@ -1855,13 +1855,13 @@ namespace FENREVIA.Content.Mesh
                 }
 
                 // Fill the bounds
-                ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000005 = ZVMESHGROUP[ZFOR1].Min;
-                ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000006 = ZVMESHGROUP[ZFOR1].Max;
+                ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
+                ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
 
                 if (ZVHASAMBMAT)
                 {
-                    ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000005 = ZVMESHGROUP[ZFOR1].Min;
-                    ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000006 = ZVMESHGROUP[ZFOR1].Max;
+                    ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
+                    ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
                 }
 
                 // Get local framebuffer, Give it a nick
@@ -1869,25 +1869,20 @@ namespace FENREVIA.Content.Mesh
 
                 // Fill mesh frame buffer
                 ZVFRAMEB.ZU000000073 = ZP_VTXTYP;
-                ZVFRAMEB.ZU000000074 = new MeshVertices(ZP_VTXTYP, PrimitiveType.TriangleList);
+                if (ZFOR1 == 0) ZVFRAMEB.ZU000000074 = new MeshVertices(ZP_VTXTYP, PrimitiveType.TriangleList);
 
                 // Fill vertices with needed organizer
                 switch (ZP_VTXTYP)
                 {
-                    case VertexType.PNT: ZVFRAMEB.ZU000000074.ZU000000077 = new VertexPNT[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT.CopyTo(ZVFRAMEB.ZU000000074.ZU000000077); break;
+                    case VertexType.PNT: ZVFRAMEB.ZU000000074.ZU000000077 = (ZFOR1 == 0 ? new VertexPNT[0] : ZVFRAMEB.ZU000000074.ZU000000077).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT).ToArray(); break;
 
-                    case VertexType.PNTT: ZVFRAMEB.ZU000000074.ZU000000078 = new VertexPNTT[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT.CopyTo(ZVFRAMEB.ZU000000074.ZU000000078); break;
+                    case VertexType.PNTT: ZVFRAMEB.ZU000000074.ZU000000078 = (ZFOR1 == 0 ? new VertexPNTT[0] : ZVFRAMEB.ZU000000074.ZU000000078).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT).ToArray(); break;
 
-                    case VertexType.PNTTB: ZVFRAMEB.ZU000000074.ZU000000079 = new VertexPNTTB[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB.CopyTo(ZVFRAMEB.ZU000000074.ZU000000079); break;
+                    case VertexType.PNTTB: ZVFRAMEB.ZU000000074.ZU000000079 = (ZFOR1 == 0 ? new VertexPNTTB[0] : ZVFRAMEB.ZU000000074.ZU000000079).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB).ToArray(); break;
 
-                    case VertexType.PNTTWI: ZVFRAMEB.ZU000000074.ZU000000080 = new VertexPNTTWI[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI.CopyTo(ZVFRAMEB.ZU000000074.ZU000000080); break;
+                    case VertexType.PNTTWI: ZVFRAMEB.ZU000000074.ZU000000080 = (ZFOR1 == 0 ? new VertexPNTTWI[0] : ZVFRAMEB.ZU000000074.ZU000000080).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI).ToArray(); break;
 
-                    case VertexType.PNTTBWI: ZVFRAMEB.ZU000000074.ZU000000081 = new VertexPNTTBWI[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI.CopyTo(ZVFRAMEB.ZU000000074.ZU000000081); break;
+                    case VertexType.PNTTBWI: ZVFRAMEB.ZU000000074.ZU000000081 = (ZFOR1 == 0 ? new VertexPNTTBWI[0] : ZVFRAMEB.ZU000000074.ZU000000081).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI).ToArray(); break;
                 }
 
                 // Do this additional texturing
@@ -1897,27 +1892,24 @@ namespace FENREVIA.Content.Mesh
 
                     // Fill mesh frame buffer
                     ZVFRAMEBUV2.ZU000000073 = ZP_VTXTYP;
-                    ZVFRAMEBUV2.ZU000000074 = new MeshVertices(ZP_VTXTYP, PrimitiveType.TriangleList);
+                    if (ZFOR1 == 0) ZVFRAMEBUV2.ZU000000074 = new MeshVertices(ZP_VTXTYP, PrimitiveType.TriangleList);
 
                     // Fill vertices with needed organizer
                     switch (ZP_VTXTYP)
                     {
-                        case VertexType.PNT: ZVFRAMEBUV2.ZU000000074.ZU000000077 = new VertexPNT[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000077); break;
+                        case VertexType.PNT: ZVFRAMEBUV2.ZU000000074.ZU000000077 = (ZFOR1 == 0 ? new VertexPNT[0] : ZVFRAMEBUV2.ZU000000074.ZU000000077).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT).ToArray(); break;
 
-                        case VertexType.PNTT: ZVFRAMEBUV2.ZU000000074.ZU000000078 = new VertexPNTT[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000078); break;
+                        case VertexType.PNTT: ZVFRAMEBUV2.ZU000000074.ZU000000078 = (ZFOR1 == 0 ? new VertexPNTT[0] : ZVFRAMEBUV2.ZU000000074.ZU000000078).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT).ToArray(); break;
 
-                        case VertexType.PNTTB: ZVFRAMEBUV2.ZU000000074.ZU000000079 = new VertexPNTTB[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000079); break;
+                        case VertexType.PNTTB: ZVFRAMEBUV2.ZU000000074.ZU000000079 = (ZFOR1 == 0 ? new VertexPNTTB[0] : ZVFRAMEBUV2.ZU000000074.ZU000000079).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB).ToArray(); break;
 
-                        case VertexType.PNTTWI: ZVFRAMEBUV2.ZU000000074.ZU000000080 = new VertexPNTTWI[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000080); break;
+                        case VertexType.PNTTWI: ZVFRAMEBUV2.ZU000000074.ZU000000080 = (ZFOR1 == 0 ? new VertexPNTTWI[0] : ZVFRAMEBUV2.ZU000000074.ZU000000080).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI).ToArray(); break;
 
-                        case VertexType.PNTTBWI: ZVFRAMEBUV2.ZU000000074.ZU000000081 = new VertexPNTTBWI[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000081); break;
+                        case VertexType.PNTTBWI: ZVFRAMEBUV2.ZU000000074.ZU000000081 = (ZFOR1 == 0 ? new VertexPNTTBWI[0] : ZVFRAMEBUV2.ZU000000074.ZU000000081).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI).ToArray(); break;
                     }
                 }
+
+                if (ZFOR1 < ZVLOADEDGROUPS - 1) continue;
 
                 // Calculate normal orvertices depright on vertex type
                 ZVFRAMEB.ZU000000074.ZM000000016();
