@@ -275,6 +275,27 @@ namespace Tests.FENREVIA
             });
         }
 
+        [Fact]
+        public void ObjMesh_WithDoubleSpacesAndDecimals_OnACommaDecimalLocale_ReadsItsVerticesInBothLoaders()
+        {
+            string path = Write("TestData/Obj/Spaced.obj", "v  0.5 0 0\nv  1.5 0 0\nv  1.5 2.5 0\nvt 0 0\nvn 0 0 1\no Tri\ng Tri\nf 1/1/1 2/1/1 3/1/1\n");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                OnDevice(d =>
+                {
+                    foreach (MeshGroupType type in new[] { MeshGroupType.MultiGroup, MeshGroupType.SingleGroup })
+                    {
+                        MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, path, VertexType.PNT, type, MeshBufferType.GroupBuffer, false);
+                        MinMax bounds = mesh.GetMeshGroup(0).GroupMinMax(0);
+                        Assert.Equal(new[] { 0.5f, 0, 1.5f, 2.5f }, new[] { bounds.Min.X, bounds.Min.Y, bounds.Max.X, bounds.Max.Y });
+                    }
+                });
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
         const string MS3D =
             "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 2\n" +
             "\"Ground\" 0 0\n3\n0 0 0 0 0 0 0\n0 1 0 0 1 0 0\n0 1 0 1 1 1 0\n1\n0 1 0\n1\n0 0 1 2 0 0 0 1\n" +

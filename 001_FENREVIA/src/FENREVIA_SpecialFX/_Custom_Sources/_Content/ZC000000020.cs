@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Collections.Generic;
+using System.Globalization;
 using Microsoft.Xna.Framework;
 
 namespace FENREVIA.Content.Mesh
@@ -71,19 +72,19 @@ namespace FENREVIA.Content.Mesh
             {
                 l = ln.Trim();
                 if (l == string.Empty || l.StartsWith("#")) continue;
-                string[] temp = l.Split(new char[] { ' ' });
+                string[] temp = l.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 string str = temp[0].ToLower();
                 int index = 0;
                 switch (str)
                 {
                     case "v":
-                        _PositionObj.Add(new Vector3(float.Parse(temp[1]), float.Parse(temp[2]), float.Parse(temp[3])));
+                        _PositionObj.Add(new Vector3(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture), float.Parse(temp[3], CultureInfo.InvariantCulture)));
                         break;
                     case "vt":
-                        _UVObj.Add(new Vector2(float.Parse(temp[1]), float.Parse(temp[2])));
+                        _UVObj.Add(new Vector2(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture)));
                         break;
                     case "vn":
-                        _NormalObj.Add(new Vector3(float.Parse(temp[1]), float.Parse(temp[2]), float.Parse(temp[3])));
+                        _NormalObj.Add(new Vector3(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture), float.Parse(temp[3], CultureInfo.InvariantCulture)));
                         break;
                     case "o":
                         if (objName == "")
@@ -325,28 +326,28 @@ namespace FENREVIA.Content.Mesh
                     i++;
                     continue;
                 }
-                temp = l.Split(new char[] { ' ' });
+                temp = l.Split(new char[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 str = temp[0].ToLower();
                 switch (str)
                 {
                     case "v":
                         {
                             if(temp[1] == "") temp[1] = "0"; if(temp[2] == "") temp[2] = "0"; if(temp[3] == "") temp[3] = "0";
-                            _PositionObj.Add(new Vector3(float.Parse(temp[1]), float.Parse(temp[2]), float.Parse(temp[3])));
+                            _PositionObj.Add(new Vector3(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture), float.Parse(temp[3], CultureInfo.InvariantCulture)));
                             i++;
                             break;
                         }
                     case "vt":
                         {
                             if (temp[1] == "") temp[1] = "0"; if (temp[2] == "") temp[2] = "0";
-                            _UVObj.Add(new Vector2(float.Parse(temp[1]), float.Parse(temp[2])));
+                            _UVObj.Add(new Vector2(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture)));
                             i++;
                             break;
                         }
                     case "vn":
                         {
                             if (temp[1] == "") temp[1] = "0"; if (temp[2] == "") temp[2] = "0"; if (temp[3] == "") temp[3] = "0";
-                            _NormalObj.Add(new Vector3(float.Parse(temp[1]), float.Parse(temp[2]), float.Parse(temp[3])));
+                            _NormalObj.Add(new Vector3(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture), float.Parse(temp[3], CultureInfo.InvariantCulture)));
                             i++;
                             break;
                         }
@@ -817,13 +818,13 @@ namespace FENREVIA.Content.Mesh
                 switch (str)
                 {
                     case "v":
-                        _PositionObj.Add(new Vector3(float.Parse(temp[1]), float.Parse(temp[2]), float.Parse(temp[3])));
+                        _PositionObj.Add(new Vector3(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture), float.Parse(temp[3], CultureInfo.InvariantCulture)));
                         break;
                     case "vt":
-                        _UVObj.Add(new Vector2(float.Parse(temp[1]), float.Parse(temp[2])));
+                        _UVObj.Add(new Vector2(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture)));
                         break;
                     case "vn":
-                        _NormalObj.Add(new Vector3(float.Parse(temp[1]), float.Parse(temp[2]), float.Parse(temp[3])));
+                        _NormalObj.Add(new Vector3(float.Parse(temp[1], CultureInfo.InvariantCulture), float.Parse(temp[2], CultureInfo.InvariantCulture), float.Parse(temp[3], CultureInfo.InvariantCulture)));
                         break;
                     case "o":
                         if (objName != "")
