@@ -498,8 +498,8 @@ namespace FENREVIA.Helper
 				else
 					x = 180.0 - x;
 
-			double yr = System.Math.Sin(y);
-			double z2 = System.Math.Cos(y);
+			double yr = System.Math.Sin(y * Math.cDEGREERAD);
+			double z2 = System.Math.Cos(y * Math.cDEGREERAD);
 			double zrt = System.Math.Atan2(
 				z2 * Math.V4MatrixCol(1, ref pMat).X + yr * Math.V4MatrixCol(2, ref pMat).X,
 				 z2 * Math.V4MatrixCol(1, ref pMat).Y + yr * Math.V4MatrixCol(2, ref pMat).Y) * Math.cRADDEGREE;
@@ -619,8 +619,9 @@ namespace FENREVIA.Helper
             target.X -= center.X;
             target.Z -= center.Z;
 
+            float oldX = target.X;
             target.X =  (float)(target.X * cosValue - target.Z * sinValue);
-            target.Z = (float)(target.X * sinValue + target.Z * cosValue);
+            target.Z = (float)(oldX * sinValue + target.Z * cosValue);
 
             target.X += center.X;
             target.Z += center.Z;
@@ -637,8 +638,9 @@ namespace FENREVIA.Helper
             target.X -= center.X;
             target.Y -= center.Y;
 
+            float oldX = target.X;
             target.X =  (float)(target.X * cosValue - target.Y * sinValue);
-            target.Y = (float)(target.X * sinValue + target.Y * cosValue);
+            target.Y = (float)(oldX * sinValue + target.Y * cosValue);
 
             target.X += center.X;
             target.Y += center.Y;
@@ -655,8 +657,9 @@ namespace FENREVIA.Helper
             target.Z -= center.Z;
             target.Y -= center.Y;
 
+            float oldY = target.Y;
             target.Y =  (float)(target.Y * cosValue - target.Z * sinValue);
-            target.Z = (float)(target.Y * sinValue + target.Z * cosValue);
+            target.Z = (float)(oldY * sinValue + target.Z * cosValue);
 
             target.Z += center.Z;
             target.Y += center.Y;
