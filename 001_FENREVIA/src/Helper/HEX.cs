@@ -131,10 +131,10 @@ namespace FENREVIA.Helper
         public static void InterpolateColor(ref Microsoft.Xna.Framework.Color startColor, ref Microsoft.Xna.Framework.Color endColor, float deltaTime, ref Microsoft.Xna.Framework.Color oColor)
         {
             float deltaTime1 = 1 - deltaTime;
-            oColor.R = (byte)((endColor.R * deltaTime1) + (startColor.R * deltaTime));
-            oColor.G = (byte)((endColor.G * deltaTime1) + (startColor.G * deltaTime));
-            oColor.B = (byte)((endColor.B * deltaTime1) + (startColor.B * deltaTime));
-            oColor.A = (byte)((endColor.A * deltaTime1) + (startColor.A * deltaTime));
+            oColor.R = (byte)((startColor.R * deltaTime1) + (endColor.R * deltaTime));
+            oColor.G = (byte)((startColor.G * deltaTime1) + (endColor.G * deltaTime));
+            oColor.B = (byte)((startColor.B * deltaTime1) + (endColor.B * deltaTime));
+            oColor.A = (byte)((startColor.A * deltaTime1) + (endColor.A * deltaTime));
         }
 
         #endregion
