@@ -1,3 +1,4 @@
+using FENREVIA.Content.Texture;
 using FENREVIA.D2D.Core.Rect;
 using FENREVIA.D2D.Screen;
 using FENREVIA.D2D.Screen.Sprite;
@@ -28,6 +29,12 @@ namespace Tests.FENREVIA
             sprite.posX = 0;
             Assert.False(rect.IsPointInside(101, 51));
             Assert.True(rect.IsPointInside(20, 60));
+
+            // a part of a 64x64 texture: its bounds are the part's 32x16
+            Rect part = screen.SpritelMngr.Create("part", 100, 50, new TextureContent { memberSpriteHeight = 64, memberSpriteWidth = 64 }, 8, 8, 40, 24).BoundingRect.SpritesRect;
+            Assert.True(part.IsPointInside(131, 65));
+            Assert.False(part.IsPointInside(135, 60));
+            Assert.False(part.IsPointInside(120, 70));
         }
     }
 }

@@ -122,11 +122,11 @@ namespace FENREVIA.D2D.Screen.Sprite
             }
             else
             {
-                sprite.ZU000000174._Height = textureCont.Height;
-                sprite.ZU000000174._Width = textureCont.Width;
+                sprite.ZU000000174._Height = imageSourceBottomY - imageSourceTopY;
+                sprite.ZU000000174._Width = imageSourceBottomX - imageSourceTopX;
 
-                sprite.ZU000000174._DrawRect.Height = textureCont.Height;
-                sprite.ZU000000174._DrawRect.Width = textureCont.Width;
+                sprite.ZU000000174._DrawRect.Height = imageSourceBottomY - imageSourceTopY;
+                sprite.ZU000000174._DrawRect.Width = imageSourceBottomX - imageSourceTopX;
             }
 
             sprite.ZU000000174.ZM000000038();

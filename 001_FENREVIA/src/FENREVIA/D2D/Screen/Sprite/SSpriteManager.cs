@@ -234,11 +234,11 @@ namespace FENREVIA.D2D.Screen.Sprite
             }
             else
             {
-                entity.ZU000000174._Height = textureCont.Height;
-                entity.ZU000000174._Width = textureCont.Width;
+                entity.ZU000000174._Height = imageSourceBottomY - imageSourceTopY;
+                entity.ZU000000174._Width = imageSourceBottomX - imageSourceTopX;
 
-                entity.ZU000000174._DrawRect.Height = textureCont.Height;
-                entity.ZU000000174._DrawRect.Width = textureCont.Width;
+                entity.ZU000000174._DrawRect.Height = imageSourceBottomY - imageSourceTopY;
+                entity.ZU000000174._DrawRect.Width = imageSourceBottomX - imageSourceTopX;
             }
 
             entity.ZU000000174.UpdateRect();
