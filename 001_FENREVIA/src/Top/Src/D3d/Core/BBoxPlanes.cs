@@ -68,8 +68,8 @@ namespace FENREVIA.D3D.Core
             corners[4].Z = max.Z;
 
             corners[5].X = max.X;
-            corners[5].Y = max.Y;
-            corners[5].Z = max.Z;
+            corners[5].Y = min.Y;
+            corners[5].Z = min.Z;
 
             corners[6].X = min.X;
             corners[6].Y = max.Y;
@@ -79,12 +79,12 @@ namespace FENREVIA.D3D.Core
             corners[7].Y = min.Y;
             corners[7].Z = max.Z;
 
-            planes[0] = new Plane(corners[2], corners[1], corners[0]);
-            planes[1] = new Plane(corners[5], corners[6], corners[4]);
-            planes[2] = new Plane(corners[7], corners[6], corners[2]);
+            planes[0] = new Plane(corners[3], corners[5], corners[2]);
+            planes[1] = new Plane(corners[7], corners[6], corners[4]);
+            planes[2] = new Plane(corners[3], corners[2], corners[7]);
             planes[3] = new Plane(corners[1], corners[5], corners[0]);
-            planes[4] = new Plane(corners[4], corners[3], corners[0]);
-            planes[5] = new Plane(corners[2], corners[5], corners[1]);
+            planes[4] = new Plane(corners[3], corners[7], corners[5]);
+            planes[5] = new Plane(corners[2], corners[1], corners[0]);
         }
 
         public void Update(ref Vector3 min, ref Vector3 max)
@@ -120,8 +120,8 @@ namespace FENREVIA.D3D.Core
             corners[4].Z = max.Z;
                         
             corners[5].X = max.X;
-            corners[5].Y = max.Y;
-            corners[5].Z = max.Z;
+            corners[5].Y = min.Y;
+            corners[5].Z = min.Z;
                         
             corners[6].X = min.X;
             corners[6].Y = max.Y;
@@ -131,12 +131,12 @@ namespace FENREVIA.D3D.Core
             corners[7].Y = min.Y;
             corners[7].Z = max.Z;
 
-            RecalcPlane(0, ref corners[2], ref corners[1], ref corners[0]);
-            RecalcPlane(1, ref corners[5], ref corners[6], ref corners[4]);
-            RecalcPlane(2, ref corners[7], ref corners[6], ref corners[2]);
+            RecalcPlane(0, ref corners[3], ref corners[5], ref corners[2]);
+            RecalcPlane(1, ref corners[7], ref corners[6], ref corners[4]);
+            RecalcPlane(2, ref corners[3], ref corners[2], ref corners[7]);
             RecalcPlane(3, ref corners[1], ref corners[5], ref corners[0]);
-            RecalcPlane(4, ref corners[4], ref corners[3], ref corners[0]);
-            RecalcPlane(5, ref corners[2], ref corners[5], ref corners[1]);
+            RecalcPlane(4, ref corners[3], ref corners[7], ref corners[5]);
+            RecalcPlane(5, ref corners[2], ref corners[1], ref corners[0]);
 
         }
 
@@ -227,8 +227,8 @@ namespace FENREVIA.D3D.Core
 
         public static bool Compare(ref BBoxPlanes value1, ref BBoxPlanes value2)
         {
-            if (value1.planes[0].Normal == value2.planes[0].Normal && value1.planes[1].Normal == value2.planes[1].Normal && value1.planes[2].Normal == value2.planes[2].Normal &&
-                value1.planes[3].Normal == value2.planes[3].Normal && value1.planes[4].Normal == value2.planes[4].Normal && value1.planes[5].Normal == value2.planes[5].Normal) return true;
+            if (value1.planes[0] == value2.planes[0] && value1.planes[1] == value2.planes[1] && value1.planes[2] == value2.planes[2] &&
+                value1.planes[3] == value2.planes[3] && value1.planes[4] == value2.planes[4] && value1.planes[5] == value2.planes[5]) return true;
             else return false;
         }
 
@@ -274,22 +274,20 @@ namespace FENREVIA.D3D.Core
 
         public bool IsIntersect(ref Vector3 P)
         {
-            BoundingSphere bs= new BoundingSphere(P, 1.0f);
-
-            if (planes[0].Intersects(bs) == PlaneIntersectionType.Intersecting)
-                return true;
-            else if (planes[1].Intersects(bs) == PlaneIntersectionType.Intersecting)
-                return true;
-            else if (planes[2].Intersects(bs) == PlaneIntersectionType.Intersecting)
-                return true;
-            else if (planes[3].Intersects(bs) == PlaneIntersectionType.Intersecting)
-                return true;
-            else if (planes[4].Intersects(bs) == PlaneIntersectionType.Intersecting)
-                return true;
-            else if (planes[5].Intersects(bs) == PlaneIntersectionType.Intersecting)
-                return true;
-            else
+            if (planes[0].DotCoordinate(P) < 0f)
                 return false;
+            else if (planes[1].DotCoordinate(P) < 0f)
+                return false;
+            else if (planes[2].DotCoordinate(P) < 0f)
+                return false;
+            else if (planes[3].DotCoordinate(P) < 0f)
+                return false;
+            else if (planes[4].DotCoordinate(P) < 0f)
+                return false;
+            else if (planes[5].DotCoordinate(P) < 0f)
+                return false;
+            else
+                return true;
         }
 
         public bool IsIntersect(Vector3 P)
