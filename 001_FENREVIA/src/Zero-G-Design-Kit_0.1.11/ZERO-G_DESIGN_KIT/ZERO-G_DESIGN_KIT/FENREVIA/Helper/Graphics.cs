@@ -703,7 +703,7 @@ namespace FENREVIA.Helper
             Vector3 lSum = Vector3.Zero;
             Vector3 lLastSum = Vector3.Zero;
 
-            for (int i = 0, iEnd = pVertices.Length; i < iEnd; i++)
+            for (int i = 0, iEnd = pVertices.Length; i + 3 < iEnd; i++)
             {
                 if (i == 0)
                 {
@@ -744,7 +744,7 @@ namespace FENREVIA.Helper
             Vector3 lSum = Vector3.Zero;
             Vector3 lLastSum = Vector3.Zero;
 
-            for (int i = 0, iEnd = pVertices.Length; i < iEnd; i++)
+            for (int i = 0, iEnd = pVertices.Length; i + 3 < iEnd; i++)
             {
 
 
