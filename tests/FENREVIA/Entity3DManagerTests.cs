@@ -216,5 +216,53 @@ namespace Tests.FENREVIA
 
             Assert.All(screen, c => Assert.Equal(new Color(0, 200, 0), c));
         }
+
+        // the Rock triangle of each model on screen, its render state (and second texture) given, the models left to right and sorted by Z, a transparent quad between
+        static Color[] RocksOnScreen(bool oneMesh, bool secondTexture, params RenderState[] states)
+        {
+            Color[] screen = new Color[64 * 48];
+            Vector3[] rocks = new Vector3[states.Length];
+            ContentTests.OnDevice(d =>
+            {
+                CameraFreeSpace camera = (CameraFreeSpace)d.D3DMngr.Camera;
+                camera.Reset();
+                d.D3DMngr.Environment.SortType = TransparentSortType.EntityZAxisAscending;
+                MeshContent mesh = null;
+                for (int i = 0; i < states.Length; i++)
+                {
+                    if (mesh == null || !oneMesh) mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, ContentTests.Data("TestData/Obj" + i, "TwoParts.obj", "TwoParts.mtl", "Rock01.png", "EG_WHOLE.png"), VertexType.PNT);
+                    ModelEntity model = d.D3DMngr.ModelMngr.Create(mesh, "model" + i, Vector3.Zero);
+                    for (int g = 0; g < model.GroupCount; g++)
+                        if (model.GetMeshGroup(g).ZU000000389.FacesCount == 1)
+                        {
+                            Material rock = model.GetMeshGroup(g).GetMaterial(0);
+                            rock.renderState = states[i];
+                            if (secondTexture) rock.textureContent1 = rock.textureContent0;
+                        }
+                    model.Scale(2, 2, 2);
+                    model.Position(4 * i - 7.3f, -2.7f, i);
+                    rocks[i] = camera.ViewPort.Project(Vector3.Transform(new Vector3(2.7f, 1.3f, 0), model.WorldMatrix), camera.WorldViewProjMatrix.Projection, camera.WorldViewProjMatrix.View, Matrix.Identity);
+                }
+                d.D3DMngr.QuadMngr.Create(new Vector3(0, 4, 0.5f), 1f, 1f, d.Content.TextureContentMngr.Load(8, 8, Color.Blue)).Material.renderState = RenderState.Transparent;
+            },
+            d => d.Renderer.GraphicDevice.GetBackBufferData(screen));
+            return System.Array.ConvertAll(rocks, r => screen[(int)r.Y * 64 + (int)r.X]);
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SolidModels_EachDrawWithTheCullingOfItsMaterial(bool secondTexture)
+        {
+            Color[] rocks = RocksOnScreen(false, secondTexture, RenderState.SOLID_CCCW, RenderState.SOLID_CCW);
+            Assert.Equal(Color.Black, rocks[0]);
+            Assert.NotEqual(Color.Black, rocks[1]);
+        }
+
+        [Fact]
+        public void TransparentModelsOfOneMesh_SortedAroundAQuad_DrawTheirMesh()
+        {
+            Assert.All(RocksOnScreen(true, false, RenderState.Transparent, RenderState.Transparent), c => Assert.NotEqual(Color.Black, c));
+        }
     }
 }

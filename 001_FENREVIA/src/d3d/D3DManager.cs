@@ -979,9 +979,10 @@ namespace FENREVIA.D3D
 				}
 
 
-				if (!(lastRenderPassRenderState == RenderState.SOLID_CCW && lastRenderPassRenderState == RenderState.SOLID_CCCW) || (lastRenderPassRenderState != RenderState.SOLID_ALL))
+				if (!(lastRenderPassRenderState == RenderState.SOLID_CCW || lastRenderPassRenderState == RenderState.SOLID_CCCW || lastRenderPassRenderState == RenderState.SOLID_ALL))
 				{
 					ZU000000507.BlendState = ZU000000387;
+					ZU000000507.RasterizerState = ZU000000521;
 					lastRenderPassRenderState = RenderState.SOLID_CCW;
 				}
 
@@ -1162,6 +1163,7 @@ namespace FENREVIA.D3D
 				else
 				{
 					ApplyPlaneEntity(matDrawPass);
+					lastModelMeshVerticiesId = 0;
 				}
 				
 				//render current custom effect
