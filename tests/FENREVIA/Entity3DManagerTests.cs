@@ -264,5 +264,12 @@ namespace Tests.FENREVIA
         {
             Assert.All(RocksOnScreen(true, false, RenderState.Transparent, RenderState.Transparent), c => Assert.NotEqual(Color.Black, c));
         }
+
+        [Fact]
+        public void ParticlesEntity_FadesToItsEmittersOpacity()
+        {
+            ParticlesEntity fx = new ParticlesMngr().Create(new Emitter { opacityEnd = 0.5f }, Vector3.Zero, null, "fx", false);
+            Assert.Equal(0.5f, fx.ZU000000450.opacityEnd);
+        }
     }
 }

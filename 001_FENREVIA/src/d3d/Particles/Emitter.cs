@@ -73,6 +73,10 @@ namespace FENREVIA.D3D.Particles
             emt.colorEnd = this.colorEnd;
             emt.colorDT = this.colorDT;
 
+            emt.opacityStart = this.opacityStart;
+            emt.opacityEnd = this.opacityEnd;
+            emt.opacityDT = this.opacityDT;
+
             emt.direction = this.direction;
 
             emt.gravityStart = this.gravityStart;
