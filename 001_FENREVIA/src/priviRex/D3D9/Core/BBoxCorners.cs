@@ -163,30 +163,30 @@ namespace FENREVIA.D3D.Core
             {
                 throw new ArgumentOutOfRangeException("_8Corners", "Invalid index range");
             }
-            _8Corners[0].X = this.Min.X;
-            _8Corners[0].Y = this.Max.Y;
-            _8Corners[0].Z = this.Max.Z;
+            _8Corners[0].X = this.Max.X;
+            _8Corners[0].Y = this.Min.Y;
+            _8Corners[0].Z = this.Min.Z;
             _8Corners[1].X = this.Max.X;
             _8Corners[1].Y = this.Max.Y;
-            _8Corners[1].Z = this.Max.Z;
-            _8Corners[2].X = this.Max.X;
-            _8Corners[2].Y = this.Min.Y;
-            _8Corners[2].Z = this.Max.Z;
+            _8Corners[1].Z = this.Min.Z;
+            _8Corners[2].X = this.Min.X;
+            _8Corners[2].Y = this.Max.Y;
+            _8Corners[2].Z = this.Min.Z;
             _8Corners[3].X = this.Min.X;
             _8Corners[3].Y = this.Min.Y;
-            _8Corners[3].Z = this.Max.Z;
-            _8Corners[4].X = this.Min.X;
-            _8Corners[4].Y = this.Max.Y;
-            _8Corners[4].Z = this.Min.Z;
+            _8Corners[3].Z = this.Min.Z;
+            _8Corners[4].X = this.Max.X;
+            _8Corners[4].Y = this.Min.Y;
+            _8Corners[4].Z = this.Max.Z;
             _8Corners[5].X = this.Max.X;
             _8Corners[5].Y = this.Max.Y;
-            _8Corners[5].Z = this.Min.Z;
-            _8Corners[6].X = this.Max.X;
-            _8Corners[6].Y = this.Min.Y;
-            _8Corners[6].Z = this.Min.Z;
+            _8Corners[5].Z = this.Max.Z;
+            _8Corners[6].X = this.Min.X;
+            _8Corners[6].Y = this.Max.Y;
+            _8Corners[6].Z = this.Max.Z;
             _8Corners[7].X = this.Min.X;
             _8Corners[7].Y = this.Min.Y;
-            _8Corners[7].Z = this.Min.Z;
+            _8Corners[7].Z = this.Max.Z;
         }
         #endregion
         #region 属性
@@ -199,6 +199,7 @@ namespace FENREVIA.D3D.Core
             set
             {
                 m_Min = value;
+                m_Corners = new Vector3[8];
                 // Update the corners
                 m_Corners[0] = new Vector3(m_Max.X, m_Min.Y, m_Min.Z);
                 m_Corners[1] = new Vector3(m_Max.X, m_Max.Y, m_Min.Z);
@@ -219,6 +220,7 @@ namespace FENREVIA.D3D.Core
             set
             {
                 m_Max = value;
+                m_Corners = new Vector3[8];
                 // Update the corners
                 m_Corners[0] = new Vector3(m_Max.X, m_Min.Y, m_Min.Z);
                 m_Corners[1] = new Vector3(m_Max.X, m_Max.Y, m_Min.Z);
