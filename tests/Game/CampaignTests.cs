@@ -160,6 +160,21 @@ namespace Tests.Game
             Assert.True(menu);
             Assert.IsType<Level1>(Camp(run)._GameLevel);
         }
+
+        // Level 1 from 35 (39 below, 46 and 50 further down), keys pressed while hopping: one the same way queues on, another turns at the next block
+        [Theory]
+        [InlineData(50, Keys.Down, Keys.Down, Keys.Down)]
+        [InlineData(35, Keys.Up, Keys.Up, Keys.Down)]
+        [InlineData(40, Keys.Down, Keys.Down, Keys.Left)]
+        [InlineData(38, Keys.Down, Keys.Down, Keys.Right)]
+        public void ArrowsWhileHopping_QueueOnOrTurnAtTheNextBlock(int expected, params Keys[] keys)
+        {
+            Func<GameRun, bool>[] taps = new Func<GameRun, bool>[keys.Length * 2];
+            for (int i = 0; i < keys.Length; i++) { taps[2 * i] = GameRun.Tap(keys[i]); taps[2 * i + 1] = GameRun.Tap(); }
+            GameRun run = Play(Start(1), taps, new[] { Idle(40) });
+
+            Assert.Equal(expected, Hero(run)._CurrentBlock.IndexID);
+        }
     }
 
     static class StepLists

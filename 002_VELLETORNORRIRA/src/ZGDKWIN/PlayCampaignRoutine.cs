@@ -590,7 +590,7 @@ namespace ZGDKWIN
                 }
                 else if (S.DM._Keyboard.IsKeyPressed(Keys.Down))
                 {
-                    if (fDir == 'D' && _QueInputDir.Count > 0)
+                    if (fDir != 'D' && _QueInputDir.Count > 0)
                     {
                         _QueInputBlk.Clear();
                         _QueInputDir.Clear();
@@ -611,7 +611,7 @@ namespace ZGDKWIN
                 }
                 else if (S.DM._Keyboard.IsKeyPressed(Keys.Left))
                 {
-                    if (fDir == 'L' && _QueInputDir.Count > 0)
+                    if (fDir != 'L' && _QueInputDir.Count > 0)
                     {
                         _QueInputBlk.Clear();
                         _QueInputDir.Clear();
@@ -632,7 +632,7 @@ namespace ZGDKWIN
                 }
                 else if (S.DM._Keyboard.IsKeyPressed(Keys.Right))
                 {
-                    if (fDir == 'R' && _QueInputDir.Count > 0)
+                    if (fDir != 'R' && _QueInputDir.Count > 0)
                     {
                         _QueInputBlk.Clear();
                         _QueInputDir.Clear();
