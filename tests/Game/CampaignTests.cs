@@ -90,6 +90,23 @@ namespace Tests.Game
             Assert.Equal(expected, Hero(run)._CurrentBlock.IndexID);
         }
 
+        // Level 3, region 12: hopping up onto 45 shoots the spears from 42 to 38; once they are gone, 38 is safe
+        [Fact]
+        public void Level3Spears_GoneAtTheirEnd_NoLongerHit()
+        {
+            GameRun run = Play(Start(3), new[] { r =>
+            {
+                Put(r, 45);
+                Hero(r)._CurrentDir = 'U';
+                Camp(r)._GameLevel._CurrentRegionID = 12;
+                Camp(r)._GameLevel.UpdateOnNewBlock(Hero(r));
+                return true;
+            }, Idle(80), GameRun.Tap(Keys.Up), Idle(20) });
+
+            Assert.Equal(5, Hero(run)._Lives);
+            Assert.Equal(38, Hero(run)._CurrentBlock.IndexID);
+        }
+
         // 35 Up 31 Right 30 Up 23 (water): a life lost, back on the start block
         [Fact]
         public void Water_CostsALife_AndRespawnsOnTheStartBlock()

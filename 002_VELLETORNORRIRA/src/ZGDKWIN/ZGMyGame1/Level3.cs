@@ -1798,6 +1798,7 @@ namespace ZGDKWIN
                     MoveBackAndForth mover = __SpearModelList[i].ComponentMngr.GetComponent<MoveBackAndForth>();
                     if (mover.destination == __SpearModelList[i].Position())
                     {
+                        __ObstacleModelList.Remove(__SpearModelList[i]);
                         __SpearModelList[i].Destroy();
                         __SpearModelList[i] = null;
                         __SpearModelList.RemoveAt(i);
