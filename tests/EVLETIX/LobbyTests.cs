@@ -308,18 +308,7 @@ namespace Tests.EVLETIX
             int port = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
             probe.Close();
 
-            SNetSetting setting = new SNetSetting();
-            setting.SetDefault();
-            LobbyServer server = new LobbyServer(setting);
-            ServerConfig config = new ServerConfig();
-            config.SetDefault();
-            config.IPAddress = "127.0.0.1";
-            config.ListenerPortIsFixed = true;
-            config.CasterType = CasterType.Broadcast;
-            config.CasterGroup = CasterGroup.BROADCAST;
-            config.CasterPort = port;
-            Assert.True(server.StartLobbyService(config));
-            Assert.True(server.AnnouncerListenerMngr.StartAnnouncerListenerService());
+            LobbyServer server = Broadcasting(port);
             Assert.True(server.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
 
             LobbyClient client = ClientTests.StartedClient();
@@ -376,6 +365,57 @@ namespace Tests.EVLETIX
                 Assert.True(ann.LobbyMngr.IsConnected);
                 Assert.DoesNotContain(lobby.ClientRead[ann], m => m.MessageType == MessageType.SYSDATA && m.Command == CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT);
             }
+        }
+
+        // A server on 127.0.0.1 with its broadcast announcer and listener started on the given caster port
+        static LobbyServer Broadcasting(int port)
+        {
+            SNetSetting setting = new SNetSetting();
+            setting.SetDefault();
+            LobbyServer server = new LobbyServer(setting);
+            ServerConfig config = new ServerConfig();
+            config.SetDefault();
+            config.IPAddress = "127.0.0.1";
+            config.ListenerPortIsFixed = true;
+            config.ListenerPortStarting = 0;
+            config.CasterType = CasterType.Broadcast;
+            config.CasterGroup = CasterGroup.BROADCAST;
+            config.CasterPort = port;
+            Assert.True(server.StartLobbyService(config));
+            Assert.True(server.AnnouncerListenerMngr.StartAnnouncerListenerService());
+            return server;
+        }
+
+        [Fact]
+        public void ListenerHearsEachBroadcastAnnouncer()
+        {
+            System.Net.Sockets.UdpClient probe = new System.Net.Sockets.UdpClient(0);
+            int port = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+            probe.Close();
+            LobbyServer a = Broadcasting(port), b = Broadcasting(port);
+            a.AnnouncerListenerMngr.AnnouncerData = "a";
+            b.AnnouncerListenerMngr.AnnouncerData = "b";
+            Assert.True(a.AnnouncerListenerMngr.StartAnnouncing("LOBBY") && b.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            LobbyClient ann = ClientTests.StartedClient(), bob = ClientTests.StartedClient();
+            CasterConfig caster = new CasterConfig();
+            caster.SetDefault();
+            caster.CasterType = CasterType.Broadcast;
+            caster.CasterGroupIP = CasterGroup.BROADCAST;
+            caster.ListenerGroupPort = 0;
+            caster.AnnouncerPortToAnnounce = port;
+            ann.AnnouncerListenerMngr.StartServices(caster);
+            ann.AnnouncerListenerMngr.AnnouncerData = "c";
+            Assert.True(ann.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            caster.ListenerGroupPort = port;
+            bob.AnnouncerListenerMngr.StartServices(caster);
+            Assert.True(bob.AnnouncerListenerMngr.StartListening("LOBBY"));
+            SortedSet<string> heard = new SortedSet<string>();
+            ServerTests.Pump(() => { for (BroadcastMessage m; (m = bob.AnnouncerListenerMngr.ReadListenerMessages()) != null; ) heard.Add(m.Data); return heard.Count == 3; }, a.Update, b.Update, ann.Update, bob.Update);
+            Assert.Equal("a,b,c", string.Join(",", heard));
+            ann.StopClientService();
+            bob.StopClientService();
+            a.StopLobbyService();
+            b.StopLobbyService();
         }
     }
 }

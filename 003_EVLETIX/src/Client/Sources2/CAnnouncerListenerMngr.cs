@@ -316,8 +316,6 @@ namespace EVLETIX.Net.Core
 
                                 //establish the target IP and port to which to send the multicast data
                                 this.listenerRemoteEndPoint = new IPEndPoint(ipPingBroadCast, config.ListenerGroupPort);
-
-                                this.listenerSocket.Connect(listenerRemoteEndPoint);
                             }
                             catch
                             {
@@ -521,6 +519,8 @@ namespace EVLETIX.Net.Core
                                                                                System.Net.Sockets.SocketType.Dgram,
                                                                                System.Net.Sockets.ProtocolType.Udp);
 
+                            this.announcerSocket.EnableBroadcast = true;
+
                             this.announcerLocalEndPoint = new System.Net.IPEndPoint(IPAddress.Any, config.AnnouncerSelfPortStartUp);
 
                             this.announcerSocket.Bind(announcerLocalEndPoint);
@@ -676,7 +676,7 @@ namespace EVLETIX.Net.Core
                     this.announcerSocket.BeginSend(data, 0, data.Length, SocketFlags.None,
                                                new AsyncCallback(this.OnSendCompleted), null);
                 else
-                    this.announcerSocket.BeginSendTo(data, 0, data.Length, SocketFlags.None, listenerRemoteEndPoint,
+                    this.announcerSocket.BeginSendTo(data, 0, data.Length, SocketFlags.None, announcerRemoteEndPoint,
                                                  new AsyncCallback(this.OnSendCompleted), null);
             }
             catch
@@ -727,7 +727,7 @@ namespace EVLETIX.Net.Core
                 }
                 else
                 {
-                    this.announcerSocket.BeginSendTo(buffer, 0, buffer.Length, SocketFlags.None, listenerRemoteEndPoint,
+                    this.announcerSocket.BeginSendTo(buffer, 0, buffer.Length, SocketFlags.None, announcerRemoteEndPoint,
                                                 new AsyncCallback(this.OnSendCompleted), null);
                 }
             }
@@ -1005,7 +1005,7 @@ namespace EVLETIX.Net.Core
                         return;
                     }
 
-                    int hashCodeBroadcast = CommonHelper.StrToInt(strParts[9]);
+                    int hashCodeBroadcast = (this.listenerRemoteEndPoint + "|" + strParts[9]).GetHashCode();
 
                     if (receivedHashCodes.IsExist(hashCodeBroadcast))
                     {
@@ -1042,6 +1042,7 @@ namespace EVLETIX.Net.Core
                 newArgs = null;
 
                 hasFailure = false;
+                CheckFailures();
             }
         }
 
