@@ -56,6 +56,11 @@ namespace Tests.EVLETIX
             q.ZM000000014(false, new[] { new ZC000000014() });
             Assert.Equal(slots, q.ZU000000134.Count);
             Assert.False(first.ZU000000364);
+            q.ZM000000089();
+            q.ZM000000090(q.ZU000000134[0]);
+            q.ZM000000014(false, new[] { new ZC000000014 { ZU000000294 = new byte[] { 5 } } });
+            q.ZM000000089();
+            Assert.Equal(new byte[] { 5 }, q.ZU000000134[2].ZU000000365[0].ZU000000294);
         }
 
         static void Put(ZC000000019 t, string tag, bool command, bool locked)

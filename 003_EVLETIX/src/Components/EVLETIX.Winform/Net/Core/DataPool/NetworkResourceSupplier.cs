@@ -197,7 +197,7 @@ namespace EVLETIX.Net.Core
 			});
 
 			int last = this.Slots.Count - 1;
-			for (int i = 0; i < last; i++)
+			for (int i = 0; i <= last; i++)
 			{
 				if (this.Slots[i].IsAvailable)
 				{
