@@ -170,6 +170,10 @@ namespace Tests.EVLETIX
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.GameMngr.PlayerList.SetPlayerListAutoUpdate(true)));
                 Assert.True(lobby.Pump(() => ann.GameMngr.PlayerList.PlayersCount == 1));
                 Assert.Equal(ann.ME.PlayerUID, ann.GameMngr.PlayerList.GetPlayer(0).PlayerUID);
+                uint ticket;
+                game.GetPlayer(0, out ticket);
+                Assert.False(game.RemovePlayerByRequest(ann.ME.PlayerUID, ticket, AcceptOption.Denied));
+                Assert.Equal(1, game.PlayersCount);
                 Assert.Equal(CLeaveGameResult.RESPONSE_LEAVE_SUCCESS, Background(lobby, () => ann.GameMngr.Leave()));
                 Assert.Equal(0, game.PlayersCount);
                 Assert.False(ann.GameMngr.IsJoined);
@@ -267,6 +271,8 @@ namespace Tests.EVLETIX
                 LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
                 SGameSession session = Created(lobby, ann, bob);
                 Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
+                Assert.False(session.RemovePlayerByRequest(bob.ME.PlayerUID, bob.SessionMngr.SESSIONTICKETNO, AcceptOption.Denied));
+                Assert.Equal(2, session.ZU000000318);
                 Assert.Equal(CLeaveSessionResult.CLFSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Leave()));
                 Assert.False(bob.SessionMngr.IsJoined());
                 Assert.Equal(1, session.ZU000000318);

@@ -536,7 +536,14 @@ namespace EVLETIX.Net.Core
             if (acceptOption == AcceptOption.Denied)
             {
                 SLPlayer.ZU000000617 = 2;
-                return true;
+                byte[] denyData = System.Text.Encoding.UTF8.GetBytes(
+                    "[BEGCLFS|" + SLPlayer.ZU000000618.ToString() + "|2"
+                    + "|CLFSEND]");
+                lock (SLPlayer.ZU000000592)
+                {
+                    SLPlayer.ZU000000593.Enqueue(denyData);
+                }
+                return false;
             }
 
             // Start locating the player

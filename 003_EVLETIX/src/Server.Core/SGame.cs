@@ -448,7 +448,12 @@ namespace EVLETIX.Net.Core
             if (acceptOption == Enum.AcceptOption.Denied)
             {//Deny removal
                 cpLobbyPlayer.mGameLPReqStatus = 2;//disallow
-                return true;
+                byte[] byData = Encoding.UTF8.GetBytes("[BEGCLFG|" + cpLobbyPlayer.mGameLeaveReqTick.ToString() + "|2|CLFGEND]");
+                lock (cpLobbyPlayer.MessageQueueLockObj)
+                {
+                    cpLobbyPlayer.mMsgQue.Enqueue(byData);
+                }
+                return false;
             }
 
             while (playersCount > -1)
