@@ -249,11 +249,12 @@ namespace EVLETIX.Net.Core
 				}
 
 				_formatter.ZU000000369.Flush();
+				_formatter.ZU000000369.SetLength(0);
 				_formatter.ZU000000369.Position = 0;
 				_formatter.ZU000000367.Serialize(_formatter.ZU000000369, objectData.OBJECT);
 
 				//Construct data packet in message
-				_objectDataWriter.ZU000000280		= _formatter.ZU000000369.GetBuffer();
+				_objectDataWriter.ZU000000280		= _formatter.ZU000000369.ToArray();
 				_objectDataWriter.SenderUID		= objectData.SenderUID;
 				_objectDataWriter.Command			= objectData.Command;
 				_objectDataWriter.Tag				= objectData.Tag;
@@ -522,6 +523,7 @@ namespace EVLETIX.Net.Core
 						{
 							try
 							{
+								p_ldt_sended = 0;
 								p_ldt_sended = _client.ZU000000028.ZU000000129.Send(p_ldt_remainingSend);
 							}
 							catch
