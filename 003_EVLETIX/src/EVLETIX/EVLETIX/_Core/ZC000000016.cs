@@ -165,6 +165,7 @@ namespace EVLETIX.Net.Core
 					int n = Math.Min(room, text.Length - c);
 					if (n < text.Length - c && char.IsHighSurrogate(text[c + n - 1])) n--;
 					while (Encoding.UTF8.GetByteCount(text.ToCharArray(), c, n) > room) n--;
+					if (n < text.Length - c && char.IsHighSurrogate(text[c + n - 1])) n--;
 					cuts.Add(new int[] { c, n });
 					c += n;
 				}
