@@ -11,7 +11,7 @@ namespace Tests.EVLETIX
     [Collection("EVLETIX network")]
     public class ServerTests
     {
-        internal static LobbyServer Started(int port, int maxIdleMs = 0)
+        internal static LobbyServer Started(int port, int maxIdleMs = 0, SAcceptorMode acceptor = SAcceptorMode.AsyncIOCP)
         {
             SNetSetting setting = new SNetSetting();
             setting.SetDefault();
@@ -23,6 +23,7 @@ namespace Tests.EVLETIX
             config.IPAddress = "127.0.0.1";
             config.ListenerPortIsFixed = true;
             config.ListenerPortStarting = port;
+            config.AcceptorMode = acceptor;
             if (!server.StartLobbyService(config)) return server;
             Assert.True(server.AcceptorMngr.StartAccepting(8));
             return server;
@@ -39,10 +40,12 @@ namespace Tests.EVLETIX
             return done();
         }
 
-        [Fact]
-        public void ServerAcceptsAConnectionIntoItsPlayerTable()
+        [Theory]
+        [InlineData(SAcceptorMode.AsyncIOCP)]
+        [InlineData(SAcceptorMode.AsyncOVERLAPPED)]
+        public void ServerAcceptsAConnectionIntoItsPlayerTable(SAcceptorMode acceptor)
         {
-            LobbyServer server = Started(0);
+            LobbyServer server = Started(0, 0, acceptor);
             Assert.True(server.IsLobbyServicing);
             int port = server.AcceptorMngr.PortUsed();
             Assert.NotEqual(0, port);

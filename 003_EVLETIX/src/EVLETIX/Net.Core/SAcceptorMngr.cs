@@ -145,7 +145,8 @@ namespace EVLETIX.Net.Core {
 			byte[] zBuffer = new byte[lobby.ZU000000427.ZU000000076 * 4];
 
 			try {
-				ZU000000522.SetBuffer(zBuffer, 0, zBuffer.Length);
+				ZU000000522.SetBuffer(null, 0, 0);
+				ZU000000522.Completed -= new EventHandler<SocketAsyncEventArgs>(ZM000000123);
 				ZU000000522.Completed += new EventHandler<SocketAsyncEventArgs>(ZM000000123);
 
 				if (!ZU000000531.Server.AcceptAsync(ZU000000522)) ZM000000123(ZU000000531, ZU000000522);	// completed at once: handle it now
