@@ -109,5 +109,23 @@ namespace Tests.EVLETIX
                 client.m_Messenger.ZM000000038(seg.ZU000000294, seg.ZU000000294.Length);
             Assert.Equal(m.ZU000000279, (string)client.MessageMngr.ReadMessage().DATA);
         }
+
+        [Fact]
+        public void ThreadReceiverStopsWhenTheServerCloses()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            LobbyClient client = FormatterTests.NewClient();
+            ClientConfig config = new ClientConfig();
+            config.SetDefault();
+            config.ReceiverMode = CReceiverMode.Thread;
+            Assert.True(client.StartClientService(config));
+            client.LobbyMngr.Connect(To(((IPEndPoint)listener.LocalEndpoint).Port, "Ann"));
+            listener.AcceptSocket().Close();
+            bool told = false;
+            Assert.True(ServerTests.Pump(() => { Message m = client.MessageMngr.ReadMessage(); return told |= m != null && m.Command == CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXREADFAIL; }));
+            listener.Stop();
+            client.Dispose();
+        }
     }
 }

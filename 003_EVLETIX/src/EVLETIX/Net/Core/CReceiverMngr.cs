@@ -128,6 +128,7 @@ namespace EVLETIX.Net.Core
                 {
                     // ATTN: a blocking sync call
                     iReceive = lobbyClient.ZU000000028.ZU000000129.Receive(recvData, 0, recvData.Length, SocketFlags.None);
+                    if (iReceive == 0) bError = true;
                 }
                 catch
                 {
@@ -220,8 +221,7 @@ namespace EVLETIX.Net.Core
                 }
                 if (CheckReceiveFailure())
                     return false;
-                StartReceiving();
-                return false;
+                return StartReceiving();
             }
 
             return true;
@@ -248,7 +248,6 @@ namespace EVLETIX.Net.Core
             else
             {
                 e.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted);
-                StartReceiving();
                 if (e.BytesTransferred > 0)
                 {
                     if (lobbyClient.ZU000000030.ZU000000027)
@@ -264,6 +263,7 @@ namespace EVLETIX.Net.Core
                     receivePool.ZM000000014(e.Buffer, e.BytesTransferred, false);
                 }
                 isReceiveFailed = false;
+                StartReceiving();
             }
         }
 
@@ -320,6 +320,7 @@ namespace EVLETIX.Net.Core
                     lobbyClient.ZU000000030.InsertMessage("NETLIB|W| POOL SPACE FULL OCCUPIED.. DEQUEING MESSAGES...");
                     return;
                 }
+                messageQueue.ZM000000014(pendingPacket);
                 pendingPacket.ZM000000001();
                 pendingPacket = null;
                 isPoolLocked = false;
