@@ -280,7 +280,7 @@ namespace EVLETIX.Net.Core
                     continue;
                 }
                 // selected ticket no
-                if (p.PlayerTickets.ZU000000308 != ticketNo)
+                if (p.PlayerTickets.ZU000000308 == ticketNo)
                 {
                     RemovePlayerAt(i, notify);
                     continue;
