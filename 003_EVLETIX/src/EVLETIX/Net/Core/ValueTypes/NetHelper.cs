@@ -181,7 +181,7 @@ namespace EVLETIX.Net.Core
         internal static void SplitValue(ref int ms, ref byte s1, ref byte s2)
         {
             s1 = 0; s2 = 0;
-            valueText = ms.ToString();
+            valueText = ms.ToString("D3");
             if (ms < 0) partText = valueText.Substring(1, 1) + valueText.Substring(2, 1);
             else partText = valueText.Substring(0, 1) + valueText.Substring(1, 1);
             s1 = byte.Parse(partText);
@@ -191,7 +191,7 @@ namespace EVLETIX.Net.Core
         }
         internal static int JoinValue(ref byte s1, ref byte s2)
         {
-            string first = s1.ToString(); string second = s2.ToString();
+            string first = s1.ToString("D2"); string second = s2.ToString();
             string full = "-";
             if (second[0] == '1')
             {
