@@ -423,5 +423,23 @@ namespace Tests.EVLETIX
             a.StopLobbyService();
             b.StopLobbyService();
         }
+
+        [Fact]
+        public void SessionJoinAfterADenialWaitsForTheServersAnswer()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                SGameSession session = Created(lobby, ann, bob);
+                Assert.Equal(CJoinSessionResult.CJOSD_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(77)));
+                CJoinSessionResult result = 0;
+                Thread t = new Thread(() => result = bob.SessionMngr.Join(session.ZU000000179));
+                t.Start();
+                int start = Environment.TickCount;
+                ServerTests.Pump(() => !t.IsAlive || Environment.TickCount - start > 4000, lobby.Server.Update); // the server holds its answer while Bob asks again
+                lobby.Pump(() => !t.IsAlive);
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, result);
+            }
+        }
     }
 }

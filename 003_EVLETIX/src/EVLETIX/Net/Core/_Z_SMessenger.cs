@@ -273,7 +273,7 @@ namespace EVLETIX.Net.Core
                     bh[7] = bData[5];
 
                     bbd = new byte[n1endOfMessageIdx - 7 - 7];
-                    Buffer.BlockCopy(bData, 7, bbd, 0, n1endOfMessageIdx - 7);
+                    Buffer.BlockCopy(bData, 7, bbd, 0, bbd.Length);
 
                     e = CommonHelper.StrToInt(Encoding.UTF8.GetString(bData, n1endOfMessageIdx - 6, 1));
                     n1DecryptionType = EVLETIX.Net.Enum.EncryptionType.ASE;
@@ -298,6 +298,7 @@ namespace EVLETIX.Net.Core
                     }
 
                     bd = null;
+                    n1endOfMessageIdx = bbd.Length;
                     _Z_DecryptBytes(ref bbd, ref n1endOfMessageIdx, ref bh, ref m_server.ProcMsgMngr._Z_ASE_KEY, out bd, ref n1DecryptionType);
                     bbd = null;
                     if (bd == null)
@@ -306,7 +307,7 @@ namespace EVLETIX.Net.Core
                     }
                     bData = null;
                     bData = new byte[6 + bd.Length + 6];
-                    int _beginEndIndex = n1endOfMessageIdx;
+                    int _beginEndIndex = bData.Length;
                     int byteDelimCtr = 0;
                     int byteCurPos = 6;
                     bData[0] = 91;
@@ -329,6 +330,7 @@ namespace EVLETIX.Net.Core
                     bData[_beginEndIndex - 3] = bh[2];
                     bData[_beginEndIndex - 2] = bh[3];
                     bData[_beginEndIndex - 1] = 93;
+                    n1endOfMessageIdx = _beginEndIndex;
                     bd = null;
                 }
             }
@@ -624,7 +626,7 @@ namespace EVLETIX.Net.Core
                 return;
             }
 
-            int ind1 = System.Convert.ToInt32(dataParts[2]);
+            int ind1; int.TryParse(dataParts[2], out ind1);
 
             lock (m_player.SyncSendBuffer)
             {
@@ -1939,7 +1941,7 @@ namespace EVLETIX.Net.Core
 
             //new request
             m_player.OnSessionJoinReq = __Seqno;
-            m_player.TempGameTicketNo = 0;
+            m_player.TempSessionJoinStatus = 0;
 
 
             m_player.SendGameCreateRetriesCtr = m_player.SendGameCreateRetriesCtr + 1;
