@@ -11,7 +11,7 @@ namespace Tests.EVLETIX
     [Collection("EVLETIX network")]
     public class ServerTests
     {
-        internal static LobbyServer Started(int port, int maxIdleMs = 0, SAcceptorMode acceptor = SAcceptorMode.AsyncIOCP)
+        internal static LobbyServer Started(int port, int maxIdleMs = 0, SAcceptorMode acceptor = SAcceptorMode.AsyncIOCP, SReceiverMode receiver = SReceiverMode.TcpThreadPollOVERLAPPED)
         {
             SNetSetting setting = new SNetSetting();
             setting.SetDefault();
@@ -24,6 +24,7 @@ namespace Tests.EVLETIX
             config.ListenerPortIsFixed = true;
             config.ListenerPortStarting = port;
             config.AcceptorMode = acceptor;
+            config.ReceiverMode = receiver;
             if (!server.StartLobbyService(config)) return server;
             Assert.True(server.AcceptorMngr.StartAccepting(8));
             return server;
@@ -54,6 +55,24 @@ namespace Tests.EVLETIX
                 peer.Connect(IPAddress.Loopback, port);
                 Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 1, server.Update));
                 Assert.Equal(1u, server.LobbyMngr.GetPlayer(0).PlayerUID);
+            }
+            server.StopLobbyService();
+        }
+
+        [Theory]
+        [InlineData(SReceiverMode.TcpThreadSelectIOCP)]
+        [InlineData(SReceiverMode.TcpThreadSelectOVERLAPPED)]
+        public void SelectReceiverReadsThePeerThatSent(SReceiverMode receiver)
+        {
+            LobbyServer server = Started(0, 0, SAcceptorMode.AsyncIOCP, receiver);
+            using (TcpClient quiet = new TcpClient(), peer = new TcpClient())
+            {
+                quiet.Connect(IPAddress.Loopback, server.AcceptorMngr.PortUsed());
+                Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 1, server.Update));
+                peer.Connect(IPAddress.Loopback, server.AcceptorMngr.PortUsed());
+                Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 2, server.Update));
+                peer.GetStream().Write(NetHelper.PING_PACKET, 0, NetHelper.PING_PACKET.Length);
+                Assert.True(Pump(() => peer.Available > 0, server.Update), "the ping is answered");
             }
             server.StopLobbyService();
         }

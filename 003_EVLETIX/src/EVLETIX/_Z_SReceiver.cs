@@ -200,7 +200,7 @@ namespace EVLETIX.Net.Core
             int playerCount = 0;
             int pollTimeout = host.receiver.receiverMngr.pollTimeout;
 
-            while (!isStopped || !host.isShutdown)
+            while (!isStopped && !host.isShutdown)
             {
                 lock (host.playerMngr.lobbyPlayers.syncRoot)
                 {
@@ -320,7 +320,7 @@ namespace EVLETIX.Net.Core
             int index = 0;
             int playerCount = 0;
 
-            while (!isStopped || !host.isShutdown)
+            while (!isStopped && !host.isShutdown)
             {
                 lock (host.playerMngr.lobbyPlayers.syncRoot)
                 {
@@ -352,11 +352,10 @@ namespace EVLETIX.Net.Core
                     {
                         //  Act on the polling list from select connections.
                         isFailed = false;
-                        playerUid = (uint)host.playerMngr.lobbyPlayers.playerUids[index];
 
                         try
                         {
-                            lobbyPlayer = host.playerMngr.lobbyPlayers._Z_SGetPlayer(playerUid);
+                            lobbyPlayer = host.LobbyMngr._Z_SGetPlayer(socket);
                             if (lobbyPlayer != null && !lobbyPlayer.connection.isReading)
                             {
                                 lobbyPlayer.connection._Z_DoPollSelectReadAsyncIOCP();
@@ -426,7 +425,7 @@ namespace EVLETIX.Net.Core
             int index = 0;
             int playerCount = 0;
 
-            while (!isStopped || !host.isShutdown)
+            while (!isStopped && !host.isShutdown)
             {
                 lock (host.playerMngr.lobbyPlayers.syncRoot)
                 {
@@ -458,11 +457,10 @@ namespace EVLETIX.Net.Core
                     {
                         //  OK.
                         isFailed = false;
-                        playerUid = (uint)host.playerMngr.lobbyPlayers.playerUids[index];
 
                         try
                         {
-                            lobbyPlayer = host.playerMngr.lobbyPlayers._Z_SGetPlayer(playerUid);
+                            lobbyPlayer = host.LobbyMngr._Z_SGetPlayer(socket);
                             if (lobbyPlayer != null && !lobbyPlayer.connection.isReading)
                             {
                                 lobbyPlayer.connection._Z_DoPollSelectReadAsyncOVERLAPPED();
