@@ -125,7 +125,7 @@ namespace EVLETIX.Net.Core
             {
                //
                //Check if reserved period has elapsed.
-               if(tick>sPlayer.ZU000000098.ZU000000634)
+               if(unchecked(tick-sPlayer.ZU000000098.ZU000000634)>0)
                {
                   //
                   //Flag for Lobby drop.

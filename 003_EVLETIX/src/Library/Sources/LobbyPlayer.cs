@@ -345,6 +345,7 @@ namespace EVLETIX.Net.Core
 
                 if (this.pendingItem.ZU000000046 < this.ZU000000124.ZM000000083)
                 {
+                    this.ZU000000124.ZM000000014(this.pendingItem);
                     this.pendingItem.ZM000000013(); // [NOTE] Remove reference
                     this.pendingItem = null;
                     this.hasPendingItem = false;
@@ -531,7 +532,8 @@ namespace EVLETIX.Net.Core
             if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588) && this.ZU000000098.ZU000000597.ZU000000637)
             {
                 var CurrentTime = Environment.TickCount;
-                if (CurrentTime < this.ZU000000697) return;
+                var Wait = unchecked(this.ZU000000697 - CurrentTime);
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000619) return;
                 this.ZU000000697 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000619;
 
                 var EachCount = this.lobbyServer.ZU000000099.ZU000000450.ZU000000318;
@@ -652,7 +654,8 @@ namespace EVLETIX.Net.Core
             if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.ZU000000598)
             {
                 var CurrentTime = Environment.TickCount;
-                if (CurrentTime < this.ZU000000699) return;
+                var Wait = unchecked(this.ZU000000699 - CurrentTime);
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000620) return;
                 this.ZU000000699 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000620;
 
                 var EachCount = 0;
@@ -778,7 +781,8 @@ namespace EVLETIX.Net.Core
             if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.ZU000000599)
             {
                 var CurrentTime = Environment.TickCount;
-                if (CurrentTime < this.ZU000000701) return;
+                var Wait = unchecked(this.ZU000000701 - CurrentTime);
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000621) return;
                 this.ZU000000701 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000621;
 
                 var EachCount = 0;
@@ -894,7 +898,8 @@ namespace EVLETIX.Net.Core
                 && this.ZU000000098.ZU000000597.ZU000000600)
             {
                 var CurrentTime = Environment.TickCount;
-                if (CurrentTime < this.ZU000000703) return;
+                var Wait = unchecked(this.ZU000000703 - CurrentTime);
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000622) return;
                 this.ZU000000703 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000622;
 
                 SGame Game = null;

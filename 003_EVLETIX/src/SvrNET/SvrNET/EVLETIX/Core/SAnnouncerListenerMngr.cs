@@ -403,7 +403,7 @@ namespace EVLETIX.Net.Core
             if (!_isAnnouncing) return;
             
             int currentTime = Environment.TickCount;
-            if (currentTime > _lastAnnounceTick + _announcingFreq) { _lastAnnounceTick = currentTime; }
+            if (unchecked(currentTime - _lastAnnounceTick) > _announcingFreq) { _lastAnnounceTick = currentTime; }
             else { return; }
 
             _announceCounter++;

@@ -115,7 +115,7 @@ namespace EVLETIX.Net.Core
                 }
 
                 delay = iPlayer.ZU000000098.ZU000000354 + _server.ZU000000427.ZU000000082;
-                if (DNow < (delay))
+                if (0 < unchecked(delay - DNow) && unchecked(delay - DNow) <= _server.ZU000000427.ZU000000082)
                 {
                     iPlayer._Z_UpdateProcessSendBuffer();
                     ZU000000747++;
@@ -156,7 +156,7 @@ namespace EVLETIX.Net.Core
                         if (iPlayer.ZU000000282) //a ping request was being sent waiting for PONG response in timely manner....
                         {
                             int timeoutmax = iPlayer.ZU000000283 + _server.ZU000000034.ZU000000463.PingPongTimeOut.MaxPongTimeoutMs;
-                            if (DNow > timeoutmax)
+                            if (unchecked(DNow - timeoutmax) > 0)
                             {
                                 iPlayer.ZU000000098.ZU000000588 = true;
                                 iPlayer.ZU000000098.ZU000000634 = DNow + _server.ZU000000427.ZU000000552 + 300;
@@ -178,7 +178,7 @@ namespace EVLETIX.Net.Core
                         else
                         {
                             //check if time to send 'ping request' to client...and modify state for receiving 'PING/PONG'...
-                            if (DNow > (iPlayer.ZU000000283 + _pingtimeout))
+                            if ((uint)unchecked(DNow - iPlayer.ZU000000283) > (uint)_pingtimeout)
                             {
                               
                                 iPlayer.ZU000000283 = DNow;
