@@ -115,6 +115,7 @@ namespace Tests.EVLETIX
                 meta.BeginWriteData();
                 meta.WriteData(42);
                 meta.WriteData("north");
+                meta.WriteData(0.00001f, 2);
                 meta.EndWriteData();
                 Assert.True(ann.SenderMngr.SendTextData(text));
                 Assert.True(ann.SenderMngr.SendBytesData(bytes));
@@ -130,13 +131,15 @@ namespace Tests.EVLETIX
                 Assert.Equal(new byte[] { 1, 2, 3 }, Read(lobby.ServerRead, MessageType.BYTESDATA).DATA);
                 Assert.Equal(5, ((Payload)Read(lobby.ServerRead, MessageType.OBJDATA).DATA).Score);
                 CMetaData data = (CMetaData)Read(lobby.ServerRead, MessageType.CMETADATA).DATA;
-                int number; string word;
+                int number; string word; float tiny;
                 data.BeginReadData();
                 data.ReadData(out number);
                 data.ReadData(out word);
+                data.ReadData(out tiny);
                 Assert.True(data.EndReadData());
                 Assert.Equal(42, number);
                 Assert.Equal("north", word);
+                Assert.Equal(0.00001f, tiny);
             }
         }
 

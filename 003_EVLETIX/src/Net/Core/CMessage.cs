@@ -278,7 +278,7 @@ namespace EVLETIX.Net.Core
         {
             string tmpS = Value.ToString();
             int pos = tmpS.IndexOf('.');
-            if (pos > 0)
+            if (pos > 0 && tmpS.IndexOf('E') < 0)
             {
                 string s1 = tmpS.Substring(0, pos);
                 string s2 = tmpS.Substring(pos, tmpS.Length - s1.Length);
