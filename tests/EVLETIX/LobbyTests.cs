@@ -276,9 +276,13 @@ namespace Tests.EVLETIX
                 Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
                 Assert.False(session.RemovePlayerByRequest(bob.ME.PlayerUID, bob.SessionMngr.SESSIONTICKETNO, AcceptOption.Denied));
                 Assert.Equal(2, session.ZU000000318);
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.SessionMngr.SetReadyToPlay(true)));
                 Assert.Equal(CLeaveSessionResult.CLFSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Leave()));
                 Assert.False(bob.SessionMngr.IsJoined());
                 Assert.Equal(1, session.ZU000000318);
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
+                Background(lobby, () => bob.SessionMngr.SetReadyToPlay(true));
+                Assert.True(lobby.Pump(() => session.GetPlayer(bob.ME.PlayerUID).IsReadyToPlay), "ready again after joining again");
             }
         }
     

@@ -43,6 +43,7 @@ namespace EVLETIX.Net.Core
             SESSIONTICKETNO    = 0;
             SESSIONJOINED     = false;
             SESSIONSTARTED    = false;
+            READYTOPLAY       = false;
             SessionCreatorMngr._Z_DataRelease();
             SessionPlayerMngr.DataReset();
         }
