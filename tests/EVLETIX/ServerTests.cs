@@ -42,11 +42,14 @@ namespace Tests.EVLETIX
         }
 
         [Theory]
-        [InlineData(SAcceptorMode.AsyncIOCP)]
-        [InlineData(SAcceptorMode.AsyncOVERLAPPED)]
-        public void ServerAcceptsAConnectionIntoItsPlayerTable(SAcceptorMode acceptor)
+        [InlineData(SAcceptorMode.AsyncIOCP, SReceiverMode.TcpThreadPollOVERLAPPED)]
+        [InlineData(SAcceptorMode.AsyncOVERLAPPED, SReceiverMode.TcpThreadPollOVERLAPPED)]
+        [InlineData(SAcceptorMode.AsyncIOCP, SReceiverMode.TcpThreadPerPlayer)]
+        [InlineData(SAcceptorMode.AsyncIOCP, SReceiverMode.TcpAsyncIOCPPerPlayer)]
+        public void ServerAcceptsAConnectionIntoItsPlayerTable(SAcceptorMode acceptor, SReceiverMode receiver)
         {
-            LobbyServer server = Started(0, 0, acceptor);
+            LobbyServer server = Started(0, 0, acceptor, receiver);
+            int pooled = server.receiver.packetPool.GetCount();
             Assert.True(server.IsLobbyServicing);
             int port = server.AcceptorMngr.PortUsed();
             Assert.NotEqual(0, port);
@@ -56,6 +59,8 @@ namespace Tests.EVLETIX
                 Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 1, server.Update));
                 Assert.Equal(1u, server.LobbyMngr.GetPlayer(0).PlayerUID);
             }
+            Thread.Sleep(200);
+            Assert.Equal(pooled, server.receiver.packetPool.GetCount()); // the closed peer's reader takes no more packets
             server.StopLobbyService();
         }
 

@@ -181,7 +181,7 @@ namespace EVLETIX.Net.Core
         {
             if (ReceiverThread != null)
             {
-                StopReceiving = true; ReceiverThread.Join(1000); StopReceiving = false; // ends the old receiver loop (Thread.Abort is not supported on .NET 10)
+                StopReceiving = true; if (!ReceiverThread.Join(1000)) return false; StopReceiving = false; // ends the old receiver loop (Thread.Abort is not supported on .NET 10)
                 ReceiverThread = null;
             }
             try
@@ -235,6 +235,11 @@ namespace EVLETIX.Net.Core
                 {
                     AgnosticIO._Z_GarbageTest(packet);
                 }
+                else
+                {
+                    packet._Z_DestroyPacket();
+                    break;
+                }
                 LastReadFailed = false;
                 packet = null;
             }
@@ -252,7 +257,7 @@ namespace EVLETIX.Net.Core
             packet = lobby.Receiver.PacketPool.GetPacket();
             try
             {
-                TcpSocket.BeginReceive(packet.Buffer, 0, packet.Buffer.Length, SocketFlags.None, _Z_TcpAsyncIOCPPerPlayerCB, packet);
+                TcpSocket.BeginReceive(packet.Buffer, 0, packet.Buffer.Length, SocketFlags.None, r => { if (r.CompletedSynchronously) ThreadPool.QueueUserWorkItem(state => _Z_TcpAsyncIOCPPerPlayerCB(r)); else _Z_TcpAsyncIOCPPerPlayerCB(r); }, packet); // completed at once: handle data on a pool thread
             }
             catch
             {
@@ -292,7 +297,7 @@ namespace EVLETIX.Net.Core
                 packet = null;
                 return;
             }
-            if (player.IsMarkedForDeletion || StopReceiving || lobby.IsShuttingDown)
+            if (player.IsMarkedForDeletion || StopReceiving || lobby.IsShuttingDown || packet.Size == 0)
             {
                 packet._Z_DestroyPacket();
                 packet = null;
@@ -332,7 +337,7 @@ namespace EVLETIX.Net.Core
             ReceiveArgs.UserToken = packet;
             try
             {
-                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) { if (ReceiveArgs.BytesTransferred > 0) _Z_TcpAsyncOVERLAPPEDPerPlayerCB(TcpSocket, ReceiveArgs); else failed = true; } // completed at once: handle data now
+                if (!TcpSocket.ReceiveAsync(ReceiveArgs)) { if (ReceiveArgs.BytesTransferred > 0) ThreadPool.QueueUserWorkItem(state => _Z_TcpAsyncOVERLAPPEDPerPlayerCB(TcpSocket, (SocketAsyncEventArgs)state), ReceiveArgs); else failed = true; } // completed at once: handle data on a pool thread
             }
             catch
             {
@@ -672,17 +677,17 @@ namespace EVLETIX.Net.Core
                     }
                 }
                 //Check for not enought sended bytes
-                if (e.SendPacketsSendSize != e.Count)
+                if (e.BytesTransferred != e.Count)
                 {
                     if (lobby.DebugLog.Enabled)
                     {
                         lobby.DebugLog.InsertMessage("EVLETIX | W | SENDED BYTES NOT COMPLETED | Bytes length = " + e.Buffer.Length.ToString() + " | Sended = " + e.Count.ToString());
                         lobby.DebugLog.InsertMessage("EVLETIX | M | Saving remaining bytes for next send...");
                     }
-                    PendingSendBytes = new byte[e.Buffer.Length - e.Count];
+                    PendingSendBytes = new byte[e.Count - e.BytesTransferred];
                     for (int z = 0; z < PendingSendBytes.Length; z++)
                     {
-                        PendingSendBytes[z] = e.Buffer[e.Count + z];
+                        PendingSendBytes[z] = e.Buffer[e.Offset + e.BytesTransferred + z];
                     }
                 }
                 //.........................
