@@ -40,6 +40,23 @@ namespace Tests.EVLETIX
             Assert.Null(client.MessageMngr.ReadMessage());
         }
 
+        [Fact]
+        public void OccasionalGarbageBetweenGoodMessagesKeepsTheClient()
+        {
+            LobbyClient client = FormatterTests.NewClient();
+            ZC000000016 f = client.SenderMngr.m_Transmitter;
+            f.ZU000000120 = 200;
+            byte[] garbage = Encoding.UTF8.GetBytes("[BEGz|END]");
+            for (int i = 0; i < 20; i++)
+            {
+                client.m_Messenger.ZM000000038(garbage, garbage.Length);
+                foreach (ZC000000014 seg in f.ZM000000095(FormatterTests.Block(f, MessageType.TEXTDATA, 20)))
+                    client.m_Messenger.ZM000000038(seg.ZU000000294, seg.ZU000000294.Length);
+                Assert.Equal(MessageType.TEXTDATA, client.MessageMngr.ReadMessage().MessageType);
+            }
+            Assert.False(client.ZU000000038);
+        }
+
         internal static LobbyClient StartedClient()
         {
             LobbyClient client = FormatterTests.NewClient();

@@ -27,6 +27,7 @@ namespace EVLETIX.Net.Core
         internal uint ZU000000193=0;       
         private bool lastWasGarbage=false;
         private int garbageCount=0;
+        private int garbageCalls=0;
         private int spareCounter=0;        
 		private EncryptionType encryptionType=EncryptionType.None;        
         internal bool ZU000000181 = false;
@@ -211,6 +212,7 @@ namespace EVLETIX.Net.Core
                     RegisterGarbage(); return;
                 }
 				
+                int garbageCallsBefore = garbageCalls;
                 criticalCode = fields[0].Substring(5, 3);
 				switch(criticalCode)
 				{
@@ -280,6 +282,7 @@ namespace EVLETIX.Net.Core
 					RegisterGarbage();
 					break;
 				}
+				if (garbageCalls == garbageCallsBefore) lastWasGarbage = false;
 				return;
 			}
 			
@@ -615,6 +618,7 @@ namespace EVLETIX.Net.Core
                                         for (int i = 0; i < messageBlock.ZU000000280.Length; i++) messageBlock.ZU000000280[i] = data[dataStart + i];
                                     }
                                     							
+                                    lastWasGarbage = false;
                                     ZU000000135.ZM000000055(messageBlock);
                                 }
                             }
@@ -841,7 +845,7 @@ namespace EVLETIX.Net.Core
 				else 
 				{						
                     if (response == 0) return;
-                    else if (response == 1) lobbyClient.ZU000000097.ZU000000161 = fields[2];
+                    else if (response == 1) lobbyClient.ZU000000097.ZU000000161 = fields[3];
 																				
 					int eventCode=0;
 						
@@ -2294,6 +2298,7 @@ namespace EVLETIX.Net.Core
             }                 
 
 			lastWasGarbage=true;
+			garbageCalls++;
 			
 			if(garbageCount > lobbyClient.ZU000000028.ZU000000087)
 			{										
