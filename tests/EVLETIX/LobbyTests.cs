@@ -225,6 +225,8 @@ namespace Tests.EVLETIX
                 Assert.Equal(2, session.ZU000000318);
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.SessionMngr.SetReadyToPlay(true)));
                 Assert.True(lobby.Pump(() => session.GetPlayer(bob.ME.PlayerUID).IsReadyToPlay));
+                Assert.False(game.SessionMngr.StartSession(session.ZU000000179, ann.ME.PlayerUID, AcceptOption.Denied));
+                Assert.False(session.ZU000000312);
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.SessionMngr.CreatorMngr.StartSession()));
                 Assert.True(session.ZU000000312);
                 Assert.True(lobby.Pump(() => ann.SessionMngr.IsStarted() && bob.SessionMngr.IsStarted()));

@@ -361,6 +361,8 @@ namespace EVLETIX.Net.Core
                 {
                     creator.ZU000000593.Enqueue(deniedBytes);
                 }
+
+                return false;
             }
             else
             {
