@@ -450,5 +450,29 @@ namespace Tests.EVLETIX
                 Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, result);
             }
         }
+
+        [Fact]
+        public void ServerListenerReadsAnnouncementsSentToItAndKeepsBroadcasting()
+        {
+            System.Net.Sockets.UdpClient caster = new System.Net.Sockets.UdpClient(0), peer = new System.Net.Sockets.UdpClient(0);
+            LobbyServer server = Broadcasting(((System.Net.IPEndPoint)caster.Client.LocalEndPoint).Port);
+            Assert.True(server.AnnouncerListenerMngr.StartListening("LOBBY") && server.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            System.Net.IPEndPoint from = null;
+            ServerTests.Pump(() => caster.Available > 0, server.Update);
+            caster.Receive(ref from);
+            for (int i = 1; i <= 3; i++)
+            {
+                byte[] b = System.Text.Encoding.UTF8.GetBytes("[Z|NETBROADCAST||LOBBY|10.0.0.9|7000|peer|0|d" + i + "|" + i + "|NETBROADCAST|Z]");
+                peer.Send(b, b.Length, from);
+                BroadcastMessage m = null;
+                ServerTests.Pump(() => (m = m ?? server.AnnouncerListenerMngr.ReadAnnouceMessages()) != null, server.Update);
+                Assert.Equal("d" + i, m?.Data);
+            }
+            while (caster.Available > 0) caster.Receive(ref from);
+            Assert.True(ServerTests.Pump(() => caster.Available > 0, server.Update), "announcements still broadcast");
+            server.StopLobbyService();
+            caster.Close();
+            peer.Close();
+        }
     }
 }

@@ -376,7 +376,7 @@ namespace EVLETIX.Net.Core
                 if (_useMulticast)
                     _socket.BeginSend(p, 0, p.Length, SocketFlags.None, new AsyncCallback(OnSendCompleted), null);
                 else
-                    _socket.BeginSendTo(p, 0, p.Length, SocketFlags.None, _remoteEndPoint, new AsyncCallback(OnSendCompleted), null);
+                    _socket.BeginSendTo(p, 0, p.Length, SocketFlags.None, new IPEndPoint(IPAddress.Broadcast, _lobby.InitedData.Port), new AsyncCallback(OnSendCompleted), null);
             }
             catch
             {
@@ -423,7 +423,7 @@ namespace EVLETIX.Net.Core
                 }
                 else
                 {
-                    _socket.BeginSendTo(buffer, 0, buffer.Length, SocketFlags.None, _remoteEndPoint, new AsyncCallback(OnSendCompleted), null);
+                    _socket.BeginSendTo(buffer, 0, buffer.Length, SocketFlags.None, new IPEndPoint(IPAddress.Broadcast, _lobby.InitedData.Port), new AsyncCallback(OnSendCompleted), null);
                 }
             }
             catch
@@ -552,17 +552,20 @@ namespace EVLETIX.Net.Core
             ZC000000003 _ai = _lobby.CallerMngr.AITagPool.Acquire();
             _ai.IsAnnouncer = true;
 
+            lock(_receiveStateLock) { _isReceiving = true; }
+
             try
             {
-                _socket.BeginReceiveFrom(_receiveBuffer, 0, _receiveBuffer.Length, SocketFlags.None, ref _remoteEndPoint, new AsyncCallback(OnReceiveCompleted), _ai);
+                _socket.BeginReceiveFrom(_ai.Buffer, 0, _ai.Buffer.Length, SocketFlags.None, ref _remoteEndPoint, new AsyncCallback(OnReceiveCompleted), _ai);
             }
             catch 
             {
+                lock(_receiveStateLock) { _isReceiving = false; }
                 if (_lobby.SecNetEventWriter.WriteLogStatus)
                     _lobby.SecNetEventWriter.InsertMessage("W|SERVER|AnnouncerListenerMngr| Failed to begin listener message receiver!");
                 _listenerFailed = true;
                 CheckListenerFails();
-                _ai.Release();
+                _ai._Z_SPushToPool();
                 _ai = null;
                 return false;
             }
@@ -595,7 +598,7 @@ namespace EVLETIX.Net.Core
 
             if (!_isListening)
             {
-                _ai.Release();
+                _ai._Z_SPushToPool();
                 _ai = null;
             }
             else if (failed)
@@ -607,12 +610,12 @@ namespace EVLETIX.Net.Core
                 _listenerFailed = true;
                 CheckListenerFails();
                 
-                _ai.Release();
+                _ai._Z_SPushToPool();
                 _ai = null;
             }
             else if (_ai.BytesReceived < 1)
             {
-                _ai.Release();
+                _ai._Z_SPushToPool();
                 _ai = null;
 
                 _listenerFailed = false;
@@ -631,11 +634,11 @@ namespace EVLETIX.Net.Core
 
                 if (isBroadCast)
                 {
-                    string sample = Encoding.UTF8.GetString(_ai.Buffer, 0, _ai.Buffer.Length);
+                    string sample = Encoding.UTF8.GetString(_ai.Buffer, 0, _ai.BytesReceived);
                     string[] toks = sample.Split('|');
                     if (toks.Length != 12 || toks[1] != toks[10])
                     {
-                        _ai.Release();
+                        _ai._Z_SPushToPool();
                         _ai = null;
                         return;
                     }               
@@ -643,16 +646,16 @@ namespace EVLETIX.Net.Core
                     string announcerName = toks[3];
                     if (announcerName != _listenDescriptor)
                     {
-                        _ai.Release();
+                        _ai._Z_SPushToPool();
                         _ai = null;
                         return;
                     }
 
-                    int announceCounter = CommonHelper.StrToInt(toks[9]);
+                    int announceCounter = (_remoteEndPoint + "|" + toks[9]).GetHashCode();
 
                     if (_receivedCounters.IsExist(announceCounter)) 
                     {
-                        _ai.Release();
+                        _ai._Z_SPushToPool();
                         _ai = null; 
                         return;
                     } 
@@ -673,6 +676,8 @@ namespace EVLETIX.Net.Core
                     {
                         _messages.Enqueue(bm);
                     }
+
+                    _ai._Z_SPushToPool();
                 }
                 else
                 {
@@ -682,6 +687,7 @@ namespace EVLETIX.Net.Core
                 _ai = null;
 
                 _listenerFailed = false;
+                CheckListenerFails();
             }
         }
 
