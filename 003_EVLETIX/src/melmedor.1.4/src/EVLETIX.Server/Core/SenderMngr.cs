@@ -347,6 +347,7 @@ namespace EVLETIX.Net.Core
                     int attemptcount = 1;
                     while (true)
                     {
+                        _sizesended = 0;
                         try
                         {
                             _sizesended = xplayer.ZU000000632.ZU000000129.Send(_resendb, 0, _resendb.Length, SocketFlags.None);
@@ -678,6 +679,7 @@ namespace EVLETIX.Net.Core
             {
                 ZU000000063.ZU000000369.Flush();
                 ZU000000063.ZU000000369.Position = 0;
+                ZU000000063.ZU000000369.SetLength(0);
                 ZU000000063.ZU000000367.Serialize(ZU000000063.ZU000000369, objectData.OBJECT);
             }
             catch
@@ -686,7 +688,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            _objectWriter.ZU000000280 = ZU000000063.ZU000000369.GetBuffer();
+            _objectWriter.ZU000000280 = ZU000000063.ZU000000369.ToArray();
             _objectWriter.SenderUID = objectData.SenderUID;
             _objectWriter.Command = objectData.Command;
             _objectWriter.Tag = objectData.Tag;
