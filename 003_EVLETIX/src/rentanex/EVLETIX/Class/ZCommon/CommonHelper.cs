@@ -227,7 +227,7 @@ namespace ZCommon
         {
             int ZIndex = str.IndexOf(deli);
             string ZfloatStr;
-            if (ZIndex > 0)
+            if (ZIndex >= 0)
             {
                 ZfloatStr = str.Substring(0, ZIndex);
                 str = str.Remove(0, ZIndex + 1);
@@ -369,7 +369,7 @@ namespace ZCommon
         {
             int ZIndex = str.IndexOf(deli);
             string ZintStr;
-            if (ZIndex > 0)
+            if (ZIndex >= 0)
             {
                 ZintStr = str.Substring(0, ZIndex);
                 str = str.Remove(0, ZIndex + 1);
