@@ -40,6 +40,23 @@ namespace Tests.EVLETIX
             Assert.Null(client.MessageMngr.ReadMessage());
         }
 
+        [Fact]
+        public void OccasionalGarbageBetweenGoodMessagesKeepsTheClient()
+        {
+            LobbyClient client = FormatterTests.NewClient();
+            ZC000000016 f = client.SenderMngr.m_Transmitter;
+            f.ZU000000120 = 200;
+            byte[] garbage = Encoding.UTF8.GetBytes("[BEGz|END]");
+            for (int i = 0; i < 20; i++)
+            {
+                client.m_Messenger.ZM000000038(garbage, garbage.Length);
+                foreach (ZC000000014 seg in f.ZM000000095(FormatterTests.Block(f, MessageType.TEXTDATA, 20)))
+                    client.m_Messenger.ZM000000038(seg.ZU000000294, seg.ZU000000294.Length);
+                Assert.Equal(MessageType.TEXTDATA, client.MessageMngr.ReadMessage().MessageType);
+            }
+            Assert.False(client.ZU000000038);
+        }
+
         internal static LobbyClient StartedClient()
         {
             LobbyClient client = FormatterTests.NewClient();
@@ -93,6 +110,37 @@ namespace Tests.EVLETIX
                 Assert.StartsWith("[BEGCCON|", Encoding.UTF8.GetString(buffer, 0, n));
                 Assert.EndsWith("|CCONEND]", Encoding.UTF8.GetString(buffer, 0, n));
             }
+            listener.Stop();
+            client.Dispose();
+        }
+
+        [Fact]
+        public void LongTextOfSurrogatePairsComesBackWhole()
+        {
+            LobbyClient client = FormatterTests.NewClient();
+            ZC000000016 f = client.SenderMngr.m_Transmitter;
+            f.ZU000000120 = 200;
+            ZC000000010 m = FormatterTests.Block(f, MessageType.TEXTDATA, 20);
+            m.ZU000000279 = "x" + string.Concat(System.Linq.Enumerable.Repeat("\ud83d\ude00", 300));
+            foreach (ZC000000014 seg in f.ZM000000095(m))
+                client.m_Messenger.ZM000000038(seg.ZU000000294, seg.ZU000000294.Length);
+            Assert.Equal(m.ZU000000279, (string)client.MessageMngr.ReadMessage().DATA);
+        }
+
+        [Fact]
+        public void ThreadReceiverStopsWhenTheServerCloses()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            LobbyClient client = FormatterTests.NewClient();
+            ClientConfig config = new ClientConfig();
+            config.SetDefault();
+            config.ReceiverMode = CReceiverMode.Thread;
+            Assert.True(client.StartClientService(config));
+            client.LobbyMngr.Connect(To(((IPEndPoint)listener.LocalEndpoint).Port, "Ann"));
+            listener.AcceptSocket().Close();
+            bool told = false;
+            Assert.True(ServerTests.Pump(() => { Message m = client.MessageMngr.ReadMessage(); return told |= m != null && m.Command == CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXREADFAIL; }));
             listener.Stop();
             client.Dispose();
         }

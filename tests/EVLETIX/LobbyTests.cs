@@ -115,6 +115,7 @@ namespace Tests.EVLETIX
                 meta.BeginWriteData();
                 meta.WriteData(42);
                 meta.WriteData("north");
+                meta.WriteData(0.00001f, 2);
                 meta.EndWriteData();
                 Assert.True(ann.SenderMngr.SendTextData(text));
                 Assert.True(ann.SenderMngr.SendBytesData(bytes));
@@ -130,13 +131,15 @@ namespace Tests.EVLETIX
                 Assert.Equal(new byte[] { 1, 2, 3 }, Read(lobby.ServerRead, MessageType.BYTESDATA).DATA);
                 Assert.Equal(5, ((Payload)Read(lobby.ServerRead, MessageType.OBJDATA).DATA).Score);
                 CMetaData data = (CMetaData)Read(lobby.ServerRead, MessageType.CMETADATA).DATA;
-                int number; string word;
+                int number; string word; float tiny;
                 data.BeginReadData();
                 data.ReadData(out number);
                 data.ReadData(out word);
+                data.ReadData(out tiny);
                 Assert.True(data.EndReadData());
                 Assert.Equal(42, number);
                 Assert.Equal("north", word);
+                Assert.Equal(0.00001f, tiny);
             }
         }
 
@@ -170,6 +173,10 @@ namespace Tests.EVLETIX
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.GameMngr.PlayerList.SetPlayerListAutoUpdate(true)));
                 Assert.True(lobby.Pump(() => ann.GameMngr.PlayerList.PlayersCount == 1));
                 Assert.Equal(ann.ME.PlayerUID, ann.GameMngr.PlayerList.GetPlayer(0).PlayerUID);
+                uint ticket;
+                game.GetPlayer(0, out ticket);
+                Assert.False(game.RemovePlayerByRequest(ann.ME.PlayerUID, ticket, AcceptOption.Denied));
+                Assert.Equal(1, game.PlayersCount);
                 Assert.Equal(CLeaveGameResult.RESPONSE_LEAVE_SUCCESS, Background(lobby, () => ann.GameMngr.Leave()));
                 Assert.Equal(0, game.PlayersCount);
                 Assert.False(ann.GameMngr.IsJoined);
@@ -218,6 +225,8 @@ namespace Tests.EVLETIX
                 Assert.Equal(2, session.ZU000000318);
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.SessionMngr.SetReadyToPlay(true)));
                 Assert.True(lobby.Pump(() => session.GetPlayer(bob.ME.PlayerUID).IsReadyToPlay));
+                Assert.False(game.SessionMngr.StartSession(session.ZU000000179, ann.ME.PlayerUID, AcceptOption.Denied));
+                Assert.False(session.ZU000000312);
                 Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => ann.SessionMngr.CreatorMngr.StartSession()));
                 Assert.True(session.ZU000000312);
                 Assert.True(lobby.Pump(() => ann.SessionMngr.IsStarted() && bob.SessionMngr.IsStarted()));
@@ -267,9 +276,15 @@ namespace Tests.EVLETIX
                 LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
                 SGameSession session = Created(lobby, ann, bob);
                 Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
+                Assert.False(session.RemovePlayerByRequest(bob.ME.PlayerUID, bob.SessionMngr.SESSIONTICKETNO, AcceptOption.Denied));
+                Assert.Equal(2, session.ZU000000318);
+                Assert.Equal(RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER, Background(lobby, () => bob.SessionMngr.SetReadyToPlay(true)));
                 Assert.Equal(CLeaveSessionResult.CLFSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Leave()));
                 Assert.False(bob.SessionMngr.IsJoined());
                 Assert.Equal(1, session.ZU000000318);
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(session.ZU000000179)));
+                Background(lobby, () => bob.SessionMngr.SetReadyToPlay(true));
+                Assert.True(lobby.Pump(() => session.GetPlayer(bob.ME.PlayerUID).IsReadyToPlay), "ready again after joining again");
             }
         }
     
@@ -308,18 +323,7 @@ namespace Tests.EVLETIX
             int port = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
             probe.Close();
 
-            SNetSetting setting = new SNetSetting();
-            setting.SetDefault();
-            LobbyServer server = new LobbyServer(setting);
-            ServerConfig config = new ServerConfig();
-            config.SetDefault();
-            config.IPAddress = "127.0.0.1";
-            config.ListenerPortIsFixed = true;
-            config.CasterType = CasterType.Broadcast;
-            config.CasterGroup = CasterGroup.BROADCAST;
-            config.CasterPort = port;
-            Assert.True(server.StartLobbyService(config));
-            Assert.True(server.AnnouncerListenerMngr.StartAnnouncerListenerService());
+            LobbyServer server = Broadcasting(port);
             Assert.True(server.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
 
             LobbyClient client = ClientTests.StartedClient();
@@ -376,6 +380,99 @@ namespace Tests.EVLETIX
                 Assert.True(ann.LobbyMngr.IsConnected);
                 Assert.DoesNotContain(lobby.ClientRead[ann], m => m.MessageType == MessageType.SYSDATA && m.Command == CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT);
             }
+        }
+
+        // A server on 127.0.0.1 with its broadcast announcer and listener started on the given caster port
+        static LobbyServer Broadcasting(int port)
+        {
+            SNetSetting setting = new SNetSetting();
+            setting.SetDefault();
+            LobbyServer server = new LobbyServer(setting);
+            ServerConfig config = new ServerConfig();
+            config.SetDefault();
+            config.IPAddress = "127.0.0.1";
+            config.ListenerPortIsFixed = true;
+            config.ListenerPortStarting = 0;
+            config.CasterType = CasterType.Broadcast;
+            config.CasterGroup = CasterGroup.BROADCAST;
+            config.CasterPort = port;
+            Assert.True(server.StartLobbyService(config));
+            Assert.True(server.AnnouncerListenerMngr.StartAnnouncerListenerService());
+            return server;
+        }
+
+        [Fact]
+        public void ListenerHearsEachBroadcastAnnouncer()
+        {
+            System.Net.Sockets.UdpClient probe = new System.Net.Sockets.UdpClient(0);
+            int port = ((System.Net.IPEndPoint)probe.Client.LocalEndPoint).Port;
+            probe.Close();
+            LobbyServer a = Broadcasting(port), b = Broadcasting(port);
+            a.AnnouncerListenerMngr.AnnouncerData = "a";
+            b.AnnouncerListenerMngr.AnnouncerData = "b";
+            Assert.True(a.AnnouncerListenerMngr.StartAnnouncing("LOBBY") && b.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            LobbyClient ann = ClientTests.StartedClient(), bob = ClientTests.StartedClient();
+            CasterConfig caster = new CasterConfig();
+            caster.SetDefault();
+            caster.CasterType = CasterType.Broadcast;
+            caster.CasterGroupIP = CasterGroup.BROADCAST;
+            caster.ListenerGroupPort = 0;
+            caster.AnnouncerPortToAnnounce = port;
+            ann.AnnouncerListenerMngr.StartServices(caster);
+            ann.AnnouncerListenerMngr.AnnouncerData = "c";
+            Assert.True(ann.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            caster.ListenerGroupPort = port;
+            bob.AnnouncerListenerMngr.StartServices(caster);
+            Assert.True(bob.AnnouncerListenerMngr.StartListening("LOBBY"));
+            SortedSet<string> heard = new SortedSet<string>();
+            ServerTests.Pump(() => { for (BroadcastMessage m; (m = bob.AnnouncerListenerMngr.ReadListenerMessages()) != null; ) heard.Add(m.Data); return heard.Count == 3; }, a.Update, b.Update, ann.Update, bob.Update);
+            Assert.Equal("a,b,c", string.Join(",", heard));
+            ann.StopClientService();
+            bob.StopClientService();
+            a.StopLobbyService();
+            b.StopLobbyService();
+        }
+
+        [Fact]
+        public void SessionJoinAfterADenialWaitsForTheServersAnswer()
+        {
+            using (Lobby lobby = new Lobby())
+            {
+                LobbyClient ann = lobby.Join("Ann"), bob = lobby.Join("Bob");
+                SGameSession session = Created(lobby, ann, bob);
+                Assert.Equal(CJoinSessionResult.CJOSD_RECEIVED, Background(lobby, () => bob.SessionMngr.Join(77)));
+                CJoinSessionResult result = 0;
+                Thread t = new Thread(() => result = bob.SessionMngr.Join(session.ZU000000179));
+                t.Start();
+                int start = Environment.TickCount;
+                ServerTests.Pump(() => !t.IsAlive || Environment.TickCount - start > 4000, lobby.Server.Update); // the server holds its answer while Bob asks again
+                lobby.Pump(() => !t.IsAlive);
+                Assert.Equal(CJoinSessionResult.CJOSQ_RECEIVED, result);
+            }
+        }
+
+        [Fact]
+        public void ServerListenerReadsAnnouncementsSentToItAndKeepsBroadcasting()
+        {
+            System.Net.Sockets.UdpClient caster = new System.Net.Sockets.UdpClient(0), peer = new System.Net.Sockets.UdpClient(0);
+            LobbyServer server = Broadcasting(((System.Net.IPEndPoint)caster.Client.LocalEndPoint).Port);
+            Assert.True(server.AnnouncerListenerMngr.StartListening("LOBBY") && server.AnnouncerListenerMngr.StartAnnouncing("LOBBY"));
+            System.Net.IPEndPoint from = null;
+            ServerTests.Pump(() => caster.Available > 0, server.Update);
+            caster.Receive(ref from);
+            for (int i = 1; i <= 3; i++)
+            {
+                byte[] b = System.Text.Encoding.UTF8.GetBytes("[Z|NETBROADCAST||LOBBY|10.0.0.9|7000|peer|0|d" + i + "|" + i + "|NETBROADCAST|Z]");
+                peer.Send(b, b.Length, from);
+                BroadcastMessage m = null;
+                ServerTests.Pump(() => (m = m ?? server.AnnouncerListenerMngr.ReadAnnouceMessages()) != null, server.Update);
+                Assert.Equal("d" + i, m?.Data);
+            }
+            while (caster.Available > 0) caster.Receive(ref from);
+            Assert.True(ServerTests.Pump(() => caster.Available > 0, server.Update), "announcements still broadcast");
+            server.StopLobbyService();
+            caster.Close();
+            peer.Close();
         }
     }
 }

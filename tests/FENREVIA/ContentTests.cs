@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -178,6 +179,18 @@ namespace Tests.FENREVIA
         }
 
         [Fact]
+        public void XnbTextures_LoadedAsTexturesIntoTheirOwnContentManager_GiveBothImages()
+        {
+            OnDevice(d =>
+            {
+                Data("Content/TestData/Self", "Rock01_0.xnb", "EG_WHOLE_0.xnb");
+                TextureContent both = d.Content.TextureContentMngr.Load(new[] { "TestData/Self/Rock01_0", "TestData/Self/EG_WHOLE_0" }, TextureType.Texture, ContentStorageType.Self, null);
+                Assert.Equal(2, both.ImageCount);
+                Assert.Equal(2, ((Texture2D)both.GetTexture(1)).Width);
+            });
+        }
+
+        [Fact]
         public void CustomEffect_OnAnAnimatedTexture_DrawsOverSeveralLoops()
         {
             GameSystemContent("ShadowMapOnly.xnb", "Content/Content/System");
@@ -262,6 +275,27 @@ namespace Tests.FENREVIA
             });
         }
 
+        [Fact]
+        public void ObjMesh_WithDoubleSpacesAndDecimals_OnACommaDecimalLocale_ReadsItsVerticesInBothLoaders()
+        {
+            string path = Write("TestData/Obj/Spaced.obj", "v  0.5 0 0\nv  1.5 0 0\nv  1.5 2.5 0\nvt 0 0\nvn 0 0 1\no Tri\ng Tri\nf 1/1/1 2/1/1 3/1/1\n");
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                OnDevice(d =>
+                {
+                    foreach (MeshGroupType type in new[] { MeshGroupType.MultiGroup, MeshGroupType.SingleGroup })
+                    {
+                        MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, path, VertexType.PNT, type, MeshBufferType.GroupBuffer, false);
+                        MinMax bounds = mesh.GetMeshGroup(0).GroupMinMax(0);
+                        Assert.Equal(new[] { 0.5f, 0, 1.5f, 2.5f }, new[] { bounds.Min.X, bounds.Min.Y, bounds.Max.X, bounds.Max.Y });
+                    }
+                });
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
         const string MS3D =
             "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 2\n" +
             "\"Ground\" 0 0\n3\n0 0 0 0 0 0 0\n0 1 0 0 1 0 0\n0 1 0 1 1 1 0\n1\n0 1 0\n1\n0 0 1 2 0 0 0 1\n" +
@@ -287,6 +321,34 @@ namespace Tests.FENREVIA
                 Assert.Equal(new Vector3(3, 2, 1), mesh.BaseMinMax(0).Max);
                 Assert.True(mesh.BaseMinMax(29).Max.Y > mesh.BaseMinMax(0).Max.Y);
             });
+        }
+
+        // "Still" bound to a joint with no keys, "One" to a joint with one key at frame 1 that lifts it by 0.5
+        const string KeylessMS3D =
+            "// MilkShape 3D ASCII\n\nFrames: 30\nFrame: 1\n\nMeshes: 2\n" +
+            "\"Still\" 0 0\n3\n0 4.5 1 0 0 0 0\n0 5.5 1 0 1 0 0\n0 5.5 2.5 0 1 1 0\n1\n0 0 1\n2\n0 0 1 2 0 0 0 1\n0 0 1 2 0 0 0 1\n" +
+            "\"One\" 0 0\n3\n0 0 0 0 0 0 1\n0 1 0 0 1 0 1\n0 1 1 0 1 1 1\n1\n0 0 1\n2\n0 0 1 2 0 0 0 1\n0 0 1 2 0 0 0 1\n" +
+            "\nMaterials: 1\n\"stone\"\n0.2 0.2 0.2 1\n0.8 0.8 0.8 1\n0 0 0 1\n0 0 0 1\n0\n1\n\".\\Rock01.png\"\n\"\"\n" +
+            "\nBones: 2\n\"still\"\n\"\"\n8 4.5 0 0 0 0 0\n0\n0\n\"one\"\n\"\"\n8 0 0 0 0 0 0\n1\n1 0 0.5 0\n1\n1 0 0 0\n";
+
+        [Fact]
+        public void Ms3dTextMesh_OnACommaDecimalLocale_KeepsAKeylessJointsVertices_AndMovesAOneKeyJointOnItsFrame()
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                OnDevice(d =>
+                {
+                    MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.MS3D, Write("TestData/Ms3d/Keyless.txt", KeylessMS3D), VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false, true, false, false, false, false);
+
+                    Assert.Equal(new Vector3(0, 0, -0.01f), mesh.BaseMinMax(0).Min);
+                    Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(0).Max);
+                    Assert.Equal(new Vector3(0, 0.5f, -0.01f), mesh.BaseMinMax(1).Min);
+                    Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(1).Max);
+                });
+            }
+            finally { CultureInfo.CurrentCulture = culture; }
         }
 
         // no bones: a static mesh, its vertices bound to no joint (-1)
@@ -346,6 +408,22 @@ namespace Tests.FENREVIA
                 Assert.Equal(new Vector3(1, 0, 1), ground.GroupMinMax(0).Max);
                 Assert.Equal(new Vector3(3, 2, 0), rock.GroupMinMax(0).Max);
                 Assert.Equal("Rock01", rock.GetMaterials(0).diffuseTextureContent.name);
+            });
+        }
+
+        [Fact]
+        public void DmfMesh_WithABlankSecondLayer_LoadsInBothLoaders_AndAsOneGroupHoldsBothGroups()
+        {
+            OnDevice(d =>
+            {
+                Data("TestData/Dmf", "Rock01.png");
+                string path = Write("TestData/Dmf/Layered.dmf", DMF.Replace("1;0\n", "1;0;1,FFFFFFFF,3;\n"));
+                Assert.Equal(2, d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false).GroupsCount);
+
+                MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNT, MeshGroupType.SingleGroup, MeshBufferType.GroupBuffer, false);
+                Assert.Equal(1, mesh.GroupsCount);
+                Assert.Equal(6, mesh.GetMeshGroup(0).ZU000000050[0].ZU000000074.ZU000000077.Length);
+                Assert.Equal(new Vector3(3, 2, 1), mesh.GetMeshGroup(0).GroupMinMax(0).Max);
             });
         }
     }

@@ -141,5 +141,32 @@ namespace Tests.FENREVIA
                 setKeys.Invoke(null, new object[] { new List<Keys>() });
             }
         }
+
+        [Fact]
+        public void TopDownCamera_ZoomsAroundItsHeight_AndMovesKeepItsPan()
+        {
+            CameraTopDownPlatformer camera = new CameraTopDownPlatformer();
+            camera.Initialize(64, 48); // XZ: at (0,-100,0), zooming moves Y 100 each way
+            camera.ZoomOut(50);
+            Assert.Equal(-150f, camera.Position().Y);
+            camera.ZoomIn(500);
+            Assert.Equal(0f, camera.Position().Y);
+
+            camera.Reset(new Vector3(0, -100, 0), -10f, 100, 100);
+            Assert.Equal(-10f, camera.PanValue);
+            camera.PanDown(20);
+            camera.MoveUp(5);
+            Assert.Equal(-5f, camera.LookAtTargetPos().Z);
+        }
+
+        [Fact]
+        public void CompressedBytesFile_DecompressedToAStream_ReadsBackAsTheText()
+        {
+            string dir = AppContext.BaseDirectory;
+            System.IO.File.WriteAllText(dir + "text.txt", "text");
+
+            Assert.True(global::FENREVIA.IO.FileHelper.SaveFileToCompressedBytesFile(dir + "text.txt", dir + "text.gz"));
+            Assert.Equal("text", new System.IO.StreamReader(global::FENREVIA.IO.FileHelper.DecompressBytesFileToStream(dir + "text.gz")).ReadToEnd());
+        }
     }
 }

@@ -90,6 +90,23 @@ namespace Tests.Game
             Assert.Equal(expected, Hero(run)._CurrentBlock.IndexID);
         }
 
+        // Level 3, region 12: hopping up onto 45 shoots the spears from 42 to 38; once they are gone, 38 is safe
+        [Fact]
+        public void Level3Spears_GoneAtTheirEnd_NoLongerHit()
+        {
+            GameRun run = Play(Start(3), new[] { r =>
+            {
+                Put(r, 45);
+                Hero(r)._CurrentDir = 'U';
+                Camp(r)._GameLevel._CurrentRegionID = 12;
+                Camp(r)._GameLevel.UpdateOnNewBlock(Hero(r));
+                return true;
+            }, Idle(80), GameRun.Tap(Keys.Up), Idle(20) });
+
+            Assert.Equal(5, Hero(run)._Lives);
+            Assert.Equal(38, Hero(run)._CurrentBlock.IndexID);
+        }
+
         // 35 Up 31 Right 30 Up 23 (water): a life lost, back on the start block
         [Fact]
         public void Water_CostsALife_AndRespawnsOnTheStartBlock()
@@ -159,6 +176,21 @@ namespace Tests.Game
 
             Assert.True(menu);
             Assert.IsType<Level1>(Camp(run)._GameLevel);
+        }
+
+        // Level 1 from 35 (39 below, 46 and 50 further down), keys pressed while hopping: one the same way queues on, another turns at the next block
+        [Theory]
+        [InlineData(50, Keys.Down, Keys.Down, Keys.Down)]
+        [InlineData(35, Keys.Up, Keys.Up, Keys.Down)]
+        [InlineData(40, Keys.Down, Keys.Down, Keys.Left)]
+        [InlineData(38, Keys.Down, Keys.Down, Keys.Right)]
+        public void ArrowsWhileHopping_QueueOnOrTurnAtTheNextBlock(int expected, params Keys[] keys)
+        {
+            Func<GameRun, bool>[] taps = new Func<GameRun, bool>[keys.Length * 2];
+            for (int i = 0; i < keys.Length; i++) { taps[2 * i] = GameRun.Tap(keys[i]); taps[2 * i + 1] = GameRun.Tap(); }
+            GameRun run = Play(Start(1), taps, new[] { Idle(40) });
+
+            Assert.Equal(expected, Hero(run)._CurrentBlock.IndexID);
         }
     }
 
