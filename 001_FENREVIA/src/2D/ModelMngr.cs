@@ -31,8 +31,6 @@ namespace FENREVIA.D3D.Model
 		internal ref Dictionary<UInt32, ModelEntity> ZU000000158 => ref entities;
 		internal ref object ZU000000388 => ref syncRoot;
 		internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
-		internal void ZM000000053(float pElapseTimeMs) { PreRender(pElapseTimeMs); }
-		internal string ZM000000020(string pName, UInt32 pSkipMyUID) { return GetUniqueName(pName, pSkipMyUID); }
 		#endregion
 
 		#region internal methodss

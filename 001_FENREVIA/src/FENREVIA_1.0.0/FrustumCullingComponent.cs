@@ -106,14 +106,14 @@ namespace FENREVIA.Components
                         return;
                     if (_bboxLines != null)
                     {
-                        ZGLOBAL._D3DManager.ZU000000021.ZM000000004(_bboxLines._UID);
+                        ZGLOBAL._D3DManager.ZU000000021.RemoveLines(_bboxLines._UID);
                         if (_bboxLines.ZU000000014 != null)
                             _bboxLines.ZU000000014 = null;
                     }
                     _bboxLines = null;
                     if (_sphereLines != null)
                     {
-                        ZGLOBAL._D3DManager.ZU000000021.ZM000000004(_sphereLines._UID);
+                        ZGLOBAL._D3DManager.ZU000000021.RemoveLines(_sphereLines._UID);
                         if (_sphereLines.ZU000000014 != null)
                             _sphereLines.ZU000000014 = null;
                     }
@@ -358,7 +358,7 @@ namespace FENREVIA.Components
             {
                 BuildBBoxLines();
                 if (_bboxLines._UID == 0)
-                    _bboxLines._UID = line.ZM000000010(_bboxLines);
+                    _bboxLines._UID = line.AddLines(_bboxLines);
                 else
                     line.ZM000000011(_bboxLines._UID);
             }
@@ -366,7 +366,7 @@ namespace FENREVIA.Components
             {
                 BuildSphereLines();
                 if (_sphereLines._UID == 0)
-                    _sphereLines._UID = line.ZM000000010(_sphereLines);
+                    _sphereLines._UID = line.AddLines(_sphereLines);
                 else
                     line.ZM000000011(_sphereLines._UID);
             }

@@ -124,7 +124,7 @@ namespace FENREVIA.D3D.Line
 				if (entityName == value)
 					return;
 
-				entityName = ZGLOBAL._LineEntMngr.ZM000000020(value, uid);
+				entityName = ZGLOBAL._LineEntMngr.GetUniqueName(value, uid);
 			}
 			get
 			{
@@ -147,7 +147,7 @@ namespace FENREVIA.D3D.Line
 					if (value == true)
 						return;
 
-					vertexList._UID = ZGLOBAL._LineRenderer.ZM000000004(vertexList._UID);
+					vertexList._UID = ZGLOBAL._LineRenderer.RemoveLines(vertexList._UID);
 
                     isVisible = false;
 				}
@@ -156,7 +156,7 @@ namespace FENREVIA.D3D.Line
 					if (value == false)
 						return;
 
-					vertexList._UID = ZGLOBAL._LineRenderer.ZM000000010(vertexList);
+					vertexList._UID = ZGLOBAL._LineRenderer.AddLines(vertexList);
 
                     isVisible = true;
 				}

@@ -19,8 +19,6 @@ namespace FENREVIA.D3D.Billboard
         internal ref Dictionary<uint,BillboardEntity> ZU000000158 => ref _CollectionByInstanceID;
         internal ref Object ZU000000245 => ref _SyncLocker;
         internal void ZM000000011(float pElapseTimeMs) { Update2D(pElapseTimeMs); }
-        internal void ZM000000053(float pElapseTimeMs) { Update3D(pElapseTimeMs); }
-        internal String ZM000000020(string pName, uint pSkipMyUID) { return ResolveName(pName, pSkipMyUID); }
 
         public bool enableUniqueName = false;
         

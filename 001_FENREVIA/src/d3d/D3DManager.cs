@@ -298,12 +298,12 @@ namespace FENREVIA.D3D
 
             CheckDirLightChanges();
 
-            ZU000000513.ZM000000053(pElapseTimeMs);
-            ZU000000515.ZM000000053(pElapseTimeMs);
-            ZU000000516.ZM000000053(pElapseTimeMs);
-            ZU000000517.ZM000000053(pElapseTimeMs);
-            ZU000000518.ZM000000053(pElapseTimeMs);
-            ZU000000514.ZM000000053(pElapseTimeMs);
+            ZU000000513.PreRender(pElapseTimeMs);
+            ZU000000515.Update3D(pElapseTimeMs);
+            ZU000000516.PreRender(pElapseTimeMs);
+            ZU000000517.Render(pElapseTimeMs);
+            ZU000000518.PreRender(pElapseTimeMs);
+            ZU000000514.PreRender(pElapseTimeMs);
 
             preDrawDone = true;
 		}
@@ -376,7 +376,7 @@ namespace FENREVIA.D3D
 
 		private void AfterDraw()
 		{
-			ZGLOBAL._Camera.ZM000000059();
+			ZGLOBAL._Camera.InvalidateMatrices();
 		}
 
 		private void DrawEntities(float pElapseTimeMs)
@@ -730,7 +730,7 @@ namespace FENREVIA.D3D
 			{
 				lock (ZU000000021.ZU000000379)
 				{
-					ZU000000021.ZM000000065();
+					ZU000000021.Render();
 				}
 			}
 
@@ -743,7 +743,7 @@ namespace FENREVIA.D3D
 			DrawAdditivePasses(pElapseTimeMs);
 
 
-			ZU000000518.ZM000000084(ZU000000507, ZU000000508);
+			ZU000000518.Render(ZU000000507, ZU000000508);
 			
 
 			multipassIndex = 0;

@@ -62,7 +62,7 @@ namespace FENREVIA.D2D.Screen.Sprite
                 sprite.ZU000000174._DrawRect.Width = textureCont.Width;
             }
 
-            sprite.ZU000000174.ZM000000038();
+            sprite.ZU000000174.UpdateRect();
 
             if ((textureCont == null) || (textureCont.IsDestroyed))
             {
@@ -129,7 +129,7 @@ namespace FENREVIA.D2D.Screen.Sprite
                 sprite.ZU000000174._DrawRect.Width = imageSourceBottomX - imageSourceTopX;
             }
 
-            sprite.ZU000000174.ZM000000038();
+            sprite.ZU000000174.UpdateRect();
 
             if ((textureCont == null) || (textureCont.IsDestroyed))
             {

@@ -261,7 +261,7 @@ namespace FENREVIA.D3D.Model
             set
             {
                 if (ZU000000065 == value) return;
-                ZU000000065 = ZGLOBAL._ModelEntMngr.ZM000000020(value, ZU000000020); 
+                ZU000000065 = ZGLOBAL._ModelEntMngr.GetUniqueName(value, ZU000000020); 
             }
         }
 

@@ -43,8 +43,6 @@ namespace FENREVIA.D3D.Particles
         {
         }
 
-        internal Emitter ZM000000069() { return Clone(); } // ParticlesEntity's name
-
         internal Emitter Clone()
         {
             Emitter emt = new Emitter();

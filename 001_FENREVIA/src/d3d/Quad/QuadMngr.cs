@@ -15,7 +15,6 @@ namespace FENREVIA.D3D.Quad
         internal ref Dictionary<uint, QuadEntity> ZU000000158 => ref entities;
         internal ref object ZU000000388 => ref syncLock;
         internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
-        internal void ZM000000053(float pElapseTimeMs) { PreRender(pElapseTimeMs); }
 
 
         internal QuadMngr()

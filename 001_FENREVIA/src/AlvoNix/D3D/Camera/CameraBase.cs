@@ -185,9 +185,6 @@ namespace FENREVIA.D3D.Camera
 
         internal bool matricesUpdated = true; // set once the camera matrices have been recalculated
 
-        // after the 3D draw: the changes of this frame are drawn
-        internal void ZM000000059() { this.InvalidateMatrices(); }
-
         private List<SLinesVpcList> debugLines = null;
 
         /// <summary>
@@ -468,7 +465,7 @@ namespace FENREVIA.D3D.Camera
 
             for (int byAmount = 0; byAmount < this.debugLines.Count; byAmount++)
             {
-                ZGLOBAL._D3DManager.ZU000000021.ZM000000004(this.debugLines[byAmount]._UID);
+                ZGLOBAL._D3DManager.ZU000000021.RemoveLines(this.debugLines[byAmount]._UID);
                 this.debugLines[byAmount].ZU000000014 = null;
                 this.debugLines[byAmount] = null;
             }
@@ -484,7 +481,7 @@ namespace FENREVIA.D3D.Camera
                 this.debugLines = new List<SLinesVpcList>();
 
             SLinesVpcList linesVpcBox = Helper.Lines.CreateLinesVpcFromBoxCorners(this.frustum.cornerArray, color);
-            linesVpcBox._UID = ZGLOBAL._D3DManager.ZU000000021.ZM000000010(linesVpcBox);
+            linesVpcBox._UID = ZGLOBAL._D3DManager.ZU000000021.AddLines(linesVpcBox);
 
             this.debugLines.Add(linesVpcBox);
         }

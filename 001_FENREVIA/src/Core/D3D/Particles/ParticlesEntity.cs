@@ -56,7 +56,7 @@ namespace FENREVIA.D3D.Particles
             this.ZU000000224.affectedByFog = false;
             this.ZU000000224.textureContent0 = pTextureContent;
 
-            this.ZU000000450 = pEmitter.ZM000000069();
+            this.ZU000000450 = pEmitter.Clone();
 
             this.ZU000000451 = new Particle[this.ZU000000450.particlesVolume];
             for (int i = 0; i < this.ZU000000450.particlesVolume; i++)

@@ -119,7 +119,6 @@ namespace FENREVIA.Content.Mesh
        internal VertexPNTTBWI[] ZU000000081 { get { return _verticesPNTTBWI; } set { _verticesPNTTBWI = value; } }
        internal PrimitiveType ZU000000082 { get { return _primitiveType; } }
        internal Int32 ZU000000087 { get { return _primitiveCount; } }
-       internal void ZM000000016() { CountAll(); }
        internal void Destroy() { Release(); }
 
        //  the names the OBJ loader uses

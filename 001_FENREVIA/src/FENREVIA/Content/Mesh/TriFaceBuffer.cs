@@ -28,7 +28,5 @@ namespace FENREVIA.Content.Mesh
             MinPoint = Vector3.Min(Vector3.Min(P0.Position, P1.Position), P2.Position);
             MaxPoint = Vector3.Max(Vector3.Max(P0.Position, P1.Position), P2.Position);
         }
-
-        internal void ZM000000021() { Calculate(); }
     }
 }

@@ -56,7 +56,7 @@ namespace FENREVIA.Content.Mesh
                     frame.ZU000000073 = vertexType;
                     frame.ZU000000074 = new MeshVertices(vertexType, PrimitiveType.TriangleList);
                     FillVertices(frame.ZU000000074, vertexType, positions, normals, uvs);
-                    frame.ZU000000074.ZM000000016();
+                    frame.ZU000000074.CountAll();
                     frame.ZU000000063 = new MinMax(gMin, gMax);
 
                     MeshGroup group = new MeshGroup();

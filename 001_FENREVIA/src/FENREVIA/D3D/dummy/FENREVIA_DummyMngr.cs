@@ -11,7 +11,6 @@ namespace FENREVIA.D3D.Dummy {
         internal uint _lastUID;
         // the names D3DManager uses
         internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
-        internal void ZM000000053(float pElapseTimeMs) { PreRender(pElapseTimeMs); }
 
         public bool enableUniqueName = false;
 

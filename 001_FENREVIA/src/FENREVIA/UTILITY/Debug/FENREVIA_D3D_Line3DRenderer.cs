@@ -18,10 +18,7 @@ namespace FENREVIA.D3D.Line {
         BasicEffect _effect = null;
         // the names D3DManager, CameraBase and FrustumCullingComponent use
         internal ref object ZU000000379 => ref _syncRoot;
-        internal uint ZM000000010(SLinesVpcList pLines) { return AddLines(pLines); }
-        internal uint ZM000000004(uint pUID) { return RemoveLines(pUID); }
         internal void ZM000000011(uint pUID) { Update(pUID); }
-        internal void ZM000000065() { Render(); }
 
         internal Line3DRenderer(bool pEnabled, int pCapacity) {
             _enabled = pEnabled;

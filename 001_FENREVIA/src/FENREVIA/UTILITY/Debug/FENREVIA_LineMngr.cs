@@ -9,7 +9,6 @@ namespace FENREVIA.D3D.Line {
         internal uint _lastUID = 0;
         internal object _entitiesLock;
         public bool enableUniqueName = false;
-        internal string ZM000000020(string pName, uint pSkipMyUID) { return GetUniqueName(pName, pSkipMyUID); } // LineEntity's name
 
         internal LineMngr() {
             _entities = new Dictionary<uint, LineEntity>();

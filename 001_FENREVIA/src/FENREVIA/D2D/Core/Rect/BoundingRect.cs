@@ -120,8 +120,6 @@ namespace FENREVIA.D2D.Core.Rect
 
 
 
-        internal void ZM000000038() { UpdateRect(); }
-
         /// <summary>
         /// Calculate bounding rect and update it.
         /// </summary>

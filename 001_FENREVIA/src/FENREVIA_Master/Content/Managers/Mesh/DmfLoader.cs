@@ -485,7 +485,7 @@ namespace FENREVIA.Content.Mesh
                             ZVTRIANGLE.ZU000000147 = ZVTMP1;
 
                             // Save 
-                            ZVTRIANGLE.ZM000000021();
+                            ZVTRIANGLE.Calculate();
 
                             ZVMESHGROUP[ZVCURMESHGROUP].Faces[ZVCURMESHFACE].DiffuseTriangle = ZVTRIANGLE;
                             //------------ TANGENT BITANGENT ------------
@@ -953,10 +953,10 @@ namespace FENREVIA.Content.Mesh
                 }
 
                 // Calculate normal orvertices depright on vertex type
-                ZVFRAMEB.ZU000000074.ZM000000016();
+                ZVFRAMEB.ZU000000074.CountAll();
 
                 if (ZP_MIRX) // is mirror
-                    Helper.Graphics.ZM000000025(ZP_MESH.ZU000000113);
+                    Helper.Graphics.ReverseVertexOrder(ZP_MESH.ZU000000113);
 
                 // Create index ANYWAY
                 ZVFRAMEB.ZM000000014();
@@ -968,7 +968,7 @@ namespace FENREVIA.Content.Mesh
                 // Process buffer
                 if (ZVHASAMBMAT)
                 {
-                    ZVFRAMEBUV2.ZU000000074.ZM000000016();
+                    ZVFRAMEBUV2.ZU000000074.CountAll();
 
                     if (ZP_MIRX) // is mirror
                         Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.ZU000000113);
@@ -1459,7 +1459,7 @@ namespace FENREVIA.Content.Mesh
 
                             // Save 
                             ZVTRIANGLE.ZU000000147 = ZVTMP1; // so those vertice form triangle will be saved to framebuffer approp one
-                            ZVTRIANGLE.ZM000000021();
+                            ZVTRIANGLE.Calculate();
 
                             ZVMESHGROUP[ZVCURMESHGROUP].Faces[ZFOR1].DiffuseTriangle = ZVTRIANGLE;
                             //------------ TANGENT BITANGENT ------------
@@ -1912,10 +1912,10 @@ namespace FENREVIA.Content.Mesh
                 if (ZFOR1 < ZVLOADEDGROUPS - 1) continue;
 
                 // Calculate normal orvertices depright on vertex type
-                ZVFRAMEB.ZU000000074.ZM000000016();
+                ZVFRAMEB.ZU000000074.CountAll();
 
                 if (ZP_MIRX) // is mirror
-                    Helper.Graphics.ZM000000025(ZP_MESH.ZU000000113);
+                    Helper.Graphics.ReverseVertexOrder(ZP_MESH.ZU000000113);
 
                 // Create index ANYWAY
                 ZVFRAMEB.ZM000000014();
@@ -1927,7 +1927,7 @@ namespace FENREVIA.Content.Mesh
                 // Process buffer
                 if (ZVHASAMBMAT)
                 {
-                    ZVFRAMEBUV2.ZU000000074.ZM000000016();
+                    ZVFRAMEBUV2.ZU000000074.CountAll();
 
                     if (ZP_MIRX) // is mirror
                         Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.ZU000000113);

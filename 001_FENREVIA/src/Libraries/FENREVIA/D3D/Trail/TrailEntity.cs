@@ -186,8 +186,8 @@ namespace FENREVIA.D3D.Trail
 
                 if (headTexture != null && maxHeadCount > 0)
                 {
-                    TrailMngr.ZM000000074(ZU000000481, maxHeadCount, false, false);
-                    TrailMngr.ZM000000075(ZU000000481, maxTrailsCount, false, false);
+                    TrailMngr.ResizeHeadVertices(ZU000000481, maxHeadCount, false, false);
+                    TrailMngr.ResizeBodyVertices(ZU000000481, maxTrailsCount, false, false);
                     ZU000000481.ZU000000457 = headTexture.UID;
                     ZU000000481.ZU000000459 = headTexture.GetTexture(0) as Microsoft.Xna.Framework.Graphics.Texture2D;
                     ZU000000481.ZU000000458 = bodyTexture.UID;
@@ -195,7 +195,7 @@ namespace FENREVIA.D3D.Trail
                 }
                 else
                 {
-                    TrailMngr.ZM000000075(ZU000000481, maxTrailsCount, false, false);
+                    TrailMngr.ResizeBodyVertices(ZU000000481, maxTrailsCount, false, false);
                     ZU000000481.ZU000000458 = bodyTexture.UID;
                     ZU000000481.ZU000000460 = bodyTexture.GetTexture(0) as Microsoft.Xna.Framework.Graphics.Texture2D;
                 }
@@ -300,7 +300,7 @@ namespace FENREVIA.D3D.Trail
             set
             {
                 if (ZU000000065 == value) return;
-                ZU000000065 = ZGLOBAL._TrailMngr.ZM000000020(value, ZU000000020);
+                ZU000000065 = ZGLOBAL._TrailMngr.GetUniqueName(value, ZU000000020);
             }
         }
 
@@ -477,7 +477,7 @@ namespace FENREVIA.D3D.Trail
                     ZU000000481.ZU000000466 = -1;
                     ZU000000481.ZU000000467 = 0;
                     ZU000000481.ZU000000468 = -1;
-                    TrailMngr.ZM000000078(this, ZU000000481, ref _vertsPos);
+                    TrailMngr.BuildGroupVertices(this, ZU000000481, ref _vertsPos);
                 }
             }
 

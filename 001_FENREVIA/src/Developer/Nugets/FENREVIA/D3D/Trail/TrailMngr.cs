@@ -26,12 +26,6 @@ namespace FENREVIA.D3D.Trail
         public bool Wireframed = false;
         // the names D3DManager and TrailEntity use
         internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
-        internal void ZM000000053(float pElapseTimeMs) { PreRender(pElapseTimeMs); }
-        internal void ZM000000084(GraphicsDevice pGD, BasicEffect pBFX) { Render(pGD, pBFX); }
-        internal string ZM000000020(string pName, uint pSkipMyUID) { return GetUniqueName(pName, pSkipMyUID); }
-        internal static void ZM000000074(GroupTrailVB group, int quadCount, bool reuse, bool shrink) { ResizeHeadVertices(group, quadCount, reuse, shrink); }
-        internal static void ZM000000075(GroupTrailVB group, int quadCount, bool reuse, bool shrink) { ResizeBodyVertices(group, quadCount, reuse, shrink); }
-        internal static void ZM000000078(TrailEntity pTEntity, GroupTrailVB pGVB, ref Verts6Pos pVP) { BuildGroupVertices(pTEntity, pGVB, ref pVP); }
 
         internal TrailMngr()
         {

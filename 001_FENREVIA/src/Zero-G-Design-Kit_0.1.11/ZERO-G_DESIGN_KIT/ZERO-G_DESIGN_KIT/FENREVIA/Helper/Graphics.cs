@@ -833,9 +833,6 @@ namespace FENREVIA.Helper
             tangent.W = w;
         }
 
-        // mirrored mesh: reverse the vertex order (the DMF loader's name)
-        internal static void ZM000000025(MeshGroup[] pMeshGroup) { ReverseVertexOrder(pMeshGroup); }
-
         internal static void GenerateTangentBinormalVertexData(MeshGroup[] pMeshGroup) { CalcMesh_TangentAndBiNormal(pMeshGroup); }
 
         /// <summary>
