@@ -113,9 +113,9 @@ namespace Tests.FENREVIA
             anim.SetAction("JUMP");
             Assert.True(anim.IsPlaying);
             Assert.Equal(4, anim.ZU000000403);
-            Assert.True(anim.ZM000000066()); Assert.True(anim.ZM000000066());
+            Assert.True(anim.AdvanceFrame()); Assert.True(anim.AdvanceFrame());
             Assert.Equal(6, anim.ZU000000403);
-            Assert.False(anim.ZM000000066());
+            Assert.False(anim.AdvanceFrame());
             Assert.False(anim.IsPlaying);
 
             anim.SetAction("NONE");
@@ -124,7 +124,7 @@ namespace Tests.FENREVIA
             anim.SetAction("JUMP");
             anim.LoopBackAndForth = true;
             int[] frames = new int[6];
-            for (int i = 0; i < frames.Length; i++) { anim.ZM000000066(); frames[i] = anim.ZU000000403; }
+            for (int i = 0; i < frames.Length; i++) { anim.AdvanceFrame(); frames[i] = anim.ZU000000403; }
             Assert.Equal(new[] { 5, 6, 5, 4, 5, 6 }, frames);
         }
 

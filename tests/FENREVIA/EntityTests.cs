@@ -67,7 +67,7 @@ namespace Tests.FENREVIA
             EntityBoundings b = new EntityBoundings(e, min, max);
             Matrix world = Matrix.CreateScale(2) * Matrix.CreateRotationY(MathHelper.PiOver4) * Matrix.CreateTranslation(10, 0, 0);
 
-            b.ZM000000002(ref world, ref min, ref max);
+            b.TransformBounds(ref world, ref min, ref max);
 
             float r = 2f * (float)Math.Sqrt(2);
             Near(new Vector3(10 - r, -2, -r), b.worldMin);

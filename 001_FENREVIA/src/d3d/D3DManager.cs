@@ -292,7 +292,7 @@ namespace FENREVIA.D3D
 
 		}
 
-		internal void ZM000000085(float pElapseTimeMs)
+		internal void PreDraw(float pElapseTimeMs)
 		{
 			if (preDrawDone) return;
 

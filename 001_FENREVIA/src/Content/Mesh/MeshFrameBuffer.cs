@@ -35,13 +35,13 @@ namespace FENREVIA.Content.Mesh
         }
 
         // primitive counts of the vertices (the "index" of a plain triangle list)
-        internal void ZM000000014()
+        internal void DefineIndices()
         {
             ZU000000074.Define_Indices();
         }
 
         // create the vertex buffer of the vertices
-        internal void ZM000000015()
+        internal void CreateVertexBuffer()
         {
             MeshVertices v = ZU000000074;
             switch (ZU000000073)

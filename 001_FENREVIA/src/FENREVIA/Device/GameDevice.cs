@@ -116,7 +116,7 @@ namespace FENREVIA.Device
         {
             ZGLOBAL._3GD.Clear(_DeviceSetting.clearScreenColor);
 
-            _3DMngr.ZM000000085(elapseTimeMs);
+            _3DMngr.PreDraw(elapseTimeMs);
             _GameFlow.OnDraw3D(elapseTimeMs);
             _3DMngr.ZM000000047(elapseTimeMs);
             _GameFlow.OnPostDraw3D(elapseTimeMs);

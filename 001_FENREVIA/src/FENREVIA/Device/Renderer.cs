@@ -26,7 +26,7 @@ namespace FENREVIA.Device
             _GraphicDevice.Clear(clearColor);
 
             ZGLOBAL._D3DManager.ZU000000501 = true;
-            ZGLOBAL._D3DManager.ZM000000085(0f);
+            ZGLOBAL._D3DManager.PreDraw(0f);
             ZGLOBAL._D3DManager.ZM000000047(0f);
             ZGLOBAL._D3DManager.ZU000000501 = false;
 

@@ -66,7 +66,7 @@ namespace FENREVIA.D2D.Screen.Sprite
 
             if ((textureCont == null) || (textureCont.IsDestroyed))
             {
-                sprite.ZM000000045();
+                sprite.SetNoTexture();
             }
             else
             {
@@ -133,7 +133,7 @@ namespace FENREVIA.D2D.Screen.Sprite
 
             if ((textureCont == null) || (textureCont.IsDestroyed))
             {
-                sprite.ZM000000045();
+                sprite.SetNoTexture();
             }
             else
             {

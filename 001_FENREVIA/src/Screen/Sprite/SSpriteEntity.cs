@@ -49,7 +49,7 @@ namespace FENREVIA.D2D.Screen.Sprite
         }
 
         //  no texture: one pixel source, nothing to draw
-        internal void ZM000000045()
+        internal void SetNoTexture()
         {
             ZU000000173 = new Rectangle(0, 0, 1, 1);
             visible = false;

@@ -413,7 +413,7 @@ namespace FENREVIA.D3D.Model
             {
                 if (meshGroups[i].ZU000000391.enable)
                 {
-                    meshGroups[i].ZU000000391.ZM000000002(ref ZU000000012, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000005, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000006);
+                    meshGroups[i].ZU000000391.TransformBounds(ref ZU000000012, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000005, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000006);
                 }
             }
 
@@ -479,7 +479,7 @@ namespace FENREVIA.D3D.Model
             //Only if it has animation
             if (hasAnimation && animation.IsPlaying)
             {
-                if ( animation.ZM000000066() )
+                if ( animation.AdvanceFrame() )
                 {
                     //Animation has update the entity...
                     boundsDirty = true;

@@ -84,8 +84,8 @@ namespace FENREVIA.Content.Mesh
                 foreach (MeshFrameBuffer frame in group.ZU000000050)
                 {
                     if (frame == null || frame.ZU000000074 == null || frame.ZU000000074.ZU000000076 != null) continue;
-                    frame.ZM000000014();
-                    frame.ZM000000015();
+                    frame.DefineIndices();
+                    frame.CreateVertexBuffer();
                 }
             }
 

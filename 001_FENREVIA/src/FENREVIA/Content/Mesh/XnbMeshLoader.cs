@@ -68,7 +68,7 @@ namespace FENREVIA.Content.Mesh
                     group.ZU000000048 = 1;
                     group.ZU000000050 = new MeshFrameBuffer[] { frame };
                     Helper.Graphics.CalcMesh_TangentAndBiNormal(new MeshGroup[] { group });
-                    frame.ZM000000015();
+                    frame.CreateVertexBuffer();
 
                     MeshMaterial material = new MeshMaterial();
                     BasicEffect effect = part.Effect as BasicEffect;

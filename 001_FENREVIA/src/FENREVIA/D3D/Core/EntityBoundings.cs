@@ -22,7 +22,7 @@ namespace FENREVIA.D3D.Core
 
         //########################################################################################
         // transform the box (min, max) by the world matrix; the result is the box around its 8 corners
-        internal void ZM000000002(ref Matrix pWorld, ref Vector3 pMin, ref Vector3 pMax)
+        internal void TransformBounds(ref Matrix pWorld, ref Vector3 pMin, ref Vector3 pMax)
         {
             localMin = pMin; localMax = pMax;
             Vector3 corner;

@@ -51,7 +51,7 @@ namespace FENREVIA.D3D.Model
 
         //########################################################################################
         // advance one frame when its time has come; true if the frame changed
-        internal bool ZM000000066()
+        internal bool AdvanceFrame()
         {
             if (!isPlaying) return false;
             int tickCount = System.Environment.TickCount;

@@ -132,7 +132,7 @@ namespace FENREVIA.D2D.Screen.Sprite
 
             if (textureCont == null || textureCont.IsDestroyed)
             {
-                entity.ZM000000045();
+                entity.SetNoTexture();
             }
             else
             {
@@ -245,7 +245,7 @@ namespace FENREVIA.D2D.Screen.Sprite
 
             if (textureCont == null || textureCont.IsDestroyed)
             {
-                entity.ZM000000045();
+                entity.SetNoTexture();
             }
             else
             {

@@ -959,10 +959,10 @@ namespace FENREVIA.Content.Mesh
                     Helper.Graphics.ReverseVertexOrder(ZP_MESH.ZU000000113);
 
                 // Create index ANYWAY
-                ZVFRAMEB.ZM000000014();
+                ZVFRAMEB.DefineIndices();
 
                 // Create vertex AND buffer
-                ZVFRAMEB.ZM000000015();
+                ZVFRAMEB.CreateVertexBuffer();
 
 
                 // Process buffer
@@ -973,8 +973,8 @@ namespace FENREVIA.Content.Mesh
                     if (ZP_MIRX) // is mirror
                         Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.ZU000000113);
 
-                    ZVFRAMEBUV2.ZM000000014();
-                    ZVFRAMEBUV2.ZM000000015();
+                    ZVFRAMEBUV2.DefineIndices();
+                    ZVFRAMEBUV2.CreateVertexBuffer();
                 }
 
                 // Prepare MESH material, default is 1
@@ -1918,10 +1918,10 @@ namespace FENREVIA.Content.Mesh
                     Helper.Graphics.ReverseVertexOrder(ZP_MESH.ZU000000113);
 
                 // Create index ANYWAY
-                ZVFRAMEB.ZM000000014();
+                ZVFRAMEB.DefineIndices();
 
                 // Create vertex AND buffer
-                ZVFRAMEB.ZM000000015();
+                ZVFRAMEB.CreateVertexBuffer();
 
 
                 // Process buffer
@@ -1932,8 +1932,8 @@ namespace FENREVIA.Content.Mesh
                     if (ZP_MIRX) // is mirror
                         Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.ZU000000113);
 
-                    ZVFRAMEBUV2.ZM000000014();
-                    ZVFRAMEBUV2.ZM000000015();
+                    ZVFRAMEBUV2.DefineIndices();
+                    ZVFRAMEBUV2.CreateVertexBuffer();
                 }
             }
 

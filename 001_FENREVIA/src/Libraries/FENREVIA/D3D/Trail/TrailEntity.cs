@@ -335,7 +335,7 @@ namespace FENREVIA.D3D.Trail
                     ZU000000035.Z = ZU000000227.ZU000000240.ZU000000035.Z;
                 }
 
-                ZM000000076();
+                AddTrailPosition();
 
             }
 
@@ -420,7 +420,7 @@ namespace FENREVIA.D3D.Trail
                 ZU000000479 = ZU000000035;
         }
 
-        internal void ZM000000076()
+        internal void AddTrailPosition()
         {
             TrailPos tp = null;
             Vector3 tDir = ZU000000035 - ZU000000479;
