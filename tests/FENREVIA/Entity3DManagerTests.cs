@@ -90,11 +90,11 @@ namespace Tests.FENREVIA
             for (int i = 1; i <= 3; i++)
             {
                 anim.ZU000000423 = 0;
-                d3d.ZM000000052(owner, anim);
+                d3d.UpdateUVMappingFrame(owner, anim);
                 Assert.Equal(i, anim.ZU000000403);
             }
             anim.ZU000000423 = 0;
-            d3d.ZM000000052(owner, anim);
+            d3d.UpdateUVMappingFrame(owner, anim);
 
             Assert.Equal(mode == 1 ? 1 : 3, anim.ZU000000403);
             Assert.Equal(mode == 1, anim.IsAnimated);

@@ -51,7 +51,6 @@ namespace FENREVIA.D3D
 		// BillboardEntity's names
 		internal D3DEnvironment _TransparentSorter => ZU000000238;
 		internal ref Vector3 _CameraPosition => ref ZU000000244;
-		internal void UpdateUVMappingFrame(Base3DEntity pBaseEntity, EntityTextureAnimation pTextAnim) { ZM000000052(pBaseEntity, pTextAnim); }
 
 		internal GraphicsDevice ZU000000507 = null;
 		internal BasicEffect ZU000000508 = null;
@@ -1797,7 +1796,7 @@ namespace FENREVIA.D3D
 			}
 		}
 
-		internal void ZM000000052(Base3DEntity pBaseEntity, EntityTextureAnimation pTextAnim)
+		internal void UpdateUVMappingFrame(Base3DEntity pBaseEntity, EntityTextureAnimation pTextAnim)
 		{
 			int tickCount = System.Environment.TickCount;
 			if (tickCount < pTextAnim.ZU000000423) return;

@@ -533,7 +533,7 @@ namespace FENREVIA.D3D.Model
                                 if (group.ZU000000393[k].ZU000000241.ZU000000242)
                                 {
                                     //Send to video manager
-                                    ZGLOBAL._D3DManager.ZM000000052(this, group.ZU000000393[k].ZU000000241);
+                                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, group.ZU000000393[k].ZU000000241);
                                     if (ZU000000106) return;
                                 }
                             }
@@ -546,7 +546,7 @@ namespace FENREVIA.D3D.Model
                                 if (group.ZU000000393[k].ZU000000243.ZU000000242)
                                 {
                                     //Send to video manager
-                                    ZGLOBAL._D3DManager.ZM000000052(this, group.ZU000000393[k].ZU000000243);
+                                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, group.ZU000000393[k].ZU000000243);
                                     if (ZU000000106) return;
                                 }
                             }

@@ -289,7 +289,7 @@ namespace FENREVIA.D3D.Quad
                 material.textureContent0.ZU000000060 &&
                 material.ZU000000241.ZU000000242 )
             {
-                ZGLOBAL._D3DManager.ZM000000052(this, material.ZU000000241);
+                ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, material.ZU000000241);
                 if ( ZU000000106 ) return;
             }
 
@@ -297,7 +297,7 @@ namespace FENREVIA.D3D.Quad
                 material.textureContent1.ZU000000060 &&
                 material.ZU000000243.ZU000000242 )
             {
-                ZGLOBAL._D3DManager.ZM000000052(this, material.ZU000000243);
+                ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, material.ZU000000243);
                 if ( ZU000000106 ) return;
             }
 

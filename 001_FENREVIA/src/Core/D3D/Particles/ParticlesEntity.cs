@@ -374,14 +374,14 @@ namespace FENREVIA.D3D.Particles
             if (ZU000000224.textureContent0 != null && ZU000000224.textureContent0.ZU000000060 &&
                 ZU000000224.ZU000000241.ZU000000242)
             {
-                ZGLOBAL._D3DManager.ZM000000052(this, this.ZU000000224.ZU000000241);
+                ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, this.ZU000000224.ZU000000241);
                 if (this.ZU000000106) return;
             }
 
             if (ZU000000224.textureContent1 != null && ZU000000224.textureContent1.ZU000000060 &&
                 ZU000000224.ZU000000243.ZU000000242)
             {
-                ZGLOBAL._D3DManager.ZM000000052(this, this.ZU000000224.ZU000000243);
+                ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, this.ZU000000224.ZU000000243);
                 if (this.ZU000000106) return;
             }
 

@@ -3,7 +3,7 @@ using FENREVIA.Content.Texture;
 namespace FENREVIA.D3D.Entity
 {
     //############################################################################################
-    // Frame state of an animated texture on a material; D3DManager.ZM000000052 steps it.
+    // Frame state of an animated texture on a material; D3DManager.UpdateUVMappingFrame steps it.
     public class EntityTextureAnimation
     {
         //########################################################################################

@@ -121,7 +121,6 @@ namespace FENREVIA.D3D.Trail
         internal ref bool isChanged => ref ZU000000022;
         internal bool isInitialized => ZU000000481 != null; // its own vertex group exists (not group mode)
         internal void Release() { ZM000000013(); }
-        internal void UpdatePositions() { ZM000000077(); }
         internal void UpdateVertices(float pElapseTimeMs) { ZM000000051(pElapseTimeMs); }
 
         public bool receiveShadow = false;
@@ -362,7 +361,7 @@ namespace FENREVIA.D3D.Trail
         }
         #endregion | Basic transforms |
 
-        internal void ZM000000077()
+        internal void UpdatePositions()
         {
             if (!(ZU000000477 > 0 && !ZU000000230 && !ZU000000232) ||
                 ZU000000481 == null)
@@ -487,7 +486,7 @@ namespace FENREVIA.D3D.Trail
                 {
                     if (ZU000000484.ZU000000242)
                     {
-                        ZGLOBAL._D3DManager.ZM000000052(this, ZU000000484);
+                        ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, ZU000000484);
                         if (ZU000000106) return;
                     }
                 }
@@ -495,7 +494,7 @@ namespace FENREVIA.D3D.Trail
                 {
                     if (ZU000000486.ZU000000242)
                     {
-                        ZGLOBAL._D3DManager.ZM000000052(this, ZU000000486);
+                        ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, ZU000000486);
                         if (ZU000000106) return;
                     }
                 }

@@ -292,7 +292,7 @@ namespace FENREVIA.D3D.World
                     if (!mmg.ZU000000393[b].textureContent0.ZU000000060) continue;
                     if (!mmg.ZU000000393[b].ZU000000241.ZU000000242) continue;
 
-                    ZGLOBAL._D3DManager.ZM000000052(this, mmg.ZU000000393[b].ZU000000241);
+                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, mmg.ZU000000393[b].ZU000000241);
                     if (ZU000000106) return;
                 }
             }
