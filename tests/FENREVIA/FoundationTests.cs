@@ -122,7 +122,7 @@ namespace Tests.FENREVIA
         {
             MethodInfo setKeys = typeof(Microsoft.Xna.Framework.Input.Keyboard).GetMethod("SetKeys", BindingFlags.Static | BindingFlags.NonPublic);
             global::FENREVIA.IO.Keyboard kb = new global::FENREVIA.IO.Keyboard();
-            kb.ZM000000001();
+            kb.Initialize();
             try
             {
                 setKeys.Invoke(null, new object[] { new List<Keys> { Keys.Up } });

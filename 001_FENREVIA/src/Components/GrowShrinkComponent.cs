@@ -39,7 +39,7 @@ namespace FENREVIA.Components
         }
 
         // Initialize (the manager calls it once the owner entity is set)
-        internal void ZM000000001() { CheckGrowSign(); }
+        internal void Initialize() { CheckGrowSign(); }
 
         internal void CheckGrowSign()
         {

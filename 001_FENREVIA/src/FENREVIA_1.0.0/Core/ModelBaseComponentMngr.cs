@@ -100,7 +100,7 @@ namespace FENREVIA.Components.Core
                 component._registeredUID = NextUID();
                 component._owner = _components;
                 ((GrowShrinkComponent)component)._hEntity = _hEntity;
-                ((GrowShrinkComponent)component).ZM000000001();
+                ((GrowShrinkComponent)component).Initialize();
                 _components.Add(component._registeredUID, component);
                 return component;
             }              

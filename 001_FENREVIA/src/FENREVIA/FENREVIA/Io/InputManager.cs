@@ -34,7 +34,7 @@ namespace FENREVIA.IO
 
         internal void Initialize()
         {
-            _keyboard.ZM000000001();
+            _keyboard.Initialize();
             _mouse.Initialize();
             _touch.Initialize();
             _gamePads.Initialize();

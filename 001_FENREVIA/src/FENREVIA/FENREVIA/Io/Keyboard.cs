@@ -30,7 +30,7 @@ namespace FENREVIA.IO
         #region Internal Methods
 
         // Initialize
-        internal void ZM000000001()
+        internal void Initialize()
         {
             _initialized = true;
         }
