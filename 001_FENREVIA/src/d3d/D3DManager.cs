@@ -355,10 +355,10 @@ namespace FENREVIA.D3D
         internal bool ZU000000538 = false;
         internal bool ZU000000539 = false;
         private Vector3 whiteAmbientColor = Color.White.ToVector3();
-        internal void ZM000000047(float pElapseTimeMs)
+        internal void Draw(float pElapseTimeMs)
         {
-			if (ZU000000238.SkyBox != null && ZU000000238.SkyBox.visible) ZU000000238.SkyBox.ZM000000047();
-			if (ZU000000238.SkySphere != null && ZU000000238.SkySphere.visible) ZU000000238.SkySphere.ZM000000047();
+			if (ZU000000238.SkyBox != null && ZU000000238.SkyBox.visible) ZU000000238.SkyBox.Draw();
+			if (ZU000000238.SkySphere != null && ZU000000238.SkySphere.visible) ZU000000238.SkySphere.Draw();
 
             ResetDrawFlags();
             DrawEntities(pElapseTimeMs);

@@ -118,7 +118,7 @@ namespace FENREVIA.Device
 
             _3DMngr.PreDraw(elapseTimeMs);
             _GameFlow.OnDraw3D(elapseTimeMs);
-            _3DMngr.ZM000000047(elapseTimeMs);
+            _3DMngr.Draw(elapseTimeMs);
             _GameFlow.OnPostDraw3D(elapseTimeMs);
 
             _2DMngr.Update3D(elapseTimeMs);

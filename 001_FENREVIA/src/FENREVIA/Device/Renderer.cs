@@ -27,7 +27,7 @@ namespace FENREVIA.Device
 
             ZGLOBAL._D3DManager.ZU000000501 = true;
             ZGLOBAL._D3DManager.PreDraw(0f);
-            ZGLOBAL._D3DManager.ZM000000047(0f);
+            ZGLOBAL._D3DManager.Draw(0f);
             ZGLOBAL._D3DManager.ZU000000501 = false;
 
             _GraphicDevice.SetRenderTarget(null);

@@ -488,7 +488,7 @@ namespace FENREVIA.SkyBox
                 _positionChanged = false;
         }
 
-        internal void ZM000000047() { DrawSkyBox(); } // D3DManager's name
+        internal void Draw() { DrawSkyBox(); } // D3DManager's name
         internal void DrawSkyBox()
         {
             if (visible == false ) return;

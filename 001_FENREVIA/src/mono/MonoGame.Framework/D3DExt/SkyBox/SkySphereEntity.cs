@@ -155,7 +155,7 @@ namespace FENREVIA.SkyBox
             _rotationChanged = _scaleChanged = _positionChanged = false;
         }
 
-        internal void ZM000000047() { DrawSkySphere(); } // D3DManager's name
+        internal void Draw() { DrawSkySphere(); } // D3DManager's name
         internal void DrawSkySphere()
         {
             if (ZGLOBAL._D3DManager.ZU000000501 == true) return;
