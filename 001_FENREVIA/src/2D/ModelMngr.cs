@@ -166,7 +166,7 @@ namespace FENREVIA.D3D.Model
 			}
 			entity.Position(pos);
 			entity.ZM000000011();
-			entity.ZM000000051(0.0016f);
+			entity.UpdateFrame(0.0016f);
 			return entity;
 		}
 
@@ -401,7 +401,7 @@ namespace FENREVIA.D3D.Model
 						ent = pair.Value;
 						if (ent != null && !ent.ZU000000106 && ent.visible)
 						{
-							pair.Value.ZM000000051(pElapseTimeMs);
+							pair.Value.UpdateFrame(pElapseTimeMs);
 							if (pair.Value.ZU000000106)
 							{
 								check = true;

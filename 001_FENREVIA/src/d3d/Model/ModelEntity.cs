@@ -47,7 +47,6 @@ namespace FENREVIA.D3D.Model
         internal ref bool ZU000000116 => ref hasAnimation;
         internal ref ModelBaseComponentMngr ZU000000223 => ref componentMngr;
         internal void ZM000000013() { ReleaseResources(); }
-        internal void ZM000000051(float pElapseTimeMs) { UpdateFrame(pElapseTimeMs); }
         #endregion
 
 

@@ -367,7 +367,7 @@ namespace FENREVIA.D3D.Particles
             Matrix.CreateTranslation(ref ZU000000035, out ZU000000233);
         }
 
-        internal void ZM000000051(float pElapseTimeMs)
+        internal void UpdateFrame(float pElapseTimeMs)
         {
             this.UpdateParticles(pElapseTimeMs);
 

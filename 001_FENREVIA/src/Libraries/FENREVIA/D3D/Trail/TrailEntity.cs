@@ -121,7 +121,7 @@ namespace FENREVIA.D3D.Trail
         internal ref bool isChanged => ref ZU000000022;
         internal bool isInitialized => ZU000000481 != null; // its own vertex group exists (not group mode)
         internal void Release() { ZM000000013(); }
-        internal void UpdateVertices(float pElapseTimeMs) { ZM000000051(pElapseTimeMs); }
+        internal void UpdateVertices(float pElapseTimeMs) { UpdateFrame(pElapseTimeMs); }
 
         public bool receiveShadow = false;
         public bool castShadow = false;
@@ -464,7 +464,7 @@ namespace FENREVIA.D3D.Trail
             ZU000000316 = ti;
         }
 
-        internal void ZM000000051(float pElapseTimeMs)
+        internal void UpdateFrame(float pElapseTimeMs)
         {
             if (ZGLOBAL._GameDevice._3DMngr.ZU000000220) return;
 

@@ -273,7 +273,7 @@ namespace FENREVIA.D3D.World
             ZU000000230 = ZU000000231 = ZU000000232 = ZU000000503 = false;
         }
 
-        internal void ZM000000051(float pElapseTimeMs)
+        internal void UpdateFrame(float pElapseTimeMs)
         {
             int totalFramesPerSecond = UPS_FPS.ZU000000002;
             ModelMeshGroup mmg;
