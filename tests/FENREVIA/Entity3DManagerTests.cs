@@ -140,7 +140,7 @@ namespace Tests.FENREVIA
             Assert.False(m.Texture0Anim.IsAnimated);
             Assert.False(m.Texture1Anim.IsAnimated);
 
-            m.ZM000000013();
+            m.Release();
             Assert.True(m.ZU000000106);
         }
 

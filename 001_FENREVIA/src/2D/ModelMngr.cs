@@ -46,7 +46,7 @@ namespace FENREVIA.D3D.Model
 		{
 			foreach (var pair in entities)
 			{
-				pair.Value.ZM000000013();
+				pair.Value.Release();
 			}
 
 			entities.Clear();
@@ -279,7 +279,7 @@ namespace FENREVIA.D3D.Model
 				{
 					if (c == index)
 					{
-						pair.Value.ZM000000013();
+						pair.Value.Release();
 						entities.Remove(pair.Key);
 						return true;
 					}
@@ -297,7 +297,7 @@ namespace FENREVIA.D3D.Model
 			lock (syncRoot)
 			{
 				if (entities.TryGetValue(UID, out entity))
-					entity.ZM000000013();
+					entity.Release();
 			}
 			if (entities.Remove(UID))
 				return true;
@@ -315,7 +315,7 @@ namespace FENREVIA.D3D.Model
 				{
 					if (pair.Value.name == name)
 					{
-						pair.Value.ZM000000013();
+						pair.Value.Release();
 						entities.Remove(pair.Key);
 						return true;
 					}
@@ -329,7 +329,7 @@ namespace FENREVIA.D3D.Model
 			{
 				foreach (KeyValuePair<uint, ModelEntity> pair in entities)
 				{
-					pair.Value.ZM000000013();
+					pair.Value.Release();
 				}
 				entities.Clear();
 			}

@@ -214,7 +214,7 @@ namespace FENREVIA.D3D
 			ZGLOBAL._D3DManager = this;
         }
 
-		internal void ZM000000013()
+		internal void Release()
 		{
 
 		}

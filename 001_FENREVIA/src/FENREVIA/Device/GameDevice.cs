@@ -131,7 +131,7 @@ namespace FENREVIA.Device
             if (_IsDisposed) return;
 
             if (_InputMngr != null) { _InputMngr.Shutdown(); _InputMngr = null; }
-            if (_3DMngr != null) { _3DMngr.ZM000000013(); _3DMngr = null; }
+            if (_3DMngr != null) { _3DMngr.Release(); _3DMngr = null; }
             if (_2DMngr != null) { _2DMngr.CleanUp(); _2DMngr = null; }
             if (_ContentMngr != null) { _ContentMngr.Release(); _ContentMngr = null; }
 

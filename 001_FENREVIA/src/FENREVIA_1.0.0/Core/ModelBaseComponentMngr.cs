@@ -24,7 +24,7 @@ namespace FENREVIA.Components.Core
         internal ref Dictionary<uint, Component> _Collection => ref _components;
         internal ref Dictionary<uint, Component> componentsList => ref _components;
         internal ref Dictionary<uint, Component> items => ref _components;
-        internal void ZM000000013() { Destroy(); }
+        internal void Release() { Destroy(); }
         internal void CleanUp() { Destroy(); }
         internal void _CleanUp() { Destroy(); }
         internal ModelBaseComponentMngr(Base3DEntity pEntity)

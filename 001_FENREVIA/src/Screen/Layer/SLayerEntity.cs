@@ -12,7 +12,7 @@ namespace FENREVIA.D2D.Screen.Layer
         {
         }
 
-        internal void ZM000000013()
+        internal void Release()
         {
             ZU000000106 = true;
         }

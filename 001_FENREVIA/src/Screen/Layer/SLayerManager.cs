@@ -25,7 +25,7 @@ namespace FENREVIA.D2D.Screen.Layer
         {
             foreach (KeyValuePair<uint, SLayerEntity> e in _Entities)
             {
-                e.Value.ZM000000013();
+                e.Value.Release();
             }
 
             _Entities.Clear();
@@ -121,7 +121,7 @@ namespace FENREVIA.D2D.Screen.Layer
             {
                 if (i == index)
                 {
-                    e.Value.ZM000000013();
+                    e.Value.Release();
                     _Entities.Remove(e.Key);
                     return true;
                 }
@@ -134,7 +134,7 @@ namespace FENREVIA.D2D.Screen.Layer
             if (UID == 0) return false;
             SLayerEntity e = null;
             if (_Entities.TryGetValue(UID, out e))
-                e.ZM000000013();
+                e.Release();
             if (_Entities.Remove(UID)) return true;
             else return false;
         }
@@ -146,7 +146,7 @@ namespace FENREVIA.D2D.Screen.Layer
             {
                 if (e.Value.ZU000000065 == name)
                 {
-                    e.Value.ZM000000013();
+                    e.Value.Release();
                     _Entities.Remove(e.Key);
                     return true;
                 }
@@ -157,7 +157,7 @@ namespace FENREVIA.D2D.Screen.Layer
         {
             foreach (KeyValuePair<uint, SLayerEntity> e in _Entities)
             {
-                e.Value.ZM000000013();
+                e.Value.Release();
             }
             _Entities.Clear();
         }

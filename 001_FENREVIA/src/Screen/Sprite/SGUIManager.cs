@@ -23,7 +23,7 @@ namespace FENREVIA.D2D.Screen.Sprite
         {
             if (_IsDestroyed) return;
 
-            foreach (KeyValuePair<uint, SSpriteEntity> e in _Entities) e.Value.ZM000000013();
+            foreach (KeyValuePair<uint, SSpriteEntity> e in _Entities) e.Value.Release();
 
             _Entities.Clear();
             _Entities = null;
@@ -231,7 +231,7 @@ namespace FENREVIA.D2D.Screen.Sprite
             {
                 if (i == index)
                 {
-                    e.Value.ZM000000013();
+                    e.Value.Release();
                     _Entities.Remove(e.Key);
                     return true;
                 }
@@ -244,7 +244,7 @@ namespace FENREVIA.D2D.Screen.Sprite
             if (UID == 0) return false;
             SSpriteEntity e = null;
             if (_Entities.TryGetValue(UID, out e))
-                e.ZM000000013();
+                e.Release();
             if (_Entities.Remove(UID)) return true;
             else return false;
         }
@@ -256,7 +256,7 @@ namespace FENREVIA.D2D.Screen.Sprite
             {
                 if (e.Value.ZU000000065 == name)
                 {
-                    e.Value.ZM000000013();
+                    e.Value.Release();
                     _Entities.Remove(e.Key);
                     return true;
                 }
@@ -267,7 +267,7 @@ namespace FENREVIA.D2D.Screen.Sprite
         {
             foreach (KeyValuePair<uint, SSpriteEntity> e in _Entities)
             {
-                e.Value.ZM000000013();
+                e.Value.Release();
             }
             _Entities.Clear();
         }

@@ -41,7 +41,7 @@ namespace FENREVIA.D2D.Screen.Sprite
         {
         }
 
-        internal void ZM000000013()
+        internal void Release()
         {
             ZU000000106 = true;
             ZU000000172 = null;

@@ -31,7 +31,7 @@ namespace FENREVIA.D2D.Screen.TextLabel
 
         internal FontContent Font { get { return ZU000000206; } }
 
-        internal void ZM000000013()
+        internal void Release()
         {
             ZU000000106 = true;
             ZU000000206 = null;

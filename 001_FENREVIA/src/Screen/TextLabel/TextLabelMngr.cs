@@ -23,7 +23,7 @@ namespace FENREVIA.D2D.Screen.TextLabel
         {
             foreach (KeyValuePair<uint, TextLabelEntity> e in _Entities)
             {
-                e.Value.ZM000000013();
+                e.Value.Release();
             }
 
             _Entities.Clear();
@@ -129,7 +129,7 @@ namespace FENREVIA.D2D.Screen.TextLabel
             {
                 if (i == index)
                 {
-                    e.Value.ZM000000013();
+                    e.Value.Release();
                     _Entities.Remove(e.Key);
                     return true;
                 }
@@ -142,7 +142,7 @@ namespace FENREVIA.D2D.Screen.TextLabel
             if (UID == 0) return false;
             TextLabelEntity e = null;
             if (_Entities.TryGetValue(UID, out e))
-                e.ZM000000013();
+                e.Release();
             if (_Entities.Remove(UID)) return true;
             else return false;
         }
@@ -154,7 +154,7 @@ namespace FENREVIA.D2D.Screen.TextLabel
             {
                 if (e.Value.ZU000000065 == name)
                 {
-                    e.Value.ZM000000013();
+                    e.Value.Release();
                     _Entities.Remove(e.Key);
                     return true;
                 }
@@ -165,7 +165,7 @@ namespace FENREVIA.D2D.Screen.TextLabel
         {
             foreach (KeyValuePair<uint, TextLabelEntity> e in _Entities)
             {
-                e.Value.ZM000000013();
+                e.Value.Release();
             }
             _Entities.Clear();
         }

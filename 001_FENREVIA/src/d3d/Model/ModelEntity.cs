@@ -46,7 +46,7 @@ namespace FENREVIA.D3D.Model
         internal ref ModelMeshGroup[] ZU000000502 => ref meshGroups;
         internal ref bool ZU000000116 => ref hasAnimation;
         internal ref ModelBaseComponentMngr ZU000000223 => ref componentMngr;
-        internal void ZM000000013() { ReleaseResources(); }
+        internal void Release() { ReleaseResources(); }
         #endregion
 
 
@@ -74,14 +74,14 @@ namespace FENREVIA.D3D.Model
             ZU000000227 = null;
 
             componentMngr.Clear();
-            componentMngr.ZM000000013();
+            componentMngr.Release();
             componentMngr = null;
 
             // animation does not need to be destroyed
 
             for (int i = 0; i < meshGroups.Length; i++)
             {
-                meshGroups[i].ZM000000013();
+                meshGroups[i].Release();
                 meshGroups[i] = null;
             }
             meshGroups = null;

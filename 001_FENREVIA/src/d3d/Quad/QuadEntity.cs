@@ -51,9 +51,9 @@ namespace FENREVIA.D3D.Quad
             ZU000000227 = null;
 
             componentMngr.Clear ();
-            componentMngr.ZM000000013 ();
+            componentMngr.Release ();
             componentMngr = null;
-            material.ZM000000013 ();
+            material.Release ();
             material = null;
             ZU000000106 = true;
         }

@@ -82,7 +82,7 @@ namespace FENREVIA.D3D.Particles
             this.ZU000000024.Z = 0.25f;
         }
 
-        internal void ZM000000013()
+        internal void Release()
         {
             if (this.ZU000000106) return;
 
@@ -98,11 +98,11 @@ namespace FENREVIA.D3D.Particles
 
             this.ZU000000451 = null;
 
-            this.ZU000000224.ZM000000013();
+            this.ZU000000224.Release();
             this.ZU000000224 = null;
 
             this.ZU000000223.Clear();
-            this.ZU000000223.ZM000000013();
+            this.ZU000000223.Release();
             this.ZU000000223 = null;
 
             this.ZU000000106 = true;

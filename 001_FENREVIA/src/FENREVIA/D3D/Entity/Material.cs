@@ -58,7 +58,7 @@ namespace FENREVIA.D3D.Entity
         public EntityTextureAnimation Texture1Anim { get { return ZU000000243; } }
 
         //########################################################################################
-        internal void ZM000000013()
+        internal void Release()
         {
             if (ZU000000106) return;
             ZU000000106 = true;
@@ -66,7 +66,7 @@ namespace FENREVIA.D3D.Entity
             ZU000000418 = null;
             textureContent0 = textureContent1 = textureContent2 = null;
         }
-        internal void Destroy() { ZM000000013(); }
-        internal void CleanUp() { ZM000000013(); }
+        internal void Destroy() { Release(); }
+        internal void CleanUp() { Release(); }
     }
 }

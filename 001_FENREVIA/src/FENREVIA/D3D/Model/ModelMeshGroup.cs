@@ -32,7 +32,7 @@ namespace FENREVIA.D3D.Model
         public bool visible = true;
         public object TAG = null; //store your custom data here...
         //########################################################################################
-        internal void ZM000000013() { Destroy(); } // ModelEntity's name
+        internal void Release() { Destroy(); } // ModelEntity's name
         internal void Destroy() //destructor
         {
             meshGroup = null;

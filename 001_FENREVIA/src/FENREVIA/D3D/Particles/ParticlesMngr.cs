@@ -41,7 +41,7 @@ namespace FENREVIA.D3D.Particles
         {
             foreach (KeyValuePair<uint, ParticlesEntity> e in entities)
             {
-                e.Value.ZM000000013();
+                e.Value.Release();
             }
             entities.Clear();
             entities = null;
@@ -186,7 +186,7 @@ namespace FENREVIA.D3D.Particles
                 {
                     if (iter == index)
                     {
-                        e.Value.ZM000000013();
+                        e.Value.Release();
                         entities.Remove(e.Key);
                         return true;
                     }
@@ -203,7 +203,7 @@ namespace FENREVIA.D3D.Particles
 
             lock (locker)
             {
-                if (entities.TryGetValue(UID, out entity)) entity.ZM000000013();
+                if (entities.TryGetValue(UID, out entity)) entity.Release();
                 if (entities.Remove(UID)) return true;
             }
             return false;
@@ -219,7 +219,7 @@ namespace FENREVIA.D3D.Particles
                 {
                     if (e.Value.name == name)
                     {
-                        e.Value.ZM000000013();
+                        e.Value.Release();
                         entities.Remove(e.Key);
                         return true;
                     }
@@ -236,7 +236,7 @@ namespace FENREVIA.D3D.Particles
             {
                 foreach (KeyValuePair<uint, ParticlesEntity> e in entities)
                 {
-                    e.Value.ZM000000013();
+                    e.Value.Release();
                 }
                 entities.Clear();
             }

@@ -45,7 +45,7 @@ namespace FENREVIA.IO
         {
             if (_keyboard != null)
             {
-                _keyboard.ZM000000013();
+                _keyboard.Release();
 
                 _keyboard = null;
             }

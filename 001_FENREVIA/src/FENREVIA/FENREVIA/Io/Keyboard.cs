@@ -43,7 +43,7 @@ namespace FENREVIA.IO
         }
 
         // Shutdown
-        internal void ZM000000013()
+        internal void Release()
         {
             if (!_disposed)
             {

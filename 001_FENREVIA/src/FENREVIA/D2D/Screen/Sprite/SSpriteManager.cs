@@ -56,7 +56,7 @@ namespace FENREVIA.D2D.Screen.Sprite
             if (_IsDisposed) return;
 
             // dispose sprite entities
-            foreach (var entry in _Entities) entry.Value.ZM000000013();
+            foreach (var entry in _Entities) entry.Value.Release();
             _Entities.Clear();
             _Entities = null;
 
@@ -440,7 +440,7 @@ namespace FENREVIA.D2D.Screen.Sprite
             {
                 if (i == index)
                 {
-                    pair.Value.ZM000000013();
+                    pair.Value.Release();
                     _Entities.Remove(pair.Key);
                     return true;
                 }
@@ -466,7 +466,7 @@ namespace FENREVIA.D2D.Screen.Sprite
 
             SSpriteEntity entity = null;
             if (_Entities.TryGetValue(UID, out entity))
-                entity.ZM000000013();
+                entity.Release();
 
             if (_Entities.Remove(UID)) return true;
             else return false;
@@ -489,7 +489,7 @@ namespace FENREVIA.D2D.Screen.Sprite
             {
                 if (pair.Value.ZU000000065 == name)
                 {
-                    pair.Value.ZM000000013();
+                    pair.Value.Release();
                     _Entities.Remove(pair.Key);
 
                     return true;
@@ -510,7 +510,7 @@ namespace FENREVIA.D2D.Screen.Sprite
         {
             foreach (var pair in _Entities)
             {
-                pair.Value.ZM000000013();
+                pair.Value.Release();
             }
 
             _Entities.Clear();

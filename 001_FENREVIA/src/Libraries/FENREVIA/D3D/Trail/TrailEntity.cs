@@ -34,9 +34,8 @@ namespace FENREVIA.D3D.Trail
         internal ref int headQuadIndex => ref ZU000000466;
         internal ref int bodyQuadCount => ref ZU000000467;
         internal ref int bodyQuadIndex => ref ZU000000468;
-        internal void Release() { ZM000000013(); }
 
-        internal void ZM000000013()
+        internal void Release()
         {
             ZU000000459 = null;
             ZU000000462 = null;
@@ -120,7 +119,6 @@ namespace FENREVIA.D3D.Trail
         internal ref bool isDisposed => ref ZU000000106;
         internal ref bool isChanged => ref ZU000000022;
         internal bool isInitialized => ZU000000481 != null; // its own vertex group exists (not group mode)
-        internal void Release() { ZM000000013(); }
         internal void UpdateVertices(float pElapseTimeMs) { UpdateFrame(pElapseTimeMs); }
 
         public bool receiveShadow = false;
@@ -210,7 +208,7 @@ namespace FENREVIA.D3D.Trail
 
         #region | Methods |
 
-        internal void ZM000000013()
+        internal void Release()
         {
             if (ZU000000106) return;
             if (ZU000000227.ZU000000229) ZU000000227.RemoveMeFromParent();
@@ -219,7 +217,7 @@ namespace FENREVIA.D3D.Trail
 
             if (!ZU000000482)
             {
-                ZU000000481.ZM000000013();
+                ZU000000481.Release();
                 ZU000000481 = null;
                 ZU000000483 = null;
                 ZU000000485 = null;
@@ -228,7 +226,7 @@ namespace FENREVIA.D3D.Trail
             }
 
             ZU000000223.Clear();
-            ZU000000223.ZM000000013();
+            ZU000000223.Release();
             ZU000000223 = null;
 
             ZU000000106 = true;

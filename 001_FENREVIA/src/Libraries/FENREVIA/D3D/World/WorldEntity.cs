@@ -33,7 +33,7 @@ namespace FENREVIA.D3D.World
             ZU000000227.ZU000000228 = this;
         }
 
-        internal void ZM000000013()
+        internal void Release()
         {
             if (ZU000000106) return;
 
@@ -44,11 +44,11 @@ namespace FENREVIA.D3D.World
             ZU000000227 = null;
 
             ZU000000223.Clear();
-            ZU000000223.ZM000000013();
+            ZU000000223.Release();
             ZU000000223 = null;
             for (int p = 0; p < ZU000000502.Length; p++)
             {
-                ZU000000502[p].ZM000000013();
+                ZU000000502[p].Release();
                 ZU000000502[p] = null;
             }
             ZU000000502 = null;
