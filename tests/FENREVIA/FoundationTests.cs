@@ -126,14 +126,14 @@ namespace Tests.FENREVIA
             try
             {
                 setKeys.Invoke(null, new object[] { new List<Keys> { Keys.Up } });
-                kb.ZM000000011();
+                kb.Update();
                 Assert.True(kb.IsKeyPressed(Keys.Up) && kb.IsKeyHoldDown(Keys.Up) && !kb.IsKeyReleased(Keys.Up));
 
-                kb.ZM000000011();
+                kb.Update();
                 Assert.True(!kb.IsKeyPressed(Keys.Up) && kb.IsKeyHoldDown(Keys.Up));
 
                 setKeys.Invoke(null, new object[] { new List<Keys>() });
-                kb.ZM000000011();
+                kb.Update();
                 Assert.True(kb.IsKeyReleased(Keys.Up) && !kb.IsKeyHoldDown(Keys.Up) && !kb.IsKeyPressed(Keys.Up));
             }
             finally

@@ -30,7 +30,6 @@ namespace FENREVIA.D3D.Model
 		// the names D3DManager and ModelEntity use
 		internal ref Dictionary<UInt32, ModelEntity> ZU000000158 => ref entities;
 		internal ref object ZU000000388 => ref syncRoot;
-		internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
 		#endregion
 
 		#region internal methodss
@@ -165,7 +164,7 @@ namespace FENREVIA.D3D.Model
 				entities.Add(lastUID, entity);
 			}
 			entity.Position(pos);
-			entity.ZM000000011();
+			entity.Update();
 			entity.UpdateFrame(0.0016f);
 			return entity;
 		}

@@ -360,7 +360,7 @@ namespace FENREVIA.Components
                 if (_bboxLines._UID == 0)
                     _bboxLines._UID = line.AddLines(_bboxLines);
                 else
-                    line.ZM000000011(_bboxLines._UID);
+                    line.Update(_bboxLines._UID);
             }
             if(_cullingType == FrustumCullingType.AxisAlignedBoundingSphere)
             {
@@ -368,7 +368,7 @@ namespace FENREVIA.Components
                 if (_sphereLines._UID == 0)
                     _sphereLines._UID = line.AddLines(_sphereLines);
                 else
-                    line.ZM000000011(_sphereLines._UID);
+                    line.Update(_sphereLines._UID);
             }
         }
         internal void BuildBBoxLines() //AxisAlignedBoundingBox

@@ -83,7 +83,7 @@ namespace FENREVIA.D3D.Line
 			{
 				startPoint = value;
 				vertexList.lines[0].Start.Position = startPoint;
-				ZGLOBAL._LineRenderer.ZM000000011(vertexList._UID);
+				ZGLOBAL._LineRenderer.Update(vertexList._UID);
 			}
 			get
 			{
@@ -96,7 +96,7 @@ namespace FENREVIA.D3D.Line
 			{
 				endPoint = value;
 				vertexList.lines[0].End.Position = endPoint;
-				ZGLOBAL._LineRenderer.ZM000000011(vertexList._UID);
+				ZGLOBAL._LineRenderer.Update(vertexList._UID);
 			}
 			get
 			{
@@ -110,7 +110,7 @@ namespace FENREVIA.D3D.Line
 				lineColor = value;
 				vertexList.lines[0].Start.Color = color;
 				vertexList.lines[0].End.Color = color;
-				ZGLOBAL._LineRenderer.ZM000000011(vertexList._UID);
+				ZGLOBAL._LineRenderer.Update(vertexList._UID);
 			}
 			get
 			{

@@ -18,7 +18,7 @@ namespace FENREVIA.D3D.Billboard
         // the names D3DManager and the entities use
         internal ref Dictionary<uint,BillboardEntity> ZU000000158 => ref _CollectionByInstanceID;
         internal ref Object ZU000000245 => ref _SyncLocker;
-        internal void ZM000000011(float pElapseTimeMs) { Update2D(pElapseTimeMs); }
+        internal void Update(float pElapseTimeMs) { Update2D(pElapseTimeMs); }
 
         public bool enableUniqueName = false;
         

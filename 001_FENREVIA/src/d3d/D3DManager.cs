@@ -276,16 +276,16 @@ namespace FENREVIA.D3D
 			}
 		}
 
-		internal void ZM000000011(float pElapseTimeMs)
+		internal void Update(float pElapseTimeMs)
 		{
 			if (!ZGLOBAL._IsUsing3D) return;
 
-			ZU000000513.ZM000000011(pElapseTimeMs);
-			ZU000000515.ZM000000011(pElapseTimeMs);
-			ZU000000516.ZM000000011(pElapseTimeMs);
-			ZU000000517.ZM000000011(pElapseTimeMs);
-			ZU000000518.ZM000000011(pElapseTimeMs);
-			ZU000000514.ZM000000011(pElapseTimeMs);
+			ZU000000513.Update(pElapseTimeMs);
+			ZU000000515.Update(pElapseTimeMs);
+			ZU000000516.Update(pElapseTimeMs);
+			ZU000000517.Update(pElapseTimeMs);
+			ZU000000518.Update(pElapseTimeMs);
+			ZU000000514.Update(pElapseTimeMs);
 
             preDrawDone = false;
 

@@ -107,7 +107,7 @@ namespace FENREVIA.Device
         {
             _InputMngr.Update();
             _GameFlow.OnUpdate(gameTime, elapseTimeMs);
-            _3DMngr.ZM000000011(elapseTimeMs);
+            _3DMngr.Update(elapseTimeMs);
             _2DMngr.Update2D((int)elapseTimeMs);
             _GameFlow.OnPostUpdate(gameTime, elapseTimeMs);
         }

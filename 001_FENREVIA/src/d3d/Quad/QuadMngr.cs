@@ -14,7 +14,6 @@ namespace FENREVIA.D3D.Quad
         // the names D3DManager uses
         internal ref Dictionary<uint, QuadEntity> ZU000000158 => ref entities;
         internal ref object ZU000000388 => ref syncLock;
-        internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
 
 
         internal QuadMngr()

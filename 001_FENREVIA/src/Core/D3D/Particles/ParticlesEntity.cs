@@ -37,7 +37,7 @@ namespace FENREVIA.D3D.Particles
         internal ref string uniqueName => ref ZU000000065;
         internal ref bool isDestroyed => ref ZU000000106;
         internal ref bool isChanged => ref ZU000000022;
-        internal void UpdateTransform() { ZM000000011(); }
+        internal void UpdateTransform() { Update(); }
 
         internal ParticlesEntity(Emitter pEmitter, Vector3 pPosition, TextureContent pTextureContent)
             : base()
@@ -124,19 +124,19 @@ namespace FENREVIA.D3D.Particles
         internal override void ZU000000181()
         {
             ZU000000230 = true;
-            ZM000000011();
+            Update();
         }
 
         internal override void ZU000000182()
         {
             ZU000000231 = true;
-            ZM000000011();
+            Update();
         }
 
         internal override void ZU000000183()
         {
             ZU000000232 = true;
-            ZM000000011();
+            Update();
         }
 
         public ModelBaseComponentMngr ComponentMngr
@@ -175,7 +175,7 @@ namespace FENREVIA.D3D.Particles
             { return this.ZU000000224; }
         }
 
-        internal void ZM000000011()
+        internal void Update()
         {
             if (ZU000000230 && !ZU000000227.ZU000000229)
             {

@@ -68,12 +68,11 @@ namespace FENREVIA.D3D.Entity
         }
 
         // recompute everything (managers call it once after creating the entity)
-        internal void ZM000000011()
+        internal void Update()
         {
             ZU000000230 = ZU000000231 = ZU000000232 = true;
             ZU000000181();
         }
-        internal void Update() { ZM000000011(); }
         internal void UpdateRelativesPosition() { ZU000000181(); }
         internal void UpdateRelativesRotation() { ZU000000183(); }
 

@@ -24,7 +24,6 @@ namespace FENREVIA.D3D.Particles
         // the names D3DManager uses
         internal ref Dictionary<uint, ParticlesEntity> ZU000000158 => ref entities;
         internal ref object ZU000000388 => ref locker;
-        internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
         internal uint   lastUID = 0;    //GLOBAL! auto unique ID holder
         public bool enableUniqueName = false; //if true, it will add a number for each new entity if the name is taken!
 

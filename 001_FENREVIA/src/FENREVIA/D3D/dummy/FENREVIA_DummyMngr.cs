@@ -9,8 +9,6 @@ namespace FENREVIA.D3D.Dummy {
     public class DummyMngr {
         internal Dictionary<uint, DummyEntity> _entities;
         internal uint _lastUID;
-        // the names D3DManager uses
-        internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
 
         public bool enableUniqueName = false;
 

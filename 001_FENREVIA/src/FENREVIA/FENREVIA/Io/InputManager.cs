@@ -81,7 +81,7 @@ namespace FENREVIA.IO
 
         internal void Update()
         {
-            _keyboard.ZM000000011();
+            _keyboard.Update();
             _mouse.Update();
             _touch.Update();
             _gamePads.Update();

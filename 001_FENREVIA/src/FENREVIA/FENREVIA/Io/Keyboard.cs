@@ -36,7 +36,7 @@ namespace FENREVIA.IO
         }
 
         // Update: the state of the last frame is kept to find the edges
-        internal void ZM000000011()
+        internal void Update()
         {
             _lastState = _currentState;
             _currentState = Microsoft.Xna.Framework.Input.Keyboard.GetState();

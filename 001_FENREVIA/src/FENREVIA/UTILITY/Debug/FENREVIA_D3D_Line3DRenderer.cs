@@ -18,7 +18,6 @@ namespace FENREVIA.D3D.Line {
         BasicEffect _effect = null;
         // the names D3DManager, CameraBase and FrustumCullingComponent use
         internal ref object ZU000000379 => ref _syncRoot;
-        internal void ZM000000011(uint pUID) { Update(pUID); }
 
         internal Line3DRenderer(bool pEnabled, int pCapacity) {
             _enabled = pEnabled;

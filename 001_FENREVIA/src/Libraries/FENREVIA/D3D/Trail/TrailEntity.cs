@@ -306,22 +306,22 @@ namespace FENREVIA.D3D.Trail
         internal override void ZU000000181()
         {
             ZU000000230 = true;
-            ZM000000011();
+            Update();
         }
 
         internal override void ZU000000182()
         {
             ZU000000231 = true;
-            ZM000000011();
+            Update();
         }
 
         internal override void ZU000000183()
         {
             ZU000000232 = true;
-            ZM000000011();
+            Update();
         }
 
-        internal void ZM000000011()
+        internal void Update()
         {
             if (ZU000000230)
             {

@@ -24,8 +24,6 @@ namespace FENREVIA.D3D.Trail
         internal List<GroupTrailVB> groups = null;          
         public bool enableUniqueName = false;
         public bool Wireframed = false;
-        // the names D3DManager and TrailEntity use
-        internal void ZM000000011(float pElapseTimeMs) { Update(pElapseTimeMs); }
 
         internal TrailMngr()
         {
