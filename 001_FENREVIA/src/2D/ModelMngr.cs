@@ -84,11 +84,11 @@ namespace FENREVIA.D3D.Model
 				// -------------------------------------------------
 				// index = 0 ==> is a default skeleton;
 				// *************************************************
-				entityMeshGroup[c].ZU000000391 = new FENREVIA.D3D.Core.EntityBoundings(entity,
+				entityMeshGroup[c].transformedBoundings = new FENREVIA.D3D.Core.EntityBoundings(entity,
 					meshContent.ZU000000113[c].ZU000000050[0].ZU000000063.ZU000000005,
 					meshContent.ZU000000113[c].ZU000000050[0].ZU000000063.ZU000000006);
 
-				entityMeshGroup[c].ZU000000391.enable = false;
+				entityMeshGroup[c].transformedBoundings.enable = false;
 
 				// create entity material
 				entityMeshGroup[c].ZU000000393 = new Material[meshContent.ZU000000113[c].ZU000000056.Length];
@@ -115,7 +115,7 @@ namespace FENREVIA.D3D.Model
 						entityMeshGroup[c].ZU000000393[t].CustomEffect.enabled = false;
 
 					// check if vertices has softskin vertices (skinned)
-					if (meshContent.ZU000000116 && !meshContent.ZU000000061)
+					if (meshContent.ZU000000116 && !meshContent.isBakedAnimation)
 					{
 						// create skinned vertex; copy from VertexBufferContent
 						entityMeshGroup[c].ZU000000148 = meshContent.ZU000000113[c].ZU000000050[0].ZU000000074.Copy();

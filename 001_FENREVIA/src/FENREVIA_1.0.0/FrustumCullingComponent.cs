@@ -161,7 +161,7 @@ namespace FENREVIA.Components
             }
             else
             {
-                CameraFrustum frustum = ZGLOBAL._Camera.ZU000000034;
+                CameraFrustum frustum = ZGLOBAL._Camera.frustum;
                 if (_cullingType == FrustumCullingType.AxisAlignedBoundingSphere)
                     frustum.Far.Intersects(ref _bsphere, out _farResult);
                 else
@@ -248,9 +248,9 @@ namespace FENREVIA.Components
         private void ProjectToScreen(ref Vector3 p3DPoint, ref SFPoint pRPoint)
         {
             CameraBase cam = ZGLOBAL._Camera;
-            _projected.X = p3DPoint.X * cam.ZU000000036.ZU000000037.M11 + p3DPoint.Y * cam.ZU000000036.ZU000000037.M21 + p3DPoint.Z * cam.ZU000000036.ZU000000037.M31 + cam.ZU000000036.ZU000000037.M41;
-            _projected.Y = p3DPoint.X * cam.ZU000000036.ZU000000037.M12 + p3DPoint.Y * cam.ZU000000036.ZU000000037.M22 + p3DPoint.Z * cam.ZU000000036.ZU000000037.M32 + cam.ZU000000036.ZU000000037.M42;
-            _projected.W = p3DPoint.X * cam.ZU000000036.ZU000000037.M14 + p3DPoint.Y * cam.ZU000000036.ZU000000037.M24 + p3DPoint.Z * cam.ZU000000036.ZU000000037.M34 + cam.ZU000000036.ZU000000037.M44;
+            _projected.X = p3DPoint.X * cam.ZU000000036.viewProjection.M11 + p3DPoint.Y * cam.ZU000000036.viewProjection.M21 + p3DPoint.Z * cam.ZU000000036.viewProjection.M31 + cam.ZU000000036.viewProjection.M41;
+            _projected.Y = p3DPoint.X * cam.ZU000000036.viewProjection.M12 + p3DPoint.Y * cam.ZU000000036.viewProjection.M22 + p3DPoint.Z * cam.ZU000000036.viewProjection.M32 + cam.ZU000000036.viewProjection.M42;
+            _projected.W = p3DPoint.X * cam.ZU000000036.viewProjection.M14 + p3DPoint.Y * cam.ZU000000036.viewProjection.M24 + p3DPoint.Z * cam.ZU000000036.viewProjection.M34 + cam.ZU000000036.viewProjection.M44;
 
             _projected.X = _projected.X / _projected.W;
             _projected.Y = _projected.Y / _projected.W;

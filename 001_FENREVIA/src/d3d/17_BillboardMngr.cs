@@ -17,7 +17,6 @@ namespace FENREVIA.D3D.Billboard
         internal uint _ManualDSeed;
         // the names D3DManager and the entities use
         internal ref Dictionary<uint,BillboardEntity> ZU000000158 => ref _CollectionByInstanceID;
-        internal ref Object ZU000000245 => ref _SyncLocker;
         internal void Update(float pElapseTimeMs) { Update2D(pElapseTimeMs); }
 
         public bool enableUniqueName = false;

@@ -425,7 +425,7 @@ namespace FENREVIA.D3D
 
 			if (!ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting)
 			{
-				lock (ZU000000515.ZU000000245)
+				lock (ZU000000515._SyncLocker)
 				{
 					foreach (KeyValuePair<uint, BillboardEntity> pair in ZU000000515.ZU000000158)
 					{
@@ -526,7 +526,7 @@ namespace FENREVIA.D3D
 
 			if (ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting)
 			{
-				lock (ZU000000515.ZU000000245)
+				lock (ZU000000515._SyncLocker)
 				{
 					foreach (KeyValuePair<uint, BillboardEntity> pair in ZU000000515.ZU000000158)
 					{
@@ -609,7 +609,7 @@ namespace FENREVIA.D3D
 					}
 				}
 
-				lock (ZU000000515.ZU000000245)
+				lock (ZU000000515._SyncLocker)
 				{
 					foreach (KeyValuePair<uint, BillboardEntity> pair in ZU000000515.ZU000000158)
 					{
@@ -727,7 +727,7 @@ namespace FENREVIA.D3D
 			multipassIndex = 0;
 			if (!renderOnTarget)
 			{
-				lock (ZU000000021.ZU000000379)
+				lock (ZU000000021._syncRoot)
 				{
 					ZU000000021.Render();
 				}
@@ -1613,7 +1613,7 @@ namespace FENREVIA.D3D
             {
                 if (pMeshGroup.ZU000000346.ZU000000116)
                 {
-                    if (pMeshGroup.ZU000000346.ZU000000414.ZU000000061)
+                    if (pMeshGroup.ZU000000346.ZU000000414.isBakedAnimation)
                     {
                         return;
                     }
@@ -1627,7 +1627,7 @@ namespace FENREVIA.D3D
 				pLastAnimIndex = animIndex;
 			}
 
-            if (pMeshGroup.ZU000000346.ZU000000414.ZU000000116 && !pMeshGroup.ZU000000346.ZU000000414.ZU000000061)
+            if (pMeshGroup.ZU000000346.ZU000000414.ZU000000116 && !pMeshGroup.ZU000000346.ZU000000414.isBakedAnimation)
             {
                 pMeshVertices = pMeshGroup.ZU000000148;
                 ZU000000507.SetVertexBuffer(pMeshVertices.ZU000000076);
@@ -1757,7 +1757,7 @@ namespace FENREVIA.D3D
 				}
 				else if (textureContent.ZU000000060) //animated texture
 				{
-					if (textureAnimation.ZU000000403 < textureContent.ZU000000167)
+					if (textureAnimation.ZU000000403 < textureContent._imageCount)
 					{
 						ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[textureAnimation.ZU000000403];
 					}

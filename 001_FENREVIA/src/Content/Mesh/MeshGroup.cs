@@ -85,7 +85,6 @@ namespace FENREVIA.Content.Mesh
         internal MeshFrameBuffer[] ZU000000051 = null;                                // second uv frames
         internal bool ZU000000052 = false;                                            // uses second uv
         internal MeshMaterial[] ZU000000056 { get { return _materials; } set { _materials = value; _materialsCount = value.Length; } }
-        internal int ZU000000057 { get { return _materialsCount; } set { _materialsCount = value; } }
 
         //  the names the OBJ loader uses
         internal string directoryID = "";

@@ -397,7 +397,7 @@ namespace FENREVIA.D3D.Model
 
                     //post-process rotation matrix for next generation
                     Angle.GetRotationFromMatrixInRad(ref ZU000000012, out MatVars._RotVect);
-                    Matrix.CreateFromYawPitchRoll(MatVars._RotVect.Y, MatVars._RotVect.X, MatVars._RotVect.Z, out ZU000000227.ZU000000364);
+                    Matrix.CreateFromYawPitchRoll(MatVars._RotVect.Y, MatVars._RotVect.X, MatVars._RotVect.Z, out ZU000000227.finalRotationMat);
                 }
                 else
                 {
@@ -410,16 +410,16 @@ namespace FENREVIA.D3D.Model
 
             for (int i = 0; i < meshGroups.Length; i++)
             {
-                if (meshGroups[i].ZU000000391.enable)
+                if (meshGroups[i].transformedBoundings.enable)
                 {
-                    meshGroups[i].ZU000000391.TransformBounds(ref ZU000000012, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000005, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000006);
+                    meshGroups[i].transformedBoundings.TransformBounds(ref ZU000000012, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000005, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000006);
                 }
             }
 
             //Updates of Child
             if (ZU000000227.ZU000000201)
             {
-                foreach (var item in ZU000000227.ZU000000237)
+                foreach (var item in ZU000000227.children)
                 {
                     if (ZU000000231)
                     {
@@ -484,7 +484,7 @@ namespace FENREVIA.D3D.Model
                     boundsDirty = true;
 
                     //Only if frames are in different content
-                    if (!meshContent.ZU000000061 )
+                    if (!meshContent.isBakedAnimation )
                     {
                         MeshContentLoader.UpdateAnimation(meshGroups, meshContent, animation.ZU000000403);
 

@@ -245,7 +245,7 @@ namespace FENREVIA.D3D.Quad
             // child nodes also need to update
             if (this.ZU000000227.ZU000000201)
             {
-                foreach ( Entity.Base3DEntity ent in this.ZU000000227.ZU000000237 )
+                foreach ( Entity.Base3DEntity ent in this.ZU000000227.children )
                 {
                     if (this.ZU000000230) ent.ZU000000181();
                     if (this.ZU000000232) ent.ZU000000183();

@@ -176,8 +176,6 @@ namespace FENREVIA.D3D.Camera
         internal Viewport _ViewPort { get { return this.viewport; } }
         internal bool ZU000000025 { get { return this.matricesUpdated; } }
         internal bool _TargetChanged { get { return this.matricesUpdated; } }
-        internal CameraFrustum ZU000000034 { get { return this.frustum; } }
-        internal float ZU000000309 { get { return this.farPlane; } }
 
         #endregion "Properties"
 

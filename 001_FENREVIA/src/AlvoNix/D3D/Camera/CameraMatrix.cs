@@ -99,9 +99,6 @@ namespace FENREVIA.D3D.Camera
             get { return this.worldView; }
         }
 
-        internal Matrix ZU000000037 { get { return this.viewProjection; } }
-        internal Matrix ZU000000261 { get { return this.view; } }
-        internal Matrix ZU000000263 { get { return this.projection; } }
         internal ref Matrix _Projection { get { return ref this.projection; } }
         internal ref Matrix _View { get { return ref this.view; } }
         internal Matrix ViewProjection_Normal { get { return this.viewProjection; } }

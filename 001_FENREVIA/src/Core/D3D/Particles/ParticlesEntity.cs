@@ -218,7 +218,7 @@ namespace FENREVIA.D3D.Particles
 
             if (ZU000000227.ZU000000201)
             {
-                foreach (Base3DEntity entity in ZU000000227.ZU000000237)
+                foreach (Base3DEntity entity in ZU000000227.children)
                 {
                     if (ZU000000230) entity.ZU000000181();
                     if (ZU000000232) entity.ZU000000183();
@@ -424,16 +424,16 @@ namespace FENREVIA.D3D.Particles
                     particle.ZU000000436 = true;
 
                     //Initialize particle variables
-                    particle.ZU000000439 = this.ZU000000452;
-                    particle.ZU000000440 = this.ZU000000452 + this.ZU000000450.particleLifeMS;
+                    particle.startTimeMs = this.ZU000000452;
+                    particle.timeLeftMs = this.ZU000000452 + this.ZU000000450.particleLifeMS;
 
-                    particle.ZU000000437 = this.ZU000000452;
-                    particle.ZU000000438 = 0;
+                    particle.deltaTime = this.ZU000000452;
+                    particle.activeTimeMs = 0;
 
                     particle.ZU000000368 = this.ZU000000450.direction;
                     particle.ZU000000441 = this.ZU000000450.speedStart;
                     particle.ZU000000442 = this.ZU000000450.sizeStart;
-                    particle.ZU000000447 = this.ZU000000450.gravityStart;
+                    particle.gravityStart = this.ZU000000450.gravityStart;
 
                     particle.ZU000000177 = this.ZU000000450.colorStart;
                     particle.ZU000000449 = this.ZU000000450.opacityStart;
@@ -502,7 +502,7 @@ namespace FENREVIA.D3D.Particles
                     if (!ZU000000227.ZU000000229) this.CalculateParticleMatrix(particle);
                     else this.CalculateMountedParticleMatrix(particle);
 
-                    particle.ZU000000437 = this.ZU000000452;
+                    particle.deltaTime = this.ZU000000452;
 
                     ZU000000022 = true;
                     this.emittedCount++;
@@ -510,14 +510,14 @@ namespace FENREVIA.D3D.Particles
                 else if (particle.ZU000000436)
                 {
                     //Running phase
-                    if (this.ZU000000452 > particle.ZU000000440)
+                    if (this.ZU000000452 > particle.timeLeftMs)
                     {
                         particle.ZU000000436 = false;
                     }
                     else
                     {
-                        particle.ZU000000438 += this.ZU000000452 - particle.ZU000000437;
-                        t = (float)particle.ZU000000438 / this.ZU000000450.particleLifeMS;
+                        particle.activeTimeMs += this.ZU000000452 - particle.deltaTime;
+                        t = (float)particle.activeTimeMs / this.ZU000000450.particleLifeMS;
 
                         #region Speed Calculation
                         if (this.ZU000000450.speedEnd < this.ZU000000450.speedStart)
@@ -535,8 +535,8 @@ namespace FENREVIA.D3D.Particles
                         #region Position Calculation
                         if (!this.ZU000000450.fixedPosition)
                         {
-                            particle.ZU000000448 = this.ZU000000450.direction * t * particle.ZU000000441;
-                            particle.ZU000000446 += particle.ZU000000448;
+                            particle.positionDT = this.ZU000000450.direction * t * particle.ZU000000441;
+                            particle.ZU000000446 += particle.positionDT;
 
                             particle.ZU000000446.Y = Math.Lerp(0f, this.ZU000000450.length, t);
                         }
@@ -620,7 +620,7 @@ namespace FENREVIA.D3D.Particles
                         if (!ZU000000227.ZU000000229) this.CalculateParticleMatrix(particle);
                         else this.CalculateMountedParticleMatrix(particle);
 
-                        particle.ZU000000437 = this.ZU000000452;
+                        particle.deltaTime = this.ZU000000452;
                     }
                 }//if particle alive
             }//for each particle

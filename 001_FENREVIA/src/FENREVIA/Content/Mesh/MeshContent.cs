@@ -197,13 +197,9 @@ namespace FENREVIA.Content.Mesh
         internal int ZU000000043 { get { return this.facesCount; } set { this.facesCount = value; } }
         internal int ZU000000044 { get { return this.verticesCount; } set { this.verticesCount = value; } }
         internal int ZU000000048 { get { return this.framesCount; } set { this.framesCount = value; } }
-        internal MeshJoint[] ZU000000058 { get { return this.meshJoints; } set { this.meshJoints = value; } }
-        internal bool ZU000000061 { get { return this.isBakedAnimation; } set { this.isBakedAnimation = value; } }
         internal MeshGroup[] ZU000000113 { get { return this.meshGroups; } set { this.meshGroups = value; } }
         internal MinMax[] ZU000000114 { get { return this.baseMinMax; } set { this.baseMinMax = value; } }
-        internal int ZU000000115 { get { return this.groupsCount; } set { this.groupsCount = value; } }
         internal bool ZU000000116 { get { return this.isAnimatedMesh; } set { this.isAnimatedMesh = value; } }
-        internal int ZU000000117 { get { return this.jointsCount; } set { this.jointsCount = value; } }
 
         #endregion
 

@@ -153,7 +153,6 @@ namespace FENREVIA.Content.Texture
         }
         internal Microsoft.Xna.Framework.Graphics.Texture[] ZU000000162 { get { return textureTypeCon; } }
         internal Int32 memberCount { get { return _imageCount; } set { _imageCount = value; } }
-        internal Int32 ZU000000167 { get { return _imageCount; } }
         internal UInt32 m_UID { get { return _uid; } set { _uid = value; } }
         internal UInt32 ZU000000020 { get { return _uid; } }
         internal String m_name { get { return _name; } set { _name = value; } }

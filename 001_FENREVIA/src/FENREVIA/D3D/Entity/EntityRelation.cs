@@ -38,10 +38,8 @@ namespace FENREVIA.D3D.Entity
         internal ref bool                 ZU000000229 => ref isChild;
         internal ref bool                 hasParent => ref isChild;
         internal ref bool                 _HasParent => ref isChild;
-        internal ref List<Base3DEntity>   ZU000000237 => ref children;
         internal ref List<Base3DEntity>   childrenList => ref children;
         internal ref List<Base3DEntity>   _Children => ref children;
-        internal ref Matrix               ZU000000364 => ref finalRotationMat;
         internal ref Matrix               cummRot => ref finalRotationMat;
 
         internal EntityRelation() //constructor

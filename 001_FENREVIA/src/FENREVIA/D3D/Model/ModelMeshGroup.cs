@@ -23,7 +23,6 @@ namespace FENREVIA.D3D.Model
         internal ref MeshVertices    ZU000000148 => ref lastVertices;
         internal ref MeshVertices    MeshVertices => ref lastVertices; // MeshContentLoader's name
         internal ref int             ZU000000390 => ref presetIndex;
-        internal ref EntityBoundings ZU000000391 => ref transformedBoundings;
         internal ref Material[]      ZU000000393 => ref materials;
         //########################################################################################
         public bool visibilityOnRenderTarget;

@@ -59,31 +59,31 @@ namespace FENREVIA.IO
         internal void Initialize()
         {
             _playerOne = new GameStick();
-            _playerOne.ZU000000574 = 0;
-            _playerOne.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerOne._stickIndex = 0;
+            _playerOne._capabilities = Joystick.GetCapabilities(99);
             _playerOne.ZU000000575 = Joystick.GetState(99);
-            _playerOne.ZU000000349 = false;
+            _playerOne._isConnected = false;
             _playerOne.ZU000000573 = false;
 
             _playerTwo = new GameStick();
-            _playerTwo.ZU000000574 = 1;
-            _playerTwo.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerTwo._stickIndex = 1;
+            _playerTwo._capabilities = Joystick.GetCapabilities(99);
             _playerTwo.ZU000000575 = Joystick.GetState(99);
-            _playerTwo.ZU000000349 = false;
+            _playerTwo._isConnected = false;
             _playerTwo.ZU000000573 = false;
 
             _playerThree = new GameStick();
-            _playerThree.ZU000000574 = 2;
-            _playerThree.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerThree._stickIndex = 2;
+            _playerThree._capabilities = Joystick.GetCapabilities(99);
             _playerThree.ZU000000575 = Joystick.GetState(99);
-            _playerThree.ZU000000349 = false;
+            _playerThree._isConnected = false;
             _playerThree.ZU000000573 = false;
 
             _playerFour = new GameStick();
-            _playerFour.ZU000000574 = 3;
-            _playerFour.ZU000000576 = Joystick.GetCapabilities(99);
+            _playerFour._stickIndex = 3;
+            _playerFour._capabilities = Joystick.GetCapabilities(99);
             _playerFour.ZU000000575 = Joystick.GetState(99);
-            _playerFour.ZU000000349 = false;
+            _playerFour._isConnected = false;
             _playerFour.ZU000000573 = false;
 
             _initialized = true;

@@ -16,8 +16,6 @@ namespace FENREVIA.D3D.Line {
         bool _enabled = false;
         bool _rebuildVertices = true;
         BasicEffect _effect = null;
-        // the names D3DManager, CameraBase and FrustumCullingComponent use
-        internal ref object ZU000000379 => ref _syncRoot;
 
         internal Line3DRenderer(bool pEnabled, int pCapacity) {
             _enabled = pEnabled;

@@ -28,10 +28,7 @@ namespace FENREVIA.IO
 
         // the names JoySticks uses for these fields
         internal bool ZU000000573 { get { return _enabled; } set { _enabled = value; } }
-        internal bool ZU000000349 { get { return _isConnected; } set { _isConnected = value; } }
-        internal int ZU000000574 { get { return _stickIndex; } set { _stickIndex = value; } }
         internal JoystickState ZU000000575 { get { return _state; } set { _state = value; } }
-        internal JoystickCapabilities ZU000000576 { get { return _capabilities; } set { _capabilities = value; } }
 
         /// <summary>
         /// Gets and Sets whether this Game Stick is enabled.

@@ -400,7 +400,7 @@ namespace FENREVIA.SkyBox
 
             _cameraOffset = Vector3.Zero;
 
-            float l_size = ZGLOBAL._Camera.ZU000000309/ 2f;
+            float l_size = ZGLOBAL._Camera.farPlane/ 2f;
 
             Scale(l_size, l_size, l_size);
 
@@ -527,8 +527,8 @@ namespace FENREVIA.SkyBox
             effect.VertexColorEnabled = false;
 
             effect.World = ZU000000012;
-            effect.Projection = camera.ZU000000036.ZU000000263;
-            effect.View = camera.ZU000000036.ZU000000261;
+            effect.Projection = camera.ZU000000036.projection;
+            effect.View = camera.ZU000000036.view;
 
             Texture2D l_texture;
 

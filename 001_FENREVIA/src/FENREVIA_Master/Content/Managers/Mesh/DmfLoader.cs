@@ -871,7 +871,7 @@ namespace FENREVIA.Content.Mesh
                 ZVME.ZU000000043 = ZVMESHGROUP[ZFOR1].FacesCount;
                 ZVME.ZU000000044 = ZVMESHGROUP[ZFOR1].VerticesCount;
                 ZVME.ZU000000048 = 1;
-                ZVME.ZU000000057 = 1;
+                ZVME._materialsCount = 1;
 
                 ZP_MESH.ZU000000044 += ZVME.ZU000000044;
                 ZP_MESH.ZU000000043 += ZVME.ZU000000043;
@@ -1009,8 +1009,8 @@ namespace FENREVIA.Content.Mesh
             ZP_MESH.ZU000000116 = false;
 
             // Create joints
-            ZP_MESH.ZU000000058 = new MeshJoint[1];
-            ZP_MESH.ZU000000058[0] = new MeshJoint();
+            ZP_MESH.meshJoints = new MeshJoint[1];
+            ZP_MESH.meshJoints[0] = new MeshJoint();
 
             ZP_MESH.AnimationKeys = new MeshAnimationKey[1];
             ZP_MESH.AnimationKeys[0] = new MeshAnimationKey("", 0, 0, false, 0);
@@ -1028,11 +1028,11 @@ namespace FENREVIA.Content.Mesh
             ZP_MESH.ZU000000114 = new MinMax[1];
             ZP_MESH.ZU000000114[0] = new MinMax(ZMIN, ZMAX);
 
-            ZP_MESH.ZU000000115 = ZVLOADEDGROUPS;
+            ZP_MESH.groupsCount = ZVLOADEDGROUPS;
 
             ZP_MESH.ZU000000116 = false;
 
-            ZP_MESH.ZU000000117 = 1;
+            ZP_MESH.jointsCount = 1;
             ZP_MESH.ZU000000048 = 1;
 
             return true;
@@ -1793,7 +1793,7 @@ namespace FENREVIA.Content.Mesh
 
             ZP_MESH.ZU000000113[0].ZU000000045 = ZP_MESH.ZU000000020;
             ZP_MESH.ZU000000113[0].ZU000000048 = 1;
-            ZP_MESH.ZU000000113[0].ZU000000057 = 1;
+            ZP_MESH.ZU000000113[0]._materialsCount = 1;
 
             ZP_MESH.ZU000000113[0].name = ZVMESHGROUP[0].Name;
             ZP_MESH.ZU000000113[0].ZU000000046 = ZVMESHGROUP[0].DiffuseName;
@@ -1940,8 +1940,8 @@ namespace FENREVIA.Content.Mesh
             ZP_MESH.ZU000000116 = false; // For make it looks like animation.
 
             // Create joints
-            ZP_MESH.ZU000000058 = new MeshJoint[1];
-            ZP_MESH.ZU000000058[0] = new MeshJoint();
+            ZP_MESH.meshJoints = new MeshJoint[1];
+            ZP_MESH.meshJoints[0] = new MeshJoint();
 
 
             ZP_MESH.AnimationKeys = new MeshAnimationKey[1];
@@ -1960,11 +1960,11 @@ namespace FENREVIA.Content.Mesh
             ZP_MESH.ZU000000114 = new MinMax[1];
             ZP_MESH.ZU000000114[0] = new MinMax(ZMIN, ZMAX);
 
-            ZP_MESH.ZU000000115 = 1;
+            ZP_MESH.groupsCount = 1;
 
             ZP_MESH.ZU000000116 = false;
 
-            ZP_MESH.ZU000000117 = 1;
+            ZP_MESH.jointsCount = 1;
             ZP_MESH.ZU000000048 = 1;
 
             return true;

@@ -231,7 +231,7 @@ namespace FENREVIA.D3D.World
                     ZU000000035.Z = ZU000000012.Translation.Z;
                     Matrix.CreateTranslation(ref ZU000000035, out ZU000000233);
                     Angle.GetRotationFromMatrixInRad(ref ZU000000012, out MatVars._RotVect);
-                    Matrix.CreateFromYawPitchRoll(MatVars._RotVect.Y, MatVars._RotVect.X, MatVars._RotVect.Z, out ZU000000227.ZU000000364);
+                    Matrix.CreateFromYawPitchRoll(MatVars._RotVect.Y, MatVars._RotVect.X, MatVars._RotVect.Z, out ZU000000227.finalRotationMat);
                 }
                 else
                 {
@@ -242,15 +242,15 @@ namespace FENREVIA.D3D.World
 
             for (int a = 0; a < ZU000000502.Length; a++)
             {
-                if (ZU000000502[a].ZU000000391.enable)
+                if (ZU000000502[a].transformedBoundings.enable)
                 {
-                    ZU000000502[a].ZU000000391.TransformBounds(ref ZU000000012, ref ZU000000502[a].ZU000000389.ZU000000050[0].ZU000000063.ZU000000005, ref ZU000000502[a].ZU000000389.ZU000000050[0].ZU000000063.ZU000000006);
+                    ZU000000502[a].transformedBoundings.TransformBounds(ref ZU000000012, ref ZU000000502[a].ZU000000389.ZU000000050[0].ZU000000063.ZU000000005, ref ZU000000502[a].ZU000000389.ZU000000050[0].ZU000000063.ZU000000006);
                 }
             }
 
             if (ZU000000227.ZU000000201)
             {
-                foreach (Base3DEntity a in ZU000000227.ZU000000237)
+                foreach (Base3DEntity a in ZU000000227.children)
                 {
                     if (ZU000000231)
                     {

@@ -84,7 +84,7 @@ namespace FENREVIA.SkyBox
             //Programmatic Positioning
             _cameraOffset = Vector3.Zero;
 
-            float ms = ZGLOBAL._Camera.ZU000000309 / 2.0f / _vertices[0].Position.Length(); // over the mesh's own radius (about 5): the radius is half the far plane, as the sky box's half size
+            float ms = ZGLOBAL._Camera.farPlane / 2.0f / _vertices[0].Position.Length(); // over the mesh's own radius (about 5): the radius is half the far plane, as the sky box's half size
             Scale(ms, ms, ms);
             Position(ZGLOBAL._Camera.ZU000000035);
 
@@ -189,8 +189,8 @@ namespace FENREVIA.SkyBox
             rebe.VertexColorEnabled = false;
 
             rebe.World = ZU000000012;
-            rebe.Projection = rcam.ZU000000036.ZU000000263;
-            rebe.View = rcam.ZU000000036.ZU000000261;
+            rebe.Projection = rcam.ZU000000036.projection;
+            rebe.View = rcam.ZU000000036.view;
 
             rgd.SetVertexBuffer(_vertexBuffer);
             rgd.Textures[0] = rebe.Texture = _texture; //just single texture per mesh
