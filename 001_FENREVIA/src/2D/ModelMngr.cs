@@ -74,10 +74,10 @@ namespace FENREVIA.D3D.Model
 
 				// ref content
 				entityMeshGroup[c].ZU000000389 = meshContent.ZU000000113[c];
-				entityMeshGroup[c].ZU000000346 = entity;
+				entityMeshGroup[c].model = entity;
 
 				// create ref to animations clips
-				entityMeshGroup[c].ZU000000390 = meshContent.ZU000000113[c].ZU000000047;
+				entityMeshGroup[c].presetIndex = meshContent.ZU000000113[c].ZU000000047;
 
 				// *************************************************
 				//  create entity boundings from default skeleton
@@ -122,32 +122,32 @@ namespace FENREVIA.D3D.Model
 						if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNT)
 						{
 							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNT.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000077.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNT>(entityMeshGroup[c].ZU000000148.ZU000000077);
+								ZGLOBAL._3GD, VertexPNT.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNT.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNT>(entityMeshGroup[c].ZU000000148._verticesPNT);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTT)
 						{
 							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000078.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTT>(entityMeshGroup[c].ZU000000148.ZU000000078);
+								ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTT.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTT>(entityMeshGroup[c].ZU000000148._verticesPNTT);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTB)
 						{
 							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000079.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTB>(entityMeshGroup[c].ZU000000148.ZU000000079);
+								ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTB.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTB>(entityMeshGroup[c].ZU000000148._verticesPNTTB);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTWI)
 						{
 							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000080.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTWI>(entityMeshGroup[c].ZU000000148.ZU000000080);
+								ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTWI.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTWI>(entityMeshGroup[c].ZU000000148._verticesPNTTWI);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTBWI)
 						{
 							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, entityMeshGroup[c].ZU000000148.ZU000000081.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTBWI>(entityMeshGroup[c].ZU000000148.ZU000000081);
+								ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTBWI.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTBWI>(entityMeshGroup[c].ZU000000148._verticesPNTTBWI);
 						}
 					}
 				}
@@ -359,9 +359,9 @@ namespace FENREVIA.D3D.Model
 					foreach (KeyValuePair<uint, ModelEntity> pair in entities)
 					{
 						// custom update routine attached with component
-						if (pair.Value.ZU000000223.ZU000000246.Count > 0)
+						if (pair.Value.ZU000000223._components.Count > 0)
 						{
-							foreach (var regPair in pair.Value.ZU000000223.ZU000000246)
+							foreach (var regPair in pair.Value.ZU000000223._components)
 							{
 								regPair.Value.OnUpdate(pElapseTimeMs, null);
 								if (pair.Value.ZU000000106)
@@ -409,9 +409,9 @@ namespace FENREVIA.D3D.Model
 						}
 
 						// custom pre-render routine attached with component
-						if (ent.ZU000000223.ZU000000246.Count > 0)
+						if (ent.ZU000000223._components.Count > 0)
 						{
-							foreach (var regPair in ent.ZU000000223.ZU000000246)
+							foreach (var regPair in ent.ZU000000223._components)
 							{
 								regPair.Value.OnPreRender(pElapseTimeMs, null);
 								if (pair.Value.ZU000000106)

@@ -145,7 +145,7 @@ namespace FENREVIA.Components
         }
         internal override void OnPreRender(float elapseMs, object objTag)
         {
-            if (ZGLOBAL._Camera.ZU000000025 || _hEntity.ZU000000022)
+            if (ZGLOBAL._Camera.matricesUpdated || _hEntity.ZU000000022)
             {
                 _hEntity.ZU000000019 = IsVisible();
             }

@@ -317,30 +317,30 @@ namespace FENREVIA.D3D
 
 
             DirectionalLightMngr dirLightMngr = ZGLOBAL._D3DManager.ZU000000238.DirectionalLightMngr;
-            if (dirLightMngr.DirLight1.ZU000000367)
+            if (dirLightMngr.DirLight1._changed)
             {
                 DirectionalLight dirLight2 = ZGLOBAL._BasicEffect.DirectionalLight0;
                 dirLight2.Direction = dirLightMngr.DirLight1.direction;
                 dirLight2.DiffuseColor = dirLightMngr.DirLight1.diffuseColor;
                 dirLight2.SpecularColor = dirLightMngr.DirLight1.specularColor;
-                dirLightMngr.DirLight1.ZU000000367 = false;
+                dirLightMngr.DirLight1._changed = false;
             }
-            if (dirLightMngr.DirLight2.ZU000000367)
+            if (dirLightMngr.DirLight2._changed)
             {
                 DirectionalLight dirLight2 = ZGLOBAL._BasicEffect.DirectionalLight1;
                 dirLight2.Direction = dirLightMngr.DirLight2.direction;
                 dirLight2.DiffuseColor = dirLightMngr.DirLight2.diffuseColor;
                 dirLight2.SpecularColor = dirLightMngr.DirLight2.specularColor;
-                dirLightMngr.DirLight2.ZU000000367 = false;
+                dirLightMngr.DirLight2._changed = false;
             }
-            if (dirLightMngr.DirLight3.ZU000000367)
+            if (dirLightMngr.DirLight3._changed)
             {
                 DirectionalLight dirLight2 = ZGLOBAL._BasicEffect.DirectionalLight2;
                 dirLight2.Direction = dirLightMngr.DirLight3.direction;
                 dirLight2.DiffuseColor = dirLightMngr.DirLight3.diffuseColor;
                 dirLight2.SpecularColor = dirLightMngr.DirLight3.specularColor;
                 dirLight2.SpecularColor = dirLightMngr.DirLight3.specularColor;
-                dirLightMngr.DirLight3.ZU000000367 = false;
+                dirLightMngr.DirLight3._changed = false;
             }
 
             ZU000000244 = Line3D.GetWorldPositionFromScreen(ZGLOBAL._DeviceSetting.preferredScreenWidth * 0.5f, ZGLOBAL._DeviceSetting.preferredScreenHeight * 0.5f, ZGLOBAL._Camera);
@@ -421,7 +421,7 @@ namespace FENREVIA.D3D
 					}
 				}
 			}
-			solidPassLists[0].Sort((T1, T2) => T1.material.ZU000000418.ZU000000389.ZU000000045.CompareTo(T2.material.ZU000000418.ZU000000389.ZU000000045));
+			solidPassLists[0].Sort((T1, T2) => T1.material.ZU000000418.ZU000000389._uid.CompareTo(T2.material.ZU000000418.ZU000000389._uid));
 
 			if (!ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting)
 			{
@@ -501,7 +501,7 @@ namespace FENREVIA.D3D
 
 						foreach (Particle particle in pair.Value.ZU000000451)
 						{
-							if (!particle.ZU000000436) continue;
+							if (!particle.isActive) continue;
 
 							if (pair.Value.ZU000000224.renderState == RenderState.TRANSPARENT_ADDITIVE)
 							{
@@ -594,7 +594,7 @@ namespace FENREVIA.D3D
 
 						foreach (Particle particle in pair.Value.ZU000000451)
 						{
-							if (!particle.ZU000000436) continue;
+							if (!particle.isActive) continue;
 
 							if (pair.Value.ZU000000224.transparentNoSort)
 							{
@@ -697,7 +697,7 @@ namespace FENREVIA.D3D
 
 						foreach (Particle particle in pair.Value.ZU000000451)
 						{
-							if (!particle.ZU000000436) continue;
+							if (!particle.isActive) continue;
 
 							if (pair.Value.ZU000000224.renderState == RenderState.WIREFRAME)
 							{
@@ -901,7 +901,7 @@ namespace FENREVIA.D3D
 				{
 					if (eachMaterial.ZU000000225 == EntityType.Model)
 					{
-                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.ZU000000390, meshVertices.ZU000000082, meshVertices.ZU000000087, pElapseTimeMs);
+                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.presetIndex, meshVertices._primitiveType, meshVertices._primitiveCount, pElapseTimeMs);
 					}
 					else
 					{
@@ -969,7 +969,7 @@ namespace FENREVIA.D3D
 					lastRenderPassRenderState = RenderState.TRANSPARENT_ADDITIVE;
 					if (eachMaterial.ZU000000225 == EntityType.Model)
 					{
-                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.ZU000000390, meshVertices.ZU000000082, meshVertices.ZU000000087, pElapseTimeMs);
+                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.presetIndex, meshVertices._primitiveType, meshVertices._primitiveCount, pElapseTimeMs);
 					}
 					else
 					{
@@ -1170,7 +1170,7 @@ namespace FENREVIA.D3D
 				{
 					if (eachMaterial.ZU000000225 == EntityType.Model)
 					{
-                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.ZU000000390, meshVertices.ZU000000082, meshVertices.ZU000000087, pElapseTimeMs);
+                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.presetIndex, meshVertices._primitiveType, meshVertices._primitiveCount, pElapseTimeMs);
 					}
 					else
 					{
@@ -1270,7 +1270,7 @@ namespace FENREVIA.D3D
 					}
 					if (eachMaterial.ZU000000225 == EntityType.Model)
 					{
-                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.ZU000000390, meshVertices.ZU000000082, meshVertices.ZU000000087, pElapseTimeMs);
+                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.presetIndex, meshVertices._primitiveType, meshVertices._primitiveCount, pElapseTimeMs);
 					}
 					else
 					{
@@ -1392,7 +1392,7 @@ namespace FENREVIA.D3D
 				{
 					if (eachMaterial.ZU000000225 == EntityType.Model)
 					{
-                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.ZU000000390, meshVertices.ZU000000082, meshVertices.ZU000000087, pElapseTimeMs);
+                        DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.presetIndex, meshVertices._primitiveType, meshVertices._primitiveCount, pElapseTimeMs);
 					}
 					else
 					{
@@ -1441,7 +1441,7 @@ namespace FENREVIA.D3D
 
 				if (isCustomEffect && eachMaterial.CustomEffect.customEffectMode == EntityCustomEffectMode.AfterDefaultEffect)
 				{
-					if (eachMaterial.ZU000000225 == EntityType.Model) DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.ZU000000390, meshVertices.ZU000000082, meshVertices.ZU000000087, pElapseTimeMs); 
+					if (eachMaterial.ZU000000225 == EntityType.Model) DrawCustomEffect(matDrawPass, eachMaterial.ZU000000418.presetIndex, meshVertices._primitiveType, meshVertices._primitiveCount, pElapseTimeMs); 
 					else DrawCustomEffect(matDrawPass, 0, PrimitiveType.TriangleList, 2, pElapseTimeMs);
 				}
 				
@@ -1474,7 +1474,7 @@ namespace FENREVIA.D3D
 				foreach (EffectPass pass in ZU000000508.CurrentTechnique.Passes)
 				{
 					pass.Apply();
-					ZU000000507.DrawPrimitives(pMeshVertices.ZU000000082, 0, pMeshVertices.ZU000000087);
+					ZU000000507.DrawPrimitives(pMeshVertices._primitiveType, 0, pMeshVertices._primitiveCount);
 				}
 			}
 			else if (pDrawPass.material.ZU000000225 == EntityType.Billboard)
@@ -1495,7 +1495,7 @@ namespace FENREVIA.D3D
 			}
 			else if (pDrawPass.material.ZU000000225 == EntityType.Particles)
 			{
-				ZU000000508.Alpha = pDrawPass.particle.ZU000000449;
+				ZU000000508.Alpha = pDrawPass.particle.opacity;
 				foreach (EffectPass pass in ZU000000508.CurrentTechnique.Passes)
 				{
 					pass.Apply();
@@ -1606,14 +1606,14 @@ namespace FENREVIA.D3D
 
 		private void ApplyModelMesh(ModelMeshGroup pMeshGroup, ref MeshVertices pMeshVertices, ref int pLastAnimIndex, ref uint pLastMeshId, ref int pLastLodIndex)
 		{
-			ZU000000508.World = pMeshGroup.ZU000000346.ZU000000012;
+			ZU000000508.World = pMeshGroup.model.ZU000000012;
 
-			int animIndex = !pMeshGroup.ZU000000346.ZU000000116 ? 0 : pMeshGroup.ZU000000346.Animation.ZU000000403;
-			if (pLastMeshId == pMeshGroup.ZU000000389.ZU000000045 && pLastLodIndex == pMeshGroup.ZU000000389.ZU000000047 && pLastAnimIndex == animIndex)
+			int animIndex = !pMeshGroup.model.ZU000000116 ? 0 : pMeshGroup.model.Animation.ZU000000403;
+			if (pLastMeshId == pMeshGroup.ZU000000389._uid && pLastLodIndex == pMeshGroup.ZU000000389.ZU000000047 && pLastAnimIndex == animIndex)
             {
-                if (pMeshGroup.ZU000000346.ZU000000116)
+                if (pMeshGroup.model.ZU000000116)
                 {
-                    if (pMeshGroup.ZU000000346.ZU000000414.isBakedAnimation)
+                    if (pMeshGroup.model.ZU000000414.isBakedAnimation)
                     {
                         return;
                     }
@@ -1622,12 +1622,12 @@ namespace FENREVIA.D3D
             }
 			else
 			{
-				pLastMeshId = pMeshGroup.ZU000000389.ZU000000045;
+				pLastMeshId = pMeshGroup.ZU000000389._uid;
 				pLastLodIndex = pMeshGroup.ZU000000389.ZU000000047;
 				pLastAnimIndex = animIndex;
 			}
 
-            if (pMeshGroup.ZU000000346.ZU000000414.ZU000000116 && !pMeshGroup.ZU000000346.ZU000000414.isBakedAnimation)
+            if (pMeshGroup.model.ZU000000414.ZU000000116 && !pMeshGroup.model.ZU000000414.isBakedAnimation)
             {
                 pMeshVertices = pMeshGroup.ZU000000148;
                 ZU000000507.SetVertexBuffer(pMeshVertices.ZU000000076);

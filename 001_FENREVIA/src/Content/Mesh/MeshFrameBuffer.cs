@@ -47,20 +47,20 @@ namespace FENREVIA.Content.Mesh
             switch (ZU000000073)
             {
                 case VertexType.PNT:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNT.VertexDeclaration, v.ZU000000077.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNT>(v.ZU000000077); break;
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNT.VertexDeclaration, v._verticesPNT.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNT>(v._verticesPNT); break;
                 case VertexType.PNTT:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, v.ZU000000078.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTT>(v.ZU000000078); break;
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, v._verticesPNTT.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTT>(v._verticesPNTT); break;
                 case VertexType.PNTTB:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, v.ZU000000079.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTTB>(v.ZU000000079); break;
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, v._verticesPNTTB.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTTB>(v._verticesPNTTB); break;
                 case VertexType.PNTTWI:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, v.ZU000000080.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTTWI>(v.ZU000000080); break;
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, v._verticesPNTTWI.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTTWI>(v._verticesPNTTWI); break;
                 case VertexType.PNTTBWI:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, v.ZU000000081.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTTBWI>(v.ZU000000081); break;
+                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, v._verticesPNTTBWI.Length, BufferUsage.WriteOnly);
+                    v.ZU000000076.SetData<VertexPNTTBWI>(v._verticesPNTTBWI); break;
             }
         }
 

@@ -77,7 +77,6 @@ namespace FENREVIA.Content.Mesh
         //  the numbered names the loaders and the renderer use
         internal int ZU000000043 { get { return _facesCount; } set { _facesCount = value; } }
         internal int ZU000000044 { get { return _verticesCount; } set { _verticesCount = value; } }
-        internal uint ZU000000045 { get { return _uid; } set { _uid = value; } }     // owner mesh UID
         internal string ZU000000046 = "";                                             // texture file name
         internal int ZU000000047 = 0;                                                 // group index
         internal int ZU000000048 { get { return _framesCount; } set { _framesCount = value; } }

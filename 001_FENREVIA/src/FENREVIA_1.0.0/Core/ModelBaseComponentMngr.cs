@@ -20,7 +20,6 @@ namespace FENREVIA.Components.Core
         internal Dictionary<uint, Component>      _components = null;
         private bool                        _destroyed = false; // true when destroyed 
         // the same collection and destructor under the names the 3D entities and their managers use
-        internal ref Dictionary<uint, Component> ZU000000246 => ref _components;
         internal ref Dictionary<uint, Component> _Collection => ref _components;
         internal ref Dictionary<uint, Component> componentsList => ref _components;
         internal ref Dictionary<uint, Component> items => ref _components;

@@ -28,7 +28,7 @@ namespace FENREVIA.D3D.Model
             ZU000000106 = false;
             hasAnimation = false;
 
-            ZU000000227.ZU000000228 = this as ModelEntity;
+            ZU000000227.owner = this as ModelEntity;
         }
         #endregion
 
@@ -69,7 +69,7 @@ namespace FENREVIA.D3D.Model
             if (ZU000000227.ZU000000229)
                 ZU000000227.RemoveMeFromParent();
 
-            if (ZU000000227.ZU000000201)
+            if (ZU000000227.isParent)
                 ZU000000227.ClearChildren();
             ZU000000227 = null;
 
@@ -417,7 +417,7 @@ namespace FENREVIA.D3D.Model
             }
 
             //Updates of Child
-            if (ZU000000227.ZU000000201)
+            if (ZU000000227.isParent)
             {
                 foreach (var item in ZU000000227.children)
                 {
@@ -492,23 +492,23 @@ namespace FENREVIA.D3D.Model
                         {
                             if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNT)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNT>(meshGroups[i].ZU000000148.ZU000000077);
+                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNT>(meshGroups[i].ZU000000148._verticesPNT);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTT)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTT>(meshGroups[i].ZU000000148.ZU000000078);
+                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTT>(meshGroups[i].ZU000000148._verticesPNTT);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTB)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTB>(meshGroups[i].ZU000000148.ZU000000079);
+                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTB>(meshGroups[i].ZU000000148._verticesPNTTB);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTWI)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTWI>(meshGroups[i].ZU000000148.ZU000000080);
+                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTWI>(meshGroups[i].ZU000000148._verticesPNTTWI);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTBWI)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTBWI>(meshGroups[i].ZU000000148.ZU000000081);
+                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTBWI>(meshGroups[i].ZU000000148._verticesPNTTBWI);
                             }
                         }
                     }
@@ -556,7 +556,7 @@ namespace FENREVIA.D3D.Model
             
 
             //Sorting Rendering 
-            if ( (ZGLOBAL._Camera.ZU000000025 || ZU000000022) )
+            if ( (ZGLOBAL._Camera.matricesUpdated || ZU000000022) )
             {
                 if (ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting && ZGLOBAL._D3DManager.ZU000000238.SortType == TransparentSortType.DistanceToCamera)
                 {

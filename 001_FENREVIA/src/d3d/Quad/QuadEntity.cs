@@ -38,7 +38,7 @@ namespace FENREVIA.D3D.Quad
             material.textureContent0 = pTextureContent;
             ZU000000023 = new Vector3(-1, -1, -0.1f);
             ZU000000024 = new Vector3(1, 1, 0.1f);
-            ZU000000227.ZU000000228 = this;
+            ZU000000227.owner = this;
         }
 
         internal void Release ()
@@ -47,7 +47,7 @@ namespace FENREVIA.D3D.Quad
                 return;
 
             if ( ZU000000227.ZU000000229 ) ZU000000227.RemoveMeFromParent ();
-            if ( ZU000000227.ZU000000201 ) ZU000000227.ClearChildren();
+            if ( ZU000000227.isParent ) ZU000000227.ClearChildren();
             ZU000000227 = null;
 
             componentMngr.Clear ();
@@ -243,7 +243,7 @@ namespace FENREVIA.D3D.Quad
             }
 
             // child nodes also need to update
-            if (this.ZU000000227.ZU000000201)
+            if (this.ZU000000227.isParent)
             {
                 foreach ( Entity.Base3DEntity ent in this.ZU000000227.children )
                 {
@@ -301,7 +301,7 @@ namespace FENREVIA.D3D.Quad
                 if ( ZU000000106 ) return;
             }
 
-            if ( ZGLOBAL._Camera.ZU000000025 || this.ZU000000022 )
+            if ( ZGLOBAL._Camera.matricesUpdated || this.ZU000000022 )
             {
                 if (ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting &&
                     ZGLOBAL._D3DManager.ZU000000238.SortType ==

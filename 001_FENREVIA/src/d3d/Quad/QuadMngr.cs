@@ -295,7 +295,7 @@ namespace FENREVIA.D3D.Quad
                         entities)
                     {
                         foreach (KeyValuePair<uint, Components.Core.Component> comp
-                            in ent.Value.componentMngr.ZU000000246)
+                            in ent.Value.componentMngr._components)
                         {
                             comp.Value.OnUpdate(pElapseTimeMs, null);
                             if (ent.Value.ZU000000106)
@@ -357,7 +357,7 @@ namespace FENREVIA.D3D.Quad
                         }
 
                         foreach (KeyValuePair<uint, Components.Core.Component> comp
-                            in ent.componentMngr.ZU000000246)
+                            in ent.componentMngr._components)
                         {
                             comp.Value.OnPreRender(pElapseTimeMs, null);
                             if (ent.ZU000000106)

@@ -168,13 +168,11 @@ namespace FENREVIA.D3D.Camera
         // the other names the engine uses for these members
         internal ref Vector3 ZU000000035 { get { return ref this.cameraPosition; } }
         internal ref Vector3 _Position { get { return ref this.cameraPosition; } }
-        internal ref Vector3 ZU000000236 { get { return ref this.upVector; } }
         internal ref Vector3 _Up { get { return ref this.upVector; } }
         internal CameraMatrix ZU000000036 { get { return this.matrices; } }
         internal CameraMatrix _Target { get { return this.matrices; } }
         internal CameraMatrix _Matrices { get { return this.matrices; } }
         internal Viewport _ViewPort { get { return this.viewport; } }
-        internal bool ZU000000025 { get { return this.matricesUpdated; } }
         internal bool _TargetChanged { get { return this.matricesUpdated; } }
 
         #endregion "Properties"

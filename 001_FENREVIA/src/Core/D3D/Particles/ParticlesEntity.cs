@@ -66,7 +66,7 @@ namespace FENREVIA.D3D.Particles
 
             this.InitBounds();
 
-            this.ZU000000227.ZU000000228 = this;
+            this.ZU000000227.owner = this;
         }
 
         private void InitBounds()
@@ -87,7 +87,7 @@ namespace FENREVIA.D3D.Particles
             if (this.ZU000000106) return;
 
             if (this.ZU000000227.ZU000000229) this.ZU000000227.RemoveMeFromParent();
-            if (this.ZU000000227.ZU000000201) this.ZU000000227.ClearChildren();
+            if (this.ZU000000227.isParent) this.ZU000000227.ClearChildren();
 
             this.ZU000000227 = null;
 
@@ -216,7 +216,7 @@ namespace FENREVIA.D3D.Particles
                 ZU000000022 = true;
             }
 
-            if (ZU000000227.ZU000000201)
+            if (ZU000000227.isParent)
             {
                 foreach (Base3DEntity entity in ZU000000227.children)
                 {
@@ -303,7 +303,7 @@ namespace FENREVIA.D3D.Particles
                 Matrix.CreateBillboard(
                     ref quadPos,
                     ref ZGLOBAL._Camera.ZU000000035,
-                    ref ZGLOBAL._Camera.ZU000000236,
+                    ref ZGLOBAL._Camera.upVector,
                     ZGLOBAL._Camera.ZU000000036.World.Forward,//Faster than using Vector3.Normalized(CameraPos - QuadPos) I know it's the direction obviously, I just want to be safe that I can expect the correct vector1
                     out MatVars._MatToFace
                 );
@@ -338,7 +338,7 @@ namespace FENREVIA.D3D.Particles
                 Matrix.CreateBillboard(
                     ref quadPos,
                     ref ZGLOBAL._Camera.ZU000000035,
-                    ref ZGLOBAL._Camera.ZU000000236,
+                    ref ZGLOBAL._Camera.upVector,
                     ZGLOBAL._Camera.ZU000000036.World.Forward,//Faster than using Vector3.Normalized(CameraPos - QuadPos) I know it's the direction obviously, I just want to be safe that I can expect the correct vector1
                     out MatVars._MatToFace
                 );
@@ -385,7 +385,7 @@ namespace FENREVIA.D3D.Particles
                 if (this.ZU000000106) return;
             }
 
-            if (ZGLOBAL._Camera.ZU000000025 || ZU000000022)
+            if (ZGLOBAL._Camera.matricesUpdated || ZU000000022)
             {
                 if (ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting &&
                     ZGLOBAL._D3DManager.ZU000000238.SortType == TransparentSortType.DistanceToCamera)
@@ -414,14 +414,14 @@ namespace FENREVIA.D3D.Particles
             for (int i = 0; i < this.ZU000000450.particlesVolume; i++)
             {
                 particle = this.ZU000000451[i];
-                if (!particle.ZU000000436 && !emittingThisFrame && this.ZU000000452 > this.ZU000000453 &&
+                if (!particle.isActive && !emittingThisFrame && this.ZU000000452 > this.ZU000000453 &&
                     this.emittedCount < this.ZU000000450.particleEmitsPerDT)
                 {
                     //Emission phase
                     if (!incTicks) this.ZU000000453 = this.ZU000000452 + (1000 / this.ZU000000450.particleEmitsPerSec);
                     incTicks = true;
 
-                    particle.ZU000000436 = true;
+                    particle.isActive = true;
 
                     //Initialize particle variables
                     particle.startTimeMs = this.ZU000000452;
@@ -431,12 +431,12 @@ namespace FENREVIA.D3D.Particles
                     particle.activeTimeMs = 0;
 
                     particle.ZU000000368 = this.ZU000000450.direction;
-                    particle.ZU000000441 = this.ZU000000450.speedStart;
+                    particle.speed = this.ZU000000450.speedStart;
                     particle.ZU000000442 = this.ZU000000450.sizeStart;
                     particle.gravityStart = this.ZU000000450.gravityStart;
 
                     particle.ZU000000177 = this.ZU000000450.colorStart;
-                    particle.ZU000000449 = this.ZU000000450.opacityStart;
+                    particle.opacity = this.ZU000000450.opacityStart;
 
                     //half for each direction
                     float halfSize = particle.ZU000000442 / 2;
@@ -507,12 +507,12 @@ namespace FENREVIA.D3D.Particles
                     ZU000000022 = true;
                     this.emittedCount++;
                 }
-                else if (particle.ZU000000436)
+                else if (particle.isActive)
                 {
                     //Running phase
                     if (this.ZU000000452 > particle.timeLeftMs)
                     {
-                        particle.ZU000000436 = false;
+                        particle.isActive = false;
                     }
                     else
                     {
@@ -522,20 +522,20 @@ namespace FENREVIA.D3D.Particles
                         #region Speed Calculation
                         if (this.ZU000000450.speedEnd < this.ZU000000450.speedStart)
                         {
-                            if(particle.ZU000000441 > this.ZU000000450.speedEnd)
-                                particle.ZU000000441 = Math.Lerp(ref this.ZU000000450.speedStart, ref this.ZU000000450.speedEnd, ref t);
+                            if(particle.speed > this.ZU000000450.speedEnd)
+                                particle.speed = Math.Lerp(ref this.ZU000000450.speedStart, ref this.ZU000000450.speedEnd, ref t);
                         }
                         else
                         {
-                            if (particle.ZU000000441 < this.ZU000000450.speedEnd)
-                                particle.ZU000000441 = Math.Lerp(ref this.ZU000000450.speedStart, ref this.ZU000000450.speedEnd, ref t);
+                            if (particle.speed < this.ZU000000450.speedEnd)
+                                particle.speed = Math.Lerp(ref this.ZU000000450.speedStart, ref this.ZU000000450.speedEnd, ref t);
                         }
                         #endregion
 
                         #region Position Calculation
                         if (!this.ZU000000450.fixedPosition)
                         {
-                            particle.positionDT = this.ZU000000450.direction * t * particle.ZU000000441;
+                            particle.positionDT = this.ZU000000450.direction * t * particle.speed;
                             particle.ZU000000446 += particle.positionDT;
 
                             particle.ZU000000446.Y = Math.Lerp(0f, this.ZU000000450.length, t);
@@ -606,13 +606,13 @@ namespace FENREVIA.D3D.Particles
                         #region Opacity Calculation
                         if (this.ZU000000450.opacityEnd < this.ZU000000450.opacityStart)
                         {
-                            if (particle.ZU000000449 > this.ZU000000450.opacityEnd)
-                                particle.ZU000000449 = Math.Lerp(ref this.ZU000000450.opacityStart, ref this.ZU000000450.opacityEnd, ref t);
+                            if (particle.opacity > this.ZU000000450.opacityEnd)
+                                particle.opacity = Math.Lerp(ref this.ZU000000450.opacityStart, ref this.ZU000000450.opacityEnd, ref t);
                         }
                         else
                         {
-                            if (particle.ZU000000449 < this.ZU000000450.opacityEnd)
-                                particle.ZU000000449 = Math.Lerp(ref this.ZU000000450.opacityStart, ref this.ZU000000450.opacityEnd, ref t);
+                            if (particle.opacity < this.ZU000000450.opacityEnd)
+                                particle.opacity = Math.Lerp(ref this.ZU000000450.opacityStart, ref this.ZU000000450.opacityEnd, ref t);
                         }
                         #endregion
 
@@ -648,7 +648,7 @@ namespace FENREVIA.D3D.Particles
                     Matrix.CreateBillboard(
                         ref MatVars._QuadTrans,
                         ref ZGLOBAL._Camera.ZU000000035,
-                        ref ZGLOBAL._Camera.ZU000000236,
+                        ref ZGLOBAL._Camera.upVector,
                         MatVars._FaceForward,
                         out MatVars._MatToFace
                     );
@@ -671,7 +671,7 @@ namespace FENREVIA.D3D.Particles
                     Matrix.CreateBillboard(
                         ref MatVars._QuadTrans,
                         ref ZGLOBAL._Camera.ZU000000035,
-                        ref ZGLOBAL._Camera.ZU000000236,
+                        ref ZGLOBAL._Camera.upVector,
                         MatVars._FaceForward,
                         out MatVars._MatToFace
                     );
@@ -727,7 +727,7 @@ namespace FENREVIA.D3D.Particles
                     Matrix.CreateBillboard(
                         ref MatVars._QuadTrans,
                         ref ZGLOBAL._Camera.ZU000000035,
-                        ref ZGLOBAL._Camera.ZU000000236,
+                        ref ZGLOBAL._Camera.upVector,
                         MatVars._FaceForward,
                         out pParticle.ZU000000445
                     );
@@ -753,7 +753,7 @@ namespace FENREVIA.D3D.Particles
                     Matrix.CreateBillboard(
                         ref MatVars._QuadTrans,
                         ref ZGLOBAL._Camera.ZU000000035,
-                        ref ZGLOBAL._Camera.ZU000000236,
+                        ref ZGLOBAL._Camera.upVector,
                         MatVars._FaceForward,
                         out pParticle.ZU000000445
                     );

@@ -80,7 +80,7 @@ namespace FENREVIA.Content.Mesh
             mc.groupsCount = mc.meshGroups.Length;
             foreach (MeshGroup group in mc.meshGroups)
             {
-                group.ZU000000045 = mc.uid;
+                group._uid = mc.uid;
                 foreach (MeshFrameBuffer frame in group.ZU000000050)
                 {
                     if (frame == null || frame.ZU000000074 == null || frame.ZU000000074.ZU000000076 != null) continue;

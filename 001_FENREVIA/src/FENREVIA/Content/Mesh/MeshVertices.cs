@@ -112,13 +112,6 @@ namespace FENREVIA.Content.Mesh
        //  the numbered names the loaders and the renderer use
        internal VertexType ZU000000073 { get { return _vertexType; } }
        internal VertexBuffer ZU000000076 { get { return _vertexBuffer; } set { _vertexBuffer = value; } }
-       internal VertexPNT[] ZU000000077 { get { return _verticesPNT; } set { _verticesPNT = value; } }
-       internal VertexPNTT[] ZU000000078 { get { return _verticesPNTT; } set { _verticesPNTT = value; } }
-       internal VertexPNTTB[] ZU000000079 { get { return _verticesPNTTB; } set { _verticesPNTTB = value; } }
-       internal VertexPNTTWI[] ZU000000080 { get { return _verticesPNTTWI; } set { _verticesPNTTWI = value; } }
-       internal VertexPNTTBWI[] ZU000000081 { get { return _verticesPNTTBWI; } set { _verticesPNTTBWI = value; } }
-       internal PrimitiveType ZU000000082 { get { return _primitiveType; } }
-       internal Int32 ZU000000087 { get { return _primitiveCount; } }
        internal void Destroy() { Release(); }
 
        //  the names the OBJ loader uses

@@ -61,7 +61,7 @@ namespace FENREVIA.Content.Mesh
 
                     MeshGroup group = new MeshGroup();
                     group.name = mesh.Name;
-                    group.ZU000000045 = meshContent.uid;
+                    group._uid = meshContent.uid;
                     group.ZU000000047 = groups.Count;
                     group.ZU000000043 = part.PrimitiveCount;
                     group.ZU000000044 = positions.Length;
@@ -152,24 +152,24 @@ namespace FENREVIA.Content.Mesh
             switch (vertexType)
             {
                 case VertexType.PNTT:
-                    vertices.ZU000000078 = new VertexPNTT[count];
-                    for (int i = 0; i < count; i++) vertices.ZU000000078[i] = new VertexPNTT(p[i], n[i], uv[i], Vector3.Zero);
+                    vertices._verticesPNTT = new VertexPNTT[count];
+                    for (int i = 0; i < count; i++) vertices._verticesPNTT[i] = new VertexPNTT(p[i], n[i], uv[i], Vector3.Zero);
                     break;
                 case VertexType.PNTTB:
-                    vertices.ZU000000079 = new VertexPNTTB[count];
-                    for (int i = 0; i < count; i++) vertices.ZU000000079[i] = new VertexPNTTB(p[i], n[i], uv[i], Vector3.Zero, Vector3.Zero);
+                    vertices._verticesPNTTB = new VertexPNTTB[count];
+                    for (int i = 0; i < count; i++) vertices._verticesPNTTB[i] = new VertexPNTTB(p[i], n[i], uv[i], Vector3.Zero, Vector3.Zero);
                     break;
                 case VertexType.PNTTWI:
-                    vertices.ZU000000080 = new VertexPNTTWI[count];
-                    for (int i = 0; i < count; i++) vertices.ZU000000080[i] = new VertexPNTTWI(p[i], n[i], uv[i], Vector3.Zero, Vector3.Zero, Vector3.Zero);
+                    vertices._verticesPNTTWI = new VertexPNTTWI[count];
+                    for (int i = 0; i < count; i++) vertices._verticesPNTTWI[i] = new VertexPNTTWI(p[i], n[i], uv[i], Vector3.Zero, Vector3.Zero, Vector3.Zero);
                     break;
                 case VertexType.PNTTBWI:
-                    vertices.ZU000000081 = new VertexPNTTBWI[count];
-                    for (int i = 0; i < count; i++) vertices.ZU000000081[i] = new VertexPNTTBWI(p[i], n[i], uv[i], Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero);
+                    vertices._verticesPNTTBWI = new VertexPNTTBWI[count];
+                    for (int i = 0; i < count; i++) vertices._verticesPNTTBWI[i] = new VertexPNTTBWI(p[i], n[i], uv[i], Vector3.Zero, Vector3.Zero, Vector3.Zero, Vector3.Zero);
                     break;
                 default:
-                    vertices.ZU000000077 = new VertexPNT[count];
-                    for (int i = 0; i < count; i++) vertices.ZU000000077[i] = new VertexPNT(p[i], n[i], uv[i]);
+                    vertices._verticesPNT = new VertexPNT[count];
+                    for (int i = 0; i < count; i++) vertices._verticesPNT[i] = new VertexPNT(p[i], n[i], uv[i]);
                     break;
             }
         }

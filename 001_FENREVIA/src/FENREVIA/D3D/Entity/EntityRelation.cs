@@ -27,12 +27,10 @@ namespace FENREVIA.D3D.Entity
         public  Vector3             positionOffset = Vector3.Zero;
         public  Vector3             rotationOffset = Vector3.Zero;
         // the same members under the numbered, plain and _Pascal names the entity files use
-        internal ref Base3DEntity         ZU000000228 => ref owner;
         internal ref Base3DEntity         entity => ref owner;
         internal ref Base3DEntity         _Owner => ref owner;
         internal ref Base3DEntity         ZU000000240 => ref parent;
         internal ref Base3DEntity         _ParentEntity => ref parent;
-        internal ref bool                 ZU000000201 => ref isParent;
         internal ref bool                 hasChildren => ref isParent;
         internal ref bool                 _HasChildren => ref isParent;
         internal ref bool                 ZU000000229 => ref isChild;

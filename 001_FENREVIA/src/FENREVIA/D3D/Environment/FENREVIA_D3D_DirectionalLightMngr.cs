@@ -6,7 +6,6 @@ namespace FENREVIA.D3D.Light {
         Vector3 _diffuseColor;
         Vector3 _specularColor;
         internal bool _changed = true;
-        internal ref bool ZU000000367 => ref _changed; // D3DManager's name
         public bool enable = true;
         internal LightEntity() {
         }

@@ -19,10 +19,8 @@ namespace FENREVIA.D3D.Model
         internal EntityBoundings transformedBoundings;
         // the same members under the numbered names (D3DManager, ModelMngr, ModelEntity)
         internal ref MeshGroup       ZU000000389 => ref meshGroup;
-        internal ref ModelEntity     ZU000000346 => ref model;
         internal ref MeshVertices    ZU000000148 => ref lastVertices;
         internal ref MeshVertices    MeshVertices => ref lastVertices; // MeshContentLoader's name
-        internal ref int             ZU000000390 => ref presetIndex;
         internal ref Material[]      ZU000000393 => ref materials;
         //########################################################################################
         public bool visibilityOnRenderTarget;

@@ -61,30 +61,30 @@ namespace FENREVIA.IO
             _playerOne = new GameStick();
             _playerOne._stickIndex = 0;
             _playerOne._capabilities = Joystick.GetCapabilities(99);
-            _playerOne.ZU000000575 = Joystick.GetState(99);
+            _playerOne._state = Joystick.GetState(99);
             _playerOne._isConnected = false;
-            _playerOne.ZU000000573 = false;
+            _playerOne._enabled = false;
 
             _playerTwo = new GameStick();
             _playerTwo._stickIndex = 1;
             _playerTwo._capabilities = Joystick.GetCapabilities(99);
-            _playerTwo.ZU000000575 = Joystick.GetState(99);
+            _playerTwo._state = Joystick.GetState(99);
             _playerTwo._isConnected = false;
-            _playerTwo.ZU000000573 = false;
+            _playerTwo._enabled = false;
 
             _playerThree = new GameStick();
             _playerThree._stickIndex = 2;
             _playerThree._capabilities = Joystick.GetCapabilities(99);
-            _playerThree.ZU000000575 = Joystick.GetState(99);
+            _playerThree._state = Joystick.GetState(99);
             _playerThree._isConnected = false;
-            _playerThree.ZU000000573 = false;
+            _playerThree._enabled = false;
 
             _playerFour = new GameStick();
             _playerFour._stickIndex = 3;
             _playerFour._capabilities = Joystick.GetCapabilities(99);
-            _playerFour.ZU000000575 = Joystick.GetState(99);
+            _playerFour._state = Joystick.GetState(99);
             _playerFour._isConnected = false;
-            _playerFour.ZU000000573 = false;
+            _playerFour._enabled = false;
 
             _initialized = true;
             _disposed = false;
@@ -96,24 +96,24 @@ namespace FENREVIA.IO
         {
             if (!_initialized) return;
 
-            if (_playerOne.ZU000000573)
+            if (_playerOne._enabled)
             {
-                _playerOne.ZU000000575 = Joystick.GetState(0);
+                _playerOne._state = Joystick.GetState(0);
             }
 
-            if (_playerTwo.ZU000000573)
+            if (_playerTwo._enabled)
             {
-                _playerTwo.ZU000000575 = Joystick.GetState(1);
+                _playerTwo._state = Joystick.GetState(1);
             }
 
-            if (_playerThree.ZU000000573)
+            if (_playerThree._enabled)
             {
-                _playerThree.ZU000000575 = Joystick.GetState(2);
+                _playerThree._state = Joystick.GetState(2);
             }
 
-            if (_playerFour.ZU000000573)
+            if (_playerFour._enabled)
             {
-                _playerFour.ZU000000575 = Joystick.GetState(3);
+                _playerFour._state = Joystick.GetState(3);
             }
         }
 

@@ -26,9 +26,6 @@ namespace FENREVIA.IO
         internal JoystickState _state;
         internal JoystickCapabilities _capabilities;
 
-        // the names JoySticks uses for these fields
-        internal bool ZU000000573 { get { return _enabled; } set { _enabled = value; } }
-        internal JoystickState ZU000000575 { get { return _state; } set { _state = value; } }
 
         /// <summary>
         /// Gets and Sets whether this Game Stick is enabled.

@@ -859,7 +859,7 @@ namespace FENREVIA.Content.Mesh
                 ZP_MESH.ZU000000113[ZFOR1] = new MeshGroup();
 
                 // Transfer needed resource =||=
-                ZP_MESH.ZU000000113[ZFOR1].ZU000000045 = ZP_MESH.ZU000000020;
+                ZP_MESH.ZU000000113[ZFOR1]._uid = ZP_MESH.ZU000000020;
                 ZP_MESH.ZU000000113[ZFOR1].ZU000000047 = ZFOR1;
 
                 ZVME = ZP_MESH.ZU000000113[ZFOR1];
@@ -907,20 +907,20 @@ namespace FENREVIA.Content.Mesh
                 // Fill vertices with needed organizer
                 switch (ZP_VTXTYP)
                 {
-                    case VertexType.PNT: ZVFRAMEB.ZU000000074.ZU000000077 = new VertexPNT[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT.CopyTo(ZVFRAMEB.ZU000000074.ZU000000077); break;
+                    case VertexType.PNT: ZVFRAMEB.ZU000000074._verticesPNT = new VertexPNT[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT.Count];
+                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT.CopyTo(ZVFRAMEB.ZU000000074._verticesPNT); break;
 
-                    case VertexType.PNTT: ZVFRAMEB.ZU000000074.ZU000000078 = new VertexPNTT[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT.CopyTo(ZVFRAMEB.ZU000000074.ZU000000078); break;
+                    case VertexType.PNTT: ZVFRAMEB.ZU000000074._verticesPNTT = new VertexPNTT[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT.Count];
+                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT.CopyTo(ZVFRAMEB.ZU000000074._verticesPNTT); break;
 
-                    case VertexType.PNTTB: ZVFRAMEB.ZU000000074.ZU000000079 = new VertexPNTTB[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB.CopyTo(ZVFRAMEB.ZU000000074.ZU000000079); break;
+                    case VertexType.PNTTB: ZVFRAMEB.ZU000000074._verticesPNTTB = new VertexPNTTB[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB.Count];
+                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB.CopyTo(ZVFRAMEB.ZU000000074._verticesPNTTB); break;
 
-                    case VertexType.PNTTWI: ZVFRAMEB.ZU000000074.ZU000000080 = new VertexPNTTWI[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI.CopyTo(ZVFRAMEB.ZU000000074.ZU000000080); break;
+                    case VertexType.PNTTWI: ZVFRAMEB.ZU000000074._verticesPNTTWI = new VertexPNTTWI[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI.Count];
+                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI.CopyTo(ZVFRAMEB.ZU000000074._verticesPNTTWI); break;
 
-                    case VertexType.PNTTBWI: ZVFRAMEB.ZU000000074.ZU000000081 = new VertexPNTTBWI[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI.Count];
-                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI.CopyTo(ZVFRAMEB.ZU000000074.ZU000000081); break;
+                    case VertexType.PNTTBWI: ZVFRAMEB.ZU000000074._verticesPNTTBWI = new VertexPNTTBWI[ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI.Count];
+                        ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI.CopyTo(ZVFRAMEB.ZU000000074._verticesPNTTBWI); break;
                 }
 
                 // Do this additional texturing
@@ -935,20 +935,20 @@ namespace FENREVIA.Content.Mesh
                     // Fill vertices with needed organizer
                     switch (ZP_VTXTYP)
                     {
-                        case VertexType.PNT: ZVFRAMEBUV2.ZU000000074.ZU000000077 = new VertexPNT[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000077); break;
+                        case VertexType.PNT: ZVFRAMEBUV2.ZU000000074._verticesPNT = new VertexPNT[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT.Count];
+                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT.CopyTo(ZVFRAMEBUV2.ZU000000074._verticesPNT); break;
 
-                        case VertexType.PNTT: ZVFRAMEBUV2.ZU000000074.ZU000000078 = new VertexPNTT[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000078); break;
+                        case VertexType.PNTT: ZVFRAMEBUV2.ZU000000074._verticesPNTT = new VertexPNTT[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT.Count];
+                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT.CopyTo(ZVFRAMEBUV2.ZU000000074._verticesPNTT); break;
 
-                        case VertexType.PNTTB: ZVFRAMEBUV2.ZU000000074.ZU000000079 = new VertexPNTTB[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000079); break;
+                        case VertexType.PNTTB: ZVFRAMEBUV2.ZU000000074._verticesPNTTB = new VertexPNTTB[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB.Count];
+                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB.CopyTo(ZVFRAMEBUV2.ZU000000074._verticesPNTTB); break;
 
-                        case VertexType.PNTTWI: ZVFRAMEBUV2.ZU000000074.ZU000000080 = new VertexPNTTWI[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000080); break;
+                        case VertexType.PNTTWI: ZVFRAMEBUV2.ZU000000074._verticesPNTTWI = new VertexPNTTWI[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI.Count];
+                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI.CopyTo(ZVFRAMEBUV2.ZU000000074._verticesPNTTWI); break;
 
-                        case VertexType.PNTTBWI: ZVFRAMEBUV2.ZU000000074.ZU000000081 = new VertexPNTTBWI[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI.Count];
-                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI.CopyTo(ZVFRAMEBUV2.ZU000000074.ZU000000081); break;
+                        case VertexType.PNTTBWI: ZVFRAMEBUV2.ZU000000074._verticesPNTTBWI = new VertexPNTTBWI[ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI.Count];
+                            ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI.CopyTo(ZVFRAMEBUV2.ZU000000074._verticesPNTTBWI); break;
                     }
                 }
 
@@ -1791,7 +1791,7 @@ namespace FENREVIA.Content.Mesh
             ZP_MESH.ZU000000113 = new MeshGroup[1];
             ZP_MESH.ZU000000113[0] = new MeshGroup();
 
-            ZP_MESH.ZU000000113[0].ZU000000045 = ZP_MESH.ZU000000020;
+            ZP_MESH.ZU000000113[0]._uid = ZP_MESH.ZU000000020;
             ZP_MESH.ZU000000113[0].ZU000000048 = 1;
             ZP_MESH.ZU000000113[0]._materialsCount = 1;
 
@@ -1874,15 +1874,15 @@ namespace FENREVIA.Content.Mesh
                 // Fill vertices with needed organizer
                 switch (ZP_VTXTYP)
                 {
-                    case VertexType.PNT: ZVFRAMEB.ZU000000074.ZU000000077 = (ZFOR1 == 0 ? new VertexPNT[0] : ZVFRAMEB.ZU000000074.ZU000000077).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT).ToArray(); break;
+                    case VertexType.PNT: ZVFRAMEB.ZU000000074._verticesPNT = (ZFOR1 == 0 ? new VertexPNT[0] : ZVFRAMEB.ZU000000074._verticesPNT).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNT).ToArray(); break;
 
-                    case VertexType.PNTT: ZVFRAMEB.ZU000000074.ZU000000078 = (ZFOR1 == 0 ? new VertexPNTT[0] : ZVFRAMEB.ZU000000074.ZU000000078).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT).ToArray(); break;
+                    case VertexType.PNTT: ZVFRAMEB.ZU000000074._verticesPNTT = (ZFOR1 == 0 ? new VertexPNTT[0] : ZVFRAMEB.ZU000000074._verticesPNTT).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTT).ToArray(); break;
 
-                    case VertexType.PNTTB: ZVFRAMEB.ZU000000074.ZU000000079 = (ZFOR1 == 0 ? new VertexPNTTB[0] : ZVFRAMEB.ZU000000074.ZU000000079).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB).ToArray(); break;
+                    case VertexType.PNTTB: ZVFRAMEB.ZU000000074._verticesPNTTB = (ZFOR1 == 0 ? new VertexPNTTB[0] : ZVFRAMEB.ZU000000074._verticesPNTTB).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTB).ToArray(); break;
 
-                    case VertexType.PNTTWI: ZVFRAMEB.ZU000000074.ZU000000080 = (ZFOR1 == 0 ? new VertexPNTTWI[0] : ZVFRAMEB.ZU000000074.ZU000000080).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI).ToArray(); break;
+                    case VertexType.PNTTWI: ZVFRAMEB.ZU000000074._verticesPNTTWI = (ZFOR1 == 0 ? new VertexPNTTWI[0] : ZVFRAMEB.ZU000000074._verticesPNTTWI).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTWI).ToArray(); break;
 
-                    case VertexType.PNTTBWI: ZVFRAMEB.ZU000000074.ZU000000081 = (ZFOR1 == 0 ? new VertexPNTTBWI[0] : ZVFRAMEB.ZU000000074.ZU000000081).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI).ToArray(); break;
+                    case VertexType.PNTTBWI: ZVFRAMEB.ZU000000074._verticesPNTTBWI = (ZFOR1 == 0 ? new VertexPNTTBWI[0] : ZVFRAMEB.ZU000000074._verticesPNTTBWI).Concat(ZVMESHGROUP[ZFOR1].DiffuseBuffers._VerticesPNTTBWI).ToArray(); break;
                 }
 
                 // Do this additional texturing
@@ -1897,15 +1897,15 @@ namespace FENREVIA.Content.Mesh
                     // Fill vertices with needed organizer
                     switch (ZP_VTXTYP)
                     {
-                        case VertexType.PNT: ZVFRAMEBUV2.ZU000000074.ZU000000077 = (ZFOR1 == 0 ? new VertexPNT[0] : ZVFRAMEBUV2.ZU000000074.ZU000000077).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT).ToArray(); break;
+                        case VertexType.PNT: ZVFRAMEBUV2.ZU000000074._verticesPNT = (ZFOR1 == 0 ? new VertexPNT[0] : ZVFRAMEBUV2.ZU000000074._verticesPNT).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNT).ToArray(); break;
 
-                        case VertexType.PNTT: ZVFRAMEBUV2.ZU000000074.ZU000000078 = (ZFOR1 == 0 ? new VertexPNTT[0] : ZVFRAMEBUV2.ZU000000074.ZU000000078).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT).ToArray(); break;
+                        case VertexType.PNTT: ZVFRAMEBUV2.ZU000000074._verticesPNTT = (ZFOR1 == 0 ? new VertexPNTT[0] : ZVFRAMEBUV2.ZU000000074._verticesPNTT).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTT).ToArray(); break;
 
-                        case VertexType.PNTTB: ZVFRAMEBUV2.ZU000000074.ZU000000079 = (ZFOR1 == 0 ? new VertexPNTTB[0] : ZVFRAMEBUV2.ZU000000074.ZU000000079).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB).ToArray(); break;
+                        case VertexType.PNTTB: ZVFRAMEBUV2.ZU000000074._verticesPNTTB = (ZFOR1 == 0 ? new VertexPNTTB[0] : ZVFRAMEBUV2.ZU000000074._verticesPNTTB).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTB).ToArray(); break;
 
-                        case VertexType.PNTTWI: ZVFRAMEBUV2.ZU000000074.ZU000000080 = (ZFOR1 == 0 ? new VertexPNTTWI[0] : ZVFRAMEBUV2.ZU000000074.ZU000000080).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI).ToArray(); break;
+                        case VertexType.PNTTWI: ZVFRAMEBUV2.ZU000000074._verticesPNTTWI = (ZFOR1 == 0 ? new VertexPNTTWI[0] : ZVFRAMEBUV2.ZU000000074._verticesPNTTWI).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTWI).ToArray(); break;
 
-                        case VertexType.PNTTBWI: ZVFRAMEBUV2.ZU000000074.ZU000000081 = (ZFOR1 == 0 ? new VertexPNTTBWI[0] : ZVFRAMEBUV2.ZU000000074.ZU000000081).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI).ToArray(); break;
+                        case VertexType.PNTTBWI: ZVFRAMEBUV2.ZU000000074._verticesPNTTBWI = (ZFOR1 == 0 ? new VertexPNTTBWI[0] : ZVFRAMEBUV2.ZU000000074._verticesPNTTBWI).Concat(ZVMESHGROUP[ZFOR1].AmbianceBuffers._VerticesPNTTBWI).ToArray(); break;
                     }
                 }
 

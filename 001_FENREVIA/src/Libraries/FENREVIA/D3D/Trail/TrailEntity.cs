@@ -201,7 +201,7 @@ namespace FENREVIA.D3D.Trail
             ZU000000023 = new Vector3(-1f, -1f, -0.1f);
             ZU000000024 = new Vector3(1f, 1f, 0.1f);
 
-            ZU000000227.ZU000000228 = this;
+            ZU000000227.owner = this;
             _G_LastTimeTrim = Environment.TickCount;
         }
         #endregion | Constructors |
@@ -212,7 +212,7 @@ namespace FENREVIA.D3D.Trail
         {
             if (ZU000000106) return;
             if (ZU000000227.ZU000000229) ZU000000227.RemoveMeFromParent();
-            if (ZU000000227.ZU000000201) ZU000000227.ClearChildren();
+            if (ZU000000227.isParent) ZU000000227.ClearChildren();
             ZU000000227 = null;
 
             if (!ZU000000482)

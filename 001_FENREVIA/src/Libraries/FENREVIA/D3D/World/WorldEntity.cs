@@ -30,7 +30,7 @@ namespace FENREVIA.D3D.World
             ZU000000223 = new ModelBaseComponentMngr(this);
             ZU000000106 = false;
             ZU000000116 = false;
-            ZU000000227.ZU000000228 = this;
+            ZU000000227.owner = this;
         }
 
         internal void Release()
@@ -40,7 +40,7 @@ namespace FENREVIA.D3D.World
             ZU000000414 = null;
 
             if (ZU000000227.ZU000000229) ZU000000227.RemoveMeFromParent();
-            if (ZU000000227.ZU000000201) ZU000000227.ClearChildren();
+            if (ZU000000227.isParent) ZU000000227.ClearChildren();
             ZU000000227 = null;
 
             ZU000000223.Clear();
@@ -248,7 +248,7 @@ namespace FENREVIA.D3D.World
                 }
             }
 
-            if (ZU000000227.ZU000000201)
+            if (ZU000000227.isParent)
             {
                 foreach (Base3DEntity a in ZU000000227.children)
                 {
@@ -297,7 +297,7 @@ namespace FENREVIA.D3D.World
                 }
             }
 
-            if ((ZGLOBAL._Camera.ZU000000025 || ZU000000022) && ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting)
+            if ((ZGLOBAL._Camera.matricesUpdated || ZU000000022) && ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting)
             {
                 int oj = 0;
                 int ts = 0;
