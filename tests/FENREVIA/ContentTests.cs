@@ -422,7 +422,7 @@ namespace Tests.FENREVIA
 
                 MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNT, MeshGroupType.SingleGroup, MeshBufferType.GroupBuffer, false);
                 Assert.Equal(1, mesh.GroupsCount);
-                Assert.Equal(6, mesh.GetMeshGroup(0).ZU000000050[0].ZU000000074._verticesPNT.Length);
+                Assert.Equal(6, mesh.GetMeshGroup(0)._frames[0].ZU000000074._verticesPNT.Length);
                 Assert.Equal(new Vector3(3, 2, 1), mesh.GetMeshGroup(0).GroupMinMax(0).Max);
             });
         }

@@ -233,7 +233,7 @@ namespace Tests.FENREVIA
                     if (mesh == null || !oneMesh) mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, ContentTests.Data("TestData/Obj" + i, "TwoParts.obj", "TwoParts.mtl", "Rock01.png", "EG_WHOLE.png"), VertexType.PNT);
                     ModelEntity model = d.D3DMngr.ModelMngr.Create(mesh, "model" + i, Vector3.Zero);
                     for (int g = 0; g < model.GroupCount; g++)
-                        if (model.GetMeshGroup(g).ZU000000389.FacesCount == 1)
+                        if (model.GetMeshGroup(g).meshGroup.FacesCount == 1)
                         {
                             Material rock = model.GetMeshGroup(g).GetMaterial(0);
                             rock.renderState = states[i];

@@ -73,7 +73,7 @@ namespace FENREVIA.D3D.Model
 				entityMeshGroup[c] = new ModelMeshGroup();
 
 				// ref content
-				entityMeshGroup[c].ZU000000389 = meshContent.ZU000000113[c];
+				entityMeshGroup[c].meshGroup = meshContent.ZU000000113[c];
 				entityMeshGroup[c].model = entity;
 
 				// create ref to animations clips
@@ -85,8 +85,8 @@ namespace FENREVIA.D3D.Model
 				// index = 0 ==> is a default skeleton;
 				// *************************************************
 				entityMeshGroup[c].transformedBoundings = new FENREVIA.D3D.Core.EntityBoundings(entity,
-					meshContent.ZU000000113[c].ZU000000050[0].ZU000000063.ZU000000005,
-					meshContent.ZU000000113[c].ZU000000050[0].ZU000000063.ZU000000006);
+					meshContent.ZU000000113[c]._frames[0].ZU000000063.ZU000000005,
+					meshContent.ZU000000113[c]._frames[0].ZU000000063.ZU000000006);
 
 				entityMeshGroup[c].transformedBoundings.enable = false;
 
@@ -118,36 +118,36 @@ namespace FENREVIA.D3D.Model
 					if (meshContent.ZU000000116 && !meshContent.isBakedAnimation)
 					{
 						// create skinned vertex; copy from VertexBufferContent
-						entityMeshGroup[c].ZU000000148 = meshContent.ZU000000113[c].ZU000000050[0].ZU000000074.Copy();
+						entityMeshGroup[c].ZU000000148 = meshContent.ZU000000113[c]._frames[0].ZU000000074.Copy();
 						if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNT)
 						{
-							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
 								ZGLOBAL._3GD, VertexPNT.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNT.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNT>(entityMeshGroup[c].ZU000000148._verticesPNT);
+							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNT>(entityMeshGroup[c].ZU000000148._verticesPNT);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTT)
 						{
-							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
 								ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTT.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTT>(entityMeshGroup[c].ZU000000148._verticesPNTT);
+							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTT>(entityMeshGroup[c].ZU000000148._verticesPNTT);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTB)
 						{
-							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
 								ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTB.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTB>(entityMeshGroup[c].ZU000000148._verticesPNTTB);
+							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTTB>(entityMeshGroup[c].ZU000000148._verticesPNTTB);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTWI)
 						{
-							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
 								ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTWI.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTWI>(entityMeshGroup[c].ZU000000148._verticesPNTTWI);
+							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTTWI>(entityMeshGroup[c].ZU000000148._verticesPNTTWI);
 						}
 						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTBWI)
 						{
-							entityMeshGroup[c].ZU000000148.ZU000000076 = new VertexBuffer(
+							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
 								ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTBWI.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148.ZU000000076.SetData<VertexPNTTBWI>(entityMeshGroup[c].ZU000000148._verticesPNTTBWI);
+							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTTBWI>(entityMeshGroup[c].ZU000000148._verticesPNTTBWI);
 						}
 					}
 				}

@@ -248,9 +248,9 @@ namespace FENREVIA.Components
         private void ProjectToScreen(ref Vector3 p3DPoint, ref SFPoint pRPoint)
         {
             CameraBase cam = ZGLOBAL._Camera;
-            _projected.X = p3DPoint.X * cam.ZU000000036.viewProjection.M11 + p3DPoint.Y * cam.ZU000000036.viewProjection.M21 + p3DPoint.Z * cam.ZU000000036.viewProjection.M31 + cam.ZU000000036.viewProjection.M41;
-            _projected.Y = p3DPoint.X * cam.ZU000000036.viewProjection.M12 + p3DPoint.Y * cam.ZU000000036.viewProjection.M22 + p3DPoint.Z * cam.ZU000000036.viewProjection.M32 + cam.ZU000000036.viewProjection.M42;
-            _projected.W = p3DPoint.X * cam.ZU000000036.viewProjection.M14 + p3DPoint.Y * cam.ZU000000036.viewProjection.M24 + p3DPoint.Z * cam.ZU000000036.viewProjection.M34 + cam.ZU000000036.viewProjection.M44;
+            _projected.X = p3DPoint.X * cam.matrices.viewProjection.M11 + p3DPoint.Y * cam.matrices.viewProjection.M21 + p3DPoint.Z * cam.matrices.viewProjection.M31 + cam.matrices.viewProjection.M41;
+            _projected.Y = p3DPoint.X * cam.matrices.viewProjection.M12 + p3DPoint.Y * cam.matrices.viewProjection.M22 + p3DPoint.Z * cam.matrices.viewProjection.M32 + cam.matrices.viewProjection.M42;
+            _projected.W = p3DPoint.X * cam.matrices.viewProjection.M14 + p3DPoint.Y * cam.matrices.viewProjection.M24 + p3DPoint.Z * cam.matrices.viewProjection.M34 + cam.matrices.viewProjection.M44;
 
             _projected.X = _projected.X / _projected.W;
             _projected.Y = _projected.Y / _projected.W;

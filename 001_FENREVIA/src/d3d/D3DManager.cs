@@ -421,7 +421,7 @@ namespace FENREVIA.D3D
 					}
 				}
 			}
-			solidPassLists[0].Sort((T1, T2) => T1.material.ZU000000418.ZU000000389._uid.CompareTo(T2.material.ZU000000418.ZU000000389._uid));
+			solidPassLists[0].Sort((T1, T2) => T1.material.ZU000000418.meshGroup._uid.CompareTo(T2.material.ZU000000418.meshGroup._uid));
 
 			if (!ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting)
 			{
@@ -792,8 +792,8 @@ namespace FENREVIA.D3D
 
 			ZU000000508.AmbientLightColor = whiteAmbientColor;
 			
-			ZU000000508.View = ZU000000512.ZU000000036.View; 
-			ZU000000508.Projection = ZU000000512.ZU000000036.Projection;
+			ZU000000508.View = ZU000000512.matrices.View; 
+			ZU000000508.Projection = ZU000000512.matrices.Projection;
 
 			ZU000000508.TextureEnabled = true;
             ZU000000508.VertexColorEnabled = false;
@@ -928,11 +928,11 @@ namespace FENREVIA.D3D
 				}
 
 
-				if (eachMaterial.ZU000000225 == EntityType.Model && eachMaterial.ZU000000418.ZU000000389.ZU000000052)
+				if (eachMaterial.ZU000000225 == EntityType.Model && eachMaterial.ZU000000418.meshGroup.ZU000000052)
 				{
 					DrawPass(matDrawPass, meshVertices);
-					meshVertices = eachMaterial.ZU000000418.ZU000000389.ZU000000051[lastModelMeshVerticiesAnimIndex].ZU000000074;
-					ZGLOBAL._3GD.SetVertexBuffer(meshVertices.ZU000000076);
+					meshVertices = eachMaterial.ZU000000418.meshGroup.ZU000000051[lastModelMeshVerticiesAnimIndex].ZU000000074;
+					ZGLOBAL._3GD.SetVertexBuffer(meshVertices._vertexBuffer);
 
 					lastModelMeshVerticiesId = 0;
 					ZU000000507.BlendState = ZU000000498;
@@ -1519,9 +1519,9 @@ namespace FENREVIA.D3D
 			}
 			else
 			{
-				if (eachMaterial.textureContent0 != null && eachMaterial.textureContent0.ZU000000162[System.Math.Min(eachMaterial.ZU000000241.ZU000000403, eachMaterial.textureContent0.ZU000000162.Length - 1)] != null)
+				if (eachMaterial.textureContent0 != null && eachMaterial.textureContent0.textureTypeCon[System.Math.Min(eachMaterial.ZU000000241.ZU000000403, eachMaterial.textureContent0.textureTypeCon.Length - 1)] != null)
 				{
-					ZU000000507.Textures[0] = matCustomEffectBaseTexture2D = (Texture2D)eachMaterial.textureContent0.ZU000000162[System.Math.Min(eachMaterial.ZU000000241.ZU000000403, eachMaterial.textureContent0.ZU000000162.Length - 1)];
+					ZU000000507.Textures[0] = matCustomEffectBaseTexture2D = (Texture2D)eachMaterial.textureContent0.textureTypeCon[System.Math.Min(eachMaterial.ZU000000241.ZU000000403, eachMaterial.textureContent0.textureTypeCon.Length - 1)];
 				}
 				else
 				{
@@ -1609,7 +1609,7 @@ namespace FENREVIA.D3D
 			ZU000000508.World = pMeshGroup.model.ZU000000012;
 
 			int animIndex = !pMeshGroup.model.ZU000000116 ? 0 : pMeshGroup.model.Animation.ZU000000403;
-			if (pLastMeshId == pMeshGroup.ZU000000389._uid && pLastLodIndex == pMeshGroup.ZU000000389.ZU000000047 && pLastAnimIndex == animIndex)
+			if (pLastMeshId == pMeshGroup.meshGroup._uid && pLastLodIndex == pMeshGroup.meshGroup.ZU000000047 && pLastAnimIndex == animIndex)
             {
                 if (pMeshGroup.model.ZU000000116)
                 {
@@ -1622,20 +1622,20 @@ namespace FENREVIA.D3D
             }
 			else
 			{
-				pLastMeshId = pMeshGroup.ZU000000389._uid;
-				pLastLodIndex = pMeshGroup.ZU000000389.ZU000000047;
+				pLastMeshId = pMeshGroup.meshGroup._uid;
+				pLastLodIndex = pMeshGroup.meshGroup.ZU000000047;
 				pLastAnimIndex = animIndex;
 			}
 
             if (pMeshGroup.model.ZU000000414.ZU000000116 && !pMeshGroup.model.ZU000000414.isBakedAnimation)
             {
                 pMeshVertices = pMeshGroup.ZU000000148;
-                ZU000000507.SetVertexBuffer(pMeshVertices.ZU000000076);
+                ZU000000507.SetVertexBuffer(pMeshVertices._vertexBuffer);
             }
             else
             {
-                pMeshVertices = pMeshGroup.ZU000000389.ZU000000050[animIndex].ZU000000074;
-                ZU000000507.SetVertexBuffer(pMeshVertices.ZU000000076);
+                pMeshVertices = pMeshGroup.meshGroup._frames[animIndex].ZU000000074;
+                ZU000000507.SetVertexBuffer(pMeshVertices._vertexBuffer);
             }
 			ZU000000511 = false;
 		}
@@ -1664,7 +1664,7 @@ namespace FENREVIA.D3D
 			{
 				if (pDrawPass.particle != null)
 				{
-					ZU000000508.World = pDrawPass.particle.ZU000000445;
+					ZU000000508.World = pDrawPass.particle.worldMatrix;
 					ZU000000508.DiffuseColor = pDrawPass.particle.ZU000000177.ToVector3();
 					if (!ZU000000511)
 					{
@@ -1755,26 +1755,26 @@ namespace FENREVIA.D3D
 					pLastTextureIndex = 0;
 					pLastAnimFrame = 0;
 				}
-				else if (textureContent.ZU000000060) //animated texture
+				else if (textureContent._isAnimated) //animated texture
 				{
 					if (textureAnimation.ZU000000403 < textureContent._imageCount)
 					{
-						ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[textureAnimation.ZU000000403];
+						ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.textureTypeCon[textureAnimation.ZU000000403];
 					}
 					else
 					{
-						ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[textureContent.ZU000000162.Length - 1];
-						pLastAnimFrame = textureContent.ZU000000162.Length - 1;
+						ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.textureTypeCon[textureContent.textureTypeCon.Length - 1];
+						pLastAnimFrame = textureContent.textureTypeCon.Length - 1;
 					}
 				}
-				else if (lastTextureIndex > 0 && lastTextureIndex < textureContent.ZU000000162.Length)
+				else if (lastTextureIndex > 0 && lastTextureIndex < textureContent.textureTypeCon.Length)
 				{
-					ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[lastTextureIndex];
+					ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.textureTypeCon[lastTextureIndex];
 					pLastTextureIndex = lastTextureIndex;
 				}
 				else
 				{
-					ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.ZU000000162[0];
+					ZU000000507.Textures[0] = ZU000000508.Texture = (Texture2D)textureContent.textureTypeCon[0];
 					pLastTextureIndex = 0;
 				}
 			}

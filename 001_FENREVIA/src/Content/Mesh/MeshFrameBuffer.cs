@@ -47,20 +47,20 @@ namespace FENREVIA.Content.Mesh
             switch (ZU000000073)
             {
                 case VertexType.PNT:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNT.VertexDeclaration, v._verticesPNT.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNT>(v._verticesPNT); break;
+                    v._vertexBuffer = new VertexBuffer(ZGLOBAL._3GD, VertexPNT.VertexDeclaration, v._verticesPNT.Length, BufferUsage.WriteOnly);
+                    v._vertexBuffer.SetData<VertexPNT>(v._verticesPNT); break;
                 case VertexType.PNTT:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, v._verticesPNTT.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTT>(v._verticesPNTT); break;
+                    v._vertexBuffer = new VertexBuffer(ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, v._verticesPNTT.Length, BufferUsage.WriteOnly);
+                    v._vertexBuffer.SetData<VertexPNTT>(v._verticesPNTT); break;
                 case VertexType.PNTTB:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, v._verticesPNTTB.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTTB>(v._verticesPNTTB); break;
+                    v._vertexBuffer = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, v._verticesPNTTB.Length, BufferUsage.WriteOnly);
+                    v._vertexBuffer.SetData<VertexPNTTB>(v._verticesPNTTB); break;
                 case VertexType.PNTTWI:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, v._verticesPNTTWI.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTTWI>(v._verticesPNTTWI); break;
+                    v._vertexBuffer = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, v._verticesPNTTWI.Length, BufferUsage.WriteOnly);
+                    v._vertexBuffer.SetData<VertexPNTTWI>(v._verticesPNTTWI); break;
                 case VertexType.PNTTBWI:
-                    v.ZU000000076 = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, v._verticesPNTTBWI.Length, BufferUsage.WriteOnly);
-                    v.ZU000000076.SetData<VertexPNTTBWI>(v._verticesPNTTBWI); break;
+                    v._vertexBuffer = new VertexBuffer(ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, v._verticesPNTTBWI.Length, BufferUsage.WriteOnly);
+                    v._vertexBuffer.SetData<VertexPNTTBWI>(v._verticesPNTTBWI); break;
             }
         }
 

@@ -80,7 +80,6 @@ namespace FENREVIA.Content.Mesh
         internal string ZU000000046 = "";                                             // texture file name
         internal int ZU000000047 = 0;                                                 // group index
         internal int ZU000000048 { get { return _framesCount; } set { _framesCount = value; } }
-        internal MeshFrameBuffer[] ZU000000050 { get { return _frames; } set { _frames = value; } }
         internal MeshFrameBuffer[] ZU000000051 = null;                                // second uv frames
         internal bool ZU000000052 = false;                                            // uses second uv
         internal MeshMaterial[] ZU000000056 { get { return _materials; } set { _materials = value; _materialsCount = value.Length; } }

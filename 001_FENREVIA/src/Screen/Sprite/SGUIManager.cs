@@ -303,7 +303,7 @@ namespace FENREVIA.D2D.Screen.Sprite
                 //-----
                 if (_Draw_SprE.visible)
                 {
-                    if ((_Draw_SprE.SetTextureContentIndex > 0) && (_Draw_SprE.SetTextureContentIndex < _Draw_SprE.ZU000000172.ZU000000162.Length))
+                    if ((_Draw_SprE.SetTextureContentIndex > 0) && (_Draw_SprE.SetTextureContentIndex < _Draw_SprE.ZU000000172.textureTypeCon.Length))
                         _Draw_TextIdx = _Draw_SprE.SetTextureContentIndex;
                     else
                         _Draw_TextIdx = 0;

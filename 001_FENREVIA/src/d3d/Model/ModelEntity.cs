@@ -66,7 +66,7 @@ namespace FENREVIA.D3D.Model
     
             meshContent = null;
 
-            if (ZU000000227.ZU000000229)
+            if (ZU000000227.isChild)
                 ZU000000227.RemoveMeFromParent();
 
             if (ZU000000227.isParent)
@@ -315,27 +315,27 @@ namespace FENREVIA.D3D.Model
             //Update bound Every frame if in animation.. bound may differ when frame to frame
             if (boundsDirty )
             {
-                ZU000000023.X = meshContent.ZU000000114[frame].ZU000000005.X;
-                ZU000000023.Y = meshContent.ZU000000114[frame].ZU000000005.Y;
-                ZU000000023.Z = meshContent.ZU000000114[frame].ZU000000005.Z;
+                ZU000000023.X = meshContent.baseMinMax[frame].ZU000000005.X;
+                ZU000000023.Y = meshContent.baseMinMax[frame].ZU000000005.Y;
+                ZU000000023.Z = meshContent.baseMinMax[frame].ZU000000005.Z;
 
-                ZU000000024.X = meshContent.ZU000000114[frame].ZU000000006.X;
-                ZU000000024.Y = meshContent.ZU000000114[frame].ZU000000006.Y;
-                ZU000000024.Z = meshContent.ZU000000114[frame].ZU000000006.Z;
+                ZU000000024.X = meshContent.baseMinMax[frame].ZU000000006.X;
+                ZU000000024.Y = meshContent.baseMinMax[frame].ZU000000006.Y;
+                ZU000000024.Z = meshContent.baseMinMax[frame].ZU000000006.Z;
             }
 
             //Update WorldTransform only if any of the transforms changed
             if ( ( ZU000000230 || ZU000000232 || ZU000000231 ) )
             {
-                if (ZU000000227.ZU000000229)
+                if (ZU000000227.isChild)
                 {
-                    if (ZU000000227.ZU000000240.ZU000000227.ZU000000229)
+                    if (ZU000000227.parent.ZU000000227.isChild)
                     {
                         #region If parent has parent
                         Vector3 posOffset = ZU000000227.positionOffset;
                         Vector3 rotOffset = new Vector3(MathHelper.ToRadians(ZU000000227.rotationOffset.X), MathHelper.ToRadians(ZU000000227.rotationOffset.Y), MathHelper.ToRadians(ZU000000227.rotationOffset.Z));
                         
-                        Base3DEntity pParent = ZU000000227.ZU000000240;
+                        Base3DEntity pParent = ZU000000227.parent;
                         while (true)
                         {
                             if (pParent.ZU000000227.positionOffset.X != 0)
@@ -356,9 +356,9 @@ namespace FENREVIA.D3D.Model
                             if (pParent.ZU000000227.rotationOffset.Z != 0)
                                 rotOffset.Z += MathHelper.ToRadians(pParent.ZU000000227.rotationOffset.Z);
 
-                            if (pParent.ZU000000227.ZU000000229)
+                            if (pParent.ZU000000227.isChild)
                             {
-                                pParent = pParent.ZU000000227.ZU000000240;
+                                pParent = pParent.ZU000000227.parent;
                             }
                             else
                             {
@@ -380,9 +380,9 @@ namespace FENREVIA.D3D.Model
                         Matrix.CreateTranslation(ref ZU000000227.positionOffset, out MatVars._MatPosOffSetToParent);
                         Matrix.CreateFromYawPitchRoll(MathHelper.ToRadians(ZU000000227.rotationOffset.Y), MathHelper.ToRadians(ZU000000227.rotationOffset.X), MathHelper.ToRadians(ZU000000227.rotationOffset.Z), out MatVars._MatRotOffSetToParent);
                         Matrix.Multiply(ref MatVars._MatPosOffSetToParent, ref MatVars._MatRotOffSetToParent, out MatVars._MatPosRotOffSetWorld);
-                        Matrix.Multiply(ref MatVars._MatPosRotOffSetWorld, ref ZU000000227.ZU000000240.ZU000000235, out MatVars._MatToWorld);
+                        Matrix.Multiply(ref MatVars._MatPosRotOffSetWorld, ref ZU000000227.parent.ZU000000235, out MatVars._MatToWorld);
                         Matrix.Multiply(ref ZU000000234, ref MatVars._MatToWorld, out MatVars._MatToMul0);
-                        Matrix.Multiply(ref MatVars._MatToMul0, ref ZU000000227.ZU000000240.ZU000000233, out MatVars._MatToMul1);
+                        Matrix.Multiply(ref MatVars._MatToMul0, ref ZU000000227.parent.ZU000000233, out MatVars._MatToMul1);
                         #endregion
                     }
 
@@ -412,7 +412,7 @@ namespace FENREVIA.D3D.Model
             {
                 if (meshGroups[i].transformedBoundings.enable)
                 {
-                    meshGroups[i].transformedBoundings.TransformBounds(ref ZU000000012, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000005, ref meshGroups[i].ZU000000389.ZU000000050[frame].ZU000000063.ZU000000006);
+                    meshGroups[i].transformedBoundings.TransformBounds(ref ZU000000012, ref meshGroups[i].meshGroup._frames[frame].ZU000000063.ZU000000005, ref meshGroups[i].meshGroup._frames[frame].ZU000000063.ZU000000006);
                 }
             }
 
@@ -492,23 +492,23 @@ namespace FENREVIA.D3D.Model
                         {
                             if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNT)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNT>(meshGroups[i].ZU000000148._verticesPNT);
+                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNT>(meshGroups[i].ZU000000148._verticesPNT);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTT)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTT>(meshGroups[i].ZU000000148._verticesPNTT);
+                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTT>(meshGroups[i].ZU000000148._verticesPNTT);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTB)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTB>(meshGroups[i].ZU000000148._verticesPNTTB);
+                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTTB>(meshGroups[i].ZU000000148._verticesPNTTB);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTWI)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTWI>(meshGroups[i].ZU000000148._verticesPNTTWI);
+                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTTWI>(meshGroups[i].ZU000000148._verticesPNTTWI);
                             }
                             else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTBWI)
                             {
-                                meshGroups[i].ZU000000148.ZU000000076.SetData<VertexPNTTBWI>(meshGroups[i].ZU000000148._verticesPNTTBWI);
+                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTTBWI>(meshGroups[i].ZU000000148._verticesPNTTBWI);
                             }
                         }
                     }
@@ -527,7 +527,7 @@ namespace FENREVIA.D3D.Model
                     {
                         if (group.ZU000000393[k].textureContent0 != null)
                         {
-                            if (group.ZU000000393[k].textureContent0.ZU000000060)
+                            if (group.ZU000000393[k].textureContent0._isAnimated)
                             {
                                 if (group.ZU000000393[k].ZU000000241.ZU000000242)
                                 {
@@ -540,7 +540,7 @@ namespace FENREVIA.D3D.Model
 
                         if (group.ZU000000393[k].textureContent1 != null)
                         {
-                            if (group.ZU000000393[k].textureContent1.ZU000000060)
+                            if (group.ZU000000393[k].textureContent1._isAnimated)
                             {
                                 if (group.ZU000000393[k].ZU000000243.ZU000000242)
                                 {
@@ -570,8 +570,8 @@ namespace FENREVIA.D3D.Model
                         {
                             if (item.renderState == RenderState.TRANSPARENT_ADDITIVE || item.renderState == RenderState.TRANSPARENT_ALPHA_BLEND)
                             {
-                                Vector3.Transform(ref group.ZU000000389.ZU000000050[index].ZU000000063.ZU000000005, ref ZU000000012, out _PRED_MinWorldPos);
-                                Vector3.Transform(ref group.ZU000000389.ZU000000050[index].ZU000000063.ZU000000006, ref ZU000000012, out _PRED_MaxWorldPos);
+                                Vector3.Transform(ref group.meshGroup._frames[index].ZU000000063.ZU000000005, ref ZU000000012, out _PRED_MinWorldPos);
+                                Vector3.Transform(ref group.meshGroup._frames[index].ZU000000063.ZU000000006, ref ZU000000012, out _PRED_MaxWorldPos);
 
                                 _PRED_MinDist2Cam = -(Line3D.CreateDistance(ref ZGLOBAL._D3DManager.ZU000000244, ref _PRED_MinWorldPos));
                                 _PRED_MaxDist2Cam = -(Line3D.CreateDistance(ref ZGLOBAL._D3DManager.ZU000000244, ref _PRED_MaxWorldPos));

@@ -33,8 +33,6 @@ namespace FENREVIA.D3D.Particles
         internal float ZU000000442 = 0;                     // size
         internal Matrix ZU000000443 = Matrix.Identity;      // translation at emission
         internal Matrix ZU000000444 = Matrix.Identity;      // rotation at emission
-        internal ref Matrix ZU000000445 => ref worldMatrix;
-        internal ref Vector3 ZU000000446 => ref position;
         internal ref Color ZU000000177 => ref color;
         internal Vector3 ZU000000368 = Vector3.Zero;        // direction
 

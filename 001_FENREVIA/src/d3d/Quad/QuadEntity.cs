@@ -46,7 +46,7 @@ namespace FENREVIA.D3D.Quad
             if ( ZU000000106 )
                 return;
 
-            if ( ZU000000227.ZU000000229 ) ZU000000227.RemoveMeFromParent ();
+            if ( ZU000000227.isChild ) ZU000000227.RemoveMeFromParent ();
             if ( ZU000000227.isParent ) ZU000000227.ClearChildren();
             ZU000000227 = null;
 
@@ -117,7 +117,7 @@ namespace FENREVIA.D3D.Quad
         }
         internal void UpdateMatrix()
         {
-            if (ZU000000230 && !this.ZU000000227.ZU000000229)
+            if (ZU000000230 && !this.ZU000000227.isChild)
             {
                 Matrix.CreateTranslation (ref ZU000000035, out ZU000000233);
             }
@@ -138,9 +138,9 @@ namespace FENREVIA.D3D.Quad
             if ( ZU000000230 || ZU000000231 || ZU000000232 )
             {
                 // let's calculate worldmatrix here to save calculation per frame
-                if (ZU000000227.ZU000000229 )
+                if (ZU000000227.isChild )
                 {
-                    if ( ZU000000227.ZU000000240.ZU000000227.ZU000000229 )
+                    if ( ZU000000227.parent.ZU000000227.isChild )
                     {
                         // 3 level tree structure
                         Vector3 posOffSet = ZU000000227.positionOffset;
@@ -148,7 +148,7 @@ namespace FENREVIA.D3D.Quad
                             MathHelper.ToRadians(ZU000000227.rotationOffset.Y),
                                     MathHelper.ToRadians(ZU000000227.rotationOffset.Z));
 
-                        Entity.Base3DEntity ent = this.ZU000000227.ZU000000240;
+                        Entity.Base3DEntity ent = this.ZU000000227.parent;
                         while (true)
                         {
                             if (ent.ZU000000227.positionOffset.X != 0)
@@ -165,9 +165,9 @@ namespace FENREVIA.D3D.Quad
                             if (ent.ZU000000227.rotationOffset.Z != 0)
                                 rotOffSet.Z += MathHelper.ToRadians(ent.ZU000000227.rotationOffset.Z);
 
-                            if (ent.ZU000000227.ZU000000229)
+                            if (ent.ZU000000227.isChild)
                             {
-                                ent = ent.ZU000000227.ZU000000240;
+                                ent = ent.ZU000000227.parent;
                             }
                             else
                             {
@@ -210,13 +210,13 @@ namespace FENREVIA.D3D.Quad
                             out MatVars._MatPosRotOffSetWorld);
 
                         Matrix.Multiply(ref MatVars._MatPosRotOffSetWorld,
-                                        ref ZU000000227.ZU000000240.ZU000000235,
+                                        ref ZU000000227.parent.ZU000000235,
                             out MatVars._MatToWorld);
 
                         Matrix.Multiply(ref ZU000000234, ref MatVars._MatToWorld,
                             out MatVars._MatToMul0);
 
-                        Matrix.Multiply(ref MatVars._MatToMul0, ref ZU000000227.ZU000000240.ZU000000233,
+                        Matrix.Multiply(ref MatVars._MatToMul0, ref ZU000000227.parent.ZU000000233,
                             out MatVars._MatToMul1);
 
                     }
@@ -286,7 +286,7 @@ namespace FENREVIA.D3D.Quad
         internal void PreRender ( float pElapseTimeMs )
         {
             if ( material.textureContent0 != null &&
-                material.textureContent0.ZU000000060 &&
+                material.textureContent0._isAnimated &&
                 material.ZU000000241.ZU000000242 )
             {
                 ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, material.ZU000000241);
@@ -294,7 +294,7 @@ namespace FENREVIA.D3D.Quad
             }
 
             if ( material.textureContent1 != null &&
-                material.textureContent1.ZU000000060 &&
+                material.textureContent1._isAnimated &&
                 material.ZU000000243.ZU000000242 )
             {
                 ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, material.ZU000000243);

@@ -169,7 +169,6 @@ namespace FENREVIA.D3D.Camera
         internal ref Vector3 ZU000000035 { get { return ref this.cameraPosition; } }
         internal ref Vector3 _Position { get { return ref this.cameraPosition; } }
         internal ref Vector3 _Up { get { return ref this.upVector; } }
-        internal CameraMatrix ZU000000036 { get { return this.matrices; } }
         internal CameraMatrix _Target { get { return this.matrices; } }
         internal CameraMatrix _Matrices { get { return this.matrices; } }
         internal Viewport _ViewPort { get { return this.viewport; } }

@@ -86,7 +86,7 @@ namespace FENREVIA.D3D.Particles
         {
             if (this.ZU000000106) return;
 
-            if (this.ZU000000227.ZU000000229) this.ZU000000227.RemoveMeFromParent();
+            if (this.ZU000000227.isChild) this.ZU000000227.RemoveMeFromParent();
             if (this.ZU000000227.isParent) this.ZU000000227.ClearChildren();
 
             this.ZU000000227 = null;
@@ -177,7 +177,7 @@ namespace FENREVIA.D3D.Particles
 
         internal void Update()
         {
-            if (ZU000000230 && !ZU000000227.ZU000000229)
+            if (ZU000000230 && !ZU000000227.isChild)
             {
                 Matrix.CreateTranslation(ref ZU000000035, out ZU000000233);
             }
@@ -204,7 +204,7 @@ namespace FENREVIA.D3D.Particles
 
             if (ZU000000230 || ZU000000232 || ZU000000231)
             {
-                if (ZU000000227.ZU000000229) CalculateMountedWorld();
+                if (ZU000000227.isChild) CalculateMountedWorld();
                 else
                 {
                     Math.MatMul3(
@@ -255,7 +255,7 @@ namespace FENREVIA.D3D.Particles
         private void CalculateMountedWorld()
         {
             //compile your matrices in the correct order here––––
-            if(ZU000000227.ZU000000240.ZU000000227.ZU000000229)
+            if(ZU000000227.parent.ZU000000227.isChild)
             {
                  //Normal Vector3 because we're using it to do matrix stuff
                 Vector3 posOffset0 = this.ZU000000227.positionOffset;
@@ -267,7 +267,7 @@ namespace FENREVIA.D3D.Particles
                     MathHelper.ToRadians(this.ZU000000227.rotationOffset.Z)
                 );
 
-                Base3DEntity part = this.ZU000000227.ZU000000240;
+                Base3DEntity part = this.ZU000000227.parent;
                 do
                 {
                     if (part.ZU000000227.positionOffset.X != 0) posOffset0.X += part.ZU000000227.positionOffset.X;
@@ -278,7 +278,7 @@ namespace FENREVIA.D3D.Particles
                     if (part.ZU000000227.rotationOffset.Y != 0) angles.Y += MathHelper.ToRadians(part.ZU000000227.rotationOffset.Y);
                     if (part.ZU000000227.rotationOffset.Z != 0) angles.Z += MathHelper.ToRadians(part.ZU000000227.rotationOffset.Z);
 
-                    if (part.ZU000000227.ZU000000229) part = part.ZU000000227.ZU000000240;
+                    if (part.ZU000000227.isChild) part = part.ZU000000227.parent;
                     else break;
                 }
                 while (true);
@@ -304,7 +304,7 @@ namespace FENREVIA.D3D.Particles
                     ref quadPos,
                     ref ZGLOBAL._Camera.ZU000000035,
                     ref ZGLOBAL._Camera.upVector,
-                    ZGLOBAL._Camera.ZU000000036.World.Forward,//Faster than using Vector3.Normalized(CameraPos - QuadPos) I know it's the direction obviously, I just want to be safe that I can expect the correct vector1
+                    ZGLOBAL._Camera.matrices.World.Forward,//Faster than using Vector3.Normalized(CameraPos - QuadPos) I know it's the direction obviously, I just want to be safe that I can expect the correct vector1
                     out MatVars._MatToFace
                 );
 
@@ -330,7 +330,7 @@ namespace FENREVIA.D3D.Particles
 
                 Matrix.Multiply(
                     ref MatVars._MatPosRotOffSetWorld,
-                    ref this.ZU000000227.ZU000000240.ZU000000235,
+                    ref this.ZU000000227.parent.ZU000000235,
                     out MatVars._MatToWorld
                 );
 
@@ -339,7 +339,7 @@ namespace FENREVIA.D3D.Particles
                     ref quadPos,
                     ref ZGLOBAL._Camera.ZU000000035,
                     ref ZGLOBAL._Camera.upVector,
-                    ZGLOBAL._Camera.ZU000000036.World.Forward,//Faster than using Vector3.Normalized(CameraPos - QuadPos) I know it's the direction obviously, I just want to be safe that I can expect the correct vector1
+                    ZGLOBAL._Camera.matrices.World.Forward,//Faster than using Vector3.Normalized(CameraPos - QuadPos) I know it's the direction obviously, I just want to be safe that I can expect the correct vector1
                     out MatVars._MatToFace
                 );
 
@@ -347,7 +347,7 @@ namespace FENREVIA.D3D.Particles
 
                 Matrix.Multiply(
                     ref MatVars._MatToMul0,
-                    ref this.ZU000000227.ZU000000240.ZU000000233,
+                    ref this.ZU000000227.parent.ZU000000233,
                     out MatVars._MatToMul1
                 );
             }
@@ -371,14 +371,14 @@ namespace FENREVIA.D3D.Particles
         {
             this.UpdateParticles(pElapseTimeMs);
 
-            if (ZU000000224.textureContent0 != null && ZU000000224.textureContent0.ZU000000060 &&
+            if (ZU000000224.textureContent0 != null && ZU000000224.textureContent0._isAnimated &&
                 ZU000000224.ZU000000241.ZU000000242)
             {
                 ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, this.ZU000000224.ZU000000241);
                 if (this.ZU000000106) return;
             }
 
-            if (ZU000000224.textureContent1 != null && ZU000000224.textureContent1.ZU000000060 &&
+            if (ZU000000224.textureContent1 != null && ZU000000224.textureContent1._isAnimated &&
                 ZU000000224.ZU000000243.ZU000000242)
             {
                 ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, this.ZU000000224.ZU000000243);
@@ -440,22 +440,22 @@ namespace FENREVIA.D3D.Particles
 
                     //half for each direction
                     float halfSize = particle.ZU000000442 / 2;
-                    particle.ZU000000446.X = 0f;
-                    particle.ZU000000446.Y = 0f;
-                    particle.ZU000000446.Z = 0f;
+                    particle.position.X = 0f;
+                    particle.position.Y = 0f;
+                    particle.position.Z = 0f;
 
-                    if (!this.ZU000000450.fixedPosition) particle.ZU000000446.Y = halfSize + (this.emittedCount * halfSize);
+                    if (!this.ZU000000450.fixedPosition) particle.position.Y = halfSize + (this.emittedCount * halfSize);
 
 
                     if (this.ZU000000450.spreadRadius > 0)
                     {
                         if (Math.IsEvenNumber(i))
-                            particle.ZU000000446.X = Random.RANDOM_F(this.ZU000000450.spreadRadius / 100, this.ZU000000450.spreadRadius, i * 4);
+                            particle.position.X = Random.RANDOM_F(this.ZU000000450.spreadRadius / 100, this.ZU000000450.spreadRadius, i * 4);
                         else
-                            particle.ZU000000446.X = -Random.RANDOM_F(this.ZU000000450.spreadRadius / 100, this.ZU000000450.spreadRadius, i * 8);
+                            particle.position.X = -Random.RANDOM_F(this.ZU000000450.spreadRadius / 100, this.ZU000000450.spreadRadius, i * 8);
                     }
 
-                    if (ZU000000227.ZU000000229)//mounted entity section
+                    if (ZU000000227.isChild)//mounted entity section
                     {
                         Math.MatMul3(
                             out MatVars._MatToWorld,
@@ -483,7 +483,7 @@ namespace FENREVIA.D3D.Particles
                         Math.MatMul3(
                             out MatVars._MatToWorld,
                             ref MatVars._MatPosRotOffSetWorld,
-                            ref ZU000000227.ZU000000240.ZU000000235,
+                            ref ZU000000227.parent.ZU000000235,
                             ref ZU000000233
                         );
 
@@ -499,7 +499,7 @@ namespace FENREVIA.D3D.Particles
                         particle.ZU000000444 = ZU000000235;
                     }
 
-                    if (!ZU000000227.ZU000000229) this.CalculateParticleMatrix(particle);
+                    if (!ZU000000227.isChild) this.CalculateParticleMatrix(particle);
                     else this.CalculateMountedParticleMatrix(particle);
 
                     particle.deltaTime = this.ZU000000452;
@@ -536,9 +536,9 @@ namespace FENREVIA.D3D.Particles
                         if (!this.ZU000000450.fixedPosition)
                         {
                             particle.positionDT = this.ZU000000450.direction * t * particle.speed;
-                            particle.ZU000000446 += particle.positionDT;
+                            particle.position += particle.positionDT;
 
-                            particle.ZU000000446.Y = Math.Lerp(0f, this.ZU000000450.length, t);
+                            particle.position.Y = Math.Lerp(0f, this.ZU000000450.length, t);
                         }
                         #endregion
 
@@ -617,7 +617,7 @@ namespace FENREVIA.D3D.Particles
                         #endregion
 
                         //  #####  CALCULATE MATRIX  #####
-                        if (!ZU000000227.ZU000000229) this.CalculateParticleMatrix(particle);
+                        if (!ZU000000227.isChild) this.CalculateParticleMatrix(particle);
                         else this.CalculateMountedParticleMatrix(particle);
 
                         particle.deltaTime = this.ZU000000452;
@@ -634,11 +634,11 @@ namespace FENREVIA.D3D.Particles
             {
                 if (this.ZU000000450.aligned)
                 {
-                    Matrix.CreateTranslation(ref pParticle.ZU000000446, out MatVars._MatToFace);
+                    Matrix.CreateTranslation(ref pParticle.position, out MatVars._MatToFace);
                     Matrix.Multiply(ref MatVars._MatToFace, ref ZU000000234, out MatVars._MatToWorld);
                     Matrix.Multiply(ref MatVars._MatToWorld, ref ZU000000235, out MatVars._MatToMul0);
 
-                    MatVars._FaceForward = pParticle.ZU000000446 - ZGLOBAL._Camera.Position();
+                    MatVars._FaceForward = pParticle.position - ZGLOBAL._Camera.Position();
                     MatVars._FaceForward.Normalize();
 
                     MatVars._QuadTrans.X = MatVars._MatToMul0.Translation.X;
@@ -653,15 +653,15 @@ namespace FENREVIA.D3D.Particles
                         out MatVars._MatToFace
                     );
 
-                    Matrix.Multiply(ref MatVars._MatToFace, ref ZU000000233, out pParticle.ZU000000445);
+                    Matrix.Multiply(ref MatVars._MatToFace, ref ZU000000233, out pParticle.worldMatrix);
                 }
                 else
                 {
-                    Matrix.CreateTranslation(ref pParticle.ZU000000446, out MatVars._MatToFace);
+                    Matrix.CreateTranslation(ref pParticle.position, out MatVars._MatToFace);
                     Matrix.Multiply(ref MatVars._MatToFace, ref ZU000000234, out MatVars._MatToWorld);
                     Matrix.Multiply(ref MatVars._MatToWorld, ref pParticle.ZU000000444, out MatVars._MatToMul0);
 
-                    MatVars._FaceForward = pParticle.ZU000000446 - ZGLOBAL._Camera.Position();
+                    MatVars._FaceForward = pParticle.position - ZGLOBAL._Camera.Position();
                     MatVars._FaceForward.Normalize();
 
                     MatVars._QuadTrans.X = MatVars._MatToMul0.Translation.X;
@@ -676,15 +676,15 @@ namespace FENREVIA.D3D.Particles
                         out MatVars._MatToFace
                     );
 
-                    Matrix.Multiply(ref MatVars._MatToFace, ref pParticle.ZU000000443, out pParticle.ZU000000445);
+                    Matrix.Multiply(ref MatVars._MatToFace, ref pParticle.ZU000000443, out pParticle.worldMatrix);
                 }
             }
             else
             {
                 if (this.ZU000000450.aligned)
-                    Math.MatMul3(out pParticle.ZU000000445, ref ZU000000234, ref ZU000000235, ref ZU000000233);
+                    Math.MatMul3(out pParticle.worldMatrix, ref ZU000000234, ref ZU000000235, ref ZU000000233);
                 else
-                    Math.MatMul3(out pParticle.ZU000000445, ref ZU000000234, ref pParticle.ZU000000444, ref pParticle.ZU000000443);
+                    Math.MatMul3(out pParticle.worldMatrix, ref ZU000000234, ref pParticle.ZU000000444, ref pParticle.ZU000000443);
             }
         }
 
@@ -694,7 +694,7 @@ namespace FENREVIA.D3D.Particles
             {
                 if (this.ZU000000450.aligned)
                 {
-                    Matrix.CreateTranslation(ref pParticle.ZU000000446, out MatVars._MatToFace);
+                    Matrix.CreateTranslation(ref pParticle.position, out MatVars._MatToFace);
 
                     Math.MatMul3(
                         out MatVars._MatToWorld,
@@ -709,18 +709,18 @@ namespace FENREVIA.D3D.Particles
                         MathHelper.ToRadians(ZU000000227.rotationOffset.Z),
                         out MatVars._MatRotOffSetToParent
                     );
-                    Matrix rotMat = MatVars._MatRotOffSetToParent * ZU000000227.ZU000000240.ZU000000235;
+                    Matrix rotMat = MatVars._MatRotOffSetToParent * ZU000000227.parent.ZU000000235;
 
                     Matrix.Multiply(ref MatVars._MatToWorld, ref rotMat, out MatVars._MatToMul0);
                     Matrix.Multiply(
                         ref MatVars._MatToMul0,
                         ref ZU000000233,
-                        out pParticle.ZU000000445
+                        out pParticle.worldMatrix
                     );
 
-                    MatVars._QuadTrans.X = pParticle.ZU000000445.Translation.X;
-                    MatVars._QuadTrans.Y = pParticle.ZU000000445.Translation.Y;
-                    MatVars._QuadTrans.Z = pParticle.ZU000000445.Translation.Z;
+                    MatVars._QuadTrans.X = pParticle.worldMatrix.Translation.X;
+                    MatVars._QuadTrans.Y = pParticle.worldMatrix.Translation.Y;
+                    MatVars._QuadTrans.Z = pParticle.worldMatrix.Translation.Z;
                     MatVars._FaceForward = MatVars._QuadTrans - ZGLOBAL._Camera.Position();
                     MatVars._FaceForward.Normalize();
 
@@ -729,24 +729,24 @@ namespace FENREVIA.D3D.Particles
                         ref ZGLOBAL._Camera.ZU000000035,
                         ref ZGLOBAL._Camera.upVector,
                         MatVars._FaceForward,
-                        out pParticle.ZU000000445
+                        out pParticle.worldMatrix
                     );
                 }
                 else
                 {
-                    Matrix.CreateTranslation(ref pParticle.ZU000000446, out MatVars._MatToFace);
+                    Matrix.CreateTranslation(ref pParticle.position, out MatVars._MatToFace);
                     Matrix.Multiply(ref MatVars._MatToFace, ref ZU000000234, out MatVars._MatToWorld);
                     Matrix.Multiply(ref MatVars._MatToWorld, ref pParticle.ZU000000444, out MatVars._MatToMul0);
 
                     Matrix.Multiply(
                         ref MatVars._MatToMul0,
                         ref pParticle.ZU000000443,
-                        out pParticle.ZU000000445
+                        out pParticle.worldMatrix
                     );
 
-                    MatVars._QuadTrans.X = pParticle.ZU000000445.Translation.X;
-                    MatVars._QuadTrans.Y = pParticle.ZU000000445.Translation.Y;
-                    MatVars._QuadTrans.Z = pParticle.ZU000000445.Translation.Z;
+                    MatVars._QuadTrans.X = pParticle.worldMatrix.Translation.X;
+                    MatVars._QuadTrans.Y = pParticle.worldMatrix.Translation.Y;
+                    MatVars._QuadTrans.Z = pParticle.worldMatrix.Translation.Z;
                     MatVars._FaceForward = MatVars._QuadTrans - ZGLOBAL._Camera.Position();
                     MatVars._FaceForward.Normalize();
 
@@ -755,7 +755,7 @@ namespace FENREVIA.D3D.Particles
                         ref ZGLOBAL._Camera.ZU000000035,
                         ref ZGLOBAL._Camera.upVector,
                         MatVars._FaceForward,
-                        out pParticle.ZU000000445
+                        out pParticle.worldMatrix
                     );
                 }
             }
@@ -787,16 +787,16 @@ namespace FENREVIA.D3D.Particles
                     );
 
                     Math.MatMul3(
-                        out pParticle.ZU000000445,
+                        out pParticle.worldMatrix,
                         ref MatVars._MatPosRotOffSetWorld,
-                        ref ZU000000227.ZU000000240.ZU000000235,
+                        ref ZU000000227.parent.ZU000000235,
                         ref this.ZU000000233
                     );
                 }
                 else
                 {
                     Math.MatMul3(
-                        out pParticle.ZU000000445,
+                        out pParticle.worldMatrix,
                         ref ZU000000234,
                         ref pParticle.ZU000000444,
                         ref pParticle.ZU000000443

@@ -81,9 +81,9 @@ namespace FENREVIA.Content.Mesh
             foreach (MeshGroup group in mc.meshGroups)
             {
                 group._uid = mc.uid;
-                foreach (MeshFrameBuffer frame in group.ZU000000050)
+                foreach (MeshFrameBuffer frame in group._frames)
                 {
-                    if (frame == null || frame.ZU000000074 == null || frame.ZU000000074.ZU000000076 != null) continue;
+                    if (frame == null || frame.ZU000000074 == null || frame.ZU000000074._vertexBuffer != null) continue;
                     frame.DefineIndices();
                     frame.CreateVertexBuffer();
                 }

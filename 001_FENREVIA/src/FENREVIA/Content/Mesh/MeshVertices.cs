@@ -111,7 +111,6 @@ namespace FENREVIA.Content.Mesh
 
        //  the numbered names the loaders and the renderer use
        internal VertexType ZU000000073 { get { return _vertexType; } }
-       internal VertexBuffer ZU000000076 { get { return _vertexBuffer; } set { _vertexBuffer = value; } }
        internal void Destroy() { Release(); }
 
        //  the names the OBJ loader uses

@@ -66,7 +66,7 @@ namespace FENREVIA.Content.Mesh
                     group.ZU000000043 = part.PrimitiveCount;
                     group.ZU000000044 = positions.Length;
                     group.ZU000000048 = 1;
-                    group.ZU000000050 = new MeshFrameBuffer[] { frame };
+                    group._frames = new MeshFrameBuffer[] { frame };
                     Helper.Graphics.CalcMesh_TangentAndBiNormal(new MeshGroup[] { group });
                     frame.CreateVertexBuffer();
 

@@ -151,7 +151,6 @@ namespace FENREVIA.Content.Texture
                 _textures = (_texture2D == null && _texture3D == null && _textureCube == null) ? value as Microsoft.Xna.Framework.Graphics.Texture[] : null;
             }
         }
-        internal Microsoft.Xna.Framework.Graphics.Texture[] ZU000000162 { get { return textureTypeCon; } }
         internal Int32 memberCount { get { return _imageCount; } set { _imageCount = value; } }
         internal UInt32 m_UID { get { return _uid; } set { _uid = value; } }
         internal UInt32 ZU000000020 { get { return _uid; } }
@@ -163,7 +162,6 @@ namespace FENREVIA.Content.Texture
             set { _textureType = value; if (value == TextureType.Texture && _textures == null) { _textures = _texture2D; _texture2D = null; } }
         }
         internal Boolean isAnimatable { get { return _isAnimated; } set { _isAnimated = value; } }
-        internal Boolean ZU000000060 { get { return _isAnimated; } }
         internal Boolean isBytesData = false;
         internal Int32 memberSpriteHeight { get { return _height; } set { _height = value; } }
         internal Int32 memberSpriteWidth { get { return _width; } set { _width = value; } }

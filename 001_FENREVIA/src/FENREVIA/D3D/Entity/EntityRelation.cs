@@ -29,11 +29,9 @@ namespace FENREVIA.D3D.Entity
         // the same members under the numbered, plain and _Pascal names the entity files use
         internal ref Base3DEntity         entity => ref owner;
         internal ref Base3DEntity         _Owner => ref owner;
-        internal ref Base3DEntity         ZU000000240 => ref parent;
         internal ref Base3DEntity         _ParentEntity => ref parent;
         internal ref bool                 hasChildren => ref isParent;
         internal ref bool                 _HasChildren => ref isParent;
-        internal ref bool                 ZU000000229 => ref isChild;
         internal ref bool                 hasParent => ref isChild;
         internal ref bool                 _HasParent => ref isChild;
         internal ref List<Base3DEntity>   childrenList => ref children;

@@ -380,23 +380,23 @@ namespace FENREVIA.SkyBox
             _bottomBuffer = new VertexBuffer(ZGLOBAL._3GD, VertexPNT.VertexDeclaration, _bottomVertices.Length, BufferUsage.WriteOnly);
             _bottomBuffer.SetData(_bottomVertices);
 
-            if (textureContent == null || textureContent.ZU000000162.Length < 1 || textureContent.ZU000000162[0] == null) _frontTexture = ZGLOBAL._DefaultTextureGray;
-            else _frontTexture = (Texture2D)textureContent.ZU000000162[0];
+            if (textureContent == null || textureContent.textureTypeCon.Length < 1 || textureContent.textureTypeCon[0] == null) _frontTexture = ZGLOBAL._DefaultTextureGray;
+            else _frontTexture = (Texture2D)textureContent.textureTypeCon[0];
 
-            if (textureContent == null || textureContent.ZU000000162.Length < 2 || textureContent.ZU000000162[1] == null) _backTexture = ZGLOBAL._DefaultTextureYellow;
-            else _backTexture = (Texture2D)textureContent.ZU000000162[1];
+            if (textureContent == null || textureContent.textureTypeCon.Length < 2 || textureContent.textureTypeCon[1] == null) _backTexture = ZGLOBAL._DefaultTextureYellow;
+            else _backTexture = (Texture2D)textureContent.textureTypeCon[1];
 
-            if (textureContent == null || textureContent.ZU000000162.Length < 3 || textureContent.ZU000000162[2] == null) _leftTexture = ZGLOBAL._DefaultTextureGreen;
-            else _leftTexture = (Texture2D)textureContent.ZU000000162[2];
+            if (textureContent == null || textureContent.textureTypeCon.Length < 3 || textureContent.textureTypeCon[2] == null) _leftTexture = ZGLOBAL._DefaultTextureGreen;
+            else _leftTexture = (Texture2D)textureContent.textureTypeCon[2];
 
-            if (textureContent == null || textureContent.ZU000000162.Length < 4 || textureContent.ZU000000162[3] == null) _rightTexture = ZGLOBAL._DefaultTextureRed;
-            else _rightTexture = (Texture2D)textureContent.ZU000000162[3];
+            if (textureContent == null || textureContent.textureTypeCon.Length < 4 || textureContent.textureTypeCon[3] == null) _rightTexture = ZGLOBAL._DefaultTextureRed;
+            else _rightTexture = (Texture2D)textureContent.textureTypeCon[3];
 
-            if (textureContent == null || textureContent.ZU000000162.Length < 5 || textureContent.ZU000000162[4] == null) _topTexture = ZGLOBAL._DefaultTextureWhite;
-            else _topTexture = (Texture2D)textureContent.ZU000000162[4];
+            if (textureContent == null || textureContent.textureTypeCon.Length < 5 || textureContent.textureTypeCon[4] == null) _topTexture = ZGLOBAL._DefaultTextureWhite;
+            else _topTexture = (Texture2D)textureContent.textureTypeCon[4];
 
-            if (textureContent == null || textureContent.ZU000000162.Length < 6 || textureContent.ZU000000162[5] == null) _bottomTexture = ZGLOBAL._DefaultTextureBlack;
-            else _bottomTexture = (Texture2D)textureContent.ZU000000162[5];
+            if (textureContent == null || textureContent.textureTypeCon.Length < 6 || textureContent.textureTypeCon[5] == null) _bottomTexture = ZGLOBAL._DefaultTextureBlack;
+            else _bottomTexture = (Texture2D)textureContent.textureTypeCon[5];
 
             _cameraOffset = Vector3.Zero;
 
@@ -527,8 +527,8 @@ namespace FENREVIA.SkyBox
             effect.VertexColorEnabled = false;
 
             effect.World = ZU000000012;
-            effect.Projection = camera.ZU000000036.projection;
-            effect.View = camera.ZU000000036.view;
+            effect.Projection = camera.matrices.projection;
+            effect.View = camera.matrices.view;
 
             Texture2D l_texture;
 

@@ -877,8 +877,8 @@ namespace FENREVIA.Content.Mesh
                 ZP_MESH.ZU000000043 += ZVME.ZU000000043;
 
                 // Prepare mesh frame buffer, it should be about 1 index
-                ZVME.ZU000000050 = new MeshFrameBuffer[1];
-                ZVME.ZU000000050[0] = new MeshFrameBuffer();
+                ZVME._frames = new MeshFrameBuffer[1];
+                ZVME._frames[0] = new MeshFrameBuffer();
 
                 if (ZVHASAMBMAT)
                 {
@@ -888,8 +888,8 @@ namespace FENREVIA.Content.Mesh
                 }
 
                 // Fill the bounds
-                ZVME.ZU000000050[0].ZU000000063.ZU000000005 = ZVMESHGROUP[ZFOR1].Min;
-                ZVME.ZU000000050[0].ZU000000063.ZU000000006 = ZVMESHGROUP[ZFOR1].Max;
+                ZVME._frames[0].ZU000000063.ZU000000005 = ZVMESHGROUP[ZFOR1].Min;
+                ZVME._frames[0].ZU000000063.ZU000000006 = ZVMESHGROUP[ZFOR1].Max;
 
                 if (ZVHASAMBMAT)
                 {
@@ -898,7 +898,7 @@ namespace FENREVIA.Content.Mesh
                 }
 
                 // Get local framebuffer, Give it a nick
-                ZVFRAMEB = ZVME.ZU000000050[0];
+                ZVFRAMEB = ZVME._frames[0];
 
                 // Fill mesh frame buffer
                 ZVFRAMEB.ZU000000073 = ZP_VTXTYP;
@@ -1025,8 +1025,8 @@ namespace FENREVIA.Content.Mesh
                 Helper.MinMax.GetMinMaxFromVec(ZVMESHGROUP[ZFOR1].Max, ZMIN, ZMAX, out ZMIN, out ZMAX);
             }
 
-            ZP_MESH.ZU000000114 = new MinMax[1];
-            ZP_MESH.ZU000000114[0] = new MinMax(ZMIN, ZMAX);
+            ZP_MESH.baseMinMax = new MinMax[1];
+            ZP_MESH.baseMinMax[0] = new MinMax(ZMIN, ZMAX);
 
             ZP_MESH.groupsCount = ZVLOADEDGROUPS;
 
@@ -1844,8 +1844,8 @@ namespace FENREVIA.Content.Mesh
 
                 // Prepare mesh frame buffer, it should be about 1 index
 
-                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0].ZU000000050 = new MeshFrameBuffer[1];
-                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0].ZU000000050[0] = new MeshFrameBuffer();
+                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0]._frames = new MeshFrameBuffer[1];
+                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0]._frames[0] = new MeshFrameBuffer();
 
                 if (ZVHASAMBMAT && ZFOR1 == 0)
                 {
@@ -1855,8 +1855,8 @@ namespace FENREVIA.Content.Mesh
                 }
 
                 // Fill the bounds
-                ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
-                ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.ZU000000113[0].ZU000000050[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
+                ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
+                ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
 
                 if (ZVHASAMBMAT)
                 {
@@ -1865,7 +1865,7 @@ namespace FENREVIA.Content.Mesh
                 }
 
                 // Get local framebuffer, Give it a nick
-                ZVFRAMEB = ZP_MESH.ZU000000113[0].ZU000000050[0];
+                ZVFRAMEB = ZP_MESH.ZU000000113[0]._frames[0];
 
                 // Fill mesh frame buffer
                 ZVFRAMEB.ZU000000073 = ZP_VTXTYP;
@@ -1957,8 +1957,8 @@ namespace FENREVIA.Content.Mesh
                 Helper.MinMax.GetMinMaxFromVec(ZVMESHGROUP[ZFOR1].Max, ZMIN, ZMAX, out ZMIN, out ZMAX);
             }
 
-            ZP_MESH.ZU000000114 = new MinMax[1];
-            ZP_MESH.ZU000000114[0] = new MinMax(ZMIN, ZMAX);
+            ZP_MESH.baseMinMax = new MinMax[1];
+            ZP_MESH.baseMinMax[0] = new MinMax(ZMIN, ZMAX);
 
             ZP_MESH.groupsCount = 1;
 

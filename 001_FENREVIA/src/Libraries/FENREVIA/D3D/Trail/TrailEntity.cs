@@ -211,7 +211,7 @@ namespace FENREVIA.D3D.Trail
         internal void Release()
         {
             if (ZU000000106) return;
-            if (ZU000000227.ZU000000229) ZU000000227.RemoveMeFromParent();
+            if (ZU000000227.isChild) ZU000000227.RemoveMeFromParent();
             if (ZU000000227.isParent) ZU000000227.ClearChildren();
             ZU000000227 = null;
 
@@ -325,11 +325,11 @@ namespace FENREVIA.D3D.Trail
         {
             if (ZU000000230)
             {
-                if (ZU000000227.ZU000000229)
+                if (ZU000000227.isChild)
                 {
-                    ZU000000035.X = ZU000000227.ZU000000240.ZU000000035.X;
-                    ZU000000035.Y = ZU000000227.ZU000000240.ZU000000035.Y;
-                    ZU000000035.Z = ZU000000227.ZU000000240.ZU000000035.Z;
+                    ZU000000035.X = ZU000000227.parent.ZU000000035.X;
+                    ZU000000035.Y = ZU000000227.parent.ZU000000035.Y;
+                    ZU000000035.Z = ZU000000227.parent.ZU000000035.Z;
                 }
 
                 AddTrailPosition();
@@ -480,7 +480,7 @@ namespace FENREVIA.D3D.Trail
 
             if (!ZU000000482)
             {
-                if (ZU000000483 != null && ZU000000483.ZU000000060)
+                if (ZU000000483 != null && ZU000000483._isAnimated)
                 {
                     if (ZU000000484.ZU000000242)
                     {
@@ -488,7 +488,7 @@ namespace FENREVIA.D3D.Trail
                         if (ZU000000106) return;
                     }
                 }
-                if (ZU000000485 != null && ZU000000485.ZU000000060)
+                if (ZU000000485 != null && ZU000000485._isAnimated)
                 {
                     if (ZU000000486.ZU000000242)
                     {

@@ -39,7 +39,7 @@ namespace FENREVIA.D3D.World
 
             ZU000000414 = null;
 
-            if (ZU000000227.ZU000000229) ZU000000227.RemoveMeFromParent();
+            if (ZU000000227.isChild) ZU000000227.RemoveMeFromParent();
             if (ZU000000227.isParent) ZU000000227.ClearChildren();
             ZU000000227 = null;
 
@@ -166,27 +166,27 @@ namespace FENREVIA.D3D.World
 
             if (ZU000000503)
             {
-                ZU000000023.X = ZU000000414.ZU000000114[0].ZU000000005.X;
-                ZU000000023.Y = ZU000000414.ZU000000114[0].ZU000000005.Y;
-                ZU000000023.Z = ZU000000414.ZU000000114[0].ZU000000005.Z;
-                ZU000000024.X = ZU000000414.ZU000000114[0].ZU000000006.X;
-                ZU000000024.Y = ZU000000414.ZU000000114[0].ZU000000006.Y;
-                ZU000000024.Z = ZU000000414.ZU000000114[0].ZU000000006.Z;
+                ZU000000023.X = ZU000000414.baseMinMax[0].ZU000000005.X;
+                ZU000000023.Y = ZU000000414.baseMinMax[0].ZU000000005.Y;
+                ZU000000023.Z = ZU000000414.baseMinMax[0].ZU000000005.Z;
+                ZU000000024.X = ZU000000414.baseMinMax[0].ZU000000006.X;
+                ZU000000024.Y = ZU000000414.baseMinMax[0].ZU000000006.Y;
+                ZU000000024.Z = ZU000000414.baseMinMax[0].ZU000000006.Z;
             }
 
             if (!(!ZU000000230 && !ZU000000232) ||
                     ZU000000231)
             {
-                if (ZU000000227.ZU000000229)
+                if (ZU000000227.isChild)
                 {
-                    if (ZU000000227.ZU000000240.ZU000000227.ZU000000229)
+                    if (ZU000000227.parent.ZU000000227.isChild)
                     {
                         Vector3 v = ZU000000227.positionOffset;
                         Vector3 x = new Vector3(
                             MathHelper.ToRadians(ZU000000227.rotationOffset.X),
                             MathHelper.ToRadians(ZU000000227.rotationOffset.Y),
                             MathHelper.ToRadians(ZU000000227.rotationOffset.Z));
-                        Base3DEntity y = ZU000000227.ZU000000240;
+                        Base3DEntity y = ZU000000227.parent;
                         while (true)
                         {
                             if (!(y.ZU000000227.positionOffset.X == 0f)) v.X += y.ZU000000227.positionOffset.X;
@@ -195,9 +195,9 @@ namespace FENREVIA.D3D.World
                             if (!(y.ZU000000227.rotationOffset.X == 0f)) x.X += MathHelper.ToRadians(y.ZU000000227.rotationOffset.X);
                             if (!(y.ZU000000227.rotationOffset.Y == 0f)) x.Y += MathHelper.ToRadians(y.ZU000000227.rotationOffset.Y);
                             if (!(y.ZU000000227.rotationOffset.Z == 0f)) x.Z += MathHelper.ToRadians(y.ZU000000227.rotationOffset.Z);
-                            if (y.ZU000000227.ZU000000229)
+                            if (y.ZU000000227.isChild)
                             {
-                                y = y.ZU000000227.ZU000000240;
+                                y = y.ZU000000227.parent;
                             }
                             else
                             {
@@ -219,9 +219,9 @@ namespace FENREVIA.D3D.World
                                     MathHelper.ToRadians(ZU000000227.rotationOffset.Z),
                                     out MatVars._MatRotOffSetToParent);
                         Matrix.Multiply(ref MatVars._MatPosOffSetToParent, ref MatVars._MatRotOffSetToParent, out MatVars._MatPosRotOffSetWorld);
-                        Matrix.Multiply(ref MatVars._MatPosRotOffSetWorld, ref ZU000000227.ZU000000240.ZU000000235, out MatVars._MatToWorld);
+                        Matrix.Multiply(ref MatVars._MatPosRotOffSetWorld, ref ZU000000227.parent.ZU000000235, out MatVars._MatToWorld);
                         Matrix.Multiply(ref ZU000000234, ref MatVars._MatToWorld, out MatVars._MatToMul0);
-                        Matrix.Multiply(ref MatVars._MatToMul0, ref ZU000000227.ZU000000240.ZU000000233, out MatVars._MatToMul1);
+                        Matrix.Multiply(ref MatVars._MatToMul0, ref ZU000000227.parent.ZU000000233, out MatVars._MatToMul1);
                     }
 
                     Matrix.Multiply(ref ZU000000235, ref MatVars._MatToMul1, out ZU000000012);
@@ -244,7 +244,7 @@ namespace FENREVIA.D3D.World
             {
                 if (ZU000000502[a].transformedBoundings.enable)
                 {
-                    ZU000000502[a].transformedBoundings.TransformBounds(ref ZU000000012, ref ZU000000502[a].ZU000000389.ZU000000050[0].ZU000000063.ZU000000005, ref ZU000000502[a].ZU000000389.ZU000000050[0].ZU000000063.ZU000000006);
+                    ZU000000502[a].transformedBoundings.TransformBounds(ref ZU000000012, ref ZU000000502[a].meshGroup._frames[0].ZU000000063.ZU000000005, ref ZU000000502[a].meshGroup._frames[0].ZU000000063.ZU000000006);
                 }
             }
 
@@ -289,7 +289,7 @@ namespace FENREVIA.D3D.World
                 {
                     eta = mmg.ZU000000393[b].ZU000000241;
                     if (mmg.ZU000000393[b].textureContent0 == null) continue;
-                    if (!mmg.ZU000000393[b].textureContent0.ZU000000060) continue;
+                    if (!mmg.ZU000000393[b].textureContent0._isAnimated) continue;
                     if (!mmg.ZU000000393[b].ZU000000241.ZU000000242) continue;
 
                     ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, mmg.ZU000000393[b].ZU000000241);
@@ -311,8 +311,8 @@ namespace FENREVIA.D3D.World
                         if (mat.renderState == RenderState.TRANSPARENT_ADDITIVE ||
                             mat.renderState == RenderState.TRANSPARENT_ALPHA_BLEND)
                         {
-                            Vector3.Transform(ref group.ZU000000389.ZU000000050[oj].ZU000000063.ZU000000005, ref ZU000000012, out _PRED_MinWorldPos);
-                            Vector3.Transform(ref group.ZU000000389.ZU000000050[oj].ZU000000063.ZU000000006, ref ZU000000012, out _PRED_MaxWorldPos);
+                            Vector3.Transform(ref group.meshGroup._frames[oj].ZU000000063.ZU000000005, ref ZU000000012, out _PRED_MinWorldPos);
+                            Vector3.Transform(ref group.meshGroup._frames[oj].ZU000000063.ZU000000006, ref ZU000000012, out _PRED_MaxWorldPos);
                             _PRED_MinDist2Cam = -FENREVIA.D3D.Line.Line3D.CreateDistance(ref ZGLOBAL._D3DManager.ZU000000244, ref _PRED_MinWorldPos);
                             _PRED_MaxDist2Cam = -FENREVIA.D3D.Line.Line3D.CreateDistance(ref ZGLOBAL._D3DManager.ZU000000244, ref _PRED_MaxWorldPos);
 

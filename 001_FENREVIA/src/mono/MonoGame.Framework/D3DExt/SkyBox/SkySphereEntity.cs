@@ -71,10 +71,10 @@ namespace FENREVIA.SkyBox
             _vertexBuffer.SetData<VertexPNTTB>(0, _vertices, 0, _vertices.Length, 0);
 
             //Texture Setup
-            if ((pSkySphereTextureContent == null) || (pSkySphereTextureContent.ZU000000162.Length < 1) || (pSkySphereTextureContent.ZU000000162[0] == null))
+            if ((pSkySphereTextureContent == null) || (pSkySphereTextureContent.textureTypeCon.Length < 1) || (pSkySphereTextureContent.textureTypeCon[0] == null))
                 _texture = ZGLOBAL._DefaultTextureGray;
             else
-                _texture = (Texture2D)pSkySphereTextureContent.ZU000000162[0];
+                _texture = (Texture2D)pSkySphereTextureContent.textureTypeCon[0];
 
             _vertexCount = _faceCount * 3;
 
@@ -189,8 +189,8 @@ namespace FENREVIA.SkyBox
             rebe.VertexColorEnabled = false;
 
             rebe.World = ZU000000012;
-            rebe.Projection = rcam.ZU000000036.projection;
-            rebe.View = rcam.ZU000000036.view;
+            rebe.Projection = rcam.matrices.projection;
+            rebe.View = rcam.matrices.view;
 
             rgd.SetVertexBuffer(_vertexBuffer);
             rgd.Textures[0] = rebe.Texture = _texture; //just single texture per mesh
@@ -217,10 +217,10 @@ namespace FENREVIA.SkyBox
         /// </summary>
         public void SetNewTexture(TextureContent pSkySphereTextureContent)
         {
-            if ((pSkySphereTextureContent == null) || (pSkySphereTextureContent.ZU000000162.Length < 1) || (pSkySphereTextureContent.ZU000000162[0] == null))
+            if ((pSkySphereTextureContent == null) || (pSkySphereTextureContent.textureTypeCon.Length < 1) || (pSkySphereTextureContent.textureTypeCon[0] == null))
                 _texture = ZGLOBAL._DefaultTextureGray;
             else
-                _texture = (Texture2D)pSkySphereTextureContent.ZU000000162[0];
+                _texture = (Texture2D)pSkySphereTextureContent.textureTypeCon[0];
         }
 
         internal String[] GetSphereMeshLines()

@@ -741,15 +741,15 @@ namespace FENREVIA.D3D.Trail
                     {
                         if (pEntity.headTextureContent != null)
                         {
-                            if (pEntity.headTextureContent.ZU000000060)
+                            if (pEntity.headTextureContent._isAnimated)
                             {
-                                if (pEntity.headAnimation.Frame < pEntity.headTextureContent.ZU000000162.Length)
-                                    face02Texture = (Texture2D)pEntity.headTextureContent.ZU000000162[pEntity.headAnimation.Frame];
+                                if (pEntity.headAnimation.Frame < pEntity.headTextureContent.textureTypeCon.Length)
+                                    face02Texture = (Texture2D)pEntity.headTextureContent.textureTypeCon[pEntity.headAnimation.Frame];
                                 else
-                                    face02Texture = (Texture2D)pEntity.headTextureContent.ZU000000162[pEntity.headTextureContent.ZU000000162.Length - 1];
+                                    face02Texture = (Texture2D)pEntity.headTextureContent.textureTypeCon[pEntity.headTextureContent.textureTypeCon.Length - 1];
                             }
                             else
-                                face02Texture = (Texture2D)pEntity.headTextureContent.ZU000000162[0];
+                                face02Texture = (Texture2D)pEntity.headTextureContent.textureTypeCon[0];
                         }
                         else
                         {
@@ -758,15 +758,15 @@ namespace FENREVIA.D3D.Trail
                     }
                     if (pEntity.bodyTextureContent != null)
                     {
-                        if (pEntity.bodyTextureContent.ZU000000060)
+                        if (pEntity.bodyTextureContent._isAnimated)
                         {
-                            if (pEntity.bodyAnimation.Frame < pEntity.bodyTextureContent.ZU000000162.Length)
-                                face01Texture = (Texture2D)pEntity.bodyTextureContent.ZU000000162[pEntity.bodyAnimation.Frame];
+                            if (pEntity.bodyAnimation.Frame < pEntity.bodyTextureContent.textureTypeCon.Length)
+                                face01Texture = (Texture2D)pEntity.bodyTextureContent.textureTypeCon[pEntity.bodyAnimation.Frame];
                             else
-                                face01Texture = (Texture2D)pEntity.bodyTextureContent.ZU000000162[pEntity.bodyTextureContent.ZU000000162.Length - 1];
+                                face01Texture = (Texture2D)pEntity.bodyTextureContent.textureTypeCon[pEntity.bodyTextureContent.textureTypeCon.Length - 1];
                         }
                         else
-                            face01Texture = (Texture2D)pEntity.bodyTextureContent.ZU000000162[0];
+                            face01Texture = (Texture2D)pEntity.bodyTextureContent.textureTypeCon[0];
                     }
                     else
                     {
