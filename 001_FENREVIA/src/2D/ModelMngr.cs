@@ -73,11 +73,11 @@ namespace FENREVIA.D3D.Model
 				entityMeshGroup[c] = new ModelMeshGroup();
 
 				// ref content
-				entityMeshGroup[c].meshGroup = meshContent.ZU000000113[c];
+				entityMeshGroup[c].meshGroup = meshContent.meshGroups[c];
 				entityMeshGroup[c].model = entity;
 
 				// create ref to animations clips
-				entityMeshGroup[c].presetIndex = meshContent.ZU000000113[c].ZU000000047;
+				entityMeshGroup[c].presetIndex = meshContent.meshGroups[c].ZU000000047;
 
 				// *************************************************
 				//  create entity boundings from default skeleton
@@ -85,13 +85,13 @@ namespace FENREVIA.D3D.Model
 				// index = 0 ==> is a default skeleton;
 				// *************************************************
 				entityMeshGroup[c].transformedBoundings = new FENREVIA.D3D.Core.EntityBoundings(entity,
-					meshContent.ZU000000113[c]._frames[0].ZU000000063.ZU000000005,
-					meshContent.ZU000000113[c]._frames[0].ZU000000063.ZU000000006);
+					meshContent.meshGroups[c]._frames[0].ZU000000063.ZU000000005,
+					meshContent.meshGroups[c]._frames[0].ZU000000063.ZU000000006);
 
 				entityMeshGroup[c].transformedBoundings.enable = false;
 
 				// create entity material
-				entityMeshGroup[c].ZU000000393 = new Material[meshContent.ZU000000113[c].ZU000000056.Length];
+				entityMeshGroup[c].ZU000000393 = new Material[meshContent.meshGroups[c].ZU000000056.Length];
 				for (int t = 0; t < entityMeshGroup[c].ZU000000393.Length; t++)
 				{
 					entityMeshGroup[c].ZU000000393[t] = new Material();
@@ -103,12 +103,12 @@ namespace FENREVIA.D3D.Model
 					entityMeshGroup[c].ZU000000393[t].renderState = RenderState.SOLID_CCW;
 
 					// reference contents
-					entityMeshGroup[c].ZU000000393[t].textureContent0 = meshContent.ZU000000113[c].ZU000000056[t].diffuseTextureContent;
-					entityMeshGroup[c].ZU000000393[t].textureContent1 = meshContent.ZU000000113[c].ZU000000056[t].ambianceTextureContent;
-					entityMeshGroup[c].ZU000000393[t].textureContent2 = meshContent.ZU000000113[c].ZU000000056[t].bumpTextureContent;
+					entityMeshGroup[c].ZU000000393[t].textureContent0 = meshContent.meshGroups[c].ZU000000056[t].diffuseTextureContent;
+					entityMeshGroup[c].ZU000000393[t].textureContent1 = meshContent.meshGroups[c].ZU000000056[t].ambianceTextureContent;
+					entityMeshGroup[c].ZU000000393[t].textureContent2 = meshContent.meshGroups[c].ZU000000056[t].bumpTextureContent;
 
 					// create custom effect
-					entityMeshGroup[c].ZU000000393[t].CustomEffect.customEffectContent = meshContent.ZU000000113[c].ZU000000056[t].customEffectContent;
+					entityMeshGroup[c].ZU000000393[t].CustomEffect.customEffectContent = meshContent.meshGroups[c].ZU000000056[t].customEffectContent;
 					if (entityMeshGroup[c].ZU000000393[t].CustomEffect.customEffectContent != null)
 						entityMeshGroup[c].ZU000000393[t].CustomEffect.enabled = true;
 					else
@@ -118,36 +118,36 @@ namespace FENREVIA.D3D.Model
 					if (meshContent.ZU000000116 && !meshContent.isBakedAnimation)
 					{
 						// create skinned vertex; copy from VertexBufferContent
-						entityMeshGroup[c].ZU000000148 = meshContent.ZU000000113[c]._frames[0].ZU000000074.Copy();
-						if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNT)
+						entityMeshGroup[c].lastVertices = meshContent.meshGroups[c]._frames[0].ZU000000074.Copy();
+						if (entityMeshGroup[c].lastVertices.ZU000000073 == VertexType.PNT)
 						{
-							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNT.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNT.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNT>(entityMeshGroup[c].ZU000000148._verticesPNT);
+							entityMeshGroup[c].lastVertices._vertexBuffer = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNT.VertexDeclaration, entityMeshGroup[c].lastVertices._verticesPNT.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].lastVertices._vertexBuffer.SetData<VertexPNT>(entityMeshGroup[c].lastVertices._verticesPNT);
 						}
-						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTT)
+						else if (entityMeshGroup[c].lastVertices.ZU000000073 == VertexType.PNTT)
 						{
-							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTT.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTT>(entityMeshGroup[c].ZU000000148._verticesPNTT);
+							entityMeshGroup[c].lastVertices._vertexBuffer = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTT.VertexDeclaration, entityMeshGroup[c].lastVertices._verticesPNTT.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].lastVertices._vertexBuffer.SetData<VertexPNTT>(entityMeshGroup[c].lastVertices._verticesPNTT);
 						}
-						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTB)
+						else if (entityMeshGroup[c].lastVertices.ZU000000073 == VertexType.PNTTB)
 						{
-							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTB.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTTB>(entityMeshGroup[c].ZU000000148._verticesPNTTB);
+							entityMeshGroup[c].lastVertices._vertexBuffer = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTTB.VertexDeclaration, entityMeshGroup[c].lastVertices._verticesPNTTB.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].lastVertices._vertexBuffer.SetData<VertexPNTTB>(entityMeshGroup[c].lastVertices._verticesPNTTB);
 						}
-						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTWI)
+						else if (entityMeshGroup[c].lastVertices.ZU000000073 == VertexType.PNTTWI)
 						{
-							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTWI.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTTWI>(entityMeshGroup[c].ZU000000148._verticesPNTTWI);
+							entityMeshGroup[c].lastVertices._vertexBuffer = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTTWI.VertexDeclaration, entityMeshGroup[c].lastVertices._verticesPNTTWI.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].lastVertices._vertexBuffer.SetData<VertexPNTTWI>(entityMeshGroup[c].lastVertices._verticesPNTTWI);
 						}
-						else if (entityMeshGroup[c].ZU000000148.ZU000000073 == VertexType.PNTTBWI)
+						else if (entityMeshGroup[c].lastVertices.ZU000000073 == VertexType.PNTTBWI)
 						{
-							entityMeshGroup[c].ZU000000148._vertexBuffer = new VertexBuffer(
-								ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, entityMeshGroup[c].ZU000000148._verticesPNTTBWI.Length, BufferUsage.WriteOnly);
-							entityMeshGroup[c].ZU000000148._vertexBuffer.SetData<VertexPNTTBWI>(entityMeshGroup[c].ZU000000148._verticesPNTTBWI);
+							entityMeshGroup[c].lastVertices._vertexBuffer = new VertexBuffer(
+								ZGLOBAL._3GD, VertexPNTTBWI.VertexDeclaration, entityMeshGroup[c].lastVertices._verticesPNTTBWI.Length, BufferUsage.WriteOnly);
+							entityMeshGroup[c].lastVertices._vertexBuffer.SetData<VertexPNTTBWI>(entityMeshGroup[c].lastVertices._verticesPNTTBWI);
 						}
 					}
 				}

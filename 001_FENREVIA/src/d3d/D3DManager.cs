@@ -1629,7 +1629,7 @@ namespace FENREVIA.D3D
 
             if (pMeshGroup.model.ZU000000414.ZU000000116 && !pMeshGroup.model.ZU000000414.isBakedAnimation)
             {
-                pMeshVertices = pMeshGroup.ZU000000148;
+                pMeshVertices = pMeshGroup.lastVertices;
                 ZU000000507.SetVertexBuffer(pMeshVertices._vertexBuffer);
             }
             else

@@ -490,25 +490,25 @@ namespace FENREVIA.D3D.Model
 
                         for (int i = 0; i < meshGroups.Length; i++)
                         {
-                            if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNT)
+                            if (meshGroups[i].lastVertices.ZU000000073 == VertexType.PNT)
                             {
-                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNT>(meshGroups[i].ZU000000148._verticesPNT);
+                                meshGroups[i].lastVertices._vertexBuffer.SetData<VertexPNT>(meshGroups[i].lastVertices._verticesPNT);
                             }
-                            else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTT)
+                            else if (meshGroups[i].lastVertices.ZU000000073 == VertexType.PNTT)
                             {
-                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTT>(meshGroups[i].ZU000000148._verticesPNTT);
+                                meshGroups[i].lastVertices._vertexBuffer.SetData<VertexPNTT>(meshGroups[i].lastVertices._verticesPNTT);
                             }
-                            else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTB)
+                            else if (meshGroups[i].lastVertices.ZU000000073 == VertexType.PNTTB)
                             {
-                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTTB>(meshGroups[i].ZU000000148._verticesPNTTB);
+                                meshGroups[i].lastVertices._vertexBuffer.SetData<VertexPNTTB>(meshGroups[i].lastVertices._verticesPNTTB);
                             }
-                            else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTWI)
+                            else if (meshGroups[i].lastVertices.ZU000000073 == VertexType.PNTTWI)
                             {
-                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTTWI>(meshGroups[i].ZU000000148._verticesPNTTWI);
+                                meshGroups[i].lastVertices._vertexBuffer.SetData<VertexPNTTWI>(meshGroups[i].lastVertices._verticesPNTTWI);
                             }
-                            else if (meshGroups[i].ZU000000148.ZU000000073 == VertexType.PNTTBWI)
+                            else if (meshGroups[i].lastVertices.ZU000000073 == VertexType.PNTTBWI)
                             {
-                                meshGroups[i].ZU000000148._vertexBuffer.SetData<VertexPNTTBWI>(meshGroups[i].ZU000000148._verticesPNTTBWI);
+                                meshGroups[i].lastVertices._vertexBuffer.SetData<VertexPNTTBWI>(meshGroups[i].lastVertices._verticesPNTTBWI);
                             }
                         }
                     }

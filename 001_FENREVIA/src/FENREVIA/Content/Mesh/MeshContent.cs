@@ -197,7 +197,6 @@ namespace FENREVIA.Content.Mesh
         internal int ZU000000043 { get { return this.facesCount; } set { this.facesCount = value; } }
         internal int ZU000000044 { get { return this.verticesCount; } set { this.verticesCount = value; } }
         internal int ZU000000048 { get { return this.framesCount; } set { this.framesCount = value; } }
-        internal MeshGroup[] ZU000000113 { get { return this.meshGroups; } set { this.meshGroups = value; } }
         internal bool ZU000000116 { get { return this.isAnimatedMesh; } set { this.isAnimatedMesh = value; } }
 
         #endregion

@@ -18,10 +18,6 @@ namespace FENREVIA.Content.Mesh
         internal int SmoothingGroup;
         internal int ZU000000147;                   // frame the face belongs to
 
-        internal ref VertexPNT ZU000000135 { get { return ref P0; } }
-        internal ref VertexPNT ZU000000136 { get { return ref P1; } }
-        internal ref VertexPNT ZU000000137 { get { return ref P2; } }
-
         // bounds of the three vertices
         internal void Calculate()
         {

@@ -18,7 +18,6 @@ namespace FENREVIA.D3D.Model
         internal MeshVertices    lastVertices = null; //last vertex pass
         internal EntityBoundings transformedBoundings;
         // the same members under the numbered names (D3DManager, ModelMngr, ModelEntity)
-        internal ref MeshVertices    ZU000000148 => ref lastVertices;
         internal ref MeshVertices    MeshVertices => ref lastVertices; // MeshContentLoader's name
         internal ref Material[]      ZU000000393 => ref materials;
         //########################################################################################

@@ -450,36 +450,36 @@ namespace FENREVIA.Content.Mesh
                             // Fill triangle data
                             ZVTRIANGLE = new TriFaceBuffer();
 
-                            ZVTRIANGLE.ZU000000135.Position = ZTMP2;
-                            ZVTRIANGLE.ZU000000136.Position = ZTMP3;
-                            ZVTRIANGLE.ZU000000137.Position = ZTMP4;
+                            ZVTRIANGLE.P0.Position = ZTMP2;
+                            ZVTRIANGLE.P1.Position = ZTMP3;
+                            ZVTRIANGLE.P2.Position = ZTMP4;
 
                             Vector3 ZNORMAL = Helper.Triangle.GetNormalDirectionOfTriangle(ref ZTMP2, ref ZTMP3, ref ZTMP4);
 
-                            ZVTRIANGLE.ZU000000135.Normal = ZNORMAL;
-                            ZVTRIANGLE.ZU000000136.Normal = ZNORMAL;
-                            ZVTRIANGLE.ZU000000137.Normal = ZNORMAL;
+                            ZVTRIANGLE.P0.Normal = ZNORMAL;
+                            ZVTRIANGLE.P1.Normal = ZNORMAL;
+                            ZVTRIANGLE.P2.Normal = ZNORMAL;
 
-                            ZVTRIANGLE.ZU000000135.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[5]);
-                            ZVTRIANGLE.ZU000000135.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[6]);
-                            ZVTRIANGLE.ZU000000136.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[7]);
-                            ZVTRIANGLE.ZU000000136.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[8]);
-                            ZVTRIANGLE.ZU000000137.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[9]);
-                            ZVTRIANGLE.ZU000000137.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[10]);
+                            ZVTRIANGLE.P0.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[5]);
+                            ZVTRIANGLE.P0.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[6]);
+                            ZVTRIANGLE.P1.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[7]);
+                            ZVTRIANGLE.P1.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[8]);
+                            ZVTRIANGLE.P2.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[9]);
+                            ZVTRIANGLE.P2.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[10]);
 
                             // UV Transofrmation here
                             if (ZP_MIRU)
                             {
-                                ZVTRIANGLE.ZU000000135.TextureUV.X = -ZVTRIANGLE.ZU000000135.TextureUV.X;
-                                ZVTRIANGLE.ZU000000136.TextureUV.X = -ZVTRIANGLE.ZU000000136.TextureUV.X;
-                                ZVTRIANGLE.ZU000000137.TextureUV.X = -ZVTRIANGLE.ZU000000137.TextureUV.X;
+                                ZVTRIANGLE.P0.TextureUV.X = -ZVTRIANGLE.P0.TextureUV.X;
+                                ZVTRIANGLE.P1.TextureUV.X = -ZVTRIANGLE.P1.TextureUV.X;
+                                ZVTRIANGLE.P2.TextureUV.X = -ZVTRIANGLE.P2.TextureUV.X;
                             }
 
                             if (ZP_MIRV)
                             {
-                                ZVTRIANGLE.ZU000000135.TextureUV.Y = -ZVTRIANGLE.ZU000000135.TextureUV.Y;
-                                ZVTRIANGLE.ZU000000136.TextureUV.Y = -ZVTRIANGLE.ZU000000136.TextureUV.Y;
-                                ZVTRIANGLE.ZU000000137.TextureUV.Y = -ZVTRIANGLE.ZU000000137.TextureUV.Y;
+                                ZVTRIANGLE.P0.TextureUV.Y = -ZVTRIANGLE.P0.TextureUV.Y;
+                                ZVTRIANGLE.P1.TextureUV.Y = -ZVTRIANGLE.P1.TextureUV.Y;
+                                ZVTRIANGLE.P2.TextureUV.Y = -ZVTRIANGLE.P2.TextureUV.Y;
                             }
 
                             ZVTRIANGLE.ZU000000147 = ZVTMP1;
@@ -512,48 +512,48 @@ namespace FENREVIA.Content.Mesh
                             switch (ZP_VTXTYP)
                             {
                                 //Pos, Nor, UV
-                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV)); break;
+                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV)); break;
 
                                 //Pos, Nor, UV, Tan
-                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV, ZVTANGENT)); break;
+                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT)); break;
 
                                 //Pos, Nor, UV, Tan, BiTan
-                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
-                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
                             switch (ZP_VTXTYP)
                             {
                                 //Pos, Nor, UV
-                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV)); break;
+                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV)); break;
 
                                 //Pos, Nor, UV, Tan
-                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV, ZVTANGENT)); break;
+                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT)); break;
 
                                 //Pos, Nor, UV, Tan, BiTan
-                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
-                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
                             switch (ZP_VTXTYP)
                             {
                                 //Pos, Nor, UV
-                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV)); break;
+                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV)); break;
 
                                 //Pos, Nor, UV, Tan
-                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV, ZVTANGENT)); break;
+                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT)); break;
 
                                 //Pos, Nor, UV, Tan, BiTan
-                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
-                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
 
@@ -562,39 +562,39 @@ namespace FENREVIA.Content.Mesh
                                 // Fill triangle data
                                 ZVTRIANGLEAMBIANCE = new TriFaceBuffer();
 
-                                ZVTRIANGLEAMBIANCE.ZU000000135.Position = ZTMP2;
-                                ZVTRIANGLEAMBIANCE.ZU000000136.Position = ZTMP3;
-                                ZVTRIANGLEAMBIANCE.ZU000000137.Position = ZTMP4;
+                                ZVTRIANGLEAMBIANCE.P0.Position = ZTMP2;
+                                ZVTRIANGLEAMBIANCE.P1.Position = ZTMP3;
+                                ZVTRIANGLEAMBIANCE.P2.Position = ZTMP4;
 
                                 // Fill new triangle with same position as triangle
                                 // ******* We may directly copied data here, its just same *********
-                                ZVTRIANGLEAMBIANCE.ZU000000135.Normal = ZNORMAL;
-                                ZVTRIANGLEAMBIANCE.ZU000000136.Normal = ZNORMAL;
-                                ZVTRIANGLEAMBIANCE.ZU000000137.Normal = ZNORMAL;
+                                ZVTRIANGLEAMBIANCE.P0.Normal = ZNORMAL;
+                                ZVTRIANGLEAMBIANCE.P1.Normal = ZNORMAL;
+                                ZVTRIANGLEAMBIANCE.P2.Normal = ZNORMAL;
 
                                 if (ZVHASAMBMAT)
                                 {
-                                    if (ZVSPLIT.Length > 11) ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[11]);
-                                    if (ZVSPLIT.Length > 12) ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[12]);
-                                    if (ZVSPLIT.Length > 13) ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[13]);
-                                    if (ZVSPLIT.Length > 14) ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[14]);
-                                    if (ZVSPLIT.Length > 15) ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[15]);
-                                    if (ZVSPLIT.Length > 16) ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[16]);
+                                    if (ZVSPLIT.Length > 11) ZVTRIANGLEAMBIANCE.P0.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[11]);
+                                    if (ZVSPLIT.Length > 12) ZVTRIANGLEAMBIANCE.P0.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[12]);
+                                    if (ZVSPLIT.Length > 13) ZVTRIANGLEAMBIANCE.P1.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[13]);
+                                    if (ZVSPLIT.Length > 14) ZVTRIANGLEAMBIANCE.P1.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[14]);
+                                    if (ZVSPLIT.Length > 15) ZVTRIANGLEAMBIANCE.P2.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[15]);
+                                    if (ZVSPLIT.Length > 16) ZVTRIANGLEAMBIANCE.P2.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[16]);
                                 }
 
                                 // UV Transofrmation here
                                 if (ZP_MIRU)
                                 {
-                                    ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.X = -ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.X;
-                                    ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.X = -ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.X;
-                                    ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.X = -ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.X;
+                                    ZVTRIANGLEAMBIANCE.P0.TextureUV.X = -ZVTRIANGLEAMBIANCE.P0.TextureUV.X;
+                                    ZVTRIANGLEAMBIANCE.P1.TextureUV.X = -ZVTRIANGLEAMBIANCE.P1.TextureUV.X;
+                                    ZVTRIANGLEAMBIANCE.P2.TextureUV.X = -ZVTRIANGLEAMBIANCE.P2.TextureUV.X;
                                 }
 
                                 if (ZP_MIRV)
                                 {
-                                    ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.Y = -ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.Y;
-                                    ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.Y = -ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.Y;
-                                    ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.Y = -ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.Y;
+                                    ZVTRIANGLEAMBIANCE.P0.TextureUV.Y = -ZVTRIANGLEAMBIANCE.P0.TextureUV.Y;
+                                    ZVTRIANGLEAMBIANCE.P1.TextureUV.Y = -ZVTRIANGLEAMBIANCE.P1.TextureUV.Y;
+                                    ZVTRIANGLEAMBIANCE.P2.TextureUV.Y = -ZVTRIANGLEAMBIANCE.P2.TextureUV.Y;
                                 }
 
                                 // Save index of diffuse texture, which should be used for
@@ -610,48 +610,48 @@ namespace FENREVIA.Content.Mesh
                                 switch (ZP_VTXTYP)
                                 {
                                     //Pos, Nor, UV
-                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV)); break;
+                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV)); break;
 
                                     //Pos, Nor, UV, Tan
-                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV, ZNORMAL)); break;
+                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZNORMAL)); break;
 
                                     //Pos, Nor, UV, Tan, BiTan
-                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV, ZNORMAL, -ZNORMAL)); break;
+                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZNORMAL, -ZNORMAL)); break;
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
-                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
                                 switch (ZP_VTXTYP)
                                 {
                                     //Pos, Nor, UV
-                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV)); break;
+                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV)); break;
 
                                     //Pos, Nor, UV, Tan
-                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV, ZNORMAL)); break;
+                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZNORMAL)); break;
 
                                     //Pos, Nor, UV, Tan, BiTan
-                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV, ZNORMAL, -ZNORMAL)); break;
+                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZNORMAL, -ZNORMAL)); break;
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
-                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
                                 switch (ZP_VTXTYP)
                                 {
                                     //Pos, Nor, UV
-                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV)); break;
+                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV)); break;
 
                                     //Pos, Nor, UV, Tan
-                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV, ZNORMAL)); break;
+                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZNORMAL)); break;
 
                                     //Pos, Nor, UV, Tan, BiTan
-                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV, ZNORMAL, -ZNORMAL)); break;
+                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZNORMAL, -ZNORMAL)); break;
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
-                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                             }
@@ -843,7 +843,7 @@ namespace FENREVIA.Content.Mesh
             // into buffers respectively
 
             // Create Mesh groups
-            ZP_MESH.ZU000000113 = new MeshGroup[ZVLOADEDGROUPS];
+            ZP_MESH.meshGroups = new MeshGroup[ZVLOADEDGROUPS];
 
             MeshGroup ZVME = null;
 
@@ -856,13 +856,13 @@ namespace FENREVIA.Content.Mesh
             for (Int32 ZFOR1 = 0; ZFOR1 < ZVLOADEDGROUPS; ZFOR1++)
             {
                 // Create Mesh
-                ZP_MESH.ZU000000113[ZFOR1] = new MeshGroup();
+                ZP_MESH.meshGroups[ZFOR1] = new MeshGroup();
 
                 // Transfer needed resource =||=
-                ZP_MESH.ZU000000113[ZFOR1]._uid = ZP_MESH.ZU000000020;
-                ZP_MESH.ZU000000113[ZFOR1].ZU000000047 = ZFOR1;
+                ZP_MESH.meshGroups[ZFOR1]._uid = ZP_MESH.ZU000000020;
+                ZP_MESH.meshGroups[ZFOR1].ZU000000047 = ZFOR1;
 
-                ZVME = ZP_MESH.ZU000000113[ZFOR1];
+                ZVME = ZP_MESH.meshGroups[ZFOR1];
 
                 // Fill identifications
                 ZVME.name = ZVMESHGROUP[ZFOR1].Name;
@@ -956,7 +956,7 @@ namespace FENREVIA.Content.Mesh
                 ZVFRAMEB.ZU000000074.CountAll();
 
                 if (ZP_MIRX) // is mirror
-                    Helper.Graphics.ReverseVertexOrder(ZP_MESH.ZU000000113);
+                    Helper.Graphics.ReverseVertexOrder(ZP_MESH.meshGroups);
 
                 // Create index ANYWAY
                 ZVFRAMEB.DefineIndices();
@@ -971,7 +971,7 @@ namespace FENREVIA.Content.Mesh
                     ZVFRAMEBUV2.ZU000000074.CountAll();
 
                     if (ZP_MIRX) // is mirror
-                        Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.ZU000000113);
+                        Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.meshGroups);
 
                     ZVFRAMEBUV2.DefineIndices();
                     ZVFRAMEBUV2.CreateVertexBuffer();
@@ -1426,35 +1426,35 @@ namespace FENREVIA.Content.Mesh
 
                             // Fill triangle data
                             ZVTRIANGLE = new TriFaceBuffer();
-                            ZVTRIANGLE.ZU000000135.Position = ZTMP2;
-                            ZVTRIANGLE.ZU000000136.Position = ZTMP3;
-                            ZVTRIANGLE.ZU000000137.Position = ZTMP4;
+                            ZVTRIANGLE.P0.Position = ZTMP2;
+                            ZVTRIANGLE.P1.Position = ZTMP3;
+                            ZVTRIANGLE.P2.Position = ZTMP4;
 
                             Vector3 ZNORMAL = Helper.Triangle.GetNormalDirectionOfTriangle(ref ZTMP2, ref ZTMP3, ref ZTMP4);
-                            ZVTRIANGLE.ZU000000135.Normal = ZNORMAL;
-                            ZVTRIANGLE.ZU000000136.Normal = ZNORMAL;
-                            ZVTRIANGLE.ZU000000137.Normal = ZNORMAL;
+                            ZVTRIANGLE.P0.Normal = ZNORMAL;
+                            ZVTRIANGLE.P1.Normal = ZNORMAL;
+                            ZVTRIANGLE.P2.Normal = ZNORMAL;
 
-                            ZVTRIANGLE.ZU000000135.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[5]);
-                            ZVTRIANGLE.ZU000000135.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[6]);
-                            ZVTRIANGLE.ZU000000136.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[7]);
-                            ZVTRIANGLE.ZU000000136.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[8]);
-                            ZVTRIANGLE.ZU000000137.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[9]);
-                            ZVTRIANGLE.ZU000000137.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[10]);
+                            ZVTRIANGLE.P0.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[5]);
+                            ZVTRIANGLE.P0.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[6]);
+                            ZVTRIANGLE.P1.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[7]);
+                            ZVTRIANGLE.P1.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[8]);
+                            ZVTRIANGLE.P2.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[9]);
+                            ZVTRIANGLE.P2.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[10]);
 
                             // UV Transofrmation here
                             if (ZP_MIRU)
                             {
-                                ZVTRIANGLE.ZU000000135.TextureUV.X = -ZVTRIANGLE.ZU000000135.TextureUV.X;
-                                ZVTRIANGLE.ZU000000136.TextureUV.X = -ZVTRIANGLE.ZU000000136.TextureUV.X;
-                                ZVTRIANGLE.ZU000000137.TextureUV.X = -ZVTRIANGLE.ZU000000137.TextureUV.X;
+                                ZVTRIANGLE.P0.TextureUV.X = -ZVTRIANGLE.P0.TextureUV.X;
+                                ZVTRIANGLE.P1.TextureUV.X = -ZVTRIANGLE.P1.TextureUV.X;
+                                ZVTRIANGLE.P2.TextureUV.X = -ZVTRIANGLE.P2.TextureUV.X;
                             }
 
                             if (ZP_MIRV)
                             {
-                                ZVTRIANGLE.ZU000000135.TextureUV.Y = -ZVTRIANGLE.ZU000000135.TextureUV.Y;
-                                ZVTRIANGLE.ZU000000136.TextureUV.Y = -ZVTRIANGLE.ZU000000136.TextureUV.Y;
-                                ZVTRIANGLE.ZU000000137.TextureUV.Y = -ZVTRIANGLE.ZU000000137.TextureUV.Y;
+                                ZVTRIANGLE.P0.TextureUV.Y = -ZVTRIANGLE.P0.TextureUV.Y;
+                                ZVTRIANGLE.P1.TextureUV.Y = -ZVTRIANGLE.P1.TextureUV.Y;
+                                ZVTRIANGLE.P2.TextureUV.Y = -ZVTRIANGLE.P2.TextureUV.Y;
                             }
 
                             // Save 
@@ -1484,88 +1484,88 @@ namespace FENREVIA.Content.Mesh
                             switch (ZP_VTXTYP)
                             {
                                 //Pos, Nor, UV
-                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV)); break;
+                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV)); break;
 
                                 //Pos, Nor, UV, Tan
-                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV, ZNORMAL)); break;
+                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZNORMAL)); break;
 
                                 //Pos, Nor, UV, Tan, BiTan
-                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
-                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLE.ZU000000135.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
                             switch (ZP_VTXTYP)
                             {
                                 //Pos, Nor, UV
-                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV)); break;
+                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV)); break;
 
                                 //Pos, Nor, UV, Tan
-                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV, ZNORMAL)); break;
+                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZNORMAL)); break;
 
                                 //Pos, Nor, UV, Tan, BiTan
-                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
-                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLE.ZU000000136.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
                             switch (ZP_VTXTYP)
                             {
                                 //Pos, Nor, UV
-                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV)); break;
+                                case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV)); break;
 
                                 //Pos, Nor, UV, Tan
-                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV, ZNORMAL)); break;
+                                case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZNORMAL)); break;
 
                                 //Pos, Nor, UV, Tan, BiTan
-                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
-                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLE.ZU000000137.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             if (ZVHASAMBMAT)
                             {
                                 // Fill triangle data
                                 ZVTRIANGLEAMBIANCE = new TriFaceBuffer();
-                                ZVTRIANGLEAMBIANCE.ZU000000135.Position = ZTMP2;
-                                ZVTRIANGLEAMBIANCE.ZU000000136.Position = ZTMP3;
-                                ZVTRIANGLEAMBIANCE.ZU000000137.Position = ZTMP4;
+                                ZVTRIANGLEAMBIANCE.P0.Position = ZTMP2;
+                                ZVTRIANGLEAMBIANCE.P1.Position = ZTMP3;
+                                ZVTRIANGLEAMBIANCE.P2.Position = ZTMP4;
 
                                 // Fill new triangle with same position as triangle
                                 // ******* We may directly copied data here, its just same *********
-                                ZVTRIANGLEAMBIANCE.ZU000000135.Normal = ZNORMAL;
-                                ZVTRIANGLEAMBIANCE.ZU000000136.Normal = ZNORMAL;
-                                ZVTRIANGLEAMBIANCE.ZU000000137.Normal = ZNORMAL;
+                                ZVTRIANGLEAMBIANCE.P0.Normal = ZNORMAL;
+                                ZVTRIANGLEAMBIANCE.P1.Normal = ZNORMAL;
+                                ZVTRIANGLEAMBIANCE.P2.Normal = ZNORMAL;
 
                                 if (ZVHASAMBMAT)
                                 {
-                                    if (ZVSPLIT.Length > 11) ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[11]);
-                                    if (ZVSPLIT.Length > 12) ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[12]);
-                                    if (ZVSPLIT.Length > 13) ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[13]);
-                                    if (ZVSPLIT.Length > 14) ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[14]);
-                                    if (ZVSPLIT.Length > 15) ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[15]);
-                                    if (ZVSPLIT.Length > 16) ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[16]);
+                                    if (ZVSPLIT.Length > 11) ZVTRIANGLEAMBIANCE.P0.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[11]);
+                                    if (ZVSPLIT.Length > 12) ZVTRIANGLEAMBIANCE.P0.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[12]);
+                                    if (ZVSPLIT.Length > 13) ZVTRIANGLEAMBIANCE.P1.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[13]);
+                                    if (ZVSPLIT.Length > 14) ZVTRIANGLEAMBIANCE.P1.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[14]);
+                                    if (ZVSPLIT.Length > 15) ZVTRIANGLEAMBIANCE.P2.TextureUV.X = Helper.String.StrToFloat(ZVSPLIT[15]);
+                                    if (ZVSPLIT.Length > 16) ZVTRIANGLEAMBIANCE.P2.TextureUV.Y = Helper.String.StrToFloat(ZVSPLIT[16]);
                                 }
 
 
                                 // UV Transofrmation here
                                 if (ZP_MIRU)
                                 {
-                                    ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.X = -ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.X;
-                                    ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.X = -ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.X;
-                                    ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.X = -ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.X;
+                                    ZVTRIANGLEAMBIANCE.P0.TextureUV.X = -ZVTRIANGLEAMBIANCE.P0.TextureUV.X;
+                                    ZVTRIANGLEAMBIANCE.P1.TextureUV.X = -ZVTRIANGLEAMBIANCE.P1.TextureUV.X;
+                                    ZVTRIANGLEAMBIANCE.P2.TextureUV.X = -ZVTRIANGLEAMBIANCE.P2.TextureUV.X;
                                 }
 
                                 if (ZP_MIRV)
                                 {
-                                    ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.Y = -ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV.Y;
-                                    ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.Y = -ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV.Y;
-                                    ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.Y = -ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV.Y;
+                                    ZVTRIANGLEAMBIANCE.P0.TextureUV.Y = -ZVTRIANGLEAMBIANCE.P0.TextureUV.Y;
+                                    ZVTRIANGLEAMBIANCE.P1.TextureUV.Y = -ZVTRIANGLEAMBIANCE.P1.TextureUV.Y;
+                                    ZVTRIANGLEAMBIANCE.P2.TextureUV.Y = -ZVTRIANGLEAMBIANCE.P2.TextureUV.Y;
                                 }
 
                                 // Save index of diffuse texture, which should be used for
@@ -1581,48 +1581,48 @@ namespace FENREVIA.Content.Mesh
                                 switch (ZP_VTXTYP)
                                 {
                                     //Pos, Nor, UV
-                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV)); break;
+                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV)); break;
 
                                     //Pos, Nor, UV, Tan
-                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV, ZNORMAL)); break;
+                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZNORMAL)); break;
 
                                     //Pos, Nor, UV, Tan, BiTan
-                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
-                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000135.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
                                 switch (ZP_VTXTYP)
                                 {
                                     //Pos, Nor, UV
-                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV)); break;
+                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV)); break;
 
                                     //Pos, Nor, UV, Tan
-                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV, ZNORMAL)); break;
+                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZNORMAL)); break;
 
                                     //Pos, Nor, UV, Tan, BiTan
-                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
-                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000136.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
                                 switch (ZP_VTXTYP)
                                 {
                                     //Pos, Nor, UV
-                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV)); break;
+                                    case VertexType.PNT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNT.Add(new VertexPNT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV)); break;
 
                                     //Pos, Nor, UV, Tan
-                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV, ZNORMAL)); break;
+                                    case VertexType.PNTT: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTT.Add(new VertexPNTT(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZNORMAL)); break;
 
                                     //Pos, Nor, UV, Tan, BiTan
-                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
+                                    case VertexType.PNTTB: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTB.Add(new VertexPNTTB(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZVTANGENT, ZVBITANGENT)); break;
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
-                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.ZU000000137.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                             }
@@ -1788,17 +1788,17 @@ namespace FENREVIA.Content.Mesh
             // into buffers respectively
 
             // Create Mesh groups
-            ZP_MESH.ZU000000113 = new MeshGroup[1];
-            ZP_MESH.ZU000000113[0] = new MeshGroup();
+            ZP_MESH.meshGroups = new MeshGroup[1];
+            ZP_MESH.meshGroups[0] = new MeshGroup();
 
-            ZP_MESH.ZU000000113[0]._uid = ZP_MESH.ZU000000020;
-            ZP_MESH.ZU000000113[0].ZU000000048 = 1;
-            ZP_MESH.ZU000000113[0]._materialsCount = 1;
+            ZP_MESH.meshGroups[0]._uid = ZP_MESH.ZU000000020;
+            ZP_MESH.meshGroups[0].ZU000000048 = 1;
+            ZP_MESH.meshGroups[0]._materialsCount = 1;
 
-            ZP_MESH.ZU000000113[0].name = ZVMESHGROUP[0].Name;
-            ZP_MESH.ZU000000113[0].ZU000000046 = ZVMESHGROUP[0].DiffuseName;
+            ZP_MESH.meshGroups[0].name = ZVMESHGROUP[0].Name;
+            ZP_MESH.meshGroups[0].ZU000000046 = ZVMESHGROUP[0].DiffuseName;
 
-            ZP_MESH.ZU000000113[0].ZU000000047 = 0;
+            ZP_MESH.meshGroups[0].ZU000000047 = 0;
 
             // Get local framebuffer, Give it a nick
             MeshFrameBuffer ZVFRAMEB = null;
@@ -1807,8 +1807,8 @@ namespace FENREVIA.Content.Mesh
             // -----------------------------
 
             // Prepare MESH material, default is 1
-            ZP_MESH.ZU000000113[0].ZU000000056 = new MeshMaterial[1];
-            ZP_MESH.ZU000000113[0].ZU000000056[0] = new MeshMaterial();
+            ZP_MESH.meshGroups[0].ZU000000056 = new MeshMaterial[1];
+            ZP_MESH.meshGroups[0].ZU000000056[0] = new MeshMaterial();
 
             // Translate texture id to real textuers
             UInt32 ZVDISTI1 = ZVDIFFUSDISTIS[ZVMESHGROUP[0].DiffuseIndex];
@@ -1817,7 +1817,7 @@ namespace FENREVIA.Content.Mesh
             if (ZVDIFFUSE1 != null)
             {
                 // Give it to MATERIAL, Use first as default
-                ZP_MESH.ZU000000113[0].ZU000000056[0].diffuseTextureContent = ZVDIFFUSE1;
+                ZP_MESH.meshGroups[0].ZU000000056[0].diffuseTextureContent = ZVDIFFUSE1;
             }
 
             // Second texture(Ambient maps)
@@ -1829,43 +1829,43 @@ namespace FENREVIA.Content.Mesh
                 if (ZVDIFFUSEA != null)
                 {
                     // Give it to MATERIAL, Use first as default
-                    ZP_MESH.ZU000000113[0].ZU000000056[0].ambianceTextureContent = ZVDIFFUSEA;
+                    ZP_MESH.meshGroups[0].ZU000000056[0].ambianceTextureContent = ZVDIFFUSEA;
 
                 }
             }
 
             for (Int32 ZFOR1 = 0; ZFOR1 < ZVLOADEDGROUPS; ZFOR1++)
             {
-                ZP_MESH.ZU000000113[0].ZU000000043 += ZVMESHGROUP[ZFOR1].FacesCount;
-                ZP_MESH.ZU000000113[0].ZU000000044 += ZVMESHGROUP[ZFOR1].VerticesCount;
+                ZP_MESH.meshGroups[0].ZU000000043 += ZVMESHGROUP[ZFOR1].FacesCount;
+                ZP_MESH.meshGroups[0].ZU000000044 += ZVMESHGROUP[ZFOR1].VerticesCount;
 
-                ZP_MESH.ZU000000044 = ZP_MESH.ZU000000113[0].ZU000000044;
-                ZP_MESH.ZU000000043 = ZP_MESH.ZU000000113[0].ZU000000043;
+                ZP_MESH.ZU000000044 = ZP_MESH.meshGroups[0].ZU000000044;
+                ZP_MESH.ZU000000043 = ZP_MESH.meshGroups[0].ZU000000043;
 
                 // Prepare mesh frame buffer, it should be about 1 index
 
-                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0]._frames = new MeshFrameBuffer[1];
-                if (ZFOR1 == 0) ZP_MESH.ZU000000113[0]._frames[0] = new MeshFrameBuffer();
+                if (ZFOR1 == 0) ZP_MESH.meshGroups[0]._frames = new MeshFrameBuffer[1];
+                if (ZFOR1 == 0) ZP_MESH.meshGroups[0]._frames[0] = new MeshFrameBuffer();
 
                 if (ZVHASAMBMAT && ZFOR1 == 0)
                 {
-                    ZP_MESH.ZU000000113[0].ZU000000052 = true;
-                    ZP_MESH.ZU000000113[0].ZU000000051 = new MeshFrameBuffer[1];
-                    ZP_MESH.ZU000000113[0].ZU000000051[0] = new MeshFrameBuffer();
+                    ZP_MESH.meshGroups[0].ZU000000052 = true;
+                    ZP_MESH.meshGroups[0].ZU000000051 = new MeshFrameBuffer[1];
+                    ZP_MESH.meshGroups[0].ZU000000051[0] = new MeshFrameBuffer();
                 }
 
                 // Fill the bounds
-                ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
-                ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.ZU000000113[0]._frames[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
+                ZP_MESH.meshGroups[0]._frames[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.meshGroups[0]._frames[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
+                ZP_MESH.meshGroups[0]._frames[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.meshGroups[0]._frames[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
 
                 if (ZVHASAMBMAT)
                 {
-                    ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
-                    ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.ZU000000113[0].ZU000000051[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
+                    ZP_MESH.meshGroups[0].ZU000000051[0].ZU000000063.ZU000000005 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Min : Vector3.Min(ZP_MESH.meshGroups[0].ZU000000051[0].ZU000000063.ZU000000005, ZVMESHGROUP[ZFOR1].Min);
+                    ZP_MESH.meshGroups[0].ZU000000051[0].ZU000000063.ZU000000006 = ZFOR1 == 0 ? ZVMESHGROUP[ZFOR1].Max : Vector3.Max(ZP_MESH.meshGroups[0].ZU000000051[0].ZU000000063.ZU000000006, ZVMESHGROUP[ZFOR1].Max);
                 }
 
                 // Get local framebuffer, Give it a nick
-                ZVFRAMEB = ZP_MESH.ZU000000113[0]._frames[0];
+                ZVFRAMEB = ZP_MESH.meshGroups[0]._frames[0];
 
                 // Fill mesh frame buffer
                 ZVFRAMEB.ZU000000073 = ZP_VTXTYP;
@@ -1888,7 +1888,7 @@ namespace FENREVIA.Content.Mesh
                 // Do this additional texturing
                 if (ZVHASAMBMAT)
                 {
-                    ZVFRAMEBUV2 = ZP_MESH.ZU000000113[0].ZU000000051[0];
+                    ZVFRAMEBUV2 = ZP_MESH.meshGroups[0].ZU000000051[0];
 
                     // Fill mesh frame buffer
                     ZVFRAMEBUV2.ZU000000073 = ZP_VTXTYP;
@@ -1915,7 +1915,7 @@ namespace FENREVIA.Content.Mesh
                 ZVFRAMEB.ZU000000074.CountAll();
 
                 if (ZP_MIRX) // is mirror
-                    Helper.Graphics.ReverseVertexOrder(ZP_MESH.ZU000000113);
+                    Helper.Graphics.ReverseVertexOrder(ZP_MESH.meshGroups);
 
                 // Create index ANYWAY
                 ZVFRAMEB.DefineIndices();
@@ -1930,7 +1930,7 @@ namespace FENREVIA.Content.Mesh
                     ZVFRAMEBUV2.ZU000000074.CountAll();
 
                     if (ZP_MIRX) // is mirror
-                        Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.ZU000000113);
+                        Helper.Graphics.ReverseVertexOrderUV2(ZP_MESH.meshGroups);
 
                     ZVFRAMEBUV2.DefineIndices();
                     ZVFRAMEBUV2.CreateVertexBuffer();
