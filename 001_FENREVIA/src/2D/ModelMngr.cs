@@ -91,28 +91,28 @@ namespace FENREVIA.D3D.Model
 				entityMeshGroup[c].transformedBoundings.enable = false;
 
 				// create entity material
-				entityMeshGroup[c].ZU000000393 = new Material[meshContent.meshGroups[c].ZU000000056.Length];
-				for (int t = 0; t < entityMeshGroup[c].ZU000000393.Length; t++)
+				entityMeshGroup[c].materials = new Material[meshContent.meshGroups[c].ZU000000056.Length];
+				for (int t = 0; t < entityMeshGroup[c].materials.Length; t++)
 				{
-					entityMeshGroup[c].ZU000000393[t] = new Material();
-					entityMeshGroup[c].ZU000000393[t].ZU000000225 = EntityType.Model;
-					entityMeshGroup[c].ZU000000393[t].ZU000000226 = entity;
+					entityMeshGroup[c].materials[t] = new Material();
+					entityMeshGroup[c].materials[t].ZU000000225 = EntityType.Model;
+					entityMeshGroup[c].materials[t].ZU000000226 = entity;
 					
-					entityMeshGroup[c].ZU000000393[t].ZU000000418 = entityMeshGroup[c];
+					entityMeshGroup[c].materials[t].ZU000000418 = entityMeshGroup[c];
 					// set default material rendering state
-					entityMeshGroup[c].ZU000000393[t].renderState = RenderState.SOLID_CCW;
+					entityMeshGroup[c].materials[t].renderState = RenderState.SOLID_CCW;
 
 					// reference contents
-					entityMeshGroup[c].ZU000000393[t].textureContent0 = meshContent.meshGroups[c].ZU000000056[t].diffuseTextureContent;
-					entityMeshGroup[c].ZU000000393[t].textureContent1 = meshContent.meshGroups[c].ZU000000056[t].ambianceTextureContent;
-					entityMeshGroup[c].ZU000000393[t].textureContent2 = meshContent.meshGroups[c].ZU000000056[t].bumpTextureContent;
+					entityMeshGroup[c].materials[t].textureContent0 = meshContent.meshGroups[c].ZU000000056[t].diffuseTextureContent;
+					entityMeshGroup[c].materials[t].textureContent1 = meshContent.meshGroups[c].ZU000000056[t].ambianceTextureContent;
+					entityMeshGroup[c].materials[t].textureContent2 = meshContent.meshGroups[c].ZU000000056[t].bumpTextureContent;
 
 					// create custom effect
-					entityMeshGroup[c].ZU000000393[t].CustomEffect.customEffectContent = meshContent.meshGroups[c].ZU000000056[t].customEffectContent;
-					if (entityMeshGroup[c].ZU000000393[t].CustomEffect.customEffectContent != null)
-						entityMeshGroup[c].ZU000000393[t].CustomEffect.enabled = true;
+					entityMeshGroup[c].materials[t].CustomEffect.customEffectContent = meshContent.meshGroups[c].ZU000000056[t].customEffectContent;
+					if (entityMeshGroup[c].materials[t].CustomEffect.customEffectContent != null)
+						entityMeshGroup[c].materials[t].CustomEffect.enabled = true;
 					else
-						entityMeshGroup[c].ZU000000393[t].CustomEffect.enabled = false;
+						entityMeshGroup[c].materials[t].CustomEffect.enabled = false;
 
 					// check if vertices has softskin vertices (skinned)
 					if (meshContent.ZU000000116 && !meshContent.isBakedAnimation)

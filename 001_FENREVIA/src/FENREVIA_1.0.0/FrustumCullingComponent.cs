@@ -64,12 +64,12 @@ namespace FENREVIA.Components
                 enabledDebugDraw = false;
             if (_bboxLines != null)
             {
-                _bboxLines.ZU000000014 = null;
+                _bboxLines.lines = null;
                 _bboxLines = null;
             }
             if (_sphereLines != null)
             {
-                _sphereLines.ZU000000014 = null;
+                _sphereLines.lines = null;
                 _sphereLines = null;
             }
             _bboxCorners = null;
@@ -107,15 +107,15 @@ namespace FENREVIA.Components
                     if (_bboxLines != null)
                     {
                         ZGLOBAL._D3DManager.ZU000000021.RemoveLines(_bboxLines._UID);
-                        if (_bboxLines.ZU000000014 != null)
-                            _bboxLines.ZU000000014 = null;
+                        if (_bboxLines.lines != null)
+                            _bboxLines.lines = null;
                     }
                     _bboxLines = null;
                     if (_sphereLines != null)
                     {
                         ZGLOBAL._D3DManager.ZU000000021.RemoveLines(_sphereLines._UID);
-                        if (_sphereLines.ZU000000014 != null)
-                            _sphereLines.ZU000000014 = null;
+                        if (_sphereLines.lines != null)
+                            _sphereLines.lines = null;
                     }
                     _sphereLines = null;
                     _debugDraw = false;
@@ -376,38 +376,38 @@ namespace FENREVIA.Components
             if (_bboxLines == null)
             {
                 _bboxLines = new SLinesVpcList();
-                _bboxLines.ZU000000014 = new SLineVPC[12];
+                _bboxLines.lines = new SLineVPC[12];
             }
-            _bboxLines.ZU000000014[0].Start.Position = _bboxCorners[7];
-            _bboxLines.ZU000000014[0].End.Position = _bboxCorners[4];
-            _bboxLines.ZU000000014[1].Start.Position = _bboxCorners[6];
-            _bboxLines.ZU000000014[1].End.Position = _bboxCorners[5];
-            _bboxLines.ZU000000014[2].Start.Position = _bboxCorners[6];
-            _bboxLines.ZU000000014[2].End.Position = _bboxCorners[7];
-            _bboxLines.ZU000000014[3].Start.Position = _bboxCorners[5];
-            _bboxLines.ZU000000014[3].End.Position = _bboxCorners[4];
-            _bboxLines.ZU000000014[4].Start.Position = _bboxCorners[7];
-            _bboxLines.ZU000000014[4].End.Position = _bboxCorners[3];
-            _bboxLines.ZU000000014[5].Start.Position = _bboxCorners[4];
-            _bboxLines.ZU000000014[5].End.Position = _bboxCorners[0];
-            _bboxLines.ZU000000014[6].Start.Position = _bboxCorners[6];
-            _bboxLines.ZU000000014[6].End.Position = _bboxCorners[2];
-            _bboxLines.ZU000000014[7].Start.Position = _bboxCorners[5];
-            _bboxLines.ZU000000014[7].End.Position = _bboxCorners[1];
-            _bboxLines.ZU000000014[8].Start.Position = _bboxCorners[2];
-            _bboxLines.ZU000000014[8].End.Position = _bboxCorners[3];
-            _bboxLines.ZU000000014[9].Start.Position = _bboxCorners[1];
-            _bboxLines.ZU000000014[9].End.Position = _bboxCorners[0];
-            _bboxLines.ZU000000014[10].Start.Position = _bboxCorners[2];
-            _bboxLines.ZU000000014[10].End.Position = _bboxCorners[1];
-            _bboxLines.ZU000000014[11].Start.Position = _bboxCorners[3];
-            _bboxLines.ZU000000014[11].End.Position = _bboxCorners[0];
-            if (_bboxLines.ZU000000014[0].Start.Color != _color)
+            _bboxLines.lines[0].Start.Position = _bboxCorners[7];
+            _bboxLines.lines[0].End.Position = _bboxCorners[4];
+            _bboxLines.lines[1].Start.Position = _bboxCorners[6];
+            _bboxLines.lines[1].End.Position = _bboxCorners[5];
+            _bboxLines.lines[2].Start.Position = _bboxCorners[6];
+            _bboxLines.lines[2].End.Position = _bboxCorners[7];
+            _bboxLines.lines[3].Start.Position = _bboxCorners[5];
+            _bboxLines.lines[3].End.Position = _bboxCorners[4];
+            _bboxLines.lines[4].Start.Position = _bboxCorners[7];
+            _bboxLines.lines[4].End.Position = _bboxCorners[3];
+            _bboxLines.lines[5].Start.Position = _bboxCorners[4];
+            _bboxLines.lines[5].End.Position = _bboxCorners[0];
+            _bboxLines.lines[6].Start.Position = _bboxCorners[6];
+            _bboxLines.lines[6].End.Position = _bboxCorners[2];
+            _bboxLines.lines[7].Start.Position = _bboxCorners[5];
+            _bboxLines.lines[7].End.Position = _bboxCorners[1];
+            _bboxLines.lines[8].Start.Position = _bboxCorners[2];
+            _bboxLines.lines[8].End.Position = _bboxCorners[3];
+            _bboxLines.lines[9].Start.Position = _bboxCorners[1];
+            _bboxLines.lines[9].End.Position = _bboxCorners[0];
+            _bboxLines.lines[10].Start.Position = _bboxCorners[2];
+            _bboxLines.lines[10].End.Position = _bboxCorners[1];
+            _bboxLines.lines[11].Start.Position = _bboxCorners[3];
+            _bboxLines.lines[11].End.Position = _bboxCorners[0];
+            if (_bboxLines.lines[0].Start.Color != _color)
             {
                 for (int i = 0; i < 12; i++)
                 {
-                    _bboxLines.ZU000000014[i].Start.Color = _color;
-                    _bboxLines.ZU000000014[i].End.Color = _color;
+                    _bboxLines.lines[i].Start.Color = _color;
+                    _bboxLines.lines[i].End.Color = _color;
                 }
             }
         }
@@ -416,37 +416,37 @@ namespace FENREVIA.Components
             if (_sphereLines == null)
             {
                 _sphereLines = new SLinesVpcList();
-                _sphereLines.ZU000000014 = new SLineVPC[3];
+                _sphereLines.lines = new SLineVPC[3];
                 // x
-                _sphereLines.ZU000000014[0].Start.Color = Color.Blue;
-                _sphereLines.ZU000000014[0].End.Color = Color.Blue;
+                _sphereLines.lines[0].Start.Color = Color.Blue;
+                _sphereLines.lines[0].End.Color = Color.Blue;
                 // y
-                _sphereLines.ZU000000014[1].Start.Color = Color.Yellow;
-                _sphereLines.ZU000000014[1].End.Color = Color.Yellow;
+                _sphereLines.lines[1].Start.Color = Color.Yellow;
+                _sphereLines.lines[1].End.Color = Color.Yellow;
                 // z
-                _sphereLines.ZU000000014[2].Start.Color = Color.Red;
-                _sphereLines.ZU000000014[2].End.Color = Color.Red;
+                _sphereLines.lines[2].Start.Color = Color.Red;
+                _sphereLines.lines[2].End.Color = Color.Red;
             }
-            _sphereLines.ZU000000014[0].Start.Position.X = _sphereAxisPoints[0].X;
-            _sphereLines.ZU000000014[0].Start.Position.Y = _sphereAxisPoints[0].Y;
-            _sphereLines.ZU000000014[0].Start.Position.Z = _sphereAxisPoints[0].Z;
-            _sphereLines.ZU000000014[0].End.Position.X   = _sphereAxisPoints[1].X;
-            _sphereLines.ZU000000014[0].End.Position.Y   = _sphereAxisPoints[1].Y;
-            _sphereLines.ZU000000014[0].End.Position.Z   = _sphereAxisPoints[1].Z;
+            _sphereLines.lines[0].Start.Position.X = _sphereAxisPoints[0].X;
+            _sphereLines.lines[0].Start.Position.Y = _sphereAxisPoints[0].Y;
+            _sphereLines.lines[0].Start.Position.Z = _sphereAxisPoints[0].Z;
+            _sphereLines.lines[0].End.Position.X   = _sphereAxisPoints[1].X;
+            _sphereLines.lines[0].End.Position.Y   = _sphereAxisPoints[1].Y;
+            _sphereLines.lines[0].End.Position.Z   = _sphereAxisPoints[1].Z;
 
-            _sphereLines.ZU000000014[1].Start.Position.X = _sphereAxisPoints[2].X;
-            _sphereLines.ZU000000014[1].Start.Position.Y = _sphereAxisPoints[2].Y;
-            _sphereLines.ZU000000014[1].Start.Position.Z = _sphereAxisPoints[2].Z;
-            _sphereLines.ZU000000014[1].End.Position.X   = _sphereAxisPoints[3].X;
-            _sphereLines.ZU000000014[1].End.Position.Y   = _sphereAxisPoints[3].Y;
-            _sphereLines.ZU000000014[1].End.Position.Z   = _sphereAxisPoints[3].Z;
+            _sphereLines.lines[1].Start.Position.X = _sphereAxisPoints[2].X;
+            _sphereLines.lines[1].Start.Position.Y = _sphereAxisPoints[2].Y;
+            _sphereLines.lines[1].Start.Position.Z = _sphereAxisPoints[2].Z;
+            _sphereLines.lines[1].End.Position.X   = _sphereAxisPoints[3].X;
+            _sphereLines.lines[1].End.Position.Y   = _sphereAxisPoints[3].Y;
+            _sphereLines.lines[1].End.Position.Z   = _sphereAxisPoints[3].Z;
 
-            _sphereLines.ZU000000014[2].Start.Position.X = _sphereAxisPoints[4].X;
-            _sphereLines.ZU000000014[2].Start.Position.Y = _sphereAxisPoints[4].Y;
-            _sphereLines.ZU000000014[2].Start.Position.Z = _sphereAxisPoints[4].Z;
-            _sphereLines.ZU000000014[2].End.Position.X   = _sphereAxisPoints[5].X;
-            _sphereLines.ZU000000014[2].End.Position.Y   = _sphereAxisPoints[5].Y;
-            _sphereLines.ZU000000014[2].End.Position.Z   = _sphereAxisPoints[5].Z;
+            _sphereLines.lines[2].Start.Position.X = _sphereAxisPoints[4].X;
+            _sphereLines.lines[2].Start.Position.Y = _sphereAxisPoints[4].Y;
+            _sphereLines.lines[2].Start.Position.Z = _sphereAxisPoints[4].Z;
+            _sphereLines.lines[2].End.Position.X   = _sphereAxisPoints[5].X;
+            _sphereLines.lines[2].End.Position.Y   = _sphereAxisPoints[5].Y;
+            _sphereLines.lines[2].End.Position.Z   = _sphereAxisPoints[5].Z;
         }
     }
 }

@@ -21,7 +21,6 @@ namespace FENREVIA.D3D.Line
 		internal UInt32 _UID = 0;
 		internal SLineVPC[] lines = null;
 		internal SLineVPC[] DLines { get { return lines; } set { lines = value; } }
-		internal SLineVPC[] ZU000000014 { get { return lines; } set { lines = value; } }
 		#endregion
 	}
 	public struct SLineVPC

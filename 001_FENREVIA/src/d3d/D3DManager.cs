@@ -410,13 +410,13 @@ namespace FENREVIA.D3D
 
 							if (ZGLOBAL._D3DManager.ZU000000238.enableTransparentSorting && !ZU000000536)
 							{
-								if (meshGroup.ZU000000393[multipassIndex].renderState == RenderState.TRANSPARENT_ALPHA_BLEND && !meshGroup.ZU000000393[multipassIndex].transparentNoSort)
+								if (meshGroup.materials[multipassIndex].renderState == RenderState.TRANSPARENT_ALPHA_BLEND && !meshGroup.materials[multipassIndex].transparentNoSort)
 								{
 									ZU000000536 = true;
 								}
 							}
 
-							solidPassLists[multipassIndex].Add(new MatDrawPass(meshGroup.ZU000000393[multipassIndex], null));
+							solidPassLists[multipassIndex].Add(new MatDrawPass(meshGroup.materials[multipassIndex], null));
 						}
 					}
 				}

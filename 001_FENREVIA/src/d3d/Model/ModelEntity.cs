@@ -118,10 +118,10 @@ namespace FENREVIA.D3D.Model
         {
             for (int i = 0; i < meshGroups.Length; i++)
             {
-                for (int k = 0; k < meshGroups[i].ZU000000393.Length; k++)
+                for (int k = 0; k < meshGroups[i].materials.Length; k++)
                 {
-                    meshGroups[i].ZU000000393[k].textureContent0 = textureContent;
-                    meshGroups[i].ZU000000393[k].usePerPixelLighting = usePerPixelLighting;
+                    meshGroups[i].materials[k].textureContent0 = textureContent;
+                    meshGroups[i].materials[k].usePerPixelLighting = usePerPixelLighting;
                 }
             }
         }
@@ -133,9 +133,9 @@ namespace FENREVIA.D3D.Model
         {
             for (int i = 0; i < meshGroups.Length; i++)
             {
-                for (int k = 0; k < meshGroups[i].ZU000000393.Length; k++)
+                for (int k = 0; k < meshGroups[i].materials.Length; k++)
                 {
-                    meshGroups[i].ZU000000393[k].renderState = renderState;
+                    meshGroups[i].materials[k].renderState = renderState;
                 }
             }
         }
@@ -175,12 +175,12 @@ namespace FENREVIA.D3D.Model
         {
             for (int i = 0; i < meshGroups.Length; i++)
             {
-                for (int k = 0; k < meshGroups[i].ZU000000393.Length; k++)
+                for (int k = 0; k < meshGroups[i].materials.Length; k++)
                 {
-                    meshGroups[i].ZU000000393[k].affectedByAmbientLighting = affectedByAmbientLight;
-                    meshGroups[i].ZU000000393[k].affectedByDirectionalLight1 = affectedByDirLight1;
-                    meshGroups[i].ZU000000393[k].affectedByDirectionalLight2 = affectedByDirLight2;
-                    meshGroups[i].ZU000000393[k].affectedByDirectionalLight3 = affectedByDirLight3;
+                    meshGroups[i].materials[k].affectedByAmbientLighting = affectedByAmbientLight;
+                    meshGroups[i].materials[k].affectedByDirectionalLight1 = affectedByDirLight1;
+                    meshGroups[i].materials[k].affectedByDirectionalLight2 = affectedByDirLight2;
+                    meshGroups[i].materials[k].affectedByDirectionalLight3 = affectedByDirLight3;
                 }
             }
         }
@@ -192,9 +192,9 @@ namespace FENREVIA.D3D.Model
         {
             for (int i = 0; i < meshGroups.Length; i++)
             {
-                for (int k = 0; k < meshGroups[i].ZU000000393.Length; k++)
+                for (int k = 0; k < meshGroups[i].materials.Length; k++)
                 {
-                    meshGroups[i].ZU000000393[k].usePerPixelLighting = usePerPixelLighting;
+                    meshGroups[i].materials[k].usePerPixelLighting = usePerPixelLighting;
                 }
             }
         }
@@ -445,8 +445,8 @@ namespace FENREVIA.D3D.Model
             {
                 foreach (var group in meshGroups)
                 {
-                    if (group == null || group.ZU000000393 == null ) continue;
-                    foreach (var item in group.ZU000000393 )
+                    if (group == null || group.materials == null ) continue;
+                    foreach (var item in group.materials )
                     {
                         if (item.renderState == RenderState.TRANSPARENT_ADDITIVE || item.renderState == RenderState.TRANSPARENT_ALPHA_BLEND)
                         {
@@ -521,31 +521,31 @@ namespace FENREVIA.D3D.Model
                 for (int i = 0; i < meshGroups.Length; i++)
                 {
                     ModelMeshGroup group = meshGroups[i];
-                    if (group == null || group.ZU000000393 == null) continue;
+                    if (group == null || group.materials == null) continue;
 
-                    for (int k = 0; k < group.ZU000000393.Length; k++)
+                    for (int k = 0; k < group.materials.Length; k++)
                     {
-                        if (group.ZU000000393[k].textureContent0 != null)
+                        if (group.materials[k].textureContent0 != null)
                         {
-                            if (group.ZU000000393[k].textureContent0._isAnimated)
+                            if (group.materials[k].textureContent0._isAnimated)
                             {
-                                if (group.ZU000000393[k].ZU000000241.ZU000000242)
+                                if (group.materials[k].ZU000000241.ZU000000242)
                                 {
                                     //Send to video manager
-                                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, group.ZU000000393[k].ZU000000241);
+                                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, group.materials[k].ZU000000241);
                                     if (ZU000000106) return;
                                 }
                             }
                         }
 
-                        if (group.ZU000000393[k].textureContent1 != null)
+                        if (group.materials[k].textureContent1 != null)
                         {
-                            if (group.ZU000000393[k].textureContent1._isAnimated)
+                            if (group.materials[k].textureContent1._isAnimated)
                             {
-                                if (group.ZU000000393[k].ZU000000243.ZU000000242)
+                                if (group.materials[k].ZU000000243.ZU000000242)
                                 {
                                     //Send to video manager
-                                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, group.ZU000000393[k].ZU000000243);
+                                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, group.materials[k].ZU000000243);
                                     if (ZU000000106) return;
                                 }
                             }
@@ -565,8 +565,8 @@ namespace FENREVIA.D3D.Model
 
                     foreach (var group in meshGroups)
                     {
-                        if (group == null || group.ZU000000393 == null) continue;
-                        foreach (var item in group.ZU000000393)
+                        if (group == null || group.materials == null) continue;
+                        foreach (var item in group.materials)
                         {
                             if (item.renderState == RenderState.TRANSPARENT_ADDITIVE || item.renderState == RenderState.TRANSPARENT_ALPHA_BLEND)
                             {

@@ -461,7 +461,7 @@ namespace FENREVIA.D3D.Camera
             for (int byAmount = 0; byAmount < this.debugLines.Count; byAmount++)
             {
                 ZGLOBAL._D3DManager.ZU000000021.RemoveLines(this.debugLines[byAmount]._UID);
-                this.debugLines[byAmount].ZU000000014 = null;
+                this.debugLines[byAmount].lines = null;
                 this.debugLines[byAmount] = null;
             }
             this.debugLines.Clear();

@@ -17,9 +17,7 @@ namespace FENREVIA.D3D.Model
         internal Material[]      materials = null;
         internal MeshVertices    lastVertices = null; //last vertex pass
         internal EntityBoundings transformedBoundings;
-        // the same members under the numbered names (D3DManager, ModelMngr, ModelEntity)
         internal ref MeshVertices    MeshVertices => ref lastVertices; // MeshContentLoader's name
-        internal ref Material[]      ZU000000393 => ref materials;
         //########################################################################################
         public bool visibilityOnRenderTarget;
         public bool receiveShadow = false;

@@ -72,8 +72,8 @@ namespace FENREVIA.D3D.World
         {
             for (int a = 0; a < ZU000000502.Length; a++)
             {
-                ZU000000502[a].ZU000000393[0].textureContent0 = textureContent;
-                ZU000000502[a].ZU000000393[0].usePerPixelLighting = usePerPixelLighting;
+                ZU000000502[a].materials[0].textureContent0 = textureContent;
+                ZU000000502[a].materials[0].usePerPixelLighting = usePerPixelLighting;
             }
         }
 
@@ -81,9 +81,9 @@ namespace FENREVIA.D3D.World
         {
             for (int a = 0; a < ZU000000502.Length; a++)
             {
-                ZU000000502[a].ZU000000393[0].affectedByDirectionalLight1 = affectedByDirLight1;
-                ZU000000502[a].ZU000000393[0].affectedByDirectionalLight2 = affectedByDirLight2;
-                ZU000000502[a].ZU000000393[0].affectedByDirectionalLight3 = affectedByDirLight3;
+                ZU000000502[a].materials[0].affectedByDirectionalLight1 = affectedByDirLight1;
+                ZU000000502[a].materials[0].affectedByDirectionalLight2 = affectedByDirLight2;
+                ZU000000502[a].materials[0].affectedByDirectionalLight3 = affectedByDirLight3;
             }
         }
 
@@ -91,7 +91,7 @@ namespace FENREVIA.D3D.World
         {
             for (int a = 0; a < ZU000000502.Length; a++)
             {
-                ZU000000502[a].ZU000000393[0].usePerPixelLighting = usePerPixelLighting;
+                ZU000000502[a].materials[0].usePerPixelLighting = usePerPixelLighting;
             }
         }
 
@@ -283,16 +283,16 @@ namespace FENREVIA.D3D.World
             {
                 mmg = ZU000000502[a];
                 if (mmg == null) continue;
-                if (mmg.ZU000000393 == null) continue;
+                if (mmg.materials == null) continue;
 
-                for (int b = 0; b < mmg.ZU000000393.Length; b++)
+                for (int b = 0; b < mmg.materials.Length; b++)
                 {
-                    eta = mmg.ZU000000393[b].ZU000000241;
-                    if (mmg.ZU000000393[b].textureContent0 == null) continue;
-                    if (!mmg.ZU000000393[b].textureContent0._isAnimated) continue;
-                    if (!mmg.ZU000000393[b].ZU000000241.ZU000000242) continue;
+                    eta = mmg.materials[b].ZU000000241;
+                    if (mmg.materials[b].textureContent0 == null) continue;
+                    if (!mmg.materials[b].textureContent0._isAnimated) continue;
+                    if (!mmg.materials[b].ZU000000241.ZU000000242) continue;
 
-                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, mmg.ZU000000393[b].ZU000000241);
+                    ZGLOBAL._D3DManager.UpdateUVMappingFrame(this, mmg.materials[b].ZU000000241);
                     if (ZU000000106) return;
                 }
             }
@@ -304,9 +304,9 @@ namespace FENREVIA.D3D.World
                 foreach (ModelMeshGroup group in ZU000000502)
                 {
                     if (group == null) continue;
-                    if (group.ZU000000393 == null) continue;
+                    if (group.materials == null) continue;
 
-                    foreach (Material mat in group.ZU000000393)
+                    foreach (Material mat in group.materials)
                     {
                         if (mat.renderState == RenderState.TRANSPARENT_ADDITIVE ||
                             mat.renderState == RenderState.TRANSPARENT_ALPHA_BLEND)
