@@ -7,10 +7,10 @@ namespace Tests.EVLETIX
 {
     public class BuffersTests
     {
-        static ZC000000003 Unit(string s)
+        static StreamUnit Unit(string s)
         {
             byte[] b = Encoding.UTF8.GetBytes(s);
-            return new ZC000000003 { ZU000000043 = b, ZU000000046 = b.Length };
+            return new StreamUnit { ZU000000043 = b, ZU000000046 = b.Length };
         }
 
         [Fact]

@@ -142,7 +142,7 @@ namespace EVLETIX.Net.Core
 
         //  coroutine
         private bool isCoroutinePending = false;
-        private ZC000000003 pendingBlock = null;
+        private StreamUnit pendingBlock = null;
         private SLobbyPlayer pendingPlayer = null;
 
         internal SendStreamPool packetPool;
@@ -196,7 +196,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_TcpThreadSelectOnly()
         {
             ArrayList readList = null;
-            ZC000000003 block = null;
+            StreamUnit block = null;
             int playerCount = 0;
             int pollTimeout = host.receiver.receiverMngr.pollTimeout;
 
@@ -522,7 +522,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_TcpThreadPollOnly()
         {
             SLobbyPlayer lobbyPlayer = null;
-            ZC000000003 block = null;
+            StreamUnit block = null;
 
             int index = 0;
             int playerCount = 0;
@@ -917,7 +917,7 @@ namespace EVLETIX.Net.Core
                 host.settings.receiverMode == EVLETIX.Net.Enum.SReceiverMode.TcpThreadSelectIOCP ||
                 host.settings.receiverMode == EVLETIX.Net.Enum.SReceiverMode.TcpThreadSelectOVERLAPPED)
             {
-                ZC000000003 block = null;
+                StreamUnit block = null;
                 SLobbyPlayer lobbyPlayer = null;
 
                 int queuedCount = packetQueue._Z_Count();

@@ -873,7 +873,7 @@ namespace EVLETIX.Net.Core
             }
 
 
-            ZC000000003 args = new ZC000000003();
+            StreamUnit args = new StreamUnit();
 
             args.ZM000000010();
 
@@ -911,7 +911,7 @@ namespace EVLETIX.Net.Core
 
         private void OnReceiveCompleted(IAsyncResult result)
         {
-            ZC000000003 newArgs = (ZC000000003)result.AsyncState;
+            StreamUnit newArgs = (StreamUnit)result.AsyncState;
 
             bool error = false;
             try

@@ -10,7 +10,7 @@ namespace EVLETIX.Net.Core
 
         private LobbyServer lobbyServer = null;
         private bool hasPendingItem = false;
-        private ZC000000003 pendingItem = null;
+        private StreamUnit pendingItem = null;
 
         //// INTERNAL FIELD
 
@@ -358,7 +358,7 @@ namespace EVLETIX.Net.Core
                 var Count = this.ZU000000632.ZU000000644.ZM000000084();
                 if (Count == 0) return;
 
-                ZC000000003 Item = null;
+                StreamUnit Item = null;
 
                 for (Int32 Loop = 0; Loop < Count; Loop++)
                 {

@@ -45,7 +45,7 @@ namespace EVLETIX.Net.Core
         // >>>>>>>>>> HELGHAN LOCAL
 
         private bool isPoolLocked = false;
-        private ZC000000003 pendingPacket = null;
+        private StreamUnit pendingPacket = null;
 
         // receiving started (async mode) / receiver thread alive
         internal bool m_boIsReceiverThreadAlive = false;
@@ -347,7 +347,7 @@ namespace EVLETIX.Net.Core
 
             for (int iDeq = 0; iDeq < poolCount; iDeq++)
             {
-                ZC000000003 n = receivePool.ZM000000085();
+                StreamUnit n = receivePool.ZM000000085();
                 if (n == null)
                     continue;
                 if (n.ZU000000046 >= messageQueue.ZM000000083)

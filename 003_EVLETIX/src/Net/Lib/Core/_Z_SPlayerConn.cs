@@ -198,7 +198,7 @@ namespace EVLETIX.Net.Core
         //---------------------------------------------------------------------------
         private void _Z_ThreadPlayerReceiver()
         {
-            ZC000000003 packet = null;
+            StreamUnit packet = null;
             //..............................................
             while (!player.IsMarkedForDeletion && !StopReceiving && lobby.IsRunning && !lobby.IsShuttingDown)
             {
@@ -251,7 +251,7 @@ namespace EVLETIX.Net.Core
         //------------------------------------------------------------
         internal bool _Z_StartTcpAsyncIOCPPerPlayer()
         {
-            ZC000000003 packet;
+            StreamUnit packet;
             //.............................................
             if (player.IsMarkedForDeletion || StopReceiving || !lobby.IsRunning || lobby.IsShuttingDown) return false;
             packet = lobby.Receiver.PacketPool.GetPacket();
@@ -278,7 +278,7 @@ namespace EVLETIX.Net.Core
         //---------------------------------------------------------------------------------------
         internal void _Z_TcpAsyncIOCPPerPlayerCB(System.IAsyncResult result)
         {
-            ZC000000003 packet = (ZC000000003)result.AsyncState;
+            StreamUnit packet = (StreamUnit)result.AsyncState;
             //...................................................
             try
             {
@@ -329,7 +329,7 @@ namespace EVLETIX.Net.Core
         internal bool _Z_StartTcpAsyncOVERLAPPEDPerPlayer()
         {
             if (player.IsMarkedForDeletion || StopReceiving || !lobby.IsRunning || lobby.IsShuttingDown) return false;
-            ZC000000003 packet = lobby.Receiver.PacketPool.GetPacket();
+            StreamUnit packet = lobby.Receiver.PacketPool.GetPacket();
             bool failed = false;
             ReceiveArgs.SetBuffer(packet.Buffer, 0, packet.Buffer.Length);
             //Create a simple event for Async behaviour...
@@ -366,7 +366,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_TcpAsyncOVERLAPPEDPerPlayerCB(Object sender, SocketAsyncEventArgs e)
         {
             if (player.IsMarkedForDeletion || StopReceiving || lobby.IsShuttingDown) return;
-            ZC000000003 packet = (ZC000000003)ReceiveArgs.UserToken;
+            StreamUnit packet = (StreamUnit)ReceiveArgs.UserToken;
             if ((int)e.SocketError != (int)SocketError.Success)
             {
                 //Destroy static event...
@@ -422,7 +422,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_DoPollSelectReadAsyncIOCP()
         {
             IsPollReading = true;
-            ZC000000003 packet = lobby.Receiver.PacketPool.GetPacket();
+            StreamUnit packet = lobby.Receiver.PacketPool.GetPacket();
             try
             {
                 TcpSocket.BeginReceive(packet.Buffer, 0, packet.Buffer.Length, SocketFlags.None, new AsyncCallback(_Z_AsyncRecieverPollSelectCB_IOCP), packet);
@@ -443,7 +443,7 @@ namespace EVLETIX.Net.Core
         //-----------------------------------------------------------
         internal void _Z_AsyncRecieverPollSelectCB_IOCP(System.IAsyncResult result)
         {
-            ZC000000003 packet = (ZC000000003)result.AsyncState;
+            StreamUnit packet = (StreamUnit)result.AsyncState;
             //............................
             try
             {
@@ -491,7 +491,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_DoPollSelectReadAsyncOVERLAPPED()
         {
             IsPollReading = true;
-            ZC000000003 packet = lobby.Receiver.PacketPool.GetPacket();
+            StreamUnit packet = lobby.Receiver.PacketPool.GetPacket();
             //.............................................
             bool failed = false;
             ReceiveArgs.SetBuffer(packet.Buffer, 0, packet.Buffer.Length);
@@ -526,7 +526,7 @@ namespace EVLETIX.Net.Core
         //-----------------------------------------------------------
         internal void _Z_AsyncRecieverPollSelectCompleted(object sender, SocketAsyncEventArgs e)
         {
-            ZC000000003 packet = (ZC000000003)e.UserToken;
+            StreamUnit packet = (StreamUnit)e.UserToken;
             //..................
             if ((int)e.SocketError != (int)SocketError.Success)
             {

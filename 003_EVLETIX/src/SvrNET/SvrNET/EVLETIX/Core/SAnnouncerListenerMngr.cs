@@ -549,7 +549,7 @@ namespace EVLETIX.Net.Core
             // if we are not servicing , why bother?
             if (!(_lobby.IsAdvancedProduct && !_lobby.NetworkOperationDisabled && _isServicing)) return false;
 
-            ZC000000003 _ai = _lobby.CallerMngr.AITagPool.Acquire();
+            StreamUnit _ai = _lobby.CallerMngr.AITagPool.Acquire();
             _ai.IsAnnouncer = true;
 
             lock(_receiveStateLock) { _isReceiving = true; }
@@ -579,7 +579,7 @@ namespace EVLETIX.Net.Core
                 _isReceiving = true;
             }
 
-            ZC000000003 _ai = (ZC000000003)iar.AsyncState;
+            StreamUnit _ai = (StreamUnit)iar.AsyncState;
 
             bool failed = false;
 

@@ -4,7 +4,7 @@ namespace EVLETIX.Net.Core
     using System.Net.Sockets;
 
     // Temporary object
-    internal class ZC000000003
+    internal class StreamUnit
     {
         internal bool IsAvailable;
         internal byte[] Data;
@@ -29,7 +29,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_DestroyPacket() { this.Recycle(); }
         internal void _Z_SPushToPool() { this.Recycle(); }
     
-        public ZC000000003()
+        public StreamUnit()
         {
             Reset();
         }
@@ -65,19 +65,19 @@ namespace EVLETIX.Net.Core
     {
         //* Members
 
-        private Queue<ZC000000003> queue;
+        private Queue<StreamUnit> queue;
         private object syncRoot = new object();
         private int count = 0;
         internal void ZM000000001() { this.Release(); }
         internal int ZM000000084() { return this.GetCount(); }
         internal void ZM000000014(byte[] data, int length, bool flagged) { this.Enqueue(data, length, flagged); }
-        internal ZC000000003 ZM000000085() { return this.Dequeue(); }
+        internal StreamUnit ZM000000085() { return this.Dequeue(); }
         internal void _Z_CleanUp() { this.Release(); }
         internal void _Z_Clear() { this.Clear(); }
         internal int _Z_Count() { return this.GetCount(); }
-        internal ZC000000003 _Z_DeQueue() { return this.Dequeue(); }
-        internal void _Z_EnQueue(ZC000000003 unit) { this.Enqueue(unit); }
-        internal void _Z_GarbageTest(ZC000000003 unit) { this.Enqueue(unit); }
+        internal StreamUnit _Z_DeQueue() { return this.Dequeue(); }
+        internal void _Z_EnQueue(StreamUnit unit) { this.Enqueue(unit); }
+        internal void _Z_GarbageTest(StreamUnit unit) { this.Enqueue(unit); }
 
         //* Constructor
 		//
@@ -88,7 +88,7 @@ namespace EVLETIX.Net.Core
 
         internal ZC000000015(int capacity)
         {
-            this.queue = new Queue<ZC000000003>(capacity);
+            this.queue = new Queue<StreamUnit>(capacity);
             this.count = 0;
         }
 
@@ -109,7 +109,7 @@ namespace EVLETIX.Net.Core
         {
             lock (this.syncRoot)
             {
-                ZC000000003 unit = new ZC000000003();
+                StreamUnit unit = new StreamUnit();
                 unit.Data = data;
                 unit.Length = length;
                 unit.Flagged = flagged;
@@ -120,7 +120,7 @@ namespace EVLETIX.Net.Core
             }
         }
 
-        internal void Enqueue(ZC000000003 unit)
+        internal void Enqueue(StreamUnit unit)
         {
             lock (this.syncRoot)
             {
@@ -130,9 +130,9 @@ namespace EVLETIX.Net.Core
             }
         }
 
-        internal ZC000000003 Dequeue()
+        internal StreamUnit Dequeue()
         {
-            ZC000000003 unit = null;
+            StreamUnit unit = null;
 
             lock (this.syncRoot)
             {
@@ -161,7 +161,7 @@ namespace EVLETIX.Net.Core
             {
                 while (this.queue.Count > 0)
                 {
-                    ZC000000003 unit;
+                    StreamUnit unit;
 
                     try
                     {
@@ -188,15 +188,15 @@ namespace EVLETIX.Net.Core
     // send to client
     internal sealed class SendStreamPool
     {
-        internal List<ZC000000003> Units = null;
+        internal List<StreamUnit> Units = null;
         internal object SyncRoot = new object();
 
         private int streamSize;
-        internal List<ZC000000003> Items { get { return this.Units; } }
+        internal List<StreamUnit> Items { get { return this.Units; } }
         internal int PktBufferSize { get { return this.streamSize; } }
         internal void _Z_CleanUp() { this.Release(); }
-        internal ZC000000003 _Z_SPopPoolObject() { return this.Acquire(); }
-        internal ZC000000003 GetPacket() { return this.Acquire(); }
+        internal StreamUnit _Z_SPopPoolObject() { return this.Acquire(); }
+        internal StreamUnit GetPacket() { return this.Acquire(); }
         private int count = 0;
 
 
@@ -210,11 +210,11 @@ namespace EVLETIX.Net.Core
         internal SendStreamPool(int capacity, int size)
         {
             this.streamSize = size;
-            this.Units = new List<ZC000000003>(capacity);
+            this.Units = new List<StreamUnit>(capacity);
 
             for (int i = 0; i < capacity; i++)
             {
-                this.Units.Add(new ZC000000003());
+                this.Units.Add(new StreamUnit());
                 this.Units[i].Data = new byte[size];
             }
 
@@ -254,7 +254,7 @@ namespace EVLETIX.Net.Core
             return this.count;
         }
 
-		internal ZC000000003 Acquire()
+		internal StreamUnit Acquire()
 		{
             lock (this.SyncRoot)
             {
@@ -273,7 +273,7 @@ namespace EVLETIX.Net.Core
 
                 // If reached this point, that mean no stream 
                 // left to be use, so just create new one
-                ZC000000003 unit = new ZC000000003();
+                StreamUnit unit = new StreamUnit();
                 unit.Data = new byte[this.streamSize];
                 this.Units.Add(unit);
 
@@ -288,7 +288,7 @@ namespace EVLETIX.Net.Core
         {
             lock (this.SyncRoot)
             {
-                foreach (ZC000000003 unit in this.Units)
+                foreach (StreamUnit unit in this.Units)
                 {
                     unit.Recycle();
                 }

@@ -26,9 +26,9 @@ namespace EVLETIX.Net.Core
         internal int ZM000000083 { get { return this.FreeSpace; } }
         internal int BlockCapacity { get { return this.FreeSpace; } }
         internal byte[] messBlock { get { return this.OutputBuffer; } }
-        internal void _Z_EnQueue(ZC000000003 unit) { this.Append(unit); }
+        internal void _Z_EnQueue(StreamUnit unit) { this.Append(unit); }
         internal int _Z_ReadMessBlock() { return this.ReadStream(); }
-        internal void ZM000000014(ZC000000003 unit) { this.Append(unit); }
+        internal void ZM000000014(StreamUnit unit) { this.Append(unit); }
         internal int ZM000000086() { return this.ReadStream(); }
         internal void ZM000000001() { this.Release(); }
 
@@ -60,7 +60,7 @@ namespace EVLETIX.Net.Core
             this.bufferLength = 0;
         }
 
-        internal void Append(ZC000000003 unit)
+        internal void Append(StreamUnit unit)
         {
             System.Buffer.BlockCopy(
                 unit.Data,                  // src

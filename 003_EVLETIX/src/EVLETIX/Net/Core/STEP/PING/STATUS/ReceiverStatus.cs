@@ -78,7 +78,7 @@ namespace EVLETIX.Net.Core
             lock (this.server.Receiver.SocketTable.SyncRoot) { 
                 this.currentSize = this.server.Receiver.SocketTable.Items.Count;
                 this.usedRowItem = 0; 
-                foreach (ZC000000003 player in this.server.Receiver.SocketTable.Items)
+                foreach (StreamUnit player in this.server.Receiver.SocketTable.Items)
                     if (!player.IsFree) this.usedRowItem++;
             }
             lock (syncRoot)
