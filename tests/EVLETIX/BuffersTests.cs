@@ -16,7 +16,7 @@ namespace Tests.EVLETIX
         [Fact]
         public void StreamSplitOverBlocksComesOutWholeAndInOrder()
         {
-            var q = new ZC000000009(64, new NetLogger());
+            var q = new StreamPoolQueue(64, new NetLogger());
             q.ZM000000014(Unit("[BEG0|first"));
             Assert.Equal(0, q.ZM000000086());
             q.ZM000000014(Unit(" part|END][BEG0|sec"));
@@ -31,7 +31,7 @@ namespace Tests.EVLETIX
         [Fact]
         public void StreamGarbageBeforeBeginIsDropped()
         {
-            var q = new ZC000000009(64, new NetLogger());
+            var q = new StreamPoolQueue(64, new NetLogger());
             q.ZM000000014(Unit("xx[BEG0|a|END]"));
             Assert.Equal(-1, q.ZM000000086());
             int n = q.ZM000000086();

@@ -312,7 +312,7 @@ namespace EVLETIX.Net.Core
 
             ReceiverMngr.m_nSocketBufferSize = (this.m_Setting.m_nMTU * this.m_Setting.m_nMTUSocketBufferMultiplier);
             ReceiverMngr.m_nReceiverBufferSize = (this.m_Setting.m_nMTU * this.m_Setting.m_nMTUReceiverBufferMultiplier);
-            ReceiverMngr.m_PacketStore = new ZC000000009(this.m_Setting.m_nMTU, m_Logger);
+            ReceiverMngr.m_PacketStore = new StreamPoolQueue(this.m_Setting.m_nMTU, m_Logger);
 
             this.m_SenderMngr.m_Transmitter.m_nSocketBufferSize = (this.m_Setting.m_nMTU * this.m_Setting.m_nMTUSocketBufferMultiplier);
             this.m_SenderMngr.m_Transmitter.m_nMTU_OverHeadSize = this.m_Setting.m_nMTU * 2;

@@ -60,7 +60,7 @@ namespace EVLETIX.Net.Core
         internal int ZU000000695;
         internal int ZU000000283; // AUTHORITY -> CURRENT 14.01.15
         internal bool ZU000000282; // ?=OUTDATED AUTHORITY -> CURRENT 14.01.15
-        internal ZC000000009 ZU000000124; // PLAYER -> FOR PROCESSING PLAYER RECEIVE BUFFER
+        internal StreamPoolQueue ZU000000124; // PLAYER -> FOR PROCESSING PLAYER RECEIVE BUFFER
         internal ZC000000017 ZU000000132; // PLAYER -> FOR GENERATING PLAYER SEND BUFFER
         internal Byte[] ZU000000666; // [BUFFER]
         internal int ZU000000355; // [SHALLOW COUNTER]
@@ -95,7 +95,7 @@ namespace EVLETIX.Net.Core
         internal SPlayer PlayerConnectorClient { get { return this.ZU000000098; } }
         internal _Z_SPlayerConn connection { get { return this.ZU000000632; } }
         internal _Z_SPlayerConn PlayerConnector { get { return this.ZU000000632; } }
-        internal ZC000000009 receiveBuffer { get { return this.ZU000000124; } }
+        internal StreamPoolQueue receiveBuffer { get { return this.ZU000000124; } }
         internal ZC000000017 SendTable { get { return this.ZU000000132; } }
         internal Queue<Byte[]> SendBuffer { get { return this.ZU000000593; } }
         internal Queue<Byte[]> mMsgQue { get { return this.ZU000000593; } }
@@ -169,7 +169,7 @@ namespace EVLETIX.Net.Core
         {
             this.ZU000000631 = (SLogOption)0;
             this.ZU000000592 = new Object();
-            this.ZU000000124 = new ZC000000009(this.lobbyServer.ZU000000427.ZU000000076, this.lobbyServer.ZU000000030);
+            this.ZU000000124 = new StreamPoolQueue(this.lobbyServer.ZU000000427.ZU000000076, this.lobbyServer.ZU000000030);
             this.ZU000000666 = new Byte[this.lobbyServer.ZU000000427.ZU000000076 * 2]; // [NOTE] MAX_SEND_BUFFER_SIZE SIZE X 2
             this.ZU000000356 = false;
             this.ZU000000355 = 0;

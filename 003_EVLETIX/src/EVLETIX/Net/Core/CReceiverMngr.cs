@@ -17,7 +17,7 @@ namespace EVLETIX.Net.Core
         // >>>>>>>>>> PUBLIC PROPERTY
 
         internal ZC000000015 receivePool;
-        internal ZC000000009 messageQueue;
+        internal StreamPoolQueue messageQueue;
 
         // whole packet size to be received
         internal int packetSize;
@@ -50,7 +50,7 @@ namespace EVLETIX.Net.Core
         // receiving started (async mode) / receiver thread alive
         internal bool m_boIsReceiverThreadAlive = false;
         internal ZC000000015 ZU000000053 { get { return receivePool; } }
-        internal ZC000000009 m_PacketStore { get { return messageQueue; } set { messageQueue = value; } }
+        internal StreamPoolQueue m_PacketStore { get { return messageQueue; } set { messageQueue = value; } }
         internal int m_nSocketBufferSize { get { return packetSize; } set { packetSize = value; } }
         internal int ZU000000035 { get { return packetSize; } set { packetSize = value; } }
         internal int m_nReceiverBufferSize { get { return maxPacketSize; } set { maxPacketSize = value; } }

@@ -3,7 +3,7 @@ namespace EVLETIX.Net.Core
     // This doesnt use any of the equipments before     
     // for better lighter performance
 
-    internal class ZC000000009
+    internal class StreamPoolQueue
     {
         private NetLogger logger;
         internal string Puid;
@@ -33,7 +33,7 @@ namespace EVLETIX.Net.Core
         internal void ZM000000001() { this.Release(); }
 
         // Constructor
-        internal ZC000000009(int size, NetLogger netLogger)
+        internal StreamPoolQueue(int size, NetLogger netLogger)
         {
             this.logger = netLogger;
             this.Puid = "?";
