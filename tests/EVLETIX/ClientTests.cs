@@ -24,7 +24,7 @@ namespace Tests.EVLETIX
             LobbyClient client = FormatterTests.NewClient();
             ZC000000016 f = client.SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
-            ZC000000010 m = FormatterTests.Block(f, type, size);
+            MessageState m = FormatterTests.Block(f, type, size);
             foreach (ZC000000014 seg in f.ZM000000095(m))
                 client.m_Messenger.ZM000000038(seg.ZU000000294, seg.ZU000000294.Length);
 
@@ -120,7 +120,7 @@ namespace Tests.EVLETIX
             LobbyClient client = FormatterTests.NewClient();
             ZC000000016 f = client.SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
-            ZC000000010 m = FormatterTests.Block(f, MessageType.TEXTDATA, 20);
+            MessageState m = FormatterTests.Block(f, MessageType.TEXTDATA, 20);
             m.ZU000000279 = "x" + string.Concat(System.Linq.Enumerable.Repeat("\ud83d\ude00", 300));
             foreach (ZC000000014 seg in f.ZM000000095(m))
                 client.m_Messenger.ZM000000038(seg.ZU000000294, seg.ZU000000294.Length);

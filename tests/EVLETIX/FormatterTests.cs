@@ -19,9 +19,9 @@ namespace Tests.EVLETIX
             return new LobbyClient(setting);
         }
 
-        internal static ZC000000010 Block(ZC000000016 f, MessageType type, int size)
+        internal static MessageState Block(ZC000000016 f, MessageType type, int size)
         {
-            ZC000000010 m = new ZC000000010();
+            MessageState m = new MessageState();
             m.ZM000000010();
             m.ZU000000262 = type;
             m.ZU000000263 = f.ZM000000094();
@@ -66,7 +66,7 @@ namespace Tests.EVLETIX
         {
             ZC000000016 f = NewClient().SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
-            ZC000000010 m = Block(f, type, size);
+            MessageState m = Block(f, type, size);
             ZC000000014[] parts = f.ZM000000095(m);
             int total = type == MessageType.TEXTDATA ? m.ZU000000279.Length : type == MessageType.CMETADATA ? m.ZU000000278.Length : m.ZU000000280.Length;
             if (type != MessageType.OBJDATA || size > 100) Assert.Equal(size > 100, parts.Length > 1);
@@ -96,9 +96,9 @@ namespace Tests.EVLETIX
             Assert.Null(f.ZM000000095(Block(f, MessageType.BYTESDATA, 5)));
         }
 
-        static ZC000000010 Part(int no, int count, byte[] data, int total)
+        static MessageState Part(int no, int count, byte[] data, int total)
         {
-            ZC000000010 m = new ZC000000010();
+            MessageState m = new MessageState();
             m.ZM000000010();
             m.ZU000000262 = MessageType.BYTESDATA;
             m.ZU000000263 = 42;

@@ -160,7 +160,7 @@ namespace EVLETIX.Net.Core
 
                   //
                   //Drop the player.
-                  ZC000000010 sMessage=new ZC000000010();
+                  MessageState sMessage=new MessageState();
                   sMessage.ZU000000262=MessageType.SYSDATA;
                   sMessage.ZU000000270=169;
                   sMessage.ZU000000284.ZU000000182=lobbyID;

@@ -15,7 +15,7 @@ namespace EVLETIX.Net.Core
         internal List<SPlayer> PlayerList;
         internal List<uint> TicketNoList;
         internal HashSet<uint> BannedUIDList;
-        private ZC000000010 MsgQueue;
+        private MessageState MsgQueue;
         private BytesDataWriter BDWriter;
 
         internal uint CrntSessionUID;
@@ -55,7 +55,7 @@ namespace EVLETIX.Net.Core
             TicketNoList = new List<uint>();
             BannedUIDList = new HashSet<uint>();
 
-            MsgQueue = new ZC000000010();
+            MsgQueue = new MessageState();
             BDWriter = new BytesDataWriter();
 
             _Z_Init();

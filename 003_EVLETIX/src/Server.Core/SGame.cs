@@ -24,14 +24,14 @@ namespace EVLETIX.Net.Core
         internal SSessionMngr Sessions { get { return mSessionMngr; } }
 
         private BytesDataWriter mSenderBytesData = null;
-        private ZC000000010 mLObj_MsgData = null;
+        private MessageState mLObj_MsgData = null;
 
         internal SGame(LobbyServer netserver)
         {
             mLNetServer = netserver;
             mPlayers = new List<SPlayer>();
             mPlayerTicketNos = new List<uint>();
-            mLObj_MsgData = new ZC000000010();
+            mLObj_MsgData = new MessageState();
             mSenderBytesData = new BytesDataWriter();
             mSessionMngr = new SSessionMngr(netserver, this);
         }

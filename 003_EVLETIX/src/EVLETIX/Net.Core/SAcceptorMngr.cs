@@ -365,7 +365,7 @@ namespace EVLETIX.Net.Core {
 					lobby.ZU000000030.InsertMessage("W| AcceptorMngr | System sended ZNE.SSysCommand.ERR_REQUEST_TO_ENDHOSTING_ONMAX_ACCEPT_FAIL");
 				}
 
-				ZC000000010 csysCommand = new ZC000000010();
+				MessageState csysCommand = new MessageState();
 				csysCommand.ZU000000262 = EVLETIX.Net.Enum.MessageType.SYSDATA;
 				csysCommand.ZU000000270 = 161;
 

@@ -64,10 +64,10 @@ namespace EVLETIX.Net.Core
 		/// <summary>
 		/// Internal use only. Entry points of a received or system message block.
 		/// </summary>
-		internal bool ZM000000055 ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
-		internal bool _Z_ProcessMessage ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
-		internal bool AddMessage ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
-		internal bool SetMessageData ( ZC000000010 incoming ) { return this.ProcessMessage(incoming); }
+		internal bool ZM000000055 ( MessageState incoming ) { return this.ProcessMessage(incoming); }
+		internal bool _Z_ProcessMessage ( MessageState incoming ) { return this.ProcessMessage(incoming); }
+		internal bool AddMessage ( MessageState incoming ) { return this.ProcessMessage(incoming); }
+		internal bool SetMessageData ( MessageState incoming ) { return this.ProcessMessage(incoming); }
 		internal void ZM000000001 () { this.CleanUp(); }
 		internal void _Z_CleanUp () { this.CleanUp(); }
 
@@ -131,7 +131,7 @@ namespace EVLETIX.Net.Core
 		/// <param name="incoming">
 		/// Incoming Message to be process.
 		/// </param>
-		internal bool ProcessMessage ( ZC000000010 incoming )
+		internal bool ProcessMessage ( MessageState incoming )
 		{
 			if( this.isServer ) {
 				if( this.lobbyServer.ZU000000030.ZU000000027 && lobbyServer.ZU000000427.ZU000000092 ) {
@@ -154,7 +154,7 @@ namespace EVLETIX.Net.Core
 		/// <summary>
 		/// Internal use only. Process partial message.
 		/// </summary>
-		private bool ProcessPartialMessage ( ZC000000010 incoming )
+		private bool ProcessPartialMessage ( MessageState incoming )
 		{
 			ZC000000020 temp = this.messageTable.ZM000000103(incoming.ZU000000262,incoming.ZU000000263,incoming.ZU000000264,incoming.ZU000000269);
 			if ( temp == null ) 
@@ -344,7 +344,7 @@ namespace EVLETIX.Net.Core
 		/// <summary>
 		/// Internal use only. Process complete new message.
 		/// </summary>
-		private bool ProcessCompleteMessage ( ZC000000010 incoming )
+		private bool ProcessCompleteMessage ( MessageState incoming )
 		{
 			int currentMInstant = System.Environment.TickCount;
 			ZC000000020 temp = this.messageTable.ZM000000105();

@@ -9,7 +9,7 @@ namespace EVLETIX.Net.Core
 
         private LobbyServer fServer;
         private SGame fGame;
-        private ZC000000010 fMessage;
+        private MessageState fMessage;
         private BytesDataWriter fWriter;
 
         #region Internals.
@@ -39,7 +39,7 @@ namespace EVLETIX.Net.Core
             this.fSessionList = new List<SGameSession>();
             this.fSessionCount = 0;
 
-            this.fMessage = new ZC000000010();
+            this.fMessage = new MessageState();
             this.fWriter = new BytesDataWriter();
         }
 

@@ -56,7 +56,7 @@ namespace EVLETIX.Net.Core
 				///	Message packet data for CMETADATA packet.
 				///	To avoid extra memory usage on every send operation. 
 				/// </summary>
-			private ZC000000010 _packetData;
+			private MessageState _packetData;
 			
 				///<summary>
 				///	Tempory TEXTDATA packet with reusable memory space.
@@ -161,7 +161,7 @@ namespace EVLETIX.Net.Core
 			_sendBuffer		= null;
 			_sendArgs		= new SocketAsyncEventArgs();
 
-			_packetData		= new ZC000000010();
+			_packetData		= new MessageState();
 			_textDataWriter		= new MetaDataWriter();
 			_metaDataWriter		= new MetaDataWriter();
 			_bytesDataWriter		= new MetaDataWriter();
@@ -647,7 +647,7 @@ namespace EVLETIX.Net.Core
 				if (_sendFailCount > _maxSendFails)
 				{
 					//Raise system message
-					ZC000000010 p_ldt_sysMsg = new ZC000000010();
+					MessageState p_ldt_sysMsg = new MessageState();
 					p_ldt_sysMsg.ZU000000262 = MessageType.SYSDATA;
 					p_ldt_sysMsg.ZU000000270 = (int)CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXSENDFAIL;
 
@@ -686,7 +686,7 @@ namespace EVLETIX.Net.Core
 						if (p_ldt_tickCt > p_opt_nextTimeout)
 						{
 							//Raise timeout new message
-							ZC000000010 p_ldt_sysMsg = new ZC000000010();
+							MessageState p_ldt_sysMsg = new MessageState();
 							p_ldt_sysMsg.ZU000000262 = MessageType.SYSDATA;
 							p_ldt_sysMsg.ZU000000270 = (int)CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT;
 

@@ -135,7 +135,7 @@ namespace EVLETIX.Net.Core
 			///<summary>
 			///	Cuts a message into segments of at most ZU000000120 bytes. Null when nothing fits.
 			/// </summary>
-		internal ZC000000014[] ZM000000095(ZC000000010 message)
+		internal ZC000000014[] ZM000000095(MessageState message)
 		{
 			byte[] payload = null;
 			string text = null;
@@ -194,7 +194,7 @@ namespace EVLETIX.Net.Core
 			return segments;
 		}
 
-		private ZC000000014 Segment(ZC000000010 message, byte[] data, int offset, int count, int length, int part, int parts, bool multiple, int total = 0)
+		private ZC000000014 Segment(MessageState message, byte[] data, int offset, int count, int length, int part, int parts, bool multiple, int total = 0)
 		{
 			byte[] head = Header(message, length, part, parts, total, multiple);
 			byte[] tail = Encoding.UTF8.GetBytes(Counter(message) + "END]");
@@ -208,7 +208,7 @@ namespace EVLETIX.Net.Core
 			return segment;
 		}
 
-		private byte[] Header(ZC000000010 message, int length, int part, int parts, int total, bool multiple)
+		private byte[] Header(MessageState message, int length, int part, int parts, int total, bool multiple)
 		{
 			EncryptionType et = message.ZU000000373 ? (EncryptionType)message.ZU000000374 : EncryptionType.None;
 			CompressionType ct = message.ZU000000371 ? (CompressionType)message.ZU000000372 : CompressionType.None;
@@ -231,7 +231,7 @@ namespace EVLETIX.Net.Core
 			return head;
 		}
 
-		private static string Counter(ZC000000010 message)
+		private static string Counter(MessageState message)
 		{
 			return (message.ZU000000263 % 10000).ToString("D4");
 		}

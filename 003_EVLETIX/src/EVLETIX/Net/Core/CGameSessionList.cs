@@ -69,7 +69,7 @@ namespace EVLETIX.Net.Core
         internal void m_Dispose() { Release(); }
 
         // current session message
-        private ZC000000010 sessionMessage;
+        private MessageState sessionMessage;
 
         //// >>>>>>>>>> PUBLIC METHOD
 
@@ -77,7 +77,7 @@ namespace EVLETIX.Net.Core
         {
             lobbyClient = client;
             sessions = new List<CGameSessionInfo>();
-            sessionMessage = new ZC000000010();
+            sessionMessage = new MessageState();
             Reset();
         }
 
@@ -306,7 +306,7 @@ namespace EVLETIX.Net.Core
 
                 if (lobbyClient.GameMngr.SessionList.IsSessionListAutoUpdate)
                 {
-                    ZC000000010 messageData = new ZC000000010();
+                    MessageState messageData = new MessageState();
                     messageData.ZU000000262 = MessageType.SYSDATA;
                     messageData.ZU000000270 = NetCommon.USRD_CODE.GAME_LEFT;
                     messageData.ZU000000269 = EMessagePriorityClass.NONE;

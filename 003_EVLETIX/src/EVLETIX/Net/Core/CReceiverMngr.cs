@@ -286,7 +286,7 @@ namespace EVLETIX.Net.Core
                 // this response from server is too late in timely manner, or server is dead
                 if (lobbyClient.ZU000000093)
                 {
-                    ZC000000010 raptorMessage = new ZC000000010();
+                    MessageState raptorMessage = new MessageState();
                     raptorMessage.ZU000000262 = MessageType.SYSDATA;
                     raptorMessage.ZU000000270 = NetCommon.USRD_CODE.NET_ERROR_ON_MAXREADFAIL;
                     lobbyClient.MessageMngr.ZM000000055(raptorMessage);

@@ -36,7 +36,7 @@ namespace EVLETIX.Net.Core
         internal void DataReset() { Reset(); }
 
         // current session message
-        private ZC000000010 sessionMessage;
+        private MessageState sessionMessage;
 
         //// >>>>>>>>>> PUBLIC METHOD
 
@@ -44,7 +44,7 @@ namespace EVLETIX.Net.Core
         {
             lobbyClient = client;
             players = new List<CPlayer>();
-            sessionMessage = new ZC000000010();
+            sessionMessage = new MessageState();
             sessionMessage.ZM000000010();
             Reset();
         }

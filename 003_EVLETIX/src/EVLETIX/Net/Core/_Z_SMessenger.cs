@@ -24,7 +24,7 @@ namespace EVLETIX.Net.Core
         private Rijndael rijndael; //RIJN
         private TripleDES tripleDES; //TDES
 
-        private ZC000000010 m_message;
+        private MessageState m_message;
 
         bool criticalActionFlag;
         uint m_maxMessageRawSize;
@@ -79,7 +79,7 @@ namespace EVLETIX.Net.Core
         {
             m_server = server;
             this.MessageMngr = new MessageMngr(server);
-            m_message = new ZC000000010();
+            m_message = new MessageState();
             _Z_ASE_KEY = server.ZU000000427.ZU000000565;
             _Z_Initialize();
         }

@@ -717,7 +717,7 @@ namespace EVLETIX.Net.Core
                 player.IsMarkedForDeletion = true;
                 player.DeletionTime = Environment.TickCount + lobby.Config.DeletionDelay + 300;
                 //...................
-                ZC000000010 message = new ZC000000010();
+                MessageState message = new MessageState();
                 message.Type = MessageType.SYSDATA;
                 message.Code = 166;
                 message.Data.PlayerUID = player.UID;
@@ -754,7 +754,7 @@ namespace EVLETIX.Net.Core
                 player.IsMarkedForDeletion = true;
                 player.DeletionTime = Environment.TickCount + lobby.Config.DeletionDelay + 300;
                 //...................
-                ZC000000010 message = new ZC000000010();
+                MessageState message = new MessageState();
                 message.Type = MessageType.SYSDATA;
                 message.Code = 167;
                 message.Data.PlayerUID = player.UID;
@@ -790,7 +790,7 @@ namespace EVLETIX.Net.Core
                 player.IsMarkedForDeletion = true;
                 player.DeletionTime = Environment.TickCount + lobby.Config.DeletionDelay + 300;
                 //...................
-                ZC000000010 message = new ZC000000010();
+                MessageState message = new MessageState();
                 message.Type = MessageType.SYSDATA;
                 message.Code = 168;
                 message.Data.PlayerUID = player.UID;

@@ -265,13 +265,13 @@ namespace EVLETIX.Net.Core
         internal void ZM000000073(uint playerUID) { RemovePlayer(playerUID); }
         internal void ZM000000016() { Reset(); }
         internal void ZM000000001() { CleanUp(); }
-        private ZC000000010 systemMessage;
+        private MessageState systemMessage;
 
         internal CLPlayerList(LobbyClient client)
         {
             this.client = client;
             players = new List<CPlayer>();
-            systemMessage = new ZC000000010();
+            systemMessage = new MessageState();
             Reset();
         }
 
@@ -576,13 +576,13 @@ namespace EVLETIX.Net.Core
         internal void ZM000000073(int index, bool notify) { RemovePlayer(index, notify); }
         internal void _Z_Initialize() { Reset(); }
         internal void m_Dispose() { CleanUp(); }
-        private ZC000000010 systemMessage;
+        private MessageState systemMessage;
 
         internal CGPlayerList(LobbyClient client)
         {
             this.client = client;
             players = new List<CPlayer>();
-            systemMessage = new ZC000000010();
+            systemMessage = new MessageState();
             Reset();
         }
 

@@ -27,7 +27,7 @@ namespace EVLETIX.Net.Core
         {
             _server = server;
             ZU000000063 = new ZC000000016(server);
-            _message = new ZC000000010();
+            _message = new MessageState();
 
             _textWriter = new MetaDataWriter();
             _metaWriter = new MetaDataWriter();
@@ -161,7 +161,7 @@ namespace EVLETIX.Net.Core
                                 iPlayer.ZU000000098.ZU000000588 = true;
                                 iPlayer.ZU000000098.ZU000000634 = DNow + _server.ZU000000427.ZU000000552 + 300;
 
-                                ZC000000010 msgCDC = new ZC000000010();
+                                MessageState msgCDC = new MessageState();
                                 msgCDC.ZU000000262 = MessageType.SYSDATA;
                                 msgCDC.ZU000000270 = 171; //request kicked out...
                                 msgCDC.ZU000000284.ZU000000182 = iPlayer.ZU000000098.ZU000000180;
@@ -1180,7 +1180,7 @@ namespace EVLETIX.Net.Core
 
         internal SenderMode ZU000000116;
 
-        private ZC000000010 _message; //constructed message data
+        private MessageState _message; //constructed message data
 
         private MetaDataWriter _textWriter;
         private MetaDataWriter _metaWriter;

@@ -548,7 +548,7 @@ namespace EVLETIX.Net.Core
 
         internal void SendSystemMessage(string message)
         {
-            ZC000000010 packetData = new ZC000000010();
+            MessageState packetData = new MessageState();
             packetData.ZU000000262 = MessageType.SYSDATA;
             packetData.ZU000000270 = 999;
             packetData.ZU000000284.ZU000000334 = message;

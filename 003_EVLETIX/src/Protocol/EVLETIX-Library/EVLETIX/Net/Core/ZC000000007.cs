@@ -17,7 +17,7 @@ namespace EVLETIX.Net.Core
 		internal void m_ThreadMain() { ZM000000056(); }
 		internal void m_Dispose() { ZM000000001(); }
 		
-        private ZC000000010 messageBlock=null;
+        private MessageState messageBlock=null;
         internal int ZU000000187=0;
 		internal uint ZU000000188=0;
         internal bool ZU000000189=false;
@@ -101,7 +101,7 @@ namespace EVLETIX.Net.Core
 		{
 			lobbyClient=client;
 			ZU000000135=new MessageMngr(client);
-			messageBlock=new ZC000000010();
+			messageBlock=new MessageState();
 			ZM000000010();
 		}
 
@@ -2302,7 +2302,7 @@ namespace EVLETIX.Net.Core
 			
 			if(garbageCount > lobbyClient.ZU000000028.ZU000000087)
 			{										
-				ZC000000010 disconnectBlock=new ZC000000010();
+				MessageState disconnectBlock=new MessageState();
 				disconnectBlock.ZU000000262=MessageType.SYSDATA;
 				disconnectBlock.ZU000000270=84;
 				disconnectBlock.ZU000000269=0;

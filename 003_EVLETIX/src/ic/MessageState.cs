@@ -4,7 +4,7 @@ using EVLETIX.Net.Enum;
 
 namespace EVLETIX.Net.Core
 {
-    internal class ZC000000010
+    internal class MessageState
     {
 		internal uint ZU000000375 { get { return DataUid; } set { DataUid = value; } }
 		internal string ZU000000376 { get { return DataText; } set { DataText = value; } }
@@ -148,7 +148,7 @@ namespace EVLETIX.Net.Core
 
 
 		#region ctor
-		internal ZC000000010()
+		internal MessageState()
 		{
 			SystemData = new SysData();
 		}
