@@ -41,24 +41,24 @@ namespace Tests.EVLETIX
         [Fact]
         public void SendQueueHandsOutSlotsPriorityFirstAndRecycles()
         {
-            var q = new ZC000000017(2);
-            q.ZM000000014(false, new[] { new ZC000000014 { ZU000000294 = new byte[] { 1 } } });
-            q.ZM000000014(true, new[] { new ZC000000014 { ZU000000294 = new byte[] { 2 } } });
-            q.ZM000000014(false, new[] { new ZC000000014 { ZU000000294 = new byte[] { 3 } } });
+            var q = new NetworkResourceSupplier(2);
+            q.ZM000000014(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 1 } } });
+            q.ZM000000014(true, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 2 } } });
+            q.ZM000000014(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 3 } } });
             Assert.Equal(3, q.ZU000000133);
             q.ZM000000089();
             Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.ZU000000134[0].ZU000000365[0].ZU000000294[0], q.ZU000000134[1].ZU000000365[0].ZU000000294[0], q.ZU000000134[2].ZU000000365[0].ZU000000294[0] });
-            ZC000000018 first = q.ZU000000134[0];
+            BroadcastSlot first = q.ZU000000134[0];
             q.ZM000000090(first);
             Assert.Equal(2, q.ZU000000133);
             Assert.True(first.ZU000000364);
             int slots = q.ZU000000134.Count;
-            q.ZM000000014(false, new[] { new ZC000000014() });
+            q.ZM000000014(false, new[] { new BroadcastPacket() });
             Assert.Equal(slots, q.ZU000000134.Count);
             Assert.False(first.ZU000000364);
             q.ZM000000089();
             q.ZM000000090(q.ZU000000134[0]);
-            q.ZM000000014(false, new[] { new ZC000000014 { ZU000000294 = new byte[] { 5 } } });
+            q.ZM000000014(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 5 } } });
             q.ZM000000089();
             Assert.Equal(new byte[] { 5 }, q.ZU000000134[2].ZU000000365[0].ZU000000294);
         }

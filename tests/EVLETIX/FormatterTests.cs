@@ -67,7 +67,7 @@ namespace Tests.EVLETIX
             ZC000000016 f = NewClient().SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
             MessageState m = Block(f, type, size);
-            ZC000000014[] parts = f.ZM000000095(m);
+            BroadcastPacket[] parts = f.ZM000000095(m);
             int total = type == MessageType.TEXTDATA ? m.ZU000000279.Length : type == MessageType.CMETADATA ? m.ZU000000278.Length : m.ZU000000280.Length;
             if (type != MessageType.OBJDATA || size > 100) Assert.Equal(size > 100, parts.Length > 1);
             int sum = 0;

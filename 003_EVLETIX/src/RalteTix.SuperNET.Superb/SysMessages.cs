@@ -170,7 +170,7 @@ namespace EVLETIX.Net.Core
         internal int Flag;
         internal SendScheme SendScheme;
         internal string[] Params;
-        internal ZC000000014[] Items;
+        internal BroadcastPacket[] Items;
         internal int ParamsCount;
         internal int Offset;
         internal int Length;
@@ -202,7 +202,7 @@ namespace EVLETIX.Net.Core
         internal object ZU000000432 { get { return this.Data; } set { this.Data = value; } }
         internal bool ZU000000433 { get { return this.Ready; } set { this.Ready = value; } }
         internal int ZU000000434 { get { return this.ParamsCount; } set { this.ParamsCount = value; } }
-        internal ZC000000014[] ZU000000435 { get { return this.Items; } set { this.Items = value; } }
+        internal BroadcastPacket[] ZU000000435 { get { return this.Items; } set { this.Items = value; } }
         internal bool ZU000000436 { get { return this.Locked; } set { this.Locked = value; } }
 
         internal ZC000000020()

@@ -253,7 +253,7 @@ namespace EVLETIX.Net.Core
 			}
 			else if ( incoming.ZU000000262 == MessageType.BYTESDATA || incoming.ZU000000262 == MessageType.BMETADATA || incoming.ZU000000262 == MessageType.OBJDATA || incoming.ZU000000262 == MessageType.VOICEDATA ) 
 			{
-				temp.ZU000000435[incoming.ZU000000265]			= new ZC000000014();
+				temp.ZU000000435[incoming.ZU000000265]			= new BroadcastPacket();
 				temp.ZU000000435[incoming.ZU000000265].ZU000000294	= incoming.ZU000000280;
 
 				if(incoming.ZU000000265 == (temp.ZU000000428 - 1))
@@ -424,8 +424,8 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					temp.ZU000000435			= new ZC000000014[incoming.ZU000000276];
-					temp.ZU000000435[0]			= new ZC000000014();
+					temp.ZU000000435			= new BroadcastPacket[incoming.ZU000000276];
+					temp.ZU000000435[0]			= new BroadcastPacket();
 					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
 				}
 				if(errDes)
@@ -443,8 +443,8 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					temp.ZU000000435			= new ZC000000014[incoming.ZU000000276];
-					temp.ZU000000435[0]			= new ZC000000014();
+					temp.ZU000000435			= new BroadcastPacket[incoming.ZU000000276];
+					temp.ZU000000435[0]			= new BroadcastPacket();
 					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
 				}
 			}

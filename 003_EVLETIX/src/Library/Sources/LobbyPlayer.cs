@@ -61,7 +61,7 @@ namespace EVLETIX.Net.Core
         internal int ZU000000283; // AUTHORITY -> CURRENT 14.01.15
         internal bool ZU000000282; // ?=OUTDATED AUTHORITY -> CURRENT 14.01.15
         internal StreamPoolQueue ZU000000124; // PLAYER -> FOR PROCESSING PLAYER RECEIVE BUFFER
-        internal ZC000000017 ZU000000132; // PLAYER -> FOR GENERATING PLAYER SEND BUFFER
+        internal NetworkResourceSupplier ZU000000132; // PLAYER -> FOR GENERATING PLAYER SEND BUFFER
         internal Byte[] ZU000000666; // [BUFFER]
         internal int ZU000000355; // [SHALLOW COUNTER]
         internal string ZU000000696; // [DEBUG]
@@ -96,7 +96,7 @@ namespace EVLETIX.Net.Core
         internal _Z_SPlayerConn connection { get { return this.ZU000000632; } }
         internal _Z_SPlayerConn PlayerConnector { get { return this.ZU000000632; } }
         internal StreamPoolQueue receiveBuffer { get { return this.ZU000000124; } }
-        internal ZC000000017 SendTable { get { return this.ZU000000132; } }
+        internal NetworkResourceSupplier SendTable { get { return this.ZU000000132; } }
         internal Queue<Byte[]> SendBuffer { get { return this.ZU000000593; } }
         internal Queue<Byte[]> mMsgQue { get { return this.ZU000000593; } }
         internal Object SyncSendBuffer { get { return this.ZU000000592; } }
@@ -149,7 +149,7 @@ namespace EVLETIX.Net.Core
             // BASIC
             this.ZU000000632 = new _Z_SPlayerConn(this.lobbyServer, this.ZU000000098);
             // SEND BUFFER
-            this.ZU000000132 = new ZC000000017(this.lobbyServer.ZU000000427.ZU000000079);
+            this.ZU000000132 = new NetworkResourceSupplier(this.lobbyServer.ZU000000427.ZU000000079);
             // CRITICLA SEND QUEUE
             this.ZU000000593 = new Queue<Byte[]>(10);
             this.ZU000000664 = new List<_Z_MirrorInfo>();
@@ -418,7 +418,7 @@ namespace EVLETIX.Net.Core
             {
                 this.ZU000000132.ZM000000089();
 
-                ZC000000018 Item = null;
+                BroadcastSlot Item = null;
 
                 var CurrentTime = Environment.TickCount;
                 var HandlerCount = this.ZU000000132.ZU000000134.Count;

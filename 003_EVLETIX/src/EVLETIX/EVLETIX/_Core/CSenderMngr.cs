@@ -26,7 +26,7 @@ namespace EVLETIX.Net.Core
 				///<summary>
 				///	Outgoing message queue
 				/// </summary>
-			internal ZC000000017 _messageQueue;
+			internal NetworkResourceSupplier _messageQueue;
 			
 				///<summary>
 				///	Send arg for connection send operations. (.NET) (ASYNC)
@@ -157,7 +157,7 @@ namespace EVLETIX.Net.Core
 			_client = client;
 
 			_formatter		= new ZC000000016(client);
-			_messageQueue		= new ZC000000017(_client.ZU000000028.ZU000000079);
+			_messageQueue		= new NetworkResourceSupplier(_client.ZU000000028.ZU000000079);
 			_sendBuffer		= null;
 			_sendArgs		= new SocketAsyncEventArgs();
 
@@ -379,7 +379,7 @@ namespace EVLETIX.Net.Core
 				{
 					_messageQueue.ZM000000089();
 
-					ZC000000018 p_ldt_buffer = null;
+					BroadcastSlot p_ldt_buffer = null;
 					int p_ldt_tickCt = Environment.TickCount;
 
 						int p_ldt_buffer_resize = _sendBuffer.Length;
@@ -906,7 +906,7 @@ namespace EVLETIX.Net.Core
 					}
 				}
 
-				ZC000000014[] p_ldt_segments = _formatter.ZM000000095(_packetData);	//Generate copies from the actual packet.
+				BroadcastPacket[] p_ldt_segments = _formatter.ZM000000095(_packetData);	//Generate copies from the actual packet.
 						
 				if (p_ldt_segments == null)
 				{

@@ -135,7 +135,7 @@ namespace EVLETIX.Net.Core
 			///<summary>
 			///	Cuts a message into segments of at most ZU000000120 bytes. Null when nothing fits.
 			/// </summary>
-		internal ZC000000014[] ZM000000095(MessageState message)
+		internal BroadcastPacket[] ZM000000095(MessageState message)
 		{
 			byte[] payload = null;
 			string text = null;
@@ -152,7 +152,7 @@ namespace EVLETIX.Net.Core
 
 			if (payload.Length <= room)
 			{
-				return new ZC000000014[] { Segment(message, payload, 0, payload.Length, total, 0, 1, false) };
+				return new BroadcastPacket[] { Segment(message, payload, 0, payload.Length, total, 0, 1, false) };
 			}
 
 			// Cut, for strings at character boundaries (the parsers count characters)
@@ -178,7 +178,7 @@ namespace EVLETIX.Net.Core
 				}
 			}
 
-			ZC000000014[] segments = new ZC000000014[cuts.Count];
+			BroadcastPacket[] segments = new BroadcastPacket[cuts.Count];
 			for (int i = 0; i < cuts.Count; i++)
 			{
 				if (text != null)
@@ -194,12 +194,12 @@ namespace EVLETIX.Net.Core
 			return segments;
 		}
 
-		private ZC000000014 Segment(MessageState message, byte[] data, int offset, int count, int length, int part, int parts, bool multiple, int total = 0)
+		private BroadcastPacket Segment(MessageState message, byte[] data, int offset, int count, int length, int part, int parts, bool multiple, int total = 0)
 		{
 			byte[] head = Header(message, length, part, parts, total, multiple);
 			byte[] tail = Encoding.UTF8.GetBytes(Counter(message) + "END]");
 
-			ZC000000014 segment = new ZC000000014();
+			BroadcastPacket segment = new BroadcastPacket();
 			segment.ZU000000294 = new byte[head.Length + count + tail.Length];
 			Buffer.BlockCopy(head, 0, segment.ZU000000294, 0, head.Length);
 			Buffer.BlockCopy(data, offset, segment.ZU000000294, head.Length, count);

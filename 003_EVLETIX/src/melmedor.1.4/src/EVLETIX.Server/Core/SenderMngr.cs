@@ -922,7 +922,7 @@ namespace EVLETIX.Net.Core
            
 
 
-            ZC000000014[] _bytes = ZU000000063.ZM000000095(_message);
+            BroadcastPacket[] _bytes = ZU000000063.ZM000000095(_message);
             if (_bytes == null) return false;
 
             //scheme of sending : Prompt, Default(allows collation), Announce...

@@ -3,29 +3,29 @@ namespace EVLETIX.Net.Core
     using System;
     using System.Collections.Generic;
 
-    internal class ZC000000014
+    internal class BroadcastPacket
     {
 		internal byte[] Data;
 		internal bool Flagged;
 		internal byte[] ZU000000294 { get { return this.Data; } set { this.Data = value; } }
 		internal bool ZU000000366 { get { return this.Flagged; } set { this.Flagged = value; } }
 
-		public ZC000000014()
+		public BroadcastPacket()
 		{
 			this.Data = null;
 			this.Flagged = false;
 		}
 	}
 
-	internal class ZC000000018
+	internal class BroadcastSlot
 	{
 		internal bool IsAvailable;
 		internal int Order;
-		internal ZC000000014[] Packets;
+		internal BroadcastPacket[] Packets;
 		internal bool ZU000000364 { get { return this.IsAvailable; } set { this.IsAvailable = value; } }
-		internal ZC000000014[] ZU000000365 { get { return this.Packets; } set { this.Packets = value; } }
+		internal BroadcastPacket[] ZU000000365 { get { return this.Packets; } set { this.Packets = value; } }
 
-		internal ZC000000018()
+		internal BroadcastSlot()
 		{
 			this.Reset();
 		}
@@ -50,29 +50,29 @@ namespace EVLETIX.Net.Core
         }
 	}
 
-	internal class ZC000000017
+	internal class NetworkResourceSupplier
 	{
-		internal List<ZC000000018> Slots;
+		internal List<BroadcastSlot> Slots;
 		internal int Capacity;
 		internal int Sequence;
 		internal int ActiveCount;
-		internal List<ZC000000018> ZU000000134 { get { return this.Slots; } }
-		internal List<ZC000000018> Items { get { return this.Slots; } }
+		internal List<BroadcastSlot> ZU000000134 { get { return this.Slots; } }
+		internal List<BroadcastSlot> Items { get { return this.Slots; } }
 		internal int UsedRows { get { return this.ActiveCount; } }
 		internal int ZU000000133 { get { return this.ActiveCount; } set { this.ActiveCount = value; } }
 		internal int ZU000000363 { get { return this.Sequence; } set { this.Sequence = value; } }
 		internal void ZM000000001() { this.Release(); }
 		// Each queue keeps its own sent flags: the same segments may be queued for several players
-		internal void ZM000000014(bool first, ZC000000014[] packets)
+		internal void ZM000000014(bool first, BroadcastPacket[] packets)
 		{
-			ZC000000014[] own = new ZC000000014[packets.Length];
-			for (int i = 0; i < packets.Length; i++) own[i] = new ZC000000014 { Data = packets[i].Data };
+			BroadcastPacket[] own = new BroadcastPacket[packets.Length];
+			for (int i = 0; i < packets.Length; i++) own[i] = new BroadcastPacket { Data = packets[i].Data };
 			this.Add(first, own);
 		}
 		internal void ZM000000089() { this.Reorder(); }
-		internal void ZM000000090(ZC000000018 slot) { this.Recycle(slot); }
+		internal void ZM000000090(BroadcastSlot slot) { this.Recycle(slot); }
 
-		internal ZC000000017(int capacity)
+		internal NetworkResourceSupplier(int capacity)
 		{
 			this.Capacity = capacity;
 			this.Initialize();
@@ -80,11 +80,11 @@ namespace EVLETIX.Net.Core
 
 		internal void Initialize()
         {
-			this.Slots = new List<ZC000000018>(this.Capacity);
+			this.Slots = new List<BroadcastSlot>(this.Capacity);
 
 			for (int i = 0; i < this.Capacity; i++)
 			{
-				this.Slots.Add(new ZC000000018());
+				this.Slots.Add(new BroadcastSlot());
 				this.Slots[i].Order = 9999;
 			}
 
@@ -121,9 +121,9 @@ namespace EVLETIX.Net.Core
 			this.Slots = null;
 		}
 
-		internal void Add(bool first, ZC000000014[] packets)
+		internal void Add(bool first, BroadcastPacket[] packets)
         {
-			ZC000000018 slot = null;
+			BroadcastSlot slot = null;
 
 			int index = this.Slots.Count - 1;
 			while (index > -1)
@@ -141,7 +141,7 @@ namespace EVLETIX.Net.Core
 			// Create new if existing one not available
 			if (slot == null)
 			{
-				this.Slots.Add(new ZC000000018());
+				this.Slots.Add(new BroadcastSlot());
 				index = this.Slots.Count - 1;
 				slot = this.Slots[index];
 			}
@@ -155,9 +155,9 @@ namespace EVLETIX.Net.Core
 			this.ActiveCount++;
         }
 
-		internal void Add(ZC000000014[] packets, bool first)
+		internal void Add(BroadcastPacket[] packets, bool first)
         {
-			ZC000000018 slot = null;
+			BroadcastSlot slot = null;
 
 			int index = this.Slots.Count - 1;
 			while (index > -1)
@@ -175,7 +175,7 @@ namespace EVLETIX.Net.Core
 			// Create new if existing one not available
 			if (slot == null)
 			{
-				this.Slots.Add(new ZC000000018());
+				this.Slots.Add(new BroadcastSlot());
 				index = this.Slots.Count - 1;
 				slot = this.Slots[index];
 			}
@@ -191,7 +191,7 @@ namespace EVLETIX.Net.Core
 
 		internal void Reorder()
         {
-			this.Slots.Sort(delegate(ZC000000018 T1, ZC000000018 T2)
+			this.Slots.Sort(delegate(BroadcastSlot T1, BroadcastSlot T2)
 			{
 				return T1.Order.CompareTo(T2.Order);
 			});
@@ -211,7 +211,7 @@ namespace EVLETIX.Net.Core
 			this.Sequence = last + 1;
         }
 
-		internal void Recycle(ZC000000018 slot)
+		internal void Recycle(BroadcastSlot slot)
         {
 			slot.Reset();
 			this.ActiveCount--;
