@@ -22,7 +22,7 @@ namespace EVLETIX.Net.Core
                 this.host.settings.receivePoolSize,
                 this.host.settings.maxPacketSize * this.host.settings.packetsPerBlock);
 
-            packetQueue = new ZC000000015(
+            packetQueue = new ReceivedStreamQueue(
                 this.host.settings.maxConnections * 4);
 
             receiverMngr = new SReceiverMngr(host);
@@ -146,14 +146,14 @@ namespace EVLETIX.Net.Core
         private SLobbyPlayer pendingPlayer = null;
 
         internal SendStreamPool packetPool;
-        internal ZC000000015 packetQueue;
+        internal ReceivedStreamQueue packetQueue;
 
         //  The same objects under the names the other server files use.
         internal SendStreamPool PacketPool { get { return packetPool; } }
         internal SendStreamPool AITagPool { get { return packetPool; } }
         internal SendStreamPool SocketTable { get { return packetPool; } }
         internal SendStreamPool CallerReport { get { return packetPool; } }
-        internal ZC000000015 UDPInbox { get { return packetQueue; } }
+        internal ReceivedStreamQueue UDPInbox { get { return packetQueue; } }
         internal SReceiverMngr ZU000000463 { get { return receiverMngr; } }
         internal SReceiverMngr AsyncWorker { get { return receiverMngr; } }
         internal SReceiverMngr Limits { get { return receiverMngr; } }

@@ -16,7 +16,7 @@ namespace EVLETIX.Net.Core
 
         // >>>>>>>>>> PUBLIC PROPERTY
 
-        internal ZC000000015 receivePool;
+        internal ReceivedStreamQueue receivePool;
         internal StreamPoolQueue messageQueue;
 
         // whole packet size to be received
@@ -49,7 +49,7 @@ namespace EVLETIX.Net.Core
 
         // receiving started (async mode) / receiver thread alive
         internal bool m_boIsReceiverThreadAlive = false;
-        internal ZC000000015 ZU000000053 { get { return receivePool; } }
+        internal ReceivedStreamQueue ZU000000053 { get { return receivePool; } }
         internal StreamPoolQueue m_PacketStore { get { return messageQueue; } set { messageQueue = value; } }
         internal int m_nSocketBufferSize { get { return packetSize; } set { packetSize = value; } }
         internal int ZU000000035 { get { return packetSize; } set { packetSize = value; } }
@@ -85,7 +85,7 @@ namespace EVLETIX.Net.Core
         internal CReceiverMngr(LobbyClient client)
         {
             lobbyClient = client;
-            receivePool = new ZC000000015(lobbyClient.ZU000000028.ZU000000080);
+            receivePool = new ReceivedStreamQueue(lobbyClient.ZU000000028.ZU000000080);
             PingPongTimeOut = new PingPong();
             Initialize();
         }

@@ -34,7 +34,7 @@ namespace EVLETIX.Net.Core
         internal int ServerParam = 0;
         internal int SenderParam = 0;
         //..............................
-        internal ZC000000015 AgnosticIO = null;
+        internal ReceivedStreamQueue AgnosticIO = null;
         //..............................
         internal int LocalPort = 0;
         internal string Native_Application_UIDStr = null;
@@ -47,11 +47,11 @@ namespace EVLETIX.Net.Core
         internal Socket ZU000000129 { get { return TcpSocket; } set { TcpSocket = value; } }
         internal int ZU000000360 { get { return SendFailsCount; } set { SendFailsCount = value; } }
         internal string ZU000000633 { get { return ConnAddress; } set { ConnAddress = value; } }
-        internal ZC000000015 ZU000000644 { get { return AgnosticIO; } }
+        internal ReceivedStreamQueue ZU000000644 { get { return AgnosticIO; } }
         internal SocketAsyncEventArgs ZU000000646 { get { return SendArgs; } }
         internal byte[] ZU000000648 { get { return PendingSendBytes; } set { PendingSendBytes = value; } }
         internal bool ZU000000649 { get { return IsSending; } set { IsSending = value; } }
-        internal ZC000000015 receiveQueue { get { return AgnosticIO; } }
+        internal ReceivedStreamQueue receiveQueue { get { return AgnosticIO; } }
         //..............................
         //..............................
         internal bool StopReceiving = false;
@@ -80,7 +80,7 @@ namespace EVLETIX.Net.Core
             lobby = lobbyServer;
             player = ownerPlayer;
             //Creating agnosticIO....
-            AgnosticIO = new ZC000000015(lobby.Config.AgnosticBufferSize);
+            AgnosticIO = new ReceivedStreamQueue(lobby.Config.AgnosticBufferSize);
             ReceiveArgs = new SocketAsyncEventArgs();
             SendArgs = new SocketAsyncEventArgs();
             _Z_Initialize();

@@ -61,7 +61,7 @@ namespace EVLETIX.Net.Core
 
     // This is the stream queue pool, for holding received 
     // stream from client packet
-    internal class ZC000000015
+    internal class ReceivedStreamQueue
     {
         //* Members
 
@@ -86,7 +86,7 @@ namespace EVLETIX.Net.Core
 		// storage will grow automatically (but at performance 
 		// cost)
 
-        internal ZC000000015(int capacity)
+        internal ReceivedStreamQueue(int capacity)
         {
             this.queue = new Queue<StreamUnit>(capacity);
             this.count = 0;
