@@ -63,9 +63,9 @@ namespace Tests.EVLETIX
             Assert.Equal(new byte[] { 5 }, q.ZU000000134[2].ZU000000365[0].ZU000000294);
         }
 
-        static void Put(ZC000000019 t, string tag, bool command, bool locked)
+        static void Put(MessageQueue t, string tag, bool command, bool locked)
         {
-            ZC000000020 m = t.ZM000000105();
+            RawMessage m = t.ZM000000105();
             m.ZU000000262 = MessageType.TEXTDATA;
             m.ZU000000271 = tag;
             m.ZU000000151 = command;
@@ -77,13 +77,13 @@ namespace Tests.EVLETIX
         [Fact]
         public void MessageTableKeepsOrderAndSeparatesUserSystemAndReplies()
         {
-            var t = new ZC000000019(2);
+            var t = new MessageQueue(2);
             Assert.False(t.ZM000000107());
             Put(t, "a", false, false);
             Put(t, "reply", true, false);
             Put(t, "list", false, true);
             Put(t, "b", false, false);
-            ZC000000020 open = t.ZM000000105();
+            RawMessage open = t.ZM000000105();
             Assert.True(t.ZM000000057());
             Assert.Equal("list", t.ZM000000058().Tag);
             Assert.True(t.CopyOut());

@@ -3,7 +3,7 @@ using EVLETIX.Net.Enum;
 
 namespace EVLETIX.Net.Core
 {
-    internal sealed class ZC000000041
+    internal sealed class SocketQueue
     {
         /// List a socket queue from one source.
         internal System.Collections.Generic.Queue<System.Net.Sockets.Socket> fQueue;
@@ -18,7 +18,7 @@ namespace EVLETIX.Net.Core
         internal void ZM000000014(System.Net.Sockets.Socket socket) { this.Enqueue(socket); }
         internal System.Net.Sockets.Socket ZM000000085() { return this.Dequeue(); }
 
-        internal ZC000000041(int capacity)
+        internal SocketQueue(int capacity)
         {
             /// Specify object default capacity
             this.fQueue = new System.Collections.Generic.Queue<System.Net.Sockets.Socket>(capacity);
@@ -149,7 +149,7 @@ namespace EVLETIX.Net.Core
     /// <summary>Message class.</summary>
     /// <remarks>Struct: Internal use.</remarks>
     /// <remarks>Methods: Public, Internal.</remarks>
-    public class ZC000000020
+    public class RawMessage
     {
         internal object Data;
         ///// <summary>Message type enumeration constant.</summary>
@@ -205,7 +205,7 @@ namespace EVLETIX.Net.Core
         internal BroadcastPacket[] ZU000000435 { get { return this.Items; } set { this.Items = value; } }
         internal bool ZU000000436 { get { return this.Locked; } set { this.Locked = value; } }
 
-        internal ZC000000020()
+        internal RawMessage()
         {
             this.Reset();
         }
@@ -231,10 +231,10 @@ namespace EVLETIX.Net.Core
         }
     }
 
-    internal sealed class ZC000000019
+    internal sealed class MessageQueue
     {
         /// <summary>List of message in the sequence.</summary>
-        internal System.Collections.Generic.List<ZC000000020> fQueue;
+        internal System.Collections.Generic.List<RawMessage> fQueue;
         /// <summary>Count of slots in use.</summary>
         internal int fUsedCount;
         /// <summary>Count of message contain in list.</summary>
@@ -246,13 +246,13 @@ namespace EVLETIX.Net.Core
         internal int fReach;
         internal int fFreeHint;
         internal int fFirstHint;
-        internal System.Collections.Generic.List<ZC000000020> Items { get { return this.fQueue; } }
+        internal System.Collections.Generic.List<RawMessage> Items { get { return this.fQueue; } }
         internal int UsedRows { get { return this.fUsedCount; } }
         internal void ZM000000001() { this.CleanUp(); }
-        internal ZC000000020 ZM000000103(MessageType messageType, uint targetUID, int targetCode, uint senderUID) { return this.Find(messageType, targetUID, targetCode, senderUID); }
+        internal RawMessage ZM000000103(MessageType messageType, uint targetUID, int targetCode, uint senderUID) { return this.Find(messageType, targetUID, targetCode, senderUID); }
         internal void ZM000000104() { this.Commit(); }
-        internal ZC000000020 ZM000000105() { return this.Reserve(); }
-        internal void ZM000000106(ZC000000020 message) { this.Release(message); }
+        internal RawMessage ZM000000105() { return this.Reserve(); }
+        internal void ZM000000106(RawMessage message) { this.Release(message); }
         internal bool ZM000000107() { return this.HasMessage(); }
         internal Message ZM000000108() { return this.PopFirst(); }
         internal bool ZM000000057() { return this.HasDataMessage(); }
@@ -261,13 +261,13 @@ namespace EVLETIX.Net.Core
         internal Message PopHead() { return this.PopFirstCommand(); }
         internal void ReserveFreeEntry() { this.Release(this.Reserve()); }
 
-        internal ZC000000019(int capacity)
+        internal MessageQueue(int capacity)
         {
             this.fDefaultCapacity = capacity;
-            this.fQueue = new System.Collections.Generic.List<ZC000000020>(capacity);
+            this.fQueue = new System.Collections.Generic.List<RawMessage>(capacity);
 
             for (int i = 0; i < capacity; i++)
-                this.fQueue.Add(new ZC000000020());
+                this.fQueue.Add(new RawMessage());
             this.fQueue.TrimExcess();
             this.fSize = this.fQueue.Count;
 
@@ -411,9 +411,9 @@ namespace EVLETIX.Net.Core
             return false;
         }
 
-        internal ZC000000020 Reserve()
+        internal RawMessage Reserve()
         {
-            ZC000000020 slot = null;
+            RawMessage slot = null;
 
             int scanCount;
             if (fReach < fDefaultCapacity)
@@ -468,7 +468,7 @@ namespace EVLETIX.Net.Core
 
             try
             {
-                this.fQueue.Add(new ZC000000020());
+                this.fQueue.Add(new RawMessage());
                 this.fSize = this.fQueue.Count;
 
                 slot = this.fQueue[fSize - 1];
@@ -484,7 +484,7 @@ namespace EVLETIX.Net.Core
         }
 
         /// Make this available. Set up mechanism.
-        private void Activate(ZC000000020 message)
+        private void Activate(RawMessage message)
         {
             if (fOrder > 9999) Renumber();
             fOrder++;
@@ -500,7 +500,7 @@ namespace EVLETIX.Net.Core
         private void Renumber()
         {
             this.fQueue.Sort(
-                (ZC000000020 T1, ZC000000020 T2) =>
+                (RawMessage T1, RawMessage T2) =>
                 {
                     return T1.Order.CompareTo(T2.Order);
                 }
@@ -528,7 +528,7 @@ namespace EVLETIX.Net.Core
             this.fMessageCount++;
         }
 
-        internal void Release(ZC000000020 message)
+        internal void Release(RawMessage message)
         {
             message.Reset();
             this.fUsedCount--;
@@ -558,7 +558,7 @@ namespace EVLETIX.Net.Core
             if (this.fUsedCount < 1 || this.fMessageCount < 1)
                 return null;
 
-            ZC000000020 slot;
+            RawMessage slot;
             int scanCount;
             if (fReach < fDefaultCapacity)
                 scanCount = fReach + 1;
@@ -662,7 +662,7 @@ namespace EVLETIX.Net.Core
             return null;
         }
 
-        internal ZC000000020 Find(
+        internal RawMessage Find(
             MessageType messageType, uint targetUID, int targetCode, uint senderUID)
         {
             if (this.fUsedCount < 1)
@@ -676,7 +676,7 @@ namespace EVLETIX.Net.Core
             else
                 scanCount = this.GetQueueCount();
 
-            ZC000000020 slot;
+            RawMessage slot;
             for (int i = 0; i < scanCount; i++)
             {
                 try { slot = this.fQueue[i]; }
@@ -708,7 +708,7 @@ namespace EVLETIX.Net.Core
             else
                 scanCount = this.GetQueueCount();
 
-            ZC000000020 slot;
+            RawMessage slot;
             for (int i = 0; i < scanCount; i++)
             {
                 try { slot = this.fQueue[i]; }
@@ -731,7 +731,7 @@ namespace EVLETIX.Net.Core
 
         internal void ClearAll()
         {
-            ZC000000020 slot;
+            RawMessage slot;
             for (int i = 0; i < this.fSize; i++)
             {
                 try { slot = this.fQueue[i]; }

@@ -29,7 +29,7 @@ namespace EVLETIX.Net.Core {
 		//	//////////////////////////////////////////////////////////////////
 		private EVLETIX.Net.Core.LobbyServer					lobby;
 		internal System.Net.Sockets.TcpListener				ZU000000531;
-		internal EVLETIX.Net.Core.ZC000000041					ZU000000520;
+		internal EVLETIX.Net.Core.SocketQueue					ZU000000520;
 		internal System.Threading.Thread					ZU000000526;
 		internal System.Net.Sockets.SocketAsyncEventArgs	ZU000000522;
 
@@ -58,7 +58,7 @@ namespace EVLETIX.Net.Core {
 		//	//////////////////////////////////////////////////////////////////
 		internal SAcceptorMngr(LobbyServer host) {
 			lobby = host;
-			ZU000000520 = new EVLETIX.Net.Core.ZC000000041(lobby.ZU000000427.ZU000000521);
+			ZU000000520 = new EVLETIX.Net.Core.SocketQueue(lobby.ZU000000427.ZU000000521);
 			ZU000000522 = new System.Net.Sockets.SocketAsyncEventArgs();
 
 			ZM000000119();

@@ -26,11 +26,11 @@ namespace EVLETIX.Net.Core
 		/// <summary>
 		/// Internal use only.
 		/// </summary>
-		internal ZC000000019 messageTable;
+		internal MessageQueue messageTable;
 		/// <summary>
 		/// Internal use only. Incomplete message factory.
 		/// </summary>
-		internal ZC000000019 partialMessageTable;
+		internal MessageQueue partialMessageTable;
 		/// <summary>
 		/// Internal use only.
 		/// </summary>
@@ -58,9 +58,9 @@ namespace EVLETIX.Net.Core
 		/// <summary>
 		/// Internal use only. The message table under the names its callers use; the critical replies (pending list) wait in it too.
 		/// </summary>
-		internal ZC000000019 ZU000000136 { get { return this.messageTable; } }
-		internal ZC000000019 m_pendingList { get { return this.messageTable; } }
-		internal ZC000000019 MessageTable { get { return this.messageTable; } }
+		internal MessageQueue ZU000000136 { get { return this.messageTable; } }
+		internal MessageQueue m_pendingList { get { return this.messageTable; } }
+		internal MessageQueue MessageTable { get { return this.messageTable; } }
 		/// <summary>
 		/// Internal use only. Entry points of a received or system message block.
 		/// </summary>
@@ -78,8 +78,8 @@ namespace EVLETIX.Net.Core
 		{
 			this.lobbyServer = server;
 			this.isServer = true;
-			this.messageTable = new ZC000000019(this.lobbyServer.ZU000000427.ZU000000081);
-			this.partialMessageTable = new ZC000000019(this.lobbyServer.ZU000000427.ZU000000081);
+			this.messageTable = new MessageQueue(this.lobbyServer.ZU000000427.ZU000000081);
+			this.partialMessageTable = new MessageQueue(this.lobbyServer.ZU000000427.ZU000000081);
 			this.tableCapacity = 1000;
 			this.partialTableCapacity = 1000;
 			this.tableStatus = new MessengerStatus(server,null);
@@ -95,7 +95,7 @@ namespace EVLETIX.Net.Core
 		{
 			this.lobbyClient = client;
 			this.isServer = false;
-			this.messageTable = new ZC000000019(this.lobbyClient.ZU000000028.ZU000000081);
+			this.messageTable = new MessageQueue(this.lobbyClient.ZU000000028.ZU000000081);
 			this.tableStatus = new MessengerStatus(null,client);
 			this.binaryFormatter = new BinaryFormatter();
 			this.memoryStream = new MemoryStream();
@@ -156,7 +156,7 @@ namespace EVLETIX.Net.Core
 		/// </summary>
 		private bool ProcessPartialMessage ( MessageState incoming )
 		{
-			ZC000000020 temp = this.messageTable.ZM000000103(incoming.ZU000000262,incoming.ZU000000263,incoming.ZU000000264,incoming.ZU000000269);
+			RawMessage temp = this.messageTable.ZM000000103(incoming.ZU000000262,incoming.ZU000000263,incoming.ZU000000264,incoming.ZU000000269);
 			if ( temp == null ) 
 			{
 				if( this.isServer ) {
@@ -347,7 +347,7 @@ namespace EVLETIX.Net.Core
 		private bool ProcessCompleteMessage ( MessageState incoming )
 		{
 			int currentMInstant = System.Environment.TickCount;
-			ZC000000020 temp = this.messageTable.ZM000000105();
+			RawMessage temp = this.messageTable.ZM000000105();
 			if ( temp == null ) return false;
 
 			temp.ZU000000436	= incoming.ZU000000268;
