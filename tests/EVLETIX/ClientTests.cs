@@ -22,7 +22,7 @@ namespace Tests.EVLETIX
         public void FormatterToClientParserGivesBackTheMessage(MessageType type, int size)
         {
             LobbyClient client = FormatterTests.NewClient();
-            ZC000000016 f = client.SenderMngr.m_Transmitter;
+            PacketFormatter f = client.SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
             MessageState m = FormatterTests.Block(f, type, size);
             foreach (BroadcastPacket seg in f.ZM000000095(m))
@@ -44,7 +44,7 @@ namespace Tests.EVLETIX
         public void OccasionalGarbageBetweenGoodMessagesKeepsTheClient()
         {
             LobbyClient client = FormatterTests.NewClient();
-            ZC000000016 f = client.SenderMngr.m_Transmitter;
+            PacketFormatter f = client.SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
             byte[] garbage = Encoding.UTF8.GetBytes("[BEGz|END]");
             for (int i = 0; i < 20; i++)
@@ -118,7 +118,7 @@ namespace Tests.EVLETIX
         public void LongTextOfSurrogatePairsComesBackWhole()
         {
             LobbyClient client = FormatterTests.NewClient();
-            ZC000000016 f = client.SenderMngr.m_Transmitter;
+            PacketFormatter f = client.SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
             MessageState m = FormatterTests.Block(f, MessageType.TEXTDATA, 20);
             m.ZU000000279 = "x" + string.Concat(System.Linq.Enumerable.Repeat("\ud83d\ude00", 300));

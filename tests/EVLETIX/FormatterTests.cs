@@ -19,7 +19,7 @@ namespace Tests.EVLETIX
             return new LobbyClient(setting);
         }
 
-        internal static MessageState Block(ZC000000016 f, MessageType type, int size)
+        internal static MessageState Block(PacketFormatter f, MessageType type, int size)
         {
             MessageState m = new MessageState();
             m.ZM000000010();
@@ -64,7 +64,7 @@ namespace Tests.EVLETIX
         [InlineData(MessageType.OBJDATA, 700)]
         public void SegmentsFitTheMtuAndCarryWhatTheParsersRead(MessageType type, int size)
         {
-            ZC000000016 f = NewClient().SenderMngr.m_Transmitter;
+            PacketFormatter f = NewClient().SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
             MessageState m = Block(f, type, size);
             BroadcastPacket[] parts = f.ZM000000095(m);
@@ -91,7 +91,7 @@ namespace Tests.EVLETIX
         [Fact]
         public void NothingFitsAnMtuBelowTheHeader()
         {
-            ZC000000016 f = NewClient().SenderMngr.m_Transmitter;
+            PacketFormatter f = NewClient().SenderMngr.m_Transmitter;
             f.ZU000000120 = 20;
             Assert.Null(f.ZM000000095(Block(f, MessageType.BYTESDATA, 5)));
         }

@@ -21,7 +21,7 @@ namespace EVLETIX.Net.Core
 				///<summary>
 				///	LobbyClient outgoing message formatter
 				/// </summary>
-			internal ZC000000016 _formatter;
+			internal PacketFormatter _formatter;
 
 				///<summary>
 				///	Outgoing message queue
@@ -129,8 +129,8 @@ namespace EVLETIX.Net.Core
 				/// </summary>
 			internal int _maxSendFails;
 
-			internal ZC000000016 m_Transmitter { get { return _formatter; } }
-			internal ZC000000016 ZU000000063 { get { return _formatter; } }
+			internal PacketFormatter m_Transmitter { get { return _formatter; } }
+			internal PacketFormatter ZU000000063 { get { return _formatter; } }
 			internal byte[] m_pOverHeadedMessageBuffer { get { return _sendBuffer; } set { _sendBuffer = value; } }
 			internal bool _pushData_(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
 			internal bool ZM000000026(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
@@ -156,7 +156,7 @@ namespace EVLETIX.Net.Core
 		{
 			_client = client;
 
-			_formatter		= new ZC000000016(client);
+			_formatter		= new PacketFormatter(client);
 			_messageQueue		= new NetworkResourceSupplier(_client.ZU000000028.ZU000000079);
 			_sendBuffer		= null;
 			_sendArgs		= new SocketAsyncEventArgs();

@@ -16,9 +16,9 @@ namespace EVLETIX.Net.Core
         internal int ZU000000747 = 0; //this is the index position on server player list of last player fetched DURING LOOP on sender manager update cycle
         internal int ZU000000660 = 0;
         private LobbyServer _server;
-        internal ZC000000016 AsyncWorker { get { return ZU000000063; } }
-        internal ZC000000016 SendEngine { get { return ZU000000063; } }
-        internal ZC000000016 SenderReport { get { return ZU000000063; } }
+        internal PacketFormatter AsyncWorker { get { return ZU000000063; } }
+        internal PacketFormatter SendEngine { get { return ZU000000063; } }
+        internal PacketFormatter SenderReport { get { return ZU000000063; } }
         internal int MaxSendFails { get { return ZU000000660; } }
 
         private byte[] _sendBuffer = null;
@@ -26,7 +26,7 @@ namespace EVLETIX.Net.Core
         internal SSenderMngr(LobbyServer server)
         {
             _server = server;
-            ZU000000063 = new ZC000000016(server);
+            ZU000000063 = new PacketFormatter(server);
             _message = new MessageState();
 
             _textWriter = new MetaDataWriter();
@@ -1175,7 +1175,7 @@ namespace EVLETIX.Net.Core
 
 
 
-        internal ZC000000016 ZU000000063; //packet construction...
+        internal PacketFormatter ZU000000063; //packet construction...
 
 
         internal SenderMode ZU000000116;

@@ -12,7 +12,7 @@ namespace EVLETIX.Net.Core
 	///	in the wire layout that the parsers read (client CMessengerMngr.ZM000000038, server _Z_SMessenger._Z_ProcessMessBlockToMessData):
 	///	[BEG{type byte}|{type}{counter:4}{salt}{scheme}{deliver}|{sender UID}:{command}:{tag}|{length}[:{part}:{parts}:{total}]|{payload}{counter:4}END]
 	/// </summary>
-	internal sealed class ZC000000016
+	internal sealed class PacketFormatter
 	{
 		#region Class Member Declarations
 
@@ -62,14 +62,14 @@ namespace EVLETIX.Net.Core
 		#endregion
 
 		#region Class Constructor
-		internal ZC000000016(LobbyClient client)
+		internal PacketFormatter(LobbyClient client)
 		{
 			_client = client;
 			ZU000000500 = new SenderStatus(null, client);
 			Initialize();
 		}
 
-		internal ZC000000016(LobbyServer server)
+		internal PacketFormatter(LobbyServer server)
 		{
 			_server = server;
 			ZU000000500 = new SenderStatus(server, null);
