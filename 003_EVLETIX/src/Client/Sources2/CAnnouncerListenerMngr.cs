@@ -279,7 +279,7 @@ namespace EVLETIX.Net.Core
 
                 // if we get here... we can start the services.
 
-                string strCasterGroupIP = NetHelper.ZC000000001(config.CasterGroupIP);
+                string strCasterGroupIP = NetHelper.GetCasterGroupAddress(config.CasterGroupIP);
 
                 IPAddress ipPingBroadCast = System.Net.IPAddress.Parse(strCasterGroupIP); // caster
 
@@ -646,7 +646,7 @@ namespace EVLETIX.Net.Core
             }
             else
             {
-                NetHelper.ZC000000002(ref announcerData);
+                NetHelper.ReplaceReserved(ref announcerData);
             }
 
             string str = "[Z|NETBROADCAST|" + client.ZU000000028.ZU000000032 + "|" + announcerDescriptor + "|" +

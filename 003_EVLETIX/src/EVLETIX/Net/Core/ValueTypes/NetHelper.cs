@@ -17,15 +17,11 @@ namespace EVLETIX.Net.Core
         internal static byte[] ZU000000368 { get { return PING_PACKET; } }
         internal static byte[] ZU000000281 { get { return PONG_PACKET; } }
         internal static byte[] PongMsg { get { return PONG_PACKET; } }
-        internal static string ZC000000001(CasterGroup group) { return GetCasterGroupAddress(group); }
-        internal static bool ZC000000002(ref string data) { return ReplaceReserved(ref data); }
         internal static bool EscapeDelimiters(ref string data) { return ReplaceReserved(ref data); }
         internal static int ZM000000112(int port, int range) { return GetFreePort(port, range); }
-        internal static string ZC000000008(IPVersion ipv) { return GetLocalIP(ipv); }
         internal static string GetLocalMachineIP(IPVersion ipv) { return GetLocalIP(ipv); }
         internal static string GetMachineIP(IPVersion ipv) { return GetLocalIP(ipv); }
         internal static string GetAnyIP(IPVersion ipv) { return GetLocalIP(ipv); }
-        internal static void ZC000000012(byte typeByte, out EncryptionType et, out CompressionType ct) { ParseTypeByte(typeByte, out et, out ct); }
         internal static void GetOptCodeEncryptionLevel(byte typeByte, out EncryptionType et, out CompressionType ct) { ParseTypeByte(typeByte, out et, out ct); }
         /// <summary>IPv4 address of the named network interface; the local IP when no interface of that name has one.</summary>
         internal static string GetInterfaceIP(string interfaceName)

@@ -233,7 +233,7 @@ namespace EVLETIX.Net.Core
 
         public string GetMachineLocalIP(IPVersion ipv)
         {
-            return NetHelper.ZC000000008(ipv);
+            return NetHelper.GetLocalIP(ipv);
         }
     
         public void Update()

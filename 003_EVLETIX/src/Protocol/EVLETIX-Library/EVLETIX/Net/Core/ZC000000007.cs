@@ -181,7 +181,7 @@ namespace EVLETIX.Net.Core
 			// Encrypted data message processing
 			else if (packetCode > 0 && packetCode < 60) 
 			{
-                NetHelper.ZC000000012(packetCode, out messageEncryption, out messageCompression);
+                NetHelper.ParseTypeByte(packetCode, out messageEncryption, out messageCompression);
 			}					
 			else 
 			{
