@@ -396,7 +396,7 @@ namespace EVLETIX.Net.Core
             string lsIP = "";
             lsIP = "XXX.XXX.XXX.XXX";
             _client.ZU000000064.ZU000000181 = false;
-            int liCID = _client.ZU000000062.ZU000000063.ZM000000018();
+            int liCID = _client.ZU000000062.ZU000000063.GenerateMessageUniqueID();
             string s = "[BEGCCON|" + liCID.ToString() + "|" + lsIP + "|0|" + "CCONEND]";
             byte[] lby = System.Text.Encoding.UTF8.GetBytes(s.ToCharArray());
             loSvrMsg = _client.ZM000000019("CON", liCID, lby);
@@ -421,7 +421,7 @@ namespace EVLETIX.Net.Core
             result = EVLETIX.Net.Enum.CConnectResult.FAILED_UNABLE_TO_LOGON_TO_LOBBY_SERVER;
             string s = "";
             byte[] lby = new byte[1];
-            int liCID = _client.ZU000000062.ZU000000063.ZM000000018();
+            int liCID = _client.ZU000000062.ZU000000063.GenerateMessageUniqueID();
             s = "[BEGCLOG|" + liCID.ToString() + "|" + userName + "|" + password + "|" + "CLOGEND]";
             lby = System.Text.Encoding.UTF8.GetBytes(s.ToCharArray());
             _client.ZU000000064.ZU000000183 = false;
@@ -559,7 +559,7 @@ namespace EVLETIX.Net.Core
         }
         internal void ZM000000037()
         {
-            int liCID = _client.ZU000000062.ZU000000063.ZM000000018();
+            int liCID = _client.ZU000000062.ZU000000063.GenerateMessageUniqueID();
             string s = "[BEGCDIS|" + liCID.ToString() + "|" + "CDISEND]";
             byte[] lby = System.Text.Encoding.UTF8.GetBytes(s.ToCharArray());
             _client.ZU000000064.ZU000000184 = false;

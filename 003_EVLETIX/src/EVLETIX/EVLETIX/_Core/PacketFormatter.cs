@@ -53,7 +53,6 @@ namespace EVLETIX.Net.Core
 		internal int m_nMTU_MSS_DEFICIT { get { return ZU000000121; } set { ZU000000121 = value; } }
 		internal int m_nSenderFixedDelay { get { return ZU000000122; } set { ZU000000122 = value; } }
 		internal int m_nMTU_OverHeadSize { get { return ZU000000125; } set { ZU000000125 = value; } }
-		internal int GenerateMessageUniqueID() { return ZM000000018(); }
 		internal int PendingCount { get { return ZU000000452; } }
 		internal int EngineParam { get { return ZU000000122; } }
 		internal int PktBufferSize { get { return ZU000000035; } }
@@ -111,7 +110,7 @@ namespace EVLETIX.Net.Core
 			///<summary>
 			///	Unique id (1001-9999) for a critical request, echoed back by the server.
 			/// </summary>
-		internal int ZM000000018()
+		internal int GenerateMessageUniqueID()
 		{
 			_uniqueId++;
 			if (_uniqueId > 9999) _uniqueId = 1001;

@@ -141,7 +141,7 @@ namespace EVLETIX.Net.Core
 
             CommonHelper.DoBlockingDelay(1000);
 
-            var sn = lobbyClient.ZU000000062.ZU000000063.ZM000000018();
+            var sn = lobbyClient.ZU000000062.ZU000000063.GenerateMessageUniqueID();
 
             string szPacket = "[BEGCRLU|" + sn.ToString() + "|" + sessionUID.ToString() + "|3|" + ((enable == true) ? "1" : "0") + "|CRLUEND]";
             byte[] buffer = Encoding.UTF8.GetBytes(szPacket.ToCharArray());

@@ -361,7 +361,7 @@ namespace EVLETIX.Net.Core
             }
 
             CommonHelper.DoBlockingDelay(1000);
-            int seqNo = client.ZU000000062.ZU000000063.ZM000000018();
+            int seqNo = client.ZU000000062.ZU000000063.GenerateMessageUniqueID();
             string dataToSend = "[BEGCRLU|" + seqNo.ToString() + "|0|1|" + ((true == enable) ? "1" : "0") + "|CRLUEND]";
             byte[] bytesToSend = UTF8Encoding.UTF8.GetBytes(dataToSend.ToCharArray());
             if (true == enable) autoUpdate = true;
@@ -718,7 +718,7 @@ namespace EVLETIX.Net.Core
             }
 
             CommonHelper.DoBlockingDelay(1000);
-            int seqNo = client.ZU000000062.ZU000000063.ZM000000018();
+            int seqNo = client.ZU000000062.ZU000000063.GenerateMessageUniqueID();
             string dataToSend = "[BEGCRLU|" + seqNo.ToString() + "|" + gameID.ToString() + "|2|" + ((true == enable) ? "1" : "0") + "|CRLUEND]";
             byte[] bytesToSend = UTF8Encoding.UTF8.GetBytes(dataToSend.ToCharArray());
             if (true == enable) autoUpdate = true;
