@@ -61,18 +61,18 @@ namespace EVLETIX.Net.Core {
 			ZU000000520 = new EVLETIX.Net.Core.SocketQueue(lobby.ZU000000427.ZU000000521);
 			ZU000000522 = new System.Net.Sockets.SocketAsyncEventArgs();
 
-			ZM000000119();
-			ZM000000120();
+			SetDefaultSettings();
+			ResetAcceptorState();
 		}
 
-		internal void ZM000000119() {
+		internal void SetDefaultSettings() {
 			ZU000000523 = EVLETIX.Net.Enum.SAcceptorMode.AsyncOVERLAPPED;
 			maxFails = 10;
 			maxPending = 10;
 		}
 
 
-		internal void ZM000000120() {
+		internal void ResetAcceptorState() {
 			ZU000000526 = null;
 
 			isAccepting = false;
@@ -130,8 +130,8 @@ namespace EVLETIX.Net.Core {
 		/// INTERNAL METHOD: Asynchronous Overlapped Acceptor Device
 		/// </summary>
 		//	//////////////////////////////////////////////////////////////////
-		internal bool ZM000000121() {
-			if (!ZM000000122(true)) {
+		internal bool StartOverlappedAccept() {
+			if (!IsAcceptorReady(true)) {
 				if (lobby.ZU000000030.ZU000000027) {
 					lobby.ZU000000030.InsertMessage("W| AcceptorMngr | Failed to Start Asynchronous OVERLAPPED Acceptor | Cannot start listening, Acceptor device not ready!");
 				}
@@ -146,10 +146,10 @@ namespace EVLETIX.Net.Core {
 
 			try {
 				ZU000000522.SetBuffer(null, 0, 0);
-				ZU000000522.Completed -= new EventHandler<SocketAsyncEventArgs>(ZM000000123);
-				ZU000000522.Completed += new EventHandler<SocketAsyncEventArgs>(ZM000000123);
+				ZU000000522.Completed -= new EventHandler<SocketAsyncEventArgs>(OnOverlappedAcceptCompleted);
+				ZU000000522.Completed += new EventHandler<SocketAsyncEventArgs>(OnOverlappedAcceptCompleted);
 
-				if (!ZU000000531.Server.AcceptAsync(ZU000000522)) ZM000000123(ZU000000531, ZU000000522);	// completed at once: handle it now
+				if (!ZU000000531.Server.AcceptAsync(ZU000000522)) OnOverlappedAcceptCompleted(ZU000000531, ZU000000522);	// completed at once: handle it now
 			} catch {
 				hasFailed = true;
 			}
@@ -160,10 +160,10 @@ namespace EVLETIX.Net.Core {
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("W| AcceptorMngr | Failed to Start Asynchronous OVERLAPPED Acceptor | Fails count = " + failCount.ToString());
 
 				if (CheckMaxFails()) return false;
-				ZM000000121();
+				StartOverlappedAccept();
 				return false;
 			} else return true;
-		}//	Zs$: ZM000000121
+		}//	Zs$: StartOverlappedAccept
 		
 
 		//	//////////////////////////////////////////////////////////////////
@@ -171,10 +171,10 @@ namespace EVLETIX.Net.Core {
 		/// INTERNAL METHOD: Asynchronous-Accept Overlapped-IO-Callback
 		/// </summary>
 		//	//////////////////////////////////////////////////////////////////
-		internal void ZM000000123(object sender, SocketAsyncEventArgs e) {
+		internal void OnOverlappedAcceptCompleted(object sender, SocketAsyncEventArgs e) {
 			// Overlapped failled
 			if (e.SocketError != SocketError.Success) {
-				e.Completed -= new EventHandler<SocketAsyncEventArgs>(ZM000000123);
+				e.Completed -= new EventHandler<SocketAsyncEventArgs>(OnOverlappedAcceptCompleted);
 
 				if (lobby.ZU000000030.ZU000000027) {
 					lobby.ZU000000030.InsertMessage("W| AcceptorMngr | Failed on Asynchronous-OVERLAPPED-Listener | Fails count = " + failCount.ToString());
@@ -182,7 +182,7 @@ namespace EVLETIX.Net.Core {
 				}
 				if (CheckMaxFails()) return;
 
-				ZM000000121();
+				StartOverlappedAccept();
 			} else {
 				//	Requsted/Pedding connection on lobby services
 				Socket zSocket = e.AcceptSocket;
@@ -191,8 +191,8 @@ namespace EVLETIX.Net.Core {
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("M| AcceptorMngr | INCOMMING CLIENT CONNECTION DETECTED |" + zSocket.RemoteEndPoint.ToString());
 				ZU000000520.ZM000000014(zSocket);
 
-				e.Completed -= new EventHandler<SocketAsyncEventArgs>(ZM000000123);
-				ZM000000121();
+				e.Completed -= new EventHandler<SocketAsyncEventArgs>(OnOverlappedAcceptCompleted);
+				StartOverlappedAccept();
 				isFailing = false;
 			}
 		}
@@ -205,8 +205,8 @@ namespace EVLETIX.Net.Core {
 		/// INTERNAL METHOD: Asynchronous IOCP Acceptor Device
 		/// </summary>
 		//	//////////////////////////////////////////////////////////////////
-		internal bool ZM000000125() {
-			if (!ZM000000122(true)) {
+		internal bool AsyncHostListener() {
+			if (!IsAcceptorReady(true)) {
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("W| AcceptorMngr | Failed to Start Asynchronous IOCP Acceptor | Cannot start listening, Acceptor device not ready!");
 				return false;
 			}
@@ -215,7 +215,7 @@ namespace EVLETIX.Net.Core {
 
 			if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("ECHO| Asynchronous IOCP acceptor started...");
 			try {
-				ZU000000531.BeginAcceptSocket(new AsyncCallback(ZM000000126), null);
+				ZU000000531.BeginAcceptSocket(new AsyncCallback(AsyncHostListenerCB), null);
 			} catch {
 				hasFailed = true;
 			}
@@ -226,10 +226,10 @@ namespace EVLETIX.Net.Core {
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("W| AcceptorMngr | Failed to Start Asynchronous IOCP Acceptor | Fails count = " + failCount.ToString());
 
 				if (CheckMaxFails()) return false;
-				ZM000000125();
+				AsyncHostListener();
 				return false;
 			} else return true;
-		}//	Zs$:ZM000000125
+		}//	Zs$:AsyncHostListener
 
 
 
@@ -238,7 +238,7 @@ namespace EVLETIX.Net.Core {
 		/// INTERNAL METHOD: Asynchronous-Accept IOCP-Callback
 		/// </summary>
 		//	//////////////////////////////////////////////////////////////////
-		internal void ZM000000126(IAsyncResult ceresult) {
+		internal void AsyncHostListenerCB(IAsyncResult ceresult) {
 			Socket	zSocket		= null;
 			bool	zFailed		= false;
 
@@ -248,7 +248,7 @@ namespace EVLETIX.Net.Core {
 				zFailed = true;
 			}
 
-			if (!zFailed && !ZM000000122(true)) {
+			if (!zFailed && !IsAcceptorReady(true)) {
 				zFailed = true;
 			} else if (zFailed) {
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("W| AcceptorMngr | Failed on AsyncHostListenerCB() | Fails count = " + failCount.ToString());
@@ -257,10 +257,10 @@ namespace EVLETIX.Net.Core {
 					return;
 				}
 
-				ZM000000125();
+				AsyncHostListener();
 			} else {
 				//	Requsted/Pedding connection on lobby services
-				ZM000000125();
+				AsyncHostListener();
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("M| AcceptorMngr | INCOMMING CLIENT CONNECTION DETECTED |" + zSocket.RemoteEndPoint.ToString());
 				ZU000000520.ZM000000014(zSocket);
 				isFailing = false;
@@ -277,9 +277,9 @@ namespace EVLETIX.Net.Core {
 		/// INTERNAL METHOD: Synchronous bare_socket Acceptor Device
 		/// </summary>
 		//	//////////////////////////////////////////////////////////////////
-		internal void ZM000000127() {
+		internal void ThreadHostListener() {
 			//	Z-SECTION-BEGIN: SYNCHRONOUS-ACCEPTING
-			while (ZM000000122(true)) {
+			while (IsAcceptorReady(true)) {
 				Socket zSocket = null;
 				hasFailed = false;
 
@@ -307,14 +307,14 @@ namespace EVLETIX.Net.Core {
 				}
 			}//	Z-SECTION-END
 			return;	// the thread ends here (was ZU000000526.Abort(), not supported on .NET 10)
-		}//	Zs$ -> ZM000000127
+		}//	Zs$ -> ThreadHostListener
 		#endregion
 
 
 
 		//	//////////////////////////////////////////////////////////////////
 		/// <summary>
-		/// Z-METHOD: ZM000000122(Argument) BOOL
+		/// Z-METHOD: IsAcceptorReady(Argument) BOOL
 		/// 
 		/// This PRIVATE method use ti observer wua this class acceptor mngr
 		/// and any sub-method preparedly to work.
@@ -322,13 +322,13 @@ namespace EVLETIX.Net.Core {
 		/// whether the acceptor deviec not ready to use.
 		/// </summary>
 		//	//////////////////////////////////////////////////////////////////
-		internal bool ZM000000122(bool zRequested) {
+		internal bool IsAcceptorReady(bool zRequested) {
 			if (zRequested && !isAccepting) return false;
 			if (lobby.ZU000000038) return false;
 			if (ZU000000531 == null) return false;
 			return true;
 
-		}//	Zs$ -> ZM000000122(Argument) BOOL
+		}//	Zs$ -> IsAcceptorReady(Argument) BOOL
 
 
 
@@ -454,7 +454,7 @@ namespace EVLETIX.Net.Core {
 				//	Z-SECTION-BEGIN:
 				if (ZU000000523 == EVLETIX.Net.Enum.SAcceptorMode.SyncThread) {
 					try {
-						ZU000000526					= new System.Threading.Thread(new System.Threading.ThreadStart(ZM000000127));
+						ZU000000526					= new System.Threading.Thread(new System.Threading.ThreadStart(ThreadHostListener));
 						ZU000000526.Priority		= System.Threading.ThreadPriority.Lowest;
 						ZU000000526.Start();
 					} catch {
@@ -462,12 +462,12 @@ namespace EVLETIX.Net.Core {
 						isAccepting				= false;
 					} //end catch
 				} else if (ZU000000523 == EVLETIX.Net.Enum.SAcceptorMode.AsyncIOCP) {
-					if (!ZM000000125()) {
+					if (!AsyncHostListener()) {
 						useThisSocket = true;
 						isAccepting = false;
 					}
 				} else if (ZU000000523 == EVLETIX.Net.Enum.SAcceptorMode.AsyncOVERLAPPED) {
-					if (!ZM000000121()) {
+					if (!StartOverlappedAccept()) {
 						useThisSocket = true;
 						isAccepting = false;
 					}
@@ -555,7 +555,7 @@ namespace EVLETIX.Net.Core {
 			//	Z-SECTION,. ../end.
 
 			System.Threading.Thread.Sleep(20);
-			ZM000000120();
+			ResetAcceptorState();
 			if (lobby.ZU000000030.ZU000000027 && noerror) lobby.ZU000000030.InsertMessage("M| AcceptorMngr.StopAccepting() | Successfully stop acceptor manager for listening new connection.");
 			return noerror;
 		}//	Zm$StopAccepting
