@@ -24,13 +24,13 @@ namespace EVLETIX.Net.Core
         {
             ZU000000055.ZM000000016(); // RESET PLAYER LIST DATA
         }
-        internal void m_Dispose() { ZM000000001(); }
-        internal void ZM000000001()
+        internal void m_Dispose() { Dispose(); }
+        internal void Dispose()
         {            
             if (_client.ZU000000093) Disconnect();
             if (ZU000000055 != null)
             {
-                ZU000000055.ZM000000001();
+                ZU000000055.Dispose();
                 ZU000000055 = null;
             }
             if (_connectThread != null)

@@ -80,7 +80,7 @@ namespace EVLETIX.Net.Core
 
             if (MsgQueue != null)
             {
-                MsgQueue.ZM000000001();
+                MsgQueue.Dispose();
                 MsgQueue = null;
             }
 

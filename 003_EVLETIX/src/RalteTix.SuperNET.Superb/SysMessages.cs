@@ -13,7 +13,7 @@ namespace EVLETIX.Net.Core
 
         /// Cached count of sockets in the queue
         internal int fCount;
-        internal void ZM000000001() { this.CleanUp(); }
+        internal void Dispose() { this.CleanUp(); }
         internal int ZM000000084() { return this.GetCount(); }
         internal void ZM000000014(System.Net.Sockets.Socket socket) { this.Enqueue(socket); }
         internal System.Net.Sockets.Socket ZM000000085() { return this.Dequeue(); }
@@ -248,7 +248,7 @@ namespace EVLETIX.Net.Core
         internal int fFirstHint;
         internal System.Collections.Generic.List<RawMessage> Items { get { return this.fQueue; } }
         internal int UsedRows { get { return this.fUsedCount; } }
-        internal void ZM000000001() { this.CleanUp(); }
+        internal void Dispose() { this.CleanUp(); }
         internal RawMessage ZM000000103(MessageType messageType, uint targetUID, int targetCode, uint senderUID) { return this.Find(messageType, targetUID, targetCode, senderUID); }
         internal void ZM000000104() { this.Commit(); }
         internal RawMessage ZM000000105() { return this.Reserve(); }

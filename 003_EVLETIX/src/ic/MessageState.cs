@@ -67,7 +67,7 @@ namespace EVLETIX.Net.Core
 		internal int RawDataSizeDelivered { get { return ReadMsgStep; } set { ReadMsgStep = value; } }
 		internal int TextDataSize { get { return DataInt2; } set { DataInt2 = value; } }
 		internal int TextDataSizeDelivered { get { return ReadSysDataOffset; } set { ReadSysDataOffset = value; } }
-		internal void ZM000000001() { NullObject(); }
+		internal void Dispose() { NullObject(); }
 
 		#region Object
 		

@@ -91,7 +91,7 @@ namespace EVLETIX.Net.Core {
 		/// Clear all objects within the acceptor manager collections.
 		/// </summary>
 		//	//////////////////////////////////////////////////////////////////
-		internal void ZM000000001() {
+		internal void Dispose() {
 			if (ZU000000531 != null) {
 				try {
 					ZU000000531.Stop();
@@ -114,7 +114,7 @@ namespace EVLETIX.Net.Core {
 			}
 
 			if (ZU000000520 != null) {
-				ZU000000520.ZM000000001();
+				ZU000000520.Dispose();
 				ZU000000520 = null;
 			}
 

@@ -68,7 +68,7 @@ namespace EVLETIX.Net.Core
 		internal bool _Z_ProcessMessage ( MessageState incoming ) { return this.ProcessMessage(incoming); }
 		internal bool AddMessage ( MessageState incoming ) { return this.ProcessMessage(incoming); }
 		internal bool SetMessageData ( MessageState incoming ) { return this.ProcessMessage(incoming); }
-		internal void ZM000000001 () { this.CleanUp(); }
+		internal void Dispose () { this.CleanUp(); }
 		internal void _Z_CleanUp () { this.CleanUp(); }
 
 		/// <summary>
@@ -107,7 +107,7 @@ namespace EVLETIX.Net.Core
 		internal void CleanUp ()
 		{
 			if ( this.messageTable != null ) {
-				this.messageTable.ZM000000001();
+				this.messageTable.Dispose();
 				this.messageTable = null;
 			}
 			if ( this.memoryStream != null ) {

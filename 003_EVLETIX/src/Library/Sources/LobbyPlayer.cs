@@ -192,7 +192,7 @@ namespace EVLETIX.Net.Core
             }
             if (this.ZU000000124 != null)
             {
-                this.ZU000000124.ZM000000001();
+                this.ZU000000124.Dispose();
                 this.ZU000000124 = null;
             }
             if (this.ZU000000593 != null)
@@ -202,7 +202,7 @@ namespace EVLETIX.Net.Core
             }
             if (this.ZU000000132 != null)
             {
-                this.ZU000000132.ZM000000001(); // [NOTE] Internal clean up
+                this.ZU000000132.Dispose(); // [NOTE] Internal clean up
                 this.ZU000000132 = null;
             }
             if (this.ZU000000666 != null)

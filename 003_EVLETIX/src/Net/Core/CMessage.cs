@@ -225,7 +225,7 @@ namespace EVLETIX.Net.Core
         internal byte[]                ZU000000280 { get { return m_PktExtra; } set { m_PktExtra = value; } }
         internal Net.Enum.SendFilter   ZU000000391 { get { return SendFilter; } set { SendFilter = value; } }
         internal UInt32                ZU000000392 { get { return SendFilterData; } set { SendFilterData = value; } }
-        internal void                  ZM000000001() { LostCnt(); }
+        internal void                  Dispose() { LostCnt(); }
 
 
 

@@ -302,28 +302,28 @@ namespace EVLETIX.Net.Core
 			{
 				if (_formatter != null)
 				{
-					_formatter.ZM000000001();	
+					_formatter.Dispose();	
 					_formatter = null;
 
 					_sendArgs.Dispose			();	
 					_sendArgs = null;	
 
-						_messageQueue.ZM000000001		();	
+						_messageQueue.Dispose		();	
 						_messageQueue = null;	
 
-						_packetData.ZM000000001	();	
+						_packetData.Dispose	();	
 						_packetData = null;	
-						_textDataWriter.ZM000000001	();	
+						_textDataWriter.Dispose	();	
 						_textDataWriter = null;	
-						_metaDataWriter.ZM000000001	();	
+						_metaDataWriter.Dispose	();	
 						_metaDataWriter = null;	
-						_bytesDataWriter.ZM000000001	();	
+						_bytesDataWriter.Dispose	();	
 						_bytesDataWriter = null;	
-						_objectDataWriter.ZM000000001	();	
+						_objectDataWriter.Dispose	();	
 						_objectDataWriter = null;	
-						_fileDataWriter.ZM000000001	();	
+						_fileDataWriter.Dispose	();	
 						_fileDataWriter = null;	
-						_extDataWriter.ZM000000001	();	
+						_extDataWriter.Dispose	();	
 						_extDataWriter = null;	
 
 					_sendBuffer = null;

@@ -90,7 +90,7 @@ namespace EVLETIX.Net.Core
 			///<summary>
 			///	Clean up.
 			/// </summary>
-		internal void ZM000000001()
+		internal void Dispose()
 		{
 			if (ZU000000369 != null)
 			{

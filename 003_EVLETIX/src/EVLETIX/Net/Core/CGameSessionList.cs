@@ -101,7 +101,7 @@ namespace EVLETIX.Net.Core
             }
             if (sessionMessage != null)
             {
-                sessionMessage.ZM000000001();
+                sessionMessage.Dispose();
                 sessionMessage = null;
             }
         }

@@ -108,7 +108,7 @@ namespace EVLETIX.Net.Core
         {
             if (receivePool != null)
             {
-                receivePool.ZM000000001();
+                receivePool.Dispose();
                 receivePool = null;
             }
         }
@@ -321,7 +321,7 @@ namespace EVLETIX.Net.Core
                     return;
                 }
                 messageQueue.ZM000000014(pendingPacket);
-                pendingPacket.ZM000000001();
+                pendingPacket.Dispose();
                 pendingPacket = null;
                 isPoolLocked = false;
                 // determine the dequeued queue is empty and triggers
@@ -361,7 +361,7 @@ namespace EVLETIX.Net.Core
                     return;
                 }
                 messageQueue.ZM000000014(n);
-                n.ZM000000001();
+                n.Dispose();
                 n = null;
 
                 // determine the dequeued queue is empty and triggers

@@ -68,7 +68,7 @@ namespace EVLETIX.Net.Core
             }
             if (sessionMessage != null)
             {
-                sessionMessage.ZM000000001();
+                sessionMessage.Dispose();
                 sessionMessage = null;
             }
         }
@@ -318,7 +318,7 @@ namespace EVLETIX.Net.Core
             }
             try
             {
-                players[index].ZM000000001();
+                players[index].Dispose();
                 players[index] = null;
                 players.RemoveAt(index);
                 count = players.Count;
@@ -333,7 +333,7 @@ namespace EVLETIX.Net.Core
         {
             for (int i = players.Count - 1; i >= 0; i--)
             {
-                players[i].ZM000000001();
+                players[i].Dispose();
                 players[i] = null;
                 players.RemoveAt(i);
             }

@@ -91,7 +91,7 @@ namespace EVLETIX.Net.Core
         internal CMetaData ZU000000305 { get { return metaData; } set { metaData = value; } }
         internal PlayerTickets ZU000000329 { get { return tickets; } }
         internal int ZU000000330 { get { return timeStamp; } set { timeStamp = value; } }
-        internal void ZM000000001() { CleanUp(); }
+        internal void Dispose() { CleanUp(); }
 
         public CPlayer()
         {
@@ -264,7 +264,7 @@ namespace EVLETIX.Net.Core
         internal void ZM000000071(CPlayer player, bool isInitialList) { UpdatePlayer(player, isInitialList); }
         internal void ZM000000073(uint playerUID) { RemovePlayer(playerUID); }
         internal void ZM000000016() { Reset(); }
-        internal void ZM000000001() { CleanUp(); }
+        internal void Dispose() { CleanUp(); }
         private MessageState systemMessage;
 
         internal CLPlayerList(LobbyClient client)
@@ -293,7 +293,7 @@ namespace EVLETIX.Net.Core
             }
             if (systemMessage != null)
             {
-                systemMessage.ZM000000001();
+                systemMessage.Dispose();
                 systemMessage = null;
             }
         }
@@ -605,7 +605,7 @@ namespace EVLETIX.Net.Core
             }
             if (systemMessage != null)
             {
-                systemMessage.ZM000000001();
+                systemMessage.Dispose();
                 systemMessage = null;
             }
         }

@@ -59,17 +59,17 @@ namespace EVLETIX.Net.Core
         {
             if (ZU000000063 != null)
             {
-                ZU000000063.ZM000000001();
+                ZU000000063.Dispose();
                 ZU000000063 = null;
-                _message.ZM000000001();
+                _message.Dispose();
                 _message = null;
 
-                _textWriter.ZM000000001();
-                _metaWriter.ZM000000001();
-                _bytesWriter.ZM000000001();
-                _objectWriter.ZM000000001();
-                _spareWriter.ZM000000001();
-                _voiceWriter.ZM000000001();
+                _textWriter.Dispose();
+                _metaWriter.Dispose();
+                _bytesWriter.Dispose();
+                _objectWriter.Dispose();
+                _spareWriter.Dispose();
+                _voiceWriter.Dispose();
                 if (_server.ZU000000030.ZU000000027)
                 {
                     _server.ZU000000030.InsertMessage("M| Sender Manager | Successfully cleaned up and terminate services.");

@@ -61,7 +61,7 @@ namespace EVLETIX.Net.Core
 		internal int UsedRows { get { return this.ActiveCount; } }
 		internal int ZU000000133 { get { return this.ActiveCount; } set { this.ActiveCount = value; } }
 		internal int ZU000000363 { get { return this.Sequence; } set { this.Sequence = value; } }
-		internal void ZM000000001() { this.Release(); }
+		internal void Dispose() { this.Release(); }
 		// Each queue keeps its own sent flags: the same segments may be queued for several players
 		internal void ZM000000014(bool first, BroadcastPacket[] packets)
 		{

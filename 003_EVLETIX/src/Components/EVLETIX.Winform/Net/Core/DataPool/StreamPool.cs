@@ -14,7 +14,7 @@ namespace EVLETIX.Net.Core
         internal byte[] ZU000000043 { get { return this.Data; } set { this.Data = value; } }
         internal int ZU000000046 { get { return this.Length; } set { this.Length = value; } }
         internal bool ZU000000042 { get { return this.Flagged; } set { this.Flagged = value; } }
-        internal void ZM000000001() { this.Release(); }
+        internal void Dispose() { this.Release(); }
         internal void ZM000000010() { this.Reset(); }
         internal void ZM000000013() { this.Recycle(); }
         internal byte[] Buffer { get { return this.Data; } set { this.Data = value; } }
@@ -68,7 +68,7 @@ namespace EVLETIX.Net.Core
         private Queue<StreamUnit> queue;
         private object syncRoot = new object();
         private int count = 0;
-        internal void ZM000000001() { this.Release(); }
+        internal void Dispose() { this.Release(); }
         internal int ZM000000084() { return this.GetCount(); }
         internal void ZM000000014(byte[] data, int length, bool flagged) { this.Enqueue(data, length, flagged); }
         internal StreamUnit ZM000000085() { return this.Dequeue(); }

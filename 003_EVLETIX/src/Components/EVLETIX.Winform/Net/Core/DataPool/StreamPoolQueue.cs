@@ -30,7 +30,7 @@ namespace EVLETIX.Net.Core
         internal int _Z_ReadMessBlock() { return this.ReadStream(); }
         internal void ZM000000014(StreamUnit unit) { this.Append(unit); }
         internal int ZM000000086() { return this.ReadStream(); }
-        internal void ZM000000001() { this.Release(); }
+        internal void Dispose() { this.Release(); }
 
         // Constructor
         internal StreamPoolQueue(int size, NetLogger netLogger)

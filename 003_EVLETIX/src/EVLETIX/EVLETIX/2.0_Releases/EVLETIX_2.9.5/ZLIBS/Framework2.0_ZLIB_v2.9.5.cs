@@ -185,7 +185,7 @@ namespace EVLETIX.Net.Core
             } 
             if (acceptorMngr != null)
             {
-                acceptorMngr.ZM000000001();
+                acceptorMngr.Dispose();
                 acceptorMngr = null;
             }
             if (receiver != null)

@@ -15,7 +15,7 @@ namespace EVLETIX.Net.Core
 		internal bool m_boTriggerGameJoinEvents { get { return ZU000000065; } set { ZU000000065 = value; } }
 		internal bool m_boTriggerGameLeaveEvents { get { return ZU000000074; } set { ZU000000074 = value; } }
 		internal void m_ThreadMain() { ZM000000056(); }
-		internal void m_Dispose() { ZM000000001(); }
+		internal void m_Dispose() { Dispose(); }
 		
         private MessageState messageBlock=null;
         internal int ZU000000187=0;
@@ -119,11 +119,11 @@ namespace EVLETIX.Net.Core
             garbageCount = 0;
 		}
 
-        public void ZM000000001()
+        public void Dispose()
         {
 			if(ZU000000135 != null)
 			{
-				ZU000000135.ZM000000001();
+				ZU000000135.Dispose();
 				ZU000000135 = null;
 			}
 
