@@ -22,7 +22,7 @@ namespace Tests.EVLETIX
         internal static MessageState Block(PacketFormatter f, MessageType type, int size)
         {
             MessageState m = new MessageState();
-            m.ZM000000010();
+            m.ResetState();
             m.ZU000000262 = type;
             m.ZU000000263 = f.ZM000000094();
             m.ZU000000269 = 7;
@@ -99,7 +99,7 @@ namespace Tests.EVLETIX
         static MessageState Part(int no, int count, byte[] data, int total)
         {
             MessageState m = new MessageState();
-            m.ZM000000010();
+            m.ResetState();
             m.ZU000000262 = MessageType.BYTESDATA;
             m.ZU000000263 = 42;
             m.ZU000000269 = 9;

@@ -385,8 +385,8 @@ namespace EVLETIX.Net.Core
             _client.ZU000000106 = false;
             _client.ZU000000038 = false;
             _client.ZU000000094 = false;     
-            _client.ZU000000062.ZM000000010();
-            _client.ZU000000064.ZM000000010();
+            _client.ZU000000062.ResetState();
+            _client.ZU000000064.ResetState();
             _client.ZU000000101.ZM000000015(); // RESET ACK PROCESSOR STATES
             _client.ZU000000099.ZM000000016(); // RESET OBJECT LIST DATA.        
         }        

@@ -66,7 +66,7 @@ namespace EVLETIX.Net.Core
             CrntPlayersCount = 0;
             CrntIsStarted = false;
 
-            MsgQueue.ZM000000010();
+            MsgQueue.ResetState();
             BDWriter.SetDefault();
         }
 
@@ -163,7 +163,7 @@ namespace EVLETIX.Net.Core
 
                 // Enqueue message to player of the game for acceptance
                 //
-                MsgQueue.ZM000000010();
+                MsgQueue.ResetState();
                 MsgQueue.ZU000000262 = MessageType.SYSDATA;
                 MsgQueue.ZU000000270 = 74;
                 MsgQueue.ZU000000269 = 0u;
@@ -191,7 +191,7 @@ namespace EVLETIX.Net.Core
 
             // The player is denied
             //
-            MsgQueue.ZM000000010();
+            MsgQueue.ResetState();
             MsgQueue.ZU000000262 = MessageType.SYSDATA;
             MsgQueue.ZU000000270 = 75;
             MsgQueue.ZU000000269 = 0u;
@@ -411,7 +411,7 @@ namespace EVLETIX.Net.Core
 
                 // Inform player of its removal
                 //
-                MsgQueue.ZM000000010();
+                MsgQueue.ResetState();
                 MsgQueue.ZU000000262 = MessageType.SYSDATA;
                 MsgQueue.ZU000000270 = 77;
                 MsgQueue.ZU000000269 = 0u;
@@ -617,7 +617,7 @@ namespace EVLETIX.Net.Core
                 {
                     SLPlayer.ZU000000593.Enqueue(data);
                 }
-                MsgQueue.ZM000000010();
+                MsgQueue.ResetState();
                 MsgQueue.ZU000000262 = MessageType.SYSDATA;
                 MsgQueue.ZU000000270 = 77;
                 MsgQueue.ZU000000269 = 0u;
@@ -709,7 +709,7 @@ namespace EVLETIX.Net.Core
 
                 // Inform player of its removal
                 //
-                MsgQueue.ZM000000010();
+                MsgQueue.ResetState();
                 MsgQueue.ZU000000262 = MessageType.SYSDATA;
                 MsgQueue.ZU000000270 = 77;
                 MsgQueue.ZU000000269 = 0u;

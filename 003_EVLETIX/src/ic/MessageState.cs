@@ -35,7 +35,7 @@ namespace EVLETIX.Net.Core
 		internal bool ZU000000151 { get { return ReadFlag; } set { ReadFlag = value; } }
 		internal string ZU000000152 { get { return ReadText; } set { ReadText = value; } }
 		internal int ZU000000153 { get { return ReadValue; } set { ReadValue = value; } }
-		internal void ZM000000010() { ResetSendMsg(); }
+		internal void ResetState() { ResetSendMsg(); }
 		// The same block under the server files' names (SMessage, SMessageData, _Z_Message)
 		internal void CleanUp() { ResetSendMsg(); }
 		internal void ResetData() { ResetSendMsg(); }

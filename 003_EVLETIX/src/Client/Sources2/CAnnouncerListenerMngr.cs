@@ -875,7 +875,7 @@ namespace EVLETIX.Net.Core
 
             StreamUnit args = new StreamUnit();
 
-            args.ZM000000010();
+            args.ResetState();
 
             args.ZU000000042 = true; // peeking
 

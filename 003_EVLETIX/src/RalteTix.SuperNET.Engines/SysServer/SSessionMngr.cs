@@ -168,7 +168,7 @@ namespace EVLETIX.Net.Core
                            "W| SGame.SessionMngr.CreateSession(...) | Session counts reaches Million!");
                     }
 
-                    this.fMessage.ZM000000010();
+                    this.fMessage.ResetState();
                     this.fMessage.ZU000000262 = MessageType.SYSDATA;
                     this.fMessage.ZU000000270 = 199; /// Session UID is full .. fail msg user
                     this.fMessage.ZU000000269 = 0;
@@ -237,7 +237,7 @@ namespace EVLETIX.Net.Core
                 }
                 /// Start: SERVER MESSAGE
 
-                this.fMessage.ZM000000010();
+                this.fMessage.ResetState();
                 this.fMessage.ZU000000262 = MessageType.SYSDATA;
                 this.fMessage.ZU000000270 = 52; // sid changed to (lb uid)
                 this.fMessage.ZU000000269 = 0;
@@ -248,7 +248,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000284.ZU000000287 = player.ZU000000098.ZU000000179;
                 this.fServer.MessageMngr.ZM000000055(this.fMessage);
 
-                this.fMessage.ZM000000010();
+                this.fMessage.ResetState();
                 this.fMessage.ZU000000262 = MessageType.SYSDATA;
                 this.fMessage.ZU000000270 = 74; // sid changed to (world, sessionuid, lb uid)
                 this.fMessage.ZU000000269 = 0;
@@ -408,7 +408,7 @@ namespace EVLETIX.Net.Core
                                                        null,
                                                        false);
 
-            this.fMessage.ZM000000010();
+            this.fMessage.ResetState();
             this.fMessage.ZU000000262 = MessageType.SYSDATA;
             this.fMessage.ZU000000270 = 54; //sid changed to (sessionid)
             this.fMessage.ZU000000269 = 0;
@@ -481,7 +481,7 @@ namespace EVLETIX.Net.Core
                                                                null,
                                                                false);
 
-                    this.fMessage.ZM000000010();
+                    this.fMessage.ResetState();
                     this.fMessage.ZU000000262 = MessageType.SYSDATA;
                     this.fMessage.ZU000000270 = 64; //sid changed to (session uid)
                     this.fMessage.ZU000000269 = 0;

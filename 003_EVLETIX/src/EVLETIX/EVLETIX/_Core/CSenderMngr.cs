@@ -134,7 +134,7 @@ namespace EVLETIX.Net.Core
 			internal byte[] m_pOverHeadedMessageBuffer { get { return _sendBuffer; } set { _sendBuffer = value; } }
 			internal bool _pushData_(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
 			internal bool ZM000000026(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
-			internal void ZM000000010() { SetDefault(); }
+			internal void ResetState() { SetDefault(); }
 			internal void m_ThreadMain() { ProcessSending(); }
 			internal void m_Dispose() { CleanUp(); }
 
@@ -275,7 +275,7 @@ namespace EVLETIX.Net.Core
 			/// </summary>
 			internal void SetDefault()
 			{
-				_packetData.ZM000000010		();	
+				_packetData.ResetState		();	
 				_textDataWriter.SetDefault		();	
 				_metaDataWriter.SetDefault		();	
 				_bytesDataWriter.SetDefault		();	
@@ -783,7 +783,7 @@ namespace EVLETIX.Net.Core
 				}
 
 				//Construct packet from meta data
-				_packetData.ZM000000010();	
+				_packetData.ResetState();	
 				_packetData.ZU000000269		= metaData.SenderUID;
 
 				if (_packetData.ZU000000269 == 0)

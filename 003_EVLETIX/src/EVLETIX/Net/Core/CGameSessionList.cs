@@ -88,7 +88,7 @@ namespace EVLETIX.Net.Core
             count = 0;
             isAutoUpdate = false;
             isSessionListReceived = false;
-            sessionMessage.ZM000000010();
+            sessionMessage.ResetState();
         }
 
         // internal process
@@ -247,7 +247,7 @@ namespace EVLETIX.Net.Core
                 si = GetSessionInfo(index);
                 if (isListing == false)
                 {
-                    sessionMessage.ZM000000010();
+                    sessionMessage.ResetState();
                     sessionMessage.ZU000000262 = MessageType.SYSDATA;
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.GAME_ADDED;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
@@ -275,7 +275,7 @@ namespace EVLETIX.Net.Core
                 }
                 if (modified == true)
                 {
-                    sessionMessage.ZM000000010();
+                    sessionMessage.ResetState();
                     sessionMessage.ZU000000262 = MessageType.SYSDATA;
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.GAME_MODIFIED;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;

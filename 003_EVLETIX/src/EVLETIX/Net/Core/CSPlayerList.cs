@@ -45,7 +45,7 @@ namespace EVLETIX.Net.Core
             lobbyClient = client;
             players = new List<CPlayer>();
             sessionMessage = new MessageState();
-            sessionMessage.ZM000000010();
+            sessionMessage.ResetState();
             Reset();
         }
 
@@ -196,7 +196,7 @@ namespace EVLETIX.Net.Core
                 // notify a player join
                 if (isListing == false)
                 {
-                    sessionMessage.ZM000000010();
+                    sessionMessage.ResetState();
                     sessionMessage.ZU000000262 = MessageType.SYSDATA;
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.PLAYER_JOIN;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
@@ -241,7 +241,7 @@ namespace EVLETIX.Net.Core
 
                 if (modified == true)
                 {
-                    sessionMessage.ZM000000010();
+                    sessionMessage.ResetState();
                     sessionMessage.ZU000000262 = MessageType.SYSDATA;
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.PLAYER_INFO;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
@@ -304,7 +304,7 @@ namespace EVLETIX.Net.Core
             }
             if ((p != null) && (notify))
             {
-                sessionMessage.ZM000000010();
+                sessionMessage.ResetState();
                 sessionMessage.ZU000000262 = MessageType.SYSDATA;
                 sessionMessage.ZU000000270 = NetCommon.USRD_CODE.PLAYER_LEFT;
                 sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;

@@ -281,7 +281,7 @@ namespace EVLETIX.Net.Core
             playersCount = 0;
             autoUpdate = false;
             listInitialized = false;
-            systemMessage.ZM000000010();
+            systemMessage.ResetState();
         }
 
         internal void CleanUp()
@@ -421,7 +421,7 @@ namespace EVLETIX.Net.Core
 
                 if (false == isInitialList)
                 {
-                    systemMessage.ZM000000010();
+                    systemMessage.ResetState();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
                     systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERADDED;
                     systemMessage.ZU000000269 = 0;
@@ -434,7 +434,7 @@ namespace EVLETIX.Net.Core
 
             if (false == notyet)
             {
-                systemMessage.ZM000000010();
+                systemMessage.ResetState();
                 string pm = "";
                 bool bci = false;
                 if (p.gameID != player.gameID)
@@ -512,7 +512,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (client.LobbyMngr.ZU000000055.IsPlayerListAutoUpdate)
                     {
-                        systemMessage.ZM000000010();
+                        systemMessage.ResetState();
                         systemMessage.ZU000000262 = MessageType.SYSDATA;
                         systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERREMOVED; //Notify player removed
 
@@ -539,7 +539,7 @@ namespace EVLETIX.Net.Core
             {
                 if (playersCount > 0)
                 {
-                    systemMessage.ZM000000010();
+                    systemMessage.ResetState();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
                     systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERLISTRESET;
                     systemMessage.ZU000000269 = 0;
@@ -593,7 +593,7 @@ namespace EVLETIX.Net.Core
             playersCount = 0;
             autoUpdate = false;
             listInitialized = false;
-            systemMessage.ZM000000010();
+            systemMessage.ResetState();
         }
 
         internal void CleanUp()
@@ -795,7 +795,7 @@ namespace EVLETIX.Net.Core
 
                 if (false == isInitialList)
                 {
-                    systemMessage.ZM000000010();
+                    systemMessage.ResetState();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
                     systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERADDED;
                     systemMessage.ZU000000269 = 0;
@@ -815,7 +815,7 @@ namespace EVLETIX.Net.Core
                 {
                     p.metaData.ZU000000306 = player.metaData.ZU000000306;
 
-                    systemMessage.ZM000000010();
+                    systemMessage.ResetState();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;
                     systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERINFORMATIONUPDATE; //Notify player's meta data have been updated
                     systemMessage.ZU000000269 = 0;
@@ -882,7 +882,7 @@ namespace EVLETIX.Net.Core
             }
             if (null != p && notify)
             {
-                systemMessage.ZM000000010();
+                systemMessage.ResetState();
                 systemMessage.ZU000000262 = MessageType.SYSDATA;
                 systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERREMOVED; //Notify player removed
                 systemMessage.ZU000000269 = 0;
@@ -921,7 +921,7 @@ namespace EVLETIX.Net.Core
                 client.ZU000000038 == false &&
                 client.ZU000000100.ZU000000059)
             {
-                systemMessage.ZM000000010();
+                systemMessage.ResetState();
                 systemMessage.ZU000000262 = MessageType.SYSDATA;
                 systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERLISTRESET;
                 systemMessage.ZU000000269 = 0;

@@ -40,7 +40,7 @@ namespace EVLETIX.Net.Core
 
         internal void _Z_Initialize()
         {
-            _message.ZM000000010();
+            _message.ResetState();
             _textWriter.SetDefault();
             _metaWriter.SetDefault();
             _bytesWriter.SetDefault();
@@ -798,7 +798,7 @@ namespace EVLETIX.Net.Core
             }
 
 
-            _message.ZM000000010();
+            _message.ResetState();
             _message.ZU000000269 = data.SenderUID;
             if (_message.ZU000000269 == 0)
             {

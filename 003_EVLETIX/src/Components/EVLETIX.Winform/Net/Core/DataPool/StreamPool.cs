@@ -15,7 +15,7 @@ namespace EVLETIX.Net.Core
         internal int ZU000000046 { get { return this.Length; } set { this.Length = value; } }
         internal bool ZU000000042 { get { return this.Flagged; } set { this.Flagged = value; } }
         internal void Dispose() { this.Release(); }
-        internal void ZM000000010() { this.Reset(); }
+        internal void ResetState() { this.Reset(); }
         internal void ZM000000013() { this.Recycle(); }
         internal byte[] Buffer { get { return this.Data; } set { this.Data = value; } }
         internal byte[] buffer { get { return this.Data; } set { this.Data = value; } }

@@ -102,10 +102,10 @@ namespace EVLETIX.Net.Core
 			lobbyClient=client;
 			ZU000000135=new MessageMngr(client);
 			messageBlock=new MessageState();
-			ZM000000010();
+			ResetState();
 		}
 
-		internal void ZM000000010()
+		internal void ResetState()
 		{	
 			markerBuffer = new byte[8];
             ZU000000187 = 0;
@@ -129,7 +129,7 @@ namespace EVLETIX.Net.Core
 
 			if(messageBlock != null)
 			{
-				messageBlock.ZM000000010();
+				messageBlock.ResetState();
 				messageBlock = null;
 			}
 		}
@@ -522,7 +522,7 @@ namespace EVLETIX.Net.Core
 								}
 								else 
 								{
-									messageBlock.ZM000000010();
+									messageBlock.ResetState();
 									
 									// Stores message type 
 									messageBlock.ZU000000262=messageType; 
@@ -798,7 +798,7 @@ namespace EVLETIX.Net.Core
 				}
 				else 
 				{															
-					messageBlock.ZM000000010();																     									
+					messageBlock.ResetState();																     									
 					messageBlock.ZU000000262=MessageType.SYSDATA;
 					messageBlock.ZU000000270 = 2;						
 					messageBlock.ZU000000284.ZU000000182 = playerUid;					
@@ -859,7 +859,7 @@ namespace EVLETIX.Net.Core
 					default: break;
 					}		
 					
-					messageBlock.ZM000000010();
+					messageBlock.ResetState();
 																     								
 					messageBlock.ZU000000262=MessageType.SYSDATA;
 					messageBlock.ZU000000270 = eventCode;
@@ -897,7 +897,7 @@ namespace EVLETIX.Net.Core
 			}
 			else
 			{														
-				messageBlock.ZM000000010();																     
+				messageBlock.ResetState();																     
 			
 				messageBlock.ZU000000262=MessageType.SYSDATA;
 				messageBlock.ZU000000269=0;
@@ -958,7 +958,7 @@ namespace EVLETIX.Net.Core
 						if(response == 1) eventCode=20;
 						else eventCode=21;
 					
-						messageBlock.ZM000000010();													    									
+						messageBlock.ResetState();													    									
 						messageBlock.ZU000000262=MessageType.SYSDATA;
 						messageBlock.ZU000000270=eventCode;
 						messageBlock.ZU000000271=ticketNo.ToString();
@@ -1017,7 +1017,7 @@ namespace EVLETIX.Net.Core
 						RegisterGarbage();
 						return;
 					}					
-					messageBlock.ZM000000010();					    									
+					messageBlock.ResetState();					    									
 					messageBlock.ZU000000262=MessageType.SYSDATA;
 					messageBlock.ZU000000270=eventCode;
 					messageBlock.ZU000000151=true;
@@ -1087,7 +1087,7 @@ namespace EVLETIX.Net.Core
 							if(response == 1) eventCode=40;
 							else eventCode=41;
 						
-							messageBlock.ZM000000010();													    									
+							messageBlock.ResetState();													    									
 
 							messageBlock.ZU000000262=MessageType.SYSDATA;
 							messageBlock.ZU000000270=eventCode;
@@ -1159,7 +1159,7 @@ namespace EVLETIX.Net.Core
 						}
 						else 
 						{															       											    									
-							messageBlock.ZM000000010();													    																				
+							messageBlock.ResetState();													    																				
 							messageBlock.ZU000000262=MessageType.SYSDATA;
 							messageBlock.ZU000000270=response;
 							messageBlock.ZU000000284.ZU000000287 = sessionUid;
@@ -1224,7 +1224,7 @@ namespace EVLETIX.Net.Core
 						if(response == 1) eventCode=60;
 						else eventCode=61;						
 					
-						messageBlock.ZM000000010();													     
+						messageBlock.ResetState();													     
 						
 						messageBlock.ZU000000262=MessageType.SYSDATA;
 						messageBlock.ZU000000270=eventCode;
@@ -1265,7 +1265,7 @@ namespace EVLETIX.Net.Core
 			}
 			else 
 			{							   				    			
-				messageBlock.ZM000000010();				    				
+				messageBlock.ResetState();				    				
 				messageBlock.ZU000000262=MessageType.SYSDATA;				
 				messageBlock.ZU000000151=true;
 				messageBlock.ZU000000152="RTP";					
@@ -1318,7 +1318,7 @@ namespace EVLETIX.Net.Core
 						RegisterGarbage();
 						return;
 					}					
-					messageBlock.ZM000000010();					    									
+					messageBlock.ResetState();					    									
 					messageBlock.ZU000000262=MessageType.SYSDATA;
 					messageBlock.ZU000000270=eventCode;
 					messageBlock.ZU000000151=true;
@@ -1401,7 +1401,7 @@ namespace EVLETIX.Net.Core
                 }	
 				else 
 				{																						
-					messageBlock.ZM000000010();										
+					messageBlock.ResetState();										
 					
 					messageBlock.ZU000000262=MessageType.SYSDATA;
 					messageBlock.ZU000000270=scheme;
@@ -1824,7 +1824,7 @@ namespace EVLETIX.Net.Core
             if (!lobbyClient.SessionMngr.IsJoined() || lobbyClient.SessionMngr.ZU000000320 != sessionUid) return;
 
             lobbyClient.SessionMngr.DataReset();
-            messageBlock.ZM000000010();
+            messageBlock.ResetState();
             messageBlock.ZU000000262 = MessageType.SYSDATA;
             messageBlock.ZU000000270 = command;
             messageBlock.ZU000000269 = 0;
@@ -1902,7 +1902,7 @@ namespace EVLETIX.Net.Core
 				lobbyClient.SessionMngr.SESSIONSTARTED = true;
 
 				// Message block handover
-				messageBlock.ZM000000010();					    									
+				messageBlock.ResetState();					    									
 					
 				messageBlock.ZU000000262=MessageType.SYSDATA;
 				messageBlock.ZU000000270=47;
@@ -2110,7 +2110,7 @@ namespace EVLETIX.Net.Core
 			}								
 
 			// Message block handover
-			messageBlock.ZM000000010();								
+			messageBlock.ResetState();								
 									
 			messageBlock.ZU000000262=MessageType.SYSDATA;
 			messageBlock.ZU000000269=0;
@@ -2264,7 +2264,7 @@ namespace EVLETIX.Net.Core
 				// Sets finishing pointer: done 			
 				lobbyClient.ZU000000100.ZU000000056.ZU000000324=true;
 
-				messageBlock.ZM000000010();					    									
+				messageBlock.ResetState();					    									
 					
 				messageBlock.ZU000000262=MessageType.SYSDATA;
 				messageBlock.ZU000000270=28;
