@@ -17,13 +17,13 @@ namespace Tests.EVLETIX
         public void StreamSplitOverBlocksComesOutWholeAndInOrder()
         {
             var q = new StreamPoolQueue(64, new NetLogger());
-            q.ZM000000014(Unit("[BEG0|first"));
+            q.Push(Unit("[BEG0|first"));
             Assert.Equal(0, q.ZM000000086());
-            q.ZM000000014(Unit(" part|END][BEG0|sec"));
+            q.Push(Unit(" part|END][BEG0|sec"));
             int n = q.ZM000000086();
             Assert.Equal("[BEG0|first part|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
             Assert.Equal(0, q.ZM000000086());
-            q.ZM000000014(Unit("ond|END]"));
+            q.Push(Unit("ond|END]"));
             n = q.ZM000000086();
             Assert.Equal("[BEG0|second|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
         }
@@ -32,7 +32,7 @@ namespace Tests.EVLETIX
         public void StreamGarbageBeforeBeginIsDropped()
         {
             var q = new StreamPoolQueue(64, new NetLogger());
-            q.ZM000000014(Unit("xx[BEG0|a|END]"));
+            q.Push(Unit("xx[BEG0|a|END]"));
             Assert.Equal(-1, q.ZM000000086());
             int n = q.ZM000000086();
             Assert.Equal("[BEG0|a|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
@@ -42,9 +42,9 @@ namespace Tests.EVLETIX
         public void SendQueueHandsOutSlotsPriorityFirstAndRecycles()
         {
             var q = new NetworkResourceSupplier(2);
-            q.ZM000000014(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 1 } } });
-            q.ZM000000014(true, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 2 } } });
-            q.ZM000000014(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 3 } } });
+            q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 1 } } });
+            q.Push(true, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 2 } } });
+            q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 3 } } });
             Assert.Equal(3, q.ZU000000133);
             q.ZM000000089();
             Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.ZU000000134[0].ZU000000365[0].ZU000000294[0], q.ZU000000134[1].ZU000000365[0].ZU000000294[0], q.ZU000000134[2].ZU000000365[0].ZU000000294[0] });
@@ -53,12 +53,12 @@ namespace Tests.EVLETIX
             Assert.Equal(2, q.ZU000000133);
             Assert.True(first.ZU000000364);
             int slots = q.ZU000000134.Count;
-            q.ZM000000014(false, new[] { new BroadcastPacket() });
+            q.Push(false, new[] { new BroadcastPacket() });
             Assert.Equal(slots, q.ZU000000134.Count);
             Assert.False(first.ZU000000364);
             q.ZM000000089();
             q.ZM000000090(q.ZU000000134[0]);
-            q.ZM000000014(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 5 } } });
+            q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 5 } } });
             q.ZM000000089();
             Assert.Equal(new byte[] { 5 }, q.ZU000000134[2].ZU000000365[0].ZU000000294);
         }

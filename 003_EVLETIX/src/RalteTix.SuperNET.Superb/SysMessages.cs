@@ -15,7 +15,7 @@ namespace EVLETIX.Net.Core
         internal int fCount;
         internal void Dispose() { this.CleanUp(); }
         internal int ZM000000084() { return this.GetCount(); }
-        internal void ZM000000014(System.Net.Sockets.Socket socket) { this.Enqueue(socket); }
+        internal void Push(System.Net.Sockets.Socket socket) { this.Enqueue(socket); }
         internal System.Net.Sockets.Socket ZM000000085() { return this.Dequeue(); }
 
         internal SocketQueue(int capacity)

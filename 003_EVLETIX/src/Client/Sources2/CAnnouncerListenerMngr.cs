@@ -1036,7 +1036,7 @@ namespace EVLETIX.Net.Core
                 else
                 {
                     client.ZU000000034.ZU000000053
-                        .ZM000000014(newArgs.ZU000000043, newArgs.ZU000000046, true);
+                        .Push(newArgs.ZU000000043, newArgs.ZU000000046, true);
                 }
 
                 newArgs = null;

@@ -189,7 +189,7 @@ namespace EVLETIX.Net.Core {
 				e.AcceptSocket = null;
 
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("M| AcceptorMngr | INCOMMING CLIENT CONNECTION DETECTED |" + zSocket.RemoteEndPoint.ToString());
-				ZU000000520.ZM000000014(zSocket);
+				ZU000000520.Push(zSocket);
 
 				e.Completed -= new EventHandler<SocketAsyncEventArgs>(OnOverlappedAcceptCompleted);
 				StartOverlappedAccept();
@@ -262,7 +262,7 @@ namespace EVLETIX.Net.Core {
 				//	Requsted/Pedding connection on lobby services
 				AsyncHostListener();
 				if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("M| AcceptorMngr | INCOMMING CLIENT CONNECTION DETECTED |" + zSocket.RemoteEndPoint.ToString());
-				ZU000000520.ZM000000014(zSocket);
+				ZU000000520.Push(zSocket);
 				isFailing = false;
 			}
 		}
@@ -302,7 +302,7 @@ namespace EVLETIX.Net.Core {
 					}
 				} else {
 					if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("M| AcceptorMngr | INCOMMING CLIENT CONNECTION DETECTED |" + zSocket.RemoteEndPoint.ToString());
-					ZU000000520.ZM000000014(zSocket);
+					ZU000000520.Push(zSocket);
 					isFailing = false;
 				}
 			}//	Z-SECTION-END

@@ -345,7 +345,7 @@ namespace EVLETIX.Net.Core
 
                 if (this.pendingItem.ZU000000046 < this.ZU000000124.ZM000000083)
                 {
-                    this.ZU000000124.ZM000000014(this.pendingItem);
+                    this.ZU000000124.Push(this.pendingItem);
                     this.pendingItem.ZM000000013(); // [NOTE] Remove reference
                     this.pendingItem = null;
                     this.hasPendingItem = false;
@@ -380,7 +380,7 @@ namespace EVLETIX.Net.Core
                         this.lobbyServer.ZU000000030.InsertMessage("M| PLAYER RECEIVE PACKET | Size " + Item.ZU000000046.ToString() + " | DATA = " + message);
                     }
 
-                    this.ZU000000124.ZM000000014(Item);
+                    this.ZU000000124.Push(Item);
                     Item.ZM000000013(); // [NOTE] Remove reference
 
                     Item = null;

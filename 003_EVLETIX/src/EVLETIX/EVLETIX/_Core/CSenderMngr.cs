@@ -943,7 +943,7 @@ namespace EVLETIX.Net.Core
 				}
 				else	//Queue for buffered sending
 				{			
-					_messageQueue.ZM000000014((_packetData.ZU000000267 == 1) ? true : false, p_ldt_segments); 
+					_messageQueue.Push((_packetData.ZU000000267 == 1) ? true : false, p_ldt_segments); 
 				}
 
 				return true;

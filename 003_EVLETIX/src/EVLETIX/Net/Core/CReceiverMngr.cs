@@ -155,7 +155,7 @@ namespace EVLETIX.Net.Core
                     }
                     if (iReceive > 0)
                     {
-                        receivePool.ZM000000014(recvData, iReceive, false);
+                        receivePool.Push(recvData, iReceive, false);
                     }
                     isReceiveFailed = false;
                     recvData = null;
@@ -260,7 +260,7 @@ namespace EVLETIX.Net.Core
                             lobbyClient.ZU000000030.InsertMessage("NETLIB|M| RECEIVED STREAM | Size " + e.BytesTransferred + " | Packet = " + szDebug);
                         }
                     }
-                    receivePool.ZM000000014(e.Buffer, e.BytesTransferred, false);
+                    receivePool.Push(e.Buffer, e.BytesTransferred, false);
                 }
                 isReceiveFailed = false;
                 StartReceiving();
@@ -320,7 +320,7 @@ namespace EVLETIX.Net.Core
                     lobbyClient.ZU000000030.InsertMessage("NETLIB|W| POOL SPACE FULL OCCUPIED.. DEQUEING MESSAGES...");
                     return;
                 }
-                messageQueue.ZM000000014(pendingPacket);
+                messageQueue.Push(pendingPacket);
                 pendingPacket.Dispose();
                 pendingPacket = null;
                 isPoolLocked = false;
@@ -360,7 +360,7 @@ namespace EVLETIX.Net.Core
                     }
                     return;
                 }
-                messageQueue.ZM000000014(n);
+                messageQueue.Push(n);
                 n.Dispose();
                 n = null;
 

@@ -992,7 +992,7 @@ namespace EVLETIX.Net.Core
                     }
                     else
                     {
-                        iPlayer_S.ZU000000132.ZM000000014((_message.ZU000000267 == 1 ? true : false), _bytes);
+                        iPlayer_S.ZU000000132.Push((_message.ZU000000267 == 1 ? true : false), _bytes);
                     }
 
 
@@ -1078,7 +1078,7 @@ namespace EVLETIX.Net.Core
                     }
                     else
                     {
-                        iPlayer_S.ZU000000132.ZM000000014((_message.ZU000000267 == 1 ? true : false), _bytes);
+                        iPlayer_S.ZU000000132.Push((_message.ZU000000267 == 1 ? true : false), _bytes);
                     }
                     _Sended_S = true;
                 }
@@ -1153,7 +1153,7 @@ namespace EVLETIX.Net.Core
                             }
                             else
                             {
-                                iPlayer_S.ZU000000132.ZM000000014((_message.ZU000000267 == 1 ? true : false), _bytes);
+                                iPlayer_S.ZU000000132.Push((_message.ZU000000267 == 1 ? true : false), _bytes);
                             }
                             break; //break the loop
                         }

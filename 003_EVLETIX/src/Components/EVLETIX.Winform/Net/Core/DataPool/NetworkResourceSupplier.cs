@@ -63,7 +63,7 @@ namespace EVLETIX.Net.Core
 		internal int ZU000000363 { get { return this.Sequence; } set { this.Sequence = value; } }
 		internal void Dispose() { this.Release(); }
 		// Each queue keeps its own sent flags: the same segments may be queued for several players
-		internal void ZM000000014(bool first, BroadcastPacket[] packets)
+		internal void Push(bool first, BroadcastPacket[] packets)
 		{
 			BroadcastPacket[] own = new BroadcastPacket[packets.Length];
 			for (int i = 0; i < packets.Length; i++) own[i] = new BroadcastPacket { Data = packets[i].Data };

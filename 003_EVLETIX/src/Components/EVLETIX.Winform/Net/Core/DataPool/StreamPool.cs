@@ -70,7 +70,7 @@ namespace EVLETIX.Net.Core
         private int count = 0;
         internal void Dispose() { this.Release(); }
         internal int ZM000000084() { return this.GetCount(); }
-        internal void ZM000000014(byte[] data, int length, bool flagged) { this.Enqueue(data, length, flagged); }
+        internal void Push(byte[] data, int length, bool flagged) { this.Enqueue(data, length, flagged); }
         internal StreamUnit ZM000000085() { return this.Dequeue(); }
         internal void _Z_CleanUp() { this.Release(); }
         internal void _Z_Clear() { this.Clear(); }

@@ -28,7 +28,7 @@ namespace EVLETIX.Net.Core
         internal byte[] messBlock { get { return this.OutputBuffer; } }
         internal void _Z_EnQueue(StreamUnit unit) { this.Append(unit); }
         internal int _Z_ReadMessBlock() { return this.ReadStream(); }
-        internal void ZM000000014(StreamUnit unit) { this.Append(unit); }
+        internal void Push(StreamUnit unit) { this.Append(unit); }
         internal int ZM000000086() { return this.ReadStream(); }
         internal void Dispose() { this.Release(); }
 
