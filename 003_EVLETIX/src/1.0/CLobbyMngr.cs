@@ -18,11 +18,11 @@ namespace EVLETIX.Net.Core
         {
             this._client = client; // POINT TO BASE
             this.ZU000000055 = new CLPlayerList(client);
-            ZM000000016();
+            ResetList();
         }
-        internal void ZM000000016()
+        internal void ResetList()
         {
-            ZU000000055.ZM000000016(); // RESET PLAYER LIST DATA
+            ZU000000055.ResetList(); // RESET PLAYER LIST DATA
         }
         internal void m_Dispose() { Dispose(); }
         internal void Dispose()
@@ -388,7 +388,7 @@ namespace EVLETIX.Net.Core
             _client.ZU000000062.ResetState();
             _client.ZU000000064.ResetState();
             _client.ZU000000101.ZM000000015(); // RESET ACK PROCESSOR STATES
-            _client.ZU000000099.ZM000000016(); // RESET OBJECT LIST DATA.        
+            _client.ZU000000099.ResetList(); // RESET OBJECT LIST DATA.        
         }        
         private bool AcquireNetworkUid()
         {
@@ -523,7 +523,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (_client.LobbyMngr.IsConnected == true)
                     {
-                        ZM000000037();
+                        SendDisconnectRequest();
                     }
                 }
                 _client.ZU000000038 = true;
@@ -553,11 +553,11 @@ namespace EVLETIX.Net.Core
                     {
                     }
                 }
-                ZM000000016();
+                ResetList();
                 _client.ZU000000093 = false;
             }            
         }
-        internal void ZM000000037()
+        internal void SendDisconnectRequest()
         {
             int liCID = _client.ZU000000062.ZU000000063.GenerateMessageUniqueID();
             string s = "[BEGCDIS|" + liCID.ToString() + "|" + "CDISEND]";

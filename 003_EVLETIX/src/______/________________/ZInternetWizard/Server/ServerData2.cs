@@ -263,7 +263,7 @@ namespace EVLETIX.Net.Core
         internal bool ZU000000322 { get { return listInitialized; } set { listInitialized = value; } }
         internal void ZM000000071(CPlayer player, bool isInitialList) { UpdatePlayer(player, isInitialList); }
         internal void ZM000000073(uint playerUID) { RemovePlayer(playerUID); }
-        internal void ZM000000016() { Reset(); }
+        internal void ResetList() { Reset(); }
         internal void Dispose() { CleanUp(); }
         private MessageState systemMessage;
 
