@@ -9,7 +9,7 @@ namespace EVLETIX.Net.Core
 {
 	///<summary>
 	///	Outgoing message formatter (the transmitter): cuts one message block into MTU-safe segments
-	///	in the wire layout that the parsers read (client CMessengerMngr.ZM000000038, server _Z_SMessenger._Z_ProcessMessBlockToMessData):
+	///	in the wire layout that the parsers read (client CMessengerMngr.ProcessReceivedData, server _Z_SMessenger._Z_ProcessMessBlockToMessData):
 	///	[BEG{type byte}|{type}{counter:4}{salt}{scheme}{deliver}|{sender UID}:{command}:{tag}|{length}[:{part}:{parts}:{total}]|{payload}{counter:4}END]
 	/// </summary>
 	internal sealed class PacketFormatter

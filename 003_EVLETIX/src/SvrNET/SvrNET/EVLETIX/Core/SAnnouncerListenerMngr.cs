@@ -35,7 +35,7 @@ namespace EVLETIX.Net.Core
         internal bool ZU000000539 { get { return _useMulticast; } set { _useMulticast = value; } }
         internal void ZM000000005(byte[] p) { SendBytesToAnnouncer(p); }
         internal void ZM000000007() { ProcessAnnouncing(); }
-        internal void ZM000000022() { ContinueListening(); }
+        internal void Update() { ContinueListening(); }
 
         private byte[] _receiveBuffer;
         internal int _maxFailsCount;

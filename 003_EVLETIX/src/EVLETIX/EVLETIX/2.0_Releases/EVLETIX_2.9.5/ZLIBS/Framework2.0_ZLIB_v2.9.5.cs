@@ -257,7 +257,7 @@ namespace EVLETIX.Net.Core
                 LoggerMngr.ClearAll();
             } 
 
-            announcerListenerMngr.ZM000000022();
+            announcerListenerMngr.Update();
             receiver._Z_Update();
             recordMngr._Z_DoPlayerAdder();
             recordMngr._Z_DoPlayerUpdater();

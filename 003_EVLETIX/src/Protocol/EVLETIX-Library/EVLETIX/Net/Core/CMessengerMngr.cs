@@ -14,7 +14,7 @@ namespace EVLETIX.Net.Core
 		internal MessageMngr m_MessageMngr { get { return ZU000000135; } }
 		internal bool m_boTriggerGameJoinEvents { get { return ZU000000065; } set { ZU000000065 = value; } }
 		internal bool m_boTriggerGameLeaveEvents { get { return ZU000000074; } set { ZU000000074 = value; } }
-		internal void m_ThreadMain() { ZM000000056(); }
+		internal void m_ThreadMain() { ProcessQueuedMessages(); }
 		internal void m_Dispose() { Dispose(); }
 		
         private MessageState messageBlock=null;
@@ -135,7 +135,7 @@ namespace EVLETIX.Net.Core
 		}
 				
 					
-		internal void ZM000000038(byte[] data,int length) 
+		internal void ProcessReceivedData(byte[] data,int length) 
 		{											
 			int typeCode;
 							
@@ -630,7 +630,7 @@ namespace EVLETIX.Net.Core
 			#endregion
 		}
 
-		internal void ZM000000056()
+		internal void ProcessQueuedMessages()
 		{
 			Message message=null;
 			while(lobbyClient.ZU000000064.ZU000000135.ZU000000136.ZM000000057())
@@ -2281,9 +2281,9 @@ namespace EVLETIX.Net.Core
         
         #endregion
 
-        internal void ZM000000022() 
+        internal void Update() 
         {
-			ZM000000056();			
+			ProcessQueuedMessages();			
 		}
     
 		private bool RegisterGarbage()
