@@ -25,7 +25,7 @@ namespace Tests.EVLETIX
             PacketFormatter f = client.SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
             MessageState m = FormatterTests.Block(f, type, size);
-            foreach (BroadcastPacket seg in f.ZM000000095(m))
+            foreach (BroadcastPacket seg in f.CreateSegments(m))
                 client.m_Messenger.ProcessReceivedData(seg.ZU000000294, seg.ZU000000294.Length);
 
             Message msg = client.MessageMngr.ReadMessage();
@@ -50,7 +50,7 @@ namespace Tests.EVLETIX
             for (int i = 0; i < 20; i++)
             {
                 client.m_Messenger.ProcessReceivedData(garbage, garbage.Length);
-                foreach (BroadcastPacket seg in f.ZM000000095(FormatterTests.Block(f, MessageType.TEXTDATA, 20)))
+                foreach (BroadcastPacket seg in f.CreateSegments(FormatterTests.Block(f, MessageType.TEXTDATA, 20)))
                     client.m_Messenger.ProcessReceivedData(seg.ZU000000294, seg.ZU000000294.Length);
                 Assert.Equal(MessageType.TEXTDATA, client.MessageMngr.ReadMessage().MessageType);
             }
@@ -122,7 +122,7 @@ namespace Tests.EVLETIX
             f.ZU000000120 = 200;
             MessageState m = FormatterTests.Block(f, MessageType.TEXTDATA, 20);
             m.ZU000000279 = "x" + string.Concat(System.Linq.Enumerable.Repeat("\ud83d\ude00", 300));
-            foreach (BroadcastPacket seg in f.ZM000000095(m))
+            foreach (BroadcastPacket seg in f.CreateSegments(m))
                 client.m_Messenger.ProcessReceivedData(seg.ZU000000294, seg.ZU000000294.Length);
             Assert.Equal(m.ZU000000279, (string)client.MessageMngr.ReadMessage().DATA);
         }

@@ -24,7 +24,7 @@ namespace Tests.EVLETIX
             MessageState m = new MessageState();
             m.ResetState();
             m.ZU000000262 = type;
-            m.ZU000000263 = f.ZM000000094();
+            m.ZU000000263 = f.NextReferenceStamp();
             m.ZU000000269 = 7;
             m.ZU000000270 = 12;
             m.ZU000000271 = "tag";
@@ -67,7 +67,7 @@ namespace Tests.EVLETIX
             PacketFormatter f = NewClient().SenderMngr.m_Transmitter;
             f.ZU000000120 = 200;
             MessageState m = Block(f, type, size);
-            BroadcastPacket[] parts = f.ZM000000095(m);
+            BroadcastPacket[] parts = f.CreateSegments(m);
             int total = type == MessageType.TEXTDATA ? m.ZU000000279.Length : type == MessageType.CMETADATA ? m.ZU000000278.Length : m.ZU000000280.Length;
             if (type != MessageType.OBJDATA || size > 100) Assert.Equal(size > 100, parts.Length > 1);
             int sum = 0;
@@ -93,7 +93,7 @@ namespace Tests.EVLETIX
         {
             PacketFormatter f = NewClient().SenderMngr.m_Transmitter;
             f.ZU000000120 = 20;
-            Assert.Null(f.ZM000000095(Block(f, MessageType.BYTESDATA, 5)));
+            Assert.Null(f.CreateSegments(Block(f, MessageType.BYTESDATA, 5)));
         }
 
         static MessageState Part(int no, int count, byte[] data, int total)

@@ -753,7 +753,7 @@ namespace EVLETIX.Net.Core
 				int p_ldt_refStampSaltId = 0;
 				if (messageType != MessageType.TEXTDATA && messageType != MessageType.CRITICAL)		
 				{
-					p_ldt_refStamp	= _formatter.ZM000000094();	//Construct reference stamp
+					p_ldt_refStamp	= _formatter.NextReferenceStamp();	//Construct reference stamp
 					p_ldt_refStampSaltId = _formatter.ZU000000370;	//record the latest stamp salt id.
 				}
 
@@ -906,7 +906,7 @@ namespace EVLETIX.Net.Core
 					}
 				}
 
-				BroadcastPacket[] p_ldt_segments = _formatter.ZM000000095(_packetData);	//Generate copies from the actual packet.
+				BroadcastPacket[] p_ldt_segments = _formatter.CreateSegments(_packetData);	//Generate copies from the actual packet.
 						
 				if (p_ldt_segments == null)
 				{

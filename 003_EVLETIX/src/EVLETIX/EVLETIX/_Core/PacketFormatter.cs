@@ -120,7 +120,7 @@ namespace EVLETIX.Net.Core
 			///<summary>
 			///	Next reference stamp (1-9999, the 4 digit message counter); the salt id moves on each wrap.
 			/// </summary>
-		internal uint ZM000000094()
+		internal uint NextReferenceStamp()
 		{
 			_stamp++;
 			if (_stamp > 9999)
@@ -134,7 +134,7 @@ namespace EVLETIX.Net.Core
 			///<summary>
 			///	Cuts a message into segments of at most ZU000000120 bytes. Null when nothing fits.
 			/// </summary>
-		internal BroadcastPacket[] ZM000000095(MessageState message)
+		internal BroadcastPacket[] CreateSegments(MessageState message)
 		{
 			byte[] payload = null;
 			string text = null;

@@ -769,7 +769,7 @@ namespace EVLETIX.Net.Core
             int packetCount = 0;
             if ((messageType != MessageType.TEXTDATA) && (messageType != MessageType.CRITICAL))
             {
-                packetId = ZU000000063.ZM000000094();
+                packetId = ZU000000063.NextReferenceStamp();
                 packetCount = (int)ZU000000063.ZU000000370;
             }
 
@@ -922,7 +922,7 @@ namespace EVLETIX.Net.Core
            
 
 
-            BroadcastPacket[] _bytes = ZU000000063.ZM000000095(_message);
+            BroadcastPacket[] _bytes = ZU000000063.CreateSegments(_message);
             if (_bytes == null) return false;
 
             //scheme of sending : Prompt, Default(allows collation), Announce...
