@@ -18,13 +18,13 @@ namespace Tests.EVLETIX
         {
             var q = new StreamPoolQueue(64, new NetLogger());
             q.Push(Unit("[BEG0|first"));
-            Assert.Equal(0, q.ZM000000086());
+            Assert.Equal(0, q.ReadStream());
             q.Push(Unit(" part|END][BEG0|sec"));
-            int n = q.ZM000000086();
+            int n = q.ReadStream();
             Assert.Equal("[BEG0|first part|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
-            Assert.Equal(0, q.ZM000000086());
+            Assert.Equal(0, q.ReadStream());
             q.Push(Unit("ond|END]"));
-            n = q.ZM000000086();
+            n = q.ReadStream();
             Assert.Equal("[BEG0|second|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
         }
 
@@ -33,8 +33,8 @@ namespace Tests.EVLETIX
         {
             var q = new StreamPoolQueue(64, new NetLogger());
             q.Push(Unit("xx[BEG0|a|END]"));
-            Assert.Equal(-1, q.ZM000000086());
-            int n = q.ZM000000086();
+            Assert.Equal(-1, q.ReadStream());
+            int n = q.ReadStream();
             Assert.Equal("[BEG0|a|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
         }
 
@@ -46,20 +46,20 @@ namespace Tests.EVLETIX
             q.Push(true, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 2 } } });
             q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 3 } } });
             Assert.Equal(3, q.ZU000000133);
-            q.ZM000000089();
+            q.Reorder();
             Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.ZU000000134[0].ZU000000365[0].ZU000000294[0], q.ZU000000134[1].ZU000000365[0].ZU000000294[0], q.ZU000000134[2].ZU000000365[0].ZU000000294[0] });
             BroadcastSlot first = q.ZU000000134[0];
-            q.ZM000000090(first);
+            q.Recycle(first);
             Assert.Equal(2, q.ZU000000133);
             Assert.True(first.ZU000000364);
             int slots = q.ZU000000134.Count;
             q.Push(false, new[] { new BroadcastPacket() });
             Assert.Equal(slots, q.ZU000000134.Count);
             Assert.False(first.ZU000000364);
-            q.ZM000000089();
-            q.ZM000000090(q.ZU000000134[0]);
+            q.Reorder();
+            q.Recycle(q.ZU000000134[0]);
             q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 5 } } });
-            q.ZM000000089();
+            q.Reorder();
             Assert.Equal(new byte[] { 5 }, q.ZU000000134[2].ZU000000365[0].ZU000000294);
         }
 

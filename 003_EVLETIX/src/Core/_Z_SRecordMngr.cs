@@ -67,7 +67,7 @@ namespace EVLETIX.Net.Core
          //
          //Use the bulk accept.
          int connectionsPending=lobbyServer.ZU000000567.
-            ZU000000520.ZM000000084();
+            ZU000000520.GetCount();
 
          //
          //Check if there is anybody.
@@ -80,7 +80,7 @@ namespace EVLETIX.Net.Core
             //
             //Accept connection.
             sPlayerSocket=lobbyServer.ZU000000567.
-               ZU000000520.ZM000000085();
+               ZU000000520.Dequeue();
 
             //
             //Very unlikely but should be checked.

@@ -14,9 +14,7 @@ namespace EVLETIX.Net.Core
         /// Cached count of sockets in the queue
         internal int fCount;
         internal void Dispose() { this.CleanUp(); }
-        internal int ZM000000084() { return this.GetCount(); }
         internal void Push(System.Net.Sockets.Socket socket) { this.Enqueue(socket); }
-        internal System.Net.Sockets.Socket ZM000000085() { return this.Dequeue(); }
 
         internal SocketQueue(int capacity)
         {

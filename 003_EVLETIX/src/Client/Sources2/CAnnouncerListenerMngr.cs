@@ -901,7 +901,7 @@ namespace EVLETIX.Net.Core
 
                 hasFailure = true;
                 CheckFailures();
-                args.ZM000000013();
+                args.Recycle();
                 args = null;
                 return false;
             }
@@ -936,7 +936,7 @@ namespace EVLETIX.Net.Core
 
             if (!isListening)
             {
-                newArgs.ZM000000013();
+                newArgs.Recycle();
                 newArgs = null;
             }
             else if (error)
@@ -949,12 +949,12 @@ namespace EVLETIX.Net.Core
 
                 hasFailure = true;
                 CheckFailures();
-                newArgs.ZM000000013();
+                newArgs.Recycle();
                 newArgs = null;
             }
             else if (newArgs.ZU000000046 < 1)
             {
-                newArgs.ZM000000013();
+                newArgs.Recycle();
                 newArgs = null;
                 hasFailure = false;
             }
@@ -987,7 +987,7 @@ namespace EVLETIX.Net.Core
 
                     if ((strParts.Length != 12) || (strParts[1] != strParts[10]))
                     {
-                        newArgs.ZM000000013();
+                        newArgs.Recycle();
                         newArgs = null;
                         return;
                     }
@@ -1000,7 +1000,7 @@ namespace EVLETIX.Net.Core
                     {
                         client.ZU000000030.InsertMessage("Descriptor : " + lpAnnouncerDescriptor);
                     }
-                        newArgs.ZM000000013();
+                        newArgs.Recycle();
                         newArgs = null;
                         return;
                     }
@@ -1009,7 +1009,7 @@ namespace EVLETIX.Net.Core
 
                     if (receivedHashCodes.IsExist(hashCodeBroadcast))
                     {
-                        newArgs.ZM000000013();
+                        newArgs.Recycle();
                         newArgs = null;
                         return;
                     }

@@ -346,7 +346,7 @@ namespace EVLETIX.Net.Core
                 if (this.pendingItem.ZU000000046 < this.ZU000000124.ZM000000083)
                 {
                     this.ZU000000124.Push(this.pendingItem);
-                    this.pendingItem.ZM000000013(); // [NOTE] Remove reference
+                    this.pendingItem.Recycle(); // [NOTE] Remove reference
                     this.pendingItem = null;
                     this.hasPendingItem = false;
 
@@ -355,14 +355,14 @@ namespace EVLETIX.Net.Core
             }
             else
             {
-                var Count = this.ZU000000632.ZU000000644.ZM000000084();
+                var Count = this.ZU000000632.ZU000000644.GetCount();
                 if (Count == 0) return;
 
                 StreamUnit Item = null;
 
                 for (Int32 Loop = 0; Loop < Count; Loop++)
                 {
-                    Item = this.ZU000000632.ZU000000644.ZM000000085();
+                    Item = this.ZU000000632.ZU000000644.Dequeue();
                     if (Item == null) return;
 
                     if (Item.ZU000000046 >= this.ZU000000124.ZM000000083)
@@ -381,7 +381,7 @@ namespace EVLETIX.Net.Core
                     }
 
                     this.ZU000000124.Push(Item);
-                    Item.ZM000000013(); // [NOTE] Remove reference
+                    Item.Recycle(); // [NOTE] Remove reference
 
                     Item = null;
 
@@ -396,7 +396,7 @@ namespace EVLETIX.Net.Core
             var AddrMBList = 0;
             while (true)
             {
-                AddrMBList = this.ZU000000124.ZM000000086(); // ?AddrMBList
+                AddrMBList = this.ZU000000124.ReadStream(); // ?AddrMBList
                 if (AddrMBList == 0) return; // [NOTE] None
 
                 if (-1 == AddrMBList) // [GARBAGE PLAYER]
@@ -416,7 +416,7 @@ namespace EVLETIX.Net.Core
 
             if (0 < this.ZU000000132.ZU000000133)
             {
-                this.ZU000000132.ZM000000089();
+                this.ZU000000132.Reorder();
 
                 BroadcastSlot Item = null;
 
@@ -451,7 +451,7 @@ namespace EVLETIX.Net.Core
 
                     if (Index_Of_Empty_Critical < 0) // [NOTE] CRITICAL MESSAGE IS NONE
                     {
-                        this.ZU000000132.ZM000000090(Item);
+                        this.ZU000000132.Recycle(Item);
                     }
                     else
                     {
@@ -490,7 +490,7 @@ namespace EVLETIX.Net.Core
                         // [NOTE] CRITICAL MESSAGE IS NONE
                         if (-1 == Index_Of_Empty_Covered)
                         {
-                            this.ZU000000132.ZM000000090(Item);
+                            this.ZU000000132.Recycle(Item);
                         }
                         else if (Index_Of_Empty_Critical != (Item.ZU000000365.Length - 1)) // [NOTE] CRITICAL MESSAGE HAS BEEN REMAIN
                         {

@@ -377,7 +377,7 @@ namespace EVLETIX.Net.Core
 
 				if (_messageQueue.ZU000000133 > 0)
 				{
-					_messageQueue.ZM000000089();
+					_messageQueue.Reorder();
 
 					BroadcastSlot p_ldt_buffer = null;
 					int p_ldt_tickCt = Environment.TickCount;
@@ -414,7 +414,7 @@ namespace EVLETIX.Net.Core
 						
 						if (p_ldt_copyMsgIndex < 0)		//All parts send
 						{
-							_messageQueue.ZM000000090(p_ldt_buffer);	
+							_messageQueue.Recycle(p_ldt_buffer);	
 							continue;
 						}
 	
@@ -461,7 +461,7 @@ namespace EVLETIX.Net.Core
 							//Remove if all copied
 							if (p_ldt_nextAvailablePacketCopyMsgIndex < 0)	
 							{
-								_messageQueue.ZM000000090(p_ldt_buffer);	
+								_messageQueue.Recycle(p_ldt_buffer);	
 							}
 							else
 							{

@@ -335,7 +335,7 @@ namespace EVLETIX.Net.Core
                 return;
             }
 
-            int poolCount = receivePool.ZM000000084();
+            int poolCount = receivePool.GetCount();
             if (poolCount == 0 /* are pools contents a zero? */)
             {
                 // determine the dequeued queue is empty and triggers
@@ -347,7 +347,7 @@ namespace EVLETIX.Net.Core
 
             for (int iDeq = 0; iDeq < poolCount; iDeq++)
             {
-                StreamUnit n = receivePool.ZM000000085();
+                StreamUnit n = receivePool.Dequeue();
                 if (n == null)
                     continue;
                 if (n.ZU000000046 >= messageQueue.ZM000000083)
@@ -378,7 +378,7 @@ namespace EVLETIX.Net.Core
             int qCount = 0;
             while (true)
             {
-                qCount = messageQueue.ZM000000086();
+                qCount = messageQueue.ReadStream();
                 if (qCount == 0)
                     return;
                 // indicate the readiness of this client to the server

@@ -69,8 +69,6 @@ namespace EVLETIX.Net.Core
 			for (int i = 0; i < packets.Length; i++) own[i] = new BroadcastPacket { Data = packets[i].Data };
 			this.Add(first, own);
 		}
-		internal void ZM000000089() { this.Reorder(); }
-		internal void ZM000000090(BroadcastSlot slot) { this.Recycle(slot); }
 
 		internal NetworkResourceSupplier(int capacity)
 		{

@@ -16,7 +16,6 @@ namespace EVLETIX.Net.Core
         internal bool ZU000000042 { get { return this.Flagged; } set { this.Flagged = value; } }
         internal void Dispose() { this.Release(); }
         internal void ResetState() { this.Reset(); }
-        internal void ZM000000013() { this.Recycle(); }
         internal byte[] Buffer { get { return this.Data; } set { this.Data = value; } }
         internal byte[] buffer { get { return this.Data; } set { this.Data = value; } }
         internal int Size { get { return this.Length; } set { this.Length = value; } }
@@ -69,9 +68,7 @@ namespace EVLETIX.Net.Core
         private object syncRoot = new object();
         private int count = 0;
         internal void Dispose() { this.Release(); }
-        internal int ZM000000084() { return this.GetCount(); }
         internal void Push(byte[] data, int length, bool flagged) { this.Enqueue(data, length, flagged); }
-        internal StreamUnit ZM000000085() { return this.Dequeue(); }
         internal void _Z_CleanUp() { this.Release(); }
         internal void _Z_Clear() { this.Clear(); }
         internal int _Z_Count() { return this.GetCount(); }

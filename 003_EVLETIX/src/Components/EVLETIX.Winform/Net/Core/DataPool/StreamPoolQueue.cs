@@ -29,7 +29,6 @@ namespace EVLETIX.Net.Core
         internal void _Z_EnQueue(StreamUnit unit) { this.Append(unit); }
         internal int _Z_ReadMessBlock() { return this.ReadStream(); }
         internal void Push(StreamUnit unit) { this.Append(unit); }
-        internal int ZM000000086() { return this.ReadStream(); }
         internal void Dispose() { this.Release(); }
 
         // Constructor
