@@ -343,7 +343,7 @@ namespace EVLETIX.Net.Core
             {
                 this.ProcessMessageBlocks();
 
-                if (this.pendingItem.ZU000000046 < this.ZU000000124.ZM000000083)
+                if (this.pendingItem.ZU000000046 < this.ZU000000124.FreeSpace)
                 {
                     this.ZU000000124.Push(this.pendingItem);
                     this.pendingItem.Recycle(); // [NOTE] Remove reference
@@ -365,7 +365,7 @@ namespace EVLETIX.Net.Core
                     Item = this.ZU000000632.ZU000000644.Dequeue();
                     if (Item == null) return;
 
-                    if (Item.ZU000000046 >= this.ZU000000124.ZM000000083)
+                    if (Item.ZU000000046 >= this.ZU000000124.FreeSpace)
                     {
                         this.pendingItem = Item;
                         this.hasPendingItem = true;

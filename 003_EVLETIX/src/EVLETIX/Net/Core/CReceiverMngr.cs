@@ -315,7 +315,7 @@ namespace EVLETIX.Net.Core
                 // 'low' capability so the raptor can continuing queueing
                 // ATTN: order must be in sequence
                 NotifyQueueReadiness();
-                if (pendingPacket.ZU000000046 >= messageQueue.ZM000000083)
+                if (pendingPacket.ZU000000046 >= messageQueue.FreeSpace)
                 {
                     lobbyClient.ZU000000030.InsertMessage("NETLIB|W| POOL SPACE FULL OCCUPIED.. DEQUEING MESSAGES...");
                     return;
@@ -350,7 +350,7 @@ namespace EVLETIX.Net.Core
                 StreamUnit n = receivePool.Dequeue();
                 if (n == null)
                     continue;
-                if (n.ZU000000046 >= messageQueue.ZM000000083)
+                if (n.ZU000000046 >= messageQueue.FreeSpace)
                 {
                     pendingPacket = n;
                     isPoolLocked = true;

@@ -23,7 +23,6 @@ namespace EVLETIX.Net.Core
         private bool foundEnd;     // found final token
         private int endIndex = 0;
         internal byte[] ZU000000344 { get { return this.OutputBuffer; } }
-        internal int ZM000000083 { get { return this.FreeSpace; } }
         internal int BlockCapacity { get { return this.FreeSpace; } }
         internal byte[] messBlock { get { return this.OutputBuffer; } }
         internal void _Z_EnQueue(StreamUnit unit) { this.Append(unit); }
