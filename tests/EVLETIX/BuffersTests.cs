@@ -65,33 +65,33 @@ namespace Tests.EVLETIX
 
         static void Put(MessageQueue t, string tag, bool command, bool locked)
         {
-            RawMessage m = t.ZM000000105();
+            RawMessage m = t.Reserve();
             m.ZU000000262 = MessageType.TEXTDATA;
             m.ZU000000271 = tag;
             m.ZU000000151 = command;
             m.ZU000000436 = locked;
             m.ZU000000433 = true;
-            t.ZM000000104();
+            t.Commit();
         }
 
         [Fact]
         public void MessageTableKeepsOrderAndSeparatesUserSystemAndReplies()
         {
             var t = new MessageQueue(2);
-            Assert.False(t.ZM000000107());
+            Assert.False(t.HasMessage());
             Put(t, "a", false, false);
             Put(t, "reply", true, false);
             Put(t, "list", false, true);
             Put(t, "b", false, false);
-            RawMessage open = t.ZM000000105();
-            Assert.True(t.ZM000000057());
-            Assert.Equal("list", t.ZM000000058().Tag);
+            RawMessage open = t.Reserve();
+            Assert.True(t.HasDataMessage());
+            Assert.Equal("list", t.PopFirstData().Tag);
             Assert.True(t.CopyOut());
             Assert.Equal("reply", t.PopHead().Tag);
-            Assert.Equal("a", t.ZM000000108().Tag);
-            Assert.Equal("b", t.ZM000000108().Tag);
-            Assert.Null(t.ZM000000108());
-            Assert.False(t.ZM000000107());
+            Assert.Equal("a", t.PopFirst().Tag);
+            Assert.Equal("b", t.PopFirst().Tag);
+            Assert.Null(t.PopFirst());
+            Assert.False(t.HasMessage());
             Assert.NotNull(open);
         }
 

@@ -247,14 +247,6 @@ namespace EVLETIX.Net.Core
         internal System.Collections.Generic.List<RawMessage> Items { get { return this.fQueue; } }
         internal int UsedRows { get { return this.fUsedCount; } }
         internal void Dispose() { this.CleanUp(); }
-        internal RawMessage ZM000000103(MessageType messageType, uint targetUID, int targetCode, uint senderUID) { return this.Find(messageType, targetUID, targetCode, senderUID); }
-        internal void ZM000000104() { this.Commit(); }
-        internal RawMessage ZM000000105() { return this.Reserve(); }
-        internal void ZM000000106(RawMessage message) { this.Release(message); }
-        internal bool ZM000000107() { return this.HasMessage(); }
-        internal Message ZM000000108() { return this.PopFirst(); }
-        internal bool ZM000000057() { return this.HasDataMessage(); }
-        internal Message ZM000000058() { return this.PopFirstData(); }
         internal bool CopyOut() { return this.HasCommandMessage(); }
         internal Message PopHead() { return this.PopFirstCommand(); }
         internal void ReserveFreeEntry() { this.Release(this.Reserve()); }

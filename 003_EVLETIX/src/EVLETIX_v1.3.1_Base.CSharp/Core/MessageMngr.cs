@@ -156,7 +156,7 @@ namespace EVLETIX.Net.Core
 		/// </summary>
 		private bool ProcessPartialMessage ( MessageState incoming )
 		{
-			RawMessage temp = this.messageTable.ZM000000103(incoming.ZU000000262,incoming.ZU000000263,incoming.ZU000000264,incoming.ZU000000269);
+			RawMessage temp = this.messageTable.Find(incoming.ZU000000262,incoming.ZU000000263,incoming.ZU000000264,incoming.ZU000000269);
 			if ( temp == null ) 
 			{
 				if( this.isServer ) {
@@ -336,7 +336,7 @@ namespace EVLETIX.Net.Core
 			temp.ZU000000434 = System.Environment.TickCount;
 			if(temp.ZU000000433)
 			{
-				this.messageTable.ZM000000104();
+				this.messageTable.Commit();
 			}
 			return true;
 		}
@@ -347,7 +347,7 @@ namespace EVLETIX.Net.Core
 		private bool ProcessCompleteMessage ( MessageState incoming )
 		{
 			int currentMInstant = System.Environment.TickCount;
-			RawMessage temp = this.messageTable.ZM000000105();
+			RawMessage temp = this.messageTable.Reserve();
 			if ( temp == null ) return false;
 
 			temp.ZU000000436	= incoming.ZU000000268;
@@ -430,7 +430,7 @@ namespace EVLETIX.Net.Core
 				}
 				if(errDes)
 				{
-					this.messageTable.ZM000000106(temp);
+					this.messageTable.Release(temp);
 					return false;
 				}
 			}
@@ -461,7 +461,7 @@ namespace EVLETIX.Net.Core
 				else {
 					if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Message processing | GARBAGE DATA | Unknown message type " );
 				}
-				this.messageTable.ZM000000106(temp);
+				this.messageTable.Release(temp);
 				return false;
 			}
 
@@ -480,7 +480,7 @@ namespace EVLETIX.Net.Core
 
 			if ( temp.ZU000000433 ) 
 			{
-				this.messageTable.ZM000000104();
+				this.messageTable.Commit();
 			}
 			return true;
 		}
@@ -493,7 +493,7 @@ namespace EVLETIX.Net.Core
 		/// </returns>
 		public bool MessageIsAvailable()
 		{
-			if ( messageTable.ZM000000107() ) return true;
+			if ( messageTable.HasMessage() ) return true;
 			return false;
 		}
 
@@ -507,7 +507,7 @@ namespace EVLETIX.Net.Core
 		{
 			if( this.isServer ) {
 				if( this.lobbyServer.ZU000000030.ZU000000027 ) {
-					Message rmsg	= this.messageTable.ZM000000108();
+					Message rmsg	= this.messageTable.PopFirst();
 					if( rmsg != null && this.tableStatus.ZU000000027 ) {
 						this.tableStatus.ZU000000437++;
 						this.tableStatus.ZU000000438 += rmsg.ZU000000439;
@@ -517,7 +517,7 @@ namespace EVLETIX.Net.Core
 			}
 			else {
 				if( this.lobbyClient.ZU000000030.ZU000000027 ) {
-					Message rmsg	= this.messageTable.ZM000000108();
+					Message rmsg	= this.messageTable.PopFirst();
 					if( rmsg != null && this.tableStatus.ZU000000027 ) {
 						this.tableStatus.ZU000000437++;
 						this.tableStatus.ZU000000438 += rmsg.ZU000000439;
@@ -525,7 +525,7 @@ namespace EVLETIX.Net.Core
 					return rmsg;
 				}
 			}
-			return this.messageTable.ZM000000108();
+			return this.messageTable.PopFirst();
 		}
 		
 		/// <summary>
