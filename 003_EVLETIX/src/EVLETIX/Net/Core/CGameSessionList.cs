@@ -63,8 +63,6 @@ namespace EVLETIX.Net.Core
         internal bool isSessionListReceived;
         internal bool ZU000000324 { get { return isSessionListReceived; } set { isSessionListReceived = value; } }
         internal uint m_nRoomUID { get { return gameUID; } set { gameUID = value; } }
-        internal void ZM000000072(CGameSessionInfo sessionInfo, bool isListing) { PutSessionInfo(sessionInfo, isListing); }
-        internal void ZM000000074(uint sessionUID) { RemoveSessionInfo(sessionUID); }
         internal void _Z_Initialize() { Reset(); }
         internal void m_Dispose() { Release(); }
 

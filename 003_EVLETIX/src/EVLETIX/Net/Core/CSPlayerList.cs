@@ -31,8 +31,6 @@ namespace EVLETIX.Net.Core
         internal uint UID { get { return sessionUID; } set { sessionUID = value; } }
         internal List<CPlayer> ARR_Player { get { return players; } }
         internal int ARR_PlayerCount { get { return count; } }
-        internal void ZM000000071(CPlayer player, bool isListing) { PutPlayer(player, isListing); }
-        internal void ZM000000073(int index, bool notify) { RemovePlayerAt(index, notify); }
         internal void DataReset() { Reset(); }
 
         // current session message

@@ -261,8 +261,6 @@ namespace EVLETIX.Net.Core
         internal int ZU000000318 { get { return playersCount; } }
         internal List<CPlayer> ZU000000319 { get { return players; } }
         internal bool ZU000000322 { get { return listInitialized; } set { listInitialized = value; } }
-        internal void ZM000000071(CPlayer player, bool isInitialList) { UpdatePlayer(player, isInitialList); }
-        internal void ZM000000073(uint playerUID) { RemovePlayer(playerUID); }
         internal void ResetList() { Reset(); }
         internal void Dispose() { CleanUp(); }
         private MessageState systemMessage;
@@ -572,8 +570,6 @@ namespace EVLETIX.Net.Core
         internal List<CPlayer> ZU000000319 { get { return players; } }
         internal bool ZU000000322 { get { return listInitialized; } set { listInitialized = value; } }
         internal uint m_nRoomUID { get { return gameID; } set { gameID = value; } }
-        internal void ZM000000071(CPlayer player, bool isInitialList) { UpdatePlayer(player, isInitialList); }
-        internal void ZM000000073(int index, bool notify) { RemovePlayer(index, notify); }
         internal void _Z_Initialize() { Reset(); }
         internal void m_Dispose() { CleanUp(); }
         private MessageState systemMessage;

@@ -1522,22 +1522,22 @@ namespace EVLETIX.Net.Core
 
 			if(listKind == 1)
 			{
-				lobbyClient.LobbyMngr.ZU000000055.ZM000000071(player,false);
+				lobbyClient.LobbyMngr.ZU000000055.UpdatePlayer(player,false);
 			}
 			else if(listKind == 2)
 			{
 				player.PlayerTickets.ZU000000307 = ticketNo;
-				lobbyClient.ZU000000100.ZU000000055.ZM000000071(player,false);
+				lobbyClient.ZU000000100.ZU000000055.UpdatePlayer(player,false);
 			}
 			else if(listKind == 3)
 			{
 				player.PlayerTickets.ZU000000308 = ticketNo;
-				lobbyClient.ZU000000101.ZU000000055.ZM000000071(player,false);
+				lobbyClient.ZU000000101.ZU000000055.PutPlayer(player,false);
 			}
 			else if(listKind == 4)
 			{
 				player.PlayerTickets.ZU000000309 = ticketNo;
-				lobbyClient.ZoneMngr.ZU000000055.ZM000000071(player,false);
+				lobbyClient.ZoneMngr.ZU000000055.PutPlayer(player,false);
 			}
 		}
 
@@ -1633,7 +1633,7 @@ namespace EVLETIX.Net.Core
 
 			session.ZU000000316 = parts[8];
 
-			lobbyClient.ZU000000100.ZU000000056.ZM000000072(session, false);
+			lobbyClient.ZU000000100.ZU000000056.PutSessionInfo(session, false);
 		}
 
 		private void PlayerLeftLobby(Message message)
@@ -1646,7 +1646,7 @@ namespace EVLETIX.Net.Core
 			CPlayer player = lobbyClient.ZU000000099.ZU000000055.GetPlayer(playerUid);
 			if(player == null) return;
 
-			lobbyClient.ZU000000099.ZU000000055.ZM000000073(playerUid);
+			lobbyClient.ZU000000099.ZU000000055.RemovePlayer(playerUid);
 		}
 		
 		private void PlayerLeftGame(Message message)
@@ -1711,7 +1711,7 @@ namespace EVLETIX.Net.Core
                                 if ((player.ZU000000180 == playerUid && player.ZU000000067 == gameUid) && (player.PlayerTickets.ZU000000307 == ticketNo))
                                 {
                                     // Removes player from list
-                                    lobbyClient.GameMngr.ZU000000055.ZM000000073(i, true);
+                                    lobbyClient.GameMngr.ZU000000055.RemovePlayer(i, true);
                                     return;
                                 }
 							}
@@ -1793,7 +1793,7 @@ namespace EVLETIX.Net.Core
                                         && player.ZU000000179 == sessionUid) && (player.PlayerTickets.ZU000000308 == ticketNo))
 									{
 										// Removes player from list 
-										lobbyClient.ZU000000101.ZU000000055.ZM000000073(i,true);										
+										lobbyClient.ZU000000101.ZU000000055.RemovePlayerAt(i,true);										
 										return;
 									}
 								}
@@ -1875,7 +1875,7 @@ namespace EVLETIX.Net.Core
 					{					
                         if (lobbyClient.GameMngr.ZU000000057 != gameUid)return;
                         
-						lobbyClient.GameMngr.SessionList.ZM000000074(sessionUid);
+						lobbyClient.GameMngr.SessionList.RemoveSessionInfo(sessionUid);
 					}									
 				}
 			}
@@ -2064,7 +2064,7 @@ namespace EVLETIX.Net.Core
 				if(listType == PlayerListType.LobbyPlayerList)
 				{
 					// Synchronizes player info with list					
-                    lobbyClient.LobbyMngr.ZU000000055.ZM000000071(player,true);
+                    lobbyClient.LobbyMngr.ZU000000055.UpdatePlayer(player,true);
 				}
 				// Case: Update for game cluster list 
 				else if(listType == PlayerListType.GamePlayerList)
@@ -2074,7 +2074,7 @@ namespace EVLETIX.Net.Core
 					player.PlayerTickets.ZU000000307 = ticketNo;														
 					
 					// Synchronizes player info with list					
-					lobbyClient.ZU000000100.ZU000000055.ZM000000071(player,true);
+					lobbyClient.ZU000000100.ZU000000055.UpdatePlayer(player,true);
 				}
 				// Case: Update for session cluster list 
 				else if(listType == PlayerListType.SessionPlayerList)
@@ -2086,7 +2086,7 @@ namespace EVLETIX.Net.Core
 					player.PlayerTickets.ZU000000308=ticketNo;
 																				
 					// Updates session player list 
-                    lobbyClient.SessionMngr.ZU000000055.ZM000000071(player, true);																							
+                    lobbyClient.SessionMngr.ZU000000055.PutPlayer(player, true);																							
 				}
 				// Case: Updates Zone cluster list 
 				else if(listType == PlayerListType.ZonePlayerList)
@@ -2103,7 +2103,7 @@ namespace EVLETIX.Net.Core
 					player.PlayerTickets.ZU000000309=ticketNo;
 											
 					// Updates zone player list 
-					lobbyClient.ZoneMngr.ZU000000055.ZM000000071(player,true);
+					lobbyClient.ZoneMngr.ZU000000055.PutPlayer(player,true);
 				}
 
 				#endregion
@@ -2258,7 +2258,7 @@ namespace EVLETIX.Net.Core
 					
 					session.ZU000000316=parts[8];						
 										
-					lobbyClient.ZU000000100.ZU000000056.ZM000000072(session, true);												
+					lobbyClient.ZU000000100.ZU000000056.PutSessionInfo(session, true);												
 				}
 
 				// Sets finishing pointer: done 			
