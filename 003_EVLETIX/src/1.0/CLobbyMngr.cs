@@ -103,7 +103,7 @@ namespace EVLETIX.Net.Core
             {
                 lbError = false;
                 if (_client == null || _client.ZU000000096 == true || _client.ZU000000038  == true) return;
-                _client.ZM000000021();
+                _client.FindAppropriatePort();
                 ResetConnectionState();
                 _client.ZU000000097.ZU000000154 = _connectionConfig.UsingDNS;
                 _client.ZU000000097.ZU000000155 = _connectionConfig.ServerAddress;
@@ -281,7 +281,7 @@ namespace EVLETIX.Net.Core
             {
                 try
                 {
-                    _client.ZU000000034.ZU000000176 = new System.Threading.Thread(new System.Threading.ThreadStart(_client.ZU000000034.ZM000000033));
+                    _client.ZU000000034.ZU000000176 = new System.Threading.Thread(new System.Threading.ThreadStart(_client.ZU000000034.ReceiveLoop));
                     _client.ZU000000034.ZU000000176.Start();
                 }
                 catch
@@ -387,7 +387,7 @@ namespace EVLETIX.Net.Core
             _client.ZU000000094 = false;     
             _client.ZU000000062.ResetState();
             _client.ZU000000064.ResetState();
-            _client.ZU000000101.ZM000000015(); // RESET ACK PROCESSOR STATES
+            _client.ZU000000101.DataReset(); // RESET ACK PROCESSOR STATES
             _client.ZU000000099.ResetList(); // RESET OBJECT LIST DATA.        
         }        
         private bool AcquireNetworkUid()
@@ -399,7 +399,7 @@ namespace EVLETIX.Net.Core
             int liCID = _client.ZU000000062.ZU000000063.GenerateMessageUniqueID();
             string s = "[BEGCCON|" + liCID.ToString() + "|" + lsIP + "|0|" + "CCONEND]";
             byte[] lby = System.Text.Encoding.UTF8.GetBytes(s.ToCharArray());
-            loSvrMsg = _client.ZM000000019("CON", liCID, lby);
+            loSvrMsg = _client.SendSysMessage("CON", liCID, lby);
             if (loSvrMsg == null)
             {
                 return false;
@@ -425,7 +425,7 @@ namespace EVLETIX.Net.Core
             s = "[BEGCLOG|" + liCID.ToString() + "|" + userName + "|" + password + "|" + "CLOGEND]";
             lby = System.Text.Encoding.UTF8.GetBytes(s.ToCharArray());
             _client.ZU000000064.ZU000000183 = false;
-            Message loSvrMsg = _client.ZM000000019("LOG", liCID, lby);
+            Message loSvrMsg = _client.SendSysMessage("LOG", liCID, lby);
             if (loSvrMsg == null)
             {
                 result = EVLETIX.Net.Enum.CConnectResult.FAILED_UNABLE_TO_LOGON_TO_LOBBY_SERVER;
@@ -563,7 +563,7 @@ namespace EVLETIX.Net.Core
             string s = "[BEGCDIS|" + liCID.ToString() + "|" + "CDISEND]";
             byte[] lby = System.Text.Encoding.UTF8.GetBytes(s.ToCharArray());
             _client.ZU000000064.ZU000000184 = false;
-            Message loSvrMsg = _client.ZM000000019("DIS", liCID, lby);
+            Message loSvrMsg = _client.SendSysMessage("DIS", liCID, lby);
             _client.ZU000000064.ZU000000184 = true;
             if (loSvrMsg == null)
             {

@@ -54,8 +54,6 @@ namespace EVLETIX.Net.Core
         internal CAnnouncerListenerMngr   ZU000000103 { get { return this.m_AnnouncerListenerMngr; } }
         internal bool                     ZU000000107 { get { return this.m_boReconnecting; } set { this.m_boReconnecting = value; } }
         internal NetLogger                ClientLogMngr { get { return this.m_Logger; } }
-        internal Message                  ZM000000019(string mainCommand, int uniqueID, byte[] data) { return this.SendSysMessage(mainCommand, uniqueID, data); }
-        internal bool                     ZM000000021() { return this.FindAppropriatePort(); }
         #endregion
 
         #region === LOBBY CLIENT INIT ===

@@ -30,7 +30,6 @@ namespace EVLETIX.Net.Core
         private string hostName = System.Net.Dns.GetHostName();
         internal bool isAnnouncing = false;
         internal bool ZU000000006 { get { return isAnnouncing; } }
-        internal void ZM000000005(byte[] data) { SendBytesToAnnouncer(data); }
         internal void m_InitializeReceiverAgents() { ProcessAnnouncer(); }
         internal void m_EventReceived() { ProcessListener(); }
         internal void m_Dispose() { Terminate(); }

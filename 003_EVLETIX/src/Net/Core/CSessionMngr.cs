@@ -21,7 +21,6 @@ namespace EVLETIX.Net.Core
         internal Boolean            ZU000000071 { get { return SESSIONJOINED; } }
         internal UInt32             ZU000000320 { get { return SESSIONUID; } }
         internal Boolean            m_boSessionStarted { get { return SESSIONSTARTED; } set { SESSIONSTARTED = value; } }
-        internal void               ZM000000015() { DataReset(); }
         internal void               m_Dispose() { DataReset(); }
 
 

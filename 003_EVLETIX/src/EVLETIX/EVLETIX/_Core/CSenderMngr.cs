@@ -133,7 +133,6 @@ namespace EVLETIX.Net.Core
 			internal PacketFormatter ZU000000063 { get { return _formatter; } }
 			internal byte[] m_pOverHeadedMessageBuffer { get { return _sendBuffer; } set { _sendBuffer = value; } }
 			internal bool _pushData_(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
-			internal bool ZM000000026(byte[] data, int length, bool sendNow) { return SendBytes(data, length, sendNow); }
 			internal void ResetState() { SetDefault(); }
 			internal void m_ThreadMain() { ProcessSending(); }
 			internal void m_Dispose() { CleanUp(); }
@@ -922,7 +921,7 @@ namespace EVLETIX.Net.Core
 					{
 						for (int i = 0; i < p_ldt_segments.Length; ++i)
 						{
-							_client.ZU000000103.ZM000000005(p_ldt_segments[i].ZU000000294);
+							_client.ZU000000103.SendBytesToAnnouncer(p_ldt_segments[i].ZU000000294);
 						}
 						p_ldt_segments = null; 
 					}

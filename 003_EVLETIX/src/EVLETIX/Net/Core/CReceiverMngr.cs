@@ -59,7 +59,6 @@ namespace EVLETIX.Net.Core
         internal Thread ZU000000176 { get { return receiverThread; } set { receiverThread = value; } }
         internal bool ZU000000282 { get { return isQueuePending; } set { isQueuePending = value; } }
         internal int ZU000000283 { get { return lastTick; } set { lastTick = value; } }
-        internal void ZM000000033() { ReceiveLoop(); }
         internal void m_Dispose() { isAborted = true; Release(); }
 
         // per frame: keeps one asynchronous receive pending, then reads what arrived

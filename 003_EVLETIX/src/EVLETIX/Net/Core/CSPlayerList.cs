@@ -147,7 +147,7 @@ namespace EVLETIX.Net.Core
             if (enable == true)
                 isAutoUpdate = true;
             lobbyClient.ZU000000064.ZU000000302 = false;
-            Message receivedMsg = lobbyClient.ZM000000019("RLU", sn, buffer);
+            Message receivedMsg = lobbyClient.SendSysMessage("RLU", sn, buffer);
             lobbyClient.ZU000000064.ZU000000302 = true;
             if (enable == true)
                 isAutoUpdate = false;

@@ -33,8 +33,6 @@ namespace EVLETIX.Net.Core
         internal bool ZU000000006 { get { return _isAnnouncing; } }
         internal bool ZU000000534 { get { return _isServicing; } }
         internal bool ZU000000539 { get { return _useMulticast; } set { _useMulticast = value; } }
-        internal void ZM000000005(byte[] p) { SendBytesToAnnouncer(p); }
-        internal void ZM000000007() { ProcessAnnouncing(); }
         internal void Update() { ContinueListening(); }
 
         private byte[] _receiveBuffer;

@@ -364,7 +364,7 @@ namespace EVLETIX.Net.Core
             byte[] bytesToSend = UTF8Encoding.UTF8.GetBytes(dataToSend.ToCharArray());
             if (true == enable) autoUpdate = true;
             client.ZU000000064.ZU000000302 = false;
-            Message m = client.ZM000000019("RLU", seqNo, bytesToSend);
+            Message m = client.SendSysMessage("RLU", seqNo, bytesToSend);
             client.ZU000000064.ZU000000302 = true;
             if (true == enable) autoUpdate = false;
 
@@ -719,7 +719,7 @@ namespace EVLETIX.Net.Core
             byte[] bytesToSend = UTF8Encoding.UTF8.GetBytes(dataToSend.ToCharArray());
             if (true == enable) autoUpdate = true;
             client.ZU000000064.ZU000000302 = false;
-            Message m = client.ZM000000019("RLU", seqNo, bytesToSend);
+            Message m = client.SendSysMessage("RLU", seqNo, bytesToSend);
             client.ZU000000064.ZU000000302 = true;
             if (true == enable) autoUpdate = false;
 

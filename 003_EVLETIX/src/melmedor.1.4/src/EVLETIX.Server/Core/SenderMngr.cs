@@ -88,7 +88,7 @@ namespace EVLETIX.Net.Core
             //check if announcer thread is servicing
             if (_server.ZU000000103.ZU000000006) 
             {
-                _server.ZU000000103.ZM000000007();
+                _server.ZU000000103.ProcessAnnouncing();
             }
             //process sending for each player on the list...
             byte[] _tempBytes = null;
@@ -934,7 +934,7 @@ namespace EVLETIX.Net.Core
                 {
                     for (int ctr = 0; ctr < _bytes.Length; ctr++)
                     {
-                        _server.ZU000000103.ZM000000005(_bytes[ctr].ZU000000294);
+                        _server.ZU000000103.SendBytesToAnnouncer(_bytes[ctr].ZU000000294);
                         //this function process casting and also message echoser...
                     }
                 }
