@@ -13,7 +13,6 @@ namespace EVLETIX.Net.Core
 		internal string[] metaFields;
 		internal string[] ZU000000306 { get { return metaFields; } set { metaFields = value; } }
 		internal string[] items { get { return metaFields; } set { metaFields = value; } }
-		internal void ZM000000070 () { CleanUp(); }
 		internal void _Z_CleanUp () { CleanUp(); }
 		/// <summary>
 		/// Internal use only. Avaliable metadata length.
@@ -110,7 +109,7 @@ namespace EVLETIX.Net.Core
 			else {
 				byte value;
 				if ( byte.TryParse(this.metaFields[readIndex],out value) ) {
-					outData.ZM000000099(value);
+					outData.LoadByte(value);
 				}
 				else {
 					if ( netLogger != null ) netLogger.InsertMessage("NETLIB|W| Failed on ReadData( out bool pOutData ) | Reading invalid data fields sequence!");

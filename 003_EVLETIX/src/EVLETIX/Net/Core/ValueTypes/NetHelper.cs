@@ -18,7 +18,6 @@ namespace EVLETIX.Net.Core
         internal static byte[] ZU000000281 { get { return PONG_PACKET; } }
         internal static byte[] PongMsg { get { return PONG_PACKET; } }
         internal static bool EscapeDelimiters(ref string data) { return ReplaceReserved(ref data); }
-        internal static int ZM000000112(int port, int range) { return GetFreePort(port, range); }
         internal static string GetLocalMachineIP(IPVersion ipv) { return GetLocalIP(ipv); }
         internal static string GetMachineIP(IPVersion ipv) { return GetLocalIP(ipv); }
         internal static string GetAnyIP(IPVersion ipv) { return GetLocalIP(ipv); }

@@ -110,7 +110,7 @@ namespace EVLETIX.Net.Core
 
         internal void CleanUp()
         {
-            this.metaData.ZM000000070();
+            this.metaData.CleanUp();
             this.metaData = null;
             this.peer.CleanUp();
             this.peer = null;

@@ -370,7 +370,7 @@ namespace EVLETIX.Net.Core
 
             if(!serverConfig.ListenerPortIsFixed)
             {
-                serverSettings.ZU000000532 = NetHelper.ZM000000112(serverConfig.ListenerPortStarting, serverConfig.ListenerPortCount); 
+                serverSettings.ZU000000532 = NetHelper.GetFreePort(serverConfig.ListenerPortStarting, serverConfig.ListenerPortCount); 
             }
 
             int B_left = 20;

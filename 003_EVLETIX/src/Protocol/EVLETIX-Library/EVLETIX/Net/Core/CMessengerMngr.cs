@@ -1517,7 +1517,7 @@ namespace EVLETIX.Net.Core
 
 			string[] tags = parts[8].Split(new char[]{':'});
 
-			if(tags.Length == 1) player.ZU000000305.ZM000000070();
+			if(tags.Length == 1) player.ZU000000305.CleanUp();
 			else player.ZU000000305.ZU000000306 = tags;
 
 			if(listKind == 1)
@@ -2057,7 +2057,7 @@ namespace EVLETIX.Net.Core
 
                 string[] tags = parts[8].Split(new char[] { ':' });
 
-                if (tags.Length == 1) player.ZU000000305.ZM000000070();
+                if (tags.Length == 1) player.ZU000000305.CleanUp();
                 else player.ZU000000305.ZU000000306 = tags; 								
 
 				// Case: Update for lobby cluster list

@@ -30,7 +30,6 @@ namespace EVLETIX.Net
 			_bitArray[6] = (bits[6] == '1' ? true : false);
 			_bitArray[7] = (bits[7] == '1' ? true : false);
 		}
-		internal void ZM000000099(byte value) { LoadByte(value); }
 		internal void LoadByte(byte value)
 		{
 			if (_bitArray == null) Initialize();
