@@ -117,11 +117,11 @@ namespace Tests.EVLETIX
         public void MessageMngrGivesBackAMessageOnlyWhenAllPartsArrivedInOrder()
         {
             MessageMngr mm = NewClient().MessageMngr;
-            Assert.True(mm.ZM000000055(Part(0, 3, new byte[] { 1, 2 }, 5)));
-            Assert.False(mm.ZM000000055(Part(2, 3, new byte[] { 5 }, 5)));   // out of order: dropped
-            Assert.True(mm.ZM000000055(Part(1, 3, new byte[] { 3, 4 }, 5)));
+            Assert.True(mm.ProcessMessage(Part(0, 3, new byte[] { 1, 2 }, 5)));
+            Assert.False(mm.ProcessMessage(Part(2, 3, new byte[] { 5 }, 5)));   // out of order: dropped
+            Assert.True(mm.ProcessMessage(Part(1, 3, new byte[] { 3, 4 }, 5)));
             Assert.False(mm.MessageIsAvailable());
-            Assert.True(mm.ZM000000055(Part(2, 3, new byte[] { 5 }, 5)));
+            Assert.True(mm.ProcessMessage(Part(2, 3, new byte[] { 5 }, 5)));
             Assert.True(mm.MessageIsAvailable());
             Message msg = mm.ReadMessage();
             Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, (byte[])msg.DATA);
@@ -133,7 +133,7 @@ namespace Tests.EVLETIX
         public void MessageMngrDropsAPartWithoutItsFirstPart()
         {
             MessageMngr mm = NewClient().MessageMngr;
-            Assert.False(mm.ZM000000055(Part(1, 2, new byte[] { 1 }, 2)));
+            Assert.False(mm.ProcessMessage(Part(1, 2, new byte[] { 1 }, 2)));
             Assert.False(mm.MessageIsAvailable());
         }
     }

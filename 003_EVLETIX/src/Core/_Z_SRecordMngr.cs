@@ -165,7 +165,7 @@ namespace EVLETIX.Net.Core
                   sMessage.ZU000000270=169;
                   sMessage.ZU000000284.ZU000000182=lobbyID;
                   sMessage.ZU000000284.ZU000000334=sName;
-                  lobbyServer.MessageMngr.ZM000000055(sMessage);
+                  lobbyServer.MessageMngr.ProcessMessage(sMessage);
 
                   //
                   //Show.

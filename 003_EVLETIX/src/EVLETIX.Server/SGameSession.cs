@@ -173,7 +173,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
                 MsgQueue.ZU000000284.ZU000000288 = ticketNo;
-                CrntConnedRef.MessageMngr.ZM000000055(MsgQueue);
+                CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Prepare player last request data
                 //
@@ -201,7 +201,7 @@ namespace EVLETIX.Net.Core
             MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
             MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
             MsgQueue.ZU000000284.ZU000000288 = ticketNo;
-            CrntConnedRef.MessageMngr.ZM000000055(MsgQueue);
+            CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
             // Prepare player last request data
             //
@@ -421,7 +421,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
                 MsgQueue.ZU000000284.ZU000000288 = ticknoHolder;
-                CrntConnedRef.MessageMngr.ZM000000055(MsgQueue);
+                CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Has to reset player last request flag
                 //
@@ -627,7 +627,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
                 MsgQueue.ZU000000284.ZU000000288 = ticketNo;
-                CrntConnedRef.MessageMngr.ZM000000055(MsgQueue);
+                CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Has to reset player last request flag
                 //
@@ -719,7 +719,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
                 MsgQueue.ZU000000284.ZU000000288 = ticknoHolder;
-                CrntConnedRef.MessageMngr.ZM000000055(MsgQueue);
+                CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Reset player session structure
                 //

@@ -369,7 +369,7 @@ namespace EVLETIX.Net.Core {
 				csysCommand.ZU000000262 = EVLETIX.Net.Enum.MessageType.SYSDATA;
 				csysCommand.ZU000000270 = 161;
 
-				lobby.ZU000000064.ZU000000135.ZM000000055(csysCommand);
+				lobby.ZU000000064.ZU000000135.ProcessMessage(csysCommand);
 
 				//	Invoke StopAcceptner() method
 				StopAccepting();

@@ -64,7 +64,6 @@ namespace EVLETIX.Net.Core
 		/// <summary>
 		/// Internal use only. Entry points of a received or system message block.
 		/// </summary>
-		internal bool ZM000000055 ( MessageState incoming ) { return this.ProcessMessage(incoming); }
 		internal bool _Z_ProcessMessage ( MessageState incoming ) { return this.ProcessMessage(incoming); }
 		internal bool AddMessage ( MessageState incoming ) { return this.ProcessMessage(incoming); }
 		internal bool SetMessageData ( MessageState incoming ) { return this.ProcessMessage(incoming); }

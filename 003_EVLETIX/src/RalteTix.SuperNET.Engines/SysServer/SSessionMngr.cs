@@ -174,7 +174,7 @@ namespace EVLETIX.Net.Core
                     this.fMessage.ZU000000269 = 0;
                     this.fMessage.ZU000000272 = "System";
 
-                    this.fServer.MessageMngr.ZM000000055(this.fMessage);
+                    this.fServer.MessageMngr.ProcessMessage(this.fMessage);
                     player.ZU000000674 = 2;
 
                     return false;
@@ -246,7 +246,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000284.ZU000000334 = player.ZU000000098.ZU000000177;
                 this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.ZU000000287 = player.ZU000000098.ZU000000179;
-                this.fServer.MessageMngr.ZM000000055(this.fMessage);
+                this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
                 this.fMessage.ResetState();
                 this.fMessage.ZU000000262 = MessageType.SYSDATA;
@@ -258,7 +258,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.ZU000000287 = player.ZU000000098.ZU000000179;
                 this.fMessage.ZU000000284.ZU000000288 = player.ZU000000098.ZU000000308;
-                this.fServer.MessageMngr.ZM000000055(this.fMessage);
+                this.fServer.MessageMngr.ProcessMessage(this.fMessage);
                 /// End: SERVER MESSAGE
 
                 return true;
@@ -415,7 +415,7 @@ namespace EVLETIX.Net.Core
             this.fMessage.ZU000000272 = "System";
             this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
             this.fMessage.ZU000000284.ZU000000287 = sessionUID;
-            this.fServer.MessageMngr.ZM000000055(this.fMessage);
+            this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
             return true;
         }
@@ -488,7 +488,7 @@ namespace EVLETIX.Net.Core
                     this.fMessage.ZU000000272 = "System";
                     this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
                     this.fMessage.ZU000000284.ZU000000287 = session.ZU000000179;
-                    this.fServer.MessageMngr.ZM000000055(this.fMessage);
+                    this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
                     /// remove session information
                     this.fSessionList[i]._Z_CleanUp();

@@ -653,7 +653,7 @@ namespace EVLETIX.Net.Core
 					p_ldt_sysMsg.ZU000000269 = 0;	
 					p_ldt_sysMsg.ZU000000272 = "SYSTEM";
 
-					_client.MessageMngr.ZM000000055(p_ldt_sysMsg);
+					_client.MessageMngr.ProcessMessage(p_ldt_sysMsg);
 
 					if (_client.ZU000000030.ZU000000027)
 					{
@@ -689,7 +689,7 @@ namespace EVLETIX.Net.Core
 							p_ldt_sysMsg.ZU000000262 = MessageType.SYSDATA;
 							p_ldt_sysMsg.ZU000000270 = (int)CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT;
 
-							_client.MessageMngr.ZM000000055(p_ldt_sysMsg);
+							_client.MessageMngr.ProcessMessage(p_ldt_sysMsg);
 							if (_client.ZU000000030.ZU000000027)
 							{
 								_client.ZU000000030.InsertMessage("NETLIB|M| Reaches maximum timeout to received PONG response from servert.");

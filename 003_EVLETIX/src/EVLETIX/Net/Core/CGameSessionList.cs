@@ -252,7 +252,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.ZU000000321 = si.gameUID;
                     sessionMessage.ZU000000284.ZU000000287 = si.sessionUID;
-                    lobbyClient.MessageMngr.ZM000000055(sessionMessage);
+                    lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                     return;
                 }
             }
@@ -280,7 +280,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.ZU000000321 = si.gameUID;
                     sessionMessage.ZU000000284.ZU000000287 = si.sessionUID;
-                    lobbyClient.MessageMngr.ZM000000055(sessionMessage);
+                    lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
         }
@@ -311,7 +311,7 @@ namespace EVLETIX.Net.Core
                     messageData.ZU000000272 = "System";
                     messageData.ZU000000284.ZU000000321 = _si.gameUID;
                     messageData.ZU000000284.ZU000000287 = sessionUID;
-                    lobbyClient.MessageMngr.ZM000000055(messageData);
+                    lobbyClient.MessageMngr.ProcessMessage(messageData);
                 }
 
                 sessions[i] = null;

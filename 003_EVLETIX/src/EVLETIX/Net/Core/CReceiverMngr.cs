@@ -288,7 +288,7 @@ namespace EVLETIX.Net.Core
                     MessageState raptorMessage = new MessageState();
                     raptorMessage.ZU000000262 = MessageType.SYSDATA;
                     raptorMessage.ZU000000270 = NetCommon.USRD_CODE.NET_ERROR_ON_MAXREADFAIL;
-                    lobbyClient.MessageMngr.ZM000000055(raptorMessage);
+                    lobbyClient.MessageMngr.ProcessMessage(raptorMessage);
                     if (lobbyClient.ZU000000030.ZU000000027)
                     {
                         lobbyClient.ZU000000030.InsertMessage("NETLIB|M| Reaches maximum receiving fails count.");

@@ -204,7 +204,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                     sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
                     sessionMessage.ZU000000284.ZU000000288 = p.PlayerTickets.ZU000000308;
-                    lobbyClient.MessageMngr.ZM000000055(sessionMessage);
+                    lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
 
@@ -249,7 +249,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                     sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
                     sessionMessage.ZU000000284.ZU000000288 = p.PlayerTickets.ZU000000308;
-                    lobbyClient.MessageMngr.ZM000000055(sessionMessage);
+                    lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
             p.ZU000000330 = System.Environment.TickCount;
@@ -312,7 +312,7 @@ namespace EVLETIX.Net.Core
                 sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                 sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
                 sessionMessage.ZU000000284.ZU000000288 = p.PlayerTickets.ZU000000308;
-                lobbyClient.MessageMngr.ZM000000055(sessionMessage);
+                lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
             }
             try
             {

@@ -426,7 +426,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.ZU000000182 = p.playerUID;
                     systemMessage.ZU000000284.ZU000000334 = p.playerName;
-                    client.MessageMngr.ZM000000055(systemMessage);
+                    client.MessageMngr.ProcessMessage(systemMessage);
                 }
             }
 
@@ -496,7 +496,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.ZU000000182 = p.playerUID;
                     systemMessage.ZU000000284.ZU000000334 = p.playerName;
-                    client.MessageMngr.ZM000000055(systemMessage);
+                    client.MessageMngr.ProcessMessage(systemMessage);
                 }
             }
             p.timeStamp = Environment.TickCount;
@@ -520,7 +520,7 @@ namespace EVLETIX.Net.Core
                         systemMessage.ZU000000284.ZU000000334 = players[pno].playerName;
 
 
-                        client.MessageMngr.ZM000000055(systemMessage);
+                        client.MessageMngr.ProcessMessage(systemMessage);
                     }
                     players[pno].CleanUp();
                     players[pno] = null;
@@ -542,7 +542,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERLISTRESET;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
-                    client.MessageMngr.ZM000000055(systemMessage);
+                    client.MessageMngr.ProcessMessage(systemMessage);
                 }
             }
             int pno = players.Count - 1;
@@ -801,7 +801,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000284.ZU000000321 = p.gameID;
 
                     systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
-                    client.MessageMngr.ZM000000055(systemMessage);
+                    client.MessageMngr.ProcessMessage(systemMessage);
                 }
             }
 
@@ -820,7 +820,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000284.ZU000000334 = p.playerName;
                     systemMessage.ZU000000284.ZU000000321 = p.gameID;
                     systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
-                    client.MessageMngr.ZM000000055(systemMessage);
+                    client.MessageMngr.ProcessMessage(systemMessage);
                 }
 
             }
@@ -887,7 +887,7 @@ namespace EVLETIX.Net.Core
                 systemMessage.ZU000000284.ZU000000334 = p.playerName;
                 systemMessage.ZU000000284.ZU000000321 = p.gameID;
                 systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
-                client.MessageMngr.ZM000000055(systemMessage);
+                client.MessageMngr.ProcessMessage(systemMessage);
             }
             try
             {
@@ -922,7 +922,7 @@ namespace EVLETIX.Net.Core
                 systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERLISTRESET;
                 systemMessage.ZU000000269 = 0;
                 systemMessage.ZU000000272 = "System";
-                client.MessageMngr.ZM000000055(systemMessage);
+                client.MessageMngr.ProcessMessage(systemMessage);
             }
         }
     }

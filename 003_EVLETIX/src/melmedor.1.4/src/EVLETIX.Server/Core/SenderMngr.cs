@@ -166,7 +166,7 @@ namespace EVLETIX.Net.Core
                                 msgCDC.ZU000000270 = 171; //request kicked out...
                                 msgCDC.ZU000000284.ZU000000182 = iPlayer.ZU000000098.ZU000000180;
                                 msgCDC.ZU000000284.ZU000000334 = iPlayer.ZU000000098.ZU000000177;
-                                _server.MessageMngr.ZM000000055(msgCDC);
+                                _server.MessageMngr.ProcessMessage(msgCDC);
 
                                 if (_server.ZU000000030.ZU000000027)
                                 {

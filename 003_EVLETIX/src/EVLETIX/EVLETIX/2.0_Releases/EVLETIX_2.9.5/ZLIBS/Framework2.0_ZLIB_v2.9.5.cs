@@ -552,7 +552,7 @@ namespace EVLETIX.Net.Core
             packetData.ZU000000262 = MessageType.SYSDATA;
             packetData.ZU000000270 = 999;
             packetData.ZU000000284.ZU000000334 = message;
-            MessageMngr.ZM000000055(packetData);
+            MessageMngr.ProcessMessage(packetData);
         } 
 
         //Helper

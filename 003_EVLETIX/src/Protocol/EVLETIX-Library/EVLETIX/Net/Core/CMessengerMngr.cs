@@ -619,7 +619,7 @@ namespace EVLETIX.Net.Core
                                     }
                                     							
                                     lastWasGarbage = false;
-                                    ZU000000135.ZM000000055(messageBlock);
+                                    ZU000000135.ProcessMessage(messageBlock);
                                 }
                             }
 						}
@@ -805,7 +805,7 @@ namespace EVLETIX.Net.Core
 					messageBlock.ZU000000151=true;
 					messageBlock.ZU000000152="CON";
 					messageBlock.ZU000000153=sequencer;
-					ZU000000135.ZM000000055(messageBlock);
+					ZU000000135.ProcessMessage(messageBlock);
 				}
 			}
 		}
@@ -868,7 +868,7 @@ namespace EVLETIX.Net.Core
 					messageBlock.ZU000000151=true;
 					messageBlock.ZU000000152="LOG";
 					messageBlock.ZU000000153=sequencer;
-					ZU000000135.ZM000000055(messageBlock);						
+					ZU000000135.ProcessMessage(messageBlock);						
 				}
 			}
 		}
@@ -905,7 +905,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000151=true;
 				messageBlock.ZU000000152="DIS";
 				messageBlock.ZU000000153=sequencer;
-				ZU000000135.ZM000000055(messageBlock);
+				ZU000000135.ProcessMessage(messageBlock);
 			}
 		}
 
@@ -965,7 +965,7 @@ namespace EVLETIX.Net.Core
 						messageBlock.ZU000000151=true;
 						messageBlock.ZU000000152="JOG";
 						messageBlock.ZU000000153=sequencer;
-						ZU000000135.ZM000000055(messageBlock);		
+						ZU000000135.ProcessMessage(messageBlock);		
 						
 						ZU000000285 = ticketNo;
 					}									
@@ -1023,7 +1023,7 @@ namespace EVLETIX.Net.Core
 					messageBlock.ZU000000151=true;
 					messageBlock.ZU000000152="LFG";					
 					messageBlock.ZU000000153=sequencer;
-					ZU000000135.ZM000000055(messageBlock);					
+					ZU000000135.ProcessMessage(messageBlock);					
 				}
 			}
 		}
@@ -1096,7 +1096,7 @@ namespace EVLETIX.Net.Core
 							messageBlock.ZU000000151=true;
 							messageBlock.ZU000000152="CNS";
 							messageBlock.ZU000000153=sequencer;
-							ZU000000135.ZM000000055(messageBlock);
+							ZU000000135.ProcessMessage(messageBlock);
 							
 							ZU000000289 = ticketNo;
 						}														
@@ -1167,7 +1167,7 @@ namespace EVLETIX.Net.Core
 							messageBlock.ZU000000151=true;
 							messageBlock.ZU000000152="SGS";
 							messageBlock.ZU000000153=sequencer;
-							ZU000000135.ZM000000055(messageBlock);
+							ZU000000135.ProcessMessage(messageBlock);
 						}												
 					}								
 				}
@@ -1232,7 +1232,7 @@ namespace EVLETIX.Net.Core
 						messageBlock.ZU000000151=true;
 						messageBlock.ZU000000152="JOS";
 						messageBlock.ZU000000153=sequencer;
-						ZU000000135.ZM000000055(messageBlock);
+						ZU000000135.ProcessMessage(messageBlock);
 						
 						ZU000000289 = ticketNo;
 					}				
@@ -1270,7 +1270,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000151=true;
 				messageBlock.ZU000000152="RTP";					
 				messageBlock.ZU000000153=sequencer;
-				ZU000000135.ZM000000055(messageBlock);				
+				ZU000000135.ProcessMessage(messageBlock);				
 			}		
 		}						
 
@@ -1324,7 +1324,7 @@ namespace EVLETIX.Net.Core
 					messageBlock.ZU000000151=true;
 					messageBlock.ZU000000152="LFS";					
 					messageBlock.ZU000000153=sequencer;
-					ZU000000135.ZM000000055(messageBlock);					
+					ZU000000135.ProcessMessage(messageBlock);					
 				}
 			}
 		}
@@ -1408,7 +1408,7 @@ namespace EVLETIX.Net.Core
 					messageBlock.ZU000000151=true;
 					messageBlock.ZU000000152="RLU";
 					messageBlock.ZU000000153=sequencer;
-					lobbyClient.MessageMngr.ZM000000055(messageBlock);
+					lobbyClient.MessageMngr.ProcessMessage(messageBlock);
 				}
 			}
 		}		
@@ -1831,7 +1831,7 @@ namespace EVLETIX.Net.Core
             messageBlock.ZU000000272 = "System";
             messageBlock.ZU000000284.ZU000000321 = lobbyClient.GameMngr.ZU000000057;
             messageBlock.ZU000000284.ZU000000287 = sessionUid;
-            lobbyClient.MessageMngr.ZM000000055(messageBlock);
+            lobbyClient.MessageMngr.ProcessMessage(messageBlock);
         }
 		
 		private void SessionClosed(Message message)
@@ -1911,7 +1911,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000284.ZU000000321= lobbyClient.GameMngr.ZU000000057;
 				messageBlock.ZU000000284.ZU000000287= sessionUid;
 				
-				lobbyClient.MessageMngr.ZM000000055(messageBlock);				
+				lobbyClient.MessageMngr.ProcessMessage(messageBlock);				
 			}
 		}
 
@@ -2142,7 +2142,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000284.ZU000000323=zoneUid;
 			}
 			
-			ZU000000135.ZM000000055(messageBlock);		
+			ZU000000135.ProcessMessage(messageBlock);		
 		}
 
         private void UpdateSessionList(Message message)
@@ -2273,7 +2273,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000284.ZU000000321=gameUid;
 				messageBlock.ZU000000284.ZU000000287=sessionUid;
 					
-				ZU000000135.ZM000000055(messageBlock);					
+				ZU000000135.ProcessMessage(messageBlock);					
 			}	
 		}
 
@@ -2308,7 +2308,7 @@ namespace EVLETIX.Net.Core
 				disconnectBlock.ZU000000269=0;
 				disconnectBlock.ZU000000272="SYSTEM";
 
-                lobbyClient.MessageMngr.ZM000000055(disconnectBlock);
+                lobbyClient.MessageMngr.ProcessMessage(disconnectBlock);
 				
 				if(lobbyClient.ZU000000030.ZU000000027) 
 					lobbyClient.ZU000000030.InsertMessage("CLIENT | Exceeds maximum garbage fails count | System requested to disconnect from host!");									
