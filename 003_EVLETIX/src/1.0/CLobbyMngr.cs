@@ -105,13 +105,13 @@ namespace EVLETIX.Net.Core
                 if (_client == null || _client.ZU000000096 == true || _client.ZU000000038  == true) return;
                 _client.FindAppropriatePort();
                 ResetConnectionState();
-                _client.ZU000000097.ZU000000154 = _connectionConfig.UsingDNS;
+                _client.ZU000000097.m_boUsingDNS = _connectionConfig.UsingDNS;
                 _client.ZU000000097.ZU000000155 = _connectionConfig.ServerAddress;
-                _client.ZU000000097.ZU000000157 = _connectionConfig.ServerPort;
-                _client.ZU000000097.ZU000000158 = null;
+                _client.ZU000000097.m_nServerPort = _connectionConfig.ServerPort;
+                _client.ZU000000097.m_ServerIPEndPoint = null;
                 _client.ZU000000097.ZU000000159 = null;
                 _client.ZU000000097.ZU000000160 = null;
-                if (_client.ZU000000097.ZU000000154 == true)
+                if (_client.ZU000000097.m_boUsingDNS == true)
                 {
                     bool lbIPError = false;
                     if (_client.ZU000000097.ZU000000155 == null || _client.ZU000000097.ZU000000155 == "") lbIPError = true;
@@ -119,7 +119,7 @@ namespace EVLETIX.Net.Core
                     {
                         try
                         {
-                            _client.ZU000000097.ZU000000159 = new System.Net.DnsEndPoint(_client.ZU000000097.ZU000000155, _client.ZU000000097.ZU000000157, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
+                            _client.ZU000000097.ZU000000159 = new System.Net.DnsEndPoint(_client.ZU000000097.ZU000000155, _client.ZU000000097.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
                         }
                         catch
                         {
@@ -168,9 +168,9 @@ namespace EVLETIX.Net.Core
                 {
                     try
                     {
-                        _client.ZU000000097.ZU000000156 = System.Net.IPAddress.Parse(_client.ZU000000097.ZU000000155);
-                        _client.ZU000000097.ZU000000158 = new IPEndPoint(_client.ZU000000097.ZU000000156, _client.ZU000000097.ZU000000157);
-                        _client.ZU000000097.ZU000000160 = _client.ZU000000097.ZU000000158;
+                        _client.ZU000000097.m_ServerIPAddress = System.Net.IPAddress.Parse(_client.ZU000000097.ZU000000155);
+                        _client.ZU000000097.m_ServerIPEndPoint = new IPEndPoint(_client.ZU000000097.m_ServerIPAddress, _client.ZU000000097.m_nServerPort);
+                        _client.ZU000000097.ZU000000160 = _client.ZU000000097.m_ServerIPEndPoint;
                     }
                     catch
                     {
@@ -236,7 +236,7 @@ namespace EVLETIX.Net.Core
                 }
                 else
                 {
-                    if (_client.ZU000000107 == false)
+                    if (_client.m_boReconnecting == false)
                     {
                         break;
                     }
@@ -366,11 +366,11 @@ namespace EVLETIX.Net.Core
                 }
                 if (e.SocketError.ToString() == "AddressAlreadyInUse" || e.SocketError == SocketError.AddressNotAvailable) // Linux reports the local port clash as AddressNotAvailable
                 {
-                    _client.ZU000000107 = true;
+                    _client.m_boReconnecting = true;
                 }
                 else
                 {
-                    _client.ZU000000107 = false;
+                    _client.m_boReconnecting = false;
                 }
             }
             _client.ZU000000106 = true;
@@ -384,7 +384,7 @@ namespace EVLETIX.Net.Core
             _client.ZU000000093 = false;
             _client.ZU000000106 = false;
             _client.ZU000000038 = false;
-            _client.ZU000000094 = false;     
+            _client.m_boLoggedIn = false;     
             _client.ZU000000062.ResetState();
             _client.ZU000000064.ResetState();
             _client.ZU000000101.DataReset(); // RESET ACK PROCESSOR STATES

@@ -44,7 +44,6 @@ namespace EVLETIX.Net.Core
         internal CSenderMngr              ZU000000062 { get { return this.m_SenderMngr; } }
         internal CMessengerMngr           ZU000000064 { get { return this.m_Messenger; } }
         internal bool                     ZU000000093 { get { return this.m_boConnected; } set { this.m_boConnected = value; } }
-        internal bool                     ZU000000094 { get { return this.m_boLoggedIn; } set { this.m_boLoggedIn = value; } }
         internal bool                     ZU000000096 { get { return this.m_boAborting; } set { this.m_boAborting = value; } }
         internal CServerInfo              ZU000000097 { get { return this.m_ServerInfo; } }
         internal CPlayer                  ZU000000098 { get { return this.m_pMe; } }
@@ -52,7 +51,6 @@ namespace EVLETIX.Net.Core
         internal CGameMngr                ZU000000100 { get { return this.m_GameMngr; } }
         internal CSessionMngr             ZU000000101 { get { return this.m_SessionMngr; } }
         internal CAnnouncerListenerMngr   ZU000000103 { get { return this.m_AnnouncerListenerMngr; } }
-        internal bool                     ZU000000107 { get { return this.m_boReconnecting; } set { this.m_boReconnecting = value; } }
         internal NetLogger                ClientLogMngr { get { return this.m_Logger; } }
         #endregion
 

@@ -141,7 +141,6 @@ namespace EVLETIX.Net.Core
         internal bool HasData { get { return this.DATA != null; } }
         internal string RecvINF_MainCommand { get { return this.LockTag; } }
         internal int RecvINF_SenderUniqueId { get { return this.LockCode; } }
-        internal int ZU000000439 { get { return this.Flag; } }
     }
 
     /// <summary>Message class.</summary>

@@ -325,7 +325,7 @@ namespace EVLETIX.Net.Core
                             {
                                 client.ZU000000030.InsertMessage(
                                     "E|SERVER|AnnouncerListenerMngr.StartServices()| LISTENER CREATION | " +
-                                    "IPV6: " + client.ZU000000028.ZU000000032 + " | " +
+                                    "IPV6: " + client.ZU000000028.m_sIPAddrInString + " | " +
                                     "MULTICAST: " + ipPingBroadCast + " | " +
                                     "G-PORT: " + config.ListenerGroupPort);
                             }
@@ -339,7 +339,7 @@ namespace EVLETIX.Net.Core
 
                                 this.listenerSocket.ExclusiveAddressUse = false;
 
-                                this.listenerLocalEndPoint = new System.Net.IPEndPoint(client.ZU000000028.ZU000000033, config.ListenerGroupPort);
+                                this.listenerLocalEndPoint = new System.Net.IPEndPoint(client.ZU000000028.m_IPAddress, config.ListenerGroupPort);
 
                                 this.listenerSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 
@@ -360,7 +360,7 @@ namespace EVLETIX.Net.Core
                             {
                                 client.ZU000000030.InsertMessage(
                                     "E|SERVER|AnnouncerListenerMngr.StartServices()| LISTENER CREATION | " +
-                                    "IPV4: " + client.ZU000000028.ZU000000032 + " | " +
+                                    "IPV4: " + client.ZU000000028.m_sIPAddrInString + " | " +
                                     "MULTICAST: " + ipPingBroadCast + " | " +
                                     "G-PORT: " + config.ListenerGroupPort);
                             }
@@ -479,7 +479,7 @@ namespace EVLETIX.Net.Core
                                                                                System.Net.Sockets.SocketType.Dgram, 
                                                                                System.Net.Sockets.ProtocolType.Udp);
 
-                                this.announcerLocalEndPoint = new System.Net.IPEndPoint(client.ZU000000028.ZU000000033, 
+                                this.announcerLocalEndPoint = new System.Net.IPEndPoint(client.ZU000000028.m_IPAddress, 
                                                                             config.AnnouncerSelfPortStartUp);
 
                                 this.announcerSocket.Bind(announcerLocalEndPoint);
@@ -648,7 +648,7 @@ namespace EVLETIX.Net.Core
                 NetHelper.ReplaceReserved(ref announcerData);
             }
 
-            string str = "[Z|NETBROADCAST|" + client.ZU000000028.ZU000000032 + "|" + announcerDescriptor + "|" +
+            string str = "[Z|NETBROADCAST|" + client.ZU000000028.m_sIPAddrInString + "|" + announcerDescriptor + "|" +
                          System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + "|" + 
                          "Client"  + "|" + hostName + "|" + client.ZU000000028.ZU000000036 + "|" + announcerData;
 
@@ -1034,7 +1034,7 @@ namespace EVLETIX.Net.Core
                 }
                 else
                 {
-                    client.ZU000000034.ZU000000053
+                    client.ZU000000034.receivePool
                         .Push(newArgs.ZU000000043, newArgs.ZU000000046, true);
                 }
 

@@ -509,7 +509,7 @@ namespace EVLETIX.Net.Core
 					Message rmsg	= this.messageTable.PopFirst();
 					if( rmsg != null && this.tableStatus.ZU000000027 ) {
 						this.tableStatus.ZU000000437++;
-						this.tableStatus.ZU000000438 += rmsg.ZU000000439;
+						this.tableStatus.ZU000000438 += rmsg.Flag;
 					}
 					return rmsg;
 				}
@@ -519,7 +519,7 @@ namespace EVLETIX.Net.Core
 					Message rmsg	= this.messageTable.PopFirst();
 					if( rmsg != null && this.tableStatus.ZU000000027 ) {
 						this.tableStatus.ZU000000437++;
-						this.tableStatus.ZU000000438 += rmsg.ZU000000439;
+						this.tableStatus.ZU000000438 += rmsg.Flag;
 					}
 					return rmsg;
 				}

@@ -19,7 +19,6 @@ namespace EVLETIX.Net.Core
         internal Boolean           READYTOPLAY;
         internal CSPlayerList       ZU000000055 { get { return SessionPlayerMngr; } }
         internal Boolean            ZU000000071 { get { return SESSIONJOINED; } }
-        internal UInt32             ZU000000320 { get { return SESSIONUID; } }
         internal Boolean            m_boSessionStarted { get { return SESSIONSTARTED; } set { SESSIONSTARTED = value; } }
         internal void               m_Dispose() { DataReset(); }
 

@@ -40,20 +40,15 @@ namespace EVLETIX.Net.Core
         internal bool                       m_boNetworkMessageExchangeIsTCP_UDP;
         internal ConnectionType             ZU000000029 { get { return m_ConnectionType; } }
         internal bool                       ZU000000031 { get { return m_boConfigEnableIPv6; } }
-        internal string                     ZU000000032 { get { return m_sIPAddrInString; } }
-        internal IPAddress                  ZU000000033 { get { return m_IPAddress; } }
         internal int                        ZU000000036 { get { return m_nPortNumber; } }
         internal int                        ZU000000079 { get { return m_nSenderQueTableInitialCapacity; } }
         internal int                        ZU000000080 { get { return m_nReceiverQueTableInitialCapacity; } }
         internal int                        ZU000000081 { get { return m_nMessageQueTableInitialCapacity; } }
         internal int                        ZU000000082 { get { return m_nSendingFrequency; } }
-        internal int                        ZU000000086 { get { return m_nMaxReceiverMngrContinuesFailsCount; } }
-        internal int                        ZU000000087 { get { return m_nMaxGarbageMessageContinuesFailsCount; } }
         internal bool                       ZU000000091 { get { return m_boShowSendPacket; } }
         internal bool                       ZU000000092 { get { return m_boShowReceivePacket; } }
         internal CReceiverMode              ZU000000115 { get { return m_ReceiverMode; } }
         internal Socket                     ZU000000129 { get { return m_NetSocket; } set { m_NetSocket = value; } }
-        internal bool                       ZU000000162 { get { return m_boShowMessagePacket; } }
         internal void m_LoadDefault()
         {
             m_Dispose();

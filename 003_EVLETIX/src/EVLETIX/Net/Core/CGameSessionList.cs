@@ -26,10 +26,7 @@ namespace EVLETIX.Net.Core
         internal uint ZU000000310 { get { return creatorUID; } set { creatorUID = value; } }
         internal string ZU000000311 { get { return creatorName; } set { creatorName = value; } }
         internal bool ZU000000312 { get { return isStarted; } set { isStarted = value; } }
-        internal int ZU000000313 { get { return maxPlayersCount; } set { maxPlayersCount = value; } }
-        internal int ZU000000314 { get { return playersCount; } set { playersCount = value; } }
         internal bool ZU000000315 { get { return isPrivate; } set { isPrivate = value; } }
-        internal string ZU000000316 { get { return remarks; } set { remarks = value; } }
 
         // property
         public uint GameUID { get { return gameUID; } }
@@ -61,7 +58,6 @@ namespace EVLETIX.Net.Core
         // game session status auto update
         internal bool isAutoUpdate;
         internal bool isSessionListReceived;
-        internal bool ZU000000324 { get { return isSessionListReceived; } set { isSessionListReceived = value; } }
         internal uint m_nRoomUID { get { return gameUID; } set { gameUID = value; } }
         internal void _Z_Initialize() { Reset(); }
         internal void m_Dispose() { Release(); }

@@ -49,7 +49,6 @@ namespace EVLETIX.Net.Core
 
         // receiving started (async mode) / receiver thread alive
         internal bool m_boIsReceiverThreadAlive = false;
-        internal ReceivedStreamQueue ZU000000053 { get { return receivePool; } }
         internal StreamPoolQueue m_PacketStore { get { return messageQueue; } set { messageQueue = value; } }
         internal int m_nSocketBufferSize { get { return packetSize; } set { packetSize = value; } }
         internal int ZU000000035 { get { return packetSize; } set { packetSize = value; } }
@@ -280,7 +279,7 @@ namespace EVLETIX.Net.Core
 
             isReceiveFailed = true;
 
-            if (receiveFailCount > lobbyClient.ZU000000028.ZU000000086)
+            if (receiveFailCount > lobbyClient.ZU000000028.m_nMaxReceiverMngrContinuesFailsCount)
             {
                 // this response from server is too late in timely manner, or server is dead
                 if (lobbyClient.ZU000000093)

@@ -108,7 +108,7 @@ namespace EVLETIX.Net.Core
             {
                 try
                 {
-                    if ((players[i].ZU000000180 == playerUID) && (players[i].ZU000000329.ZU000000308 == playerTicketNo))
+                    if ((players[i].ZU000000180 == playerUID) && (players[i].tickets.ZU000000308 == playerTicketNo))
                         return (players[i]);
                 }
                 catch

@@ -141,7 +141,7 @@ namespace EVLETIX.Net.Core
 							
 			if(lobbyClient.ZU000000030.ZU000000027)
 			{
-				if(lobbyClient.ZU000000028.ZU000000162)
+				if(lobbyClient.ZU000000028.m_boShowMessagePacket)
 				{
 					string s = System.Text.Encoding.UTF8.GetString(data, 0, length);
 				
@@ -845,7 +845,7 @@ namespace EVLETIX.Net.Core
 				else 
 				{						
                     if (response == 0) return;
-                    else if (response == 1) lobbyClient.ZU000000097.ZU000000161 = fields[3];
+                    else if (response == 1) lobbyClient.ZU000000097.m_sUserName = fields[3];
 																				
 					int eventCode=0;
 						
@@ -1603,7 +1603,7 @@ namespace EVLETIX.Net.Core
 				return;
 			}
 
-			session.ZU000000313 = CommonHelper.StrToInt(parts[5],out failed);
+			session.maxPlayersCount = CommonHelper.StrToInt(parts[5],out failed);
 			if(failed) 
 			{
 				if(lobbyClient.ZU000000030.ZU000000027)
@@ -1612,7 +1612,7 @@ namespace EVLETIX.Net.Core
 				return;
 			}
 
-			session.ZU000000314 = CommonHelper.StrToInt(parts[6],out failed);
+			session.playersCount = CommonHelper.StrToInt(parts[6],out failed);
 			if(failed) 
 			{
 				if(lobbyClient.ZU000000030.ZU000000027)
@@ -1631,7 +1631,7 @@ namespace EVLETIX.Net.Core
 				return;
 			}
 
-			session.ZU000000316 = parts[8];
+			session.remarks = parts[8];
 
 			lobbyClient.ZU000000100.ZU000000056.PutSessionInfo(session, false);
 		}
@@ -1779,7 +1779,7 @@ namespace EVLETIX.Net.Core
 							}
 							else
 							{
-								if((lobbyClient.ZU000000100.ZU000000057 != gameUid) || (lobbyClient.ZU000000101.ZU000000320 != sessionUid)) return;
+								if((lobbyClient.ZU000000100.ZU000000057 != gameUid) || (lobbyClient.ZU000000101.SESSIONUID != sessionUid)) return;
 
                                 if (lobbyClient.ZU000000101.ZU000000055.ZU000000318 == 0) return;
 
@@ -1821,7 +1821,7 @@ namespace EVLETIX.Net.Core
                     lobbyClient.ZU000000030.InsertMessage("W| IA Message | GARBAGE | Session end | Unable to parse session UID!");
                 RegisterGarbage(); return;
             }
-            if (!lobbyClient.SessionMngr.IsJoined() || lobbyClient.SessionMngr.ZU000000320 != sessionUid) return;
+            if (!lobbyClient.SessionMngr.IsJoined() || lobbyClient.SessionMngr.SESSIONUID != sessionUid) return;
 
             lobbyClient.SessionMngr.DataReset();
             messageBlock.ResetState();
@@ -1898,7 +1898,7 @@ namespace EVLETIX.Net.Core
 			}
 			else 
 			{								
-				if(lobbyClient.SessionMngr.ZU000000320 != sessionUid) return;
+				if(lobbyClient.SessionMngr.SESSIONUID != sessionUid) return;
 				lobbyClient.SessionMngr.SESSIONSTARTED = true;
 
 				// Message block handover
@@ -2159,7 +2159,7 @@ namespace EVLETIX.Net.Core
 
             if (text == "0")
             {
-                lobbyClient.ZU000000100.ZU000000056.ZU000000324 = true;
+                lobbyClient.ZU000000100.ZU000000056.isSessionListReceived = true;
             }
             else if (!lobbyClient.ZU000000100.ZU000000056.IsSessionListAutoUpdate)
             {
@@ -2229,7 +2229,7 @@ namespace EVLETIX.Net.Core
 						return;
 					}				
 
-					session.ZU000000313 = CommonHelper.StrToInt(parts[5],out failed);
+					session.maxPlayersCount = CommonHelper.StrToInt(parts[5],out failed);
 					if(failed) 
 					{
 						if(lobbyClient.ZU000000030.ZU000000027)
@@ -2238,7 +2238,7 @@ namespace EVLETIX.Net.Core
 						return;
 					}					
 
-					session.ZU000000314 = CommonHelper.StrToInt(parts[6],out failed);
+					session.playersCount = CommonHelper.StrToInt(parts[6],out failed);
 					if(failed) 
 					{
 						if(lobbyClient.ZU000000030.ZU000000027)
@@ -2256,13 +2256,13 @@ namespace EVLETIX.Net.Core
 						return;
 					}
 					
-					session.ZU000000316=parts[8];						
+					session.remarks=parts[8];						
 										
 					lobbyClient.ZU000000100.ZU000000056.PutSessionInfo(session, true);												
 				}
 
 				// Sets finishing pointer: done 			
-				lobbyClient.ZU000000100.ZU000000056.ZU000000324=true;
+				lobbyClient.ZU000000100.ZU000000056.isSessionListReceived=true;
 
 				messageBlock.ResetState();					    									
 					
@@ -2300,7 +2300,7 @@ namespace EVLETIX.Net.Core
 			lastWasGarbage=true;
 			garbageCalls++;
 			
-			if(garbageCount > lobbyClient.ZU000000028.ZU000000087)
+			if(garbageCount > lobbyClient.ZU000000028.m_nMaxGarbageMessageContinuesFailsCount)
 			{										
 				MessageState disconnectBlock=new MessageState();
 				disconnectBlock.ZU000000262=MessageType.SYSDATA;
