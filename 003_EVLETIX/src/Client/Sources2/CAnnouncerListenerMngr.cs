@@ -1017,15 +1017,15 @@ namespace EVLETIX.Net.Core
 
                     BroadcastMessage nodeMessage = new BroadcastMessage();
 
-                    nodeMessage.ZU000000047 = strParts[2];
-                    nodeMessage.ZU000000048 = strParts[4];
+                    nodeMessage.bindIP = strParts[2];
+                    nodeMessage.localIP = strParts[4];
                     nodeMessage.ZU000000049 = CommonHelper.StrToInt(strParts[5]);
-                    nodeMessage.ZU000000050 = strParts[6];
-                    nodeMessage.ZU000000051 = CommonHelper.StrToInt(strParts[7]);
-                    nodeMessage.ZU000000052 = strParts[8];
+                    nodeMessage.computerName = strParts[6];
+                    nodeMessage.serverID = CommonHelper.StrToInt(strParts[7]);
+                    nodeMessage.data = strParts[8];
 
-                    if (nodeMessage.ZU000000052 == "0")
-                        nodeMessage.ZU000000052 = "";
+                    if (nodeMessage.data == "0")
+                        nodeMessage.data = "";
 
                     lock (this.listenerLock)
                     {

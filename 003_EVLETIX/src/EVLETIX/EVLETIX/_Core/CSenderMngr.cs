@@ -728,7 +728,7 @@ namespace EVLETIX.Net.Core
 						}
 						else
 						{
-							_client.ZU000000062.SendBytes(NetHelper.ZU000000368, NetHelper.ZU000000368.Length, true);
+							_client.ZU000000062.SendBytes(NetHelper.PING_PACKET, NetHelper.PING_PACKET.Length, true);
 						}
 
 							_client.ZU000000034.ZU000000282 = true;	// Set as sended and waiting response

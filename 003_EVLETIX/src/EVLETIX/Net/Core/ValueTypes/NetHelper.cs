@@ -14,8 +14,6 @@ namespace EVLETIX.Net.Core
         internal static int ENCPRE_KEY_SIZE;
         internal static int m_nLastBindPort;
         internal static int ZU000000332;
-        internal static byte[] ZU000000368 { get { return PING_PACKET; } }
-        internal static byte[] ZU000000281 { get { return PONG_PACKET; } }
         internal static byte[] PongMsg { get { return PONG_PACKET; } }
         internal static bool EscapeDelimiters(ref string data) { return ReplaceReserved(ref data); }
         internal static string GetLocalMachineIP(IPVersion ipv) { return GetLocalIP(ipv); }

@@ -31,8 +31,6 @@ namespace EVLETIX.Net.Core
         internal int _reservedValue;
         internal bool _isListening;
         internal bool ZU000000006 { get { return _isAnnouncing; } }
-        internal bool ZU000000534 { get { return _isServicing; } }
-        internal bool ZU000000539 { get { return _useMulticast; } set { _useMulticast = value; } }
         internal void Update() { ContinueListening(); }
 
         private byte[] _receiveBuffer;

@@ -209,7 +209,7 @@ namespace EVLETIX.Net.Core
                                     }
                                     else
                                     {
-                                        iPlayer.ZU000000593.Enqueue(NetHelper.ZU000000368); //plain data...
+                                        iPlayer.ZU000000593.Enqueue(NetHelper.PING_PACKET); //plain data...
                                     }
                                 }
 
@@ -930,7 +930,7 @@ namespace EVLETIX.Net.Core
             if (data.SendScheme == SendScheme.Announce)
             {
                 //implemnetations on announce...
-                if (_server.ZU000000103.ZU000000534 && _server.ZU000000103.ZU000000006)
+                if (_server.ZU000000103._isServicing && _server.ZU000000103.ZU000000006)
                 {
                     for (int ctr = 0; ctr < _bytes.Length; ctr++)
                     {

@@ -395,7 +395,7 @@ namespace EVLETIX.Net.Core
 
             senderMngr.ZU000000063.ZU000000035 = serverSettings.ZU000000076 * serverSettings.ZU000000077;
             senderMngr.ZU000000063.ZU000000125 = serverSettings.ZU000000076 * 2;
-            announcerListenerMngr.ZU000000539 = serverConfig.CasterType == CasterType.Multicast ? true : false;
+            announcerListenerMngr._useMulticast = serverConfig.CasterType == CasterType.Multicast ? true : false;
 
             if (serverConfig.EnableIPv6)
             {

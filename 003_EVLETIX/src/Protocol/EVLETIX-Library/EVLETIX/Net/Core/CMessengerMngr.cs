@@ -644,7 +644,7 @@ namespace EVLETIX.Net.Core
                     {
                         // Ping respond
                         case 0:
-                            lobbyClient.ZU000000062.SendBytes(NetHelper.ZU000000281, NetHelper.ZU000000281.Length, true);
+                            lobbyClient.ZU000000062.SendBytes(NetHelper.PONG_PACKET, NetHelper.PONG_PACKET.Length, true);
                             break;
                         // Pong respond
                         case 1:break;
@@ -745,7 +745,7 @@ namespace EVLETIX.Net.Core
 
                 if (pingValue != 0) { }
                 
-                lobbyClient.ZU000000062.SendBytes(NetHelper.ZU000000281, NetHelper.ZU000000281.Length, true);                
+                lobbyClient.ZU000000062.SendBytes(NetHelper.PONG_PACKET, NetHelper.PONG_PACKET.Length, true);                
             }
 		}
 

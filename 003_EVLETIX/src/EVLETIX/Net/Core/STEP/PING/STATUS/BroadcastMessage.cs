@@ -17,12 +17,7 @@ namespace EVLETIX.Net.Core
         public string LocalIP { get { return this.localIP; } }
         public int Port { get { return this.port; } }
         public string Data { get { return this.data; } internal set { this.data = value; } }
-        internal string ZU000000047 { get { return this.bindIP; } set { this.bindIP = value; } }
-        internal string ZU000000048 { get { return this.localIP; } set { this.localIP = value; } }
         internal int ZU000000049 { get { return this.port; } set { this.port = value; } }
-        internal string ZU000000050 { get { return this.computerName; } set { this.computerName = value; } }
-        internal int ZU000000051 { get { return this.serverID; } set { this.serverID = value; } }
-        internal string ZU000000052 { get { return this.data; } set { this.data = value; } }
         internal string BindIP { get { return this.bindIP; } set { this.bindIP = value; } }
         internal string ServerIP { get { return this.localIP; } set { this.localIP = value; } }
         internal int ServerPort { get { return this.port; } set { this.port = value; } }
