@@ -21,11 +21,11 @@ namespace Tests.EVLETIX
             Assert.Equal(0, q.ReadStream());
             q.Push(Unit(" part|END][BEG0|sec"));
             int n = q.ReadStream();
-            Assert.Equal("[BEG0|first part|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
+            Assert.Equal("[BEG0|first part|END]", Encoding.UTF8.GetString(q.OutputBuffer, 0, n));
             Assert.Equal(0, q.ReadStream());
             q.Push(Unit("ond|END]"));
             n = q.ReadStream();
-            Assert.Equal("[BEG0|second|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
+            Assert.Equal("[BEG0|second|END]", Encoding.UTF8.GetString(q.OutputBuffer, 0, n));
         }
 
         [Fact]
@@ -35,7 +35,7 @@ namespace Tests.EVLETIX
             q.Push(Unit("xx[BEG0|a|END]"));
             Assert.Equal(-1, q.ReadStream());
             int n = q.ReadStream();
-            Assert.Equal("[BEG0|a|END]", Encoding.UTF8.GetString(q.ZU000000344, 0, n));
+            Assert.Equal("[BEG0|a|END]", Encoding.UTF8.GetString(q.OutputBuffer, 0, n));
         }
 
         [Fact]
@@ -51,11 +51,11 @@ namespace Tests.EVLETIX
             BroadcastSlot first = q.ZU000000134[0];
             q.Recycle(first);
             Assert.Equal(2, q.ZU000000133);
-            Assert.True(first.ZU000000364);
+            Assert.True(first.IsAvailable);
             int slots = q.ZU000000134.Count;
             q.Push(false, new[] { new BroadcastPacket() });
             Assert.Equal(slots, q.ZU000000134.Count);
-            Assert.False(first.ZU000000364);
+            Assert.False(first.IsAvailable);
             q.Reorder();
             q.Recycle(q.ZU000000134[0]);
             q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 5 } } });
@@ -69,7 +69,7 @@ namespace Tests.EVLETIX
             m.ZU000000262 = MessageType.TEXTDATA;
             m.ZU000000271 = tag;
             m.ZU000000151 = command;
-            m.ZU000000436 = locked;
+            m.Locked = locked;
             m.ZU000000433 = true;
             t.Commit();
         }

@@ -106,7 +106,7 @@ namespace Tests.EVLETIX
             m.ZU000000273 = true;
             m.ZU000000274 = no;
             m.ZU000000265 = no;
-            m.ZU000000275 = data.Length;
+            m.ReadMsgStep = data.Length;
             m.ZU000000276 = count;
             m.ZU000000277 = total;
             m.ZU000000280 = data;

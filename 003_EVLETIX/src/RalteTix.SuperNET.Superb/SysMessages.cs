@@ -194,13 +194,10 @@ namespace EVLETIX.Net.Core
         internal string ZU000000272 { get { return this.SenderName; } set { this.SenderName = value; } }
         internal int ZU000000428 { get { return this.ItemsCount; } set { this.ItemsCount = value; } }
         internal int ZU000000429 { get { return this.Length; } set { this.Length = value; } }
-        internal int ZU000000430 { get { return this.Offset; } set { this.Offset = value; } }
         internal string[] ZU000000431 { get { return this.Params; } set { this.Params = value; } }
         internal object ZU000000432 { get { return this.Data; } set { this.Data = value; } }
         internal bool ZU000000433 { get { return this.Ready; } set { this.Ready = value; } }
-        internal int ZU000000434 { get { return this.ParamsCount; } set { this.ParamsCount = value; } }
         internal BroadcastPacket[] ZU000000435 { get { return this.Items; } set { this.Items = value; } }
-        internal bool ZU000000436 { get { return this.Locked; } set { this.Locked = value; } }
 
         internal RawMessage()
         {

@@ -29,7 +29,6 @@ namespace EVLETIX.Net.Core
 		internal byte[] ZU000000280 { get { return WriteBuffer; } set { WriteBuffer = value; } }
 		internal bool ZU000000273 { get { return ReadMsgFlag; } set { ReadMsgFlag = value; } }
 		internal int ZU000000274 { get { return ReadMsgOffset; } set { ReadMsgOffset = value; } }
-		internal int ZU000000275 { get { return ReadMsgStep; } set { ReadMsgStep = value; } }
 		internal int ZU000000277 { get { return ReadSysDataOffset; } set { ReadSysDataOffset = value; } }
 		internal int ZU000000374 { get { return ReadSysDataStep; } set { ReadSysDataStep = value; } }
 		internal bool ZU000000151 { get { return ReadFlag; } set { ReadFlag = value; } }

@@ -89,7 +89,7 @@ namespace EVLETIX.Net.Core
 
             if (receivedHashCodes != null)
             {
-                this.receivedHashCodes.ZU000000026 = null;
+                this.receivedHashCodes.values = null;
                 this.receivedHashCodes = null;
             }
 
@@ -876,7 +876,7 @@ namespace EVLETIX.Net.Core
 
             args.ResetState();
 
-            args.ZU000000042 = true; // peeking
+            args.Flagged = true; // peeking
 
             args.ZU000000043 = new byte[client.ZU000000034.ZU000000035];
 

@@ -198,7 +198,7 @@ namespace EVLETIX.Net.Core
 				}
 				flag = 3;
 			}
-			if ( incoming.ZU000000274 != ( ( temp.ZU000000430 ) + 1 ) )
+			if ( incoming.ZU000000274 != ( ( temp.Offset ) + 1 ) )
 			{
 				if( this.isServer ) {
 					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts No. should be equal to the next expected parts.");
@@ -331,8 +331,8 @@ namespace EVLETIX.Net.Core
 				return false;
 			}
 
-			temp.ZU000000430 = incoming.ZU000000265;
-			temp.ZU000000434 = System.Environment.TickCount;
+			temp.Offset = incoming.ZU000000265;
+			temp.ParamsCount = System.Environment.TickCount;
 			if(temp.ZU000000433)
 			{
 				this.messageTable.Commit();
@@ -349,7 +349,7 @@ namespace EVLETIX.Net.Core
 			RawMessage temp = this.messageTable.Reserve();
 			if ( temp == null ) return false;
 
-			temp.ZU000000436	= incoming.ZU000000268;
+			temp.Locked	= incoming.ZU000000268;
 			temp.ZU000000263	= incoming.ZU000000263;
 			temp.ZU000000264	= incoming.ZU000000264;
 			temp.ZU000000266	= incoming.ZU000000266;
@@ -362,10 +362,10 @@ namespace EVLETIX.Net.Core
 			temp.ZU000000153	= incoming.ZU000000153;
 
 			temp.ZU000000433	= ( incoming.ZU000000273 == false ) ? true : false;
-			temp.ZU000000430	= incoming.ZU000000274;
+			temp.Offset	= incoming.ZU000000274;
 			temp.ZU000000428    = incoming.ZU000000276;
 			temp.ZU000000429    = incoming.ZU000000277;
-			temp.ZU000000434	= currentMInstant;
+			temp.ParamsCount	= currentMInstant;
 
 			if ( incoming.ZU000000262 == MessageType.CMETADATA ) 
 			{
@@ -391,7 +391,7 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					temp.ZU000000431    = new string[incoming.ZU000000275];
+					temp.ZU000000431    = new string[incoming.ReadMsgStep];
 					temp.ZU000000431[0] = incoming.ZU000000279;
 				}
 			

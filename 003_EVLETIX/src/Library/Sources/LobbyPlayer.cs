@@ -404,7 +404,7 @@ namespace EVLETIX.Net.Core
                     this.ZU000000632._Z_IsReachPlayerGarbageFailsLimit();
                 }
                 else
-                    this.lobbyServer.ZU000000064._Z_ProcessMessBlockToMessData(this.ZU000000124.ZU000000344, AddrMBList, this.ZU000000098.ZU000000180);
+                    this.lobbyServer.ZU000000064._Z_ProcessMessBlockToMessData(this.ZU000000124.OutputBuffer, AddrMBList, this.ZU000000098.ZU000000180);
             }
         }
 
@@ -433,7 +433,7 @@ namespace EVLETIX.Net.Core
 
                 for (Int32 Loop = 0; Loop < HandlerCount; Loop++)
                 {
-                    if (this.ZU000000132.ZU000000134[Loop].ZU000000364) break;
+                    if (this.ZU000000132.ZU000000134[Loop].IsAvailable) break;
 
                     Item = this.ZU000000132.ZU000000134[Loop];
 

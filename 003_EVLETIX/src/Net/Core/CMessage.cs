@@ -125,7 +125,6 @@ namespace EVLETIX.Net.Core
     public class VoiceDataWriter
     {
         internal Byte[]               VOICEDATA     = null;
-        internal Byte[]               ZU000000389 { get { return VOICEDATA; } set { VOICEDATA = value; } }
         internal bool                 RECORDING     = false;
 
         public UInt32                  SenderUID          = 0;

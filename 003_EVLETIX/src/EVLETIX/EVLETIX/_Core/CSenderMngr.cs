@@ -362,7 +362,7 @@ namespace EVLETIX.Net.Core
 				else
 				{
 					_messageQueue.ZU000000133 = 0;	
-					_messageQueue.ZU000000363			= 0;	
+					_messageQueue.Sequence			= 0;	
 				}
 			}
 
@@ -392,7 +392,7 @@ namespace EVLETIX.Net.Core
 					int i = 0;
 					for (; i < p_ldt_queuedMsg; ++i)
 					{
-						if (_messageQueue.ZU000000134[i].ZU000000364)
+						if (_messageQueue.ZU000000134[i].IsAvailable)
 						{
 							break;
 						}

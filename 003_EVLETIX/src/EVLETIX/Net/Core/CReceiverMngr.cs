@@ -381,7 +381,7 @@ namespace EVLETIX.Net.Core
                     return;
                 // indicate the readiness of this client to the server
                 // for receiving a new message
-                lobbyClient.ZU000000064.ProcessReceivedData(messageQueue.ZU000000344, qCount);
+                lobbyClient.ZU000000064.ProcessReceivedData(messageQueue.OutputBuffer, qCount);
             }
         }
 

@@ -7,7 +7,6 @@ namespace EVLETIX.Net.Core
     internal class CycleHolderInt
     {
         internal int[] values;
-        internal int[] ZU000000026 { get { return values; } set { values = value; } }
         internal int[] Values { get { return values; } set { values = value; } }
         private int pointer = 0, capacity;
         public CycleHolderInt(int _capacity) { values = new int[_capacity]; capacity = _capacity; }

@@ -451,7 +451,7 @@ namespace EVLETIX.Net.Core
                 if (p.zoneID != player.zoneID)
                 {
                     p.zoneID = player.zoneID;
-                    systemMessage.ZU000000284.ZU000000323 = player.zoneID;
+                    systemMessage.ZU000000284.reservedValue = player.zoneID;
                     bci = true;
                 }
 

@@ -253,7 +253,7 @@ namespace EVLETIX.Net.Core
                 else
                 {
                     iPlayer.ZU000000132.ZU000000133 = 0;  //reset collated count...
-                    iPlayer.ZU000000132.ZU000000363 = 0; //reset collated send buffer size...
+                    iPlayer.ZU000000132.Sequence = 0; //reset collated send buffer size...
                 }
                 ZU000000747++;   //goto NEXT player...(no additional job for current player...)
             }
@@ -713,7 +713,7 @@ namespace EVLETIX.Net.Core
 
         public bool SendVoiceData(VoiceDataWriter voiceData, SendFilter sendFilter, uint filterUID, uint[] playerUID, bool excludeMode)
         {
-            if ((voiceData.ZU000000389 == null) || (voiceData.ZU000000389.Length == 0)) //because voice data cannot be empty
+            if ((voiceData.VOICEDATA == null) || (voiceData.VOICEDATA.Length == 0)) //because voice data cannot be empty
             {
                 if (_server.ZU000000030.ZU000000027) { _server.ZU000000030.InsertMessage("W| SendVoiceData() | Cannot send empty voice data!"); }
                 return false;
@@ -732,7 +732,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            _voiceWriter.ZU000000280 = voiceData.ZU000000389;
+            _voiceWriter.ZU000000280 = voiceData.VOICEDATA;
             _voiceWriter.SenderUID = voiceData.SenderUID;
             _voiceWriter.Command = voiceData.Command;
             _voiceWriter.Tag = voiceData.Tag;

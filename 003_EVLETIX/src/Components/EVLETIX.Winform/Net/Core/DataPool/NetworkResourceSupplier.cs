@@ -22,7 +22,6 @@ namespace EVLETIX.Net.Core
 		internal bool IsAvailable;
 		internal int Order;
 		internal BroadcastPacket[] Packets;
-		internal bool ZU000000364 { get { return this.IsAvailable; } set { this.IsAvailable = value; } }
 		internal BroadcastPacket[] ZU000000365 { get { return this.Packets; } set { this.Packets = value; } }
 
 		internal BroadcastSlot()
@@ -60,7 +59,6 @@ namespace EVLETIX.Net.Core
 		internal List<BroadcastSlot> Items { get { return this.Slots; } }
 		internal int UsedRows { get { return this.ActiveCount; } }
 		internal int ZU000000133 { get { return this.ActiveCount; } set { this.ActiveCount = value; } }
-		internal int ZU000000363 { get { return this.Sequence; } set { this.Sequence = value; } }
 		internal void Dispose() { this.Release(); }
 		// Each queue keeps its own sent flags: the same segments may be queued for several players
 		internal void Push(bool first, BroadcastPacket[] packets)

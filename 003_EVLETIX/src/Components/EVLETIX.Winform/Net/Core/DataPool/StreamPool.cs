@@ -13,7 +13,6 @@ namespace EVLETIX.Net.Core
         internal bool Flagged;
         internal byte[] ZU000000043 { get { return this.Data; } set { this.Data = value; } }
         internal int ZU000000046 { get { return this.Length; } set { this.Length = value; } }
-        internal bool ZU000000042 { get { return this.Flagged; } set { this.Flagged = value; } }
         internal void Dispose() { this.Release(); }
         internal void ResetState() { this.Reset(); }
         internal byte[] Buffer { get { return this.Data; } set { this.Data = value; } }

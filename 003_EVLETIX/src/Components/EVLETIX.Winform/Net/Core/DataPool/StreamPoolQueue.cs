@@ -22,7 +22,6 @@ namespace EVLETIX.Net.Core
         private int beginIndex = 0;
         private bool foundEnd;     // found final token
         private int endIndex = 0;
-        internal byte[] ZU000000344 { get { return this.OutputBuffer; } }
         internal int BlockCapacity { get { return this.FreeSpace; } }
         internal byte[] messBlock { get { return this.OutputBuffer; } }
         internal void _Z_EnQueue(StreamUnit unit) { this.Append(unit); }

@@ -573,7 +573,7 @@ namespace EVLETIX.Net.Core
 									messageBlock.ZU000000274= hivePosition;
 									
 									// Stores payload
-									messageBlock.ZU000000275=payloadLength;
+									messageBlock.ReadMsgStep=payloadLength;
 									
 									// Stores inner message count
 									messageBlock.ZU000000276=innerMessageCount;
@@ -2139,7 +2139,7 @@ namespace EVLETIX.Net.Core
 
 				messageBlock.ZU000000284.ZU000000321=gameUid;
 				messageBlock.ZU000000284.ZU000000287=sessionUid;
-				messageBlock.ZU000000284.ZU000000323=zoneUid;
+				messageBlock.ZU000000284.reservedValue=zoneUid;
 			}
 			
 			ZU000000135.ProcessMessage(messageBlock);		
