@@ -125,11 +125,11 @@ namespace EVLETIX.Net.Core
             {
                //
                //Check if reserved period has elapsed.
-               if(unchecked(tick-sPlayer.ZU000000098.ZU000000634)>0)
+               if(unchecked(tick-sPlayer.ZU000000098.deletionTime)>0)
                {
                   //
                   //Flag for Lobby drop.
-                  lobbyServer.ZU000000570.
+                  lobbyServer.recordMngr.
                      _Z_AddToLobbyRemoval(lobbyID);
                }
 
@@ -154,7 +154,7 @@ namespace EVLETIX.Net.Core
                   //
                   //Disconnect player.
                   sPlayer.ZU000000098.ZU000000588=true;
-                  sPlayer.ZU000000098.ZU000000634=tick+
+                  sPlayer.ZU000000098.deletionTime=tick+
                      lobbyServer.ZU000000427.
                      ZU000000552+300;
 
@@ -202,19 +202,19 @@ namespace EVLETIX.Net.Core
                //
                //Check if the record access is attached to 
                //lobby player.
-               if(sPlayer.ZU000000098.ZU000000597.ZU000000637)
+               if(sPlayer.ZU000000098.ZU000000597.isLobbyPlayerListAutoUpdate)
                   sPlayer._Z_LobbyPlayerRowMirroring();
 
                //
                //Check if the record access is attached to 
                //game player.
-               if(sPlayer.ZU000000098.ZU000000597.ZU000000598)
+               if(sPlayer.ZU000000098.ZU000000597.isGamePlayerListAutoUpdate)
                   sPlayer._Z_GamePlayerRowMirroring();
 
                //
                //Check if the record access is attached to 
                //session list.
-               if(sPlayer.ZU000000098.ZU000000597.ZU000000599)
+               if(sPlayer.ZU000000098.ZU000000597.isGameSessionListAutoUpdate)
                   sPlayer._Z_SessionListRowMirroring();
 
                //
@@ -226,7 +226,7 @@ namespace EVLETIX.Net.Core
                //
                //Check if the record access is attached to
                //zone player list.
-               if(sPlayer.ZU000000098.ZU000000597.ZU000000638)
+               if(sPlayer.ZU000000098.ZU000000597.isZonePlayerListAutoUpdate)
                   sPlayer._Z_ZonePlayerListRowMirroring();
 
             }//End linkage check.

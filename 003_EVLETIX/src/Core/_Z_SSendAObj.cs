@@ -9,7 +9,6 @@ namespace EVLETIX.Net.Core
       internal byte[] SendBuffer;
       internal int Offset;
       internal SLobbyPlayer ZU000000098 { get { return Player; } set { Player=value; } }
-      internal byte[] ZU000000659 { get { return SendBuffer; } set { SendBuffer=value; } }
       internal byte[] Buffer { get { return SendBuffer; } set { SendBuffer=value; } }
       internal int ZU000000046 { get { return Offset; } set { Offset=value; } }
       internal int Size { get { return Offset; } set { Offset=value; } }

@@ -39,10 +39,6 @@ namespace EVLETIX.Net.Core
         internal int ZU000000318 { get { return CrntPlayersCount; } set { CrntPlayersCount = value; } }
         internal List<SPlayer> ZU000000585 { get { return PlayerList; } }
         internal string ZU000000604 { get { return MirrorStatus; } set { MirrorStatus = value; } }
-        internal string ZU000000607 { get { return CrntRemarks; } set { CrntRemarks = value; } }
-        internal int ZU000000608 { get { return CrntMaxPlayers; } set { CrntMaxPlayers = value; } }
-        internal bool ZU000000609 { get { return CrntIsPrivate; } set { CrntIsPrivate = value; } }
-        internal string ZU000000610 { get { return CrntPassword; } set { CrntPassword = value; } }
         internal int ZU000000611 { get { return MirrorStatusVersion; } set { MirrorStatusVersion = value; } }
 
         internal SGameSession(LobbyServer lobbyServer,
@@ -1026,10 +1022,6 @@ namespace EVLETIX.Net.Core
         internal int GameSessionListFreq;
         internal int SessionPlayerListFreq;
         internal int ZonePlayerListFreq;
-        internal int ZU000000619 { get { return LobbyPlayerListFreq; } set { LobbyPlayerListFreq = value; } }
-        internal int ZU000000620 { get { return GamePlayerListFreq; } set { GamePlayerListFreq = value; } }
-        internal int ZU000000621 { get { return GameSessionListFreq; } set { GameSessionListFreq = value; } }
-        internal int ZU000000622 { get { return SessionPlayerListFreq; } set { SessionPlayerListFreq = value; } }
 
         internal SListMmngr(LobbyServer lobbyServer)
         {

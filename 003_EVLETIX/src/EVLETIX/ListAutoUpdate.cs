@@ -47,10 +47,6 @@ namespace EVLETIX.Net.Core
         internal bool RluGamePlayerList { get { return isGamePlayerListAutoUpdate; } set { isGamePlayerListAutoUpdate = value; } }
         internal bool RluGameSessionList { get { return isGameSessionListAutoUpdate; } set { isGameSessionListAutoUpdate = value; } }
         internal bool RluSessionPlayerList { get { return isSessionPlayerListAutoUpdate; } set { isSessionPlayerListAutoUpdate = value; } }
-        internal bool ZU000000637 { get { return isLobbyPlayerListAutoUpdate; } set { isLobbyPlayerListAutoUpdate = value; } }
-        internal bool ZU000000598 { get { return isGamePlayerListAutoUpdate; } set { isGamePlayerListAutoUpdate = value; } }
-        internal bool ZU000000599 { get { return isGameSessionListAutoUpdate; } set { isGameSessionListAutoUpdate = value; } }
         internal bool ZU000000600 { get { return isSessionPlayerListAutoUpdate; } set { isSessionPlayerListAutoUpdate = value; } }
-        internal bool ZU000000638 { get { return isZonePlayerListAutoUpdate; } set { isZonePlayerListAutoUpdate = value; } }
     }
 }

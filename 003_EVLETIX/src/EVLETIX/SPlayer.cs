@@ -181,7 +181,6 @@ namespace EVLETIX.Net.Core
         internal string ZU000000177 { get { return playerName; } set { playerName = value; } }
         internal string Name { get { return playerName; } }
         internal string NameInGame { get { return playerName; } }
-        internal string ZU000000642 { get { return playerKey; } set { playerKey = value; } }
         internal uint ZU000000067 { get { return gameUid; } set { gameUid = value; } }
         internal uint mGameUID { get { return gameUid; } set { gameUid = value; } }
         internal uint ZU000000179 { get { return sessionUid; } set { sessionUid = value; } }
@@ -199,7 +198,6 @@ namespace EVLETIX.Net.Core
         internal bool ZU000000588 { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal bool IsMarkedForDeletion { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal bool IsScheduledForRemoval { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
-        internal int ZU000000634 { get { return deletionTime; } set { deletionTime = value; } }
         internal int DeletionTime { get { return deletionTime; } set { deletionTime = value; } }
         internal uint[] ZU000000596 { get { return linkedUids; } set { linkedUids = value; } }
         internal uint[] mLobbiesInIDs { get { return linkedUids; } set { linkedUids = value; } }

@@ -62,7 +62,6 @@ namespace EVLETIX.Net.Core
         internal int pollTimeout;
         internal int ZU000000035; // socket buffer size
         internal int ZU000000123; // receiver buffer size
-        internal int ZU000000581 { get { return pollTimeout; } set { pollTimeout = value; } }
         internal int PendingCount { get { return busyPlayerCount; } }
         internal int MaxReadFails { get { return maxFailCounts; } }
 

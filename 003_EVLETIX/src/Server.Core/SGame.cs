@@ -16,7 +16,6 @@ namespace EVLETIX.Net.Core
         internal int mGameType = 0;
         internal int mGameIndex = 0;
         internal uint ZU000000067 { get { return mGameUID; } set { mGameUID = value; } }
-        internal string ZU000000573 { get { return mGameName; } set { mGameName = value; } }
         internal int ZU000000574 { get { return mGameIndex; } set { mGameIndex = value; } }
         internal int ZU000000318 { get { return mPlayersCount; } }
         internal List<SPlayer> ZU000000585 { get { return mPlayers; } }

@@ -425,7 +425,7 @@ namespace EVLETIX.Net.Core {
 		public bool StartAccepting(int maxPendingConnection) {
 			this.maxPending	= maxPendingConnection;
 			//	Z-SECTION-BEGIN:
-			if (!lobby.ZU000000533 || lobby.ZU000000038) {
+			if (!lobby.isServicing || lobby.ZU000000038) {
 				if (lobby.ZU000000030.ZU000000027) {
 					lobby.ZU000000030.InsertMessage("E|SERVER|AcceptorMngr.StartAccepting()| Invoking StartAccepting() while server lobby service not yet started!");
 				}

@@ -258,7 +258,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return this.ZU000000098.ZU000000642;
+                return this.ZU000000098.playerKey;
             }
         }
 
@@ -314,7 +314,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return this.ZU000000632.ZU000000633;
+                return this.ZU000000632.ConnAddress;
             }
         }
 
@@ -322,7 +322,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return this.ZU000000632.ZU000000633;
+                return this.ZU000000632.ConnAddress;
             }
         }
 
@@ -355,14 +355,14 @@ namespace EVLETIX.Net.Core
             }
             else
             {
-                var Count = this.ZU000000632.ZU000000644.GetCount();
+                var Count = this.ZU000000632.AgnosticIO.GetCount();
                 if (Count == 0) return;
 
                 StreamUnit Item = null;
 
                 for (Int32 Loop = 0; Loop < Count; Loop++)
                 {
-                    Item = this.ZU000000632.ZU000000644.Dequeue();
+                    Item = this.ZU000000632.AgnosticIO.Dequeue();
                     if (Item == null) return;
 
                     if (Item.ZU000000046 >= this.ZU000000124.FreeSpace)
@@ -529,12 +529,12 @@ namespace EVLETIX.Net.Core
         // LOBBY PLAYER LIST ROW MIRRORING
         internal void _Z_LobbyPlayerRowMirroring()
         {
-            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588) && this.ZU000000098.ZU000000597.ZU000000637)
+            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588) && this.ZU000000098.ZU000000597.isLobbyPlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000697 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000619) return;
-                this.ZU000000697 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000619;
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.LobbyPlayerListFreq) return;
+                this.ZU000000697 = CurrentTime + this.lobbyServer.ZU000000569.LobbyPlayerListFreq;
 
                 var EachCount = this.lobbyServer.ZU000000099.ZU000000450.ZU000000318;
                 if (0 == EachCount) return; // [NOTE] NO PLAYER
@@ -651,12 +651,12 @@ namespace EVLETIX.Net.Core
         // GAME PLAYER LIST ROW MIRRORING
         internal void _Z_GamePlayerRowMirroring()
         {
-            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.ZU000000598)
+            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.isGamePlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000699 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000620) return;
-                this.ZU000000699 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000620;
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.GamePlayerListFreq) return;
+                this.ZU000000699 = CurrentTime + this.lobbyServer.ZU000000569.GamePlayerListFreq;
 
                 var EachCount = 0;
 
@@ -778,12 +778,12 @@ namespace EVLETIX.Net.Core
         // SESSION LIST ROW MIRRORING
         internal void _Z_SessionListRowMirroring()
         {
-            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.ZU000000599)
+            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.isGameSessionListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000701 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000621) return;
-                this.ZU000000701 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000621;
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.GameSessionListFreq) return;
+                this.ZU000000701 = CurrentTime + this.lobbyServer.ZU000000569.GameSessionListFreq;
 
                 var EachCount = 0;
                 var BoxObject = "";
@@ -899,8 +899,8 @@ namespace EVLETIX.Net.Core
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000703 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.ZU000000622) return;
-                this.ZU000000703 = CurrentTime + this.lobbyServer.ZU000000569.ZU000000622;
+                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.SessionPlayerListFreq) return;
+                this.ZU000000703 = CurrentTime + this.lobbyServer.ZU000000569.SessionPlayerListFreq;
 
                 SGame Game = null;
 

@@ -184,22 +184,22 @@ namespace EVLETIX.Net.Core
                 session.ZU000000179 = newSessionUID;
                 session.ZU000000310 = player.ZU000000098.ZU000000180;
                 session.ZU000000311 = player.ZU000000098.ZU000000177;
-                session.ZU000000607 = player.ZU000000675.Remarks;
+                session.CrntRemarks = player.ZU000000675.Remarks;
 
                 if (player.ZU000000675.PrivatePassword != null
                     && player.ZU000000675.PrivatePassword != ""
                     && player.ZU000000675.PrivatePassword != "0")
                 {
-                    session.ZU000000609 = true;
-                    session.ZU000000610 = player.ZU000000675.PrivatePassword;
+                    session.CrntIsPrivate = true;
+                    session.CrntPassword = player.ZU000000675.PrivatePassword;
                 } /// If not default value is provided
                 else
                 {
-                    session.ZU000000609 = false; /// Set not private
-                    session.ZU000000610 = "";
+                    session.CrntIsPrivate = false; /// Set not private
+                    session.CrntPassword = "";
                 }
 
-                session.ZU000000608 = player.ZU000000675.MaxPlayer;
+                session.CrntMaxPlayers = player.ZU000000675.MaxPlayer;
 
                 this.fSessionList.Add(session);
                 this.fSessionCount = this.fSessionList.Count;
@@ -566,7 +566,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            if (!player.ZU000000098.ListAutoUpdate.ZU000000599)
+            if (!player.ZU000000098.ListAutoUpdate.isGameSessionListAutoUpdate)
             {
                 if (this.fServer.ZU000000030.ZU000000027)
                 {
@@ -615,10 +615,10 @@ namespace EVLETIX.Net.Core
                        + "!" + session.ZU000000310.ToString()
                        + "!" + session.ZU000000311
                        + "!" + (session.ZU000000312 ? "1" : "0")
-                       + "!" + session.ZU000000608.ToString()
+                       + "!" + session.CrntMaxPlayers.ToString()
                        + "!" + (session.ZU000000318).ToString()
-                       + "!" + (session.ZU000000609 ? "1" : "0")
-                       + "!" + session.ZU000000607;
+                       + "!" + (session.CrntIsPrivate ? "1" : "0")
+                       + "!" + session.CrntRemarks;
                 }
 
                 i++;

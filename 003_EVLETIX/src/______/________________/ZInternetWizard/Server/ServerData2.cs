@@ -39,7 +39,6 @@ namespace EVLETIX.Net.Core
         internal uint zoneTicketNo;
         internal uint ZU000000307 { get { return gameTicketNo; } set { gameTicketNo = value; } }
         internal uint ZU000000308 { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
-        internal uint ZU000000309 { get { return zoneTicketNo; } set { zoneTicketNo = value; } }
 
         public uint GameTicketNo
         {

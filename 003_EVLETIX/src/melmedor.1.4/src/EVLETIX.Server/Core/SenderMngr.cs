@@ -83,7 +83,7 @@ namespace EVLETIX.Net.Core
         internal void _Z_Update()
         {
             //just return if any of these are true...
-            if (_server.ZU000000038 || !_server.ZU000000533) return;
+            if (_server.ZU000000038 || !_server.isServicing) return;
 
             //check if announcer thread is servicing
             if (_server.ZU000000103.ZU000000006) 
@@ -159,7 +159,7 @@ namespace EVLETIX.Net.Core
                             if (unchecked(DNow - timeoutmax) > 0)
                             {
                                 iPlayer.ZU000000098.ZU000000588 = true;
-                                iPlayer.ZU000000098.ZU000000634 = DNow + _server.ZU000000427.ZU000000552 + 300;
+                                iPlayer.ZU000000098.deletionTime = DNow + _server.ZU000000427.ZU000000552 + 300;
 
                                 MessageState msgCDC = new MessageState();
                                 msgCDC.ZU000000262 = MessageType.SYSDATA;
@@ -377,11 +377,11 @@ namespace EVLETIX.Net.Core
                 player.ZU000000632.ZU000000649 = true;
                 _Z_SSendAObj so = new _Z_SSendAObj();
                 so.ZU000000098 = xplayer;
-                so.ZU000000659 = data;
+                so.SendBuffer = data;
                 so.ZU000000046 = size;
                 try
                 {
-                    xplayer.ZU000000632.ZU000000129.BeginSend(so.ZU000000659, 0, so.ZU000000046, SocketFlags.None, new AsyncCallback(xplayer.ZU000000632._Z_AsyncSenderCB), so);
+                    xplayer.ZU000000632.ZU000000129.BeginSend(so.SendBuffer, 0, so.ZU000000046, SocketFlags.None, new AsyncCallback(xplayer.ZU000000632._Z_AsyncSenderCB), so);
                 }
                 catch
                 {
@@ -753,7 +753,7 @@ namespace EVLETIX.Net.Core
 
         internal bool _Z_ConstructPacketFromData(MessageType messageType, MetaDataWriter data, uint[] playerUIDs, bool excludeMode, bool immediate)
         {
-            if (!_server.ZU000000533 && _server.ZU000000038) { return false; }
+            if (!_server.isServicing && _server.ZU000000038) { return false; }
 
             if (data.SendScheme == SendScheme.Announce)  //check if Casting feature is available...
             {

@@ -65,9 +65,7 @@ namespace EVLETIX.Net.Core
         internal SAnnouncerListenerMngr announcer { get { return announcerListenerMngr; } }
         internal SAcceptorMngr ZU000000567 { get { return acceptorMngr; } }
         internal SListMmngr ZU000000569 { get { return listMngr; } }
-        internal _Z_SRecordMngr ZU000000570 { get { return recordMngr; } }
         internal SGame[] ZU000000572 { get { return games; } }
-        internal bool ZU000000533 { get { return isServicing; } }
         internal bool IsRunning { get { return isServicing; } }
         internal bool ZU000000038 { get { return isAborting; } }
         internal bool isShutdown { get { return isAborting; } }
@@ -138,7 +136,7 @@ namespace EVLETIX.Net.Core
                 {
                     games[I] = new SGame(this);
                     games[I].ZU000000067 = (uint)(I + 1);
-                    games[I].ZU000000573 = "Game " + games[I].ZU000000067.ToString();
+                    games[I].mGameName = "Game " + games[I].ZU000000067.ToString();
                     games[I].ZU000000574 = I;
                 }  
             }    
@@ -389,7 +387,7 @@ namespace EVLETIX.Net.Core
             {
                 senderMngr.ZU000000063.ZU000000122 = serverSettings.ZU000000082;
             }
-            ReceiverMngr.ZU000000581 = serverSettings.ZU000000553;  
+            ReceiverMngr.pollTimeout = serverSettings.ZU000000553;  
             ReceiverMngr.ZU000000035 = serverSettings.ZU000000076 * serverSettings.ZU000000077;
             ReceiverMngr.ZU000000123 = serverSettings.ZU000000076 * serverSettings.ZU000000078;
 

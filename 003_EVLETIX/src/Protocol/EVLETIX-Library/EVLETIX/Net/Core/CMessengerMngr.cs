@@ -1536,7 +1536,7 @@ namespace EVLETIX.Net.Core
 			}
 			else if(listKind == 4)
 			{
-				player.PlayerTickets.ZU000000309 = ticketNo;
+				player.PlayerTickets.zoneTicketNo = ticketNo;
 				lobbyClient.ZoneMngr.ZU000000055.PutPlayer(player,false);
 			}
 		}
@@ -2100,7 +2100,7 @@ namespace EVLETIX.Net.Core
 					if(zoneUid == 0)
 						zoneUid=player.ZU000000303;
 															
-					player.PlayerTickets.ZU000000309=ticketNo;
+					player.PlayerTickets.zoneTicketNo=ticketNo;
 											
 					// Updates zone player list 
 					lobbyClient.ZoneMngr.ZU000000055.PutPlayer(player,true);
