@@ -19,7 +19,6 @@ namespace EVLETIX.Net.Core
 		internal	bool LogWarning { get { return _enabled; } }
 		internal	bool JSystemMsg { get { return _enabled; } }
 		internal	bool WriteLogStatus { get { return _enabled; } }
-		internal	ArrayList ZU000000130 { get { return _messages; } }
 		internal	ArrayList m_LogMessages { get { return _messages; } }
 		#endregion
 

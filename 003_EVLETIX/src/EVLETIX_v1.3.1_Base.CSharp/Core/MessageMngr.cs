@@ -508,8 +508,8 @@ namespace EVLETIX.Net.Core
 				if( this.lobbyServer.ZU000000030.ZU000000027 ) {
 					Message rmsg	= this.messageTable.PopFirst();
 					if( rmsg != null && this.tableStatus.ZU000000027 ) {
-						this.tableStatus.ZU000000437++;
-						this.tableStatus.ZU000000438 += rmsg.Flag;
+						this.tableStatus.readCount++;
+						this.tableStatus.readBytes += rmsg.Flag;
 					}
 					return rmsg;
 				}
@@ -518,8 +518,8 @@ namespace EVLETIX.Net.Core
 				if( this.lobbyClient.ZU000000030.ZU000000027 ) {
 					Message rmsg	= this.messageTable.PopFirst();
 					if( rmsg != null && this.tableStatus.ZU000000027 ) {
-						this.tableStatus.ZU000000437++;
-						this.tableStatus.ZU000000438 += rmsg.Flag;
+						this.tableStatus.readCount++;
+						this.tableStatus.readBytes += rmsg.Flag;
 					}
 					return rmsg;
 				}

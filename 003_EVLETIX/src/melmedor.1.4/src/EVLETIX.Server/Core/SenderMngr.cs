@@ -327,8 +327,8 @@ namespace EVLETIX.Net.Core
                     }
                     if (_server.ZU000000062.ZU000000063.ZU000000500.ZU000000027)  //statistics...
                     {
-                        _server.ZU000000062.ZU000000063.ZU000000500.ZU000000445++;  //sent...
-                        _server.ZU000000062.ZU000000063.ZU000000500.ZU000000446 += size;
+                        _server.ZU000000062.ZU000000063.ZU000000500.sendCount++;  //sent...
+                        _server.ZU000000062.ZU000000063.ZU000000500.sendBytes += size;
                     }
                 }
 

@@ -250,7 +250,7 @@ namespace EVLETIX.Net.Core
             }
             if (!isServicing) return;
             
-            if (LoggerMngr.ZU000000027 && LoggerMngr.ZU000000130.Count > 0)
+            if (LoggerMngr.ZU000000027 && LoggerMngr._messages.Count > 0)
             {
                 LoggerMngr.ClearAll();
             } 

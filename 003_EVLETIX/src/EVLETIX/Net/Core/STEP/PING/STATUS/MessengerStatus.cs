@@ -10,8 +10,6 @@ namespace EVLETIX.Net.Core
         internal int readCount, readBytes;
         internal int totalReadCount, totalReadBytes;
         internal bool ZU000000027 { get { return this.enabled; } set { this.enabled = value; } }
-        internal int ZU000000437 { get { return this.readCount; } set { this.readCount = value; } }
-        internal int ZU000000438 { get { return this.readBytes; } set { this.readBytes = value; } }
         internal MessengerStatus(LobbyServer _ls, LobbyClient _lsc)
         {
             if (_ls != null)

@@ -10,9 +10,7 @@ namespace EVLETIX.Net.Core
         internal int totalSendCount, totalSendBytes, pendingAsyncCount;
         internal bool ZU000000027 { get { return this.enabled; } }
         internal bool Enabled { get { return this.enabled; } }
-        internal int ZU000000445 { get { return this.sendCount; } set { this.sendCount = value; } }
         internal int PacketsCount { get { return this.sendCount; } set { this.sendCount = value; } }
-        internal int ZU000000446 { get { return this.sendBytes; } set { this.sendBytes = value; } }
         internal int BytesCount { get { return this.sendBytes; } set { this.sendBytes = value; } }
         internal SenderStatus(LobbyServer _ls, LobbyClient _lsc)
         {
