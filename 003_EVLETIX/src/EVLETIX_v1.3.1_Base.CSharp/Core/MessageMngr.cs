@@ -58,7 +58,6 @@ namespace EVLETIX.Net.Core
 		/// <summary>
 		/// Internal use only. The message table under the names its callers use; the critical replies (pending list) wait in it too.
 		/// </summary>
-		internal MessageQueue ZU000000136 { get { return this.messageTable; } }
 		internal MessageQueue m_pendingList { get { return this.messageTable; } }
 		internal MessageQueue MessageTable { get { return this.messageTable; } }
 		/// <summary>

@@ -205,7 +205,6 @@ namespace EVLETIX.Net.Core
         internal int ZU000000532;               // listener port
         internal bool ZU000000578;              // NAT traversal
         internal CasterType ZU000000579;        // caster type
-        internal int ZU000000543 { get { return Port; } set { Port = value; } }     // caster port (the announcer/listener UDP port)
         internal CasterGroup ZU000000542;       // caster group
         internal SAcceptorMode ZU000000523;     // acceptor mode
         internal SReceiverMode ZU000000115;     // receiver mode

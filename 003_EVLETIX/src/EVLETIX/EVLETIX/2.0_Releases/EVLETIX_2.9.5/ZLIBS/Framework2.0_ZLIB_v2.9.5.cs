@@ -355,7 +355,7 @@ namespace EVLETIX.Net.Core
             serverSettings.ZU000000532 = serverConfig.ListenerPortStarting;
             serverSettings.ZU000000578 = serverConfig.EnableNatTraversal;
             serverSettings.ZU000000579 = serverConfig.CasterType;
-            serverSettings.ZU000000543 = serverConfig.CasterPort;
+            serverSettings.Port = serverConfig.CasterPort;
             serverSettings.ZU000000542 = serverConfig.CasterGroup;
             serverSettings.ZU000000523 = serverConfig.AcceptorMode;
             serverSettings.ZU000000115 = serverConfig.ReceiverMode;

@@ -633,9 +633,9 @@ namespace EVLETIX.Net.Core
 		internal void ProcessQueuedMessages()
 		{
 			Message message=null;
-			while(lobbyClient.ZU000000064.ZU000000135.ZU000000136.HasDataMessage())
+			while(lobbyClient.ZU000000064.ZU000000135.messageTable.HasDataMessage())
 			{
-				message = lobbyClient.ZU000000064.ZU000000135.ZU000000136.PopFirstData();				
+				message = lobbyClient.ZU000000064.ZU000000135.messageTable.PopFirstData();				
 				if(message == null)return;					
 
                 if (message.MessageType == MessageType.BYTESDATA)
