@@ -96,21 +96,21 @@ namespace EVLETIX.Net.Core
 		}
         private void ConnectThreadProc()
         {
-            if (_client == null || _client.ZU000000096 == true || _client.ZU000000038 == true) return;
+            if (_client == null || _client.m_boAborting == true || _client.ZU000000038 == true) return;
             bool lbError = false;
             EVLETIX.Net.Enum.CConnectResult loConnResult;
             for (int xx = 0; xx < 10; xx++)
             {
                 lbError = false;
-                if (_client == null || _client.ZU000000096 == true || _client.ZU000000038  == true) return;
+                if (_client == null || _client.m_boAborting == true || _client.ZU000000038  == true) return;
                 _client.FindAppropriatePort();
                 ResetConnectionState();
                 _client.ZU000000097.m_boUsingDNS = _connectionConfig.UsingDNS;
                 _client.ZU000000097.ZU000000155 = _connectionConfig.ServerAddress;
                 _client.ZU000000097.m_nServerPort = _connectionConfig.ServerPort;
                 _client.ZU000000097.m_ServerIPEndPoint = null;
-                _client.ZU000000097.ZU000000159 = null;
-                _client.ZU000000097.ZU000000160 = null;
+                _client.ZU000000097.m_ServerDnsEndPoint = null;
+                _client.ZU000000097.m_ServerEndPoint = null;
                 if (_client.ZU000000097.m_boUsingDNS == true)
                 {
                     bool lbIPError = false;
@@ -119,7 +119,7 @@ namespace EVLETIX.Net.Core
                     {
                         try
                         {
-                            _client.ZU000000097.ZU000000159 = new System.Net.DnsEndPoint(_client.ZU000000097.ZU000000155, _client.ZU000000097.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
+                            _client.ZU000000097.m_ServerDnsEndPoint = new System.Net.DnsEndPoint(_client.ZU000000097.ZU000000155, _client.ZU000000097.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
                         }
                         catch
                         {
@@ -128,7 +128,7 @@ namespace EVLETIX.Net.Core
                     }
                     if (lbIPError == false)
                     {
-                        if (_client.ZU000000097.ZU000000159 == null)
+                        if (_client.ZU000000097.m_ServerDnsEndPoint == null)
                         {
                             lbIPError = true;
                         }
@@ -148,7 +148,7 @@ namespace EVLETIX.Net.Core
                     }
                     try
                     {
-                        _client.ZU000000097.ZU000000160 = _client.ZU000000097.ZU000000159;
+                        _client.ZU000000097.m_ServerEndPoint = _client.ZU000000097.m_ServerDnsEndPoint;
                     }
                     catch
                     {
@@ -170,7 +170,7 @@ namespace EVLETIX.Net.Core
                     {
                         _client.ZU000000097.m_ServerIPAddress = System.Net.IPAddress.Parse(_client.ZU000000097.ZU000000155);
                         _client.ZU000000097.m_ServerIPEndPoint = new IPEndPoint(_client.ZU000000097.m_ServerIPAddress, _client.ZU000000097.m_nServerPort);
-                        _client.ZU000000097.ZU000000160 = _client.ZU000000097.m_ServerIPEndPoint;
+                        _client.ZU000000097.m_ServerEndPoint = _client.ZU000000097.m_ServerIPEndPoint;
                     }
                     catch
                     {
@@ -188,7 +188,7 @@ namespace EVLETIX.Net.Core
                 }                
                 _client.ZU000000106 = false;
                 System.Net.Sockets.SocketAsyncEventArgs lo_sock_conn_arg = new System.Net.Sockets.SocketAsyncEventArgs();
-                lo_sock_conn_arg.RemoteEndPoint = _client.ZU000000097.ZU000000160;
+                lo_sock_conn_arg.RemoteEndPoint = _client.ZU000000097.m_ServerEndPoint;
                 lo_sock_conn_arg.Completed += new EventHandler<SocketAsyncEventArgs>(OnConnectCompleted);
                 try
                 {
@@ -217,7 +217,7 @@ namespace EVLETIX.Net.Core
                 int liTimeOut = System.Environment.TickCount + 10000;
                 while (_client != null && _client.ZU000000106 == false)
                 {
-                    if (_client.ZU000000096 == true || _client.ZU000000038 == true || System.Environment.TickCount > liTimeOut)
+                    if (_client.m_boAborting == true || _client.ZU000000038 == true || System.Environment.TickCount > liTimeOut)
                     {
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
                         lo_sock_conn_arg.Completed -= OnConnectCompleted;
@@ -260,29 +260,29 @@ namespace EVLETIX.Net.Core
                     _client.ZU000000030.InsertMessage("M| LobbyMngr.Connect() | SUCCESSFULLY CONTACTED LOBBY SERVER.");
                 }
             }
-            _client.ZU000000034.ZU000000104 = false;
+            _client.ZU000000034.isAborted = false;
             if (_client.ZU000000028.ZU000000115 == EVLETIX.Net.Enum.CReceiverMode.Thread)
             {
-                if (_client.ZU000000034.ZU000000176 != null)
+                if (_client.ZU000000034.receiverThread != null)
                 {
-                    _client.ZU000000034.ZU000000104 = true;
+                    _client.ZU000000034.isAborted = true;
                     try
                     {
-                        _client.ZU000000034.ZU000000176.Join(1000); // stop flag set above: the receiver loop ends (Thread.Abort is not supported on .NET 10)
-                        _client.ZU000000034.ZU000000176 = null;
+                        _client.ZU000000034.receiverThread.Join(1000); // stop flag set above: the receiver loop ends (Thread.Abort is not supported on .NET 10)
+                        _client.ZU000000034.receiverThread = null;
                     }
                     catch
                     {
                     }
                 }
             }
-            _client.ZU000000034.ZU000000104 = false;
+            _client.ZU000000034.isAborted = false;
             if (_client.ZU000000028.ZU000000115 == EVLETIX.Net.Enum.CReceiverMode.Thread)
             {
                 try
                 {
-                    _client.ZU000000034.ZU000000176 = new System.Threading.Thread(new System.Threading.ThreadStart(_client.ZU000000034.ReceiveLoop));
-                    _client.ZU000000034.ZU000000176.Start();
+                    _client.ZU000000034.receiverThread = new System.Threading.Thread(new System.Threading.ThreadStart(_client.ZU000000034.ReceiveLoop));
+                    _client.ZU000000034.receiverThread.Start();
                 }
                 catch
                 {
@@ -291,7 +291,7 @@ namespace EVLETIX.Net.Core
             }
             if (lbError == true)
             {
-                _client.ZU000000034.ZU000000104 = true;
+                _client.ZU000000034.isAborted = true;
                 if (_client.ZU000000030.ZU000000027)
                 {
                     _client.ZU000000030.InsertMessage("E|CLIENT.LobbyMngr.Connect() | Unable to start client RECEIVER DEVICE.");
@@ -491,7 +491,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (_client.LobbyMngr.IsConnected == true)
                     {
-                        if (_client.SessionMngr.ZU000000071 == true)
+                        if (_client.SessionMngr.SESSIONJOINED == true)
                         {
                             if (_client.SessionMngr.PlayerList.IsPlayerListAutoUpdate == true)
                             {
@@ -527,7 +527,7 @@ namespace EVLETIX.Net.Core
                     }
                 }
                 _client.ZU000000038 = true;
-                _client.ZU000000034.ZU000000104 = true;
+                _client.ZU000000034.isAborted = true;
                 ZCommon.CommonHelper.DoBlockingDelay(256);
                 if (_client.ZU000000028.ZU000000129 != null)
                 {

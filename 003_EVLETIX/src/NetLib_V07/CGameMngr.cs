@@ -11,8 +11,6 @@ namespace EVLETIX.Net.Core
         internal CGPlayerList       m_pPlayerList;
         internal CGameSessionList   m_pSessionList;
         internal CGPlayerList       ZU000000055 { get { return this.m_pPlayerList; } }
-        internal CGameSessionList   ZU000000056 { get { return this.m_pSessionList; } }
-        internal uint               ZU000000057 { get { return this.m_nJoinedRoomUID_Ready; } }
         internal bool               ZU000000059 { get { return this.m_boRoomJoined; } }
         internal uint               GAMEUID { get { return this.m_nJoinedRoomUID_Ready; } }
         internal uint               SERIAL { get { return this.m_nJoinedRoomListServerUID; } }

@@ -44,7 +44,6 @@ namespace EVLETIX.Net.Core
         internal CSenderMngr              ZU000000062 { get { return this.m_SenderMngr; } }
         internal CMessengerMngr           ZU000000064 { get { return this.m_Messenger; } }
         internal bool                     ZU000000093 { get { return this.m_boConnected; } set { this.m_boConnected = value; } }
-        internal bool                     ZU000000096 { get { return this.m_boAborting; } set { this.m_boAborting = value; } }
         internal CServerInfo              ZU000000097 { get { return this.m_ServerInfo; } }
         internal CPlayer                  ZU000000098 { get { return this.m_pMe; } }
         internal CLobbyMngr               ZU000000099 { get { return this.m_LobbyMngr; } }

@@ -18,7 +18,6 @@ namespace EVLETIX.Net.Core
         internal Boolean           SESSIONSTARTED;
         internal Boolean           READYTOPLAY;
         internal CSPlayerList       ZU000000055 { get { return SessionPlayerMngr; } }
-        internal Boolean            ZU000000071 { get { return SESSIONJOINED; } }
         internal Boolean            m_boSessionStarted { get { return SESSIONSTARTED; } set { SESSIONSTARTED = value; } }
         internal void               m_Dispose() { DataReset(); }
 

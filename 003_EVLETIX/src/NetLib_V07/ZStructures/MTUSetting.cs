@@ -13,8 +13,6 @@ namespace EVLETIX.Net.Core
         internal EndPoint    m_ServerEndPoint;
         internal string      m_sUserName;
         internal string      ZU000000155 { get { return m_sServerAddress; } set { m_sServerAddress = value; } }
-        internal DnsEndPoint ZU000000159 { get { return m_ServerDnsEndPoint; } set { m_ServerDnsEndPoint = value; } }
-        internal EndPoint    ZU000000160 { get { return m_ServerEndPoint; } set { m_ServerEndPoint = value; } }
         internal void m_Dispose()
         {
             this.m_sServerAddress = null;

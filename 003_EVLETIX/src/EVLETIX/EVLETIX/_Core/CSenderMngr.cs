@@ -482,7 +482,7 @@ namespace EVLETIX.Net.Core
 			/// </summary>
 			internal bool SendBytes(byte[] data, int length, bool sendNow)
 			{
-				if (_client == null || _client.ZU000000096 == true)
+				if (_client == null || _client.m_boAborting == true)
 				{
 					return false;
 				}
@@ -793,7 +793,7 @@ namespace EVLETIX.Net.Core
 				else
 				{
 					CPlayer p_ldt_player = null;
-					if (p_ldt_player == null && _client.SessionMngr.ZU000000071)
+					if (p_ldt_player == null && _client.SessionMngr.SESSIONJOINED)
 					{
 						p_ldt_player = _client.SessionMngr.ZU000000055.GetPlayer(metaData.SenderUID);
 						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.ZU000000177;

@@ -26,7 +26,6 @@ namespace EVLETIX.Net.Core
         internal uint ZU000000310 { get { return creatorUID; } set { creatorUID = value; } }
         internal string ZU000000311 { get { return creatorName; } set { creatorName = value; } }
         internal bool ZU000000312 { get { return isStarted; } set { isStarted = value; } }
-        internal bool ZU000000315 { get { return isPrivate; } set { isPrivate = value; } }
 
         // property
         public uint GameUID { get { return gameUID; } }

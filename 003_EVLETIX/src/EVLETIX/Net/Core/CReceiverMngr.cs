@@ -54,8 +54,6 @@ namespace EVLETIX.Net.Core
         internal int ZU000000035 { get { return packetSize; } set { packetSize = value; } }
         internal int m_nReceiverBufferSize { get { return maxPacketSize; } set { maxPacketSize = value; } }
         internal int ZU000000123 { get { return maxPacketSize; } set { maxPacketSize = value; } }
-        internal bool ZU000000104 { get { return isAborted; } set { isAborted = value; } }
-        internal Thread ZU000000176 { get { return receiverThread; } set { receiverThread = value; } }
         internal bool ZU000000282 { get { return isQueuePending; } set { isQueuePending = value; } }
         internal int ZU000000283 { get { return lastTick; } set { lastTick = value; } }
         internal void m_Dispose() { isAborted = true; Release(); }

@@ -130,7 +130,7 @@ namespace EVLETIX.Net.Core
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             if (lobbyClient.ZU000000038)
                 return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
-            if (!lobbyClient.ZU000000101.ZU000000071)
+            if (!lobbyClient.ZU000000101.SESSIONJOINED)
                 return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;
             if ((enable == true) && (isAutoUpdate == true))
                 return RequestResult.REQUEST_SUCCESS_AND_RECEIVED_BY_SERVER;
@@ -231,9 +231,9 @@ namespace EVLETIX.Net.Core
                     modified = true;
                 }
 
-                if (p.ZU000000305.ZU000000306 != player.ZU000000305.ZU000000306)
+                if (p.metaData.ZU000000306 != player.metaData.ZU000000306)
                 {
-                    p.ZU000000305.ZU000000306 = player.ZU000000305.ZU000000306;
+                    p.metaData.ZU000000306 = player.metaData.ZU000000306;
                     modified = true;
                 }
 

@@ -1517,8 +1517,8 @@ namespace EVLETIX.Net.Core
 
 			string[] tags = parts[8].Split(new char[]{':'});
 
-			if(tags.Length == 1) player.ZU000000305.CleanUp();
-			else player.ZU000000305.ZU000000306 = tags;
+			if(tags.Length == 1) player.metaData.CleanUp();
+			else player.metaData.ZU000000306 = tags;
 
 			if(listKind == 1)
 			{
@@ -1621,8 +1621,8 @@ namespace EVLETIX.Net.Core
 				return;
 			}
 
-			if (parts[7] == "1") session.ZU000000315 = true;
-			else if (parts[7] == "0") session.ZU000000315 = false;
+			if (parts[7] == "1") session.isPrivate = true;
+			else if (parts[7] == "0") session.isPrivate = false;
 			else
 			{
 				if(lobbyClient.ZU000000030.ZU000000027)
@@ -1633,7 +1633,7 @@ namespace EVLETIX.Net.Core
 
 			session.remarks = parts[8];
 
-			lobbyClient.ZU000000100.ZU000000056.PutSessionInfo(session, false);
+			lobbyClient.ZU000000100.m_pSessionList.PutSessionInfo(session, false);
 		}
 
 		private void PlayerLeftLobby(Message message)
@@ -1698,7 +1698,7 @@ namespace EVLETIX.Net.Core
 						}
 						else 
 						{
-							if(lobbyClient.GameMngr.ZU000000057 != gameUid) return;
+							if(lobbyClient.GameMngr.m_nJoinedRoomUID_Ready != gameUid) return;
 
                             if (lobbyClient.GameMngr.ZU000000055.ZU000000318 == 0) return;
 
@@ -1723,7 +1723,7 @@ namespace EVLETIX.Net.Core
 		
 		private void PlayerLeftSession(Message message)
         {			
-			if(!lobbyClient.ZU000000101.ZU000000071)return;
+			if(!lobbyClient.ZU000000101.SESSIONJOINED)return;
 
 			if(!lobbyClient.ZU000000101.ZU000000055.ZU000000317)return;
 
@@ -1779,7 +1779,7 @@ namespace EVLETIX.Net.Core
 							}
 							else
 							{
-								if((lobbyClient.ZU000000100.ZU000000057 != gameUid) || (lobbyClient.ZU000000101.SESSIONUID != sessionUid)) return;
+								if((lobbyClient.ZU000000100.m_nJoinedRoomUID_Ready != gameUid) || (lobbyClient.ZU000000101.SESSIONUID != sessionUid)) return;
 
                                 if (lobbyClient.ZU000000101.ZU000000055.ZU000000318 == 0) return;
 
@@ -1829,7 +1829,7 @@ namespace EVLETIX.Net.Core
             messageBlock.ZU000000270 = command;
             messageBlock.ZU000000269 = 0;
             messageBlock.ZU000000272 = "System";
-            messageBlock.ZU000000284.ZU000000321 = lobbyClient.GameMngr.ZU000000057;
+            messageBlock.ZU000000284.ZU000000321 = lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
             messageBlock.ZU000000284.ZU000000287 = sessionUid;
             lobbyClient.MessageMngr.ProcessMessage(messageBlock);
         }
@@ -1873,7 +1873,7 @@ namespace EVLETIX.Net.Core
 					}
 					else
 					{					
-                        if (lobbyClient.GameMngr.ZU000000057 != gameUid)return;
+                        if (lobbyClient.GameMngr.m_nJoinedRoomUID_Ready != gameUid)return;
                         
 						lobbyClient.GameMngr.SessionList.RemoveSessionInfo(sessionUid);
 					}									
@@ -1908,7 +1908,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000270=47;
 				messageBlock.ZU000000269=0;
 				messageBlock.ZU000000272="System";
-				messageBlock.ZU000000284.ZU000000321= lobbyClient.GameMngr.ZU000000057;
+				messageBlock.ZU000000284.ZU000000321= lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
 				messageBlock.ZU000000284.ZU000000287= sessionUid;
 				
 				lobbyClient.MessageMngr.ProcessMessage(messageBlock);				
@@ -2057,8 +2057,8 @@ namespace EVLETIX.Net.Core
 
                 string[] tags = parts[8].Split(new char[] { ':' });
 
-                if (tags.Length == 1) player.ZU000000305.CleanUp();
-                else player.ZU000000305.ZU000000306 = tags; 								
+                if (tags.Length == 1) player.metaData.CleanUp();
+                else player.metaData.ZU000000306 = tags; 								
 
 				// Case: Update for lobby cluster list
 				if(listType == PlayerListType.LobbyPlayerList)
@@ -2159,9 +2159,9 @@ namespace EVLETIX.Net.Core
 
             if (text == "0")
             {
-                lobbyClient.ZU000000100.ZU000000056.isSessionListReceived = true;
+                lobbyClient.ZU000000100.m_pSessionList.isSessionListReceived = true;
             }
-            else if (!lobbyClient.ZU000000100.ZU000000056.IsSessionListAutoUpdate)
+            else if (!lobbyClient.ZU000000100.m_pSessionList.IsSessionListAutoUpdate)
             {
                 if (lobbyClient.ZU000000030.ZU000000027)
                     lobbyClient.ZU000000030.InsertMessage("W| Dropping Message | Received session list full update, while session list auto update already beed disabled");
@@ -2246,8 +2246,8 @@ namespace EVLETIX.Net.Core
 						RegisterGarbage();
 						return;
 					}					
-                    if (parts[7] == "1") session.ZU000000315 = true; 
-                    else if (parts[7] == "0") session.ZU000000315 = false;
+                    if (parts[7] == "1") session.isPrivate = true; 
+                    else if (parts[7] == "0") session.isPrivate = false;
                     else
                     {
 						if(lobbyClient.ZU000000030.ZU000000027)
@@ -2258,11 +2258,11 @@ namespace EVLETIX.Net.Core
 					
 					session.remarks=parts[8];						
 										
-					lobbyClient.ZU000000100.ZU000000056.PutSessionInfo(session, true);												
+					lobbyClient.ZU000000100.m_pSessionList.PutSessionInfo(session, true);												
 				}
 
 				// Sets finishing pointer: done 			
-				lobbyClient.ZU000000100.ZU000000056.isSessionListReceived=true;
+				lobbyClient.ZU000000100.m_pSessionList.isSessionListReceived=true;
 
 				messageBlock.ResetState();					    									
 					
