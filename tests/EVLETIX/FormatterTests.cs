@@ -108,7 +108,7 @@ namespace Tests.EVLETIX
             m.ZU000000265 = no;
             m.ReadMsgStep = data.Length;
             m.ZU000000276 = count;
-            m.ZU000000277 = total;
+            m.ReadSysDataOffset = total;
             m.ZU000000280 = data;
             return m;
         }

@@ -192,8 +192,6 @@ namespace EVLETIX.Net.Core
         internal int ZU000000270 { get { return this.Command; } set { this.Command = value; } }
         internal string ZU000000271 { get { return this.Tag; } set { this.Tag = value; } }
         internal string ZU000000272 { get { return this.SenderName; } set { this.SenderName = value; } }
-        internal int ZU000000428 { get { return this.ItemsCount; } set { this.ItemsCount = value; } }
-        internal int ZU000000429 { get { return this.Length; } set { this.Length = value; } }
         internal string[] ZU000000431 { get { return this.Params; } set { this.Params = value; } }
         internal object ZU000000432 { get { return this.Data; } set { this.Data = value; } }
         internal bool ZU000000433 { get { return this.Ready; } set { this.Ready = value; } }

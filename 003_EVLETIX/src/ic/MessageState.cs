@@ -6,7 +6,6 @@ namespace EVLETIX.Net.Core
 {
     internal class MessageState
     {
-		internal uint ZU000000375 { get { return DataUid; } set { DataUid = value; } }
 		internal string ZU000000376 { get { return DataText; } set { DataText = value; } }
 		internal uint ZU000000263 { get { return DataUid2; } set { DataUid2 = value; } }
 		internal string ZU000000271 { get { return DataText2; } set { DataText2 = value; } }
@@ -20,17 +19,12 @@ namespace EVLETIX.Net.Core
 		internal string ZU000000272 { get { return DataText3; } set { DataText3 = value; } }
 		internal int ZU000000270 { get { return DataInt5; } set { DataInt5 = value; } }
 		internal int ZU000000265 { get { return DataInt6; } set { DataInt6 = value; } }
-		internal bool ZU000000371 { get { return SysFlag; } set { SysFlag = value; } }
-		internal int ZU000000372 { get { return SysValue; } set { SysValue = value; } }
-		internal bool ZU000000373 { get { return SysFlag2; } set { SysFlag2 = value; } }
 		internal SysData ZU000000284 { get { return SystemData; } set { SystemData = value; } }
 		internal string ZU000000278 { get { return WriteText; } set { WriteText = value; } }
 		internal string ZU000000279 { get { return WriteText2; } set { WriteText2 = value; } }
 		internal byte[] ZU000000280 { get { return WriteBuffer; } set { WriteBuffer = value; } }
 		internal bool ZU000000273 { get { return ReadMsgFlag; } set { ReadMsgFlag = value; } }
 		internal int ZU000000274 { get { return ReadMsgOffset; } set { ReadMsgOffset = value; } }
-		internal int ZU000000277 { get { return ReadSysDataOffset; } set { ReadSysDataOffset = value; } }
-		internal int ZU000000374 { get { return ReadSysDataStep; } set { ReadSysDataStep = value; } }
 		internal bool ZU000000151 { get { return ReadFlag; } set { ReadFlag = value; } }
 		internal string ZU000000152 { get { return ReadText; } set { ReadText = value; } }
 		internal int ZU000000153 { get { return ReadValue; } set { ReadValue = value; } }

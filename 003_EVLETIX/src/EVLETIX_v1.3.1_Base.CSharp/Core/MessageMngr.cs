@@ -167,7 +167,7 @@ namespace EVLETIX.Net.Core
 			}
 
 			int flag = 0;
-			if ( incoming.ZU000000274 >= temp.ZU000000428 ) 
+			if ( incoming.ZU000000274 >= temp.ItemsCount ) 
 			{
 				if( this.isServer ) {
 					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts No. should not be greater than or equal to the original message parts count.");
@@ -177,7 +177,7 @@ namespace EVLETIX.Net.Core
 				}
 				flag = 1;
 			}
-			if ( incoming.ZU000000276 != temp.ZU000000428 ) 
+			if ( incoming.ZU000000276 != temp.ItemsCount ) 
 			{
 				if( this.isServer ) {
 					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts Of. should be equal to the original message parts count.");
@@ -187,7 +187,7 @@ namespace EVLETIX.Net.Core
 				}
 				flag = 2;
 			}
-			if ( incoming.ZU000000277 != temp.ZU000000429 ) 
+			if ( incoming.ReadSysDataOffset != temp.Length ) 
 			{
 				if( this.isServer ) {
 					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts tag complete length should be equal to message complete length");
@@ -218,14 +218,14 @@ namespace EVLETIX.Net.Core
 				if ( incoming.ZU000000262 == MessageType.CMETADATA ) temp.ZU000000431[incoming.ZU000000265] = incoming.ZU000000278;
 				else temp.ZU000000431[incoming.ZU000000265] = incoming.ZU000000279;
 
-				if(incoming.ZU000000265 == (temp.ZU000000428 - 1))
+				if(incoming.ZU000000265 == (temp.ItemsCount - 1))
 				{
 					string ts = "";
 					for (int ti = 0; ti < temp.ZU000000431.Length; ti++)
 					{
 						ts += (temp.ZU000000431[ti]);
 					}
-					if(ts.Length != temp.ZU000000429)
+					if(ts.Length != temp.Length)
 					{	
 						if( this.isServer ) {
 							if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Dropping Message | Completed partial messages mismatch expected length!");
@@ -254,7 +254,7 @@ namespace EVLETIX.Net.Core
 				temp.ZU000000435[incoming.ZU000000265]			= new BroadcastPacket();
 				temp.ZU000000435[incoming.ZU000000265].ZU000000294	= incoming.ZU000000280;
 
-				if(incoming.ZU000000265 == (temp.ZU000000428 - 1))
+				if(incoming.ZU000000265 == (temp.ItemsCount - 1))
 				{
 					temp.ZU000000435[incoming.ZU000000265].ZU000000294 = incoming.ZU000000280;
 
@@ -263,7 +263,7 @@ namespace EVLETIX.Net.Core
 					{
 						len+=temp.ZU000000435[i].ZU000000294.Length;
 					}
-					if(len != temp.ZU000000429)
+					if(len != temp.Length)
 					{
 						if( this.isServer ) {
 							if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Dropping Message | Completed partial messages mismatch expected length!");
@@ -362,8 +362,8 @@ namespace EVLETIX.Net.Core
 
 			temp.ZU000000433	= ( incoming.ZU000000273 == false ) ? true : false;
 			temp.Offset	= incoming.ZU000000274;
-			temp.ZU000000428    = incoming.ZU000000276;
-			temp.ZU000000429    = incoming.ZU000000277;
+			temp.ItemsCount    = incoming.ZU000000276;
+			temp.Length    = incoming.ReadSysDataOffset;
 			temp.ParamsCount	= currentMInstant;
 
 			if ( incoming.ZU000000262 == MessageType.CMETADATA ) 

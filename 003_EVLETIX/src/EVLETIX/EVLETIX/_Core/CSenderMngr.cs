@@ -850,24 +850,24 @@ namespace EVLETIX.Net.Core
 
 				if (metaData.CompressionType == CompressionType.None)	
 				{
-					_packetData.ZU000000371			= false;	
-					_packetData.ZU000000372	= 0;
+					_packetData.SysFlag			= false;	
+					_packetData.SysValue	= 0;
 				}
 				else
 				{
-					_packetData.ZU000000371			= true;	
-					_packetData.ZU000000372	= (int)metaData.CompressionType;	
+					_packetData.SysFlag			= true;	
+					_packetData.SysValue	= (int)metaData.CompressionType;	
 				}
 
 				if (metaData.EncryptionType == EncryptionType.None)	
 				{
-					_packetData.ZU000000373				= false;	
-					_packetData.ZU000000374	= 0;
+					_packetData.SysFlag2				= false;	
+					_packetData.ReadSysDataStep	= 0;
 				}
 				else
 				{
-					_packetData.ZU000000373				= true;	
-					_packetData.ZU000000374	= (int)metaData.EncryptionType;	
+					_packetData.SysFlag2				= true;	
+					_packetData.ReadSysDataStep	= (int)metaData.EncryptionType;	
 				}
 
 				_packetData.ZU000000268		= metaData.ZU000000268;	
@@ -915,7 +915,7 @@ namespace EVLETIX.Net.Core
 				//Send to server
 				if (metaData.SendScheme == SendScheme.Announce)
 				{
-					_packetData.ZU000000375	= 0;	
+					_packetData.DataUid	= 0;	
 					_packetData.ZU000000376	= "Broadcast";
 					if (_client.ZU000000103.IsAnnouncerServiceStarted && _client.ZU000000103.ZU000000006)
 					{

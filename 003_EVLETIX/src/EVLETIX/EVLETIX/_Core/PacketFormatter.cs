@@ -209,8 +209,8 @@ namespace EVLETIX.Net.Core
 
 		private byte[] Header(MessageState message, int length, int part, int parts, int total, bool multiple)
 		{
-			EncryptionType et = message.ZU000000373 ? (EncryptionType)message.ZU000000374 : EncryptionType.None;
-			CompressionType ct = message.ZU000000371 ? (CompressionType)message.ZU000000372 : CompressionType.None;
+			EncryptionType et = message.SysFlag2 ? (EncryptionType)message.ReadSysDataStep : EncryptionType.None;
+			CompressionType ct = message.SysFlag ? (CompressionType)message.SysValue : CompressionType.None;
 
 			string marker = ((int)message.ZU000000262).ToString()
 				+ Counter(message)

@@ -849,24 +849,24 @@ namespace EVLETIX.Net.Core
 
             if (data.CompressionType == CompressionType.None)
             {
-                _message.ZU000000371 = false;
-                _message.ZU000000372 = 0;
+                _message.SysFlag = false;
+                _message.SysValue = 0;
             }
             else
             {
-                _message.ZU000000371 = true;
-                _message.ZU000000372 = (int)data.CompressionType;
+                _message.SysFlag = true;
+                _message.SysValue = (int)data.CompressionType;
             }
 
             if (data.EncryptionType == EncryptionType.None)
             {
-                _message.ZU000000373 = false;
-                _message.ZU000000374 = 0;
+                _message.SysFlag2 = false;
+                _message.ReadSysDataStep = 0;
             }
             else
             {
-                _message.ZU000000373 = true;
-                _message.ZU000000374 = (int)data.EncryptionType;
+                _message.SysFlag2 = true;
+                _message.ReadSysDataStep = (int)data.EncryptionType;
             }
             _message.ZU000000268 = data.ZU000000268;
 
@@ -980,7 +980,7 @@ namespace EVLETIX.Net.Core
                     {
                         if (data.ZU000000392 != iPlayer_S.ZU000000098.ZU000000303) continue;
                     }
-                    _message.ZU000000375 = iPlayer_S.ZU000000098.ZU000000180;
+                    _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
                     _message.ZU000000376 = iPlayer_S.ZU000000098.ZU000000177;
                     if (immediate) //override collated state...
                     {
@@ -1065,7 +1065,7 @@ namespace EVLETIX.Net.Core
                         continue;
                     }
 
-                    _message.ZU000000375 = iPlayer_S.ZU000000098.ZU000000180;
+                    _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
                     _message.ZU000000376 = iPlayer_S.ZU000000098.ZU000000177;
                     if (immediate) //override collated state...
                     {
@@ -1140,7 +1140,7 @@ namespace EVLETIX.Net.Core
                             }
 
                             _NOT_ontheList = true;
-                            _message.ZU000000375 = iPlayer_S.ZU000000098.ZU000000180;
+                            _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
                             _message.ZU000000376 = iPlayer_S.ZU000000098.ZU000000177;
                             _Sended_S = true;
                             if (immediate)

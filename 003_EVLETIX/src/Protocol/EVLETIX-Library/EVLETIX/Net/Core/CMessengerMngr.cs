@@ -579,7 +579,7 @@ namespace EVLETIX.Net.Core
 									messageBlock.ZU000000276=innerMessageCount;
 									
 									// Stores total payload len
-									messageBlock.ZU000000277=totalPayloadLength;
+									messageBlock.ReadSysDataOffset=totalPayloadLength;
 
                                     if (messageBlock.ZU000000262 == MessageType.CMETADATA)
                                     {
