@@ -68,7 +68,7 @@ namespace EVLETIX.Net.Core
          //
          //The port the system gave.
          lobbyServer.ZU000000427.ZU000000532=((IPEndPoint)listener.LocalEndpoint).Port;
-         lobbyServer.ZU000000567.ZU000000531=listener;
+         lobbyServer.acceptorMngr.ZU000000531=listener;
          lobbyServer.isServicing=true;
          //
          //Start the receiver in the configured mode.
@@ -88,7 +88,7 @@ namespace EVLETIX.Net.Core
             if(lobbyServer.ZU000000030.ZU000000027)
                lobbyServer.ZU000000030.InsertMessage("E| LobbyServer.StartLobbyService() | Unable to start the receiver!");
             lobbyServer.isServicing=false;
-            lobbyServer.ZU000000567.ZU000000531=null;
+            lobbyServer.acceptorMngr.ZU000000531=null;
             listener.Stop();
             return false;
          }

@@ -62,11 +62,11 @@ namespace EVLETIX.Net.Core
       //Method to do the player adding.
       internal void _Z_DoPlayerAdder()
       {
-         if(!lobbyServer.ZU000000567.IsAccepting || lobbyServer.ZU000000038) return;
+         if(!lobbyServer.acceptorMngr.IsAccepting || lobbyServer.ZU000000038) return;
 
          //
          //Use the bulk accept.
-         int connectionsPending=lobbyServer.ZU000000567.
+         int connectionsPending=lobbyServer.acceptorMngr.
             ZU000000520.GetCount();
 
          //
@@ -79,7 +79,7 @@ namespace EVLETIX.Net.Core
          {
             //
             //Accept connection.
-            sPlayerSocket=lobbyServer.ZU000000567.
+            sPlayerSocket=lobbyServer.acceptorMngr.
                ZU000000520.Dequeue();
 
             //

@@ -193,7 +193,6 @@ namespace EVLETIX.Net.Core
         internal uint mPlayerTicketNo { get { return gameTicketNo; } set { gameTicketNo = value; } }
         internal uint ZU000000308 { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
         internal int ZU000000330 { get { return lastActiveTime; } set { lastActiveTime = value; } }
-        internal int ZU000000354 { get { return lastPingTime; } set { lastPingTime = value; } }
         internal int ZU000000574 { get { return gameIndex; } set { gameIndex = value; } }
         internal bool ZU000000588 { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal bool IsMarkedForDeletion { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
@@ -209,9 +208,6 @@ namespace EVLETIX.Net.Core
         internal string ZU000000639 { get { return lobbyMetaString; } set { lobbyMetaString = value; } }
         internal string ZU000000605 { get { return gameMetaString; } set { gameMetaString = value; } }
         internal string ZU000000710 { get { return sessionMetaString; } set { sessionMetaString = value; } }
-        internal string ZU000000707 { get { return engineLobbyData; } set { engineLobbyData = value; } }
-        internal string ZU000000708 { get { return engineGameData; } set { engineGameData = value; } }
-        internal string ZU000000709 { get { return engineSessionData; } set { engineSessionData = value; } }
         internal int mPlayerStatus { get { return lobbyState; } set { lobbyState = value; } }
         internal int mGameTypeNo { get { return gameTypeNo; } set { gameTypeNo = value; } }
         internal int mPlayerTeamID { get { return teamID; } set { teamID = value; } }

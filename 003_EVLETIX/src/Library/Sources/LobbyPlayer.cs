@@ -533,8 +533,8 @@ namespace EVLETIX.Net.Core
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000697 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.LobbyPlayerListFreq) return;
-                this.ZU000000697 = CurrentTime + this.lobbyServer.ZU000000569.LobbyPlayerListFreq;
+                if (0 < Wait && Wait <= this.lobbyServer.listMngr.LobbyPlayerListFreq) return;
+                this.ZU000000697 = CurrentTime + this.lobbyServer.listMngr.LobbyPlayerListFreq;
 
                 var EachCount = this.lobbyServer.ZU000000099.ZU000000450.ZU000000318;
                 if (0 == EachCount) return; // [NOTE] NO PLAYER
@@ -580,18 +580,18 @@ namespace EVLETIX.Net.Core
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000098.ZU000000611)
                             {
-                                if (EachPlayer.ZU000000098.ZU000000707 == EachPlayer.ZU000000098.ZU000000639)
+                                if (EachPlayer.ZU000000098.engineLobbyData == EachPlayer.ZU000000098.ZU000000639)
                                     EqualNewStatus = true;
                                 else
-                                    EachPlayer.ZU000000098.ZU000000707 = EachPlayer.ZU000000098.ZU000000639;
+                                    EachPlayer.ZU000000098.engineLobbyData = EachPlayer.ZU000000098.ZU000000639;
                             }
                             else
                             {
                                 this.ZU000000664[loop1].ZU000000611 = EachPlayer.ZU000000098.ZU000000611;
 
-                                if (EachPlayer.ZU000000098.ZU000000707 != EachPlayer.ZU000000098.ZU000000639)
+                                if (EachPlayer.ZU000000098.engineLobbyData != EachPlayer.ZU000000098.ZU000000639)
                                 {
-                                    EachPlayer.ZU000000098.ZU000000707 = EachPlayer.ZU000000098.ZU000000639;
+                                    EachPlayer.ZU000000098.engineLobbyData = EachPlayer.ZU000000098.ZU000000639;
                                 }
                             }
 
@@ -655,8 +655,8 @@ namespace EVLETIX.Net.Core
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000699 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.GamePlayerListFreq) return;
-                this.ZU000000699 = CurrentTime + this.lobbyServer.ZU000000569.GamePlayerListFreq;
+                if (0 < Wait && Wait <= this.lobbyServer.listMngr.GamePlayerListFreq) return;
+                this.ZU000000699 = CurrentTime + this.lobbyServer.listMngr.GamePlayerListFreq;
 
                 var EachCount = 0;
 
@@ -664,7 +664,7 @@ namespace EVLETIX.Net.Core
 
                 try
                 {
-                    Each_Game = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574];
+                    Each_Game = this.lobbyServer.games[this.ZU000000098.ZU000000574];
                     EachCount = Each_Game.ZU000000318;
                 }
                 catch
@@ -713,18 +713,18 @@ namespace EVLETIX.Net.Core
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
                             {
-                                if (EachPlayer.ZU000000708 == EachPlayer.ZU000000605)
+                                if (EachPlayer.engineGameData == EachPlayer.ZU000000605)
                                     EqualNewStatus = true;
                                 else
-                                    EachPlayer.ZU000000708 = EachPlayer.ZU000000605;
+                                    EachPlayer.engineGameData = EachPlayer.ZU000000605;
                             }
                             else
                             {
                                 this.ZU000000594[loop1].ZU000000611 = EachPlayer.ZU000000611;
 
-                                if (EachPlayer.ZU000000708 != EachPlayer.ZU000000605)
+                                if (EachPlayer.engineGameData != EachPlayer.ZU000000605)
                                 {
-                                    EachPlayer.ZU000000708 = EachPlayer.ZU000000605;
+                                    EachPlayer.engineGameData = EachPlayer.ZU000000605;
                                 }
                             }
 
@@ -782,15 +782,15 @@ namespace EVLETIX.Net.Core
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000701 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.GameSessionListFreq) return;
-                this.ZU000000701 = CurrentTime + this.lobbyServer.ZU000000569.GameSessionListFreq;
+                if (0 < Wait && Wait <= this.lobbyServer.listMngr.GameSessionListFreq) return;
+                this.ZU000000701 = CurrentTime + this.lobbyServer.listMngr.GameSessionListFreq;
 
                 var EachCount = 0;
                 var BoxObject = "";
 
                 try
                 {
-                    EachCount = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574].ZU000000101.ZU000000318;
+                    EachCount = this.lobbyServer.games[this.ZU000000098.ZU000000574].ZU000000101.ZU000000318;
                 }
                 catch
                 {
@@ -807,8 +807,8 @@ namespace EVLETIX.Net.Core
 
                 try
                 {
-                    MngrSession = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574].ZU000000101;
-                    EachSession = MngrSession.ZU000000335[this.ZU000000702];
+                    MngrSession = this.lobbyServer.games[this.ZU000000098.ZU000000574].ZU000000101;
+                    EachSession = MngrSession.fSessionList[this.ZU000000702];
                 }
                 catch
                 {
@@ -899,14 +899,14 @@ namespace EVLETIX.Net.Core
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000703 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.ZU000000569.SessionPlayerListFreq) return;
-                this.ZU000000703 = CurrentTime + this.lobbyServer.ZU000000569.SessionPlayerListFreq;
+                if (0 < Wait && Wait <= this.lobbyServer.listMngr.SessionPlayerListFreq) return;
+                this.ZU000000703 = CurrentTime + this.lobbyServer.listMngr.SessionPlayerListFreq;
 
                 SGame Game = null;
 
                 try
                 {
-                    Game = this.lobbyServer.ZU000000572[this.ZU000000098.ZU000000574];
+                    Game = this.lobbyServer.games[this.ZU000000098.ZU000000574];
                 }
                 catch
                 {
@@ -957,18 +957,18 @@ namespace EVLETIX.Net.Core
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
                             {
-                                if (EachPlayer.ZU000000709 == EachPlayer.ZU000000710)
+                                if (EachPlayer.engineSessionData == EachPlayer.ZU000000710)
                                     EqualNewStatus = true;
                                 else
-                                    EachPlayer.ZU000000709 = EachPlayer.ZU000000710;
+                                    EachPlayer.engineSessionData = EachPlayer.ZU000000710;
                             }
                             else
                             {
                                 this.ZU000000614[loop1].ZU000000611 = EachPlayer.ZU000000611;
 
-                                if (EachPlayer.ZU000000709 != EachPlayer.ZU000000710)
+                                if (EachPlayer.engineSessionData != EachPlayer.ZU000000710)
                                 {
-                                    EachPlayer.ZU000000709 = EachPlayer.ZU000000710;
+                                    EachPlayer.engineSessionData = EachPlayer.ZU000000710;
                                 }
                             }
 

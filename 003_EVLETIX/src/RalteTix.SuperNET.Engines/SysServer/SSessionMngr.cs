@@ -16,7 +16,6 @@ namespace EVLETIX.Net.Core
 
         internal List<SGameSession> fSessionList;
         internal int fSessionCount;
-        internal List<SGameSession> ZU000000335 { get { return this.fSessionList; } }
         internal List<SGameSession> mSessions { get { return this.fSessionList; } }
         internal List<SGameSession> Storage { get { return this.fSessionList; } }
         internal int ZU000000318 { get { return this.fSessionCount; } set { this.fSessionCount = value; } }

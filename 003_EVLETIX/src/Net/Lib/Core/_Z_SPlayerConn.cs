@@ -45,9 +45,7 @@ namespace EVLETIX.Net.Core
         internal bool isPolling { get { return PollSelectFlag; } set { PollSelectFlag = value; } }
         internal int ZU000000036 { get { return LocalPort; } set { LocalPort = value; } }
         internal Socket ZU000000129 { get { return TcpSocket; } set { TcpSocket = value; } }
-        internal int ZU000000360 { get { return SendFailsCount; } set { SendFailsCount = value; } }
         internal SocketAsyncEventArgs ZU000000646 { get { return SendArgs; } }
-        internal byte[] ZU000000648 { get { return PendingSendBytes; } set { PendingSendBytes = value; } }
         internal bool ZU000000649 { get { return IsSending; } set { IsSending = value; } }
         internal ReceivedStreamQueue receiveQueue { get { return AgnosticIO; } }
         //..............................

@@ -114,7 +114,7 @@ namespace EVLETIX.Net.Core
                     continue;  //skipping this player...is busy...
                 }
 
-                delay = iPlayer.ZU000000098.ZU000000354 + _server.ZU000000427.ZU000000082;
+                delay = iPlayer.ZU000000098.lastPingTime + _server.ZU000000427.ZU000000082;
                 if (0 < unchecked(delay - DNow) && unchecked(delay - DNow) <= _server.ZU000000427.ZU000000082)
                 {
                     iPlayer._Z_UpdateProcessSendBuffer();
@@ -133,14 +133,14 @@ namespace EVLETIX.Net.Core
 
 
                 //2. direct-sending on higher priority signal on data sent...
-                if (iPlayer.ZU000000632.ZU000000648 != null)  //copy and reset...
+                if (iPlayer.ZU000000632.PendingSendBytes != null)  //copy and reset...
                 {
-                    _tempBytes = new byte[iPlayer.ZU000000632.ZU000000648.Length];
-                    iPlayer.ZU000000632.ZU000000648.CopyTo(_tempBytes, 0);
-                    iPlayer.ZU000000632.ZU000000648 = null;
+                    _tempBytes = new byte[iPlayer.ZU000000632.PendingSendBytes.Length];
+                    iPlayer.ZU000000632.PendingSendBytes.CopyTo(_tempBytes, 0);
+                    iPlayer.ZU000000632.PendingSendBytes = null;
 
                     _Z_SSendBytes(_tempBytes, _tempBytes.Length, 0, iPlayer, false); //do not use overrideMode only synchronous sending allowed...
-                    iPlayer.ZU000000098.ZU000000354 = DNow;
+                    iPlayer.ZU000000098.lastPingTime = DNow;
                     ZU000000747++;
                     continue;
                 }
@@ -232,7 +232,7 @@ namespace EVLETIX.Net.Core
                 if (_tempBytes != null)
                 {
                     _Z_SSendBytes(_tempBytes, _tempBytes.Length, 0, iPlayer, false); //do not use overrideMode only synchronous sending allowed...
-                    iPlayer.ZU000000098.ZU000000354 = DNow;
+                    iPlayer.ZU000000098.lastPingTime = DNow;
                     ZU000000747++;
                     continue;
                 }
@@ -246,7 +246,7 @@ namespace EVLETIX.Net.Core
                     _Z_SSendBytes(iPlayer.ZU000000666, iPlayer.ZU000000355, 0, iPlayer, false); //do not use overrideMode only synchronous sending allowed...
                     iPlayer.ZU000000355 = 0;
                     iPlayer.ZU000000356 = false;
-                    iPlayer.ZU000000098.ZU000000354 = DNow;
+                    iPlayer.ZU000000098.lastPingTime = DNow;
                     ZU000000747++;
                     continue;
                 }
@@ -313,7 +313,7 @@ namespace EVLETIX.Net.Core
                 }
                 catch
                 {
-                    if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("E|SERVER| B-SYNCHRONOUS SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.ZU000000360.ToString());
+                    if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("E|SERVER| B-SYNCHRONOUS SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.SendFailsCount.ToString());
                     xplayer.ZU000000632._Z_IsReachPlayerSendFailsLimit();
                     return false;
                 }
@@ -354,7 +354,7 @@ namespace EVLETIX.Net.Core
                         }
                         catch
                         {
-                            if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("E|SERVER| B-SYNCHRONOUS SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.ZU000000360.ToString());
+                            if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("E|SERVER| B-SYNCHRONOUS SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.SendFailsCount.ToString());
                             if (xplayer.ZU000000632._Z_IsReachPlayerSendFailsLimit()) { return false; }
                         }
                         if ((_resendb.Length - _sizesended) == 0) break;  //complete sending bytes...            
@@ -386,7 +386,7 @@ namespace EVLETIX.Net.Core
                 catch
                 {
                     player.ZU000000632.ZU000000649 = false;
-                    if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("EVLETIX | E | SERVER | B-ASYNC_IOCP SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.ZU000000360.ToString());
+                    if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("EVLETIX | E | SERVER | B-ASYNC_IOCP SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.SendFailsCount.ToString());
                     xplayer.ZU000000632._Z_IsReachPlayerSendFailsLimit();
                     return false;
                 }
@@ -414,7 +414,7 @@ namespace EVLETIX.Net.Core
                 {
                     player.ZU000000632.ZU000000646.Completed -= xplayer.ZU000000632._Z_OnSendOverLappedCompletion;
                     player.ZU000000632.ZU000000649 = false;
-                    if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("EVLETIX| E | SERVER | B-ASYNC_OVERLAPPED_IO SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.ZU000000360.ToString());
+                    if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("EVLETIX| E | SERVER | B-ASYNC_OVERLAPPED_IO SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.SendFailsCount.ToString());
                     xplayer.ZU000000632._Z_IsReachPlayerSendFailsLimit();
                     return false;
                 }

@@ -63,9 +63,6 @@ namespace EVLETIX.Net.Core
         internal _Z_SReceiver CallerMngr { get { return receiver; } }
         internal SAnnouncerListenerMngr ZU000000103 { get { return announcerListenerMngr; } }
         internal SAnnouncerListenerMngr announcer { get { return announcerListenerMngr; } }
-        internal SAcceptorMngr ZU000000567 { get { return acceptorMngr; } }
-        internal SListMmngr ZU000000569 { get { return listMngr; } }
-        internal SGame[] ZU000000572 { get { return games; } }
         internal bool IsRunning { get { return isServicing; } }
         internal bool ZU000000038 { get { return isAborting; } }
         internal bool isShutdown { get { return isAborting; } }
@@ -276,11 +273,11 @@ namespace EVLETIX.Net.Core
                     I = game.ZU000000101.ZU000000318 - 1;
                     while(I > -1)
                     {
-                        session = game.ZU000000101.ZU000000335[I];
+                        session = game.ZU000000101.fSessionList[I];
                         if (session == null)
                         {
-                            game.ZU000000101.ZU000000335.RemoveAt(I);
-                            game.ZU000000101.ZU000000318 = game.ZU000000101.ZU000000335.Count;
+                            game.ZU000000101.fSessionList.RemoveAt(I);
+                            game.ZU000000101.ZU000000318 = game.ZU000000101.fSessionList.Count;
                             I--;
                             continue;
                         }
