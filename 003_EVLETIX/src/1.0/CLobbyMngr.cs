@@ -106,7 +106,7 @@ namespace EVLETIX.Net.Core
                 _client.FindAppropriatePort();
                 ResetConnectionState();
                 _client.ZU000000097.m_boUsingDNS = _connectionConfig.UsingDNS;
-                _client.ZU000000097.ZU000000155 = _connectionConfig.ServerAddress;
+                _client.ZU000000097.m_sServerAddress = _connectionConfig.ServerAddress;
                 _client.ZU000000097.m_nServerPort = _connectionConfig.ServerPort;
                 _client.ZU000000097.m_ServerIPEndPoint = null;
                 _client.ZU000000097.m_ServerDnsEndPoint = null;
@@ -114,12 +114,12 @@ namespace EVLETIX.Net.Core
                 if (_client.ZU000000097.m_boUsingDNS == true)
                 {
                     bool lbIPError = false;
-                    if (_client.ZU000000097.ZU000000155 == null || _client.ZU000000097.ZU000000155 == "") lbIPError = true;
+                    if (_client.ZU000000097.m_sServerAddress == null || _client.ZU000000097.m_sServerAddress == "") lbIPError = true;
                     if (lbIPError == false)
                     {
                         try
                         {
-                            _client.ZU000000097.m_ServerDnsEndPoint = new System.Net.DnsEndPoint(_client.ZU000000097.ZU000000155, _client.ZU000000097.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
+                            _client.ZU000000097.m_ServerDnsEndPoint = new System.Net.DnsEndPoint(_client.ZU000000097.m_sServerAddress, _client.ZU000000097.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
                         }
                         catch
                         {
@@ -137,7 +137,7 @@ namespace EVLETIX.Net.Core
                     {
                         if (_client.ZU000000030.ZU000000027)
                         {
-                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to resolve DNS name = " + _client.ZU000000097.ZU000000155);
+                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to resolve DNS name = " + _client.ZU000000097.m_sServerAddress);
                             _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | UNABLE TO STABLISH LOBBY SERVER CONNECTION!");
                         }
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
@@ -154,7 +154,7 @@ namespace EVLETIX.Net.Core
                     {
                         if (_client.ZU000000030.ZU000000027)
                         {
-                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to connect using DNS name = " + _client.ZU000000097.ZU000000155);
+                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to connect using DNS name = " + _client.ZU000000097.m_sServerAddress);
                             _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | UNABLE TO STABLISH LOBBY SERVER CONNECTION!");
                         }
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
@@ -168,7 +168,7 @@ namespace EVLETIX.Net.Core
                 {
                     try
                     {
-                        _client.ZU000000097.m_ServerIPAddress = System.Net.IPAddress.Parse(_client.ZU000000097.ZU000000155);
+                        _client.ZU000000097.m_ServerIPAddress = System.Net.IPAddress.Parse(_client.ZU000000097.m_sServerAddress);
                         _client.ZU000000097.m_ServerIPEndPoint = new IPEndPoint(_client.ZU000000097.m_ServerIPAddress, _client.ZU000000097.m_nServerPort);
                         _client.ZU000000097.m_ServerEndPoint = _client.ZU000000097.m_ServerIPEndPoint;
                     }
@@ -505,7 +505,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (_client.LobbyMngr.IsConnected == true)
                     {
-                        if (_client.GameMngr.ZU000000059 == true)
+                        if (_client.GameMngr.m_boRoomJoined == true)
                         {
                             if (_client.GameMngr.PlayerList.IsPlayerListAutoUpdate == true)
                             {

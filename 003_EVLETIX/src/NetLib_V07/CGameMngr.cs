@@ -11,7 +11,6 @@ namespace EVLETIX.Net.Core
         internal CGPlayerList       m_pPlayerList;
         internal CGameSessionList   m_pSessionList;
         internal CGPlayerList       ZU000000055 { get { return this.m_pPlayerList; } }
-        internal bool               ZU000000059 { get { return this.m_boRoomJoined; } }
         internal uint               GAMEUID { get { return this.m_nJoinedRoomUID_Ready; } }
         internal uint               SERIAL { get { return this.m_nJoinedRoomListServerUID; } }
 

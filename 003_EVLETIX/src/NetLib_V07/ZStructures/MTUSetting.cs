@@ -12,7 +12,6 @@ namespace EVLETIX.Net.Core
         internal DnsEndPoint m_ServerDnsEndPoint;
         internal EndPoint    m_ServerEndPoint;
         internal string      m_sUserName;
-        internal string      ZU000000155 { get { return m_sServerAddress; } set { m_sServerAddress = value; } }
         internal void m_Dispose()
         {
             this.m_sServerAddress = null;

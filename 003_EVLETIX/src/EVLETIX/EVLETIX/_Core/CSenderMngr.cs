@@ -798,7 +798,7 @@ namespace EVLETIX.Net.Core
 						p_ldt_player = _client.SessionMngr.ZU000000055.GetPlayer(metaData.SenderUID);
 						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.ZU000000177;
 					}
-					else if (p_ldt_player == null && _client.GameMngr.ZU000000059)
+					else if (p_ldt_player == null && _client.GameMngr.m_boRoomJoined)
 					{
 						p_ldt_player = _client.GameMngr.ZU000000055.GetPlayer(metaData.SenderUID);
 						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.ZU000000177;

@@ -689,7 +689,7 @@ namespace EVLETIX.Net.Core
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
 
-            if (client.ZU000000100.ZU000000059 == false)
+            if (client.ZU000000100.m_boRoomJoined == false)
             {
                 if (client.ZU000000030.ZU000000027)
                     client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while not yet joined on game!");
@@ -753,7 +753,7 @@ namespace EVLETIX.Net.Core
 
         internal void UpdatePlayer(CPlayer player, bool isInitialList)
         {
-            if (client.ZU000000100.ZU000000059 == false)
+            if (client.ZU000000100.m_boRoomJoined == false)
                 return;
 
             if (player.gameID != gameID)
@@ -912,7 +912,7 @@ namespace EVLETIX.Net.Core
             if (client.ZU000000037 &&
                 client.ZU000000093 &&
                 client.ZU000000038 == false &&
-                client.ZU000000100.ZU000000059)
+                client.ZU000000100.m_boRoomJoined)
             {
                 systemMessage.ResetState();
                 systemMessage.ZU000000262 = MessageType.SYSDATA;
