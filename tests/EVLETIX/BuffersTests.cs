@@ -45,22 +45,22 @@ namespace Tests.EVLETIX
             q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 1 } } });
             q.Push(true, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 2 } } });
             q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 3 } } });
-            Assert.Equal(3, q.ZU000000133);
+            Assert.Equal(3, q.ActiveCount);
             q.Reorder();
-            Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.ZU000000134[0].ZU000000365[0].ZU000000294[0], q.ZU000000134[1].ZU000000365[0].ZU000000294[0], q.ZU000000134[2].ZU000000365[0].ZU000000294[0] });
-            BroadcastSlot first = q.ZU000000134[0];
+            Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.Slots[0].ZU000000365[0].ZU000000294[0], q.Slots[1].ZU000000365[0].ZU000000294[0], q.Slots[2].ZU000000365[0].ZU000000294[0] });
+            BroadcastSlot first = q.Slots[0];
             q.Recycle(first);
-            Assert.Equal(2, q.ZU000000133);
+            Assert.Equal(2, q.ActiveCount);
             Assert.True(first.IsAvailable);
-            int slots = q.ZU000000134.Count;
+            int slots = q.Slots.Count;
             q.Push(false, new[] { new BroadcastPacket() });
-            Assert.Equal(slots, q.ZU000000134.Count);
+            Assert.Equal(slots, q.Slots.Count);
             Assert.False(first.IsAvailable);
             q.Reorder();
-            q.Recycle(q.ZU000000134[0]);
+            q.Recycle(q.Slots[0]);
             q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 5 } } });
             q.Reorder();
-            Assert.Equal(new byte[] { 5 }, q.ZU000000134[2].ZU000000365[0].ZU000000294);
+            Assert.Equal(new byte[] { 5 }, q.Slots[2].ZU000000365[0].ZU000000294);
         }
 
         static void Put(MessageQueue t, string tag, bool command, bool locked)
@@ -70,7 +70,7 @@ namespace Tests.EVLETIX
             m.ZU000000271 = tag;
             m.ZU000000151 = command;
             m.Locked = locked;
-            m.ZU000000433 = true;
+            m.Ready = true;
             t.Commit();
         }
 

@@ -103,11 +103,11 @@ namespace Tests.EVLETIX
             m.ZU000000262 = MessageType.BYTESDATA;
             m.ZU000000263 = 42;
             m.ZU000000269 = 9;
-            m.ZU000000273 = true;
+            m.ReadMsgFlag = true;
             m.ZU000000274 = no;
             m.ZU000000265 = no;
             m.ReadMsgStep = data.Length;
-            m.ZU000000276 = count;
+            m.DataInt2 = count;
             m.ReadSysDataOffset = total;
             m.ZU000000280 = data;
             return m;

@@ -194,7 +194,6 @@ namespace EVLETIX.Net.Core
         internal string ZU000000272 { get { return this.SenderName; } set { this.SenderName = value; } }
         internal string[] ZU000000431 { get { return this.Params; } set { this.Params = value; } }
         internal object ZU000000432 { get { return this.Data; } set { this.Data = value; } }
-        internal bool ZU000000433 { get { return this.Ready; } set { this.Ready = value; } }
         internal BroadcastPacket[] ZU000000435 { get { return this.Items; } set { this.Items = value; } }
 
         internal RawMessage()

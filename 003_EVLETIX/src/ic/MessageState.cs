@@ -6,14 +6,12 @@ namespace EVLETIX.Net.Core
 {
     internal class MessageState
     {
-		internal string ZU000000376 { get { return DataText; } set { DataText = value; } }
 		internal uint ZU000000263 { get { return DataUid2; } set { DataUid2 = value; } }
 		internal string ZU000000271 { get { return DataText2; } set { DataText2 = value; } }
 		internal bool ZU000000268 { get { return DataFlag; } set { DataFlag = value; } }
 		internal MessageType ZU000000262 { get { return MsgType; } set { MsgType = value; } }
 		internal uint ZU000000269 { get { return MsgCode; } set { MsgCode = value; } }
 		internal int ZU000000264 { get { return DataInt1; } set { DataInt1 = value; } }
-		internal int ZU000000276 { get { return DataInt2; } set { DataInt2 = value; } }
 		internal int ZU000000266 { get { return DataInt3; } set { DataInt3 = value; } }
 		internal int ZU000000267 { get { return DataInt4; } set { DataInt4 = value; } }
 		internal string ZU000000272 { get { return DataText3; } set { DataText3 = value; } }
@@ -23,7 +21,6 @@ namespace EVLETIX.Net.Core
 		internal string ZU000000278 { get { return WriteText; } set { WriteText = value; } }
 		internal string ZU000000279 { get { return WriteText2; } set { WriteText2 = value; } }
 		internal byte[] ZU000000280 { get { return WriteBuffer; } set { WriteBuffer = value; } }
-		internal bool ZU000000273 { get { return ReadMsgFlag; } set { ReadMsgFlag = value; } }
 		internal int ZU000000274 { get { return ReadMsgOffset; } set { ReadMsgOffset = value; } }
 		internal bool ZU000000151 { get { return ReadFlag; } set { ReadFlag = value; } }
 		internal string ZU000000152 { get { return ReadText; } set { ReadText = value; } }

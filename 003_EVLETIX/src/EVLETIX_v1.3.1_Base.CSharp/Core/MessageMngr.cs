@@ -133,15 +133,15 @@ namespace EVLETIX.Net.Core
 		{
 			if( this.isServer ) {
 				if( this.lobbyServer.ZU000000030.ZU000000027 && lobbyServer.ZU000000427.ZU000000092 ) {
-					this.lobbyServer.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.ZU000000276.ToString());
+					this.lobbyServer.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.DataInt2.ToString());
 				}
 			}
 			else {
 				if( this.lobbyClient.ZU000000030.ZU000000027 && lobbyClient.ZU000000028.ZU000000092 ) {
-					this.lobbyClient.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.ZU000000276.ToString());
+					this.lobbyClient.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.DataInt2.ToString());
 				}
 			}
-			if ( incoming.ZU000000273 && incoming.ZU000000274 > 0 ) {
+			if ( incoming.ReadMsgFlag && incoming.ZU000000274 > 0 ) {
 				return this.ProcessPartialMessage(incoming);
 			}
 			else {
@@ -177,7 +177,7 @@ namespace EVLETIX.Net.Core
 				}
 				flag = 1;
 			}
-			if ( incoming.ZU000000276 != temp.ItemsCount ) 
+			if ( incoming.DataInt2 != temp.ItemsCount ) 
 			{
 				if( this.isServer ) {
 					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts Of. should be equal to the original message parts count.");
@@ -245,7 +245,7 @@ namespace EVLETIX.Net.Core
 					{
 						temp.ZU000000432	= (object)(ts as object);
 					}
-					temp.ZU000000433		= true;
+					temp.Ready		= true;
 					ts = null;
 				}
 			}
@@ -298,10 +298,10 @@ namespace EVLETIX.Net.Core
 						catch
 						{
 							if( this.isServer ) {
-								if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Message processing| GARBAGE DATA | failed on deserialize object message type | Player = " + incoming.ZU000000269 + ":" + incoming.ZU000000376 );
+								if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("W| Message processing| GARBAGE DATA | failed on deserialize object message type | Player = " + incoming.ZU000000269 + ":" + incoming.DataText );
 							}
 							else {
-								if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Message processing| GARBAGE DATA | failed on deserialize object message type | Player = " + incoming.ZU000000269 + ":" + incoming.ZU000000376 );
+								if( this.lobbyClient.ZU000000030.ZU000000027 ) this.lobbyClient.ZU000000030.InsertMessage("W| Message processing| GARBAGE DATA | failed on deserialize object message type | Player = " + incoming.ZU000000269 + ":" + incoming.DataText );
 							}
 							return false;
 						}
@@ -320,7 +320,7 @@ namespace EVLETIX.Net.Core
 						videoData.rawData		= tb;
 						temp.ZU000000432		= (videoData as object);
 					}
-					temp.ZU000000433 = true;
+					temp.Ready = true;
 					tb = null;
 				}
 
@@ -332,7 +332,7 @@ namespace EVLETIX.Net.Core
 
 			temp.Offset = incoming.ZU000000265;
 			temp.ParamsCount = System.Environment.TickCount;
-			if(temp.ZU000000433)
+			if(temp.Ready)
 			{
 				this.messageTable.Commit();
 			}
@@ -360,16 +360,16 @@ namespace EVLETIX.Net.Core
 			temp.ZU000000152	= incoming.ZU000000152;
 			temp.ZU000000153	= incoming.ZU000000153;
 
-			temp.ZU000000433	= ( incoming.ZU000000273 == false ) ? true : false;
+			temp.Ready	= ( incoming.ReadMsgFlag == false ) ? true : false;
 			temp.Offset	= incoming.ZU000000274;
-			temp.ItemsCount    = incoming.ZU000000276;
+			temp.ItemsCount    = incoming.DataInt2;
 			temp.Length    = incoming.ReadSysDataOffset;
 			temp.ParamsCount	= currentMInstant;
 
 			if ( incoming.ZU000000262 == MessageType.CMETADATA ) 
 			{
 				temp.ZU000000262 = MessageType.CMETADATA;
-				if(!incoming.ZU000000273)
+				if(!incoming.ReadMsgFlag)
 				{
 					CMetaData cm        = new CMetaData();
 					cm.metaFields		= incoming.ZU000000278.Split(Convert.ToChar(":"));
@@ -377,14 +377,14 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					temp.ZU000000431    = new string[incoming.ZU000000276];
+					temp.ZU000000431    = new string[incoming.DataInt2];
 					temp.ZU000000431[0] = incoming.ZU000000278;
 				}
 			}
 			else if ( incoming.ZU000000262 == MessageType.TEXTDATA ) 
 			{
 				temp.ZU000000262 = incoming.ZU000000262;
-				if(!incoming.ZU000000273)
+				if(!incoming.ReadMsgFlag)
 				{
 					temp.ZU000000432 = incoming.ZU000000279;
 				}
@@ -399,7 +399,7 @@ namespace EVLETIX.Net.Core
 			{
 				temp.ZU000000262          = MessageType.OBJDATA;
 				bool errDes               = false;
-				if(!incoming.ZU000000273)
+				if(!incoming.ReadMsgFlag)
 				{
 					memoryStream.Flush();
 					memoryStream.Position = 0;
@@ -422,7 +422,7 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					temp.ZU000000435			= new BroadcastPacket[incoming.ZU000000276];
+					temp.ZU000000435			= new BroadcastPacket[incoming.DataInt2];
 					temp.ZU000000435[0]			= new BroadcastPacket();
 					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
 				}
@@ -435,13 +435,13 @@ namespace EVLETIX.Net.Core
 			else if ( incoming.ZU000000262 == MessageType.BYTESDATA || incoming.ZU000000262 == MessageType.VOICEDATA) 
 			{
 				temp.ZU000000262 = incoming.ZU000000262;
-				if(!incoming.ZU000000273)
+				if(!incoming.ReadMsgFlag)
 				{
 					temp.ZU000000432 = incoming.ZU000000280; 
 				}
 				else
 				{
-					temp.ZU000000435			= new BroadcastPacket[incoming.ZU000000276];
+					temp.ZU000000435			= new BroadcastPacket[incoming.DataInt2];
 					temp.ZU000000435[0]			= new BroadcastPacket();
 					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
 				}
@@ -476,7 +476,7 @@ namespace EVLETIX.Net.Core
 				temp.ZU000000267 = SendScheme.Announce;
 			}
 
-			if ( temp.ZU000000433 ) 
+			if ( temp.Ready ) 
 			{
 				this.messageTable.Commit();
 			}

@@ -411,17 +411,17 @@ namespace EVLETIX.Net.Core
         // SEND PROCESS
         internal void _Z_UpdateProcessSendBuffer()
         {
-            if (this.ZU000000132.ZU000000133 < 1) return; // ? MAX_HANDLER_LIST_COUNT // [NOTE] NOT TRUE OR FALSE AT RESTART SERVER
+            if (this.ZU000000132.ActiveCount < 1) return; // ? MAX_HANDLER_LIST_COUNT // [NOTE] NOT TRUE OR FALSE AT RESTART SERVER
             if ((this.ZU000000666.Length - this.ZU000000355) < 64) return; // [NOTE] MAX LOOP SIZE / 128?
 
-            if (0 < this.ZU000000132.ZU000000133)
+            if (0 < this.ZU000000132.ActiveCount)
             {
                 this.ZU000000132.Reorder();
 
                 BroadcastSlot Item = null;
 
                 var CurrentTime = Environment.TickCount;
-                var HandlerCount = this.ZU000000132.ZU000000134.Count;
+                var HandlerCount = this.ZU000000132.Slots.Count;
 
                 var BufferLength = this.ZU000000666.Length;
                 var CriticalCount = 0;
@@ -433,9 +433,9 @@ namespace EVLETIX.Net.Core
 
                 for (Int32 Loop = 0; Loop < HandlerCount; Loop++)
                 {
-                    if (this.ZU000000132.ZU000000134[Loop].IsAvailable) break;
+                    if (this.ZU000000132.Slots[Loop].IsAvailable) break;
 
-                    Item = this.ZU000000132.ZU000000134[Loop];
+                    Item = this.ZU000000132.Slots[Loop];
 
                     CriticalCount = Item.ZU000000365.Length;
                     Index_Of_Empty_Critical = -1;

@@ -361,7 +361,7 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					_messageQueue.ZU000000133 = 0;	
+					_messageQueue.ActiveCount = 0;	
 					_messageQueue.Sequence			= 0;	
 				}
 			}
@@ -372,9 +372,9 @@ namespace EVLETIX.Net.Core
 			///</summary>
 			internal void BufferQueuedMessages()
 			{
-				if (_messageQueue.ZU000000133 < 1) return;
+				if (_messageQueue.ActiveCount < 1) return;
 
-				if (_messageQueue.ZU000000133 > 0)
+				if (_messageQueue.ActiveCount > 0)
 				{
 					_messageQueue.Reorder();
 
@@ -383,7 +383,7 @@ namespace EVLETIX.Net.Core
 
 						int p_ldt_buffer_resize = _sendBuffer.Length;
 
-					int p_ldt_queuedMsg = _messageQueue.ZU000000134.Count;
+					int p_ldt_queuedMsg = _messageQueue.Slots.Count;
 					int p_ldt_segmentLength = 0;
 					int p_ldt_copyMsgIndex = 0;
 					int p_ldt_availableCopyLength = 0;
@@ -392,13 +392,13 @@ namespace EVLETIX.Net.Core
 					int i = 0;
 					for (; i < p_ldt_queuedMsg; ++i)
 					{
-						if (_messageQueue.ZU000000134[i].IsAvailable)
+						if (_messageQueue.Slots[i].IsAvailable)
 						{
 							break;
 						}
 
 
-						p_ldt_buffer = _messageQueue.ZU000000134[i];	
+						p_ldt_buffer = _messageQueue.Slots[i];	
 						p_ldt_segmentLength = p_ldt_buffer.ZU000000365.Length;	
 
 						p_ldt_copyMsgIndex = -1;
@@ -916,7 +916,7 @@ namespace EVLETIX.Net.Core
 				if (metaData.SendScheme == SendScheme.Announce)
 				{
 					_packetData.DataUid	= 0;	
-					_packetData.ZU000000376	= "Broadcast";
+					_packetData.DataText	= "Broadcast";
 					if (_client.ZU000000103.IsAnnouncerServiceStarted && _client.ZU000000103.ZU000000006)
 					{
 						for (int i = 0; i < p_ldt_segments.Length; ++i)

@@ -252,7 +252,7 @@ namespace EVLETIX.Net.Core
                 }
                 else
                 {
-                    iPlayer.ZU000000132.ZU000000133 = 0;  //reset collated count...
+                    iPlayer.ZU000000132.ActiveCount = 0;  //reset collated count...
                     iPlayer.ZU000000132.Sequence = 0; //reset collated send buffer size...
                 }
                 ZU000000747++;   //goto NEXT player...(no additional job for current player...)
@@ -981,7 +981,7 @@ namespace EVLETIX.Net.Core
                         if (data.ZU000000392 != iPlayer_S.ZU000000098.ZU000000303) continue;
                     }
                     _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
-                    _message.ZU000000376 = iPlayer_S.ZU000000098.ZU000000177;
+                    _message.DataText = iPlayer_S.ZU000000098.ZU000000177;
                     if (immediate) //override collated state...
                     {
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
@@ -1066,7 +1066,7 @@ namespace EVLETIX.Net.Core
                     }
 
                     _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
-                    _message.ZU000000376 = iPlayer_S.ZU000000098.ZU000000177;
+                    _message.DataText = iPlayer_S.ZU000000098.ZU000000177;
                     if (immediate) //override collated state...
                     {
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
@@ -1141,7 +1141,7 @@ namespace EVLETIX.Net.Core
 
                             _NOT_ontheList = true;
                             _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
-                            _message.ZU000000376 = iPlayer_S.ZU000000098.ZU000000177;
+                            _message.DataText = iPlayer_S.ZU000000098.ZU000000177;
                             _Sended_S = true;
                             if (immediate)
                             {

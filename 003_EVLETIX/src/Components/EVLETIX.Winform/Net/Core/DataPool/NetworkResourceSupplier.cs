@@ -55,10 +55,8 @@ namespace EVLETIX.Net.Core
 		internal int Capacity;
 		internal int Sequence;
 		internal int ActiveCount;
-		internal List<BroadcastSlot> ZU000000134 { get { return this.Slots; } }
 		internal List<BroadcastSlot> Items { get { return this.Slots; } }
 		internal int UsedRows { get { return this.ActiveCount; } }
-		internal int ZU000000133 { get { return this.ActiveCount; } set { this.ActiveCount = value; } }
 		internal void Dispose() { this.Release(); }
 		// Each queue keeps its own sent flags: the same segments may be queued for several players
 		internal void Push(bool first, BroadcastPacket[] packets)

@@ -567,7 +567,7 @@ namespace EVLETIX.Net.Core
 									}	
 									
 									// Stores data fragmentation type 
-									messageBlock.ZU000000273=isHive;
+									messageBlock.ReadMsgFlag=isHive;
 
 									// Stores hive position 
 									messageBlock.ZU000000274= hivePosition;
@@ -576,7 +576,7 @@ namespace EVLETIX.Net.Core
 									messageBlock.ReadMsgStep=payloadLength;
 									
 									// Stores inner message count
-									messageBlock.ZU000000276=innerMessageCount;
+									messageBlock.DataInt2=innerMessageCount;
 									
 									// Stores total payload len
 									messageBlock.ReadSysDataOffset=totalPayloadLength;
