@@ -220,7 +220,7 @@ namespace EVLETIX.Net.Core
                //
                //Check if the record access is attached to 
                //session player.
-               if(sPlayer.ZU000000098.ZU000000597.ZU000000600)
+               if(sPlayer.ZU000000098.ZU000000597.isSessionPlayerListAutoUpdate)
                   sPlayer._Z_SessionPlayerRowMirroring();
 
                //

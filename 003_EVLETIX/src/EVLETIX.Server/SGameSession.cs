@@ -403,7 +403,7 @@ namespace EVLETIX.Net.Core
                     BDWriter.Command = 66;
                 }
                 CrntConnedRef.SenderMngr.SendBytesData(BDWriter,
-                    SendFilter.OnLobby, 0u, SPlayer.ZU000000596, false);
+                    SendFilter.OnLobby, 0u, SPlayer.linkedUids, false);
 
                 // Inform player of its removal
                 //
@@ -431,7 +431,7 @@ namespace EVLETIX.Net.Core
                 }
                 SPlayer.ZU000000304 = false;
                 SPlayer.ZU000000178 = false;
-                SPlayer.ListAutoUpdate.ZU000000600 = false;
+                SPlayer.ListAutoUpdate.isSessionPlayerListAutoUpdate = false;
                 indexer--;
             }
 
@@ -637,7 +637,7 @@ namespace EVLETIX.Net.Core
                 }
                 SLPlayer.ZU000000098.ZU000000304 = false;
                 SLPlayer.ZU000000098.ZU000000178 = false;
-                SLPlayer.ZU000000098.ListAutoUpdate.ZU000000600 = false;
+                SLPlayer.ZU000000098.ListAutoUpdate.isSessionPlayerListAutoUpdate = false;
                 indexer--;
             }
 
@@ -701,7 +701,7 @@ namespace EVLETIX.Net.Core
 
                 BDWriter.Command = 66;
                 CrntConnedRef.SenderMngr.SendBytesData(BDWriter,
-                    SendFilter.OnLobby, 0u, SPlayer.ZU000000596, false);
+                    SendFilter.OnLobby, 0u, SPlayer.linkedUids, false);
 
                 // Inform player of its removal
                 //
@@ -732,7 +732,7 @@ namespace EVLETIX.Net.Core
                 //
                 SPlayer.ZU000000304 = false;
                 SPlayer.ZU000000178 = false;
-                SPlayer.ListAutoUpdate.ZU000000600 = false;
+                SPlayer.ListAutoUpdate.isSessionPlayerListAutoUpdate = false;
 
                 // Iterate to next instance of the list
                 //
@@ -814,7 +814,7 @@ namespace EVLETIX.Net.Core
 
                 Serialized += SPlayer.ZU000000604 + "!"
                     + ticknoHolder.ToString() + "!"
-                    + SPlayer.ZU000000605;
+                    + SPlayer.gameMetaString;
 
                 Indexer += 1;
             }
@@ -827,7 +827,7 @@ namespace EVLETIX.Net.Core
                 BDWriter.SendScheme = EVLETIX.Net.Enum.SendScheme.Normal;
                 BDWriter.Command = 69;
                 CrntConnedRef.SenderMngr.SendBytesData(BDWriter,
-                    SendFilter.OnLobby, 0u, Requester.ZU000000596, false);
+                    SendFilter.OnLobby, 0u, Requester.linkedUids, false);
 
                 return true;
             }

@@ -47,6 +47,5 @@ namespace EVLETIX.Net.Core
         internal bool RluGamePlayerList { get { return isGamePlayerListAutoUpdate; } set { isGamePlayerListAutoUpdate = value; } }
         internal bool RluGameSessionList { get { return isGameSessionListAutoUpdate; } set { isGameSessionListAutoUpdate = value; } }
         internal bool RluSessionPlayerList { get { return isSessionPlayerListAutoUpdate; } set { isSessionPlayerListAutoUpdate = value; } }
-        internal bool ZU000000600 { get { return isSessionPlayerListAutoUpdate; } set { isSessionPlayerListAutoUpdate = value; } }
     }
 }

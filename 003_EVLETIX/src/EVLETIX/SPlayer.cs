@@ -188,7 +188,6 @@ namespace EVLETIX.Net.Core
         internal bool ZU000000178 { get { return isSessionCreator; } set { isSessionCreator = value; } }
         internal bool ZU000000304 { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
         internal bool IsReady { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
-        internal uint ZU000000307 { get { return gameTicketNo; } set { gameTicketNo = value; } }
         internal uint mPlayerTicket { get { return gameTicketNo; } set { gameTicketNo = value; } }
         internal uint mPlayerTicketNo { get { return gameTicketNo; } set { gameTicketNo = value; } }
         internal uint ZU000000308 { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
@@ -198,16 +197,12 @@ namespace EVLETIX.Net.Core
         internal bool IsMarkedForDeletion { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal bool IsScheduledForRemoval { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal int DeletionTime { get { return deletionTime; } set { deletionTime = value; } }
-        internal uint[] ZU000000596 { get { return linkedUids; } set { linkedUids = value; } }
         internal uint[] mLobbiesInIDs { get { return linkedUids; } set { linkedUids = value; } }
         internal ListAutoUpdate ZU000000597 { get { return listAutoUpdate; } }
         internal bool ZU000000603 { get { return isReadyForLobbying; } set { isReadyForLobbying = value; } }
         internal bool IsInLobby { get { return isReadyForLobbying; } set { isReadyForLobbying = value; } }
         internal string ZU000000604 { get { return mirrorStatus; } set { mirrorStatus = value; } }
         internal int ZU000000611 { get { return mirrorStatusVersion; } set { mirrorStatusVersion = value; } }
-        internal string ZU000000639 { get { return lobbyMetaString; } set { lobbyMetaString = value; } }
-        internal string ZU000000605 { get { return gameMetaString; } set { gameMetaString = value; } }
-        internal string ZU000000710 { get { return sessionMetaString; } set { sessionMetaString = value; } }
         internal int mPlayerStatus { get { return lobbyState; } set { lobbyState = value; } }
         internal int mGameTypeNo { get { return gameTypeNo; } set { gameTypeNo = value; } }
         internal int mPlayerTeamID { get { return teamID; } set { teamID = value; } }

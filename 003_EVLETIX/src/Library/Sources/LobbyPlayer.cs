@@ -515,14 +515,14 @@ namespace EVLETIX.Net.Core
         {
             this.ZU000000626.SetDefault();
             this.ZU000000626.BYTESDATA = rawBytes;
-            this.lobbyServer.ZU000000062._Z_SendCriticalRawBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+            this.lobbyServer.ZU000000062._Z_SendCriticalRawBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
         }
 
         internal void _Z_ScheduleSendCriticalMessage(BytesDataWriter bytesData)
         {
             if ((null == bytesData.BYTESDATA) || (bytesData.BYTESDATA.Length == 0)) return;
 
-            this.lobbyServer.ZU000000062._Z_SendCriticalRawBytesData(bytesData, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+            this.lobbyServer.ZU000000062._Z_SendCriticalRawBytesData(bytesData, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
         }
 
         //// PERIODIC SEND INTERNAL METHODS
@@ -580,18 +580,18 @@ namespace EVLETIX.Net.Core
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000098.ZU000000611)
                             {
-                                if (EachPlayer.ZU000000098.engineLobbyData == EachPlayer.ZU000000098.ZU000000639)
+                                if (EachPlayer.ZU000000098.engineLobbyData == EachPlayer.ZU000000098.lobbyMetaString)
                                     EqualNewStatus = true;
                                 else
-                                    EachPlayer.ZU000000098.engineLobbyData = EachPlayer.ZU000000098.ZU000000639;
+                                    EachPlayer.ZU000000098.engineLobbyData = EachPlayer.ZU000000098.lobbyMetaString;
                             }
                             else
                             {
                                 this.ZU000000664[loop1].ZU000000611 = EachPlayer.ZU000000098.ZU000000611;
 
-                                if (EachPlayer.ZU000000098.engineLobbyData != EachPlayer.ZU000000098.ZU000000639)
+                                if (EachPlayer.ZU000000098.engineLobbyData != EachPlayer.ZU000000098.lobbyMetaString)
                                 {
-                                    EachPlayer.ZU000000098.engineLobbyData = EachPlayer.ZU000000098.ZU000000639;
+                                    EachPlayer.ZU000000098.engineLobbyData = EachPlayer.ZU000000098.lobbyMetaString;
                                 }
                             }
 
@@ -607,7 +607,7 @@ namespace EVLETIX.Net.Core
                         this.ZU000000626.Tag = Forwarded.ZU000000662.ToString();
                         this.ZU000000626.ZU000000268 = true;
                         this.ZU000000626.Command = 16;
-                        this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+                        this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
                         this.ZU000000664[loop1] = null;
                         this.ZU000000664.RemoveAt(loop1);
                     }
@@ -633,7 +633,7 @@ namespace EVLETIX.Net.Core
                     this.ZU000000664.Add(Forwarded);
                 }
 
-                BoxObject = EachPlayer.ZU000000098.ZU000000604 + "!0!" + EachPlayer.ZU000000098.ZU000000639;
+                BoxObject = EachPlayer.ZU000000098.ZU000000604 + "!0!" + EachPlayer.ZU000000098.lobbyMetaString;
 
                 this.ZU000000626.SetDefault();
                 this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());
@@ -641,7 +641,7 @@ namespace EVLETIX.Net.Core
                 this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
                 this.ZU000000626.SendScheme = SendScheme.Normal;
                 this.ZU000000626.Command = 15;
-                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
 
                 this.ZU000000698++; // NEXT
                 return; // [NOTE] FASTING
@@ -708,23 +708,23 @@ namespace EVLETIX.Net.Core
                     if (false == NewStatusFound)
                     {
                         if (Forwarded.ZU000000662 == EachPlayer.ZU000000180 &&
-                            Forwarded.ZU000000663 == EachPlayer.ZU000000307)
+                            Forwarded.ZU000000663 == EachPlayer.gameTicketNo)
                         {
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
                             {
-                                if (EachPlayer.engineGameData == EachPlayer.ZU000000605)
+                                if (EachPlayer.engineGameData == EachPlayer.gameMetaString)
                                     EqualNewStatus = true;
                                 else
-                                    EachPlayer.engineGameData = EachPlayer.ZU000000605;
+                                    EachPlayer.engineGameData = EachPlayer.gameMetaString;
                             }
                             else
                             {
                                 this.ZU000000594[loop1].ZU000000611 = EachPlayer.ZU000000611;
 
-                                if (EachPlayer.engineGameData != EachPlayer.ZU000000605)
+                                if (EachPlayer.engineGameData != EachPlayer.gameMetaString)
                                 {
-                                    EachPlayer.engineGameData = EachPlayer.ZU000000605;
+                                    EachPlayer.engineGameData = EachPlayer.gameMetaString;
                                 }
                             }
 
@@ -755,12 +755,12 @@ namespace EVLETIX.Net.Core
                     var Forwarded = new _Z_MirrorInfo();
 
                     Forwarded.ZU000000662 = EachPlayer.ZU000000180;
-                    Forwarded.ZU000000663 = EachPlayer.ZU000000307;
+                    Forwarded.ZU000000663 = EachPlayer.gameTicketNo;
                     Forwarded.ZU000000611 = EachPlayer.ZU000000611;
                     this.ZU000000594.Add(Forwarded);
                 }
 
-                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.ZU000000307.ToString() + "!" + EachPlayer.ZU000000605;
+                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.gameTicketNo.ToString() + "!" + EachPlayer.gameMetaString;
 
                 this.ZU000000626.SetDefault();
                 this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());
@@ -768,7 +768,7 @@ namespace EVLETIX.Net.Core
                 this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
                 this.ZU000000626.SendScheme = SendScheme.Normal;
                 this.ZU000000626.Command = 27;
-                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
 
                 this.ZU000000700++; // NEXT
                 return; // [NOTE] FASTING
@@ -883,7 +883,7 @@ namespace EVLETIX.Net.Core
                 this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
                 this.ZU000000626.SendScheme = SendScheme.Normal;
                 this.ZU000000626.Command = 31;
-                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
 
                 this.ZU000000702++; // NEXT
                 return; // [NOTE] FASTING
@@ -895,7 +895,7 @@ namespace EVLETIX.Net.Core
         {
             if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588
                 && (0 != this.ZU000000098.ZU000000067 && 0 != this.ZU000000098.ZU000000179))
-                && this.ZU000000098.ZU000000597.ZU000000600)
+                && this.ZU000000098.ZU000000597.isSessionPlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000703 - CurrentTime);
@@ -957,18 +957,18 @@ namespace EVLETIX.Net.Core
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
                             {
-                                if (EachPlayer.engineSessionData == EachPlayer.ZU000000710)
+                                if (EachPlayer.engineSessionData == EachPlayer.sessionMetaString)
                                     EqualNewStatus = true;
                                 else
-                                    EachPlayer.engineSessionData = EachPlayer.ZU000000710;
+                                    EachPlayer.engineSessionData = EachPlayer.sessionMetaString;
                             }
                             else
                             {
                                 this.ZU000000614[loop1].ZU000000611 = EachPlayer.ZU000000611;
 
-                                if (EachPlayer.engineSessionData != EachPlayer.ZU000000710)
+                                if (EachPlayer.engineSessionData != EachPlayer.sessionMetaString)
                                 {
-                                    EachPlayer.engineSessionData = EachPlayer.ZU000000710;
+                                    EachPlayer.engineSessionData = EachPlayer.sessionMetaString;
                                 }
                             }
 
@@ -1004,7 +1004,7 @@ namespace EVLETIX.Net.Core
                     this.ZU000000614.Add(Forwarded);
                 }
 
-                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.ZU000000308.ToString() + "!" + EachPlayer.ZU000000710;
+                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.ZU000000308.ToString() + "!" + EachPlayer.sessionMetaString;
 
                 this.ZU000000626.SetDefault();
                 this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());
@@ -1012,7 +1012,7 @@ namespace EVLETIX.Net.Core
                 this.ZU000000626.ZU000000268 = true; // [NOTE] APPEND CLIENT ZCODE ON EVERY MESSAGE
                 this.ZU000000626.SendScheme = SendScheme.Normal;
                 this.ZU000000626.Command = 70;
-                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.ZU000000596, false);
+                this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
 
                 this.ZU000000704++; // NEXT
                 return; // [NOTE] FASTING

@@ -155,7 +155,7 @@ namespace EVLETIX.Net.Core
 
             SLobbyPlayer player = new SLobbyPlayer(this.lobbyServer);
             player.ZU000000098.ZU000000180 = playerUID;
-            player.ZU000000098.ZU000000596[0] = playerUID;
+            player.ZU000000098.linkedUids[0] = playerUID;
             player.ZU000000098.ZU000000330 = Environment.TickCount;
             player.ZU000000632.TcpSocket = socket;
             player.ZU000000632.RemoteEndPoint = socket.RemoteEndPoint;
@@ -222,7 +222,7 @@ namespace EVLETIX.Net.Core
 
                 each._Z_CheckForStatusChange();
                 if (serialized != null) serialized += "|";
-                serialized += each.ZU000000604 + "!0!" + each.ZU000000639;
+                serialized += each.ZU000000604 + "!0!" + each.lobbyMetaString;
             }
             if (serialized == null) return false;
 
@@ -232,7 +232,7 @@ namespace EVLETIX.Net.Core
             writer.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(serialized.ToCharArray());
             writer.SendScheme = SendScheme.Normal;
             writer.Command = 14;
-            return this.lobbyServer.SenderMngr.SendBytesData(writer, SendFilter.OnLobby, 0, requester.ZU000000098.ZU000000596, false);
+            return this.lobbyServer.SenderMngr.SendBytesData(writer, SendFilter.OnLobby, 0, requester.ZU000000098.linkedUids, false);
         }
     }
 }

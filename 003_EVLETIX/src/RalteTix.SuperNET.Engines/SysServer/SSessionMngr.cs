@@ -635,7 +635,7 @@ namespace EVLETIX.Net.Core
             this.fServer.SenderMngr.SendBytesData(this.fWriter,
                                                        SendFilter.OnLobby,
                                                        0,
-                                                       player.ZU000000098.ZU000000596,
+                                                       player.ZU000000098.linkedUids,
                                                        false);
 
             return true;

@@ -45,8 +45,6 @@ namespace EVLETIX.Net.Core
         internal bool isPolling { get { return PollSelectFlag; } set { PollSelectFlag = value; } }
         internal int ZU000000036 { get { return LocalPort; } set { LocalPort = value; } }
         internal Socket ZU000000129 { get { return TcpSocket; } set { TcpSocket = value; } }
-        internal SocketAsyncEventArgs ZU000000646 { get { return SendArgs; } }
-        internal bool ZU000000649 { get { return IsSending; } set { IsSending = value; } }
         internal ReceivedStreamQueue receiveQueue { get { return AgnosticIO; } }
         //..............................
         //..............................

@@ -105,7 +105,7 @@ namespace EVLETIX.Net.Core
 
                 if (iPlayer == null || iPlayer.ZU000000098 == null || iPlayer.ZU000000632 == null || iPlayer.ZU000000098.ZU000000588) { ZU000000747++; continue; } //skip data on abort connections...
 
-                if (iPlayer.ZU000000632.ZU000000649)  //means the player sender reference is busy...
+                if (iPlayer.ZU000000632.IsSending)  //means the player sender reference is busy...
                 {
                     ZU000000063.ZU000000452++; //increment the count of current busy senders...
 
@@ -374,7 +374,7 @@ namespace EVLETIX.Net.Core
 
             if (_server.ZU000000427.ZU000000116 == SenderMode.AsyncIOCP)
             {
-                player.ZU000000632.ZU000000649 = true;
+                player.ZU000000632.IsSending = true;
                 _Z_SSendAObj so = new _Z_SSendAObj();
                 so.ZU000000098 = xplayer;
                 so.SendBuffer = data;
@@ -385,7 +385,7 @@ namespace EVLETIX.Net.Core
                 }
                 catch
                 {
-                    player.ZU000000632.ZU000000649 = false;
+                    player.ZU000000632.IsSending = false;
                     if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("EVLETIX | E | SERVER | B-ASYNC_IOCP SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.SendFailsCount.ToString());
                     xplayer.ZU000000632._Z_IsReachPlayerSendFailsLimit();
                     return false;
@@ -395,25 +395,25 @@ namespace EVLETIX.Net.Core
 
             if (_server.ZU000000427.ZU000000116 == SenderMode.AsyncOVERLAPPED)
             {
-                player.ZU000000632.ZU000000649 = true;
+                player.ZU000000632.IsSending = true;
                 bool _withError = false;
 
                 try  //set new send buffer
                 {
-                    player.ZU000000632.ZU000000646.SetBuffer(data, 0, size);
-                    player.ZU000000632.ZU000000646.SendPacketsSendSize = size;
+                    player.ZU000000632.SendArgs.SetBuffer(data, 0, size);
+                    player.ZU000000632.SendArgs.SendPacketsSendSize = size;
 
                     //send overlapped...
-                    player.ZU000000632.ZU000000646.Completed += new EventHandler<SocketAsyncEventArgs>(xplayer.ZU000000632._Z_OnSendOverLappedCompletion);
-                    if (!xplayer.ZU000000632.ZU000000129.SendAsync(player.ZU000000632.ZU000000646))
-                        xplayer.ZU000000632._Z_OnSendOverLappedCompletion(xplayer.ZU000000632.ZU000000129, player.ZU000000632.ZU000000646); // completed at once: handle it now
+                    player.ZU000000632.SendArgs.Completed += new EventHandler<SocketAsyncEventArgs>(xplayer.ZU000000632._Z_OnSendOverLappedCompletion);
+                    if (!xplayer.ZU000000632.ZU000000129.SendAsync(player.ZU000000632.SendArgs))
+                        xplayer.ZU000000632._Z_OnSendOverLappedCompletion(xplayer.ZU000000632.ZU000000129, player.ZU000000632.SendArgs); // completed at once: handle it now
                 }
                 catch { _withError = true; }
 
                 if (_withError)
                 {
-                    player.ZU000000632.ZU000000646.Completed -= xplayer.ZU000000632._Z_OnSendOverLappedCompletion;
-                    player.ZU000000632.ZU000000649 = false;
+                    player.ZU000000632.SendArgs.Completed -= xplayer.ZU000000632._Z_OnSendOverLappedCompletion;
+                    player.ZU000000632.IsSending = false;
                     if (_server.ZU000000030.ZU000000027) _server.ZU000000030.InsertMessage("EVLETIX| E | SERVER | B-ASYNC_OVERLAPPED_IO SENDER | FAILED | Player = " + playerUID.ToString() + "| Fails Count = " + xplayer.ZU000000632.SendFailsCount.ToString());
                     xplayer.ZU000000632._Z_IsReachPlayerSendFailsLimit();
                     return false;

@@ -1526,7 +1526,7 @@ namespace EVLETIX.Net.Core
 			}
 			else if(listKind == 2)
 			{
-				player.PlayerTickets.ZU000000307 = ticketNo;
+				player.PlayerTickets.gameTicketNo = ticketNo;
 				lobbyClient.ZU000000100.ZU000000055.UpdatePlayer(player,false);
 			}
 			else if(listKind == 3)
@@ -1708,7 +1708,7 @@ namespace EVLETIX.Net.Core
                                 try { player = lobbyClient.GameMngr.ZU000000055.ZU000000319[i]; } catch { continue; }                               
                                 if (player == null) continue;
 
-                                if ((player.ZU000000180 == playerUid && player.ZU000000067 == gameUid) && (player.PlayerTickets.ZU000000307 == ticketNo))
+                                if ((player.ZU000000180 == playerUid && player.ZU000000067 == gameUid) && (player.PlayerTickets.gameTicketNo == ticketNo))
                                 {
                                     // Removes player from list
                                     lobbyClient.GameMngr.ZU000000055.RemovePlayer(i, true);
@@ -2071,7 +2071,7 @@ namespace EVLETIX.Net.Core
 				{
 					if(gameUid == 0) gameUid=player.ZU000000067;
 					
-					player.PlayerTickets.ZU000000307 = ticketNo;														
+					player.PlayerTickets.gameTicketNo = ticketNo;														
 					
 					// Synchronizes player info with list					
 					lobbyClient.ZU000000100.ZU000000055.UpdatePlayer(player,true);
