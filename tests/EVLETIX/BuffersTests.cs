@@ -10,7 +10,7 @@ namespace Tests.EVLETIX
         static StreamUnit Unit(string s)
         {
             byte[] b = Encoding.UTF8.GetBytes(s);
-            return new StreamUnit { ZU000000043 = b, ZU000000046 = b.Length };
+            return new StreamUnit { Data = b, ZU000000046 = b.Length };
         }
 
         [Fact]

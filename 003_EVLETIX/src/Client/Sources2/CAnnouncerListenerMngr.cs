@@ -878,13 +878,13 @@ namespace EVLETIX.Net.Core
 
             args.Flagged = true; // peeking
 
-            args.ZU000000043 = new byte[client.ZU000000034.ZU000000035];
+            args.Data = new byte[client.ZU000000034.ZU000000035];
 
             try
             {
                 this.receiveEndTime = Environment.TickCount + 256;
 
-                this.listenerSocket.BeginReceiveFrom(args.ZU000000043, 0, args.ZU000000043.Length, SocketFlags.None,
+                this.listenerSocket.BeginReceiveFrom(args.Data, 0, args.Data.Length, SocketFlags.None,
                                                     ref this.listenerRemoteEndPoint, new AsyncCallback(this.OnReceiveCompleted), args);
             }
             catch
@@ -962,11 +962,11 @@ namespace EVLETIX.Net.Core
                 // our special handler...
                 bool isSpecialMessage = false;
 
-                if (newArgs.ZU000000043.Length > 16)
+                if (newArgs.Data.Length > 16)
                 {
                     byte[] cmpBuffer = new byte[15];
 
-                    System.Buffer.BlockCopy(newArgs.ZU000000043, 0, cmpBuffer, 0, 15);
+                    System.Buffer.BlockCopy(newArgs.Data, 0, cmpBuffer, 0, 15);
 
                     string lpCompareData = System.Text.Encoding.UTF8.GetString(cmpBuffer, 0, cmpBuffer.Length);
 
@@ -978,7 +978,7 @@ namespace EVLETIX.Net.Core
 
                 if (isSpecialMessage)
                 {
-                    string strBuffer = Encoding.UTF8.GetString(newArgs.ZU000000043, 0, newArgs.ZU000000043.Length);
+                    string strBuffer = Encoding.UTF8.GetString(newArgs.Data, 0, newArgs.Data.Length);
 
                     string[] strParts = strBuffer.Split('|');
 
@@ -1035,7 +1035,7 @@ namespace EVLETIX.Net.Core
                 else
                 {
                     client.ZU000000034.receivePool
-                        .Push(newArgs.ZU000000043, newArgs.ZU000000046, true);
+                        .Push(newArgs.Data, newArgs.ZU000000046, true);
                 }
 
                 newArgs = null;

@@ -376,7 +376,7 @@ namespace EVLETIX.Net.Core
                     if (this.lobbyServer.ZU000000030.ZU000000027 &&
                         this.lobbyServer.ZU000000427.ZU000000092)
                     {
-                        var message = System.Text.Encoding.UTF8.GetString(Item.ZU000000043, 0, Item.ZU000000046);
+                        var message = System.Text.Encoding.UTF8.GetString(Item.Data, 0, Item.ZU000000046);
                         this.lobbyServer.ZU000000030.InsertMessage("M| PLAYER RECEIVE PACKET | Size " + Item.ZU000000046.ToString() + " | DATA = " + message);
                     }
 

@@ -11,7 +11,6 @@ namespace EVLETIX.Net.Core
         internal int Length;
         internal Socket TargetSocket;
         internal bool Flagged;
-        internal byte[] ZU000000043 { get { return this.Data; } set { this.Data = value; } }
         internal int ZU000000046 { get { return this.Length; } set { this.Length = value; } }
         internal void Dispose() { this.Release(); }
         internal void ResetState() { this.Reset(); }
