@@ -154,7 +154,6 @@ namespace EVLETIX.Net.Core
         internal SendStreamPool SocketTable { get { return packetPool; } }
         internal SendStreamPool CallerReport { get { return packetPool; } }
         internal ReceivedStreamQueue UDPInbox { get { return packetQueue; } }
-        internal SReceiverMngr ZU000000463 { get { return receiverMngr; } }
         internal SReceiverMngr AsyncWorker { get { return receiverMngr; } }
         internal SReceiverMngr Limits { get { return receiverMngr; } }
         internal ReceiverStatus ReceiveStats { get { return receiverStatus; } }

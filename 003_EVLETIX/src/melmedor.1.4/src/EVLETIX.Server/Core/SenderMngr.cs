@@ -148,14 +148,14 @@ namespace EVLETIX.Net.Core
 
                 
                 //--------------------------PING/PONG PING Process--------------------
-                int _pingtimeout = _server.ZU000000034.ZU000000463.PingPongTimeOut.SendPingMs;
+                int _pingtimeout = _server.ZU000000034.receiverMngr.PingPongTimeOut.SendPingMs;
                 if(_pingtimeout > 0)
                 {
                     if (iPlayer.ZU000000098.IsReadyForLobbying)
                     {
                         if (iPlayer.ZU000000282) //a ping request was being sent waiting for PONG response in timely manner....
                         {
-                            int timeoutmax = iPlayer.ZU000000283 + _server.ZU000000034.ZU000000463.PingPongTimeOut.MaxPongTimeoutMs;
+                            int timeoutmax = iPlayer.ZU000000283 + _server.ZU000000034.receiverMngr.PingPongTimeOut.MaxPongTimeoutMs;
                             if (unchecked(DNow - timeoutmax) > 0)
                             {
                                 iPlayer.ZU000000098.ZU000000588 = true;
@@ -184,19 +184,19 @@ namespace EVLETIX.Net.Core
                                 iPlayer.ZU000000283 = DNow;
                                 lock (iPlayer.ZU000000592)
                                 {
-                                    if (_server.ZU000000034.ZU000000463.PingPongTimeOut.PiggyBackData != null) //(+) send ping request + piggyback data on pingpong cycle...
+                                    if (_server.ZU000000034.receiverMngr.PingPongTimeOut.PiggyBackData != null) //(+) send ping request + piggyback data on pingpong cycle...
                                     {
                                         byte[] startTag = Encoding.UTF8.GetBytes("[BEGCPIN|".ToCharArray());
                                         byte[] TagData = null;
 
                                         using (MemoryStream ms = new MemoryStream())
                                         {
-                                            _server.ZU000000062.ZU000000063.ZU000000367.Serialize(ms, _server.ZU000000034.ZU000000463.PingPongTimeOut.PiggyBackData); //serialize object...
+                                            _server.ZU000000062.ZU000000063.ZU000000367.Serialize(ms, _server.ZU000000034.receiverMngr.PingPongTimeOut.PiggyBackData); //serialize object...
                                             TagData = ms.ToArray();
                                         }
 
                                         //NOTE: TYPE is mandatory reference for desterilization hence must always specify Type on object passed to SendCustomPingRequestData...
-                                        string _ti = _server.ZU000000034.ZU000000463.PingPongTimeOut.PiggyBackType.ToString(); //cast name value...
+                                        string _ti = _server.ZU000000034.receiverMngr.PingPongTimeOut.PiggyBackType.ToString(); //cast name value...
                                         byte[] _t = System.Text.Encoding.UTF8.GetBytes("|" + _ti + "|" + "CPINEND]");
 
                                         //construct array casting...

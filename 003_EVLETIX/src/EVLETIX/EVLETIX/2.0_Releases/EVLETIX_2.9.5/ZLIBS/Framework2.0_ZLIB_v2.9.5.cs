@@ -516,7 +516,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return receiver.ZU000000463;
+                return receiver.receiverMngr;
             }
         }
         public MessageMngr MessageMngr
