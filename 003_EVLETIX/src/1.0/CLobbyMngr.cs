@@ -46,7 +46,7 @@ namespace EVLETIX.Net.Core
         }
         public void Connect(ConnectionConfig connectionCfg)
 		{
-			if (_client.ZU000000037 == false)
+			if (_client.m_boClientServiceStarted == false)
             {
                 if (_client.ZU000000030.ZU000000027)
                 {
@@ -105,21 +105,21 @@ namespace EVLETIX.Net.Core
                 if (_client == null || _client.m_boAborting == true || _client.ZU000000038  == true) return;
                 _client.FindAppropriatePort();
                 ResetConnectionState();
-                _client.ZU000000097.m_boUsingDNS = _connectionConfig.UsingDNS;
-                _client.ZU000000097.m_sServerAddress = _connectionConfig.ServerAddress;
-                _client.ZU000000097.m_nServerPort = _connectionConfig.ServerPort;
-                _client.ZU000000097.m_ServerIPEndPoint = null;
-                _client.ZU000000097.m_ServerDnsEndPoint = null;
-                _client.ZU000000097.m_ServerEndPoint = null;
-                if (_client.ZU000000097.m_boUsingDNS == true)
+                _client.m_ServerInfo.m_boUsingDNS = _connectionConfig.UsingDNS;
+                _client.m_ServerInfo.m_sServerAddress = _connectionConfig.ServerAddress;
+                _client.m_ServerInfo.m_nServerPort = _connectionConfig.ServerPort;
+                _client.m_ServerInfo.m_ServerIPEndPoint = null;
+                _client.m_ServerInfo.m_ServerDnsEndPoint = null;
+                _client.m_ServerInfo.m_ServerEndPoint = null;
+                if (_client.m_ServerInfo.m_boUsingDNS == true)
                 {
                     bool lbIPError = false;
-                    if (_client.ZU000000097.m_sServerAddress == null || _client.ZU000000097.m_sServerAddress == "") lbIPError = true;
+                    if (_client.m_ServerInfo.m_sServerAddress == null || _client.m_ServerInfo.m_sServerAddress == "") lbIPError = true;
                     if (lbIPError == false)
                     {
                         try
                         {
-                            _client.ZU000000097.m_ServerDnsEndPoint = new System.Net.DnsEndPoint(_client.ZU000000097.m_sServerAddress, _client.ZU000000097.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
+                            _client.m_ServerInfo.m_ServerDnsEndPoint = new System.Net.DnsEndPoint(_client.m_ServerInfo.m_sServerAddress, _client.m_ServerInfo.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
                         }
                         catch
                         {
@@ -128,7 +128,7 @@ namespace EVLETIX.Net.Core
                     }
                     if (lbIPError == false)
                     {
-                        if (_client.ZU000000097.m_ServerDnsEndPoint == null)
+                        if (_client.m_ServerInfo.m_ServerDnsEndPoint == null)
                         {
                             lbIPError = true;
                         }
@@ -137,7 +137,7 @@ namespace EVLETIX.Net.Core
                     {
                         if (_client.ZU000000030.ZU000000027)
                         {
-                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to resolve DNS name = " + _client.ZU000000097.m_sServerAddress);
+                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to resolve DNS name = " + _client.m_ServerInfo.m_sServerAddress);
                             _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | UNABLE TO STABLISH LOBBY SERVER CONNECTION!");
                         }
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
@@ -148,13 +148,13 @@ namespace EVLETIX.Net.Core
                     }
                     try
                     {
-                        _client.ZU000000097.m_ServerEndPoint = _client.ZU000000097.m_ServerDnsEndPoint;
+                        _client.m_ServerInfo.m_ServerEndPoint = _client.m_ServerInfo.m_ServerDnsEndPoint;
                     }
                     catch
                     {
                         if (_client.ZU000000030.ZU000000027)
                         {
-                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to connect using DNS name = " + _client.ZU000000097.m_sServerAddress);
+                            _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | Unable to connect using DNS name = " + _client.m_ServerInfo.m_sServerAddress);
                             _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect() | UNABLE TO STABLISH LOBBY SERVER CONNECTION!");
                         }
                         _connectResult = EVLETIX.Net.Enum.CConnectResult.FAILED_DEVICE_CANNOT_ESTABLISHED_CONNECTION;
@@ -168,9 +168,9 @@ namespace EVLETIX.Net.Core
                 {
                     try
                     {
-                        _client.ZU000000097.m_ServerIPAddress = System.Net.IPAddress.Parse(_client.ZU000000097.m_sServerAddress);
-                        _client.ZU000000097.m_ServerIPEndPoint = new IPEndPoint(_client.ZU000000097.m_ServerIPAddress, _client.ZU000000097.m_nServerPort);
-                        _client.ZU000000097.m_ServerEndPoint = _client.ZU000000097.m_ServerIPEndPoint;
+                        _client.m_ServerInfo.m_ServerIPAddress = System.Net.IPAddress.Parse(_client.m_ServerInfo.m_sServerAddress);
+                        _client.m_ServerInfo.m_ServerIPEndPoint = new IPEndPoint(_client.m_ServerInfo.m_ServerIPAddress, _client.m_ServerInfo.m_nServerPort);
+                        _client.m_ServerInfo.m_ServerEndPoint = _client.m_ServerInfo.m_ServerIPEndPoint;
                     }
                     catch
                     {
@@ -188,7 +188,7 @@ namespace EVLETIX.Net.Core
                 }                
                 _client.ZU000000106 = false;
                 System.Net.Sockets.SocketAsyncEventArgs lo_sock_conn_arg = new System.Net.Sockets.SocketAsyncEventArgs();
-                lo_sock_conn_arg.RemoteEndPoint = _client.ZU000000097.m_ServerEndPoint;
+                lo_sock_conn_arg.RemoteEndPoint = _client.m_ServerInfo.m_ServerEndPoint;
                 lo_sock_conn_arg.Completed += new EventHandler<SocketAsyncEventArgs>(OnConnectCompleted);
                 try
                 {
@@ -471,7 +471,7 @@ namespace EVLETIX.Net.Core
         }
         public void Disconnect()
         {
-            if (_client.ZU000000037 == false)
+            if (_client.m_boClientServiceStarted == false)
             {
                 if (_client.ZU000000030.ZU000000027)
                 {

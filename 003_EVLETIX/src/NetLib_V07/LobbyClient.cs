@@ -39,15 +39,12 @@ namespace EVLETIX.Net.Core
         internal CClientSetting           ZU000000028 { get { return this.m_Setting; } }
         internal NetLogger                ZU000000030 { get { return this.m_Logger; } }
         internal CReceiverMngr            ZU000000034 { get { return this.m_ReceiverMngr; } }
-        internal bool                     ZU000000037 { get { return this.m_boClientServiceStarted; } set { this.m_boClientServiceStarted = value; } }
         internal bool                     ZU000000038 { get { return this.m_boDisconnecting; } set { this.m_boDisconnecting = value; } }
         internal CSenderMngr              ZU000000062 { get { return this.m_SenderMngr; } }
         internal CMessengerMngr           ZU000000064 { get { return this.m_Messenger; } }
         internal bool                     ZU000000093 { get { return this.m_boConnected; } set { this.m_boConnected = value; } }
-        internal CServerInfo              ZU000000097 { get { return this.m_ServerInfo; } }
         internal CPlayer                  ZU000000098 { get { return this.m_pMe; } }
         internal CLobbyMngr               ZU000000099 { get { return this.m_LobbyMngr; } }
-        internal CGameMngr                ZU000000100 { get { return this.m_GameMngr; } }
         internal CSessionMngr             ZU000000101 { get { return this.m_SessionMngr; } }
         internal CAnnouncerListenerMngr   ZU000000103 { get { return this.m_AnnouncerListenerMngr; } }
         internal NetLogger                ClientLogMngr { get { return this.m_Logger; } }

@@ -657,7 +657,7 @@ namespace EVLETIX.Net.Core
 
         internal void SendBytesToAnnouncer(byte[] data)
         {
-            if (!(client.ZU000000037 && !client.ZU000000038 && this.isAnnouncerStarted) || !isAnnouncing)
+            if (!(client.m_boClientServiceStarted && !client.ZU000000038 && this.isAnnouncerStarted) || !isAnnouncing)
             {
                 if (client.ZU000000030.ZU000000027)
                 {
@@ -838,7 +838,7 @@ namespace EVLETIX.Net.Core
 
         internal void ProcessListener()
         {
-            if (!(client.ZU000000037 && !client.ZU000000038) || !isAnnouncerStarted)
+            if (!(client.m_boClientServiceStarted && !client.ZU000000038) || !isAnnouncerStarted)
                 return;
 
 
@@ -860,7 +860,7 @@ namespace EVLETIX.Net.Core
 
         private bool BeginReceive()
         {
-            if (!(client.ZU000000037 && !client.ZU000000038) || !isAnnouncerStarted)
+            if (!(client.m_boClientServiceStarted && !client.ZU000000038) || !isAnnouncerStarted)
                 return false;
 
             lock (this.receiveLock)

@@ -341,7 +341,7 @@ namespace EVLETIX.Net.Core
 			///</summary>
 			internal void ProcessSending()
 			{
-				if (! (_client.ZU000000037 && !_client.ZU000000038 && _client.ZU000000093) || _isSending) return;
+				if (! (_client.m_boClientServiceStarted && !_client.ZU000000038 && _client.ZU000000093) || _isSending) return;
 				int p_ldt_nextSendTime = _lastSendTick + _client.ZU000000028.ZU000000082;
 
 				int p_tickCt = Environment.TickCount;
@@ -746,7 +746,7 @@ namespace EVLETIX.Net.Core
 			/// </summary>
 			internal bool ConstructAndSendPacket(MessageType messageType, MetaDataWriter metaData)
 			{
-				if (!_client.ZU000000037 || _client.ZU000000038) return false;
+				if (!_client.m_boClientServiceStarted || _client.ZU000000038) return false;
 
 				uint p_ldt_refStamp = 0;
 				int p_ldt_refStampSaltId = 0;

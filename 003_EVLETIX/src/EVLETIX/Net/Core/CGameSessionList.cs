@@ -140,7 +140,7 @@ namespace EVLETIX.Net.Core
             if (lobbyClient.ZU000000030.ZU000000027)
                 lobbyClient.ZU000000030.InsertMessage("M| GameMngr.SessionList.SetSessionListAutoUpdate( " + enable.ToString() + " ) | Requesting...");
 
-            if (!lobbyClient.ZU000000037)
+            if (!lobbyClient.m_boClientServiceStarted)
             {
                 if (lobbyClient.ZU000000030.ZU000000027)
                     lobbyClient.ZU000000030.InsertMessage("W| GameMngr.SessionList.SetSessionListAutoUpdate( " + enable.ToString() + " ) | Invoking method while client service not yet started!");
@@ -158,7 +158,7 @@ namespace EVLETIX.Net.Core
                     lobbyClient.ZU000000030.InsertMessage("W| GameMngr.SessionList.SetSessionListAutoUpdate( " + enable.ToString() + " ) | Invoking method while system is aborting network operation!");
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
-            if (!lobbyClient.ZU000000100.m_boRoomJoined)
+            if (!lobbyClient.m_GameMngr.m_boRoomJoined)
             {
                 if (lobbyClient.ZU000000030.ZU000000027)
                     lobbyClient.ZU000000030.InsertMessage("W| GameMngr.SessionList.SetSessionListAutoUpdate( " + enable.ToString() + " ) | Invoking method while not yet joined on game!");
@@ -214,7 +214,7 @@ namespace EVLETIX.Net.Core
         // add a session info to the sessionlist
         internal void PutSessionInfo(CGameSessionInfo sessionInfo, bool isListing)
         {
-            if (!lobbyClient.ZU000000100.m_boRoomJoined)
+            if (!lobbyClient.m_GameMngr.m_boRoomJoined)
                 return;
 
             if (sessionInfo.gameUID != gameUID)

@@ -115,7 +115,7 @@ namespace EVLETIX.Net.Core
             int iReceive = 0;
             bool bError = false;
             byte[] recvData = null;
-            while (((lobbyClient.ZU000000037)) && (!isAborted) && (!lobbyClient.ZU000000038))
+            while (((lobbyClient.m_boClientServiceStarted)) && (!isAborted) && (!lobbyClient.ZU000000038))
             {
                 iReceive = 0;
                 bError = false;
@@ -163,7 +163,7 @@ namespace EVLETIX.Net.Core
         // returns true if an receiving is initiated
         internal bool StartReceiving()
         {
-            if (!((lobbyClient.ZU000000037)) || (isAborted) || lobbyClient.ZU000000038)
+            if (!((lobbyClient.m_boClientServiceStarted)) || (isAborted) || lobbyClient.ZU000000038)
                 return false;
 
             bool bError = false;

@@ -124,7 +124,7 @@ namespace EVLETIX.Net.Core
         // set request to update playerlist from server on any changes
         public RequestResult SetPlayerListAutoUpdate(bool enable)
         {
-            if (!lobbyClient.ZU000000037)
+            if (!lobbyClient.m_boClientServiceStarted)
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             if (!lobbyClient.ZU000000093)
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;

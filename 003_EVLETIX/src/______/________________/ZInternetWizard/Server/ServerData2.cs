@@ -333,7 +333,7 @@ namespace EVLETIX.Net.Core
 
         public RequestResult SetPlayerListAutoUpdate(bool enable)
         {
-            if (client.ZU000000037 == false)
+            if (client.m_boClientServiceStarted == false)
             {
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
@@ -528,7 +528,7 @@ namespace EVLETIX.Net.Core
 
         internal void ClearPlayers()
         {
-            if (client.ZU000000037 &&
+            if (client.m_boClientServiceStarted &&
                 client.ZU000000093)
             {
                 if (playersCount > 0)
@@ -667,7 +667,7 @@ namespace EVLETIX.Net.Core
             if (client.ZU000000030.ZU000000027)
                 client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Requesting...");
 
-            if (client.ZU000000037 == false)
+            if (client.m_boClientServiceStarted == false)
             {
                 if (client.ZU000000030.ZU000000027)
                     client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while client service not yet started!");
@@ -688,7 +688,7 @@ namespace EVLETIX.Net.Core
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
 
-            if (client.ZU000000100.m_boRoomJoined == false)
+            if (client.m_GameMngr.m_boRoomJoined == false)
             {
                 if (client.ZU000000030.ZU000000027)
                     client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while not yet joined on game!");
@@ -752,7 +752,7 @@ namespace EVLETIX.Net.Core
 
         internal void UpdatePlayer(CPlayer player, bool isInitialList)
         {
-            if (client.ZU000000100.m_boRoomJoined == false)
+            if (client.m_GameMngr.m_boRoomJoined == false)
                 return;
 
             if (player.gameID != gameID)
@@ -908,10 +908,10 @@ namespace EVLETIX.Net.Core
                 pno--;
             }
             playersCount = 0;
-            if (client.ZU000000037 &&
+            if (client.m_boClientServiceStarted &&
                 client.ZU000000093 &&
                 client.ZU000000038 == false &&
-                client.ZU000000100.m_boRoomJoined)
+                client.m_GameMngr.m_boRoomJoined)
             {
                 systemMessage.ResetState();
                 systemMessage.ZU000000262 = MessageType.SYSDATA;

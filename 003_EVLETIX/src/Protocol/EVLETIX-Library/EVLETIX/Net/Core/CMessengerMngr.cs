@@ -845,7 +845,7 @@ namespace EVLETIX.Net.Core
 				else 
 				{						
                     if (response == 0) return;
-                    else if (response == 1) lobbyClient.ZU000000097.m_sUserName = fields[3];
+                    else if (response == 1) lobbyClient.m_ServerInfo.m_sUserName = fields[3];
 																				
 					int eventCode=0;
 						
@@ -1527,7 +1527,7 @@ namespace EVLETIX.Net.Core
 			else if(listKind == 2)
 			{
 				player.PlayerTickets.gameTicketNo = ticketNo;
-				lobbyClient.ZU000000100.ZU000000055.UpdatePlayer(player,false);
+				lobbyClient.m_GameMngr.ZU000000055.UpdatePlayer(player,false);
 			}
 			else if(listKind == 3)
 			{
@@ -1633,7 +1633,7 @@ namespace EVLETIX.Net.Core
 
 			session.remarks = parts[8];
 
-			lobbyClient.ZU000000100.m_pSessionList.PutSessionInfo(session, false);
+			lobbyClient.m_GameMngr.m_pSessionList.PutSessionInfo(session, false);
 		}
 
 		private void PlayerLeftLobby(Message message)
@@ -1779,7 +1779,7 @@ namespace EVLETIX.Net.Core
 							}
 							else
 							{
-								if((lobbyClient.ZU000000100.m_nJoinedRoomUID_Ready != gameUid) || (lobbyClient.ZU000000101.SESSIONUID != sessionUid)) return;
+								if((lobbyClient.m_GameMngr.m_nJoinedRoomUID_Ready != gameUid) || (lobbyClient.ZU000000101.SESSIONUID != sessionUid)) return;
 
                                 if (lobbyClient.ZU000000101.ZU000000055.ZU000000318 == 0) return;
 
@@ -1941,13 +1941,13 @@ namespace EVLETIX.Net.Core
 				else lobbyClient.ZU000000099.ZU000000055.ZU000000322=true;
 				break;			
 			case PlayerListType.GamePlayerList:
-				if(!lobbyClient.ZU000000100.ZU000000055.ZU000000317)
+				if(!lobbyClient.m_GameMngr.ZU000000055.ZU000000317)
 				{
 					if(lobbyClient.ZU000000030.ZU000000027)
 						lobbyClient.ZU000000030.InsertMessage("W| Unwanted Message | Received game player list full update, automatic update already been disabled");
 					return;
 				}
-				else lobbyClient.ZU000000100.ZU000000055.ZU000000322=true;							
+				else lobbyClient.m_GameMngr.ZU000000055.ZU000000322=true;							
 				break;			
 			case PlayerListType.SessionPlayerList:
 				if(!lobbyClient.ZU000000101.ZU000000055.ZU000000317)
@@ -2074,7 +2074,7 @@ namespace EVLETIX.Net.Core
 					player.PlayerTickets.gameTicketNo = ticketNo;														
 					
 					// Synchronizes player info with list					
-					lobbyClient.ZU000000100.ZU000000055.UpdatePlayer(player,true);
+					lobbyClient.m_GameMngr.ZU000000055.UpdatePlayer(player,true);
 				}
 				// Case: Update for session cluster list 
 				else if(listType == PlayerListType.SessionPlayerList)
@@ -2159,9 +2159,9 @@ namespace EVLETIX.Net.Core
 
             if (text == "0")
             {
-                lobbyClient.ZU000000100.m_pSessionList.isSessionListReceived = true;
+                lobbyClient.m_GameMngr.m_pSessionList.isSessionListReceived = true;
             }
-            else if (!lobbyClient.ZU000000100.m_pSessionList.IsSessionListAutoUpdate)
+            else if (!lobbyClient.m_GameMngr.m_pSessionList.IsSessionListAutoUpdate)
             {
                 if (lobbyClient.ZU000000030.ZU000000027)
                     lobbyClient.ZU000000030.InsertMessage("W| Dropping Message | Received session list full update, while session list auto update already beed disabled");
@@ -2258,11 +2258,11 @@ namespace EVLETIX.Net.Core
 					
 					session.remarks=parts[8];						
 										
-					lobbyClient.ZU000000100.m_pSessionList.PutSessionInfo(session, true);												
+					lobbyClient.m_GameMngr.m_pSessionList.PutSessionInfo(session, true);												
 				}
 
 				// Sets finishing pointer: done 			
-				lobbyClient.ZU000000100.m_pSessionList.isSessionListReceived=true;
+				lobbyClient.m_GameMngr.m_pSessionList.isSessionListReceived=true;
 
 				messageBlock.ResetState();					    									
 					
