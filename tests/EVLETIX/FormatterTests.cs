@@ -104,8 +104,8 @@ namespace Tests.EVLETIX
             m.ZU000000263 = 42;
             m.ZU000000269 = 9;
             m.ReadMsgFlag = true;
-            m.ZU000000274 = no;
-            m.ZU000000265 = no;
+            m.ReadMsgOffset = no;
+            m.DataInt6 = no;
             m.ReadMsgStep = data.Length;
             m.DataInt2 = count;
             m.ReadSysDataOffset = total;

@@ -168,7 +168,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
-                MsgQueue.ZU000000284.ZU000000288 = ticketNo;
+                MsgQueue.ZU000000284.ticketNo = ticketNo;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Prepare player last request data
@@ -196,7 +196,7 @@ namespace EVLETIX.Net.Core
             MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
             MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
             MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
-            MsgQueue.ZU000000284.ZU000000288 = ticketNo;
+            MsgQueue.ZU000000284.ticketNo = ticketNo;
             CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
             // Prepare player last request data
@@ -416,7 +416,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
-                MsgQueue.ZU000000284.ZU000000288 = ticknoHolder;
+                MsgQueue.ZU000000284.ticketNo = ticknoHolder;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Has to reset player last request flag
@@ -622,7 +622,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000334 = SLPlayer.ZU000000098.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
-                MsgQueue.ZU000000284.ZU000000288 = ticketNo;
+                MsgQueue.ZU000000284.ticketNo = ticketNo;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Has to reset player last request flag
@@ -714,7 +714,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
-                MsgQueue.ZU000000284.ZU000000288 = ticknoHolder;
+                MsgQueue.ZU000000284.ticketNo = ticknoHolder;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
                 // Reset player session structure

@@ -192,9 +192,6 @@ namespace EVLETIX.Net.Core
         internal int ZU000000270 { get { return this.Command; } set { this.Command = value; } }
         internal string ZU000000271 { get { return this.Tag; } set { this.Tag = value; } }
         internal string ZU000000272 { get { return this.SenderName; } set { this.SenderName = value; } }
-        internal string[] ZU000000431 { get { return this.Params; } set { this.Params = value; } }
-        internal object ZU000000432 { get { return this.Data; } set { this.Data = value; } }
-        internal BroadcastPacket[] ZU000000435 { get { return this.Items; } set { this.Items = value; } }
 
         internal RawMessage()
         {

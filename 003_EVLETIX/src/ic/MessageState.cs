@@ -16,12 +16,10 @@ namespace EVLETIX.Net.Core
 		internal int ZU000000267 { get { return DataInt4; } set { DataInt4 = value; } }
 		internal string ZU000000272 { get { return DataText3; } set { DataText3 = value; } }
 		internal int ZU000000270 { get { return DataInt5; } set { DataInt5 = value; } }
-		internal int ZU000000265 { get { return DataInt6; } set { DataInt6 = value; } }
 		internal SysData ZU000000284 { get { return SystemData; } set { SystemData = value; } }
 		internal string ZU000000278 { get { return WriteText; } set { WriteText = value; } }
 		internal string ZU000000279 { get { return WriteText2; } set { WriteText2 = value; } }
 		internal byte[] ZU000000280 { get { return WriteBuffer; } set { WriteBuffer = value; } }
-		internal int ZU000000274 { get { return ReadMsgOffset; } set { ReadMsgOffset = value; } }
 		internal bool ZU000000151 { get { return ReadFlag; } set { ReadFlag = value; } }
 		internal string ZU000000152 { get { return ReadText; } set { ReadText = value; } }
 		internal int ZU000000153 { get { return ReadValue; } set { ReadValue = value; } }

@@ -133,15 +133,15 @@ namespace EVLETIX.Net.Core
 		{
 			if( this.isServer ) {
 				if( this.lobbyServer.ZU000000030.ZU000000027 && lobbyServer.ZU000000427.ZU000000092 ) {
-					this.lobbyServer.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.DataInt2.ToString());
+					this.lobbyServer.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ReadMsgOffset.ToString() + " of " + incoming.DataInt2.ToString());
 				}
 			}
 			else {
 				if( this.lobbyClient.ZU000000030.ZU000000027 && lobbyClient.ZU000000028.ZU000000092 ) {
-					this.lobbyClient.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ZU000000274.ToString() + " of " + incoming.DataInt2.ToString());
+					this.lobbyClient.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ReadMsgOffset.ToString() + " of " + incoming.DataInt2.ToString());
 				}
 			}
-			if ( incoming.ReadMsgFlag && incoming.ZU000000274 > 0 ) {
+			if ( incoming.ReadMsgFlag && incoming.ReadMsgOffset > 0 ) {
 				return this.ProcessPartialMessage(incoming);
 			}
 			else {
@@ -167,7 +167,7 @@ namespace EVLETIX.Net.Core
 			}
 
 			int flag = 0;
-			if ( incoming.ZU000000274 >= temp.ItemsCount ) 
+			if ( incoming.ReadMsgOffset >= temp.ItemsCount ) 
 			{
 				if( this.isServer ) {
 					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts No. should not be greater than or equal to the original message parts count.");
@@ -197,7 +197,7 @@ namespace EVLETIX.Net.Core
 				}
 				flag = 3;
 			}
-			if ( incoming.ZU000000274 != ( ( temp.Offset ) + 1 ) )
+			if ( incoming.ReadMsgOffset != ( ( temp.Offset ) + 1 ) )
 			{
 				if( this.isServer ) {
 					if( this.lobbyServer.ZU000000030.ZU000000027 ) this.lobbyServer.ZU000000030.InsertMessage("E| Dropping message | Parts No. should be equal to the next expected parts.");
@@ -215,15 +215,15 @@ namespace EVLETIX.Net.Core
 
 			if ( incoming.ZU000000262 == MessageType.CMETADATA || incoming.ZU000000262 == MessageType.TEXTDATA ) 
 			{
-				if ( incoming.ZU000000262 == MessageType.CMETADATA ) temp.ZU000000431[incoming.ZU000000265] = incoming.ZU000000278;
-				else temp.ZU000000431[incoming.ZU000000265] = incoming.ZU000000279;
+				if ( incoming.ZU000000262 == MessageType.CMETADATA ) temp.Params[incoming.DataInt6] = incoming.ZU000000278;
+				else temp.Params[incoming.DataInt6] = incoming.ZU000000279;
 
-				if(incoming.ZU000000265 == (temp.ItemsCount - 1))
+				if(incoming.DataInt6 == (temp.ItemsCount - 1))
 				{
 					string ts = "";
-					for (int ti = 0; ti < temp.ZU000000431.Length; ti++)
+					for (int ti = 0; ti < temp.Params.Length; ti++)
 					{
-						ts += (temp.ZU000000431[ti]);
+						ts += (temp.Params[ti]);
 					}
 					if(ts.Length != temp.Length)
 					{	
@@ -239,11 +239,11 @@ namespace EVLETIX.Net.Core
 					{
 						CMetaData cm		= new CMetaData();
 						cm.metaFields		= ts.Split(Convert.ToChar(":"));
-						temp.ZU000000432	= cm;
+						temp.Data	= cm;
 					}
 					else
 					{
-						temp.ZU000000432	= (object)(ts as object);
+						temp.Data	= (object)(ts as object);
 					}
 					temp.Ready		= true;
 					ts = null;
@@ -251,17 +251,17 @@ namespace EVLETIX.Net.Core
 			}
 			else if ( incoming.ZU000000262 == MessageType.BYTESDATA || incoming.ZU000000262 == MessageType.BMETADATA || incoming.ZU000000262 == MessageType.OBJDATA || incoming.ZU000000262 == MessageType.VOICEDATA ) 
 			{
-				temp.ZU000000435[incoming.ZU000000265]			= new BroadcastPacket();
-				temp.ZU000000435[incoming.ZU000000265].ZU000000294	= incoming.ZU000000280;
+				temp.Items[incoming.DataInt6]			= new BroadcastPacket();
+				temp.Items[incoming.DataInt6].ZU000000294	= incoming.ZU000000280;
 
-				if(incoming.ZU000000265 == (temp.ItemsCount - 1))
+				if(incoming.DataInt6 == (temp.ItemsCount - 1))
 				{
-					temp.ZU000000435[incoming.ZU000000265].ZU000000294 = incoming.ZU000000280;
+					temp.Items[incoming.DataInt6].ZU000000294 = incoming.ZU000000280;
 
 					int len = 0;
-					for (int i = 0; i < temp.ZU000000435.Length; i++)
+					for (int i = 0; i < temp.Items.Length; i++)
 					{
-						len+=temp.ZU000000435[i].ZU000000294.Length;
+						len+=temp.Items[i].ZU000000294.Length;
 					}
 					if(len != temp.Length)
 					{
@@ -275,12 +275,12 @@ namespace EVLETIX.Net.Core
 					}
 					byte[] tb = new byte[len];
 					int p = 0;
-					for (int i = 0; i < temp.ZU000000435.Length; i++)
+					for (int i = 0; i < temp.Items.Length; i++)
 					{
-						len = temp.ZU000000435[i].ZU000000294.Length;
+						len = temp.Items[i].ZU000000294.Length;
 						for (int j = 0; j < len; j++)
 						{
-							tb[p] = temp.ZU000000435[i].ZU000000294[j];
+							tb[p] = temp.Items[i].ZU000000294[j];
 							p++;
 						}
 					}
@@ -293,7 +293,7 @@ namespace EVLETIX.Net.Core
 						memoryStream.Position = 0;
 						try
 						{
-							temp.ZU000000432 = binaryFormatter.Deserialize(this.memoryStream) as object;
+							temp.Data = binaryFormatter.Deserialize(this.memoryStream) as object;
 						}
 						catch
 						{
@@ -308,17 +308,17 @@ namespace EVLETIX.Net.Core
 					}
 					else if(incoming.ZU000000262 == MessageType.BYTESDATA)
 					{
-						temp.ZU000000432 = tb;
+						temp.Data = tb;
 					}
 					else if(incoming.ZU000000262 == MessageType.BMETADATA)
 					{
-						temp.ZU000000432 = tb;
+						temp.Data = tb;
 					}
 					else if(incoming.ZU000000262 == MessageType.VOICEDATA)
 					{
 						VideoData videoData		= new VideoData();
 						videoData.rawData		= tb;
-						temp.ZU000000432		= (videoData as object);
+						temp.Data		= (videoData as object);
 					}
 					temp.Ready = true;
 					tb = null;
@@ -330,7 +330,7 @@ namespace EVLETIX.Net.Core
 				return false;
 			}
 
-			temp.Offset = incoming.ZU000000265;
+			temp.Offset = incoming.DataInt6;
 			temp.ParamsCount = System.Environment.TickCount;
 			if(temp.Ready)
 			{
@@ -361,7 +361,7 @@ namespace EVLETIX.Net.Core
 			temp.ZU000000153	= incoming.ZU000000153;
 
 			temp.Ready	= ( incoming.ReadMsgFlag == false ) ? true : false;
-			temp.Offset	= incoming.ZU000000274;
+			temp.Offset	= incoming.ReadMsgOffset;
 			temp.ItemsCount    = incoming.DataInt2;
 			temp.Length    = incoming.ReadSysDataOffset;
 			temp.ParamsCount	= currentMInstant;
@@ -373,12 +373,12 @@ namespace EVLETIX.Net.Core
 				{
 					CMetaData cm        = new CMetaData();
 					cm.metaFields		= incoming.ZU000000278.Split(Convert.ToChar(":"));
-					temp.ZU000000432    = cm; 
+					temp.Data    = cm; 
 				}
 				else
 				{
-					temp.ZU000000431    = new string[incoming.DataInt2];
-					temp.ZU000000431[0] = incoming.ZU000000278;
+					temp.Params    = new string[incoming.DataInt2];
+					temp.Params[0] = incoming.ZU000000278;
 				}
 			}
 			else if ( incoming.ZU000000262 == MessageType.TEXTDATA ) 
@@ -386,12 +386,12 @@ namespace EVLETIX.Net.Core
 				temp.ZU000000262 = incoming.ZU000000262;
 				if(!incoming.ReadMsgFlag)
 				{
-					temp.ZU000000432 = incoming.ZU000000279;
+					temp.Data = incoming.ZU000000279;
 				}
 				else
 				{
-					temp.ZU000000431    = new string[incoming.ReadMsgStep];
-					temp.ZU000000431[0] = incoming.ZU000000279;
+					temp.Params    = new string[incoming.ReadMsgStep];
+					temp.Params[0] = incoming.ZU000000279;
 				}
 			
 			}
@@ -407,7 +407,7 @@ namespace EVLETIX.Net.Core
 					memoryStream.Position = 0;
 					try
 					{
-						temp.ZU000000432 = binaryFormatter.Deserialize(this.memoryStream) as object;
+						temp.Data = binaryFormatter.Deserialize(this.memoryStream) as object;
 					}
 					catch
 					{
@@ -422,9 +422,9 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					temp.ZU000000435			= new BroadcastPacket[incoming.DataInt2];
-					temp.ZU000000435[0]			= new BroadcastPacket();
-					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
+					temp.Items			= new BroadcastPacket[incoming.DataInt2];
+					temp.Items[0]			= new BroadcastPacket();
+					temp.Items[0].ZU000000294		= incoming.ZU000000280;
 				}
 				if(errDes)
 				{
@@ -437,19 +437,19 @@ namespace EVLETIX.Net.Core
 				temp.ZU000000262 = incoming.ZU000000262;
 				if(!incoming.ReadMsgFlag)
 				{
-					temp.ZU000000432 = incoming.ZU000000280; 
+					temp.Data = incoming.ZU000000280; 
 				}
 				else
 				{
-					temp.ZU000000435			= new BroadcastPacket[incoming.DataInt2];
-					temp.ZU000000435[0]			= new BroadcastPacket();
-					temp.ZU000000435[0].ZU000000294		= incoming.ZU000000280;
+					temp.Items			= new BroadcastPacket[incoming.DataInt2];
+					temp.Items[0]			= new BroadcastPacket();
+					temp.Items[0].ZU000000294		= incoming.ZU000000280;
 				}
 			}
 			else if ( incoming.ZU000000262 == MessageType.SYSDATA ) 
 			{
 				temp.ZU000000262 = MessageType.SYSDATA;
-				temp.ZU000000432 = incoming.ZU000000284;
+				temp.Data = incoming.ZU000000284;
 			}
 			else 
 			{

@@ -38,7 +38,6 @@ namespace EVLETIX.Net.Core
 		internal string ZU000000334 { get { return playerName; } set { playerName = value; } }
 		internal uint ZU000000321 { get { return gameUid; } set { gameUid = value; } }
 		internal uint ZU000000287 { get { return sessionUid; } set { sessionUid = value; } }
-		internal uint ZU000000288 { get { return ticketNo; } set { ticketNo = value; } }
 		internal uint userOne { get { return sessionUid; } set { sessionUid = value; } }
 		internal uint userTwo { get { return ticketNo; } set { ticketNo = value; } }
 		internal uint UID { get { return playerUid; } set { playerUid = value; } }

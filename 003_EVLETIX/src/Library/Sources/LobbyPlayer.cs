@@ -442,7 +442,7 @@ namespace EVLETIX.Net.Core
 
                     for (Int32 Loop_Critical = 0; Loop_Critical < CriticalCount; Loop_Critical++)
                     {
-                        if (false == Item.ZU000000365[Loop_Critical].ZU000000366)
+                        if (false == Item.ZU000000365[Loop_Critical].Flagged)
                         {
                             Index_Of_Empty_Critical = Loop_Critical;
                             break;
@@ -463,7 +463,7 @@ namespace EVLETIX.Net.Core
                             break;
                         }
 
-                        Item.ZU000000365[Index_Of_Empty_Critical].ZU000000366 = true;
+                        Item.ZU000000365[Index_Of_Empty_Critical].Flagged = true;
 
                         //// DEBUG [DEBUG LOG]
                         if (this.lobbyServer.ZU000000030.ZU000000027 && this.lobbyServer.ZU000000427.ZU000000091)
@@ -480,7 +480,7 @@ namespace EVLETIX.Net.Core
                         Index_Of_Empty_Covered = -1;
                         for (Int32 Loop_Critical = 0; Loop_Critical < CriticalCount; Loop_Critical++)
                         {
-                            if (false == Item.ZU000000365[Loop_Critical].ZU000000366)
+                            if (false == Item.ZU000000365[Loop_Critical].Flagged)
                             {
                                 Index_Of_Empty_Covered = Loop_Critical;
                                 break;

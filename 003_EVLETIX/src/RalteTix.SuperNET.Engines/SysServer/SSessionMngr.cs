@@ -256,7 +256,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000284.ZU000000334 = player.ZU000000098.ZU000000177;
                 this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.ZU000000287 = player.ZU000000098.ZU000000179;
-                this.fMessage.ZU000000284.ZU000000288 = player.ZU000000098.ZU000000308;
+                this.fMessage.ZU000000284.ticketNo = player.ZU000000098.ZU000000308;
                 this.fServer.MessageMngr.ProcessMessage(this.fMessage);
                 /// End: SERVER MESSAGE
 

@@ -404,7 +404,7 @@ namespace EVLETIX.Net.Core
 						p_ldt_copyMsgIndex = -1;
 						for (int k = 0; k < p_ldt_segmentLength; ++k)	
 						{
-							if (! p_ldt_buffer.ZU000000365[k].ZU000000366)
+							if (! p_ldt_buffer.ZU000000365[k].Flagged)
 							{
 								p_ldt_copyMsgIndex = k;
 								break;
@@ -428,7 +428,7 @@ namespace EVLETIX.Net.Core
 						}
 						else	//Space available to store more send queues
 						{
-							p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].ZU000000366 = true;						
+							p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].Flagged = true;						
 
 							if (p_ldt_buffer.ZU000000365.Length > 1)
 							{
@@ -450,7 +450,7 @@ namespace EVLETIX.Net.Core
 							p_ldt_nextAvailablePacketCopyMsgIndex = -1;
 							for (int k = 0; k < p_ldt_segmentLength; ++k)	
 							{
-								if (! p_ldt_buffer.ZU000000365[k].ZU000000366)
+								if (! p_ldt_buffer.ZU000000365[k].Flagged)
 								{
 									p_ldt_nextAvailablePacketCopyMsgIndex = k;
 									break;
@@ -937,7 +937,7 @@ namespace EVLETIX.Net.Core
 					for (int i = 0; i < p_ldt_segments.Length; ++i)
 					{
 						_client.ZU000000062.SendBytes(p_ldt_segments[i].ZU000000294, p_ldt_segments[i].ZU000000294.Length, true);
-						p_ldt_segments[i].ZU000000366 = true;
+						p_ldt_segments[i].Flagged = true;
 					}
 				}
 				else	//Queue for buffered sending

@@ -203,7 +203,7 @@ namespace EVLETIX.Net.Core
 			Buffer.BlockCopy(head, 0, segment.ZU000000294, 0, head.Length);
 			Buffer.BlockCopy(data, offset, segment.ZU000000294, head.Length, count);
 			Buffer.BlockCopy(tail, 0, segment.ZU000000294, head.Length + count, tail.Length);
-			segment.ZU000000366 = false;
+			segment.Flagged = false;
 			return segment;
 		}
 

@@ -203,7 +203,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000284.ZU000000334 = p.ZU000000177;
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                     sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
-                    sessionMessage.ZU000000284.ZU000000288 = p.PlayerTickets.ZU000000308;
+                    sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
@@ -248,7 +248,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000284.ZU000000334 = p.ZU000000177;
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                     sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
-                    sessionMessage.ZU000000284.ZU000000288 = p.PlayerTickets.ZU000000308;
+                    sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
@@ -311,7 +311,7 @@ namespace EVLETIX.Net.Core
                 sessionMessage.ZU000000284.ZU000000334 = p.ZU000000177;
                 sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                 sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
-                sessionMessage.ZU000000284.ZU000000288 = p.PlayerTickets.ZU000000308;
+                sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
                 lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
             }
             try

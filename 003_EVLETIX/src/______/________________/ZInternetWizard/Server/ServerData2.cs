@@ -796,7 +796,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000284.ZU000000334 = p.playerName;
                     systemMessage.ZU000000284.ZU000000321 = p.gameID;
 
-                    systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
+                    systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                     client.MessageMngr.ProcessMessage(systemMessage);
                 }
             }
@@ -815,7 +815,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000284.ZU000000182 = p.playerUID;
                     systemMessage.ZU000000284.ZU000000334 = p.playerName;
                     systemMessage.ZU000000284.ZU000000321 = p.gameID;
-                    systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
+                    systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                     client.MessageMngr.ProcessMessage(systemMessage);
                 }
 
@@ -882,7 +882,7 @@ namespace EVLETIX.Net.Core
                 systemMessage.ZU000000284.ZU000000182 = p.playerUID;
                 systemMessage.ZU000000284.ZU000000334 = p.playerName;
                 systemMessage.ZU000000284.ZU000000321 = p.gameID;
-                systemMessage.ZU000000284.ZU000000288 = p.PlayerTickets.GameTicketNo;
+                systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                 client.MessageMngr.ProcessMessage(systemMessage);
             }
             try

@@ -987,7 +987,7 @@ namespace EVLETIX.Net.Core
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
                         {
                             _Z_SSendBytes(_bytes[ctr_g].ZU000000294, _bytes[ctr_g].ZU000000294.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
-                            _bytes[ctr_g].ZU000000366 = true;
+                            _bytes[ctr_g].Flagged = true;
                         }
                     }
                     else
@@ -1072,7 +1072,7 @@ namespace EVLETIX.Net.Core
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
                         {
                             _Z_SSendBytes(_bytes[ctr_g].ZU000000294, _bytes[ctr_g].ZU000000294.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
-                            _bytes[ctr_g].ZU000000366 = true;
+                            _bytes[ctr_g].Flagged = true;
                         }
 
                     }
@@ -1148,7 +1148,7 @@ namespace EVLETIX.Net.Core
                                 for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
                                 {
                                     _Z_SSendBytes(_bytes[ctr_g].ZU000000294, _bytes[ctr_g].ZU000000294.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
-                                    _bytes[ctr_g].ZU000000366 = true;
+                                    _bytes[ctr_g].Flagged = true;
                                 }
                             }
                             else

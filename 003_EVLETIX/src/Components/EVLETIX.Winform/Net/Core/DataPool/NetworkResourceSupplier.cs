@@ -8,7 +8,6 @@ namespace EVLETIX.Net.Core
 		internal byte[] Data;
 		internal bool Flagged;
 		internal byte[] ZU000000294 { get { return this.Data; } set { this.Data = value; } }
-		internal bool ZU000000366 { get { return this.Flagged; } set { this.Flagged = value; } }
 
 		public BroadcastPacket()
 		{

@@ -534,7 +534,7 @@ namespace EVLETIX.Net.Core
 									messageBlock.ZU000000264 = callbackCounter;
 
 									// Stores hive position 
-									messageBlock.ZU000000265=hivePosition;
+									messageBlock.DataInt6=hivePosition;
 									
 									// Stores hold-on byte len 
 									messageBlock.ZU000000266=length;
@@ -570,7 +570,7 @@ namespace EVLETIX.Net.Core
 									messageBlock.ReadMsgFlag=isHive;
 
 									// Stores hive position 
-									messageBlock.ZU000000274= hivePosition;
+									messageBlock.ReadMsgOffset= hivePosition;
 									
 									// Stores payload
 									messageBlock.ReadMsgStep=payloadLength;
@@ -1092,7 +1092,7 @@ namespace EVLETIX.Net.Core
 							messageBlock.ZU000000262=MessageType.SYSDATA;
 							messageBlock.ZU000000270=eventCode;
 							messageBlock.ZU000000284.ZU000000287=sessionUid;
-							messageBlock.ZU000000284.ZU000000288=ticketNo;							
+							messageBlock.ZU000000284.ticketNo=ticketNo;							
 							messageBlock.ZU000000151=true;
 							messageBlock.ZU000000152="CNS";
 							messageBlock.ZU000000153=sequencer;
@@ -1163,7 +1163,7 @@ namespace EVLETIX.Net.Core
 							messageBlock.ZU000000262=MessageType.SYSDATA;
 							messageBlock.ZU000000270=response;
 							messageBlock.ZU000000284.ZU000000287 = sessionUid;
-							messageBlock.ZU000000284.ZU000000288 = ticketNo; 							
+							messageBlock.ZU000000284.ticketNo = ticketNo; 							
 							messageBlock.ZU000000151=true;
 							messageBlock.ZU000000152="SGS";
 							messageBlock.ZU000000153=sequencer;
