@@ -197,36 +197,36 @@ namespace EVLETIX.Net.Core
             
             //
             //Check if player is linked to a record.
-            if(sPlayer.ZU000000098.ZU000000603)
+            if(sPlayer.ZU000000098.isReadyForLobbying)
             {
                //
                //Check if the record access is attached to 
                //lobby player.
-               if(sPlayer.ZU000000098.ZU000000597.isLobbyPlayerListAutoUpdate)
+               if(sPlayer.ZU000000098.listAutoUpdate.isLobbyPlayerListAutoUpdate)
                   sPlayer._Z_LobbyPlayerRowMirroring();
 
                //
                //Check if the record access is attached to 
                //game player.
-               if(sPlayer.ZU000000098.ZU000000597.isGamePlayerListAutoUpdate)
+               if(sPlayer.ZU000000098.listAutoUpdate.isGamePlayerListAutoUpdate)
                   sPlayer._Z_GamePlayerRowMirroring();
 
                //
                //Check if the record access is attached to 
                //session list.
-               if(sPlayer.ZU000000098.ZU000000597.isGameSessionListAutoUpdate)
+               if(sPlayer.ZU000000098.listAutoUpdate.isGameSessionListAutoUpdate)
                   sPlayer._Z_SessionListRowMirroring();
 
                //
                //Check if the record access is attached to 
                //session player.
-               if(sPlayer.ZU000000098.ZU000000597.isSessionPlayerListAutoUpdate)
+               if(sPlayer.ZU000000098.listAutoUpdate.isSessionPlayerListAutoUpdate)
                   sPlayer._Z_SessionPlayerRowMirroring();
 
                //
                //Check if the record access is attached to
                //zone player list.
-               if(sPlayer.ZU000000098.ZU000000597.isZonePlayerListAutoUpdate)
+               if(sPlayer.ZU000000098.listAutoUpdate.isZonePlayerListAutoUpdate)
                   sPlayer._Z_ZonePlayerListRowMirroring();
 
             }//End linkage check.

@@ -761,7 +761,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            if (!SLPlayer.ZU000000098.ZU000000603 || SLPlayer.ZU000000098.ZU000000588) // The player much be ready and not be marked for removal
+            if (!SLPlayer.ZU000000098.isReadyForLobbying || SLPlayer.ZU000000098.ZU000000588) // The player much be ready and not be marked for removal
             {
                 if (CrntConnedRef.ZU000000030.ZU000000027)
                 {

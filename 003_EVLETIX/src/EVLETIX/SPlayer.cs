@@ -198,8 +198,6 @@ namespace EVLETIX.Net.Core
         internal bool IsScheduledForRemoval { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal int DeletionTime { get { return deletionTime; } set { deletionTime = value; } }
         internal uint[] mLobbiesInIDs { get { return linkedUids; } set { linkedUids = value; } }
-        internal ListAutoUpdate ZU000000597 { get { return listAutoUpdate; } }
-        internal bool ZU000000603 { get { return isReadyForLobbying; } set { isReadyForLobbying = value; } }
         internal bool IsInLobby { get { return isReadyForLobbying; } set { isReadyForLobbying = value; } }
         internal string ZU000000604 { get { return mirrorStatus; } set { mirrorStatus = value; } }
         internal int ZU000000611 { get { return mirrorStatusVersion; } set { mirrorStatusVersion = value; } }

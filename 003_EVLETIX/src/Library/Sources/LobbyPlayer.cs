@@ -290,7 +290,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return this.ZU000000098.ZU000000603;
+                return this.ZU000000098.isReadyForLobbying;
             }
         }
 
@@ -529,7 +529,7 @@ namespace EVLETIX.Net.Core
         // LOBBY PLAYER LIST ROW MIRRORING
         internal void _Z_LobbyPlayerRowMirroring()
         {
-            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588) && this.ZU000000098.ZU000000597.isLobbyPlayerListAutoUpdate)
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588) && this.ZU000000098.listAutoUpdate.isLobbyPlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000697 - CurrentTime);
@@ -557,7 +557,7 @@ namespace EVLETIX.Net.Core
                 if (!(EachPlayer != null &&
                     EachPlayer.ZU000000098 != null &&
                     !EachPlayer.ZU000000098.ZU000000588 &&
-                    EachPlayer.ZU000000098.ZU000000603))
+                    EachPlayer.ZU000000098.isReadyForLobbying))
                 {
                     this.ZU000000698++;
                     return;
@@ -651,7 +651,7 @@ namespace EVLETIX.Net.Core
         // GAME PLAYER LIST ROW MIRRORING
         internal void _Z_GamePlayerRowMirroring()
         {
-            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.isGamePlayerListAutoUpdate)
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGamePlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000699 - CurrentTime);
@@ -778,7 +778,7 @@ namespace EVLETIX.Net.Core
         // SESSION LIST ROW MIRRORING
         internal void _Z_SessionListRowMirroring()
         {
-            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.ZU000000597.isGameSessionListAutoUpdate)
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGameSessionListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000701 - CurrentTime);
@@ -893,9 +893,9 @@ namespace EVLETIX.Net.Core
         // SESSION GAME PLAYER LIST ROW MIRRORING
         internal void _Z_SessionPlayerRowMirroring()
         {
-            if ((this.ZU000000098.ZU000000603 && !this.ZU000000098.ZU000000588
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588
                 && (0 != this.ZU000000098.ZU000000067 && 0 != this.ZU000000098.ZU000000179))
-                && this.ZU000000098.ZU000000597.isSessionPlayerListAutoUpdate)
+                && this.ZU000000098.listAutoUpdate.isSessionPlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000703 - CurrentTime);

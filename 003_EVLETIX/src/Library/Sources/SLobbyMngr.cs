@@ -97,7 +97,7 @@ namespace EVLETIX.Net.Core
 
             if (acceptOption == AcceptOption.Accept)
             {
-                player.ZU000000098.ZU000000603 = true;
+                player.ZU000000098.isReadyForLobbying = true;
                 player.ZU000000098._Z_ReCreateMirrorStatus();
             }
 
@@ -137,7 +137,7 @@ namespace EVLETIX.Net.Core
         internal bool _Z_IsPlayerAtTheLobby(uint playerUID)
         {
             SLobbyPlayer player = this._Z_SGetPlayer(playerUID);
-            return player != null && player.ZU000000098.ZU000000603 && !player.ZU000000098.ZU000000588;
+            return player != null && player.ZU000000098.isReadyForLobbying && !player.ZU000000098.ZU000000588;
         }
 
         // A NEW CONNECTION FROM THE ACCEPTOR: MAKE ITS PLAYER AND CONNECTION
@@ -205,7 +205,7 @@ namespace EVLETIX.Net.Core
         internal bool _Z_SendPlayerListTo(uint playerUID)
         {
             SLobbyPlayer requester = this._Z_SGetPlayer(playerUID);
-            if (requester == null || !requester.ZU000000098.ZU000000603 || requester.ZU000000098.ZU000000588)
+            if (requester == null || !requester.ZU000000098.isReadyForLobbying || requester.ZU000000098.ZU000000588)
             {
                 if (this.lobbyServer.ZU000000030.ZU000000027)
                     this.lobbyServer.ZU000000030.InsertMessage("W| LobbyMngr.SendPlayerListTo(...) | Player UID not found at the lobby or not ready!");
@@ -218,7 +218,7 @@ namespace EVLETIX.Net.Core
                 SPlayer each = null;
                 try { each = this.ZU000000319[i].ZU000000098; }
                 catch { continue; }
-                if (each == null || !each.ZU000000603 || each.ZU000000588) continue;
+                if (each == null || !each.isReadyForLobbying || each.ZU000000588) continue;
 
                 each._Z_CheckForStatusChange();
                 if (serialized != null) serialized += "|";

@@ -543,7 +543,7 @@ namespace EVLETIX.Net.Core
                 return false;
             } /// not found in lobby player list
 
-            if (!player.ZU000000098.ZU000000603 || player.ZU000000098.ZU000000588)
+            if (!player.ZU000000098.isReadyForLobbying || player.ZU000000098.ZU000000588)
             {
                 if (this.fServer.ZU000000030.ZU000000027)
                 {

@@ -962,7 +962,7 @@ namespace EVLETIX.Net.Core
                     try
                     {
                         iPlayer_S = _server.ZU000000099.ZU000000450.ZU000000319[ctr_d];
-                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || iPlayer_S.ZU000000632 == null || !iPlayer_S.ZU000000098.ZU000000603 
+                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || iPlayer_S.ZU000000632 == null || !iPlayer_S.ZU000000098.isReadyForLobbying 
                             || iPlayer_S.ZU000000098.ZU000000588) continue; //this registration process should commence to complete...
                     }
                     catch { continue; /*just continue... because could be due to refreshin condition at this ti*/}
@@ -1017,7 +1017,7 @@ namespace EVLETIX.Net.Core
                     try
                     {
                         iPlayer_S = _server.ZU000000099.ZU000000450.ZU000000319[ctr_d];
-                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || !iPlayer_S.ZU000000098.ZU000000603 || iPlayer_S.ZU000000098.ZU000000588) continue; //this registration process should commence to complete...
+                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || !iPlayer_S.ZU000000098.isReadyForLobbying || iPlayer_S.ZU000000098.ZU000000588) continue; //this registration process should commence to complete...
                     }
                     catch { continue; /*just continue... because could be due to refreshin condition at this ti*/}
 
