@@ -11,7 +11,6 @@ namespace EVLETIX.Net.Core
 		/// Internal use only. Character array metadata buffer.
 		/// </summary>
 		internal string[] metaFields;
-		internal string[] ZU000000306 { get { return metaFields; } set { metaFields = value; } }
 		internal string[] items { get { return metaFields; } set { metaFields = value; } }
 		internal void _Z_CleanUp () { CleanUp(); }
 		/// <summary>

@@ -231,9 +231,9 @@ namespace EVLETIX.Net.Core
                     modified = true;
                 }
 
-                if (p.metaData.ZU000000306 != player.metaData.ZU000000306)
+                if (p.metaData.metaFields != player.metaData.metaFields)
                 {
-                    p.metaData.ZU000000306 = player.metaData.ZU000000306;
+                    p.metaData.metaFields = player.metaData.metaFields;
                     modified = true;
                 }
 

@@ -469,9 +469,9 @@ namespace EVLETIX.Net.Core
                     bci = true;
                 }
 
-                if (p.metaData.ZU000000306 != player.metaData.ZU000000306)
+                if (p.metaData.metaFields != player.metaData.metaFields)
                 {
-                    p.metaData.ZU000000306 = player.metaData.ZU000000306;
+                    p.metaData.metaFields = player.metaData.metaFields;
                     if (pm != "")
                         pm += ",METADATA_UPDATE";
                     else
@@ -803,9 +803,9 @@ namespace EVLETIX.Net.Core
 
             if (false == notyet)
             {
-                if (p.metaData.ZU000000306 != player.metaData.ZU000000306)
+                if (p.metaData.metaFields != player.metaData.metaFields)
                 {
-                    p.metaData.ZU000000306 = player.metaData.ZU000000306;
+                    p.metaData.metaFields = player.metaData.metaFields;
 
                     systemMessage.ResetState();
                     systemMessage.ZU000000262 = MessageType.SYSDATA;

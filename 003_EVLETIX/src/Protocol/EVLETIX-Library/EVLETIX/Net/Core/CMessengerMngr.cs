@@ -1518,7 +1518,7 @@ namespace EVLETIX.Net.Core
 			string[] tags = parts[8].Split(new char[]{':'});
 
 			if(tags.Length == 1) player.metaData.CleanUp();
-			else player.metaData.ZU000000306 = tags;
+			else player.metaData.metaFields = tags;
 
 			if(listKind == 1)
 			{
@@ -2058,7 +2058,7 @@ namespace EVLETIX.Net.Core
                 string[] tags = parts[8].Split(new char[] { ':' });
 
                 if (tags.Length == 1) player.metaData.CleanUp();
-                else player.metaData.ZU000000306 = tags; 								
+                else player.metaData.metaFields = tags; 								
 
 				// Case: Update for lobby cluster list
 				if(listType == PlayerListType.LobbyPlayerList)
