@@ -575,7 +575,7 @@ namespace EVLETIX.Net.Core
 
                     if (!NewStatusFound)
                     {
-                        if (Forwarded.ZU000000662 == EachPlayer.ZU000000098.ZU000000180)
+                        if (Forwarded.SourceUID == EachPlayer.ZU000000098.ZU000000180)
                         {
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000098.ZU000000611)
@@ -600,11 +600,11 @@ namespace EVLETIX.Net.Core
                         }
                     }
 
-                    if (false == this.lobbyServer.ZU000000099.ZU000000450._Z_IsPlayerAtTheLobby(Forwarded.ZU000000662))
+                    if (false == this.lobbyServer.ZU000000099.ZU000000450._Z_IsPlayerAtTheLobby(Forwarded.SourceUID))
                     {
                         this.ZU000000626.SetDefault(); // [NOTE] TELL THE CLIENT THE PLAYER LEFT THE LOBBY (UID IN THE TAG)
-                        this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(Forwarded.ZU000000662.ToString());
-                        this.ZU000000626.Tag = Forwarded.ZU000000662.ToString();
+                        this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(Forwarded.SourceUID.ToString());
+                        this.ZU000000626.Tag = Forwarded.SourceUID.ToString();
                         this.ZU000000626.ZU000000268 = true;
                         this.ZU000000626.Command = 16;
                         this.lobbyServer.SenderMngr.SendBytesData(this.ZU000000626, SendFilter.OnLobby, 0, this.ZU000000098.linkedUids, false);
@@ -627,8 +627,8 @@ namespace EVLETIX.Net.Core
                 {
                     var Forwarded = new _Z_MirrorInfo();
 
-                    Forwarded.ZU000000662 = EachPlayer.ZU000000098.ZU000000180;
-                    Forwarded.ZU000000663 = 0;
+                    Forwarded.SourceUID = EachPlayer.ZU000000098.ZU000000180;
+                    Forwarded.TargetUID = 0;
                     Forwarded.ZU000000611 = EachPlayer.ZU000000098.ZU000000611;
                     this.ZU000000664.Add(Forwarded);
                 }
@@ -707,8 +707,8 @@ namespace EVLETIX.Net.Core
 
                     if (false == NewStatusFound)
                     {
-                        if (Forwarded.ZU000000662 == EachPlayer.ZU000000180 &&
-                            Forwarded.ZU000000663 == EachPlayer.gameTicketNo)
+                        if (Forwarded.SourceUID == EachPlayer.ZU000000180 &&
+                            Forwarded.TargetUID == EachPlayer.gameTicketNo)
                         {
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
@@ -733,7 +733,7 @@ namespace EVLETIX.Net.Core
                         }
                     }
 
-                    if (false == Each_Game._Z_IsPlayerExist(Forwarded.ZU000000662, Forwarded.ZU000000663))
+                    if (false == Each_Game._Z_IsPlayerExist(Forwarded.SourceUID, Forwarded.TargetUID))
                     {
                         this.ZU000000594[loop1] = null;
                         this.ZU000000594.RemoveAt(loop1);
@@ -754,8 +754,8 @@ namespace EVLETIX.Net.Core
                 {
                     var Forwarded = new _Z_MirrorInfo();
 
-                    Forwarded.ZU000000662 = EachPlayer.ZU000000180;
-                    Forwarded.ZU000000663 = EachPlayer.gameTicketNo;
+                    Forwarded.SourceUID = EachPlayer.ZU000000180;
+                    Forwarded.TargetUID = EachPlayer.gameTicketNo;
                     Forwarded.ZU000000611 = EachPlayer.ZU000000611;
                     this.ZU000000594.Add(Forwarded);
                 }
@@ -833,7 +833,7 @@ namespace EVLETIX.Net.Core
                     var Forwarded = this.ZU000000595[loop1];
                     if (false == NewStatusFound)
                     {
-                        if (Forwarded.ZU000000662 == EachSession.ZU000000179)
+                        if (Forwarded.SourceUID == EachSession.ZU000000179)
                         {
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachSession.ZU000000611)
@@ -850,7 +850,7 @@ namespace EVLETIX.Net.Core
                         }
                     }
 
-                    if (false == MngrSession._Z_IsSessionExist(Forwarded.ZU000000662))
+                    if (false == MngrSession._Z_IsSessionExist(Forwarded.SourceUID))
                     {
                         this.ZU000000595[loop1] = null;
                         this.ZU000000595.RemoveAt(loop1);
@@ -869,8 +869,8 @@ namespace EVLETIX.Net.Core
                 {
                     var Forwarded = new _Z_MirrorInfo();
 
-                    Forwarded.ZU000000662 = EachSession.ZU000000179;
-                    Forwarded.ZU000000663 = 0;
+                    Forwarded.SourceUID = EachSession.ZU000000179;
+                    Forwarded.TargetUID = 0;
                     Forwarded.ZU000000611 = EachSession.ZU000000611;
                     this.ZU000000595.Add(Forwarded);
                 }
@@ -951,8 +951,8 @@ namespace EVLETIX.Net.Core
 
                     if (false == NewStatusFound)
                     {
-                        if (Forwarded.ZU000000662 == EachPlayer.ZU000000180 &&
-                            Forwarded.ZU000000663 == EachPlayer.ZU000000308)
+                        if (Forwarded.SourceUID == EachPlayer.ZU000000180 &&
+                            Forwarded.TargetUID == EachPlayer.ZU000000308)
                         {
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
@@ -977,7 +977,7 @@ namespace EVLETIX.Net.Core
                         }
                     }
 
-                    if (false == Session._Z_IsPlayerExist(Forwarded.ZU000000662, Forwarded.ZU000000663))
+                    if (false == Session._Z_IsPlayerExist(Forwarded.SourceUID, Forwarded.TargetUID))
                     {
                         this.ZU000000614[loop1] = null;
                         this.ZU000000614.RemoveAt(loop1);
@@ -998,8 +998,8 @@ namespace EVLETIX.Net.Core
                 {
                     var Forwarded = new _Z_MirrorInfo();
 
-                    Forwarded.ZU000000662 = EachPlayer.ZU000000180;
-                    Forwarded.ZU000000663 = EachPlayer.ZU000000308;
+                    Forwarded.SourceUID = EachPlayer.ZU000000180;
+                    Forwarded.TargetUID = EachPlayer.ZU000000308;
                     Forwarded.ZU000000611 = EachPlayer.ZU000000611;
                     this.ZU000000614.Add(Forwarded);
                 }

@@ -812,8 +812,6 @@ namespace EVLETIX.Net.Core
         internal uint SourceUID = 0;
         internal uint TargetUID = 0;
         internal int Index = 0;
-        internal uint ZU000000662 { get { return SourceUID; } set { SourceUID = value; } }
-        internal uint ZU000000663 { get { return TargetUID; } set { TargetUID = value; } }
         internal int ZU000000611 { get { return Index; } set { Index = value; } }
     }
 }
