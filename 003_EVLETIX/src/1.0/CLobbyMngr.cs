@@ -327,7 +327,7 @@ namespace EVLETIX.Net.Core
             {
                 if (_client.ZU000000030.ZU000000027) _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect()| UNABLE TO LOG-ON FOR LOBBY CONNECTION!");
                 _client.ZU000000098.ZU000000177 = "Not connected";
-                _client.ZU000000098.ZU000000178 = false;
+                _client.ZU000000098.isSessionCreator = false;
                 _client.ZU000000098.ZU000000179 = 0;
                 _connectResult = loConnResult;
                 _isConnecting = false;
@@ -343,7 +343,7 @@ namespace EVLETIX.Net.Core
             }
             _client.ZU000000098.ZU000000177 = _connectionConfig.UserName;
             _client.ZU000000105 = _connectionConfig.UserPassword;
-            _client.ZU000000098.ZU000000178 = false;
+            _client.ZU000000098.isSessionCreator = false;
             _client.ZU000000098.ZU000000179 = 0;
             _client.ZU000000093 = true;
             _client.ZU000000038 = false;
@@ -380,7 +380,7 @@ namespace EVLETIX.Net.Core
             _client.ZU000000098.ZU000000180 = 0;
             _client.ZU000000098.ZU000000177 = "";
             _client.ZU000000098.ZU000000179 = 0;
-            _client.ZU000000098.ZU000000178 = false;
+            _client.ZU000000098.isSessionCreator = false;
             _client.ZU000000093 = false;
             _client.ZU000000106 = false;
             _client.ZU000000038 = false;

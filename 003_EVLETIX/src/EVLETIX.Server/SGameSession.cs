@@ -146,7 +146,7 @@ namespace EVLETIX.Net.Core
             {
                 // Add the player to the session list
                 //
-                SPlayer.ZU000000304 = false;
+                SPlayer.isReadyToPlay = false;
                 SPlayer.ZU000000179 = CrntSessionUID;
                 SPlayer.ZU000000308 = ticketNo;
                 PlayerList.Add(SPlayer);
@@ -429,8 +429,8 @@ namespace EVLETIX.Net.Core
                 {
                     SPlayer.ZU000000179 = 0u;
                 }
-                SPlayer.ZU000000304 = false;
-                SPlayer.ZU000000178 = false;
+                SPlayer.isReadyToPlay = false;
+                SPlayer.isSessionCreator = false;
                 SPlayer.ListAutoUpdate.isSessionPlayerListAutoUpdate = false;
                 indexer--;
             }
@@ -635,8 +635,8 @@ namespace EVLETIX.Net.Core
                 {
                     SLPlayer.ZU000000098.ZU000000179 = 0u;
                 }
-                SLPlayer.ZU000000098.ZU000000304 = false;
-                SLPlayer.ZU000000098.ZU000000178 = false;
+                SLPlayer.ZU000000098.isReadyToPlay = false;
+                SLPlayer.ZU000000098.isSessionCreator = false;
                 SLPlayer.ZU000000098.ListAutoUpdate.isSessionPlayerListAutoUpdate = false;
                 indexer--;
             }
@@ -730,8 +730,8 @@ namespace EVLETIX.Net.Core
 
                 // Has to update last request flag (reset session join request)
                 //
-                SPlayer.ZU000000304 = false;
-                SPlayer.ZU000000178 = false;
+                SPlayer.isReadyToPlay = false;
+                SPlayer.isSessionCreator = false;
                 SPlayer.ListAutoUpdate.isSessionPlayerListAutoUpdate = false;
 
                 // Iterate to next instance of the list
@@ -991,7 +991,7 @@ namespace EVLETIX.Net.Core
         {
             for (int a = 0; a < CrntPlayersCount; ++a)
             {
-                if (!PlayerList[a].ZU000000304) // Has ready sign been set
+                if (!PlayerList[a].isReadyToPlay) // Has ready sign been set
                 {
                     return false;
                 }

@@ -185,8 +185,6 @@ namespace EVLETIX.Net.Core
         internal uint mGameUID { get { return gameUid; } set { gameUid = value; } }
         internal uint ZU000000179 { get { return sessionUid; } set { sessionUid = value; } }
         internal uint ZU000000303 { get { return zoneUid; } set { zoneUid = value; } }
-        internal bool ZU000000178 { get { return isSessionCreator; } set { isSessionCreator = value; } }
-        internal bool ZU000000304 { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
         internal bool IsReady { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
         internal uint mPlayerTicket { get { return gameTicketNo; } set { gameTicketNo = value; } }
         internal uint mPlayerTicketNo { get { return gameTicketNo; } set { gameTicketNo = value; } }

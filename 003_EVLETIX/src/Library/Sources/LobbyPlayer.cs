@@ -274,7 +274,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return this.ZU000000098.ZU000000178;
+                return this.ZU000000098.isSessionCreator;
             }
         }
 

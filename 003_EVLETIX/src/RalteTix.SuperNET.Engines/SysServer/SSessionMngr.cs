@@ -132,7 +132,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            if (player.ZU000000098.ZU000000178 || player.ZU000000098.ZU000000179 != 0)
+            if (player.ZU000000098.isSessionCreator || player.ZU000000098.ZU000000179 != 0)
             {
                 if (this.fServer.ZU000000030.ZU000000027)
                 {
@@ -224,8 +224,8 @@ namespace EVLETIX.Net.Core
 
                 player.ZU000000674 = 1;
                 player.ZU000000098.ZU000000308 = player.ZU000000667;
-                player.ZU000000098.ZU000000178 = true;
-                player.ZU000000098.ZU000000304 = false; /// Since consider already joined therefore not needed 
+                player.ZU000000098.isSessionCreator = true;
+                player.ZU000000098.isReadyToPlay = false; /// Since consider already joined therefore not needed 
 
                 string packet = "[BEGCCNS|" + player.ZU000000673.ToString() + "|" + newSessionUID.ToString()
                                + "|" + player.ZU000000667.ToString() + "|1|CCNSEND]";
@@ -384,7 +384,7 @@ namespace EVLETIX.Net.Core
             {
                 try
                 {
-                    session.ZU000000585[playerIndex].ZU000000304 = true; // start flag
+                    session.ZU000000585[playerIndex].isReadyToPlay = true; // start flag
                 }
                 catch
                 {
@@ -429,7 +429,7 @@ namespace EVLETIX.Net.Core
                 {
                     for (int j = 0; j < this.fSessionList[i].PlayersCount; j++)
                     {
-                        this.fSessionList[i].GetPlayer(j, out playerUID).ZU000000304 = false;
+                        this.fSessionList[i].GetPlayer(j, out playerUID).isReadyToPlay = false;
                     }
 
                     this.fSessionList[i].ZU000000312 = false;

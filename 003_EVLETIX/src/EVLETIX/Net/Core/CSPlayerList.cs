@@ -219,15 +219,15 @@ namespace EVLETIX.Net.Core
                     modified = true;
                 }
 
-                if (p.ZU000000178 != player.ZU000000178)
+                if (p.isSessionCreator != player.isSessionCreator)
                 {
-                    p.ZU000000178 = player.ZU000000178;
+                    p.isSessionCreator = player.isSessionCreator;
                     modified = true;
                 }
 
-                if (p.ZU000000304 != player.ZU000000304)
+                if (p.isReadyToPlay != player.isReadyToPlay)
                 {
-                    p.ZU000000304 = player.ZU000000304;
+                    p.isReadyToPlay = player.isReadyToPlay;
                     modified = true;
                 }
 

@@ -84,8 +84,6 @@ namespace EVLETIX.Net.Core
         internal uint ZU000000067 { get { return gameID; } set { gameID = value; } }
         internal uint ZU000000179 { get { return sessionID; } set { sessionID = value; } }
         internal uint ZU000000303 { get { return zoneID; } set { zoneID = value; } }
-        internal bool ZU000000178 { get { return isSessionCreator; } set { isSessionCreator = value; } }
-        internal bool ZU000000304 { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
         internal int ZU000000330 { get { return timeStamp; } set { timeStamp = value; } }
         internal void Dispose() { CleanUp(); }
 

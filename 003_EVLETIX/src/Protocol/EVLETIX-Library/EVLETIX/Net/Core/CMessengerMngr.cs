@@ -1491,7 +1491,7 @@ namespace EVLETIX.Net.Core
 				return;
 			}
 
-			player.ZU000000178 = creationTag==1?true:false;
+			player.isSessionCreator = creationTag==1?true:false;
 
 			// Parses player's readiness tag
 			int readinessTag=CommonHelper.StrToInt(parts[6],out failed);
@@ -1503,7 +1503,7 @@ namespace EVLETIX.Net.Core
 				return;
 			}
 
-			player.ZU000000304 = readinessTag==1?true:false;
+			player.isReadyToPlay = readinessTag==1?true:false;
 
 			// Parses player's ticket no
 			uint ticketNo=CommonHelper.StrToUInt(parts[7],out failed);
@@ -2030,7 +2030,7 @@ namespace EVLETIX.Net.Core
 					return;
 				}
 	
-				player.ZU000000178 = creationTag==1?true:false;
+				player.isSessionCreator = creationTag==1?true:false;
 				
 				// Parses player's readiness tag
 				readinessTag=CommonHelper.StrToInt(parts[6],out failed);
@@ -2042,7 +2042,7 @@ namespace EVLETIX.Net.Core
 					return;
 				}
 				
-				player.ZU000000304 = readinessTag==1?true:false;                                                                                                      
+				player.isReadyToPlay = readinessTag==1?true:false;                                                                                                      
 				
 				// Parses player's ticket no
 				
