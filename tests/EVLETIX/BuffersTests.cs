@@ -42,12 +42,12 @@ namespace Tests.EVLETIX
         public void SendQueueHandsOutSlotsPriorityFirstAndRecycles()
         {
             var q = new NetworkResourceSupplier(2);
-            q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 1 } } });
-            q.Push(true, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 2 } } });
-            q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 3 } } });
+            q.Push(false, new[] { new BroadcastPacket { Data = new byte[] { 1 } } });
+            q.Push(true, new[] { new BroadcastPacket { Data = new byte[] { 2 } } });
+            q.Push(false, new[] { new BroadcastPacket { Data = new byte[] { 3 } } });
             Assert.Equal(3, q.ActiveCount);
             q.Reorder();
-            Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.Slots[0].ZU000000365[0].ZU000000294[0], q.Slots[1].ZU000000365[0].ZU000000294[0], q.Slots[2].ZU000000365[0].ZU000000294[0] });
+            Assert.Equal(new byte[] { 2, 1, 3 }, new[] { q.Slots[0].Packets[0].Data[0], q.Slots[1].Packets[0].Data[0], q.Slots[2].Packets[0].Data[0] });
             BroadcastSlot first = q.Slots[0];
             q.Recycle(first);
             Assert.Equal(2, q.ActiveCount);
@@ -58,9 +58,9 @@ namespace Tests.EVLETIX
             Assert.False(first.IsAvailable);
             q.Reorder();
             q.Recycle(q.Slots[0]);
-            q.Push(false, new[] { new BroadcastPacket { ZU000000294 = new byte[] { 5 } } });
+            q.Push(false, new[] { new BroadcastPacket { Data = new byte[] { 5 } } });
             q.Reorder();
-            Assert.Equal(new byte[] { 5 }, q.Slots[2].ZU000000365[0].ZU000000294);
+            Assert.Equal(new byte[] { 5 }, q.Slots[2].Packets[0].Data);
         }
 
         static void Put(MessageQueue t, string tag, bool command, bool locked)

@@ -26,7 +26,7 @@ namespace Tests.EVLETIX
             f.ZU000000120 = 200;
             MessageState m = FormatterTests.Block(f, type, size);
             foreach (BroadcastPacket seg in f.CreateSegments(m))
-                client.m_Messenger.ProcessReceivedData(seg.ZU000000294, seg.ZU000000294.Length);
+                client.m_Messenger.ProcessReceivedData(seg.Data, seg.Data.Length);
 
             Message msg = client.MessageMngr.ReadMessage();
             Assert.Equal(type, msg.MessageType);
@@ -51,7 +51,7 @@ namespace Tests.EVLETIX
             {
                 client.m_Messenger.ProcessReceivedData(garbage, garbage.Length);
                 foreach (BroadcastPacket seg in f.CreateSegments(FormatterTests.Block(f, MessageType.TEXTDATA, 20)))
-                    client.m_Messenger.ProcessReceivedData(seg.ZU000000294, seg.ZU000000294.Length);
+                    client.m_Messenger.ProcessReceivedData(seg.Data, seg.Data.Length);
                 Assert.Equal(MessageType.TEXTDATA, client.MessageMngr.ReadMessage().MessageType);
             }
             Assert.False(client.ZU000000038);
@@ -123,7 +123,7 @@ namespace Tests.EVLETIX
             MessageState m = FormatterTests.Block(f, MessageType.TEXTDATA, 20);
             m.ZU000000279 = "x" + string.Concat(System.Linq.Enumerable.Repeat("\ud83d\ude00", 300));
             foreach (BroadcastPacket seg in f.CreateSegments(m))
-                client.m_Messenger.ProcessReceivedData(seg.ZU000000294, seg.ZU000000294.Length);
+                client.m_Messenger.ProcessReceivedData(seg.Data, seg.Data.Length);
             Assert.Equal(m.ZU000000279, (string)client.MessageMngr.ReadMessage().DATA);
         }
 

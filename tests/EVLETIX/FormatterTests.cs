@@ -73,7 +73,7 @@ namespace Tests.EVLETIX
             int sum = 0;
             for (int i = 0; i < parts.Length; i++)
             {
-                byte[] seg = parts[i].ZU000000294;
+                byte[] seg = parts[i].Data;
                 Assert.True(seg.Length <= 200);
                 string[] fields = Fields(seg);
                 string counter = m.ZU000000263.ToString("D4");

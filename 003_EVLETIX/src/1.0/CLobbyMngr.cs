@@ -411,7 +411,7 @@ namespace EVLETIX.Net.Core
             else
             {
                 SysData loSD = (SysData)loSvrMsg.DATA;
-                _client.ZU000000098.ZU000000180 = loSD.ZU000000182;
+                _client.ZU000000098.ZU000000180 = loSD.playerUid;
                 _client.ZU000000064.ZU000000181 = true;
                 return true;
             }

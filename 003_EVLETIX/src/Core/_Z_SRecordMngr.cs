@@ -163,8 +163,8 @@ namespace EVLETIX.Net.Core
                   MessageState sMessage=new MessageState();
                   sMessage.ZU000000262=MessageType.SYSDATA;
                   sMessage.ZU000000270=169;
-                  sMessage.ZU000000284.ZU000000182=lobbyID;
-                  sMessage.ZU000000284.ZU000000334=sName;
+                  sMessage.ZU000000284.playerUid=lobbyID;
+                  sMessage.ZU000000284.playerName=sName;
                   lobbyServer.MessageMngr.ProcessMessage(sMessage);
 
                   //

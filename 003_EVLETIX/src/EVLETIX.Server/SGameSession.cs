@@ -164,10 +164,10 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000270 = 74;
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
-                MsgQueue.ZU000000284.ZU000000182 = SPlayer.ZU000000180;
-                MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
+                MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
+                MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
-                MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
+                MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticketNo;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
@@ -192,10 +192,10 @@ namespace EVLETIX.Net.Core
             MsgQueue.ZU000000270 = 75;
             MsgQueue.ZU000000269 = 0u;
             MsgQueue.ZU000000272 = "System";
-            MsgQueue.ZU000000284.ZU000000182 = SPlayer.ZU000000180;
-            MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
+            MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
+            MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
             MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
-            MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
+            MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
             MsgQueue.ZU000000284.ticketNo = ticketNo;
             CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
@@ -412,10 +412,10 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000270 = 77;
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
-                MsgQueue.ZU000000284.ZU000000182 = playerUID;
-                MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
+                MsgQueue.ZU000000284.playerUid = playerUID;
+                MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
-                MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
+                MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticknoHolder;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
@@ -618,10 +618,10 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000270 = 77;
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
-                MsgQueue.ZU000000284.ZU000000182 = SLPlayer.ZU000000098.ZU000000180;
-                MsgQueue.ZU000000284.ZU000000334 = SLPlayer.ZU000000098.ZU000000177;
+                MsgQueue.ZU000000284.playerUid = SLPlayer.ZU000000098.ZU000000180;
+                MsgQueue.ZU000000284.playerName = SLPlayer.ZU000000098.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
-                MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
+                MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticketNo;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 
@@ -710,10 +710,10 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000270 = 77;
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
-                MsgQueue.ZU000000284.ZU000000182 = SPlayer.ZU000000180;
-                MsgQueue.ZU000000284.ZU000000334 = SPlayer.ZU000000177;
+                MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
+                MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
                 MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
-                MsgQueue.ZU000000284.ZU000000287 = CrntSessionUID;
+                MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticknoHolder;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
 

@@ -252,16 +252,16 @@ namespace EVLETIX.Net.Core
 			else if ( incoming.ZU000000262 == MessageType.BYTESDATA || incoming.ZU000000262 == MessageType.BMETADATA || incoming.ZU000000262 == MessageType.OBJDATA || incoming.ZU000000262 == MessageType.VOICEDATA ) 
 			{
 				temp.Items[incoming.DataInt6]			= new BroadcastPacket();
-				temp.Items[incoming.DataInt6].ZU000000294	= incoming.ZU000000280;
+				temp.Items[incoming.DataInt6].Data	= incoming.ZU000000280;
 
 				if(incoming.DataInt6 == (temp.ItemsCount - 1))
 				{
-					temp.Items[incoming.DataInt6].ZU000000294 = incoming.ZU000000280;
+					temp.Items[incoming.DataInt6].Data = incoming.ZU000000280;
 
 					int len = 0;
 					for (int i = 0; i < temp.Items.Length; i++)
 					{
-						len+=temp.Items[i].ZU000000294.Length;
+						len+=temp.Items[i].Data.Length;
 					}
 					if(len != temp.Length)
 					{
@@ -277,10 +277,10 @@ namespace EVLETIX.Net.Core
 					int p = 0;
 					for (int i = 0; i < temp.Items.Length; i++)
 					{
-						len = temp.Items[i].ZU000000294.Length;
+						len = temp.Items[i].Data.Length;
 						for (int j = 0; j < len; j++)
 						{
-							tb[p] = temp.Items[i].ZU000000294[j];
+							tb[p] = temp.Items[i].Data[j];
 							p++;
 						}
 					}
@@ -424,7 +424,7 @@ namespace EVLETIX.Net.Core
 				{
 					temp.Items			= new BroadcastPacket[incoming.DataInt2];
 					temp.Items[0]			= new BroadcastPacket();
-					temp.Items[0].ZU000000294		= incoming.ZU000000280;
+					temp.Items[0].Data		= incoming.ZU000000280;
 				}
 				if(errDes)
 				{
@@ -443,7 +443,7 @@ namespace EVLETIX.Net.Core
 				{
 					temp.Items			= new BroadcastPacket[incoming.DataInt2];
 					temp.Items[0]			= new BroadcastPacket();
-					temp.Items[0].ZU000000294		= incoming.ZU000000280;
+					temp.Items[0].Data		= incoming.ZU000000280;
 				}
 			}
 			else if ( incoming.ZU000000262 == MessageType.SYSDATA ) 

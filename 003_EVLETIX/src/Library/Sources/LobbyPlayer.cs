@@ -437,12 +437,12 @@ namespace EVLETIX.Net.Core
 
                     Item = this.ZU000000132.Slots[Loop];
 
-                    CriticalCount = Item.ZU000000365.Length;
+                    CriticalCount = Item.Packets.Length;
                     Index_Of_Empty_Critical = -1;
 
                     for (Int32 Loop_Critical = 0; Loop_Critical < CriticalCount; Loop_Critical++)
                     {
-                        if (false == Item.ZU000000365[Loop_Critical].Flagged)
+                        if (false == Item.Packets[Loop_Critical].Flagged)
                         {
                             Index_Of_Empty_Critical = Loop_Critical;
                             break;
@@ -458,29 +458,29 @@ namespace EVLETIX.Net.Core
                         Remain = BufferLength - this.ZU000000355;
 
                         if (Remain < 64 || // [NOTE] OUT BUFFER SIZE IS NOT ENOUGH -> 256 OR 128 OR 64
-                            (Remain <= Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294.Length)) // [NOTE] EXPECTED COPY SIZE IS NOT LOWER THAN REMAIN OUT BUFFER SIZE
+                            (Remain <= Item.Packets[Index_Of_Empty_Critical].Data.Length)) // [NOTE] EXPECTED COPY SIZE IS NOT LOWER THAN REMAIN OUT BUFFER SIZE
                         {
                             break;
                         }
 
-                        Item.ZU000000365[Index_Of_Empty_Critical].Flagged = true;
+                        Item.Packets[Index_Of_Empty_Critical].Flagged = true;
 
                         //// DEBUG [DEBUG LOG]
                         if (this.lobbyServer.ZU000000030.ZU000000027 && this.lobbyServer.ZU000000427.ZU000000091)
                         {
                             if (this.ZU000000696 == "")
-                                this.ZU000000696 += Item.ZU000000365.Length.ToString() + "/" + Index_Of_Empty_Critical.ToString();
+                                this.ZU000000696 += Item.Packets.Length.ToString() + "/" + Index_Of_Empty_Critical.ToString();
                             else
-                                this.ZU000000696 += "," + Item.ZU000000365.Length.ToString() + "/" + Index_Of_Empty_Critical.ToString();
+                                this.ZU000000696 += "," + Item.Packets.Length.ToString() + "/" + Index_Of_Empty_Critical.ToString();
                         }
 
-                        Buffer.BlockCopy(Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294, 0, this.ZU000000666, this.ZU000000355, Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294.Length);
-                        this.ZU000000355 += Item.ZU000000365[Index_Of_Empty_Critical].ZU000000294.Length;
+                        Buffer.BlockCopy(Item.Packets[Index_Of_Empty_Critical].Data, 0, this.ZU000000666, this.ZU000000355, Item.Packets[Index_Of_Empty_Critical].Data.Length);
+                        this.ZU000000355 += Item.Packets[Index_Of_Empty_Critical].Data.Length;
 
                         Index_Of_Empty_Covered = -1;
                         for (Int32 Loop_Critical = 0; Loop_Critical < CriticalCount; Loop_Critical++)
                         {
-                            if (false == Item.ZU000000365[Loop_Critical].Flagged)
+                            if (false == Item.Packets[Loop_Critical].Flagged)
                             {
                                 Index_Of_Empty_Covered = Loop_Critical;
                                 break;
@@ -492,7 +492,7 @@ namespace EVLETIX.Net.Core
                         {
                             this.ZU000000132.Recycle(Item);
                         }
-                        else if (Index_Of_Empty_Critical != (Item.ZU000000365.Length - 1)) // [NOTE] CRITICAL MESSAGE HAS BEEN REMAIN
+                        else if (Index_Of_Empty_Critical != (Item.Packets.Length - 1)) // [NOTE] CRITICAL MESSAGE HAS BEEN REMAIN
                         {
                             Loop--;
                         }

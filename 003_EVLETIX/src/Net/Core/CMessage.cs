@@ -222,8 +222,6 @@ namespace EVLETIX.Net.Core
         internal string                metaString { get { return m_SText; } set { m_SText = value; } }
         internal string                ZU000000279 { get { return m_PktBasic; } set { m_PktBasic = value; } }
         internal byte[]                ZU000000280 { get { return m_PktExtra; } set { m_PktExtra = value; } }
-        internal Net.Enum.SendFilter   ZU000000391 { get { return SendFilter; } set { SendFilter = value; } }
-        internal UInt32                ZU000000392 { get { return SendFilterData; } set { SendFilterData = value; } }
         internal void                  Dispose() { LostCnt(); }
 
 

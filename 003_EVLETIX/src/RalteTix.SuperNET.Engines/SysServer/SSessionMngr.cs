@@ -241,10 +241,10 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000270 = 52; // sid changed to (lb uid)
                 this.fMessage.ZU000000269 = 0;
                 this.fMessage.ZU000000272 = "System";
-                this.fMessage.ZU000000284.ZU000000182 = player.ZU000000098.ZU000000180;
-                this.fMessage.ZU000000284.ZU000000334 = player.ZU000000098.ZU000000177;
+                this.fMessage.ZU000000284.playerUid = player.ZU000000098.ZU000000180;
+                this.fMessage.ZU000000284.playerName = player.ZU000000098.ZU000000177;
                 this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
-                this.fMessage.ZU000000284.ZU000000287 = player.ZU000000098.ZU000000179;
+                this.fMessage.ZU000000284.sessionUid = player.ZU000000098.ZU000000179;
                 this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
                 this.fMessage.ResetState();
@@ -252,10 +252,10 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000270 = 74; // sid changed to (world, sessionuid, lb uid)
                 this.fMessage.ZU000000269 = 0;
                 this.fMessage.ZU000000272 = "System";
-                this.fMessage.ZU000000284.ZU000000182 = player.ZU000000098.ZU000000180;
-                this.fMessage.ZU000000284.ZU000000334 = player.ZU000000098.ZU000000177;
+                this.fMessage.ZU000000284.playerUid = player.ZU000000098.ZU000000180;
+                this.fMessage.ZU000000284.playerName = player.ZU000000098.ZU000000177;
                 this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
-                this.fMessage.ZU000000284.ZU000000287 = player.ZU000000098.ZU000000179;
+                this.fMessage.ZU000000284.sessionUid = player.ZU000000098.ZU000000179;
                 this.fMessage.ZU000000284.ticketNo = player.ZU000000098.ZU000000308;
                 this.fServer.MessageMngr.ProcessMessage(this.fMessage);
                 /// End: SERVER MESSAGE
@@ -413,7 +413,7 @@ namespace EVLETIX.Net.Core
             this.fMessage.ZU000000269 = 0;
             this.fMessage.ZU000000272 = "System";
             this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
-            this.fMessage.ZU000000284.ZU000000287 = sessionUID;
+            this.fMessage.ZU000000284.sessionUid = sessionUID;
             this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
             return true;
@@ -486,7 +486,7 @@ namespace EVLETIX.Net.Core
                     this.fMessage.ZU000000269 = 0;
                     this.fMessage.ZU000000272 = "System";
                     this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
-                    this.fMessage.ZU000000284.ZU000000287 = session.ZU000000179;
+                    this.fMessage.ZU000000284.sessionUid = session.ZU000000179;
                     this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
                     /// remove session information

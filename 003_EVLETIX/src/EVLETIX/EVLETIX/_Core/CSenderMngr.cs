@@ -399,12 +399,12 @@ namespace EVLETIX.Net.Core
 
 
 						p_ldt_buffer = _messageQueue.Slots[i];	
-						p_ldt_segmentLength = p_ldt_buffer.ZU000000365.Length;	
+						p_ldt_segmentLength = p_ldt_buffer.Packets.Length;	
 
 						p_ldt_copyMsgIndex = -1;
 						for (int k = 0; k < p_ldt_segmentLength; ++k)	
 						{
-							if (! p_ldt_buffer.ZU000000365[k].Flagged)
+							if (! p_ldt_buffer.Packets[k].Flagged)
 							{
 								p_ldt_copyMsgIndex = k;
 								break;
@@ -422,35 +422,35 @@ namespace EVLETIX.Net.Core
 						{
 							break;
 						}
-						if (p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].ZU000000294.Length >= p_ldt_availableCopyLength)
+						if (p_ldt_buffer.Packets[p_ldt_copyMsgIndex].Data.Length >= p_ldt_availableCopyLength)
 						{
 							break;
 						}
 						else	//Space available to store more send queues
 						{
-							p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].Flagged = true;						
+							p_ldt_buffer.Packets[p_ldt_copyMsgIndex].Flagged = true;						
 
-							if (p_ldt_buffer.ZU000000365.Length > 1)
+							if (p_ldt_buffer.Packets.Length > 1)
 							{
 								if (_client.ZU000000030.ZU000000027)
 								{
-									_client.ZU000000030.InsertMessage(" SENDING PART No. = " + p_ldt_copyMsgIndex + " Bytes Length = " + p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].ZU000000294.Length);
+									_client.ZU000000030.InsertMessage(" SENDING PART No. = " + p_ldt_copyMsgIndex + " Bytes Length = " + p_ldt_buffer.Packets[p_ldt_copyMsgIndex].Data.Length);
 								}
 							}
 
 							//Copy
-							for (int j = 0; j < p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].ZU000000294.Length; ++j)	
+							for (int j = 0; j < p_ldt_buffer.Packets[p_ldt_copyMsgIndex].Data.Length; ++j)	
 							{
-								_sendBuffer[_sendBufferLength + j] = p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].ZU000000294[j];	
+								_sendBuffer[_sendBufferLength + j] = p_ldt_buffer.Packets[p_ldt_copyMsgIndex].Data[j];	
 							}
 							//Set last index of sendBuffer ccontent
-							_sendBufferLength += p_ldt_buffer.ZU000000365[p_ldt_copyMsgIndex].ZU000000294.Length;	
+							_sendBufferLength += p_ldt_buffer.Packets[p_ldt_copyMsgIndex].Data.Length;	
 
 							//Find if the same queued message has its next part need to be send
 							p_ldt_nextAvailablePacketCopyMsgIndex = -1;
 							for (int k = 0; k < p_ldt_segmentLength; ++k)	
 							{
-								if (! p_ldt_buffer.ZU000000365[k].Flagged)
+								if (! p_ldt_buffer.Packets[k].Flagged)
 								{
 									p_ldt_nextAvailablePacketCopyMsgIndex = k;
 									break;
@@ -464,7 +464,7 @@ namespace EVLETIX.Net.Core
 							}
 							else
 							{
-								if (p_ldt_copyMsgIndex != (p_ldt_buffer.ZU000000365.Length-1))
+								if (p_ldt_copyMsgIndex != (p_ldt_buffer.Packets.Length-1))
 								{
 									--i;	
 								}
@@ -921,7 +921,7 @@ namespace EVLETIX.Net.Core
 					{
 						for (int i = 0; i < p_ldt_segments.Length; ++i)
 						{
-							_client.ZU000000103.SendBytesToAnnouncer(p_ldt_segments[i].ZU000000294);
+							_client.ZU000000103.SendBytesToAnnouncer(p_ldt_segments[i].Data);
 						}
 						p_ldt_segments = null; 
 					}
@@ -936,7 +936,7 @@ namespace EVLETIX.Net.Core
 				{
 					for (int i = 0; i < p_ldt_segments.Length; ++i)
 					{
-						_client.ZU000000062.SendBytes(p_ldt_segments[i].ZU000000294, p_ldt_segments[i].ZU000000294.Length, true);
+						_client.ZU000000062.SendBytes(p_ldt_segments[i].Data, p_ldt_segments[i].Data.Length, true);
 						p_ldt_segments[i].Flagged = true;
 					}
 				}

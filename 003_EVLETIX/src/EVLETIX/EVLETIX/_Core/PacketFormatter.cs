@@ -199,10 +199,10 @@ namespace EVLETIX.Net.Core
 			byte[] tail = Encoding.UTF8.GetBytes(Counter(message) + "END]");
 
 			BroadcastPacket segment = new BroadcastPacket();
-			segment.ZU000000294 = new byte[head.Length + count + tail.Length];
-			Buffer.BlockCopy(head, 0, segment.ZU000000294, 0, head.Length);
-			Buffer.BlockCopy(data, offset, segment.ZU000000294, head.Length, count);
-			Buffer.BlockCopy(tail, 0, segment.ZU000000294, head.Length + count, tail.Length);
+			segment.Data = new byte[head.Length + count + tail.Length];
+			Buffer.BlockCopy(head, 0, segment.Data, 0, head.Length);
+			Buffer.BlockCopy(data, offset, segment.Data, head.Length, count);
+			Buffer.BlockCopy(tail, 0, segment.Data, head.Length + count, tail.Length);
 			segment.Flagged = false;
 			return segment;
 		}

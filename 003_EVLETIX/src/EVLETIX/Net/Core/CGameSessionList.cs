@@ -246,7 +246,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.ZU000000321 = si.gameUID;
-                    sessionMessage.ZU000000284.ZU000000287 = si.sessionUID;
+                    sessionMessage.ZU000000284.sessionUid = si.sessionUID;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                     return;
                 }
@@ -274,7 +274,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.ZU000000321 = si.gameUID;
-                    sessionMessage.ZU000000284.ZU000000287 = si.sessionUID;
+                    sessionMessage.ZU000000284.sessionUid = si.sessionUID;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
@@ -305,7 +305,7 @@ namespace EVLETIX.Net.Core
                     messageData.ZU000000269 = EMessagePriorityClass.NONE;
                     messageData.ZU000000272 = "System";
                     messageData.ZU000000284.ZU000000321 = _si.gameUID;
-                    messageData.ZU000000284.ZU000000287 = sessionUID;
+                    messageData.ZU000000284.sessionUid = sessionUID;
                     lobbyClient.MessageMngr.ProcessMessage(messageData);
                 }
 

@@ -199,10 +199,10 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.PLAYER_JOIN;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
-                    sessionMessage.ZU000000284.ZU000000182 = p.ZU000000180;
-                    sessionMessage.ZU000000284.ZU000000334 = p.ZU000000177;
+                    sessionMessage.ZU000000284.playerUid = p.ZU000000180;
+                    sessionMessage.ZU000000284.playerName = p.ZU000000177;
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
-                    sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
+                    sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                     sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
@@ -244,10 +244,10 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.PLAYER_INFO;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
-                    sessionMessage.ZU000000284.ZU000000182 = p.ZU000000180;
-                    sessionMessage.ZU000000284.ZU000000334 = p.ZU000000177;
+                    sessionMessage.ZU000000284.playerUid = p.ZU000000180;
+                    sessionMessage.ZU000000284.playerName = p.ZU000000177;
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
-                    sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
+                    sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                     sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
@@ -307,10 +307,10 @@ namespace EVLETIX.Net.Core
                 sessionMessage.ZU000000270 = NetCommon.USRD_CODE.PLAYER_LEFT;
                 sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                 sessionMessage.ZU000000272 = "System";
-                sessionMessage.ZU000000284.ZU000000182 = p.ZU000000180;
-                sessionMessage.ZU000000284.ZU000000334 = p.ZU000000177;
+                sessionMessage.ZU000000284.playerUid = p.ZU000000180;
+                sessionMessage.ZU000000284.playerName = p.ZU000000177;
                 sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
-                sessionMessage.ZU000000284.ZU000000287 = p.ZU000000179;
+                sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                 sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
                 lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
             }

@@ -418,8 +418,8 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERADDED;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
-                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
-                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    systemMessage.ZU000000284.playerUid = p.playerUID;
+                    systemMessage.ZU000000284.playerName = p.playerName;
                     client.MessageMngr.ProcessMessage(systemMessage);
                 }
             }
@@ -439,7 +439,7 @@ namespace EVLETIX.Net.Core
                 if (p.sessionID != player.sessionID)
                 {
                     p.sessionID = player.sessionID;
-                    systemMessage.ZU000000284.ZU000000287 = player.sessionID;
+                    systemMessage.ZU000000284.sessionUid = player.sessionID;
                     bci = true;
                 }
 
@@ -488,8 +488,8 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000270 = (int)SystemMessageCode.PLAYERINFORMATIONUPDATE;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
-                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
-                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    systemMessage.ZU000000284.playerUid = p.playerUID;
+                    systemMessage.ZU000000284.playerName = p.playerName;
                     client.MessageMngr.ProcessMessage(systemMessage);
                 }
             }
@@ -510,8 +510,8 @@ namespace EVLETIX.Net.Core
 
                         systemMessage.ZU000000269 = 0;
                         systemMessage.ZU000000272 = "System";
-                        systemMessage.ZU000000284.ZU000000182 = players[pno].playerUID;
-                        systemMessage.ZU000000284.ZU000000334 = players[pno].playerName;
+                        systemMessage.ZU000000284.playerUid = players[pno].playerUID;
+                        systemMessage.ZU000000284.playerName = players[pno].playerName;
 
 
                         client.MessageMngr.ProcessMessage(systemMessage);
@@ -790,8 +790,8 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERADDED;
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
-                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
-                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    systemMessage.ZU000000284.playerUid = p.playerUID;
+                    systemMessage.ZU000000284.playerName = p.playerName;
                     systemMessage.ZU000000284.ZU000000321 = p.gameID;
 
                     systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
@@ -810,8 +810,8 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERINFORMATIONUPDATE; //Notify player's meta data have been updated
                     systemMessage.ZU000000269 = 0;
                     systemMessage.ZU000000272 = "System";
-                    systemMessage.ZU000000284.ZU000000182 = p.playerUID;
-                    systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                    systemMessage.ZU000000284.playerUid = p.playerUID;
+                    systemMessage.ZU000000284.playerName = p.playerName;
                     systemMessage.ZU000000284.ZU000000321 = p.gameID;
                     systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                     client.MessageMngr.ProcessMessage(systemMessage);
@@ -877,8 +877,8 @@ namespace EVLETIX.Net.Core
                 systemMessage.ZU000000270 = (int)SystemMessageCode.GAMEPLAYERREMOVED; //Notify player removed
                 systemMessage.ZU000000269 = 0;
                 systemMessage.ZU000000272 = "System";
-                systemMessage.ZU000000284.ZU000000182 = p.playerUID;
-                systemMessage.ZU000000284.ZU000000334 = p.playerName;
+                systemMessage.ZU000000284.playerUid = p.playerUID;
+                systemMessage.ZU000000284.playerName = p.playerName;
                 systemMessage.ZU000000284.ZU000000321 = p.gameID;
                 systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                 client.MessageMngr.ProcessMessage(systemMessage);

@@ -164,8 +164,8 @@ namespace EVLETIX.Net.Core
                                 MessageState msgCDC = new MessageState();
                                 msgCDC.ZU000000262 = MessageType.SYSDATA;
                                 msgCDC.ZU000000270 = 171; //request kicked out...
-                                msgCDC.ZU000000284.ZU000000182 = iPlayer.ZU000000098.ZU000000180;
-                                msgCDC.ZU000000284.ZU000000334 = iPlayer.ZU000000098.ZU000000177;
+                                msgCDC.ZU000000284.playerUid = iPlayer.ZU000000098.ZU000000180;
+                                msgCDC.ZU000000284.playerName = iPlayer.ZU000000098.ZU000000177;
                                 _server.MessageMngr.ProcessMessage(msgCDC);
 
                                 if (_server.ZU000000030.ZU000000027)
@@ -476,8 +476,8 @@ namespace EVLETIX.Net.Core
             _bytesWriter.SendScheme = bytesData.SendScheme;
             _bytesWriter.CompressionType = bytesData.CompressionType;
             _bytesWriter.EncryptionType = bytesData.EncryptionType;
-            _bytesWriter.ZU000000391 = sendFilter;
-            _bytesWriter.ZU000000392 = filterUID;
+            _bytesWriter.SendFilter = sendFilter;
+            _bytesWriter.SendFilterData = filterUID;
             _bytesWriter.ZU000000268 = bytesData.ZU000000268;
 
             return _Z_ConstructPacketFromData(MessageType.CRITICAL,
@@ -528,8 +528,8 @@ namespace EVLETIX.Net.Core
             _metaWriter.SendScheme = metaData.SendScheme;
             _metaWriter.CompressionType = metaData.CompressionType;
             _metaWriter.EncryptionType = metaData.EncryptionType;
-            _metaWriter.ZU000000391 = sendFilter;
-            _metaWriter.ZU000000392 = filterUID;
+            _metaWriter.SendFilter = sendFilter;
+            _metaWriter.SendFilterData = filterUID;
             _metaWriter.ZU000000268 = metaData.ZU000000268;
 
             return _Z_ConstructPacketFromData(MessageType.CMETADATA, _metaWriter, playerUID, excludeMode, metaData.SendScheme == SendScheme.Immediate ? true : false);
@@ -587,8 +587,8 @@ namespace EVLETIX.Net.Core
             _textWriter.SendScheme = textData.SendScheme;
             _textWriter.CompressionType = textData.CompressionType;
             _textWriter.EncryptionType = textData.EncryptionType;
-            _textWriter.ZU000000391 = sendFilter;
-            _textWriter.ZU000000392 = filterUID;
+            _textWriter.SendFilter = sendFilter;
+            _textWriter.SendFilterData = filterUID;
             _textWriter.ZU000000268 = textData.ZU000000268;
 
             return _Z_ConstructPacketFromData(MessageType.TEXTDATA, _textWriter
@@ -638,8 +638,8 @@ namespace EVLETIX.Net.Core
             _bytesWriter.SendScheme = bytesData.SendScheme;
             _bytesWriter.CompressionType = bytesData.CompressionType;
             _bytesWriter.EncryptionType = bytesData.EncryptionType;
-            _bytesWriter.ZU000000391 = sendFilter;
-            _bytesWriter.ZU000000392 = filterUID;
+            _bytesWriter.SendFilter = sendFilter;
+            _bytesWriter.SendFilterData = filterUID;
             _bytesWriter.ZU000000268 = bytesData.ZU000000268;
             return _Z_ConstructPacketFromData(MessageType.BYTESDATA, _bytesWriter
                 , playerUID, excludeMode, bytesData.SendScheme == SendScheme.Immediate ? true : false);
@@ -695,8 +695,8 @@ namespace EVLETIX.Net.Core
             _objectWriter.SendScheme = objectData.SendScheme;
             _objectWriter.CompressionType = objectData.CompressionType;
             _objectWriter.EncryptionType = objectData.EncryptionType;
-            _objectWriter.ZU000000391 = sendFilter;
-            _objectWriter.ZU000000392 = filterUID;
+            _objectWriter.SendFilter = sendFilter;
+            _objectWriter.SendFilterData = filterUID;
             _objectWriter.ZU000000268 = objectData.ZU000000268;
 
 
@@ -739,8 +739,8 @@ namespace EVLETIX.Net.Core
             _voiceWriter.SendScheme = voiceData.SendScheme;
             _voiceWriter.CompressionType = voiceData.CompressionType;
             _voiceWriter.EncryptionType = voiceData.EncryptionType;
-            _voiceWriter.ZU000000391 = sendFilter;
-            _voiceWriter.ZU000000392 = filterUID;
+            _voiceWriter.SendFilter = sendFilter;
+            _voiceWriter.SendFilterData = filterUID;
             _voiceWriter.ZU000000268 = voiceData.ZU000000268;
 
 
@@ -934,7 +934,7 @@ namespace EVLETIX.Net.Core
                 {
                     for (int ctr = 0; ctr < _bytes.Length; ctr++)
                     {
-                        _server.ZU000000103.SendBytesToAnnouncer(_bytes[ctr].ZU000000294);
+                        _server.ZU000000103.SendBytesToAnnouncer(_bytes[ctr].Data);
                         //this function process casting and also message echoser...
                     }
                 }
@@ -968,17 +968,17 @@ namespace EVLETIX.Net.Core
                     catch { continue; /*just continue... because could be due to refreshin condition at this ti*/}
 
                     //check the sendFilter for current player...
-                    if (data.ZU000000391 == SendFilter.OnGame)
+                    if (data.SendFilter == SendFilter.OnGame)
                     {
-                        if (data.ZU000000392 != iPlayer_S.ZU000000098.ZU000000067) continue;
+                        if (data.SendFilterData != iPlayer_S.ZU000000098.ZU000000067) continue;
                     }
-                    else if (data.ZU000000391 == SendFilter.OnSession)
+                    else if (data.SendFilter == SendFilter.OnSession)
                     {
-                        if (data.ZU000000392 != iPlayer_S.ZU000000098.ZU000000179) continue;
+                        if (data.SendFilterData != iPlayer_S.ZU000000098.ZU000000179) continue;
                     }
-                    else if (data.ZU000000391 == SendFilter.OnZone)
+                    else if (data.SendFilter == SendFilter.OnZone)
                     {
-                        if (data.ZU000000392 != iPlayer_S.ZU000000098.ZU000000303) continue;
+                        if (data.SendFilterData != iPlayer_S.ZU000000098.ZU000000303) continue;
                     }
                     _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
                     _message.DataText = iPlayer_S.ZU000000098.ZU000000177;
@@ -986,7 +986,7 @@ namespace EVLETIX.Net.Core
                     {
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
                         {
-                            _Z_SSendBytes(_bytes[ctr_g].ZU000000294, _bytes[ctr_g].ZU000000294.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
+                            _Z_SSendBytes(_bytes[ctr_g].Data, _bytes[ctr_g].Data.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
                             _bytes[ctr_g].Flagged = true;
                         }
                     }
@@ -1034,28 +1034,28 @@ namespace EVLETIX.Net.Core
 
 
                     _isOnfilter = true;
-                    if (data.ZU000000391 == SendFilter.OnGame)
+                    if (data.SendFilter == SendFilter.OnGame)
                     {
-                        if (!(iPlayer_S.ZU000000098.ZU000000067 == data.ZU000000392))
+                        if (!(iPlayer_S.ZU000000098.ZU000000067 == data.SendFilterData))
                         {
                             _isOnfilter = false;
-                            if (_server.ZU000000030.ZU000000027) filterDataX = " | OnGame-FilterUID = " + data.ZU000000392.ToString() + " Player-GameUID = " + iPlayer_S.ZU000000098.ZU000000067.ToString();
+                            if (_server.ZU000000030.ZU000000027) filterDataX = " | OnGame-FilterUID = " + data.SendFilterData.ToString() + " Player-GameUID = " + iPlayer_S.ZU000000098.ZU000000067.ToString();
                         }
                     }
-                    else if (data.ZU000000391 == SendFilter.OnSession)
+                    else if (data.SendFilter == SendFilter.OnSession)
                     {
-                        if (!(iPlayer_S.ZU000000098.ZU000000179 == data.ZU000000392))
+                        if (!(iPlayer_S.ZU000000098.ZU000000179 == data.SendFilterData))
                         {
                             _isOnfilter = false;
-                            if (_server.ZU000000030.ZU000000027) filterDataX = " | OnSession-FilterUID = " + data.ZU000000392.ToString() + " Player-SessionUID = " + iPlayer_S.ZU000000098.ZU000000179.ToString();
+                            if (_server.ZU000000030.ZU000000027) filterDataX = " | OnSession-FilterUID = " + data.SendFilterData.ToString() + " Player-SessionUID = " + iPlayer_S.ZU000000098.ZU000000179.ToString();
                         }
                     }
-                    else if (data.ZU000000391 == SendFilter.OnZone)
+                    else if (data.SendFilter == SendFilter.OnZone)
                     {
-                        if (!(iPlayer_S.ZU000000098.ZU000000303 == data.ZU000000392))
+                        if (!(iPlayer_S.ZU000000098.ZU000000303 == data.SendFilterData))
                         {
                             _isOnfilter = false;
-                            if (_server.ZU000000030.ZU000000027) filterDataX = " | OnZone-FilterUID = " + data.ZU000000392.ToString() + " Player-ZoneUID = " + iPlayer_S.ZU000000098.ZU000000303.ToString();
+                            if (_server.ZU000000030.ZU000000027) filterDataX = " | OnZone-FilterUID = " + data.SendFilterData.ToString() + " Player-ZoneUID = " + iPlayer_S.ZU000000098.ZU000000303.ToString();
                         }
                     }
 
@@ -1071,7 +1071,7 @@ namespace EVLETIX.Net.Core
                     {
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
                         {
-                            _Z_SSendBytes(_bytes[ctr_g].ZU000000294, _bytes[ctr_g].ZU000000294.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
+                            _Z_SSendBytes(_bytes[ctr_g].Data, _bytes[ctr_g].Data.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
                             _bytes[ctr_g].Flagged = true;
                         }
 
@@ -1108,28 +1108,28 @@ namespace EVLETIX.Net.Core
                         {
 
                             _isOnfilter = true;
-                            if (data.ZU000000391 == SendFilter.OnGame)
+                            if (data.SendFilter == SendFilter.OnGame)
                             {
-                                if (!(iPlayer_S.ZU000000098.ZU000000067 == data.ZU000000392))
+                                if (!(iPlayer_S.ZU000000098.ZU000000067 == data.SendFilterData))
                                 {
                                     _isOnfilter = false;
-                                    if (_server.ZU000000030.ZU000000027) filterDataX = " | OnGame-FilterUID = " + data.ZU000000392.ToString() + " Player-GameUID = " + iPlayer_S.ZU000000098.ZU000000067.ToString();
+                                    if (_server.ZU000000030.ZU000000027) filterDataX = " | OnGame-FilterUID = " + data.SendFilterData.ToString() + " Player-GameUID = " + iPlayer_S.ZU000000098.ZU000000067.ToString();
                                 }
                             }
-                            else if (data.ZU000000391 == SendFilter.OnSession)
+                            else if (data.SendFilter == SendFilter.OnSession)
                             {
-                                if (!(iPlayer_S.ZU000000098.ZU000000179 == data.ZU000000392))
+                                if (!(iPlayer_S.ZU000000098.ZU000000179 == data.SendFilterData))
                                 {
                                     _isOnfilter = false;
-                                    if (_server.ZU000000030.ZU000000027) filterDataX = " | OnSession-FilterUID = " + data.ZU000000392.ToString() + " Player-SessionUID = " + iPlayer_S.ZU000000098.ZU000000179.ToString();
+                                    if (_server.ZU000000030.ZU000000027) filterDataX = " | OnSession-FilterUID = " + data.SendFilterData.ToString() + " Player-SessionUID = " + iPlayer_S.ZU000000098.ZU000000179.ToString();
                                 }
                             }
-                            else if (data.ZU000000391 == SendFilter.OnZone)
+                            else if (data.SendFilter == SendFilter.OnZone)
                             {
-                                if (!(iPlayer_S.ZU000000098.ZU000000303 == data.ZU000000392))
+                                if (!(iPlayer_S.ZU000000098.ZU000000303 == data.SendFilterData))
                                 {
                                     _isOnfilter = false;
-                                    if (_server.ZU000000030.ZU000000027) filterDataX = " | OnZone-FilterUID = " + data.ZU000000392.ToString() + " Player-ZoneUID = " + iPlayer_S.ZU000000098.ZU000000303.ToString();
+                                    if (_server.ZU000000030.ZU000000027) filterDataX = " | OnZone-FilterUID = " + data.SendFilterData.ToString() + " Player-ZoneUID = " + iPlayer_S.ZU000000098.ZU000000303.ToString();
                                 }
                             }
 
@@ -1147,7 +1147,7 @@ namespace EVLETIX.Net.Core
                             {
                                 for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
                                 {
-                                    _Z_SSendBytes(_bytes[ctr_g].ZU000000294, _bytes[ctr_g].ZU000000294.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
+                                    _Z_SSendBytes(_bytes[ctr_g].Data, _bytes[ctr_g].Data.Length, iPlayer_S.ZU000000098.ZU000000180, null, true);
                                     _bytes[ctr_g].Flagged = true;
                                 }
                             }

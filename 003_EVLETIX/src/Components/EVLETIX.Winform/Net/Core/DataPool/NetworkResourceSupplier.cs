@@ -7,7 +7,6 @@ namespace EVLETIX.Net.Core
     {
 		internal byte[] Data;
 		internal bool Flagged;
-		internal byte[] ZU000000294 { get { return this.Data; } set { this.Data = value; } }
 
 		public BroadcastPacket()
 		{
@@ -21,7 +20,6 @@ namespace EVLETIX.Net.Core
 		internal bool IsAvailable;
 		internal int Order;
 		internal BroadcastPacket[] Packets;
-		internal BroadcastPacket[] ZU000000365 { get { return this.Packets; } set { this.Packets = value; } }
 
 		internal BroadcastSlot()
 		{

@@ -546,7 +546,7 @@ namespace EVLETIX.Net.Core
             MessageState packetData = new MessageState();
             packetData.ZU000000262 = MessageType.SYSDATA;
             packetData.ZU000000270 = 999;
-            packetData.ZU000000284.ZU000000334 = message;
+            packetData.ZU000000284.playerName = message;
             MessageMngr.ProcessMessage(packetData);
         } 
 

@@ -801,7 +801,7 @@ namespace EVLETIX.Net.Core
 					messageBlock.ResetState();																     									
 					messageBlock.ZU000000262=MessageType.SYSDATA;
 					messageBlock.ZU000000270 = 2;						
-					messageBlock.ZU000000284.ZU000000182 = playerUid;					
+					messageBlock.ZU000000284.playerUid = playerUid;					
 					messageBlock.ZU000000151=true;
 					messageBlock.ZU000000152="CON";
 					messageBlock.ZU000000153=sequencer;
@@ -1091,7 +1091,7 @@ namespace EVLETIX.Net.Core
 
 							messageBlock.ZU000000262=MessageType.SYSDATA;
 							messageBlock.ZU000000270=eventCode;
-							messageBlock.ZU000000284.ZU000000287=sessionUid;
+							messageBlock.ZU000000284.sessionUid=sessionUid;
 							messageBlock.ZU000000284.ticketNo=ticketNo;							
 							messageBlock.ZU000000151=true;
 							messageBlock.ZU000000152="CNS";
@@ -1162,7 +1162,7 @@ namespace EVLETIX.Net.Core
 							messageBlock.ResetState();													    																				
 							messageBlock.ZU000000262=MessageType.SYSDATA;
 							messageBlock.ZU000000270=response;
-							messageBlock.ZU000000284.ZU000000287 = sessionUid;
+							messageBlock.ZU000000284.sessionUid = sessionUid;
 							messageBlock.ZU000000284.ticketNo = ticketNo; 							
 							messageBlock.ZU000000151=true;
 							messageBlock.ZU000000152="SGS";
@@ -1830,7 +1830,7 @@ namespace EVLETIX.Net.Core
             messageBlock.ZU000000269 = 0;
             messageBlock.ZU000000272 = "System";
             messageBlock.ZU000000284.ZU000000321 = lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
-            messageBlock.ZU000000284.ZU000000287 = sessionUid;
+            messageBlock.ZU000000284.sessionUid = sessionUid;
             lobbyClient.MessageMngr.ProcessMessage(messageBlock);
         }
 		
@@ -1909,7 +1909,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000269=0;
 				messageBlock.ZU000000272="System";
 				messageBlock.ZU000000284.ZU000000321= lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
-				messageBlock.ZU000000284.ZU000000287= sessionUid;
+				messageBlock.ZU000000284.sessionUid= sessionUid;
 				
 				lobbyClient.MessageMngr.ProcessMessage(messageBlock);				
 			}
@@ -2131,14 +2131,14 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000270=42;
 
 				messageBlock.ZU000000284.ZU000000321=gameUid;
-				messageBlock.ZU000000284.ZU000000287=sessionUid;
+				messageBlock.ZU000000284.sessionUid=sessionUid;
 			}
 			else if(listType == PlayerListType.ZonePlayerList)
 			{
 				messageBlock.ZU000000270=62;
 
 				messageBlock.ZU000000284.ZU000000321=gameUid;
-				messageBlock.ZU000000284.ZU000000287=sessionUid;
+				messageBlock.ZU000000284.sessionUid=sessionUid;
 				messageBlock.ZU000000284.reservedValue=zoneUid;
 			}
 			
@@ -2271,7 +2271,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000269=0;
 				messageBlock.ZU000000272="System";
 				messageBlock.ZU000000284.ZU000000321=gameUid;
-				messageBlock.ZU000000284.ZU000000287=sessionUid;
+				messageBlock.ZU000000284.sessionUid=sessionUid;
 					
 				ZU000000135.ProcessMessage(messageBlock);					
 			}	
