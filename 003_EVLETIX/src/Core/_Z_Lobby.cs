@@ -42,9 +42,9 @@ namespace EVLETIX.Net.Core
       {
          if(lobbyServer.isServicing) return true;
          IPAddress ip;
-         string text=lobbyServer.ZU000000427.ZU000000119;
+         string text=lobbyServer.serverSettings.ZU000000119;
          if(text==null||text=="")
-            ip=lobbyServer.ZU000000427.ZU000000031?IPAddress.IPv6Any:IPAddress.Any;
+            ip=lobbyServer.serverSettings.ZU000000031?IPAddress.IPv6Any:IPAddress.Any;
          else if(!IPAddress.TryParse(text,out ip))
          {
             if(lobbyServer.ZU000000030.ZU000000027)
@@ -54,26 +54,26 @@ namespace EVLETIX.Net.Core
          TcpListener listener=null;
          try
          {
-            listener=new TcpListener(ip,lobbyServer.ZU000000427.ZU000000532);
-            listener.Server.NoDelay=!lobbyServer.ZU000000427.ZU000000113;
+            listener=new TcpListener(ip,lobbyServer.serverSettings.ZU000000532);
+            listener.Server.NoDelay=!lobbyServer.serverSettings.ZU000000113;
             listener.Start();
          }
          catch(Exception e)
          {
             if(listener!=null) listener.Stop();
             if(lobbyServer.ZU000000030.ZU000000027)
-               lobbyServer.ZU000000030.InsertMessage("E| LobbyServer.StartLobbyService() | Unable to bind the listener on " + ip.ToString() + ":" + lobbyServer.ZU000000427.ZU000000532.ToString() + " | " + e.Message);
+               lobbyServer.ZU000000030.InsertMessage("E| LobbyServer.StartLobbyService() | Unable to bind the listener on " + ip.ToString() + ":" + lobbyServer.serverSettings.ZU000000532.ToString() + " | " + e.Message);
             return false;
          }
          //
          //The port the system gave.
-         lobbyServer.ZU000000427.ZU000000532=((IPEndPoint)listener.LocalEndpoint).Port;
+         lobbyServer.serverSettings.ZU000000532=((IPEndPoint)listener.LocalEndpoint).Port;
          lobbyServer.acceptorMngr.ZU000000531=listener;
          lobbyServer.isServicing=true;
          //
          //Start the receiver in the configured mode.
          bool started=true;
-         switch(lobbyServer.ZU000000427.ZU000000115)
+         switch(lobbyServer.serverSettings.ZU000000115)
          {
             case SReceiverMode.TcpThreadPollOnly: started=lobbyServer.ZU000000034._Z_StartTcpTheadPollingOnly(); break;
             case SReceiverMode.TcpThreadPollIOCP: started=lobbyServer.ZU000000034._Z_StartTcpThreadPollingIOCP(); break;
@@ -93,7 +93,7 @@ namespace EVLETIX.Net.Core
             return false;
          }
          if(lobbyServer.ZU000000030.ZU000000027)
-            lobbyServer.ZU000000030.InsertMessage("M| LobbyServer.StartLobbyService() | Hosting on " + ip.ToString() + ":" + lobbyServer.ZU000000427.ZU000000532.ToString());
+            lobbyServer.ZU000000030.InsertMessage("M| LobbyServer.StartLobbyService() | Hosting on " + ip.ToString() + ":" + lobbyServer.serverSettings.ZU000000532.ToString());
          return true;
       }//_Z_StartHosting.
    }//End _Z_Lobby.

@@ -121,7 +121,7 @@ namespace EVLETIX.Net.Core
 
             //
             //Check if player is schedule for Lobby drop.
-            if(sPlayer.ZU000000098.ZU000000588)
+            if(sPlayer.ZU000000098.isTagForLobbyRemoval)
             {
                //
                //Check if reserved period has elapsed.
@@ -141,21 +141,21 @@ namespace EVLETIX.Net.Core
 
             //
             //Check for too long of an idle.
-            if(lobbyServer.ZU000000427.
+            if(lobbyServer.serverSettings.
                ZU000000551>0)
             {
                //
                //Check idle time.
                int idleTime=tick-sPlayer.ZU000000098.
                   ZU000000330;
-               if(idleTime>lobbyServer.ZU000000427.
+               if(idleTime>lobbyServer.serverSettings.
                   ZU000000551)
                {
                   //
                   //Disconnect player.
-                  sPlayer.ZU000000098.ZU000000588=true;
+                  sPlayer.ZU000000098.isTagForLobbyRemoval=true;
                   sPlayer.ZU000000098.deletionTime=tick+
-                     lobbyServer.ZU000000427.
+                     lobbyServer.serverSettings.
                      ZU000000552+300;
 
                   //

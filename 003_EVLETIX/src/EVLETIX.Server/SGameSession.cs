@@ -108,7 +108,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            if (SLPlayer.ZU000000098.ZU000000588) // The player much not be marked for removal
+            if (SLPlayer.ZU000000098.isTagForLobbyRemoval) // The player much not be marked for removal
             {
                 if (CrntConnedRef.ZU000000030.ZU000000027)
                 {
@@ -148,7 +148,7 @@ namespace EVLETIX.Net.Core
                 //
                 SPlayer.isReadyToPlay = false;
                 SPlayer.ZU000000179 = CrntSessionUID;
-                SPlayer.ZU000000308 = ticketNo;
+                SPlayer.sessionTicketNo = ticketNo;
                 PlayerList.Add(SPlayer);
                 TicketNoList.Add(ticketNo);
                 CrntPlayersCount = PlayerList.Count;
@@ -248,7 +248,7 @@ namespace EVLETIX.Net.Core
         {
             for (int a = 0; a < CrntPlayersCount; ++a)
                 if (PlayerList[a].ZU000000180 == playerUID
-                    && PlayerList[a].ZU000000308 == ticketNo)
+                    && PlayerList[a].sessionTicketNo == ticketNo)
                     return true;
             return false;
         }
@@ -421,9 +421,9 @@ namespace EVLETIX.Net.Core
 
                 // Has to reset player last request flag
                 //
-                if (SPlayer.ZU000000308 != 0u)
+                if (SPlayer.sessionTicketNo != 0u)
                 {
-                    SPlayer.ZU000000308 = 0u;
+                    SPlayer.sessionTicketNo = 0u;
                 }
                 if (SPlayer.ZU000000179 != 0u)
                 {
@@ -501,7 +501,7 @@ namespace EVLETIX.Net.Core
 
             // Check if the player is already scheduled for removal
             //
-            if (SLPlayer.ZU000000098.ZU000000588)
+            if (SLPlayer.ZU000000098.isTagForLobbyRemoval)
             {
                 if (CrntConnedRef.ZU000000030.ZU000000027)
                 {
@@ -627,9 +627,9 @@ namespace EVLETIX.Net.Core
 
                 // Has to reset player last request flag
                 //
-                if (SLPlayer.ZU000000098.ZU000000308 != 0u)
+                if (SLPlayer.ZU000000098.sessionTicketNo != 0u)
                 {
-                    SLPlayer.ZU000000098.ZU000000308 = 0u;
+                    SLPlayer.ZU000000098.sessionTicketNo = 0u;
                 }
                 if (SLPlayer.ZU000000098.ZU000000179 != 0u)
                 {
@@ -719,9 +719,9 @@ namespace EVLETIX.Net.Core
 
                 // Reset player session structure
                 //
-                if (SPlayer.ZU000000308 != 0u)
+                if (SPlayer.sessionTicketNo != 0u)
                 {
-                    SPlayer.ZU000000308 = 0u;
+                    SPlayer.sessionTicketNo = 0u;
                 }
                 if (SPlayer.ZU000000179 != 0u)
                 {
@@ -761,7 +761,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            if (!SLPlayer.ZU000000098.isReadyForLobbying || SLPlayer.ZU000000098.ZU000000588) // The player much be ready and not be marked for removal
+            if (!SLPlayer.ZU000000098.isReadyForLobbying || SLPlayer.ZU000000098.isTagForLobbyRemoval) // The player much be ready and not be marked for removal
             {
                 if (CrntConnedRef.ZU000000030.ZU000000027)
                 {

@@ -188,10 +188,8 @@ namespace EVLETIX.Net.Core
         internal bool IsReady { get { return isReadyToPlay; } set { isReadyToPlay = value; } }
         internal uint mPlayerTicket { get { return gameTicketNo; } set { gameTicketNo = value; } }
         internal uint mPlayerTicketNo { get { return gameTicketNo; } set { gameTicketNo = value; } }
-        internal uint ZU000000308 { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
         internal int ZU000000330 { get { return lastActiveTime; } set { lastActiveTime = value; } }
         internal int ZU000000574 { get { return gameIndex; } set { gameIndex = value; } }
-        internal bool ZU000000588 { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal bool IsMarkedForDeletion { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal bool IsScheduledForRemoval { get { return isTagForLobbyRemoval; } set { isTagForLobbyRemoval = value; } }
         internal int DeletionTime { get { return deletionTime; } set { deletionTime = value; } }

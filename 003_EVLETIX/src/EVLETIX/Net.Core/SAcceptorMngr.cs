@@ -58,7 +58,7 @@ namespace EVLETIX.Net.Core {
 		//	//////////////////////////////////////////////////////////////////
 		internal SAcceptorMngr(LobbyServer host) {
 			lobby = host;
-			ZU000000520 = new EVLETIX.Net.Core.SocketQueue(lobby.ZU000000427.ZU000000521);
+			ZU000000520 = new EVLETIX.Net.Core.SocketQueue(lobby.serverSettings.ZU000000521);
 			ZU000000522 = new System.Net.Sockets.SocketAsyncEventArgs();
 
 			SetDefaultSettings();
@@ -142,7 +142,7 @@ namespace EVLETIX.Net.Core {
 
 			if (lobby.ZU000000030.ZU000000027) lobby.ZU000000030.InsertMessage("ECHO| Starting Asynchronous OVERLAPPED Acceptor...");
 
-			byte[] zBuffer = new byte[lobby.ZU000000427.ZU000000076 * 4];
+			byte[] zBuffer = new byte[lobby.serverSettings.ZU000000076 * 4];
 
 			try {
 				ZU000000522.SetBuffer(null, 0, 0);
@@ -391,7 +391,7 @@ namespace EVLETIX.Net.Core {
 		//	automatically unders wrsp's requested properties settings.
 		//	////////////////////////////////////////////////////////////////////////
 		public int PortUsed() {
-			return lobby.ZU000000427.ZU000000532;
+			return lobby.serverSettings.ZU000000532;
 		}
 
 

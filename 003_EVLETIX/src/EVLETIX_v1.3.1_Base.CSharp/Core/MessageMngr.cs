@@ -76,8 +76,8 @@ namespace EVLETIX.Net.Core
 		{
 			this.lobbyServer = server;
 			this.isServer = true;
-			this.messageTable = new MessageQueue(this.lobbyServer.ZU000000427.ZU000000081);
-			this.partialMessageTable = new MessageQueue(this.lobbyServer.ZU000000427.ZU000000081);
+			this.messageTable = new MessageQueue(this.lobbyServer.serverSettings.ZU000000081);
+			this.partialMessageTable = new MessageQueue(this.lobbyServer.serverSettings.ZU000000081);
 			this.tableCapacity = 1000;
 			this.partialTableCapacity = 1000;
 			this.tableStatus = new MessengerStatus(server,null);
@@ -132,7 +132,7 @@ namespace EVLETIX.Net.Core
 		internal bool ProcessMessage ( MessageState incoming )
 		{
 			if( this.isServer ) {
-				if( this.lobbyServer.ZU000000030.ZU000000027 && lobbyServer.ZU000000427.ZU000000092 ) {
+				if( this.lobbyServer.ZU000000030.ZU000000027 && lobbyServer.serverSettings.ZU000000092 ) {
 					this.lobbyServer.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ReadMsgOffset.ToString() + " of " + incoming.DataInt2.ToString());
 				}
 			}

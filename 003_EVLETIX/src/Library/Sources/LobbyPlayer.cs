@@ -149,7 +149,7 @@ namespace EVLETIX.Net.Core
             // BASIC
             this.ZU000000632 = new _Z_SPlayerConn(this.lobbyServer, this.ZU000000098);
             // SEND BUFFER
-            this.ZU000000132 = new NetworkResourceSupplier(this.lobbyServer.ZU000000427.ZU000000079);
+            this.ZU000000132 = new NetworkResourceSupplier(this.lobbyServer.serverSettings.ZU000000079);
             // CRITICLA SEND QUEUE
             this.ZU000000593 = new Queue<Byte[]>(10);
             this.ZU000000664 = new List<_Z_MirrorInfo>();
@@ -169,8 +169,8 @@ namespace EVLETIX.Net.Core
         {
             this.ZU000000631 = (SLogOption)0;
             this.ZU000000592 = new Object();
-            this.ZU000000124 = new StreamPoolQueue(this.lobbyServer.ZU000000427.ZU000000076, this.lobbyServer.ZU000000030);
-            this.ZU000000666 = new Byte[this.lobbyServer.ZU000000427.ZU000000076 * 2]; // [NOTE] MAX_SEND_BUFFER_SIZE SIZE X 2
+            this.ZU000000124 = new StreamPoolQueue(this.lobbyServer.serverSettings.ZU000000076, this.lobbyServer.ZU000000030);
+            this.ZU000000666 = new Byte[this.lobbyServer.serverSettings.ZU000000076 * 2]; // [NOTE] MAX_SEND_BUFFER_SIZE SIZE X 2
             this.ZU000000356 = false;
             this.ZU000000355 = 0;
             this.ZU000000626 = new BytesDataWriter();
@@ -298,7 +298,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return this.ZU000000098.ZU000000588;
+                return this.ZU000000098.isTagForLobbyRemoval;
             }
         }
 
@@ -374,7 +374,7 @@ namespace EVLETIX.Net.Core
 
                     //// DEBUG
                     if (this.lobbyServer.ZU000000030.ZU000000027 &&
-                        this.lobbyServer.ZU000000427.ZU000000092)
+                        this.lobbyServer.serverSettings.ZU000000092)
                     {
                         var message = System.Text.Encoding.UTF8.GetString(Item.Data, 0, Item.ZU000000046);
                         this.lobbyServer.ZU000000030.InsertMessage("M| PLAYER RECEIVE PACKET | Size " + Item.ZU000000046.ToString() + " | DATA = " + message);
@@ -466,7 +466,7 @@ namespace EVLETIX.Net.Core
                         Item.Packets[Index_Of_Empty_Critical].Flagged = true;
 
                         //// DEBUG [DEBUG LOG]
-                        if (this.lobbyServer.ZU000000030.ZU000000027 && this.lobbyServer.ZU000000427.ZU000000091)
+                        if (this.lobbyServer.ZU000000030.ZU000000027 && this.lobbyServer.serverSettings.ZU000000091)
                         {
                             if (this.ZU000000696 == "")
                                 this.ZU000000696 += Item.Packets.Length.ToString() + "/" + Index_Of_Empty_Critical.ToString();
@@ -503,7 +503,7 @@ namespace EVLETIX.Net.Core
             //// DEBUG [DEBUG LOG]
             if (0 == this.ZU000000355)
             {
-                if (this.lobbyServer.ZU000000427.ZU000000091)
+                if (this.lobbyServer.serverSettings.ZU000000091)
                     this.ZU000000696 = ""; // RESET
             }
             else
@@ -529,7 +529,7 @@ namespace EVLETIX.Net.Core
         // LOBBY PLAYER LIST ROW MIRRORING
         internal void _Z_LobbyPlayerRowMirroring()
         {
-            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588) && this.ZU000000098.listAutoUpdate.isLobbyPlayerListAutoUpdate)
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.isTagForLobbyRemoval) && this.ZU000000098.listAutoUpdate.isLobbyPlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000697 - CurrentTime);
@@ -556,7 +556,7 @@ namespace EVLETIX.Net.Core
 
                 if (!(EachPlayer != null &&
                     EachPlayer.ZU000000098 != null &&
-                    !EachPlayer.ZU000000098.ZU000000588 &&
+                    !EachPlayer.ZU000000098.isTagForLobbyRemoval &&
                     EachPlayer.ZU000000098.isReadyForLobbying))
                 {
                     this.ZU000000698++;
@@ -651,7 +651,7 @@ namespace EVLETIX.Net.Core
         // GAME PLAYER LIST ROW MIRRORING
         internal void _Z_GamePlayerRowMirroring()
         {
-            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGamePlayerListAutoUpdate)
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.isTagForLobbyRemoval && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGamePlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000699 - CurrentTime);
@@ -689,7 +689,7 @@ namespace EVLETIX.Net.Core
                     return;
                 }
 
-                if (EachPlayer == null || EachPlayer.ZU000000588)
+                if (EachPlayer == null || EachPlayer.isTagForLobbyRemoval)
                 {
                     this.ZU000000700++;
                     return;
@@ -778,7 +778,7 @@ namespace EVLETIX.Net.Core
         // SESSION LIST ROW MIRRORING
         internal void _Z_SessionListRowMirroring()
         {
-            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588 && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGameSessionListAutoUpdate)
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.isTagForLobbyRemoval && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGameSessionListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
                 var Wait = unchecked(this.ZU000000701 - CurrentTime);
@@ -893,7 +893,7 @@ namespace EVLETIX.Net.Core
         // SESSION GAME PLAYER LIST ROW MIRRORING
         internal void _Z_SessionPlayerRowMirroring()
         {
-            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.ZU000000588
+            if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.isTagForLobbyRemoval
                 && (0 != this.ZU000000098.ZU000000067 && 0 != this.ZU000000098.ZU000000179))
                 && this.ZU000000098.listAutoUpdate.isSessionPlayerListAutoUpdate)
             {
@@ -933,7 +933,7 @@ namespace EVLETIX.Net.Core
                     return;
                 }
 
-                if (EachPlayer == null || EachPlayer.ZU000000588)
+                if (EachPlayer == null || EachPlayer.isTagForLobbyRemoval)
                 {
                     this.ZU000000704++;
                     return;
@@ -952,7 +952,7 @@ namespace EVLETIX.Net.Core
                     if (false == NewStatusFound)
                     {
                         if (Forwarded.SourceUID == EachPlayer.ZU000000180 &&
-                            Forwarded.TargetUID == EachPlayer.ZU000000308)
+                            Forwarded.TargetUID == EachPlayer.sessionTicketNo)
                         {
                             NewStatusFound = true;
                             if (Forwarded.ZU000000611 == EachPlayer.ZU000000611)
@@ -999,12 +999,12 @@ namespace EVLETIX.Net.Core
                     var Forwarded = new _Z_MirrorInfo();
 
                     Forwarded.SourceUID = EachPlayer.ZU000000180;
-                    Forwarded.TargetUID = EachPlayer.ZU000000308;
+                    Forwarded.TargetUID = EachPlayer.sessionTicketNo;
                     Forwarded.ZU000000611 = EachPlayer.ZU000000611;
                     this.ZU000000614.Add(Forwarded);
                 }
 
-                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.ZU000000308.ToString() + "!" + EachPlayer.sessionMetaString;
+                BoxObject = EachPlayer.ZU000000604 + "!" + EachPlayer.sessionTicketNo.ToString() + "!" + EachPlayer.sessionMetaString;
 
                 this.ZU000000626.SetDefault();
                 this.ZU000000626.BYTESDATA = System.Text.Encoding.UTF8.GetBytes(BoxObject.ToCharArray());

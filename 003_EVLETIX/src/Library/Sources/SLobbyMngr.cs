@@ -81,7 +81,7 @@ namespace EVLETIX.Net.Core
         public bool AcceptPlayer(uint playerUID, AcceptOption acceptOption)
         {
             SLobbyPlayer player = this._Z_SGetPlayer(playerUID);
-            if (player == null || player.ZU000000098.ZU000000588 || player.OnLoginReq == 0)
+            if (player == null || player.ZU000000098.isTagForLobbyRemoval || player.OnLoginReq == 0)
             {
                 if (this.lobbyServer.ZU000000030.ZU000000027)
                     this.lobbyServer.ZU000000030.InsertMessage("W| LobbyMngr.AcceptPlayer() | Not accepting | Player not found, removed or not requesting to log in | PUID = " + playerUID.ToString());
@@ -137,7 +137,7 @@ namespace EVLETIX.Net.Core
         internal bool _Z_IsPlayerAtTheLobby(uint playerUID)
         {
             SLobbyPlayer player = this._Z_SGetPlayer(playerUID);
-            return player != null && player.ZU000000098.isReadyForLobbying && !player.ZU000000098.ZU000000588;
+            return player != null && player.ZU000000098.isReadyForLobbying && !player.ZU000000098.isTagForLobbyRemoval;
         }
 
         // A NEW CONNECTION FROM THE ACCEPTOR: MAKE ITS PLAYER AND CONNECTION
@@ -160,7 +160,7 @@ namespace EVLETIX.Net.Core
             player.ZU000000632.TcpSocket = socket;
             player.ZU000000632.RemoteEndPoint = socket.RemoteEndPoint;
             player.ZU000000632.ConnAddress = socket.RemoteEndPoint.ToString();
-            socket.NoDelay = !this.lobbyServer.ZU000000427.ZU000000113;
+            socket.NoDelay = !this.lobbyServer.serverSettings.ZU000000113;
 
             lock (this.syncRoot)
             {
@@ -171,7 +171,7 @@ namespace EVLETIX.Net.Core
             }
 
             // PER PLAYER RECEIVER MODES START WITH THE PLAYER
-            switch (this.lobbyServer.ZU000000427.ZU000000115)
+            switch (this.lobbyServer.serverSettings.ZU000000115)
             {
                 case SReceiverMode.TcpThreadPerPlayer: player.ZU000000632._Z_StartTcpThreadPerPlayer(); break;
                 case SReceiverMode.TcpAsyncIOCPPerPlayer: player.ZU000000632._Z_StartTcpAsyncIOCPPerPlayer(); break;
@@ -205,7 +205,7 @@ namespace EVLETIX.Net.Core
         internal bool _Z_SendPlayerListTo(uint playerUID)
         {
             SLobbyPlayer requester = this._Z_SGetPlayer(playerUID);
-            if (requester == null || !requester.ZU000000098.isReadyForLobbying || requester.ZU000000098.ZU000000588)
+            if (requester == null || !requester.ZU000000098.isReadyForLobbying || requester.ZU000000098.isTagForLobbyRemoval)
             {
                 if (this.lobbyServer.ZU000000030.ZU000000027)
                     this.lobbyServer.ZU000000030.InsertMessage("W| LobbyMngr.SendPlayerListTo(...) | Player UID not found at the lobby or not ready!");
@@ -218,7 +218,7 @@ namespace EVLETIX.Net.Core
                 SPlayer each = null;
                 try { each = this.ZU000000319[i].ZU000000098; }
                 catch { continue; }
-                if (each == null || !each.isReadyForLobbying || each.ZU000000588) continue;
+                if (each == null || !each.isReadyForLobbying || each.isTagForLobbyRemoval) continue;
 
                 each._Z_CheckForStatusChange();
                 if (serialized != null) serialized += "|";

@@ -108,7 +108,7 @@ namespace EVLETIX.Net.Core
                 return false;
             }
 
-            if (player.ZU000000098.ZU000000588) /// Is player schedule for lobby removal?
+            if (player.ZU000000098.isTagForLobbyRemoval) /// Is player schedule for lobby removal?
             {
                 if (this.fServer.ZU000000030.ZU000000027)
                 {
@@ -223,7 +223,7 @@ namespace EVLETIX.Net.Core
                 } /// Failed to AcceptPlayer
 
                 player.ZU000000674 = 1;
-                player.ZU000000098.ZU000000308 = player.ZU000000667;
+                player.ZU000000098.sessionTicketNo = player.ZU000000667;
                 player.ZU000000098.isSessionCreator = true;
                 player.ZU000000098.isReadyToPlay = false; /// Since consider already joined therefore not needed 
 
@@ -256,7 +256,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000284.playerName = player.ZU000000098.ZU000000177;
                 this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.sessionUid = player.ZU000000098.ZU000000179;
-                this.fMessage.ZU000000284.ticketNo = player.ZU000000098.ZU000000308;
+                this.fMessage.ZU000000284.ticketNo = player.ZU000000098.sessionTicketNo;
                 this.fServer.MessageMngr.ProcessMessage(this.fMessage);
                 /// End: SERVER MESSAGE
 
@@ -338,7 +338,7 @@ namespace EVLETIX.Net.Core
             } /// Make sure it is the creator requesting to start the session
 
             SLobbyPlayer creator = this.fServer.LobbyMngr._Z_SGetPlayer(creatorUID);
-            if (creator == null || creator.ZU000000098.ZU000000588) /// Player not exist or scheduled for removal?
+            if (creator == null || creator.ZU000000098.isTagForLobbyRemoval) /// Player not exist or scheduled for removal?
             {
                 return false;
             }
@@ -353,7 +353,7 @@ namespace EVLETIX.Net.Core
                 creator.ZU000000677 = 2;
                 string deniedPacket = "[BEGCSGS|" + creator.ZU000000676.ToString()
                                + "|" + creator.ZU000000098.ZU000000179.ToString()
-                               + "|" + creator.ZU000000098.ZU000000308.ToString()
+                               + "|" + creator.ZU000000098.sessionTicketNo.ToString()
                                + "|2|CSGSEND]";
                 byte[] deniedBytes = System.Text.Encoding.UTF8.GetBytes(deniedPacket.ToCharArray());
                 lock (creator.ZU000000592)
@@ -368,7 +368,7 @@ namespace EVLETIX.Net.Core
                 creator.ZU000000677 = 1;
                 string acceptedPacket = "[BEGCSGS|" + creator.ZU000000676.ToString()
                                + "|" + creator.ZU000000098.ZU000000179.ToString()
-                               + "|" + creator.ZU000000098.ZU000000308.ToString()
+                               + "|" + creator.ZU000000098.sessionTicketNo.ToString()
                                + "|1|CSGSEND]";
                 byte[] acceptedBytes = System.Text.Encoding.UTF8.GetBytes(acceptedPacket.ToCharArray());
                 lock (creator.ZU000000592)
@@ -543,7 +543,7 @@ namespace EVLETIX.Net.Core
                 return false;
             } /// not found in lobby player list
 
-            if (!player.ZU000000098.isReadyForLobbying || player.ZU000000098.ZU000000588)
+            if (!player.ZU000000098.isReadyForLobbying || player.ZU000000098.isTagForLobbyRemoval)
             {
                 if (this.fServer.ZU000000030.ZU000000027)
                 {

@@ -108,7 +108,7 @@ namespace EVLETIX.Net.Core
             {
                 try
                 {
-                    if ((players[i].ZU000000180 == playerUID) && (players[i].tickets.ZU000000308 == playerTicketNo))
+                    if ((players[i].ZU000000180 == playerUID) && (players[i].tickets.sessionTicketNo == playerTicketNo))
                         return (players[i]);
                 }
                 catch
@@ -178,7 +178,7 @@ namespace EVLETIX.Net.Core
             CPlayer p = GetPlayer(player.ZU000000180);
             if (p != null)
             {
-                if (p.PlayerTickets.ZU000000308 != player.PlayerTickets.ZU000000308)
+                if (p.PlayerTickets.sessionTicketNo != player.PlayerTickets.sessionTicketNo)
                 {
                     RemovePlayer(player.ZU000000180, 0, true);
                     p = null;
@@ -203,7 +203,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000284.playerName = p.ZU000000177;
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                     sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
-                    sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
+                    sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
@@ -248,7 +248,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000284.playerName = p.ZU000000177;
                     sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                     sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
-                    sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
+                    sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
             }
@@ -278,7 +278,7 @@ namespace EVLETIX.Net.Core
                     continue;
                 }
                 // selected ticket no
-                if (p.PlayerTickets.ZU000000308 == ticketNo)
+                if (p.PlayerTickets.sessionTicketNo == ticketNo)
                 {
                     RemovePlayerAt(i, notify);
                     continue;
@@ -311,7 +311,7 @@ namespace EVLETIX.Net.Core
                 sessionMessage.ZU000000284.playerName = p.ZU000000177;
                 sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
                 sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
-                sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.ZU000000308;
+                sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
                 lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
             }
             try

@@ -80,7 +80,7 @@ namespace EVLETIX.Net.Core
             m_server = server;
             this.MessageMngr = new MessageMngr(server);
             m_message = new MessageState();
-            _Z_ASE_KEY = server.ZU000000427.ZU000000565;
+            _Z_ASE_KEY = server.serverSettings.ZU000000565;
             _Z_Initialize();
         }
 

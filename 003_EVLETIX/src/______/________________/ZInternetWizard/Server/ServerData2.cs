@@ -37,7 +37,6 @@ namespace EVLETIX.Net.Core
         internal uint gameTicketNo;
         internal uint sessionTicketNo;
         internal uint zoneTicketNo;
-        internal uint ZU000000308 { get { return sessionTicketNo; } set { sessionTicketNo = value; } }
 
         public uint GameTicketNo
         {

@@ -48,7 +48,7 @@ namespace EVLETIX.Net.Core
             _spareWriter.SetDefault();
             _voiceWriter.SetDefault();
             ZU000000747 = 0;
-            ZU000000660 = _server.ZU000000427.ZU000000557; //this is readonly value from configuration settings
+            ZU000000660 = _server.serverSettings.ZU000000557; //this is readonly value from configuration settings
 
         }
 
@@ -103,7 +103,7 @@ namespace EVLETIX.Net.Core
                 if (iSlimit == 0) { ZU000000747++; continue; } //player end of list...
                 iPlayer = _server.ZU000000099.ZU000000450._Z_SGetPlayer(ZU000000747);
 
-                if (iPlayer == null || iPlayer.ZU000000098 == null || iPlayer.ZU000000632 == null || iPlayer.ZU000000098.ZU000000588) { ZU000000747++; continue; } //skip data on abort connections...
+                if (iPlayer == null || iPlayer.ZU000000098 == null || iPlayer.ZU000000632 == null || iPlayer.ZU000000098.isTagForLobbyRemoval) { ZU000000747++; continue; } //skip data on abort connections...
 
                 if (iPlayer.ZU000000632.IsSending)  //means the player sender reference is busy...
                 {
@@ -114,8 +114,8 @@ namespace EVLETIX.Net.Core
                     continue;  //skipping this player...is busy...
                 }
 
-                delay = iPlayer.ZU000000098.lastPingTime + _server.ZU000000427.ZU000000082;
-                if (0 < unchecked(delay - DNow) && unchecked(delay - DNow) <= _server.ZU000000427.ZU000000082)
+                delay = iPlayer.ZU000000098.lastPingTime + _server.serverSettings.ZU000000082;
+                if (0 < unchecked(delay - DNow) && unchecked(delay - DNow) <= _server.serverSettings.ZU000000082)
                 {
                     iPlayer._Z_UpdateProcessSendBuffer();
                     ZU000000747++;
@@ -123,9 +123,9 @@ namespace EVLETIX.Net.Core
                 }
 
                 //1)furhter minimize sending on window senders up to maximum specified when this feature is enabled...
-                if (_server.ZU000000427.ZU000000555 > 0)
+                if (_server.serverSettings.ZU000000555 > 0)
                 {
-                    if (ZU000000063.ZU000000452 > _server.ZU000000427.ZU000000555)
+                    if (ZU000000063.ZU000000452 > _server.serverSettings.ZU000000555)
                     {
                         return; //this will break the while loop in current sender manager cycle...
                     }
@@ -158,8 +158,8 @@ namespace EVLETIX.Net.Core
                             int timeoutmax = iPlayer.ZU000000283 + _server.ZU000000034.receiverMngr.PingPongTimeOut.MaxPongTimeoutMs;
                             if (unchecked(DNow - timeoutmax) > 0)
                             {
-                                iPlayer.ZU000000098.ZU000000588 = true;
-                                iPlayer.ZU000000098.deletionTime = DNow + _server.ZU000000427.ZU000000552 + 300;
+                                iPlayer.ZU000000098.isTagForLobbyRemoval = true;
+                                iPlayer.ZU000000098.deletionTime = DNow + _server.serverSettings.ZU000000552 + 300;
 
                                 MessageState msgCDC = new MessageState();
                                 msgCDC.ZU000000262 = MessageType.SYSDATA;
@@ -290,7 +290,7 @@ namespace EVLETIX.Net.Core
                 return false; // client not on the list anymore???
             }
 
-            if (xplayer.ZU000000098.ZU000000588)
+            if (xplayer.ZU000000098.isTagForLobbyRemoval)
             {
                 if (_server.ZU000000030.ZU000000027)
                 {
@@ -299,13 +299,13 @@ namespace EVLETIX.Net.Core
                 return false; // client tagged for lobby removal
             }
 
-            if (_server.ZU000000030.ZU000000027 && _server.ZU000000427.ZU000000091 && (xplayer.ZU000000696 != ""))
+            if (_server.ZU000000030.ZU000000027 && _server.serverSettings.ZU000000091 && (xplayer.ZU000000696 != ""))
             {
                 _server.ZU000000030.InsertMessage("EVLETIX| M | SHOW PACKET | Trying to send collated messages... " + xplayer.ZU000000696);
             }
 
             int _sizesended = 0;
-            if (_server.ZU000000427.ZU000000116 == SenderMode.Synchronous || forceSync)
+            if (_server.serverSettings.ZU000000116 == SenderMode.Synchronous || forceSync)
             {
                 try
                 {
@@ -320,7 +320,7 @@ namespace EVLETIX.Net.Core
 
                 if (_server.ZU000000030.ZU000000027)
                 {
-                    if (_server.ZU000000427.ZU000000091)
+                    if (_server.serverSettings.ZU000000091)
                     {
                         string _data = "X";
                         _server.ZU000000030.InsertMessage("M|SERVER| " + (forceSync ? "F-" : "N-") + "SYNCHRONOUS SENDED | Size " + _data.Length.ToString() + " | Data = " + _data);
@@ -372,7 +372,7 @@ namespace EVLETIX.Net.Core
                 return true;
             }
 
-            if (_server.ZU000000427.ZU000000116 == SenderMode.AsyncIOCP)
+            if (_server.serverSettings.ZU000000116 == SenderMode.AsyncIOCP)
             {
                 player.ZU000000632.IsSending = true;
                 _Z_SSendAObj so = new _Z_SSendAObj();
@@ -393,7 +393,7 @@ namespace EVLETIX.Net.Core
                 return true;
             }
 
-            if (_server.ZU000000427.ZU000000116 == SenderMode.AsyncOVERLAPPED)
+            if (_server.serverSettings.ZU000000116 == SenderMode.AsyncOVERLAPPED)
             {
                 player.ZU000000632.IsSending = true;
                 bool _withError = false;
@@ -963,7 +963,7 @@ namespace EVLETIX.Net.Core
                     {
                         iPlayer_S = _server.ZU000000099.ZU000000450.ZU000000319[ctr_d];
                         if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || iPlayer_S.ZU000000632 == null || !iPlayer_S.ZU000000098.isReadyForLobbying 
-                            || iPlayer_S.ZU000000098.ZU000000588) continue; //this registration process should commence to complete...
+                            || iPlayer_S.ZU000000098.isTagForLobbyRemoval) continue; //this registration process should commence to complete...
                     }
                     catch { continue; /*just continue... because could be due to refreshin condition at this ti*/}
 
@@ -1017,7 +1017,7 @@ namespace EVLETIX.Net.Core
                     try
                     {
                         iPlayer_S = _server.ZU000000099.ZU000000450.ZU000000319[ctr_d];
-                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || !iPlayer_S.ZU000000098.isReadyForLobbying || iPlayer_S.ZU000000098.ZU000000588) continue; //this registration process should commence to complete...
+                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || !iPlayer_S.ZU000000098.isReadyForLobbying || iPlayer_S.ZU000000098.isTagForLobbyRemoval) continue; //this registration process should commence to complete...
                     }
                     catch { continue; /*just continue... because could be due to refreshin condition at this ti*/}
 
@@ -1102,7 +1102,7 @@ namespace EVLETIX.Net.Core
                         }
                         catch { continue; }
 
-                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || iPlayer_S.ZU000000098.ZU000000588) continue;
+                        if (iPlayer_S == null || iPlayer_S.ZU000000098 == null || iPlayer_S.ZU000000098.isTagForLobbyRemoval) continue;
 
                         if (_FUID == iPlayer_S.ZU000000098.ZU000000180)
                         {

@@ -42,7 +42,6 @@ namespace EVLETIX.Net.Core
         internal NetLogger SecNetEventWriter { get { return netLogger; } }
         internal NetLogger _ServerLogger { get { return netLogger; } }
         internal NetLogger debugger { get { return netLogger; } }
-        internal ref _Z_ServerConfig ZU000000427 { get { return ref serverSettings; } }
         internal ref _Z_ServerConfig Config { get { return ref serverSettings; } }
         internal ref _Z_ServerConfig Settings { get { return ref serverSettings; } }
         internal ref _Z_ServerConfig settings { get { return ref serverSettings; } }

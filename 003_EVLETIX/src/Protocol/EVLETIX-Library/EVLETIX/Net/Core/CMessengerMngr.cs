@@ -1531,7 +1531,7 @@ namespace EVLETIX.Net.Core
 			}
 			else if(listKind == 3)
 			{
-				player.PlayerTickets.ZU000000308 = ticketNo;
+				player.PlayerTickets.sessionTicketNo = ticketNo;
 				lobbyClient.ZU000000101.ZU000000055.PutPlayer(player,false);
 			}
 			else if(listKind == 4)
@@ -1790,7 +1790,7 @@ namespace EVLETIX.Net.Core
                                     if (player == null) continue;
 
                                     if (((player.ZU000000180 == playerUid) && (player.ZU000000067 == gameUid)
-                                        && player.ZU000000179 == sessionUid) && (player.PlayerTickets.ZU000000308 == ticketNo))
+                                        && player.ZU000000179 == sessionUid) && (player.PlayerTickets.sessionTicketNo == ticketNo))
 									{
 										// Removes player from list 
 										lobbyClient.ZU000000101.ZU000000055.RemovePlayerAt(i,true);										
@@ -2083,7 +2083,7 @@ namespace EVLETIX.Net.Core
 					
 					if(sessionUid == 0) sessionUid = player.ZU000000179;
 															
-					player.PlayerTickets.ZU000000308=ticketNo;
+					player.PlayerTickets.sessionTicketNo=ticketNo;
 																				
 					// Updates session player list 
                     lobbyClient.SessionMngr.ZU000000055.PutPlayer(player, true);																							
