@@ -27,7 +27,7 @@ namespace EVLETIX.Net.Core
         internal void m_Dispose() { Dispose(); }
         internal void Dispose()
         {            
-            if (_client.ZU000000093) Disconnect();
+            if (_client.m_boConnected) Disconnect();
             if (ZU000000055 != null)
             {
                 ZU000000055.Dispose();
@@ -63,7 +63,7 @@ namespace EVLETIX.Net.Core
                     _client.ZU000000030.InsertMessage("W|CLIENT|LobbyMngr.Connect() | Calling Connect() while already or still establishing lobby connection to server...");
                 }
             }
-            else if (_client.ZU000000093 == true)
+            else if (_client.m_boConnected == true)
             {
                 if (_client.ZU000000030.ZU000000027)
                 {
@@ -79,7 +79,7 @@ namespace EVLETIX.Net.Core
                 {
                     _client.ZU000000030.InsertMessage("M|CLIENT|LobbyMngr.Connect()| Establishing lobby connection to server...");
                 }
-                _client.ZU000000093 = false;
+                _client.m_boConnected = false;
                 _client.ZU000000038 = false;
                 _connectionConfig = connectionCfg;
                 try
@@ -230,7 +230,7 @@ namespace EVLETIX.Net.Core
                     }
                     System.Threading.Thread.Sleep(32);
                 }
-                if (_client.ZU000000093 == true)
+                if (_client.m_boConnected == true)
                 {
                     break;
                 }
@@ -242,7 +242,7 @@ namespace EVLETIX.Net.Core
                     }
                 }
             }
-            if (_client.ZU000000093 == false)
+            if (_client.m_boConnected == false)
             {
                 if (_client.ZU000000030.ZU000000027)
                 {
@@ -345,7 +345,7 @@ namespace EVLETIX.Net.Core
             _client.ZU000000105 = _connectionConfig.UserPassword;
             _client.ZU000000098.isSessionCreator = false;
             _client.ZU000000098.ZU000000179 = 0;
-            _client.ZU000000093 = true;
+            _client.m_boConnected = true;
             _client.ZU000000038 = false;
             _connectResult = EVLETIX.Net.Enum.CConnectResult.SUCCESS_CONNECTED_AND_ACCEPTED_FOR_LOBBYING;
             _isConnecting = false;
@@ -355,11 +355,11 @@ namespace EVLETIX.Net.Core
             e.Completed -= new EventHandler<SocketAsyncEventArgs>(OnConnectCompleted);
             if (e.SocketError == SocketError.Success)
             {
-                _client.ZU000000093 = true;
+                _client.m_boConnected = true;
             }
             else
             {
-                _client.ZU000000093 = false;
+                _client.m_boConnected = false;
                 if (_client.ZU000000030.ZU000000027)
                 {
                     _client.ZU000000030.InsertMessage("E|CLIENT|LobbyMngr.Connect() |OnConnectCompleted | " + e.SocketError.ToString());
@@ -381,7 +381,7 @@ namespace EVLETIX.Net.Core
             _client.ZU000000098.ZU000000177 = "";
             _client.ZU000000098.ZU000000179 = 0;
             _client.ZU000000098.isSessionCreator = false;
-            _client.ZU000000093 = false;
+            _client.m_boConnected = false;
             _client.ZU000000106 = false;
             _client.ZU000000038 = false;
             _client.m_boLoggedIn = false;     
@@ -466,7 +466,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return (_client.ZU000000093);
+                return (_client.m_boConnected);
             }
         }
         public void Disconnect()
@@ -478,7 +478,7 @@ namespace EVLETIX.Net.Core
                     _client.ZU000000030.InsertMessage("M|  LobbyMngr.Disconnect() | Calling method while lobby client service not yet started.");
                 }
             }
-            else if (_client.ZU000000093 == false)
+            else if (_client.m_boConnected == false)
             {
                 if (_client.ZU000000030.ZU000000027)
                 {
@@ -554,7 +554,7 @@ namespace EVLETIX.Net.Core
                     }
                 }
                 ResetList();
-                _client.ZU000000093 = false;
+                _client.m_boConnected = false;
             }            
         }
         internal void SendDisconnectRequest()

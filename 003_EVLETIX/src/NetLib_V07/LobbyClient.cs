@@ -42,7 +42,6 @@ namespace EVLETIX.Net.Core
         internal bool                     ZU000000038 { get { return this.m_boDisconnecting; } set { this.m_boDisconnecting = value; } }
         internal CSenderMngr              ZU000000062 { get { return this.m_SenderMngr; } }
         internal CMessengerMngr           ZU000000064 { get { return this.m_Messenger; } }
-        internal bool                     ZU000000093 { get { return this.m_boConnected; } set { this.m_boConnected = value; } }
         internal CPlayer                  ZU000000098 { get { return this.m_pMe; } }
         internal CLobbyMngr               ZU000000099 { get { return this.m_LobbyMngr; } }
         internal CSessionMngr             ZU000000101 { get { return this.m_SessionMngr; } }

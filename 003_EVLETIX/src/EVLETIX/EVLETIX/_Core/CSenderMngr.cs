@@ -341,7 +341,7 @@ namespace EVLETIX.Net.Core
 			///</summary>
 			internal void ProcessSending()
 			{
-				if (! (_client.m_boClientServiceStarted && !_client.ZU000000038 && _client.ZU000000093) || _isSending) return;
+				if (! (_client.m_boClientServiceStarted && !_client.ZU000000038 && _client.m_boConnected) || _isSending) return;
 				int p_ldt_nextSendTime = _lastSendTick + _client.ZU000000028.ZU000000082;
 
 				int p_tickCt = Environment.TickCount;
@@ -677,7 +677,7 @@ namespace EVLETIX.Net.Core
 				int p_ldt_pingInterval = _client.ZU000000034.PingPongTimeOut.SendPingMs;
 				int p_ldt_tickCt = Environment.TickCount;
 
-				if (p_ldt_pingInterval > 0 && _client.ZU000000093)
+				if (p_ldt_pingInterval > 0 && _client.m_boConnected)
 				{
 					if (_client.ZU000000034.ZU000000282)	
 					{

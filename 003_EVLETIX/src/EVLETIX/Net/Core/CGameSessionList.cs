@@ -146,7 +146,7 @@ namespace EVLETIX.Net.Core
                     lobbyClient.ZU000000030.InsertMessage("W| GameMngr.SessionList.SetSessionListAutoUpdate( " + enable.ToString() + " ) | Invoking method while client service not yet started!");
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
-            if (!lobbyClient.ZU000000093)
+            if (!lobbyClient.m_boConnected)
             {
                 if (lobbyClient.ZU000000030.ZU000000027)
                     lobbyClient.ZU000000030.InsertMessage("W| GameMngr.SessionList.SetSessionListAutoUpdate( " + enable.ToString() + " ) | Invoking method while not connected to server!");

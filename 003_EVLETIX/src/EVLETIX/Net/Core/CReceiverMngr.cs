@@ -280,7 +280,7 @@ namespace EVLETIX.Net.Core
             if (receiveFailCount > lobbyClient.ZU000000028.m_nMaxReceiverMngrContinuesFailsCount)
             {
                 // this response from server is too late in timely manner, or server is dead
-                if (lobbyClient.ZU000000093)
+                if (lobbyClient.m_boConnected)
                 {
                     MessageState raptorMessage = new MessageState();
                     raptorMessage.ZU000000262 = MessageType.SYSDATA;

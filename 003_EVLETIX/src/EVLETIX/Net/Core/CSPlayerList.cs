@@ -126,7 +126,7 @@ namespace EVLETIX.Net.Core
         {
             if (!lobbyClient.m_boClientServiceStarted)
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
-            if (!lobbyClient.ZU000000093)
+            if (!lobbyClient.m_boConnected)
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             if (lobbyClient.ZU000000038)
                 return RequestResult.REQUEST_FAILED_UNABLE_TO_INITIATE;

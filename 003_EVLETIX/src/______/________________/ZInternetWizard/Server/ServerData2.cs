@@ -335,7 +335,7 @@ namespace EVLETIX.Net.Core
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
 
-            if (client.ZU000000093 == false)
+            if (client.m_boConnected == false)
             {
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
@@ -388,7 +388,7 @@ namespace EVLETIX.Net.Core
 
         internal void UpdatePlayer(CPlayer player, bool isInitialList)
         {
-            if (client.ZU000000093 == false)
+            if (client.m_boConnected == false)
                 return;
             if (autoUpdate == false)
                 return;
@@ -526,7 +526,7 @@ namespace EVLETIX.Net.Core
         internal void ClearPlayers()
         {
             if (client.m_boClientServiceStarted &&
-                client.ZU000000093)
+                client.m_boConnected)
             {
                 if (playersCount > 0)
                 {
@@ -671,7 +671,7 @@ namespace EVLETIX.Net.Core
                 return RequestResult.REQUEST_FAILED_DEVICE_NOT_READY;
             }
 
-            if (client.ZU000000093 == false)
+            if (client.m_boConnected == false)
             {
                 if (client.ZU000000030.ZU000000027)
                     client.ZU000000030.InsertMessage("W| GameMngr.PlayerList.SetPlayerListAutoUpdate( " + enable.ToString() + " ) | Invoking method while not connected to server!");
@@ -906,7 +906,7 @@ namespace EVLETIX.Net.Core
             }
             playersCount = 0;
             if (client.m_boClientServiceStarted &&
-                client.ZU000000093 &&
+                client.m_boConnected &&
                 client.ZU000000038 == false &&
                 client.m_GameMngr.m_boRoomJoined)
             {
