@@ -166,7 +166,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
                 MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
-                MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
+                MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticketNo;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
@@ -194,7 +194,7 @@ namespace EVLETIX.Net.Core
             MsgQueue.ZU000000272 = "System";
             MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
             MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
-            MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
+            MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
             MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
             MsgQueue.ZU000000284.ticketNo = ticketNo;
             CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
@@ -414,7 +414,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = playerUID;
                 MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
-                MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
+                MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticknoHolder;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
@@ -620,7 +620,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = SLPlayer.ZU000000098.ZU000000180;
                 MsgQueue.ZU000000284.playerName = SLPlayer.ZU000000098.ZU000000177;
-                MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
+                MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticketNo;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);
@@ -712,7 +712,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
                 MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
-                MsgQueue.ZU000000284.ZU000000321 = CrntGameRef.ZU000000067;
+                MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticknoHolder;
                 CrntConnedRef.MessageMngr.ProcessMessage(MsgQueue);

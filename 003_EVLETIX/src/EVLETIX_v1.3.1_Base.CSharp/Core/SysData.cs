@@ -34,7 +34,6 @@ namespace EVLETIX.Net.Core
 		/// Internal use only
 		/// </summary>
 		internal uint reservedValue;
-		internal uint ZU000000321 { get { return gameUid; } set { gameUid = value; } }
 		internal uint userOne { get { return sessionUid; } set { sessionUid = value; } }
 		internal uint userTwo { get { return ticketNo; } set { ticketNo = value; } }
 		internal uint UID { get { return playerUid; } set { playerUid = value; } }

@@ -243,7 +243,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000272 = "System";
                 this.fMessage.ZU000000284.playerUid = player.ZU000000098.ZU000000180;
                 this.fMessage.ZU000000284.playerName = player.ZU000000098.ZU000000177;
-                this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
+                this.fMessage.ZU000000284.gameUid = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.sessionUid = player.ZU000000098.ZU000000179;
                 this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
@@ -254,7 +254,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000272 = "System";
                 this.fMessage.ZU000000284.playerUid = player.ZU000000098.ZU000000180;
                 this.fMessage.ZU000000284.playerName = player.ZU000000098.ZU000000177;
-                this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
+                this.fMessage.ZU000000284.gameUid = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.sessionUid = player.ZU000000098.ZU000000179;
                 this.fMessage.ZU000000284.ticketNo = player.ZU000000098.sessionTicketNo;
                 this.fServer.MessageMngr.ProcessMessage(this.fMessage);
@@ -412,7 +412,7 @@ namespace EVLETIX.Net.Core
             this.fMessage.ZU000000270 = 54; //sid changed to (sessionid)
             this.fMessage.ZU000000269 = 0;
             this.fMessage.ZU000000272 = "System";
-            this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
+            this.fMessage.ZU000000284.gameUid = this.fGame.ZU000000067;
             this.fMessage.ZU000000284.sessionUid = sessionUID;
             this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 
@@ -485,7 +485,7 @@ namespace EVLETIX.Net.Core
                     this.fMessage.ZU000000270 = 64; //sid changed to (session uid)
                     this.fMessage.ZU000000269 = 0;
                     this.fMessage.ZU000000272 = "System";
-                    this.fMessage.ZU000000284.ZU000000321 = this.fGame.ZU000000067;
+                    this.fMessage.ZU000000284.gameUid = this.fGame.ZU000000067;
                     this.fMessage.ZU000000284.sessionUid = session.ZU000000179;
                     this.fServer.MessageMngr.ProcessMessage(this.fMessage);
 

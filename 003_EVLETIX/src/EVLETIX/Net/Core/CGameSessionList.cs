@@ -245,7 +245,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.GAME_ADDED;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
-                    sessionMessage.ZU000000284.ZU000000321 = si.gameUID;
+                    sessionMessage.ZU000000284.gameUid = si.gameUID;
                     sessionMessage.ZU000000284.sessionUid = si.sessionUID;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                     return;
@@ -273,7 +273,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000270 = NetCommon.USRD_CODE.GAME_MODIFIED;
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
-                    sessionMessage.ZU000000284.ZU000000321 = si.gameUID;
+                    sessionMessage.ZU000000284.gameUid = si.gameUID;
                     sessionMessage.ZU000000284.sessionUid = si.sessionUID;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
                 }
@@ -304,7 +304,7 @@ namespace EVLETIX.Net.Core
                     messageData.ZU000000270 = NetCommon.USRD_CODE.GAME_LEFT;
                     messageData.ZU000000269 = EMessagePriorityClass.NONE;
                     messageData.ZU000000272 = "System";
-                    messageData.ZU000000284.ZU000000321 = _si.gameUID;
+                    messageData.ZU000000284.gameUid = _si.gameUID;
                     messageData.ZU000000284.sessionUid = sessionUID;
                     lobbyClient.MessageMngr.ProcessMessage(messageData);
                 }

@@ -201,7 +201,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.playerUid = p.ZU000000180;
                     sessionMessage.ZU000000284.playerName = p.ZU000000177;
-                    sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
+                    sessionMessage.ZU000000284.gameUid = p.ZU000000067;
                     sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                     sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
@@ -246,7 +246,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.playerUid = p.ZU000000180;
                     sessionMessage.ZU000000284.playerName = p.ZU000000177;
-                    sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
+                    sessionMessage.ZU000000284.gameUid = p.ZU000000067;
                     sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                     sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
                     lobbyClient.MessageMngr.ProcessMessage(sessionMessage);
@@ -309,7 +309,7 @@ namespace EVLETIX.Net.Core
                 sessionMessage.ZU000000272 = "System";
                 sessionMessage.ZU000000284.playerUid = p.ZU000000180;
                 sessionMessage.ZU000000284.playerName = p.ZU000000177;
-                sessionMessage.ZU000000284.ZU000000321 = p.ZU000000067;
+                sessionMessage.ZU000000284.gameUid = p.ZU000000067;
                 sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                 sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
                 lobbyClient.MessageMngr.ProcessMessage(sessionMessage);

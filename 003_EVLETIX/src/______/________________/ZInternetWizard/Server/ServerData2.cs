@@ -431,7 +431,7 @@ namespace EVLETIX.Net.Core
                 if (p.gameID != player.gameID)
                 {
                     p.gameID = player.gameID;
-                    systemMessage.ZU000000284.ZU000000321 = player.gameID;
+                    systemMessage.ZU000000284.gameUid = player.gameID;
                     bci = true;
                 }
 
@@ -791,7 +791,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.playerUid = p.playerUID;
                     systemMessage.ZU000000284.playerName = p.playerName;
-                    systemMessage.ZU000000284.ZU000000321 = p.gameID;
+                    systemMessage.ZU000000284.gameUid = p.gameID;
 
                     systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                     client.MessageMngr.ProcessMessage(systemMessage);
@@ -811,7 +811,7 @@ namespace EVLETIX.Net.Core
                     systemMessage.ZU000000272 = "System";
                     systemMessage.ZU000000284.playerUid = p.playerUID;
                     systemMessage.ZU000000284.playerName = p.playerName;
-                    systemMessage.ZU000000284.ZU000000321 = p.gameID;
+                    systemMessage.ZU000000284.gameUid = p.gameID;
                     systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                     client.MessageMngr.ProcessMessage(systemMessage);
                 }
@@ -878,7 +878,7 @@ namespace EVLETIX.Net.Core
                 systemMessage.ZU000000272 = "System";
                 systemMessage.ZU000000284.playerUid = p.playerUID;
                 systemMessage.ZU000000284.playerName = p.playerName;
-                systemMessage.ZU000000284.ZU000000321 = p.gameID;
+                systemMessage.ZU000000284.gameUid = p.gameID;
                 systemMessage.ZU000000284.ticketNo = p.PlayerTickets.GameTicketNo;
                 client.MessageMngr.ProcessMessage(systemMessage);
             }

@@ -1829,7 +1829,7 @@ namespace EVLETIX.Net.Core
             messageBlock.ZU000000270 = command;
             messageBlock.ZU000000269 = 0;
             messageBlock.ZU000000272 = "System";
-            messageBlock.ZU000000284.ZU000000321 = lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
+            messageBlock.ZU000000284.gameUid = lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
             messageBlock.ZU000000284.sessionUid = sessionUid;
             lobbyClient.MessageMngr.ProcessMessage(messageBlock);
         }
@@ -1908,7 +1908,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000270=47;
 				messageBlock.ZU000000269=0;
 				messageBlock.ZU000000272="System";
-				messageBlock.ZU000000284.ZU000000321= lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
+				messageBlock.ZU000000284.gameUid= lobbyClient.GameMngr.m_nJoinedRoomUID_Ready;
 				messageBlock.ZU000000284.sessionUid= sessionUid;
 				
 				lobbyClient.MessageMngr.ProcessMessage(messageBlock);				
@@ -2124,20 +2124,20 @@ namespace EVLETIX.Net.Core
 			{
 				messageBlock.ZU000000270=22;
 
-				messageBlock.ZU000000284.ZU000000321=gameUid;
+				messageBlock.ZU000000284.gameUid=gameUid;
 			}
 			else if(listType == PlayerListType.SessionPlayerList)
 			{
 				messageBlock.ZU000000270=42;
 
-				messageBlock.ZU000000284.ZU000000321=gameUid;
+				messageBlock.ZU000000284.gameUid=gameUid;
 				messageBlock.ZU000000284.sessionUid=sessionUid;
 			}
 			else if(listType == PlayerListType.ZonePlayerList)
 			{
 				messageBlock.ZU000000270=62;
 
-				messageBlock.ZU000000284.ZU000000321=gameUid;
+				messageBlock.ZU000000284.gameUid=gameUid;
 				messageBlock.ZU000000284.sessionUid=sessionUid;
 				messageBlock.ZU000000284.reservedValue=zoneUid;
 			}
@@ -2270,7 +2270,7 @@ namespace EVLETIX.Net.Core
 				messageBlock.ZU000000270=28;
 				messageBlock.ZU000000269=0;
 				messageBlock.ZU000000272="System";
-				messageBlock.ZU000000284.ZU000000321=gameUid;
+				messageBlock.ZU000000284.gameUid=gameUid;
 				messageBlock.ZU000000284.sessionUid=sessionUid;
 					
 				ZU000000135.ProcessMessage(messageBlock);					
