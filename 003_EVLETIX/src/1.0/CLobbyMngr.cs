@@ -326,7 +326,7 @@ namespace EVLETIX.Net.Core
             if (LogOn(_connectionConfig.UserName, _connectionConfig.UserPassword, out loConnResult) == false)
             {
                 if (_client.ZU000000030.ZU000000027) _client.ZU000000030.InsertMessage("W| LobbyMngr.Connect()| UNABLE TO LOG-ON FOR LOBBY CONNECTION!");
-                _client.ZU000000098.ZU000000177 = "Not connected";
+                _client.ZU000000098.playerName = "Not connected";
                 _client.ZU000000098.isSessionCreator = false;
                 _client.ZU000000098.ZU000000179 = 0;
                 _connectResult = loConnResult;
@@ -341,7 +341,7 @@ namespace EVLETIX.Net.Core
                     _client.ZU000000030.InsertMessage("M| LobbyMngr.Connect() | SUCCESSFULLY LOGGED-IN AND AUTHENTICATED FROM LOBBY SERVER");
                 }
             }
-            _client.ZU000000098.ZU000000177 = _connectionConfig.UserName;
+            _client.ZU000000098.playerName = _connectionConfig.UserName;
             _client.ZU000000105 = _connectionConfig.UserPassword;
             _client.ZU000000098.isSessionCreator = false;
             _client.ZU000000098.ZU000000179 = 0;
@@ -378,7 +378,7 @@ namespace EVLETIX.Net.Core
         private void ResetConnectionState()
         {
             _client.ZU000000098.ZU000000180 = 0;
-            _client.ZU000000098.ZU000000177 = "";
+            _client.ZU000000098.playerName = "";
             _client.ZU000000098.ZU000000179 = 0;
             _client.ZU000000098.isSessionCreator = false;
             _client.m_boConnected = false;

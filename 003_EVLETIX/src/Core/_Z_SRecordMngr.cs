@@ -117,7 +117,7 @@ namespace EVLETIX.Net.Core
             //this out because this is a mission critical
             //kill switch.
             lobbyID=sPlayer.ZU000000098.ZU000000180;
-            sName=sPlayer.ZU000000098.ZU000000177;
+            sName=sPlayer.ZU000000098.playerName;
 
             //
             //Check if player is schedule for Lobby drop.

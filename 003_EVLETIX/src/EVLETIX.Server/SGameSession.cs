@@ -165,7 +165,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
-                MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
+                MsgQueue.ZU000000284.playerName = SPlayer.playerName;
                 MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticketNo;
@@ -193,7 +193,7 @@ namespace EVLETIX.Net.Core
             MsgQueue.ZU000000269 = 0u;
             MsgQueue.ZU000000272 = "System";
             MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
-            MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
+            MsgQueue.ZU000000284.playerName = SPlayer.playerName;
             MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
             MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
             MsgQueue.ZU000000284.ticketNo = ticketNo;
@@ -413,7 +413,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = playerUID;
-                MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
+                MsgQueue.ZU000000284.playerName = SPlayer.playerName;
                 MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticknoHolder;
@@ -619,7 +619,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = SLPlayer.ZU000000098.ZU000000180;
-                MsgQueue.ZU000000284.playerName = SLPlayer.ZU000000098.ZU000000177;
+                MsgQueue.ZU000000284.playerName = SLPlayer.ZU000000098.playerName;
                 MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticketNo;
@@ -711,7 +711,7 @@ namespace EVLETIX.Net.Core
                 MsgQueue.ZU000000269 = 0u;
                 MsgQueue.ZU000000272 = "System";
                 MsgQueue.ZU000000284.playerUid = SPlayer.ZU000000180;
-                MsgQueue.ZU000000284.playerName = SPlayer.ZU000000177;
+                MsgQueue.ZU000000284.playerName = SPlayer.playerName;
                 MsgQueue.ZU000000284.gameUid = CrntGameRef.ZU000000067;
                 MsgQueue.ZU000000284.sessionUid = CrntSessionUID;
                 MsgQueue.ZU000000284.ticketNo = ticknoHolder;

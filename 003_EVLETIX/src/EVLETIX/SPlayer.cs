@@ -178,7 +178,6 @@ namespace EVLETIX.Net.Core
         internal bool IsDisposedFlag { get { return isTagForLobbyRemoval; } }
         internal int LastMsgSt { get { return lastActiveTime; } set { lastActiveTime = value; } }
         internal ListAutoUpdate _Z_RluSetting { get { return listAutoUpdate; } }
-        internal string ZU000000177 { get { return playerName; } set { playerName = value; } }
         internal string Name { get { return playerName; } }
         internal string NameInGame { get { return playerName; } }
         internal uint ZU000000067 { get { return gameUid; } set { gameUid = value; } }

@@ -250,7 +250,7 @@ namespace EVLETIX.Net.Core
         {
             get
             {
-                return this.ZU000000098.ZU000000177;
+                return this.ZU000000098.playerName;
             }
         }
 

@@ -102,7 +102,7 @@ namespace EVLETIX.Net.Core
             }
 
             if (this.lobbyServer.ZU000000030.ZU000000027)
-                this.lobbyServer.ZU000000030.InsertMessage("M| LobbyMngr.AcceptPlayer() | Player " + (acceptOption == AcceptOption.Accept ? "ACCEPTED" : "DENIED") + " for lobbying | Player = " + playerUID.ToString() + ":" + player.ZU000000098.ZU000000177);
+                this.lobbyServer.ZU000000030.InsertMessage("M| LobbyMngr.AcceptPlayer() | Player " + (acceptOption == AcceptOption.Accept ? "ACCEPTED" : "DENIED") + " for lobbying | Player = " + playerUID.ToString() + ":" + player.ZU000000098.playerName);
             return true;
         }
 

@@ -182,7 +182,7 @@ namespace EVLETIX.Net.Core
                 SGameSession session = new SGameSession(this.fServer, this.fGame);
                 session.ZU000000179 = newSessionUID;
                 session.ZU000000310 = player.ZU000000098.ZU000000180;
-                session.ZU000000311 = player.ZU000000098.ZU000000177;
+                session.ZU000000311 = player.ZU000000098.playerName;
                 session.CrntRemarks = player.ZU000000675.Remarks;
 
                 if (player.ZU000000675.PrivatePassword != null
@@ -242,7 +242,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000269 = 0;
                 this.fMessage.ZU000000272 = "System";
                 this.fMessage.ZU000000284.playerUid = player.ZU000000098.ZU000000180;
-                this.fMessage.ZU000000284.playerName = player.ZU000000098.ZU000000177;
+                this.fMessage.ZU000000284.playerName = player.ZU000000098.playerName;
                 this.fMessage.ZU000000284.gameUid = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.sessionUid = player.ZU000000098.ZU000000179;
                 this.fServer.MessageMngr.ProcessMessage(this.fMessage);
@@ -253,7 +253,7 @@ namespace EVLETIX.Net.Core
                 this.fMessage.ZU000000269 = 0;
                 this.fMessage.ZU000000272 = "System";
                 this.fMessage.ZU000000284.playerUid = player.ZU000000098.ZU000000180;
-                this.fMessage.ZU000000284.playerName = player.ZU000000098.ZU000000177;
+                this.fMessage.ZU000000284.playerName = player.ZU000000098.playerName;
                 this.fMessage.ZU000000284.gameUid = this.fGame.ZU000000067;
                 this.fMessage.ZU000000284.sessionUid = player.ZU000000098.ZU000000179;
                 this.fMessage.ZU000000284.ticketNo = player.ZU000000098.sessionTicketNo;

@@ -788,7 +788,7 @@ namespace EVLETIX.Net.Core
 				if (_packetData.ZU000000269 == 0)
 				{
 					_packetData.ZU000000269		= _client.ZU000000098.ZU000000180;
-					_packetData.ZU000000272		= _client.ZU000000098.ZU000000177;
+					_packetData.ZU000000272		= _client.ZU000000098.playerName;
 				}
 				else
 				{
@@ -796,17 +796,17 @@ namespace EVLETIX.Net.Core
 					if (p_ldt_player == null && _client.SessionMngr.SESSIONJOINED)
 					{
 						p_ldt_player = _client.SessionMngr.ZU000000055.GetPlayer(metaData.SenderUID);
-						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.ZU000000177;
+						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.playerName;
 					}
 					else if (p_ldt_player == null && _client.GameMngr.m_boRoomJoined)
 					{
 						p_ldt_player = _client.GameMngr.ZU000000055.GetPlayer(metaData.SenderUID);
-						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.ZU000000177;
+						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.playerName;
 					}
 					else if (p_ldt_player == null)
 					{
 						p_ldt_player = _client.ZU000000099.ZU000000055.GetPlayer(metaData.SenderUID);
-						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.ZU000000177;
+						if (p_ldt_player != null) _packetData.ZU000000272 = p_ldt_player.playerName;
 					}
 				}
 

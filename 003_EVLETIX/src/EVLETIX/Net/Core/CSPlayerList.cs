@@ -200,7 +200,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.playerUid = p.ZU000000180;
-                    sessionMessage.ZU000000284.playerName = p.ZU000000177;
+                    sessionMessage.ZU000000284.playerName = p.playerName;
                     sessionMessage.ZU000000284.gameUid = p.ZU000000067;
                     sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                     sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
@@ -245,7 +245,7 @@ namespace EVLETIX.Net.Core
                     sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                     sessionMessage.ZU000000272 = "System";
                     sessionMessage.ZU000000284.playerUid = p.ZU000000180;
-                    sessionMessage.ZU000000284.playerName = p.ZU000000177;
+                    sessionMessage.ZU000000284.playerName = p.playerName;
                     sessionMessage.ZU000000284.gameUid = p.ZU000000067;
                     sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                     sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;
@@ -308,7 +308,7 @@ namespace EVLETIX.Net.Core
                 sessionMessage.ZU000000269 = EMessagePriorityClass.NONE;
                 sessionMessage.ZU000000272 = "System";
                 sessionMessage.ZU000000284.playerUid = p.ZU000000180;
-                sessionMessage.ZU000000284.playerName = p.ZU000000177;
+                sessionMessage.ZU000000284.playerName = p.playerName;
                 sessionMessage.ZU000000284.gameUid = p.ZU000000067;
                 sessionMessage.ZU000000284.sessionUid = p.ZU000000179;
                 sessionMessage.ZU000000284.ticketNo = p.PlayerTickets.sessionTicketNo;

@@ -79,7 +79,6 @@ namespace EVLETIX.Net.Core
         internal bool INSESSION;
         internal bool READY { get { return isReadyToPlay; } }
         internal uint ZU000000180 { get { return playerUID; } set { playerUID = value; } }
-        internal string ZU000000177 { get { return playerName; } set { playerName = value; } }
         internal uint ZU000000067 { get { return gameID; } set { gameID = value; } }
         internal uint ZU000000179 { get { return sessionID; } set { sessionID = value; } }
         internal uint ZU000000303 { get { return zoneID; } set { zoneID = value; } }

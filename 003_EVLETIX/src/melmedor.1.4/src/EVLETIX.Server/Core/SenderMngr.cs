@@ -165,12 +165,12 @@ namespace EVLETIX.Net.Core
                                 msgCDC.ZU000000262 = MessageType.SYSDATA;
                                 msgCDC.ZU000000270 = 171; //request kicked out...
                                 msgCDC.ZU000000284.playerUid = iPlayer.ZU000000098.ZU000000180;
-                                msgCDC.ZU000000284.playerName = iPlayer.ZU000000098.ZU000000177;
+                                msgCDC.ZU000000284.playerName = iPlayer.ZU000000098.playerName;
                                 _server.MessageMngr.ProcessMessage(msgCDC);
 
                                 if (_server.ZU000000030.ZU000000027)
                                 {
-                                    _server.ZU000000030.InsertMessage("M|Server| Player tag for lobby disconnection unable to received PONG in timely manner | Player = " + iPlayer.ZU000000098.ZU000000180.ToString() + ":" + iPlayer.ZU000000098.ZU000000177);
+                                    _server.ZU000000030.InsertMessage("M|Server| Player tag for lobby disconnection unable to received PONG in timely manner | Player = " + iPlayer.ZU000000098.ZU000000180.ToString() + ":" + iPlayer.ZU000000098.playerName);
                                 }
                             }
 
@@ -808,7 +808,7 @@ namespace EVLETIX.Net.Core
             {
                 int index = 0;
                 if(_server.ZU000000099.ZU000000450.GetPlayerIndex(data.SenderUID, out index))
-                    _message.ZU000000272 = _server.ZU000000099.ZU000000450.GetPlayer(index).ZU000000177;
+                    _message.ZU000000272 = _server.ZU000000099.ZU000000450.GetPlayer(index).playerName;
                 else _message.ZU000000272 = "Unknown";
             }
             _message.ZU000000262 = messageType;
@@ -981,7 +981,7 @@ namespace EVLETIX.Net.Core
                         if (data.SendFilterData != iPlayer_S.ZU000000098.ZU000000303) continue;
                     }
                     _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
-                    _message.DataText = iPlayer_S.ZU000000098.ZU000000177;
+                    _message.DataText = iPlayer_S.ZU000000098.playerName;
                     if (immediate) //override collated state...
                     {
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
@@ -1066,7 +1066,7 @@ namespace EVLETIX.Net.Core
                     }
 
                     _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
-                    _message.DataText = iPlayer_S.ZU000000098.ZU000000177;
+                    _message.DataText = iPlayer_S.ZU000000098.playerName;
                     if (immediate) //override collated state...
                     {
                         for (int ctr_g = 0; ctr_g < _bytes.Length; ctr_g++)
@@ -1141,7 +1141,7 @@ namespace EVLETIX.Net.Core
 
                             _NOT_ontheList = true;
                             _message.DataUid = iPlayer_S.ZU000000098.ZU000000180;
-                            _message.DataText = iPlayer_S.ZU000000098.ZU000000177;
+                            _message.DataText = iPlayer_S.ZU000000098.playerName;
                             _Sended_S = true;
                             if (immediate)
                             {

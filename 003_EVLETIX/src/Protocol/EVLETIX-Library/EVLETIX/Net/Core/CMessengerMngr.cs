@@ -562,7 +562,7 @@ namespace EVLETIX.Net.Core
 										// Gets sender info
 										CPlayer sender=null;
 										sender = lobbyClient.LobbyMngr.ZU000000055.GetPlayer(fromUid);
-										if(sender != null) messageBlock.ZU000000272=sender.ZU000000177;
+										if(sender != null) messageBlock.ZU000000272=sender.playerName;
                                         else messageBlock.ZU000000272 = "Unknown yet"; 
 									}	
 									
@@ -1449,7 +1449,7 @@ namespace EVLETIX.Net.Core
 				return;
 			}
 
-			player.ZU000000177=parts[1];
+			player.playerName=parts[1];
 
 			// Parses player's game UID
 			player.ZU000000067=CommonHelper.StrToUInt(parts[2],out failed);
@@ -1988,7 +1988,7 @@ namespace EVLETIX.Net.Core
 					return;
 				}							
 				
-				player.ZU000000177=parts[1];						
+				player.playerName=parts[1];						
 							
 				// Parses player's game UID			
 				player.ZU000000067=CommonHelper.StrToUInt(parts[2],out failed);
