@@ -119,7 +119,7 @@ namespace EVLETIX.Net.Core
                     {
                         try
                         {
-                            _client.m_ServerInfo.m_ServerDnsEndPoint = new System.Net.DnsEndPoint(_client.m_ServerInfo.m_sServerAddress, _client.m_ServerInfo.m_nServerPort, _client.ZU000000028.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
+                            _client.m_ServerInfo.m_ServerDnsEndPoint = new System.Net.DnsEndPoint(_client.m_ServerInfo.m_sServerAddress, _client.m_ServerInfo.m_nServerPort, _client.m_Setting.ZU000000031 == true ? System.Net.Sockets.AddressFamily.InterNetworkV6 : System.Net.Sockets.AddressFamily.InterNetwork);
                         }
                         catch
                         {
@@ -192,7 +192,7 @@ namespace EVLETIX.Net.Core
                 lo_sock_conn_arg.Completed += new EventHandler<SocketAsyncEventArgs>(OnConnectCompleted);
                 try
                 {
-                    if (!_client.ZU000000028.ZU000000129.ConnectAsync(lo_sock_conn_arg)) OnConnectCompleted(_client.ZU000000028.ZU000000129, lo_sock_conn_arg); // completed at once: handle it now
+                    if (!_client.m_Setting.ZU000000129.ConnectAsync(lo_sock_conn_arg)) OnConnectCompleted(_client.m_Setting.ZU000000129, lo_sock_conn_arg); // completed at once: handle it now
                 }
                 catch
                 {
@@ -261,7 +261,7 @@ namespace EVLETIX.Net.Core
                 }
             }
             _client.ZU000000034.isAborted = false;
-            if (_client.ZU000000028.ZU000000115 == EVLETIX.Net.Enum.CReceiverMode.Thread)
+            if (_client.m_Setting.ZU000000115 == EVLETIX.Net.Enum.CReceiverMode.Thread)
             {
                 if (_client.ZU000000034.receiverThread != null)
                 {
@@ -277,7 +277,7 @@ namespace EVLETIX.Net.Core
                 }
             }
             _client.ZU000000034.isAborted = false;
-            if (_client.ZU000000028.ZU000000115 == EVLETIX.Net.Enum.CReceiverMode.Thread)
+            if (_client.m_Setting.ZU000000115 == EVLETIX.Net.Enum.CReceiverMode.Thread)
             {
                 try
                 {
@@ -529,25 +529,25 @@ namespace EVLETIX.Net.Core
                 _client.ZU000000038 = true;
                 _client.ZU000000034.isAborted = true;
                 ZCommon.CommonHelper.DoBlockingDelay(256);
-                if (_client.ZU000000028.ZU000000129 != null)
+                if (_client.m_Setting.ZU000000129 != null)
                 {
                     try
                     {
-                        _client.ZU000000028.ZU000000129.Shutdown(SocketShutdown.Both);
+                        _client.m_Setting.ZU000000129.Shutdown(SocketShutdown.Both);
                     }
                     catch
                     {
                     }
                     try
                     {
-                        _client.ZU000000028.ZU000000129.Close();
+                        _client.m_Setting.ZU000000129.Close();
                     }
                     catch
                     {
                     }
                     try
                     {
-                        _client.ZU000000028.ZU000000129.Dispose();
+                        _client.m_Setting.ZU000000129.Dispose();
                     }
                     catch
                     {

@@ -36,7 +36,6 @@ namespace EVLETIX.Net.Core
         internal int                      m_nFrameNumber;
         internal bool                     ZU000000106;   /// connect attempt completed
         internal string                   ZU000000105;   /// password
-        internal CClientSetting           ZU000000028 { get { return this.m_Setting; } }
         internal NetLogger                ZU000000030 { get { return this.m_Logger; } }
         internal CReceiverMngr            ZU000000034 { get { return this.m_ReceiverMngr; } }
         internal bool                     ZU000000038 { get { return this.m_boDisconnecting; } set { this.m_boDisconnecting = value; } }

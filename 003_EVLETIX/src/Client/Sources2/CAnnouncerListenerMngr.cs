@@ -164,7 +164,7 @@ namespace EVLETIX.Net.Core
         {
             this.config = casterConfig;
 
-            if (this.client.ZU000000028.ZU000000029 == ConnectionType.Internet)
+            if (this.client.m_Setting.ZU000000029 == ConnectionType.Internet)
             {
                 if (client.ZU000000030.ZU000000027)
                 {
@@ -175,7 +175,7 @@ namespace EVLETIX.Net.Core
             }
             else
             {
-                if (client.ZU000000028.ZU000000031)
+                if (client.m_Setting.ZU000000031)
                 {
                     // IPv6 Connection
 
@@ -293,7 +293,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (config.CasterType == CasterType.Multicast)
                     {
-                        if (client.ZU000000028.ZU000000031)
+                        if (client.m_Setting.ZU000000031)
                         {
                             try
                             {
@@ -325,7 +325,7 @@ namespace EVLETIX.Net.Core
                             {
                                 client.ZU000000030.InsertMessage(
                                     "E|SERVER|AnnouncerListenerMngr.StartServices()| LISTENER CREATION | " +
-                                    "IPV6: " + client.ZU000000028.m_sIPAddrInString + " | " +
+                                    "IPV6: " + client.m_Setting.m_sIPAddrInString + " | " +
                                     "MULTICAST: " + ipPingBroadCast + " | " +
                                     "G-PORT: " + config.ListenerGroupPort);
                             }
@@ -339,7 +339,7 @@ namespace EVLETIX.Net.Core
 
                                 this.listenerSocket.ExclusiveAddressUse = false;
 
-                                this.listenerLocalEndPoint = new System.Net.IPEndPoint(client.ZU000000028.m_IPAddress, config.ListenerGroupPort);
+                                this.listenerLocalEndPoint = new System.Net.IPEndPoint(client.m_Setting.m_IPAddress, config.ListenerGroupPort);
 
                                 this.listenerSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 
@@ -360,7 +360,7 @@ namespace EVLETIX.Net.Core
                             {
                                 client.ZU000000030.InsertMessage(
                                     "E|SERVER|AnnouncerListenerMngr.StartServices()| LISTENER CREATION | " +
-                                    "IPV4: " + client.ZU000000028.m_sIPAddrInString + " | " +
+                                    "IPV4: " + client.m_Setting.m_sIPAddrInString + " | " +
                                     "MULTICAST: " + ipPingBroadCast + " | " +
                                     "G-PORT: " + config.ListenerGroupPort);
                             }
@@ -391,7 +391,7 @@ namespace EVLETIX.Net.Core
                         {
                             client.ZU000000030.InsertMessage(
                                 "E|SERVER|AnnouncerListenerMngr.StartServices()| LISTENER CREATION | " +
-                                (client.ZU000000028.ZU000000031 ? "IPV6" : "IPV4") + " | " +
+                                (client.m_Setting.ZU000000031 ? "IPV6" : "IPV4") + " | " +
                                 "BROADCAST: " + ipPingBroadCast + " | " +
                                 "G-PORT: " + config.ListenerGroupPort);
                         }
@@ -433,7 +433,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (config.CasterType == CasterType.Multicast)
                     {
-                        if (client.ZU000000028.ZU000000031)
+                        if (client.m_Setting.ZU000000031)
                         {
                             try
                             {
@@ -466,7 +466,7 @@ namespace EVLETIX.Net.Core
                             if (client.ZU000000030.ZU000000027)
                             {
                                 client.ZU000000030.InsertMessage("E|SERVER|AnnouncerListenerMngr.StartServices()| ANNOUNCER | " +
-                                                                    (client.ZU000000028.ZU000000031 ? "IPV6" : "IPV4") + " | " +
+                                                                    (client.m_Setting.ZU000000031 ? "IPV6" : "IPV4") + " | " +
                                                                     "MULTICAST: " + ipPingBroadCast + " | " +
                                                                     "LGPORT " + config.AnnouncerPortToAnnounce);
                             }
@@ -479,7 +479,7 @@ namespace EVLETIX.Net.Core
                                                                                System.Net.Sockets.SocketType.Dgram, 
                                                                                System.Net.Sockets.ProtocolType.Udp);
 
-                                this.announcerLocalEndPoint = new System.Net.IPEndPoint(client.ZU000000028.m_IPAddress, 
+                                this.announcerLocalEndPoint = new System.Net.IPEndPoint(client.m_Setting.m_IPAddress, 
                                                                             config.AnnouncerSelfPortStartUp);
 
                                 this.announcerSocket.Bind(announcerLocalEndPoint);
@@ -502,7 +502,7 @@ namespace EVLETIX.Net.Core
                             if (client.ZU000000030.ZU000000027)
                             {
                                 client.ZU000000030.InsertMessage("E|SERVER|AnnouncerListenerMngr.StartServices()| ANNOUNCER | " +
-                                                                    (client.ZU000000028.ZU000000031 ? "IPV6" : "IPV4") + " | " +
+                                                                    (client.m_Setting.ZU000000031 ? "IPV6" : "IPV4") + " | " +
                                                                     "MULTICAST: " + ipPingBroadCast + " | " +
                                                                     "PORT " + config.AnnouncerPortToAnnounce);
                             }
@@ -534,7 +534,7 @@ namespace EVLETIX.Net.Core
                         if (client.ZU000000030.ZU000000027)
                         {
                             client.ZU000000030.InsertMessage("E|SERVER|AnnouncerListenerMngr.StartServices()| ANNOUNCER | " +
-                                                                    (client.ZU000000028.ZU000000031 ? "IPV6" : "IPV4") + " | " +
+                                                                    (client.m_Setting.ZU000000031 ? "IPV6" : "IPV4") + " | " +
                                                                     "BROADCAST: " + ipPingBroadCast + " | " +
                                                                     "LGPORT " + config.AnnouncerPortToAnnounce);
                         }
@@ -648,9 +648,9 @@ namespace EVLETIX.Net.Core
                 NetHelper.ReplaceReserved(ref announcerData);
             }
 
-            string str = "[Z|NETBROADCAST|" + client.ZU000000028.m_sIPAddrInString + "|" + announcerDescriptor + "|" +
+            string str = "[Z|NETBROADCAST|" + client.m_Setting.m_sIPAddrInString + "|" + announcerDescriptor + "|" +
                          System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + "|" + 
-                         "Client"  + "|" + hostName + "|" + client.ZU000000028.ZU000000036 + "|" + announcerData;
+                         "Client"  + "|" + hostName + "|" + client.m_Setting.ZU000000036 + "|" + announcerData;
 
             announceBytes = Encoding.UTF8.GetBytes(str.ToCharArray());
         }

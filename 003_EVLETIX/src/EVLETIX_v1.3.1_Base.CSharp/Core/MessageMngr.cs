@@ -93,7 +93,7 @@ namespace EVLETIX.Net.Core
 		{
 			this.lobbyClient = client;
 			this.isServer = false;
-			this.messageTable = new MessageQueue(this.lobbyClient.ZU000000028.ZU000000081);
+			this.messageTable = new MessageQueue(this.lobbyClient.m_Setting.ZU000000081);
 			this.tableStatus = new MessengerStatus(null,client);
 			this.binaryFormatter = new BinaryFormatter();
 			this.memoryStream = new MemoryStream();
@@ -137,7 +137,7 @@ namespace EVLETIX.Net.Core
 				}
 			}
 			else {
-				if( this.lobbyClient.ZU000000030.ZU000000027 && lobbyClient.ZU000000028.ZU000000092 ) {
+				if( this.lobbyClient.ZU000000030.ZU000000027 && lobbyClient.m_Setting.ZU000000092 ) {
 					this.lobbyClient.ZU000000030.InsertMessage("SAVE TO MESSAGE PART NO. = " + incoming.ReadMsgOffset.ToString() + " of " + incoming.DataInt2.ToString());
 				}
 			}

@@ -156,7 +156,7 @@ namespace EVLETIX.Net.Core
 			_client = client;
 
 			_formatter		= new PacketFormatter(client);
-			_messageQueue		= new NetworkResourceSupplier(_client.ZU000000028.ZU000000079);
+			_messageQueue		= new NetworkResourceSupplier(_client.m_Setting.ZU000000079);
 			_sendBuffer		= null;
 			_sendArgs		= new SocketAsyncEventArgs();
 
@@ -342,7 +342,7 @@ namespace EVLETIX.Net.Core
 			internal void ProcessSending()
 			{
 				if (! (_client.m_boClientServiceStarted && !_client.ZU000000038 && _client.m_boConnected) || _isSending) return;
-				int p_ldt_nextSendTime = _lastSendTick + _client.ZU000000028.ZU000000082;
+				int p_ldt_nextSendTime = _lastSendTick + _client.m_Setting.ZU000000082;
 
 				int p_tickCt = Environment.TickCount;
 
@@ -498,7 +498,7 @@ namespace EVLETIX.Net.Core
 					int p_ldt_sended = 0;
 					try
 					{
-						p_ldt_sended = _client.ZU000000028.ZU000000129.Send(data);
+						p_ldt_sended = _client.m_Setting.ZU000000129.Send(data);
 					}
 					catch
 					{
@@ -523,7 +523,7 @@ namespace EVLETIX.Net.Core
 							try
 							{
 								p_ldt_sended = 0;
-								p_ldt_sended = _client.ZU000000028.ZU000000129.Send(p_ldt_remainingSend);
+								p_ldt_sended = _client.m_Setting.ZU000000129.Send(p_ldt_remainingSend);
 							}
 							catch
 							{
@@ -565,9 +565,9 @@ namespace EVLETIX.Net.Core
 					_sendArgs.Completed += SendCompleted;
 					try
 					{
-						if (!_client.ZU000000028.ZU000000129.SendAsync(_sendArgs))
+						if (!_client.m_Setting.ZU000000129.SendAsync(_sendArgs))
 						{
-							SendCompleted(_client.ZU000000028.ZU000000129, _sendArgs);	// completed at once: handle it now
+							SendCompleted(_client.m_Setting.ZU000000129, _sendArgs);	// completed at once: handle it now
 						}
 					}
 					catch
@@ -613,7 +613,7 @@ namespace EVLETIX.Net.Core
 				}
 				else
 				{
-					if (_client.ZU000000030.ZU000000027 && _client.ZU000000028.ZU000000091)
+					if (_client.ZU000000030.ZU000000027 && _client.m_Setting.ZU000000091)
 					{
 						string p_ldt_data = "X";
 						_client.ZU000000030.InsertMessage("NETLIB|S| SENDED | Size " + e.BytesTransferred + " | DATA = " + p_ldt_data);

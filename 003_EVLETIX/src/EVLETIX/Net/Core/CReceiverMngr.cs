@@ -62,7 +62,7 @@ namespace EVLETIX.Net.Core
         internal void m_ThreadMain()
         {
             lock (this) // Update and a blocking request's thread both come here: the flag is read and set by one at a time, so one receive is pending
-                if (lobbyClient.ZU000000028.ZU000000115 == CReceiverMode.Asynchronous && !m_boIsReceiverThreadAlive && !isAborted)
+                if (lobbyClient.m_Setting.ZU000000115 == CReceiverMode.Asynchronous && !m_boIsReceiverThreadAlive && !isAborted)
                     m_boIsReceiverThreadAlive = StartReceiving();
             DequeueMessages();
         }
@@ -81,7 +81,7 @@ namespace EVLETIX.Net.Core
         internal CReceiverMngr(LobbyClient client)
         {
             lobbyClient = client;
-            receivePool = new ReceivedStreamQueue(lobbyClient.ZU000000028.ZU000000080);
+            receivePool = new ReceivedStreamQueue(lobbyClient.m_Setting.ZU000000080);
             PingPongTimeOut = new PingPong();
             Initialize();
         }
@@ -123,7 +123,7 @@ namespace EVLETIX.Net.Core
                 try
                 {
                     // ATTN: a blocking sync call
-                    iReceive = lobbyClient.ZU000000028.ZU000000129.Receive(recvData, 0, recvData.Length, SocketFlags.None);
+                    iReceive = lobbyClient.m_Setting.ZU000000129.Receive(recvData, 0, recvData.Length, SocketFlags.None);
                     if (iReceive == 0) bError = true;
                 }
                 catch
@@ -144,7 +144,7 @@ namespace EVLETIX.Net.Core
                 }
                 else
                 {
-                    if ((lobbyClient.ZU000000030.ZU000000027) && (lobbyClient.ZU000000028.ZU000000092))
+                    if ((lobbyClient.ZU000000030.ZU000000027) && (lobbyClient.m_Setting.ZU000000092))
                     {
                         string szDebug = Encoding.UTF8.GetString(recvData, 0, iReceive);
                         lobbyClient.ZU000000030.InsertMessage("TRECEIVE | Size " + iReceive + " | Packet = " + szDebug);
@@ -176,9 +176,9 @@ namespace EVLETIX.Net.Core
                 useSecondArgs = false;
                 try
                 {
-                    if (!lobbyClient.ZU000000028.ZU000000129.ReceiveAsync(receiveArgs2))
+                    if (!lobbyClient.m_Setting.ZU000000129.ReceiveAsync(receiveArgs2))
                     {
-                        if (receiveArgs2.BytesTransferred > 0) OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs2); // completed at once with data: handle it now
+                        if (receiveArgs2.BytesTransferred > 0) OnReceiveCompleted(lobbyClient.m_Setting.ZU000000129, receiveArgs2); // completed at once with data: handle it now
                         else { receiveArgs2.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted); bError = true; }
                     }
                 }
@@ -196,9 +196,9 @@ namespace EVLETIX.Net.Core
                 useSecondArgs = true;
                 try
                 {
-                    if (!lobbyClient.ZU000000028.ZU000000129.ReceiveAsync(receiveArgs1))
+                    if (!lobbyClient.m_Setting.ZU000000129.ReceiveAsync(receiveArgs1))
                     {
-                        if (receiveArgs1.BytesTransferred > 0) OnReceiveCompleted(lobbyClient.ZU000000028.ZU000000129, receiveArgs1); // completed at once with data: handle it now
+                        if (receiveArgs1.BytesTransferred > 0) OnReceiveCompleted(lobbyClient.m_Setting.ZU000000129, receiveArgs1); // completed at once with data: handle it now
                         else { receiveArgs1.Completed -= new EventHandler<SocketAsyncEventArgs>(OnReceiveCompleted); bError = true; }
                     }
                 }
@@ -248,7 +248,7 @@ namespace EVLETIX.Net.Core
                 {
                     if (lobbyClient.ZU000000030.ZU000000027)
                     {
-                        if (lobbyClient.ZU000000028.ZU000000092)
+                        if (lobbyClient.m_Setting.ZU000000092)
                         {
                             string szDebug = " X ";
                             lobbyClient.ZU000000030.InsertMessage(".");
@@ -277,7 +277,7 @@ namespace EVLETIX.Net.Core
 
             isReceiveFailed = true;
 
-            if (receiveFailCount > lobbyClient.ZU000000028.m_nMaxReceiverMngrContinuesFailsCount)
+            if (receiveFailCount > lobbyClient.m_Setting.m_nMaxReceiverMngrContinuesFailsCount)
             {
                 // this response from server is too late in timely manner, or server is dead
                 if (lobbyClient.m_boConnected)

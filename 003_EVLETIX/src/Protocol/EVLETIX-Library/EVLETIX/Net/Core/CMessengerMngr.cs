@@ -141,7 +141,7 @@ namespace EVLETIX.Net.Core
 							
 			if(lobbyClient.ZU000000030.ZU000000027)
 			{
-				if(lobbyClient.ZU000000028.m_boShowMessagePacket)
+				if(lobbyClient.m_Setting.m_boShowMessagePacket)
 				{
 					string s = System.Text.Encoding.UTF8.GetString(data, 0, length);
 				
@@ -2300,7 +2300,7 @@ namespace EVLETIX.Net.Core
 			lastWasGarbage=true;
 			garbageCalls++;
 			
-			if(garbageCount > lobbyClient.ZU000000028.m_nMaxGarbageMessageContinuesFailsCount)
+			if(garbageCount > lobbyClient.m_Setting.m_nMaxGarbageMessageContinuesFailsCount)
 			{										
 				MessageState disconnectBlock=new MessageState();
 				disconnectBlock.ZU000000262=MessageType.SYSDATA;
