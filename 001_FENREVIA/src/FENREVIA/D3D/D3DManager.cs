@@ -267,12 +267,12 @@ namespace FENREVIA.D3D
 
 		public bool Pause
 		{
-			get { return ZU000000220; }
+			get { return _isPaused; }
 			set
 			{
-				if (ZU000000220 == value) return;
+				if (_isPaused == value) return;
 				if (value) ZU000000221 = System.Environment.TickCount;
-				ZU000000220 = value;
+				_isPaused = value;
 			}
 		}
 
@@ -348,7 +348,7 @@ namespace FENREVIA.D3D
 
 
         internal Vector3 ZU000000244 = Vector3.Zero;
-		internal bool ZU000000220 = false;
+		internal bool _isPaused = false;
         internal long ZU000000221 = 0;
         private bool preDrawDone = false;
         internal bool ZU000000501 = false;

@@ -266,7 +266,7 @@ namespace FENREVIA.D3D.Billboard
         }
         internal void Update3D(float pElapseTimeMs)
         {
-            if (ZGLOBAL._GameDevice._3DMngr.ZU000000220)
+            if (ZGLOBAL._GameDevice._3DMngr._isPaused)
                 return;
             if (this._CollectionByInstanceID.Count <= 0)
                 return;

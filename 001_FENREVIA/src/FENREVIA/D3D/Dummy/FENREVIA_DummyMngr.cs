@@ -180,7 +180,7 @@ namespace FENREVIA.D3D.Dummy {
         }
 
         internal void PreRender(float pElapseTimeMs) {
-            if (ZGLOBAL._GameDevice._3DMngr.ZU000000220)
+            if (ZGLOBAL._GameDevice._3DMngr._isPaused)
                 return;
             bool restart = true;
             DummyEntity dummy = null;

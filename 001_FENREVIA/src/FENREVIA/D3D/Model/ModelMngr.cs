@@ -383,7 +383,7 @@ namespace FENREVIA.D3D.Model
 		}
 		internal void PreRender(float pElapseTimeMs)
 		{
-			if (ZGLOBAL._GameDevice._3DMngr.ZU000000220)
+			if (ZGLOBAL._GameDevice._3DMngr._isPaused)
 				return;
 
 			bool check = true;

@@ -283,7 +283,7 @@ namespace FENREVIA.D3D.Particles
         //########################################################################################
         internal void Render(float pElapseTimeMs) //render entity and components
         {
-            if (ZGLOBAL._GameDevice._3DMngr.ZU000000220) return;
+            if (ZGLOBAL._GameDevice._3DMngr._isPaused) return;
 
             bool breakBoth = true;
             ParticlesEntity tempEntity = null;

@@ -464,7 +464,7 @@ namespace FENREVIA.D3D.Trail
 
         internal void UpdateFrame(float pElapseTimeMs)
         {
-            if (ZGLOBAL._GameDevice._3DMngr.ZU000000220) return;
+            if (ZGLOBAL._GameDevice._3DMngr._isPaused) return;
 
             if (!ZU000000482)
             {
