@@ -143,7 +143,7 @@ namespace ZGDKWIN
                 {
                     if (_MapRow[row] == "") break;
                     if (_MapRow[row].Length <= 1) break;
-                    c = (char)_MapRow[row][col];
+                    c = _MapRow[row][col];
                     if (c != '0' && c != ' ' && c != '"')
                     {
                         if ((c >= MAP_SIZE_ONE && c <= '9') || 

@@ -104,7 +104,7 @@ namespace ZGDKWIN
             S.GH._MousePosY = (int)S.DM._Mouse.MouseY;
             if ((S.DM._Mouse != null) && (S.DM._Mouse.IsMoving == true) && (S.GR._CursorSprite != null))
             {
-                S.GR._CursorSprite.Position((float)S.GH._MousePosX, (float)S.GH._MousePosY);
+                S.GR._CursorSprite.Position(S.GH._MousePosX, S.GH._MousePosY);
             }
             switch (_GameState)
             {

@@ -753,7 +753,7 @@ namespace ZGDKWIN
             if (pType == 0)
             {
                 Color fColor = S.GR._Get5FrogletsStartSprite.color;
-                fColor.A = (byte)255;
+                fColor.A = 255;
                 S.GR._Get5FrogletsStartSprite.color = fColor;
 
                 _IsHasIterMission = true;
@@ -764,7 +764,7 @@ namespace ZGDKWIN
             else if (pType == 1)
             {
                 Color fColor = S.GR._Get5FrogletsCompletedSprite.color;
-                fColor.A = (byte)255;
+                fColor.A = 255;
                 S.GR._Get5FrogletsCompletedSprite.color = fColor;
 
                 _IsHasIterMission = true;
@@ -890,7 +890,7 @@ namespace ZGDKWIN
                 S.GM._MyGame._PlayCampaignRoutine._hNewlyCollectedSprite.ScaleX = 1;
                 S.GM._MyGame._PlayCampaignRoutine._hNewlyCollectedSprite.ScaleY = 1;
                 Color fColor = S.GM._MyGame._PlayCampaignRoutine._hNewlyCollectedSprite.color;
-                fColor.A = (byte)255;
+                fColor.A = 255;
                 S.GM._MyGame._PlayCampaignRoutine._hNewlyCollectedSprite.color = fColor;
             }
             

@@ -30,7 +30,7 @@ namespace FENREVIA.Helper
             m_tick = m_tick + Environment.TickCount + addToSeed;
             m_random = null;
             m_random = new System.Random(m_tick);
-            return (int)m_random.Next(min, max);
+            return m_random.Next(min, max);
         }
 
         public static SDPoint RANDOM_P(float radius, float length, int addToSeed)

@@ -123,10 +123,10 @@ namespace FENREVIA.Content.Texture
         public Object GetTexture(Int32 index)
         {
             if (index < 0 || index >= _imageCount) { return null; }
-            else if (_textureType == TextureType.Texture2D && _texture2D != null) { return (Object)_texture2D[index]; }
-            else if (_textureType == TextureType.Texture3D && _texture3D != null) { return (Object)_texture3D[index]; }
-            else if (_textureType == TextureType.Texture && _textures != null) { return (Object)_textures[index]; }
-            else if (_textureType == TextureType.TextureCube && _textureCube != null) { return (Object)_textureCube[index]; }
+            else if (_textureType == TextureType.Texture2D && _texture2D != null) { return _texture2D[index]; }
+            else if (_textureType == TextureType.Texture3D && _texture3D != null) { return _texture3D[index]; }
+            else if (_textureType == TextureType.Texture && _textures != null) { return _textures[index]; }
+            else if (_textureType == TextureType.TextureCube && _textureCube != null) { return _textureCube[index]; }
             else { return null; }
         }
         public Int32 ImageCount { get { return _imageCount; } }
@@ -148,7 +148,7 @@ namespace FENREVIA.Content.Texture
                 _texture2D = value as Texture2D[];
                 _texture3D = value as Texture3D[];
                 _textureCube = value as TextureCube[];
-                _textures = (_texture2D == null && _texture3D == null && _textureCube == null) ? value as Microsoft.Xna.Framework.Graphics.Texture[] : null;
+                _textures = (_texture2D == null && _texture3D == null && _textureCube == null) ? value : null;
             }
         }
         internal Int32 memberCount { get { return _imageCount; } set { _imageCount = value; } }

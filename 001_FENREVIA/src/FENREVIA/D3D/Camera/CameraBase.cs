@@ -392,7 +392,7 @@ namespace FENREVIA.D3D.Camera
         {
             if (this.cameraType == CameraType.Orthographic)
             {
-                this.matrices.projection = Matrix.CreateOrthographic(ZGLOBAL._3GD.Viewport.Width, (float)ZGLOBAL._3GD.Viewport.Height, -this.nearPlane, this.farPlane); // the near clipping plane has x,y size = f( z,camera_x,camera_y, fov)
+                this.matrices.projection = Matrix.CreateOrthographic(ZGLOBAL._3GD.Viewport.Width, ZGLOBAL._3GD.Viewport.Height, -this.nearPlane, this.farPlane); // the near clipping plane has x,y size = f( z,camera_x,camera_y, fov)
             }
             else
             {

@@ -28,8 +28,8 @@ namespace FENREVIA.D3D.Camera
             this.zoomInOffset = zoomInOffset;
             this.zoomOutOffset = zoomOutOffset;
 
-            this.zoomMinPosZ = (_IsXY == true ? position.Z : position.Y) - (float)this.zoomOutOffset;
-            this.zoomMaxPosZ = (_IsXY == true ? position.Z : position.Y) + (float)this.zoomInOffset;
+            this.zoomMinPosZ = (_IsXY == true ? position.Z : position.Y) - this.zoomOutOffset;
+            this.zoomMaxPosZ = (_IsXY == true ? position.Z : position.Y) + this.zoomInOffset;
 
             this.cameraPosition = position;
             this.lookAtTarget.Z = this.cameraPosition.Z + 100f;
@@ -49,12 +49,12 @@ namespace FENREVIA.D3D.Camera
 
         public float ZoomMaxPosZ()
         {
-            return (float)(this.zoomMaxPosZ);
+            return this.zoomMaxPosZ;
         }
 
         public float ZoomMinPosZ()
         {
-            return (float)(this.zoomMinPosZ);
+            return this.zoomMinPosZ;
         }
 
         internal override void ResetDefaults()

@@ -21,14 +21,14 @@ namespace FENREVIA.D3D.Model
         internal ModelEntity()
         {
             ZU000000222 = EntityType.Model;
-            componentMngr = new ModelBaseComponentMngr(this as ModelEntity);
+            componentMngr = new ModelBaseComponentMngr(this);
         
             animation = new ModelAnimation();
     
             ZU000000106 = false;
             hasAnimation = false;
 
-            ZU000000227.owner = this as ModelEntity;
+            ZU000000227.owner = this;
         }
         #endregion
 

@@ -462,17 +462,17 @@ namespace FENREVIA.D3D.Trail
                 pVP.SetPos(pGVB.bodyQuadIndex);
                 if (!constSize && i < step2)
                 {
-                    sizeratio = (float)texV / (float)step2;
+                    sizeratio = (float)texV / step2;
                     width = FENREVIA.Helper.Math.Lerp(ref pTEntity.startWidth, ref pTEntity.endWidth, ref sizeratio);
                     texV += 1;
                 }
                 if (pTEntity.maxHeadCount > 0 && i >= pTEntity.maxHeadCount && pTEntity.soloTextureHeader)
                 {
-                    ratio = (float)i / (float)((step - pTEntity.maxHeadCount) - 1);
+                    ratio = (float)i / ((step - pTEntity.maxHeadCount) - 1);
                 }
                 else
                 {
-                    ratio = (float)i / (float)(step - 1);
+                    ratio = (float)i / (step - 1);
                 }
                 if (pGVB.bodyVertices == null)
                     continue;
@@ -525,7 +525,7 @@ namespace FENREVIA.D3D.Trail
                     pGVB.headQuadIndex += 1;
                     pGVB.headQuadCount += 1;
                     pVP.SetPos(pGVB.headQuadIndex);
-                    ratio = (float)(i + 1) / (float)pTEntity.maxHeadCount;
+                    ratio = (float)(i + 1) / pTEntity.maxHeadCount;
                     pGVB.headVertices[pVP.V1].Position = pGVB.bodyVertices[tempIndex * 6].Position;//TL
                     pGVB.headVertices[pVP.V2].Position = pGVB.bodyVertices[tempIndex * 6 + 1].Position;//ML
                     pGVB.headVertices[pVP.V3].Position = pGVB.bodyVertices[tempIndex * 6 + 2].Position;//TR

@@ -101,7 +101,7 @@ namespace EVLETIX.Net.Core
 
         public CGameSessionInfo GetSessionInfo(int index)
         {
-            if ((index < 0) || (index >= (int)count))
+            if ((index < 0) || (index >= count))
                 return null;
             try
             {
@@ -132,7 +132,7 @@ namespace EVLETIX.Net.Core
 
         // get a number how many game sessions are in this game
         // this number got updated by network
-        public int SessionCount { get { return (int)count; } }
+        public int SessionCount { get { return count; } }
 
         // set request to update sessionlist from network on any changes
         public RequestResult SetSessionListAutoUpdate(bool enable)

@@ -290,11 +290,11 @@ namespace EVLETIX.Net.Core
 
             #region Data messages			
 			
-			if((int)messageCompression != 0)
+			if(messageCompression != 0)
 			{
 			}
 			
-			if((int)messageEncryption != 0){}			
+			if(messageEncryption != 0){}			
 
 			delimiterCount=0;
 			dataStart=0;

@@ -73,7 +73,7 @@ namespace EVLETIX.Net.Core
 
         public CPlayer GetPlayer(int index)
         {
-            if ((index < 0) || (index >= (int)count))
+            if ((index < 0) || (index >= count))
                 return null;
             try
             {
@@ -104,7 +104,7 @@ namespace EVLETIX.Net.Core
 
         public CPlayer GetPlayer(uint playerUID, uint playerTicketNo)
         {
-            for (int i = 0; i < (int)count; i++)
+            for (int i = 0; i < count; i++)
             {
                 try
                 {
@@ -119,7 +119,7 @@ namespace EVLETIX.Net.Core
             return null;
         }
 
-        public int PlayersCount { get { return (int)count; } }
+        public int PlayersCount { get { return count; } }
 
         // set request to update playerlist from server on any changes
         public RequestResult SetPlayerListAutoUpdate(bool enable)

@@ -648,7 +648,7 @@ namespace EVLETIX.Net.Core
 					//Raise system message
 					MessageState p_ldt_sysMsg = new MessageState();
 					p_ldt_sysMsg.ZU000000262 = MessageType.SYSDATA;
-					p_ldt_sysMsg.ZU000000270 = (int)CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXSENDFAIL;
+					p_ldt_sysMsg.ZU000000270 = CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_MAXSENDFAIL;
 
 					p_ldt_sysMsg.ZU000000269 = 0;	
 					p_ldt_sysMsg.ZU000000272 = "SYSTEM";
@@ -687,7 +687,7 @@ namespace EVLETIX.Net.Core
 							//Raise timeout new message
 							MessageState p_ldt_sysMsg = new MessageState();
 							p_ldt_sysMsg.ZU000000262 = MessageType.SYSDATA;
-							p_ldt_sysMsg.ZU000000270 = (int)CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT;
+							p_ldt_sysMsg.ZU000000270 = CSysCommand.ERRORMNGR_REQUESTED_TO_DISCONNECT_ON_PINGPONG_TIMEOUT;
 
 							_client.MessageMngr.ProcessMessage(p_ldt_sysMsg);
 							if (_client.ZU000000030.ZU000000027)

@@ -167,7 +167,7 @@ namespace EVLETIX.Net.Core
         // MANAGE PRIVATE/INTERAL FIELD STATUS
         internal void _Z_Initialize()
         {
-            this.ZU000000631 = (SLogOption)0;
+            this.ZU000000631 = 0;
             this.ZU000000592 = new Object();
             this.ZU000000124 = new StreamPoolQueue(this.lobbyServer.serverSettings.ZU000000076, this.lobbyServer.ZU000000030);
             this.ZU000000666 = new Byte[this.lobbyServer.serverSettings.ZU000000076 * 2]; // [NOTE] MAX_SEND_BUFFER_SIZE SIZE X 2

@@ -370,7 +370,7 @@ namespace EVLETIX.Net.Core
             int B_left = 20;
             int B_right = 20;
             int B_send = 64;
-            int B_recv = (int)44 + (int)108;
+            int B_recv = 44 + 108;
 
             int B_remaining = serverSettings.ZU000000076 - (B_left + B_right + B_send + B_recv);
             senderMngr.ZU000000063.ZU000000120 = B_remaining;

@@ -243,7 +243,7 @@ namespace EVLETIX.Net.Core
 					}
 					else
 					{
-						temp.Data	= (object)(ts as object);
+						temp.Data	= ts;
 					}
 					temp.Ready		= true;
 					ts = null;
@@ -293,7 +293,7 @@ namespace EVLETIX.Net.Core
 						memoryStream.Position = 0;
 						try
 						{
-							temp.Data = binaryFormatter.Deserialize(this.memoryStream) as object;
+							temp.Data = binaryFormatter.Deserialize(this.memoryStream);
 						}
 						catch
 						{
@@ -318,7 +318,7 @@ namespace EVLETIX.Net.Core
 					{
 						VideoData videoData		= new VideoData();
 						videoData.rawData		= tb;
-						temp.Data		= (videoData as object);
+						temp.Data		= videoData;
 					}
 					temp.Ready = true;
 					tb = null;
@@ -407,7 +407,7 @@ namespace EVLETIX.Net.Core
 					memoryStream.Position = 0;
 					try
 					{
-						temp.Data = binaryFormatter.Deserialize(this.memoryStream) as object;
+						temp.Data = binaryFormatter.Deserialize(this.memoryStream);
 					}
 					catch
 					{

@@ -770,7 +770,7 @@ namespace EVLETIX.Net.Core
             if ((messageType != MessageType.TEXTDATA) && (messageType != MessageType.CRITICAL))
             {
                 packetId = ZU000000063.NextReferenceStamp();
-                packetCount = (int)ZU000000063.ZU000000370;
+                packetCount = ZU000000063.ZU000000370;
             }
 
 

@@ -938,7 +938,7 @@ namespace EVLETIX.Net.Core
                     if (host.debugger.isEnabled &&
                         host.settings.isDebugPackets)
                     {
-                        string packetText = System.Text.Encoding.UTF8.GetString(block.buffer, 0, (int)block.length);
+                        string packetText = System.Text.Encoding.UTF8.GetString(block.buffer, 0, block.length);
                         host.debugger.InsertMessage("M| MASSES RECEIVE PACKET | Size " + block.length.ToString() + " | DATA = " + packetText);
                     }
 
