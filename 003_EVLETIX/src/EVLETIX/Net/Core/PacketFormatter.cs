@@ -224,7 +224,7 @@ namespace EVLETIX.Net.Core
 
 			byte[] rest = Encoding.UTF8.GetBytes("|" + marker + "|" + sender + "|" + size + "|");
 			byte[] head = new byte[5 + rest.Length];
-			head[0] = 91; head[1] = 66; head[2] = 69; head[3] = 71;	// [BEG
+			head[0] = ByteMarker.OPEN_BRACKET; head[1] = ByteMarker.CHAR_B; head[2] = ByteMarker.CHAR_E; head[3] = ByteMarker.CHAR_G;	// [BEG
 			head[4] = NetHelper.GetTypeByte(et, ct);
 			Buffer.BlockCopy(rest, 0, head, 5, rest.Length);
 			return head;

@@ -1,3 +1,5 @@
+using EVLETIX.Net.Enum;
+
 namespace EVLETIX.Net.Core
 {
     // This doesnt use any of the equipments before     
@@ -246,10 +248,10 @@ namespace EVLETIX.Net.Core
                 if (! (i + 3 < this.bufferLength))
                 return 0;
 
-                if (this.buffer[i] == (byte)91 &&
-                    this.buffer[i + 1] == (byte)66 &&
-                    this.buffer[i + 2] == (byte)69 &&
-                    this.buffer[i + 3] == (byte)71)
+                if (this.buffer[i] == ByteMarker.OPEN_BRACKET &&
+                    this.buffer[i + 1] == ByteMarker.CHAR_B &&
+                    this.buffer[i + 2] == ByteMarker.CHAR_E &&
+                    this.buffer[i + 3] == ByteMarker.CHAR_G)
                     {
                         found = true;
                         return i;
@@ -266,10 +268,10 @@ namespace EVLETIX.Net.Core
                 if (!(i + 3 < this.bufferLength))
                 return 0;
 
-                if (this.buffer[i] == (byte)69 &&
-                    this.buffer[i + 1] == (byte)78 &&
-                    this.buffer[i + 2] == (byte)68 &&
-                    this.buffer[i + 3] == (byte)93)
+                if (this.buffer[i] == ByteMarker.CHAR_E &&
+                    this.buffer[i + 1] == ByteMarker.CHAR_N &&
+                    this.buffer[i + 2] == ByteMarker.CHAR_D &&
+                    this.buffer[i + 3] == ByteMarker.CLOSE_BRACKET)
                     {
                         found = true;
                         return i+3;
@@ -285,10 +287,10 @@ namespace EVLETIX.Net.Core
                 if (!(i + 3 < to))
                 return - 1;
 
-                if (data[i] == (byte)91 &&
-                    data[i + 1] == (byte)66 &&
-                    data[i + 2] == (byte)69 &&
-                    data[i + 3] == (byte)71)
+                if (data[i] == ByteMarker.OPEN_BRACKET &&
+                    data[i + 1] == ByteMarker.CHAR_B &&
+                    data[i + 2] == ByteMarker.CHAR_E &&
+                    data[i + 3] == ByteMarker.CHAR_G)
                     {
                         return i;
                     }
@@ -303,10 +305,10 @@ namespace EVLETIX.Net.Core
                 if (!(i + 3 < to))
                 return -1;
 
-                if (data[i] == (byte)69 &&
-                    data[i + 1] == (byte)78 &&
-                    data[i + 2] == (byte)68 &&
-                    data[i + 3] == (byte)93)
+                if (data[i] == ByteMarker.CHAR_E &&
+                    data[i + 1] == ByteMarker.CHAR_N &&
+                    data[i + 2] == ByteMarker.CHAR_D &&
+                    data[i + 3] == ByteMarker.CLOSE_BRACKET)
                     {
                         return i + 3;
                     }

@@ -5,6 +5,7 @@ using System.IO;
 using ZCommon;
 using EVLETIX.Net;
 using EVLETIX;
+using EVLETIX.Net.Enum;
 
 using System.Security.Cryptography;
 
@@ -261,7 +262,7 @@ namespace EVLETIX.Net.Core
 
             if (n1EncryptionType != EVLETIX.Net.Enum.EncryptionType.None)
             {
-                if ((bData[1] == 69) && (bData[n1endOfMessageIdx - 7] == 69))
+                if ((bData[1] == ByteMarker.CHAR_E) && (bData[n1endOfMessageIdx - 7] == ByteMarker.CHAR_E))
                 {
                     bh[0] = bData[2];
                     bh[1] = bData[3];
@@ -310,26 +311,26 @@ namespace EVLETIX.Net.Core
                     int _beginEndIndex = bData.Length;
                     int byteDelimCtr = 0;
                     int byteCurPos = 6;
-                    bData[0] = 91;
+                    bData[0] = ByteMarker.OPEN_BRACKET;
                     bData[1] = bh[0];
                     bData[2] = bh[1];
                     bData[3] = bh[2];
                     bData[4] = bh[3];
-                    bData[5] = 124;
+                    bData[5] = ByteMarker.PIPE;
                     for (int i = 0; i < bd.Length; i++)
                     {
                         bData[byteCurPos] = bd[i];
                         byteCurPos++;
-                        if (bData[byteCurPos] == 124)
+                        if (bData[byteCurPos] == ByteMarker.PIPE)
                             byteDelimCtr++;
                     }
 
-                    bData[_beginEndIndex - 6] = 124;
+                    bData[_beginEndIndex - 6] = ByteMarker.PIPE;
                     bData[_beginEndIndex - 5] = bh[0];
                     bData[_beginEndIndex - 4] = bh[1];
                     bData[_beginEndIndex - 3] = bh[2];
                     bData[_beginEndIndex - 2] = bh[3];
-                    bData[_beginEndIndex - 1] = 93;
+                    bData[_beginEndIndex - 1] = ByteMarker.CLOSE_BRACKET;
                     n1endOfMessageIdx = _beginEndIndex;
                     bd = null;
                 }
@@ -339,7 +340,7 @@ namespace EVLETIX.Net.Core
             n1beginDelimiterIdx = 0;
             for (int j = 0; j < n1endOfMessageIdx; j++)
             {
-                if (bData[j] == 124) n1DelimiterCtr++;
+                if (bData[j] == ByteMarker.PIPE) n1DelimiterCtr++;
                 if (n1DelimiterCtr == 4)
                 {
                     n1beginDelimiterIdx = j;
