@@ -532,8 +532,7 @@ namespace EVLETIX.Net.Core
             if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.isTagForLobbyRemoval) && this.ZU000000098.listAutoUpdate.isLobbyPlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
-                var Wait = unchecked(this.ZU000000697 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.listMngr.LobbyPlayerListFreq) return;
+                if (NetHelper.IsBeforeTick(this.ZU000000697, CurrentTime, this.lobbyServer.listMngr.LobbyPlayerListFreq)) return;
                 this.ZU000000697 = CurrentTime + this.lobbyServer.listMngr.LobbyPlayerListFreq;
 
                 var EachCount = this.lobbyServer.ZU000000099.ZU000000450.ZU000000318;
@@ -654,8 +653,7 @@ namespace EVLETIX.Net.Core
             if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.isTagForLobbyRemoval && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGamePlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
-                var Wait = unchecked(this.ZU000000699 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.listMngr.GamePlayerListFreq) return;
+                if (NetHelper.IsBeforeTick(this.ZU000000699, CurrentTime, this.lobbyServer.listMngr.GamePlayerListFreq)) return;
                 this.ZU000000699 = CurrentTime + this.lobbyServer.listMngr.GamePlayerListFreq;
 
                 var EachCount = 0;
@@ -781,8 +779,7 @@ namespace EVLETIX.Net.Core
             if ((this.ZU000000098.isReadyForLobbying && !this.ZU000000098.isTagForLobbyRemoval && 0 != this.ZU000000098.ZU000000067) && this.ZU000000098.listAutoUpdate.isGameSessionListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
-                var Wait = unchecked(this.ZU000000701 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.listMngr.GameSessionListFreq) return;
+                if (NetHelper.IsBeforeTick(this.ZU000000701, CurrentTime, this.lobbyServer.listMngr.GameSessionListFreq)) return;
                 this.ZU000000701 = CurrentTime + this.lobbyServer.listMngr.GameSessionListFreq;
 
                 var EachCount = 0;
@@ -898,8 +895,7 @@ namespace EVLETIX.Net.Core
                 && this.ZU000000098.listAutoUpdate.isSessionPlayerListAutoUpdate)
             {
                 var CurrentTime = Environment.TickCount;
-                var Wait = unchecked(this.ZU000000703 - CurrentTime);
-                if (0 < Wait && Wait <= this.lobbyServer.listMngr.SessionPlayerListFreq) return;
+                if (NetHelper.IsBeforeTick(this.ZU000000703, CurrentTime, this.lobbyServer.listMngr.SessionPlayerListFreq)) return;
                 this.ZU000000703 = CurrentTime + this.lobbyServer.listMngr.SessionPlayerListFreq;
 
                 SGame Game = null;

@@ -289,6 +289,8 @@ namespace EVLETIX.Net.Core
         internal static byte[] PING_PACKET = Encoding.UTF8.GetBytes("[BEGCPIN|0|0|CPINEND]".ToCharArray());
         internal static byte[] PONG_PACKET = Encoding.UTF8.GetBytes("[BEGCPON|0|0|CPONEND]".ToCharArray());
         internal static int START_TICK = Environment.TickCount;
+        // true while the tick count has not yet reached dueTick, which lies at most span ticks ahead (holds across the tick count's wrap)
+        internal static bool IsBeforeTick(int dueTick, int now, int span) { int wait = unchecked(dueTick - now); return 0 < wait && wait <= span; }
         internal static int TIMEOUT_MS = 4000;
         private static string valueText = "", partText = "";
         internal static bool IS_LITTLE_ENDIAN = BitConverter.IsLittleEndian;

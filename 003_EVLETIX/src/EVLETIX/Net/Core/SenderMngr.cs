@@ -115,7 +115,7 @@ namespace EVLETIX.Net.Core
                 }
 
                 delay = iPlayer.ZU000000098.lastPingTime + _server.serverSettings.ZU000000082;
-                if (0 < unchecked(delay - DNow) && unchecked(delay - DNow) <= _server.serverSettings.ZU000000082)
+                if (NetHelper.IsBeforeTick(delay, DNow, _server.serverSettings.ZU000000082))
                 {
                     iPlayer._Z_UpdateProcessSendBuffer();
                     ZU000000747++;
