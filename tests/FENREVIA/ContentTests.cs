@@ -62,6 +62,15 @@ namespace Tests.FENREVIA
             if (flow.Error != null) ExceptionDispatchInfo.Capture(flow.Error).Throw();
         }
 
+        // OnDevice on a locale whose decimal separator is a comma (de-DE), the thread's culture put back after
+        static void OnDeviceWithCommaDecimals(Action<GameDevice> job)
+        {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { OnDevice(job); }
+            finally { CultureInfo.CurrentCulture = culture; }
+        }
+
         // copies committed test data next to the test assembly, returns the path relative to it
         internal static string Data(string folder, params string[] files)
         {
@@ -279,21 +288,15 @@ namespace Tests.FENREVIA
         public void ObjMesh_WithDoubleSpacesAndDecimals_OnACommaDecimalLocale_ReadsItsVerticesInBothLoaders()
         {
             string path = Write("TestData/Obj/Spaced.obj", "v  0.5 0 0\nv  1.5 0 0\nv  1.5 2.5 0\nvt 0 0\nvn 0 0 1\no Tri\ng Tri\nf 1/1/1 2/1/1 3/1/1\n");
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            try
+            OnDeviceWithCommaDecimals(d =>
             {
-                OnDevice(d =>
+                foreach (MeshGroupType type in new[] { MeshGroupType.MultiGroup, MeshGroupType.SingleGroup })
                 {
-                    foreach (MeshGroupType type in new[] { MeshGroupType.MultiGroup, MeshGroupType.SingleGroup })
-                    {
-                        MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, path, VertexType.PNT, type, MeshBufferType.GroupBuffer, false);
-                        MinMax bounds = mesh.GetMeshGroup(0).GroupMinMax(0);
-                        Assert.Equal(new[] { 0.5f, 0, 1.5f, 2.5f }, new[] { bounds.Min.X, bounds.Min.Y, bounds.Max.X, bounds.Max.Y });
-                    }
-                });
-            }
-            finally { CultureInfo.CurrentCulture = culture; }
+                    MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.OBJ, path, VertexType.PNT, type, MeshBufferType.GroupBuffer, false);
+                    MinMax bounds = mesh.GetMeshGroup(0).GroupMinMax(0);
+                    Assert.Equal(new[] { 0.5f, 0, 1.5f, 2.5f }, new[] { bounds.Min.X, bounds.Min.Y, bounds.Max.X, bounds.Max.Y });
+                }
+            });
         }
 
         const string MS3D =
@@ -334,21 +337,15 @@ namespace Tests.FENREVIA
         [Fact]
         public void Ms3dTextMesh_OnACommaDecimalLocale_KeepsAKeylessJointsVertices_AndMovesAOneKeyJointOnItsFrame()
         {
-            CultureInfo culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
-            try
+            OnDeviceWithCommaDecimals(d =>
             {
-                OnDevice(d =>
-                {
-                    MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.MS3D, Write("TestData/Ms3d/Keyless.txt", KeylessMS3D), VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false, true, false, false, false, false);
+                MeshContent mesh = d.Content.MeshContentMngr.Load(MeshFileFormat.MS3D, Write("TestData/Ms3d/Keyless.txt", KeylessMS3D), VertexType.PNT, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false, true, false, false, false, false);
 
-                    Assert.Equal(new Vector3(0, 0, -0.01f), mesh.BaseMinMax(0).Min);
-                    Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(0).Max);
-                    Assert.Equal(new Vector3(0, 0.5f, -0.01f), mesh.BaseMinMax(1).Min);
-                    Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(1).Max);
-                });
-            }
-            finally { CultureInfo.CurrentCulture = culture; }
+                Assert.Equal(new Vector3(0, 0, -0.01f), mesh.BaseMinMax(0).Min);
+                Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(0).Max);
+                Assert.Equal(new Vector3(0, 0.5f, -0.01f), mesh.BaseMinMax(1).Min);
+                Assert.Equal(new Vector3(5.5f, 2.5f, 0.01f), mesh.BaseMinMax(1).Max);
+            });
         }
 
         // no bones: a static mesh, its vertices bound to no joint (-1)
