@@ -898,6 +898,7 @@ namespace EVLETIX.Net.Core
                         return;
                     }
 
+                    pendingPlayer.receiveBuffer._Z_EnQueue(pendingBlock);
                     _Z_Update2(pendingPlayer);
                 }
 
