@@ -63,6 +63,18 @@ namespace Tests.EVLETIX
             Assert.Equal(new byte[] { 5 }, q.Slots[2].Packets[0].Data);
         }
 
+        // the listener's receive tags: a unit made when all are out is out too, so the next Acquire makes another
+        [Fact]
+        public void SendStreamPoolHandsEachUnitOutOnce()
+        {
+            var pool = new SendStreamPool(1, 8);
+            StreamUnit first = pool.Acquire(), grown = pool.Acquire();
+            Assert.NotSame(grown, pool.Acquire());
+            grown.Recycle();
+            Assert.Same(grown, pool.Acquire());
+            Assert.NotSame(first, grown);
+        }
+
         static void Put(MessageQueue t, string tag, bool command, bool locked)
         {
             RawMessage m = t.Reserve();

@@ -270,6 +270,7 @@ namespace EVLETIX.Net.Core
                 // left to be use, so just create new one
                 StreamUnit unit = new StreamUnit();
                 unit.Data = new byte[this.streamSize];
+                unit.IsAvailable = false;
                 this.Units.Add(unit);
 
                 // Remember this count
