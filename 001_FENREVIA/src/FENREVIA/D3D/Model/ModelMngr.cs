@@ -297,9 +297,9 @@ namespace FENREVIA.D3D.Model
 			{
 				if (entities.TryGetValue(UID, out entity))
 					entity.Release();
+				if (entities.Remove(UID))
+					return true;
 			}
-			if (entities.Remove(UID))
-				return true;
 
 			return false;
 		}
