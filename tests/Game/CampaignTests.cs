@@ -166,6 +166,24 @@ namespace Tests.Game
             Assert.Equal(new[] { true, true, true, false, false }, after);
         }
 
+        // Levels 2 and 3: leaving the level destroys its five collect effects with the rest of its quads
+        [Theory]
+        [InlineData(2)]
+        [InlineData(3)]
+        public void LeavingALevel_DestroysItsCollectEffects(int level)
+        {
+            global::FENREVIA.D3D.Quad.QuadEntity[] fx = new global::FENREVIA.D3D.Quad.QuadEntity[5];
+            Play(Start(level), new Func<GameRun, bool>[] { r =>
+            {
+                for (int i = 0; i < 5; i++)
+                    fx[i] = (global::FENREVIA.D3D.Quad.QuadEntity)Camp(r)._GameLevel.GetType().GetField("_CollectQuadFx" + (i + 1), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Camp(r)._GameLevel);
+                Camp(r).Activation(false, false);
+                return true;
+            } });
+
+            Assert.All(fx, q => Assert.True(q.IsDestroyed));
+        }
+
         // The Abort button (790,710, 200x48) answers 2: back to the menu, from where Campaign starts again
         [Fact]
         public void Abort_ReturnsToTheMenu_AndCampaignStartsAgain()

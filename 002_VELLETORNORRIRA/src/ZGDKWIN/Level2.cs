@@ -498,11 +498,6 @@ public class Level2 : BaseGameLevel
         _QQuadModel.Enqueue(_CollectQuadSpot4);
         _QQuadModel.Enqueue(_CollectQuadSpot5);
 
-        _QQuadModel.Enqueue(_CollectQuadFx1);
-        _QQuadModel.Enqueue(_CollectQuadFx2);
-        _QQuadModel.Enqueue(_CollectQuadFx3);
-        _QQuadModel.Enqueue(_CollectQuadFx4);
-        _QQuadModel.Enqueue(_CollectQuadFx5);
 
 
         //CROCKS
@@ -747,6 +742,11 @@ public class Level2 : BaseGameLevel
             _CollectQuadFx4.visible = _CollectQuadFx4.enable = false;
         _CollectQuadFx5.rotX = 90.0f;
             _CollectQuadFx5.visible = _CollectQuadFx5.enable = false;
+        _QQuadModel.Enqueue(_CollectQuadFx1);
+        _QQuadModel.Enqueue(_CollectQuadFx2);
+        _QQuadModel.Enqueue(_CollectQuadFx3);
+        _QQuadModel.Enqueue(_CollectQuadFx4);
+        _QQuadModel.Enqueue(_CollectQuadFx5);
 
 
         //ENDGAME SPOT----------------------------------------

@@ -384,11 +384,6 @@ namespace ZGDKWIN
             _QQuadModel.Enqueue(_CollectQuadSpot3);
             _QQuadModel.Enqueue(_CollectQuadSpot4);
             _QQuadModel.Enqueue(_CollectQuadSpot5);
-            _QQuadModel.Enqueue(_CollectQuadFx1);
-            _QQuadModel.Enqueue(_CollectQuadFx2);
-            _QQuadModel.Enqueue(_CollectQuadFx3);
-            _QQuadModel.Enqueue(_CollectQuadFx4);
-            _QQuadModel.Enqueue(_CollectQuadFx5);
 
             _CrockModel = S.DM._Device.D3DMngr.ModelMngr.Create(S.GR._CrockMesh);
             _CrockModel.SetMaterialSettingToAllGroup(S.GR._CrockTexture, true);
@@ -1457,6 +1452,11 @@ namespace ZGDKWIN
             _CollectQuadFx4.visible = _CollectQuadFx4.enable = false;
             _CollectQuadFx5.rotX = 90f;
             _CollectQuadFx5.visible = _CollectQuadFx5.enable = false;
+            _QQuadModel.Enqueue(_CollectQuadFx1);
+            _QQuadModel.Enqueue(_CollectQuadFx2);
+            _QQuadModel.Enqueue(_CollectQuadFx3);
+            _QQuadModel.Enqueue(_CollectQuadFx4);
+            _QQuadModel.Enqueue(_CollectQuadFx5);
 
 
             QuadEntity qe = null;
