@@ -221,6 +221,20 @@ namespace Tests.FENREVIA
             Assert.True(draws > 1);
         }
 
+        // an effect of the content manager, destroyed, is still the manager's: loaded again, it is the same usable effect
+        [Fact]
+        public void CustomEffect_DestroyedThenLoadedAgain_IsUsable()
+        {
+            GameSystemContent("ShadowMapOnly.xnb", "Content/Content/System");
+            OnDevice(d =>
+            {
+                d.Content.CustomEffectContentMngr.Load("Content/System/ShadowMapOnly", false).Destroy();
+                Assert.False(d.Content.CustomEffectContentMngr.Load("Content/System/ShadowMapOnly", false).effect.IsDisposed);
+                d.Content.CustomEffectContentMngr.Load("Content/System/ShadowMapOnly", ContentStorageType.Global).Destroy();
+                Assert.False(d.Content.CustomEffectContentMngr.Load("Content/System/ShadowMapOnly", ContentStorageType.Global).effect.IsDisposed);
+            });
+        }
+
         [Fact]
         public void FontContentMngr_GivesTwoLoadsOfOneFileUniqueNames()
         {

@@ -31,7 +31,7 @@ namespace FENREVIA.Content.Effect
 
             if(effect != null)
             {
-                effect.Dispose();
+                if (_storageType == ContentStorageType.Self) effect.Dispose(); // Global and Scene effects are their content manager's, which unloads them
                 effect = null;
             }
 

@@ -66,7 +66,7 @@ namespace FENREVIA.Content.Effect
             EffectContent nc = new EffectContent();
             nc._uid = this.NextUID();
             nc._name = Helper.IO.GetFileNameFromFilePath(customFxFilePath, false);
-            nc._storageType = ContentStorageType.Self;
+            nc._storageType = streamfile ? ContentStorageType.Self : ContentStorageType.Global; // not streamed: loaded into the global content manager
             nc._isDestroyed = false;
             nc.effect = effect;
             _contents.Add(nc._uid, nc);
