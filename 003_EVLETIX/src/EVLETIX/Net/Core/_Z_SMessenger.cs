@@ -2151,7 +2151,7 @@ namespace EVLETIX.Net.Core
                 try
                 {
                     msEncryption = new MemoryStream();
-                    csEncryption = new CryptoStream(msEncryption, rijndael.CreateDecryptor(header, header), CryptoStreamMode.Write);
+                    csEncryption = new CryptoStream(msEncryption, rijndael.CreateDecryptor(key, m_server.serverSettings.ZU000000566), CryptoStreamMode.Write);
                     csEncryption.Write(data, 0, dataLength);
                     csEncryption.Close();
                     output = msEncryption.ToArray();
@@ -2177,7 +2177,7 @@ namespace EVLETIX.Net.Core
                 try
                 {
                     msEncryption = new MemoryStream();
-                    csEncryption = new CryptoStream(msEncryption, tripleDES.CreateDecryptor(header, header), CryptoStreamMode.Write);
+                    csEncryption = new CryptoStream(msEncryption, tripleDES.CreateDecryptor(key, m_server.serverSettings.ZU000000566), CryptoStreamMode.Write);
                     csEncryption.Write(data, 0, dataLength);
                     csEncryption.Close();
                     output = msEncryption.ToArray();
