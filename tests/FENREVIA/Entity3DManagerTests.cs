@@ -189,14 +189,17 @@ namespace Tests.FENREVIA
                 Assert.Equal(Color.Blue, flow.Pixels[(int)c.Y * 64 + (int)c.X]);
         }
 
-        [Fact]
-        public void SkyBox_FillsTheScreen_BothTrianglesOfTheFaceInView()
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void SkyBox_FillsTheScreen_BothTrianglesOfTheFaceInView(bool topDisabled)
         {
             Color[] screen = new Color[64 * 48];
             ContentTests.OnDevice(d =>
             {
                 ((CameraFreeSpace)d.D3DMngr.Camera).Reset();
                 d.D3DMngr.Environment.SkyBox = new SkyBoxEntity(null);
+                d.D3DMngr.Environment.SkyBox.DisableTop = topDisabled;
             },
             d => d.Renderer.GraphicDevice.GetBackBufferData(screen));
 

@@ -548,6 +548,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _bottomTexture;
                 effect.Texture = _bottomTexture;
 
+                effect.CurrentTechnique.Passes[0].Apply();
                 device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
@@ -557,6 +558,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _leftTexture;
                 effect.Texture = _leftTexture;
 
+                effect.CurrentTechnique.Passes[0].Apply();
                 device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
@@ -566,6 +568,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _rightTexture;
                 effect.Texture = _rightTexture;
 
+                effect.CurrentTechnique.Passes[0].Apply();
                 device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
@@ -575,6 +578,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _frontTexture;
                 effect.Texture = _frontTexture;
 
+                effect.CurrentTechnique.Passes[0].Apply();
                 device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
 
@@ -584,6 +588,7 @@ namespace FENREVIA.SkyBox
                 device.Textures[0] = l_texture = _backTexture;
                 effect.Texture = _backTexture;
 
+                effect.CurrentTechnique.Passes[0].Apply();
                 device.DrawPrimitives(PrimitiveType.TriangleStrip, 0, 2);
             }
         }
