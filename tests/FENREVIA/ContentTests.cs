@@ -419,6 +419,10 @@ namespace Tests.FENREVIA
                 Assert.Equal(new Vector3(1, 0, 1), ground.GroupMinMax(0).Max);
                 Assert.Equal(new Vector3(3, 2, 0), rock.GroupMinMax(0).Max);
                 Assert.Equal("Rock01", rock.GetMaterials(0).diffuseTextureContent.name);
+
+                // with weights and indices too, in both loaders
+                Assert.Equal(6, d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNTTWI, MeshGroupType.MultiGroup, MeshBufferType.GroupBuffer, false).VerticesCount);
+                Assert.Equal(6, d.Content.MeshContentMngr.Load(MeshFileFormat.DMF, path, VertexType.PNTTWI, MeshGroupType.SingleGroup, MeshBufferType.GroupBuffer, false).GetMeshGroup(0)._frames[0].ZU000000074._verticesPNTTWI.Length);
             });
         }
 

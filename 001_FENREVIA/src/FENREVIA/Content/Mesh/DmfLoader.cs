@@ -522,6 +522,7 @@ namespace FENREVIA.Content.Mesh
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
                                 case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
@@ -538,6 +539,7 @@ namespace FENREVIA.Content.Mesh
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
                                 case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
@@ -554,6 +556,7 @@ namespace FENREVIA.Content.Mesh
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
                                 case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
 
@@ -620,6 +623,7 @@ namespace FENREVIA.Content.Mesh
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
                                     case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
@@ -636,6 +640,7 @@ namespace FENREVIA.Content.Mesh
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
                                     case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
@@ -652,6 +657,7 @@ namespace FENREVIA.Content.Mesh
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
                                     case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZNORMAL, -ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZNORMAL, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                             }
@@ -1494,6 +1500,7 @@ namespace FENREVIA.Content.Mesh
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
                                 case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP2, ZNORMAL, ZVTRIANGLE.P0.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
@@ -1510,6 +1517,7 @@ namespace FENREVIA.Content.Mesh
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
                                 case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP3, ZNORMAL, ZVTRIANGLE.P1.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             // Add new vertices, to create new triangle
@@ -1526,6 +1534,7 @@ namespace FENREVIA.Content.Mesh
 
                                 // Pos, Nor, UV, Tan, BiTan, WIndices
                                 case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].DiffuseBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP4, ZNORMAL, ZVTRIANGLE.P2.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                             }
 
                             if (ZVHASAMBMAT)
@@ -1591,6 +1600,7 @@ namespace FENREVIA.Content.Mesh
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
                                     case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP2, ZNORMAL, ZVTRIANGLEAMBIANCE.P0.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
@@ -1607,6 +1617,7 @@ namespace FENREVIA.Content.Mesh
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
                                     case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP3, ZNORMAL, ZVTRIANGLEAMBIANCE.P1.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                                 // Add new vertices, to create new triangle
@@ -1623,6 +1634,7 @@ namespace FENREVIA.Content.Mesh
 
                                     // Pos, Nor, UV, Tan, BiTan, WIndices
                                     case VertexType.PNTTBWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTBWI.Add(new VertexPNTTBWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZVTANGENT, ZVBITANGENT, Vector3.Zero, Vector3.Zero)); break;
+                                    case VertexType.PNTTWI: ZVMESHGROUP[ZVCURMESHGROUP].AmbianceBuffers._VerticesPNTTWI.Add(new VertexPNTTWI(ZTMP4, ZNORMAL, ZVTRIANGLEAMBIANCE.P2.TextureUV, ZVTANGENT, Vector3.Zero, Vector3.Zero)); break;
                                 }
 
                             }
