@@ -710,8 +710,9 @@ namespace FENREVIA.Helper
 				{
 					if (p.Z<0)
 					{
-						angle.Y = 180;
+						angle.Y = -90;
 					}
+					else if (p.Z>0) angle.Y = 90; // Atan2(Z, X) on the Z axis
 				}
                 angle.X = (float)(System.Math.Acos(p.Y * (1/System.Math.Sqrt(validLengh)))* Math.cRADDEGREE);
 			}
