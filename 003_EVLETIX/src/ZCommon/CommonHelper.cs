@@ -11,7 +11,7 @@ namespace ZCommon
         //======== Constants
         //The following const fixes the conversion between radians and decimal degrees.
         public const double cPI = 3.141590118408203; //Defined by nature...dude
-        public const double cPI2 = 0.0628318041563034; //Defined by nature...dude
+        public const double cPI2 = 6.283180236816406; //Defined by nature...dude
         public const double cRADDEGREE = 57.2957763671875; //Defined by nature...dude
         public const double cDEGREERAD = 0.01745329238474369; //Defined by nature...dude
         public const double cNEGINFINITE = -999999999999999.0;

@@ -12,7 +12,7 @@ namespace FENREVIA.Helper
         
         public const Double cPI = 3.14159265358979323846;
 		public const float cE16Ms = 0.0016f;
-		public const Double cPI2 = 0.06283185166739451;
+		public const Double cPI2 = 6.283185307179586;
 		public const Double cRADDEGREE = 180 / cPI;
 		public const Double cDEGREERAD = cPI / 180;
 		public const Double cNEGINFINITE = -999999999999999;
