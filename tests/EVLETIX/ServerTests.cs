@@ -11,10 +11,11 @@ namespace Tests.EVLETIX
     [Collection("EVLETIX network")]
     public class ServerTests
     {
-        internal static LobbyServer Started(int port, int maxIdleMs = 0, SAcceptorMode acceptor = SAcceptorMode.AsyncIOCP, SReceiverMode receiver = SReceiverMode.TcpThreadPollOVERLAPPED)
+        internal static LobbyServer Started(int port, int maxIdleMs = 0, SAcceptorMode acceptor = SAcceptorMode.AsyncIOCP, SReceiverMode receiver = SReceiverMode.TcpThreadPollOVERLAPPED, int receiveBlockMTUs = 4)
         {
             SNetSetting setting = new SNetSetting();
             setting.SetDefault();
+            setting.MTU.MTU_ReceiverBufferMultiplier = receiveBlockMTUs;
             setting.Intervals.MaxPlayerIdleTime = maxIdleMs;
             setting.Intervals.PlayerRemovalCountDown = 200;
             LobbyServer server = new LobbyServer(setting);
@@ -78,6 +79,23 @@ namespace Tests.EVLETIX
                 Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 2, server.Update));
                 peer.GetStream().Write(NetHelper.PING_PACKET, 0, NetHelper.PING_PACKET.Length);
                 Assert.True(Pump(() => peer.Available > 0, server.Update), "the ping is answered");
+            }
+            server.StopLobbyService();
+        }
+
+        // receive blocks of 8 MTU, the size of a player's stream buffer: a full block waits for room, fits once the buffer is read, and is read
+        [Fact]
+        public void SelectReceiverReadsABlockAsLargeAsThePlayersBuffer()
+        {
+            LobbyServer server = Started(0, 0, SAcceptorMode.AsyncIOCP, SReceiverMode.TcpThreadSelectOnly, 8);
+            using (TcpClient peer = new TcpClient())
+            {
+                peer.Connect(IPAddress.Loopback, server.AcceptorMngr.PortUsed());
+                Assert.True(Pump(() => server.LobbyMngr.ZU000000318 == 1, server.Update));
+                byte[] pings = new byte[8 * 1500]; // one block: 571 pings and the start of another
+                for (int i = 0; i < pings.Length; i++) pings[i] = NetHelper.PING_PACKET[i % NetHelper.PING_PACKET.Length];
+                peer.GetStream().Write(pings, 0, pings.Length);
+                Assert.True(Pump(() => peer.Available > 0, server.Update), "the pings of the block are answered");
             }
             server.StopLobbyService();
         }

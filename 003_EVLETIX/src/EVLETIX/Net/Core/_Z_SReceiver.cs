@@ -892,7 +892,7 @@ namespace EVLETIX.Net.Core
                     !pendingPlayer.player.isTagForLobbyRemoval)
                 {
                     _Z_Update2(pendingPlayer);
-                    if (pendingBlock.length >= pendingPlayer.receiveBuffer.BlockCapacity)
+                    if (pendingBlock.length > pendingPlayer.receiveBuffer.BlockCapacity)
                     {
                         //  Keep the pending packet for the next update.
                         return;
