@@ -1,9 +1,11 @@
 using System;
 using System.IO;
 using System.IO.Compression;
+using System.Reflection;
 using System.Text;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
+using FENREVIA.D3D.Quad;
 using Xunit;
 using ZGDKWIN;
 
@@ -172,11 +174,11 @@ namespace Tests.Game
         [InlineData(3)]
         public void LeavingALevel_DestroysItsCollectEffects(int level)
         {
-            global::FENREVIA.D3D.Quad.QuadEntity[] fx = new global::FENREVIA.D3D.Quad.QuadEntity[5];
+            QuadEntity[] fx = new QuadEntity[5];
             Play(Start(level), new Func<GameRun, bool>[] { r =>
             {
                 for (int i = 0; i < 5; i++)
-                    fx[i] = (global::FENREVIA.D3D.Quad.QuadEntity)Camp(r)._GameLevel.GetType().GetField("_CollectQuadFx" + (i + 1), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Camp(r)._GameLevel);
+                    fx[i] = (QuadEntity)Camp(r)._GameLevel.GetType().GetField("_CollectQuadFx" + (i + 1), BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Camp(r)._GameLevel);
                 Camp(r).Activation(false, false);
                 return true;
             } });
